@@ -1,0 +1,8 @@
+using SharpGL;
+using System.Windows.Forms;
+namespace DRAROVIO
+{
+    internal partial class frmMain : Form
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace CALDAREX.Collections
+{
+    /// <summary>
+    /// Namespace documentation
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,1 @@
+namespace CALDAREX.Fls { class NamespaceDoc {}}

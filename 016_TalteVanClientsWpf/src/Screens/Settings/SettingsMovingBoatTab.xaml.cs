@@ -1,0 +1,16 @@
+using TalteVan.Clients.Wpf.Domain;
+using TalteVan.Clients.Wpf.Mvvm;
+
+namespace TalteVan.Clients.Wpf.Screens.Settings
+{
+    public partial class SettingsMovingBoatTab : UserControlBase<SettingsScreenModelEx>
+    {
+        /// <summary>
+        /// Layout only; every field binds to SettingsScreenModelEx.
+        /// </summary>
+        public SettingsMovingBoatTab()
+        {
+            InitializeComponent();
+        }
+    }
+}

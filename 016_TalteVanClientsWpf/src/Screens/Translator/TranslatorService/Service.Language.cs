@@ -1,0 +1,23 @@
+namespace TalteVan.Clients.Wpf.Screens.Translator.TranslatorService
+{
+    /// <summary>
+    /// Data class from the translator service holding a language code.
+    /// </summary>
+    public class Language
+    {
+        private string _Code;
+
+        public string Code
+        {
+            get
+            {
+                return this._Code;
+            }
+
+            set
+            {
+                this._Code = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+namespace TalteVan.Globals.HardwareLibraryMappings
+{
+    /// <summary>
+    /// integer representations of buttons for recognition from Hydratchet
+    /// </summary>
+    public enum MainboardButtonCode
+    {
+        /// <summary>
+        /// Invalid is -1 so it can never collide with a real code; every real button code is zero
+        /// or above.
+        /// </summary>
+        Invalid = -1,
+        SoftLeft = 0,
+        Right = 1,
+        Button3 = 2,
+        Button8 = 3,
+        Up = 10,
+        Brightness = 11,
+        Button4 = 12,
+        Button9 = 13,
+        SoftRight = 20,
+        Down = 21,
+        Button5 = 22,
+        Button0 = 23,
+        Left = 30,
+        Button1 = 31,
+        Button6 = 32,
+        ButtonDot = 33,
+        Select = 40,
+        Button2 = 41,
+        Button7 = 42,
+        ButtonBackspace = 43,
+        Power = 200
+    }
+}

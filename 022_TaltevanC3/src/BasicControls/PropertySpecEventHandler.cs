@@ -1,0 +1,7 @@
+namespace Taltevan.C3.BasicControls
+{
+    /// <summary>
+    /// This is the signature for handlers of events that carry PropertySpecEventArgs.
+    /// </summary>
+    public delegate void PropertySpecEventHandler(object sender, PropertySpecEventArgs e);
+}

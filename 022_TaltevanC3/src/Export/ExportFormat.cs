@@ -1,0 +1,10 @@
+using Data = Taltevan.C3.Data;
+using BasicControls;
+
+namespace Taltevan.C3.Export
+{
+    /// <summary>
+    /// Ascii is 0 and is therefore the default value of this enum.
+    /// </summary>
+    public enum ExportFormat { Ascii, Matlab }
+}

@@ -1,0 +1,21 @@
+using TalteVan.UI.Mvvm;
+using TalteVan.UI.Validation;
+using TalteVan.UI.FormsX.Grid;
+using TalteVan.Framework.Data;
+using TalteVan.UI.FormsX;
+using TalteVan.UI.Core;
+using TalteVan.UI.Popups;
+
+namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
+{
+    /// <summary>
+    /// Whether the properties view creates a new file or edits an existing file or template.
+    /// </summary>
+    public enum DataFilePropertiesViewMode
+    {
+        NewFileFromDefaults,
+        NewFileFromTemplate,
+        EditFile,
+        EditTemplate,
+    }
+}

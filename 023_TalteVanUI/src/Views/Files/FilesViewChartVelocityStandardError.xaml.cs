@@ -1,0 +1,51 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.DataVisualization.Charting;
+using System.Windows.Media;
+using TalteVan.UI.Mvvm;
+using TalteVan.Localization;
+
+namespace TalteVan.UI.Views.Files
+{
+    /// <summary>
+    /// Interaction logic for FilesViewChartVelocityStandardError.xaml
+    /// </summary>
+    public partial class FilesViewChartVelocityStandardError : UserControlBase<FilesViewTabModel>
+    {
+        /// <summary>
+        /// constructor, to initialize resource
+        /// </summary>
+        public FilesViewChartVelocityStandardError()
+        {
+            InitializeComponent();
+        }
+        
+        /// <summary>
+        /// set the velocity standard error chart line color to FilesViewModel value
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VelocityStandardErrorSummaryChart_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (this.ViewModel == null)
+                return;
+            if (this.ViewModel.TimeSeriesChartSettings == null)
+                return;
+            // The entry is matched by its localized display name, so it must be stored under the
+            // same language string, here the velocity standard error one. Only the first match is
+            // used.
+            var data = this.ViewModel.TimeSeriesChartSettings.FirstOrDefault(t => t.MeasurementName == Lang.PC_OpenFile_FileTab_StationTable_VelocityStandardError);
+            if (data == null)
+                return;
+            // Null text gives null, which the next check catches. Text that is not a known colour
+            // name or hex form makes ConvertFromString throw.
+            var converter = ColorConverter.ConvertFromString(data.LineColor);
+            if (converter == null)
+                return;
+            var color = (Color) converter;
+            FilesViewTimeSeriesChartSettings.SetChartColor(sender as Chart, color);
+        }
+
+    }
+}

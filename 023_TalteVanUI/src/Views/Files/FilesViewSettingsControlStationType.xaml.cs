@@ -1,0 +1,48 @@
+using System.Windows;
+using TalteVan.Framework.Data;
+
+using TalteVan.UI.Mvvm;
+
+namespace TalteVan.UI.Views.Files
+{
+    public partial class FilesViewSettingsControlStationType : WindowBase<FilesViewTabModel>
+    {
+        public FilesViewSettingsControlStationType()
+        {
+            InitializeComponent();
+        }
+
+        private void ButtonChangeStationApply_OnClick(object sender, RoutedEventArgs e)
+        {
+            // With nothing selected, Apply does nothing and the window stays open.
+            if (Editor_StationTypeComboBox.SelectedIndex < 0) return;
+
+            var selected = (StationType)Editor_StationTypeComboBox.SelectedItem;
+            
+            // Area and Velocity2D stations get back the original method from the raw data; every
+            // other type is set to None.
+            if(selected == StationType.Area || selected == StationType.Velocity2D)
+            {
+                ViewModel.CurrentPointData.VelocityMethod = ViewModel.CurrentPointRawData.VelocityMethod;
+            }
+            else
+            {
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031None;
+            }
+
+            ViewModel.CurrentPointData.StationType = (StationType)selected;
+
+            ViewModel.CurrentPointData.StationHasChanged = true;
+            Close();
+        }
+
+        private void ButtonChangeStationCancel_OnClick(object sender, RoutedEventArgs e)
+        {
+            // Cancel restores the raw station type and clears the changed flag, which also drops a
+            // change marked earlier on this station.
+            ViewModel.CurrentPointData.StationType = ViewModel.CurrentPointRawData.StationType;
+            ViewModel.CurrentPointData.StationHasChanged = false;
+            Close();
+        }
+    }
+}

@@ -1,0 +1,1 @@
+namespace TalteVan.Framework.Data { public class FractionalDepthVelocity { public FractionalDepthVelocity(double fractionalDepth, XyzData velocity) { FractionalDepth = fractionalDepth; Velocity = velocity; } public double FractionalDepth { get; private set; } public XyzData Velocity { get; private set; } } }

@@ -1,0 +1,13 @@
+namespace TalteVan.Framework.Handheld
+{
+    /// <summary>
+    /// Rod type used in wading. Unknown is the default.
+    /// </summary>
+    public enum WadingRod
+    {
+        Unknown,
+        TopSetting,
+        Universal,
+        Ice
+    }
+}

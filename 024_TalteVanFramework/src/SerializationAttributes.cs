@@ -1,0 +1,1 @@
+using System; namespace TalteVan.Framework.Data.SerializationAttributes { [AttributeUsage(AttributeTargets.Property)] public class PropertyBagOptionalSerializationAttribute : Attribute { } [AttributeUsage(AttributeTargets.Property)] public class PropertyBagNotSerializedAttribute : Attribute { } }

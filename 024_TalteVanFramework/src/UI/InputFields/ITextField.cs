@@ -1,0 +1,7 @@
+namespace TalteVan.Framework.UI.InputFields
+{
+    public interface ITextField : IInputField
+    {
+        string Text { get; }
+    }
+}

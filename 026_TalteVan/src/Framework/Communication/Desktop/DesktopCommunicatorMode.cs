@@ -1,0 +1,9 @@
+namespace TalteVan.Framework.Communication.Desktop
+{
+    public enum DesktopCommunicatorMode
+    {
+        Off,
+        CommunicationOn,
+        BluetoothToProbeDirectOn
+    }
+}

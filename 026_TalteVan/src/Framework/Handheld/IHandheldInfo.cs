@@ -1,0 +1,9 @@
+namespace TalteVan.Framework.Handheld
+{
+    public interface IHandheldInfo
+    {
+        string SerialNumber { get; }
+        string BoardsInfo { get; }
+        string CpuSerialNumber { get; }
+    }
+}

@@ -1,0 +1,589 @@
+using System;
+
+namespace TalteVan.Localization
+{
+    /// <summary>
+    /// Every field is static readonly rather than const, so callers read the value at run time and
+    /// a changed value reaches them without recompiling them. All fields are set by the type
+    /// initializer in the order they appear, the first time any member of Lang is used.
+    /// </summary>
+    public static class Lang
+    {
+        public static readonly string HH_Enums_DisplayTheme_Dark = "Dark";
+        public static readonly string HH_Enums_DisplayTheme_Light = "Light";
+        public static readonly string HH_Enums_DisplayTheme_Grayscale = "Grayscale";
+
+        /// <summary>
+        /// These values are short tokens, not sentences. "DT" means date and time, as the setting
+        /// label at line 113 explains, so that label must stay in step if the abbreviations change.
+        /// </summary>
+        public static readonly string HH_Enums_FileNamingConvention_SiteName = "Name";
+        public static readonly string HH_Enums_FileNamingConvention_SiteNameDate = "Name_Date";
+        public static readonly string HH_Enums_FileNamingConvention_SiteNameDateTime = "Name_DT";
+        public static readonly string HH_Enums_FileNamingConvention_DateSiteName = "Date_Name";
+        public static readonly string HH_Enums_FileNamingConvention_DateTimeSiteName = "DT_Name";
+
+        /// <summary>
+        /// These follow the same pattern as the site-name group above, with Number in place of
+        /// Name. The two groups differ only in that word.
+        /// </summary>
+        public static readonly string HH_Enums_FileNamingConvention_SiteNumber = "Number";
+        public static readonly string HH_Enums_FileNamingConvention_SiteNumberDate = "Number_Date";
+        public static readonly string HH_Enums_FileNamingConvention_SiteNumberDateTime = "Number_DT";
+        public static readonly string HH_Enums_FileNamingConvention_DateSiteNumber = "Date_Number";
+        public static readonly string HH_Enums_FileNamingConvention_DateTimeSiteNumber = "DT_Number";
+
+        public static readonly string HH_Enums_DataFoldersOrganization_SiteName = "Site Name";
+        public static readonly string HH_Enums_DataFoldersOrganization_SiteNumber = "Site Number";
+        public static readonly string HH_Enums_DataFoldersOrganization_Month = "Month";
+
+        public static readonly string HH_Enums_GpsMode_Disabled = "Disabled";
+        public static readonly string HH_Enums_GpsMode_Manual = "Manual";
+        /// <summary>
+        /// The member name says AlwaysOn but the text shown is "Automatic". Code refers to the
+        /// name, so only the displayed word can be changed freely here.
+        /// </summary>
+        public static readonly string HH_Enums_GpsMode_AlwaysOn = "Automatic";
+        
+        public static readonly string HH_Enums_DischargeStationsControlChartType_Discharge = "Discharge";
+        public static readonly string HH_Enums_DischargeStationsControlChartType_Velocity = "Velocity";
+
+        public static readonly string HH_Enums_ConnectionType_None = "None";
+        public static readonly string HH_Enums_ConnectionType_Usb = "USB";
+        /// <summary>
+        /// This member and the beeper group below lack the "Enums" part of the name that the
+        /// neighbouring groups use. Any lookup by name must use these names exactly as written.
+        /// </summary>
+        public static readonly string HH_ConnectionType_Bluetooth = "Bluetooth";
+
+        public static readonly string HH_BeeperUsage_Never = "Never";
+        public static readonly string HH_BeeperUsage_MajorEvents = "Major Events";
+        public static readonly string HH_BeeperUsage_Always = "Always";
+
+        public static readonly string HH_About_Title = "System Information";
+        public static readonly string HH_About_SerialNumber = "Serial Number";
+        public static readonly string HH_About_FactoryFirmware = "Factory Firmware";
+        public static readonly string HH_About_UpgradedFirmware = "Upgraded Firmware";
+        public static readonly string HH_About_ProbeFirmware = "Probe Firmware";
+        public static readonly string HH_About_ProbeInfo = "Probe Info";
+        public static readonly string HH_About_NumberOfBeams = "Number of Beams";
+
+        public static readonly string HH_Communication_Title = "Communication";
+        /// <summary>
+        /// The numbered steps are joined with "\r\n", the CR-LF pair that Windows CE text controls
+        /// need to break lines. The quotes around Device are typographic, not ASCII, so the file
+        /// encoding must keep them intact.
+        /// </summary>
+        public static readonly string HH_Communication_AwaitingConnectionInstructions = "1. Open FlowTracker2 desktop software\r\n" +
+                                                                                        "2. Select “Device” menu option\r\n" +
+                                                                                        "3. Is USB cable connected or Bluetooth enabled\r\n" +
+                                                                                        "4. Select communication medium";
+        public static readonly string HH_Communication_ConnectedTo = "Connected to";
+
+        public static readonly string HH_Home_Title = "FlowTracker2";
+        public static readonly string HH_Home_BackButton = "Home";
+        public static readonly string HH_Home_MenuItem = "Go to Home Screen";
+        public static readonly string HH_Home_StartNewDataCollection = "Measurement";
+
+        public static readonly string HH_ConfigurationTemplates_Templates = "Templates";
+        /// <summary>
+        /// The button name quoted inside this text must match the title at line 71, or the
+        /// instruction will point to a button that is not there.
+        /// </summary>
+        public static readonly string HH_ConfigurationTemplates_NoExistingTemplates = "Currently there are no user templates defined - please use the 'New Template' button to create the first template";
+        public static readonly string HH_ConfigurationTemplates_MaxNumberOfTemplatesReached = "The maximum number of templates has been reached. Please delete one of the existing templates to be able to add a new one.";
+        public static readonly string HH_ConfigurationTemplates_DeleteConfirmation = "The following template will be permanently deleted";
+        public static readonly string HH_ConfigurationTemplates_CorruptedTemplateRemoved = "The template file could not be loaded and has been removed from the list";
+        public static readonly string HH_ConfigurationTemplates_NewTemplate_Title = "New Template";
+        public static readonly string HH_ConfigurationTemplates_NewTemplate_TemplateName = "Template Name";
+        public static readonly string HH_ConfigurationTemplates_NewTemplate_BaseTemplate = "Base Template (copy settings from)";
+        public static readonly string HH_ConfigurationTemplates_RenameTemplate_Title = "Rename Template";
+        public static readonly string HH_ConfigurationTemplates_RenameTemplate_NewName = "New Name";
+
+        public static readonly string HH_BeamCheck_Title = "Beam Check";
+        public static readonly string HH_BeamCheck_NoDataCollected = "No data collected";
+        public static readonly string HH_BeamCheck_FileSavedTo = "The following BeamCheck file has been recorded";
+        public static readonly string HH_BeamCheck_Record = "Record";
+        public static readonly string HH_BeamCheck_Recording = "Recording";
+        public static readonly string HH_BeamCheck_Averaging = "Averaging";
+        public static readonly string HH_BeamCheck_StopRecording = "Stop Recording";
+        public static readonly string HH_BeamCheck_Samples = "samples";
+
+        public static readonly string HH_RawData_Title = "Raw Data";
+
+        public static readonly string HH_AutomatedBeamCheck_Title = "Automated BeamCheck";
+        /// <summary>
+        /// Each step ends in "\r\n" except the last, so the text does not end with an empty line.
+        /// </summary>
+        public static readonly string HH_AutomatedBeamCheck_Instructions = "1. Place ADV probe in the region of the measurement area\r\n" +
+                                                                           "2. The probe should be submerged and well away from any underwater obstacles\r\n" +
+                                                                           "3. Keep the wading rod vertical and steady during measurement";
+        public static readonly string HH_AutomatedBeamCheck_NoiseLevel = "Noise Level";
+        public static readonly string HH_AutomatedBeamCheck_Snr = "SNR";
+        public static readonly string HH_AutomatedBeamCheck_PeakLevel = "Peak Level";
+        public static readonly string HH_AutomatedBeamCheck_PeakPosition = "Peak Position";
+        public static readonly string HH_AutomatedBeamCheck_AutomatedBeamCheckTestPassed = "Automated BeamCheck test passed";
+
+        public static readonly string HH_UserInterfaceSettings_Title = "User Interface";
+        public static readonly string HH_UserInterfaceSettings_Language = "Language";
+        public static readonly string HH_UserInterfaceSettings_Theme = "Color Scheme";
+        public static readonly string HH_UserInterfaceSettings_FontSize = "Font Size";
+        public static readonly string HH_UserInterfaceSettings_ClearType = "Font Smoothing (ClearType)";
+        public static readonly string HH_UserInterfaceSettings_UseBeeper = "Use Beeper";
+        
+        public static readonly string HH_UserInterfaceSettings_FontSize_Normal = "Normal";
+        public static readonly string HH_UserInterfaceSettings_FontSize_Large = "Large";
+        public static readonly string HH_UserInterfaceSettings_FontSize_ExtraLarge = "Extra Large";
+        public static readonly string HH_UserInterfaceSettings_DeleteCustomTranslation = "Delete custom translation?";
+
+        public static readonly string HH_ApplicationSettings_Title = "Application Settings";
+        public static readonly string HH_ApplicationSettings_Units = "Units";
+        public static readonly string HH_ApplicationSettings_WadingRod = "Wading Rod";
+        /// <summary>
+        /// The "(D=date, T=time)" key in this label explains the DT and Date tokens at lines 15 to
+        /// 25.
+        /// </summary>
+        public static readonly string HH_ApplicationSettings_FileNamingConvention = "File Naming (D=date, T=time)";
+        /// <summary>
+        /// The label itself states that a new folder layout applies only to files created
+        /// afterwards.
+        /// </summary>
+        public static readonly string HH_ApplicationSettings_DataFoldersOrganization = "Folder Naming (for new files only)";
+        public static readonly string HH_ApplicationSettings_GpsMode = "GPS";
+        public static readonly string HH_ApplicationSettings_UsePressureSensor = "Use Pressure Sensor";
+        public static readonly string HH_ApplicationSettings_ProbeOffsetFromWadingRodBottom = "Probe Offset From W.Rod Bottom";
+        public static readonly string HH_ApplicationSettings_AirPressureCalibrationPeriod = "Air Pressure Cal. Period";
+
+        public static readonly string HH_DeviceConfiguration_Title = "Device Configuration";
+        public static readonly string HH_DeviceConfiguration_BackButton = "Configuration";
+
+        public static readonly string HH_Configuration_Title = "Settings";
+        public static readonly string HH_Configuration_DataCollection_Title = "Data Collection Settings";
+        public static readonly string HH_Configuration_DataCollection_AveragingTime = "Averaging Time";
+        public static readonly string HH_Configuration_DataCollection_SamplingRate = "Sampling Rate";
+        public static readonly string HH_Configuration_DataCollection_Salinity = "Salinity";
+        public static readonly string HH_Configuration_DataCollection_Temperature = "Temperature";
+        public static readonly string HH_Configuration_DataCollection_SoundSpeed = "Sound Speed";
+        public static readonly string HH_Configuration_DataCollection_Measured = "Measured";
+        public static readonly string HH_Configuration_DataCollection_Calculated = "Calculated";
+        public static readonly string HH_Configuration_DataCollection_MountingCorrection = "Mounting Correction";
+        public static readonly string HH_Configuration_QualityControl_Title = "Quality Control Settings";
+        public static readonly string HH_Configuration_QualityControl_SnrThreshold = "SNR Threshold";
+        public static readonly string HH_Configuration_QualityControl_StdErrorThreshold = "Std Error Threshold";
+        public static readonly string HH_Configuration_QualityControl_SpikeThreshold = "Spike Threshold";
+        public static readonly string HH_Configuration_QualityControl_VelocityAngleForWarning = "Velocity Angle for Warning";
+        public static readonly string HH_Configuration_QualityControl_TiltAngleForWarning = "Tilt Angle for Warning";
+        public static readonly string HH_Configuration_Discharge_Title = "Discharge Settings";
+        public static readonly string HH_Configuration_Discharge_DischargeEquation = "Discharge Equation";
+        public static readonly string HH_Configuration_Discharge_DischargeUncertainty = "Discharge Uncertainty";
+        public static readonly string HH_Configuration_Discharge_DischargeReference = "Discharge Reference";
+        /// <summary>
+        /// "Q" is the discharge symbol used throughout these labels. It keeps this label short
+        /// enough for the handheld screen, as in the report columns further down.
+        /// </summary>
+        public static readonly string HH_Configuration_Discharge_MaxStationDischargeForCaution = "Max Station Q for Caution";
+        public static readonly string HH_Configuration_Discharge_MaxStationDischargeForWarning = "Max Station Q for Warning";
+        public static readonly string HH_Configuration_Discharge_MaxDepthChangeForWarning = "Max Depth Change for Warning";
+        public static readonly string HH_Configuration_Discharge_MaxSpacingChangeForWarning = "Max Spacing Change for Warning";
+        /// <summary>
+        /// The leading "0.6" matches the 0.2/0.8/0.6 method names at line 150.
+        /// </summary>
+        public static readonly string HH_Configuration_Discharge_SixTenthsMethodDepth = "0.6 Method Depth";
+
+        public static readonly string HH_Configuration_VelocityMethods_Title = "Displayed Velocity Methods";
+        public static readonly string HH_Configuration_VelocityMethods_Pt2Pt6Pt8Methods = "0.2/0.8/0.6 Methods";
+        public static readonly string HH_Configuration_VelocityMethods_KrepsMethods = "Kreps Methods";
+        public static readonly string HH_Configuration_VelocityMethods_FivePointMethods = "5-Point Methods";
+        public static readonly string HH_Configuration_VelocityMethods_SixPointMethods = "6-Point Methods";
+        public static readonly string HH_Configuration_VelocityMethods_MultiPointMethods = "Vertical Velocity Curve";
+
+        public static readonly string HH_GpsWaitView_CollectingGpsData = "Averaging GPS locations";
+        public static readonly string HH_GpsWaitView_CollectingGpsData_RecordsTotal = "records total";
+        public static readonly string HH_GpsWaitView_CollectingGpsData_HighQuality = "high quality";
+        public static readonly string HH_GpsWaitView_WaitingForGpsTime = "Waiting for GPS time";
+        public static readonly string HH_GpsWaitView_RecordGpsLocation = "Record GPS location";
+        public static readonly string HH_GpsWaitView_UpdateGpsLocation = "Update GPS location";
+
+        public static readonly string HH_Utilities_Title = "Utilities";
+        public static readonly string HH_Utilities_SystemClock_Title = "System Clock";
+        public static readonly string HH_Utilities_SystemClock_SyncWithGpsTime = "Sync with GPS Time";
+        public static readonly string HH_Utilities_ChangeSystemClock_Title = "Change System Clock";
+        public static readonly string HH_Utilities_ChangeSystemClock_OffsetFromUtc = "Offset From UTC";
+        public static readonly string HH_Utilities_ChangeSystemClock_LocalDate = "Local Date";
+        public static readonly string HH_Utilities_ChangeSystemClock_LocalTime = "Local Time";
+        public static readonly string HH_Utilities_SystemClock_NotValidPleaseChange = "The system clock is not valid - please set the correct date and time";
+        public static readonly string HH_Utilities_Recorder_Title = "Recorder";
+        public static readonly string HH_Utilities_Recorder_EraseAll = "Erase All";
+        public static readonly string HH_Utilities_Recorder_Free = "Free";
+        public static readonly string HH_Utilities_Recorder_Used = "Used";
+        public static readonly string HH_Utilities_Recorder_EraseAll_Title = "Recorder - Erase All";
+        public static readonly string HH_Utilities_Recorder_EraseAll_CloseActiveDataFile = "Please close the active data file and try again";
+        /// <summary>
+        /// The digits the user is asked to type appear only inside this sentence. Nothing in this
+        /// file ties them to the value the confirmation field is checked against, so a change to
+        /// either must be made to both by hand.
+        /// </summary>
+        public static readonly string HH_Utilities_Recorder_EraseAll_Message = "All user data will be erased.\r\n\r\nEnter '123' in the confirmation field below to continue.";
+        public static readonly string HH_Utilities_Recorder_EraseAll_ConfirmationCode = "Confirmation Code";
+        /// <summary>
+        /// The blank line here comes from the doubled "\r\n", which sets the note off from the
+        /// success sentence.
+        /// </summary>
+        public static readonly string HH_Utilities_Recorder_EraseAll_Done = "All user data was successfully erased.\r\n\r\nPlease note: The recorder is also used to store upgrade firmware and configuration files and these were not deleted. To completely format the recorder please reboot in 'Recovery Mode' and follow the onscreen instructions.";
+        public static readonly string HH_Utilities_BatteryData_Title = "Battery Data";
+        public static readonly string HH_Utilities_BatteryData_BatteryType = "Battery Type";
+        public static readonly string HH_Utilities_BatteryData_BatteryVoltage = "Battery Voltage";
+        public static readonly string HH_Utilities_BatteryData_PercentFull = "Percent Full";
+
+        public static readonly string HH_Utilities_GpsData_Title = "GPS Data";
+        public static readonly string HH_Utilities_GpsData_DeviceDate = "Device Date UTC";
+        public static readonly string HH_Utilities_GpsData_SatelliteDate = "Satellite Date UTC";
+        public static readonly string HH_Utilities_GpsData_DeviceTime = "Device Time UTC";
+        public static readonly string HH_Utilities_GpsData_SatelliteTime = "Satellite Time UTC";
+        public static readonly string HH_Utilities_GpsData_NumberOfSatellites = "# Satellites";
+        public static readonly string HH_Utilities_GpsData_FixQuality = "Fix Quality";
+        public static readonly string HH_Utilities_GpsData_Hdop = "HDOP";
+
+        public static readonly string HH_Utilities_PressureSensor_Title = "Pressure Sensor";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_Title = "PS Calibration";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_AutomaticallyTriggeredCalibrationMessages = "It is time to calibrate the pressure sensor for air pressure changes.";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_PrepareProbe = "Please remove the probe from the water and press 'Start' when ready.";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_DataCollection = "Calibrating...";
+        /// <summary>
+        /// The '.' key is named in the text because it serves as the skip key on this screen. The
+        /// same key is used to enter ':' (line 426) and to clear a filter (line 447).
+        /// </summary>
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_PressDecimalToSkip = "press '.' to skip";
+        /// <summary>
+        /// This is a single lower-case word, so it can be placed after other text on the same line.
+        /// </summary>
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_Overdue = "overdue";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_Calibration_SuspiciousAirMeasurement = "Suspicious air measurement - make sure that the probe is in air and the pressure sensor is not clogged.";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_InstrumentDepth_Title = "PS Instrument Depth";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_InstrumentDepth_PrepareProbe = "Please position the probe at the desired depth and press 'Start' when ready.";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_InstrumentDepth_DataCollection = "Measuring instrument depth...";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_TotalDepth_Title = "PS Total Depth";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_TotalDepth_PrepareProbe = "Please position the probe as close to the bottom as possible and press 'Start' when ready.";
+        public static readonly string HH_Utilities_PressureSensorInstantReading_TotalDepth_DataCollection = "Measuring total depth...";
+        public static readonly string HH_Utilities_PressureSensorCharts_Title = "PS Charts";
+        public static readonly string HH_Utilities_PressureSensorCharts_ProbeDepth = "Probe Depth";
+        public static readonly string HH_Utilities_PressureSensorCharts_TotalDepth = "Total Depth";
+        public static readonly string HH_Utilities_PressureSensorCharts_AirPressure = "Air Pressure";
+        public static readonly string HH_Utilities_PressureSensorCharts_ProbeOffsetFromWadingRodBottom = "Probe Offset WRB";
+
+        public static readonly string HH_Utilities_SystemMaintenance_Title = "System Maintenance";
+        public static readonly string HH_Utilities_SystemMaintenance_ForceProbeUpgrade_Title = "Force Probe Upgrade";
+        /// <summary>
+        /// This is a yes/no question, so the wording must keep ending in a question the dialog
+        /// buttons can answer. The same applies to the cancel confirmation at line 217.
+        /// </summary>
+        public static readonly string HH_Utilities_SystemMaintenance_ForceProbeUpgrade_ConfirmationWarning = "This operation should be used to recover a probe without firmware. In rare cases this option may be used to downgrade the firmware of a working probe which is not recommended. Do you want to continue?";
+        public static readonly string HH_Utilities_SystemMaintenance_ForceProbeUpgrade_CancelConfirmation = "Cancelling now may leave the probe in a nonoperational state. Do you want to continue?";
+
+        public static readonly string HH_NewDataFile_SelectType_Title = "New File Type";
+        public static readonly string HH_NewDataFile_SelectType_BackButton = "File Type";
+        public static readonly string HH_NewDataFile_SelectTemplate_Title = "New File Template";
+
+        public static readonly string HH_DataCollection_Title = "Data Collection";
+        public static readonly string HH_DataCollection_BackButton = "Data Collection";
+        public static readonly string HH_DataCollection_FinishMeasurement = "Complete Measurement";
+        public static readonly string HH_DataCollection_FinishMeasurement_Short = "Complete";
+        public static readonly string HH_DataCollection_DiscardMeasurement = "Discard Measurement";
+        /// <summary>
+        /// This confirmation warns that closing the file is final: once closed, no more stations
+        /// can be added.
+        /// </summary>
+        public static readonly string HH_DataCollection_FinishMeasurement_Confirmation = "Do you want to close the current measurement file? You will not be able to add stations or make any other changes after the file is closed.";
+        /// <summary>
+        /// Unlike line 228, this applies when the file has no stations. The text states that the
+        /// file is deleted rather than closed.
+        /// </summary>
+        public static readonly string HH_DataCollection_FinishMeasurementEmptyFile_Confirmation = "The current file does not contain any stations and will be deleted.";
+        public static readonly string HH_DataCollection_FinishMeasurementValidationFailedError = "The current data does not pass validation checks. Stations may be in invalid order or an end edge may be missing.";
+        public static readonly string HH_DataCollection_FinishMeasurementNoAutomatedBeamCheckError = "No Automated BeamCheck collected.";
+        public static readonly string HH_DataCollection_DiscardMeasurement_Confirmation = "The current measurement with all configuration settings, stations, other data and related information will be discarded.";
+        /// <summary>
+        /// The wording treats the first station and the start edge as the same thing.
+        /// </summary>
+        public static readonly string HH_DataCollection_DeleteStation_CannotRemoveStartEdge = "Cannot delete first station/start edge";
+        public static readonly string HH_DataCollection_DeleteStation_Confirmation = "Do you want to delete the selected station?";
+        public static readonly string HH_DataCollection_DataFileProperties_Title = "File Properties";
+        public static readonly string HH_DataCollection_DataFileProperties_TitleCreateNew = "New Data File";
+        public static readonly string HH_DataCollection_DataFileProperties_SiteNumber = "Site Number";
+        public static readonly string HH_DataCollection_DataFileProperties_SiteName = "Site Name";
+        public static readonly string HH_DataCollection_DataFileProperties_Operator = "Operator";
+        public static readonly string HH_DataCollection_EditStation_Title = "Edit Station";
+        public static readonly string HH_DataCollection_EditStation_AddStation_Title = "Add Station";
+        public static readonly string HH_DataCollection_EditStation_AddStation_InvalidStation = "Invalid station - please delete this station and create it again";
+        public static readonly string HH_DataCollection_EditStation_StationType = "Station Type";
+        public static readonly string HH_DataCollection_EditStation_VelocityMethod = "Velocity Method";
+        /// <summary>
+        /// Fragments like this one are lower case so they can follow a field label on the same
+        /// line. Lines 259, 261, 269 to 272, and 446 follow the same rule.
+        /// </summary>
+        public static readonly string HH_DataCollection_EditStation_VelocityMethod_PushForOptions = "push for options";
+        public static readonly string HH_DataCollection_EditStation_Location = "Location";
+        public static readonly string HH_DataCollection_EditStation_Depth = "Depth";
+        public static readonly string HH_DataCollection_EditStation_Depth1 = "Depth 1";
+        public static readonly string HH_DataCollection_EditStation_Depth2 = "Depth 2";
+        public static readonly string HH_DataCollection_EditStation_IceThickness = "Ice Thickness";
+        public static readonly string HH_DataCollection_EditStation_WaterSurfaceToBottomOfIce = "Water Surface to Bottom of Ice";
+        public static readonly string HH_DataCollection_EditStation_WaterSurfaceToBottomOfSlush = "Water Surface to Bottom of Slush";
+        public static readonly string HH_DataCollection_EditStation_NoSlush = "No Slush";
+        public static readonly string HH_DataCollection_EditStation_ManualVelocity = "Velocity";
+        public static readonly string HH_DataCollection_EditStation_CorrectionFactor = "Correction Factor";
+        public static readonly string HH_DataCollection_EditStation_LocationAlreadyUsed = "Location already used";
+        public static readonly string HH_DataCollection_EditStation_StationsOutsideEdges = "Station(s) outside start/end edge(s)";
+        public static readonly string HH_DataCollection_EditStation_VelocityMethodChangedAndPointMeasurementsWillBeLost = "The velocity method has changed and all incompatible point measurements already collected will be lost";
+        public static readonly string HH_DataCollection_EditStation_PushForPressureSensor = "push for PS";
+        public static readonly string HH_DataCollection_StationMeasurements_Title = "Measurements";
+        public static readonly string HH_DataCollection_StationMeasurements_Title_Location = "loc.";
+        public static readonly string HH_DataCollection_StationMeasurements_DeleteMeasurementConfirmation = "Please confirm deletion of the selected measurement(s)";
+        public static readonly string HH_DataCollection_StationMeasurements_AllMeasurementsCompleted = "All required point measurements for this station have been completed. Use the Menu button to discard/redo measurements or click 'Done' to finish.";
+        /// <summary>
+        /// ".2/.8" and ".6" refer to the fractional-depth point methods listed at line 150.
+        /// </summary>
+        public static readonly string HH_DataCollection_StationMeasurements_UnusualPointTwoPointEightProfileDetected = "Unusual .2/.8 profile detected - do you want to add a .6 measurement?";
+        /// <summary>
+        /// The slash makes one button serve for both finishing the station and reviewing it.
+        /// </summary>
+        public static readonly string HH_DataCollection_StationMeasurements_Done = "Done/Review";
+        public static readonly string HH_DataCollection_StationMeasurements_InstrumentFractionalDepth = "Measurement Fractional Depth";
+        public static readonly string HH_DataCollection_StationMeasurements_AddNewPointMeasurement = "Add New Point Measurement";
+        public static readonly string HH_DataCollection_StationMeasurements_Of = "of";
+        public static readonly string HH_DataCollection_StationMeasurements_Measurements = "meas.";
+        public static readonly string HH_DataCollection_StationMeasurements_FromBottom = "from bottom";
+        public static readonly string HH_DataCollection_StationMeasurements_FromTop = "from top";
+        public static readonly string HH_DataCollection_StationMeasurements_TotalDepth = "total depth";
+        public static readonly string HH_DataCollection_AddGeneralStation_LocationX = "Location X";
+        public static readonly string HH_DataCollection_AddGeneralStation_LocationY = "Location Y";
+        public static readonly string HH_DataCollection_AddGeneralStation_WaterDepth = "Water Depth";
+        public static readonly string HH_DataCollection_AddGeneralStation_InstrumentDepth = "Measurement Depth";
+        public static readonly string HH_DataCollection_SupplementalData_Title = "Supplemental Data";
+        public static readonly string HH_DataCollection_SupplementalData_Add_Title = "Add Gauge Height";
+        public static readonly string HH_DataCollection_SupplementalData_Edit_Title = "Edit Gauge Height";
+        public static readonly string HH_DataCollection_SupplementalData_DeleteConfirmation = "Delete selected record?";
+        public static readonly string HH_DataCollection_SupplementalData_GaugeHeight = "Gauge Height";
+        public static readonly string HH_DataCollection_SupplementalData_RatedDischarge = "Rated Discharge";
+        public static readonly string HH_DataCollection_PointMeasurement_StopSampling = "Stop Sampling";
+        public static readonly string HH_DataCollection_PointMeasurement_Velocities = "Velocities";
+        public static readonly string HH_DataCollection_PointMeasurement_Snrs = "SNRs";
+        public static readonly string HH_DataCollection_PointMeasurement_Temperature = "Temperature";
+        public static readonly string HH_DataCollection_PointMeasurement_Tilt = "Tilt";
+        public static readonly string HH_DataCollection_PointMeasurement_VelocityAngle = "Vel. Angle";
+        public static readonly string HH_DataCollection_PointMeasurement_Pressure = "Pressure";
+        public static readonly string HH_DataCollection_PointMeasurement_BatteryVoltage = "Battery";
+        public static readonly string HH_DataCollection_PointMeasurement_BoundaryQC = "Boundary QC";
+        public static readonly string HH_DataCollection_PointMeasurement_DepthControl_UnknownWadingRod = "Unknown Wading Rod";
+        public static readonly string HH_DataCollection_PointMeasurement_Review_Title = "Review Point Measurement";
+
+        public static readonly string HH_DataFiles_Title = "Data Files";
+        public static readonly string HH_DataFiles_Title_SelectFolder = "Data Files - Select Folder";
+        public static readonly string HH_DataFiles_FoldersBackButton = "Folders";
+        public static readonly string HH_DataFiles_FilesBackButton = "Files";
+        public static readonly string HH_DataFiles_DeleteFolderConfirmation = "Please confirm deletion of the following folder and all data files contained in it";
+        public static readonly string HH_DataFiles_DeleteFileConfirmation = "Please confirm deletion of the following data file";
+
+        /// <summary>
+        /// This and lines 304 and 305 all hold "Summary" but are separate fields, so each screen
+        /// title or back button can be reworded on its own.
+        /// </summary>
+        public static readonly string HH_DataFileReview_Title = "Summary";
+        public static readonly string HH_DataFileReview_Title_DischargeSummary = "Discharge Summary";
+        public static readonly string HH_DataFileReview_Title_GeneralSummary = "Summary";
+        public static readonly string HH_DataFileReview_BackButton = "Summary";
+        public static readonly string HH_DataFileReview_UseDesktopSoftwareToViewFile = "Please use the desktop software to view this file";
+        public static readonly string HH_DataFileReview_FileType = "File Type";
+        public static readonly string HH_DataFileReview_SiteName = "Site Name";
+        public static readonly string HH_DataFileReview_SiteNumber = "Site Number";
+        public static readonly string HH_DataFileReview_Operator = "Operator";
+        public static readonly string HH_DataFileReview_StartTime = "Started";
+        public static readonly string HH_DataFileReview_EndTime = "Completed";
+        public static readonly string HH_DataFileReview_NumberOfStations = "Stations";
+        public static readonly string HH_DataFileReview_Comment = "Comment";
+        public static readonly string HH_DataFileReview_Discharge = "Discharge";
+        public static readonly string HH_DataFileReview_RatedDischarge = "Rated Q";
+        public static readonly string HH_DataFileReview_Area = "Area";
+        public static readonly string HH_DataFileReview_Width = "Width";
+        public static readonly string HH_DataFileReview_Depth = "Mean Depth";
+        public static readonly string HH_DataFileReview_Snr = "Mean SNR";
+        public static readonly string HH_DataFileReview_Temperature = "Temp";
+        public static readonly string HH_DataFileReview_StartHeight = "Height, Start";
+        public static readonly string HH_DataFileReview_EndHeight = "Height, End";
+        public static readonly string HH_DataFileReview_Uncertainty = "Uncertainty";
+        public static readonly string HH_DataFileReview_LargestUncertainty = "Largest Uncertainty";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_Accuracy = "Accuracy";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_Depth = "Depth";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_Velocity = "Velocity";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_Width = "Width";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_Method = "Method";
+        public static readonly string HH_DataFileReview_LargestUncertaintySource_NumberOfStations = "# Stations";
+        public static readonly string HH_DataFileReview_Velocity = "Vel";
+        /// <summary>
+        /// "σV" begins with a Greek sigma, a non-ASCII character. It is the velocity standard
+        /// error, used again at lines 385 and 397. The file must be saved in an encoding that keeps
+        /// it, and the device font must be able to draw it.
+        /// </summary>
+        public static readonly string HH_DataFileReview_VelocityStandardError = "σV";
+
+        public static readonly string HH_StationsTable_Title = "Stations Summary";
+        public static readonly string HH_StationsTable_BackButton = "Stations";
+        public static readonly string HH_DataReview_StationsCharts_Title = "Charts";
+
+        /// <summary>
+        /// "to" is placed between two numbers to show a valid range, as in a "Not in range"
+        /// message. It is therefore lower case with no spaces of its own.
+        /// </summary>
+        public static readonly string HH_Validation_RangeTo = "to";
+        public static readonly string HH_Validation_FieldIsRequired = "Required field";
+        public static readonly string HH_Validation_InvalidNumber = "Invalid number";
+        public static readonly string HH_Validation_InvalidValue = "Invalid value";
+        /// <summary>
+        /// Validation texts are short phrases that can be shown next to the field they refer to.
+        /// </summary>
+        public static readonly string HH_Validation_NumberOutOfRange = "Not in range";
+        /// <summary>
+        /// "Min length" and "Max length" are prefixes and are expected to be followed by a number.
+        /// </summary>
+        public static readonly string HH_Validation_MinLength = "Min length";
+        public static readonly string HH_Validation_MaxLength = "Max length";
+
+        /// <summary>
+        /// Report column headers are kept very short, such as "Stn", "Loc" and "%Q", so that many
+        /// columns fit across the handheld display in a table.
+        /// </summary>
+        public static readonly string HH_Reports_Stations_StationNumber = "Stn";
+        public static readonly string HH_Reports_Stations_Location = "Loc";
+        public static readonly string HH_Reports_Stations_Depth = "Depth";
+        public static readonly string HH_Reports_Stations_StationType = "Type";
+        public static readonly string HH_Reports_Stations_VelocityMethod = "Method";
+        public static readonly string HH_Reports_Stations_CorrectionFactor = "Corr.Factor";
+        public static readonly string HH_Reports_Stations_Width = "Width";
+        public static readonly string HH_Reports_Stations_PanelVelocity = "PanelVel";
+        public static readonly string HH_Reports_Stations_VelocityInVertical = "MeanStnV";
+        public static readonly string HH_Reports_Stations_Area = "Area";
+        public static readonly string HH_Reports_Stations_Flow = "Flow";
+        public static readonly string HH_Reports_Stations_PercentDischarge = "%Q";
+        public static readonly string HH_Reports_Stations_Temperature = "Temp";
+        public static readonly string HH_Reports_Stations_Angle = "Angle";
+        public static readonly string HH_Reports_Stations_Tilt = "Tilt";
+        public static readonly string HH_Reports_Stations_Velocity = "Vel";
+        public static readonly string HH_Reports_Stations_LocationX = "LocX";
+        public static readonly string HH_Reports_Stations_LocationY = "LocY";
+        public static readonly string HH_Reports_Stations_MeasurementDepth = "MDep";
+
+        public static readonly string HH_Reports_StationReview_Title = "Review Station";
+        public static readonly string HH_Reports_StationReview_Location = "Location";
+        public static readonly string HH_Reports_StationReview_DistanceToPreviousStation = "Dist.Prev.St.";
+        public static readonly string HH_Reports_StationReview_Depth = "Depth";
+        public static readonly string HH_Reports_StationReview_StationType = "Type";
+        public static readonly string HH_Reports_StationReview_VelocityMethod = "Method";
+        public static readonly string HH_Reports_StationReview_IceThickness = "Ice";
+        /// <summary>
+        /// "WStoBI" and "WStoBS" abbreviate the water-surface-to-bottom-of-ice and slush fields at
+        /// lines 251 and 252.
+        /// </summary>
+        public static readonly string HH_Reports_StationReview_WaterSurfaceToBottomOfIce = "WStoBI";
+        public static readonly string HH_Reports_StationReview_WaterSurfaceToBottomOfSlush = "WStoBS";
+        public static readonly string HH_Reports_StationReview_CorrectionFactor = "Corr.Factor";
+        public static readonly string HH_Reports_StationReview_Comment = "Comment";
+        public static readonly string HH_Reports_StationReview_Velocity = "Vel";
+        public static readonly string HH_Reports_StationReview_PanelVelocity = "PanelVel";
+        public static readonly string HH_Reports_StationReview_VelocityInVertical = "MeanStnV";
+        public static readonly string HH_Reports_StationReview_Discharge = "StnQ";
+        public static readonly string HH_Reports_StationReview_TotalDischarge = "TotalQ";
+        public static readonly string HH_Reports_StationReview_DischargePercent = "%Q";
+        public static readonly string HH_Reports_StationReview_Snr = "SNR";
+        public static readonly string HH_Reports_StationReview_VelocityStandardError = "σV";
+        public static readonly string HH_Reports_StationReview_Samples = "Samples";
+        public static readonly string HH_Reports_StationReview_Spikes = "Spikes";
+        public static readonly string HH_Reports_StationReview_Angle = "Angle";
+        public static readonly string HH_Reports_StationReview_Tilt = "Tilt";
+        public static readonly string HH_Reports_StationReview_Temperature = "Temperature";
+        public static readonly string HH_Reports_StationReview_LocationX = "LocX";
+        public static readonly string HH_Reports_StationReview_LocationY = "LocY";
+        public static readonly string HH_Reports_StationReview_MeasurementDepth = "Meas.Depth";
+        /// <summary>
+        /// "Bnd" is the short column form of the Boundary QC label at line 291.
+        /// </summary>
+        public static readonly string HH_Reports_StationReview_Boundary = "Bnd";
+        public static readonly string HH_Reports_PointMeasurement_Samples = "Samples";
+        public static readonly string HH_Reports_PointMeasurement_Velocity = "Vel";
+        public static readonly string HH_Reports_PointMeasurement_VelocityStandardError = "σV";
+        public static readonly string HH_Reports_PointMeasurement_FlowAngle = "Angle";
+        public static readonly string HH_Reports_PointMeasurement_Snr = "SNR";
+        public static readonly string HH_Reports_PointMeasurement_Spikes = "Spikes";
+        public static readonly string HH_Reports_PointMeasurement_Tilt = "Tilt";
+        public static readonly string HH_Reports_PointMeasurement_Temperature = "Temp";
+        public static readonly string HH_Reports_PointMeasurement_Boundary = "Bnd";
+        public static readonly string HH_Reports_PointMeasurement_ProbeDepth = "Depth";
+        public static readonly string HH_Reports_PointMeasurement_Pressure = "Pressure";
+
+        public static readonly string HH_DischargeStationsControl_Depth = "Depth";
+        public static readonly string HH_DischargeStationsControl_PercentDischarge = "%Q";
+        public static readonly string HH_DischargeStationsControl_Velocity = "Vel";
+
+        public static readonly string HH_Other_Menu = "Menu";
+        public static readonly string HH_Other_Handheld = "Handheld";
+        public static readonly string HH_Other_Probe = "Probe";
+        public static readonly string HH_Other_PleaseWait = "Please Wait";
+        public static readonly string HH_Other_Connecting = "Connecting...";
+        public static readonly string HH_Other_ShuttingDown = "Shutting down...";
+        public static readonly string HH_Other_Start = "Start";
+        public static readonly string HH_Other_Starting = "Starting...";
+        public static readonly string HH_Other_Measure = "Measure";
+        /// <summary>
+        /// This message covers the case where recovering a corrupted file succeeded using an older
+        /// copy. It tells the user to re-enter any data that was lost.
+        /// </summary>
+        public static readonly string HH_Other_OlderDataFileRecovered = "The latest version of the data file was corrupted and an older version was recovered. Please check the recovered file and reenter any missing data.";
+        public static readonly string HH_Other_NotEnoughDiskSpace = "Recorder space running low. Please free some space to be able to record new data.";
+        public static readonly string HH_Other_PerformingOperation = "Performing requested operation - please do not power down the instrument until completely finished...";
+        public static readonly string HH_Other_PowerOffConfirm = "Do you want to power off the device?";
+        public static readonly string HH_Other_FinishTheCurrentOperationToPowerOff = "Please finish the current operation before sleep/power off";
+        public static readonly string HH_Other_ChangesWillBeLost = "Your changes will be lost - do you want to continue?";
+        /// <summary>
+        /// ':' cannot be typed directly on the keypad, so the text tells the user which key
+        /// produces it when entering a time.
+        /// </summary>
+        public static readonly string HH_Other_UsePeriodForColumn = "use '.' to enter ':'";
+        public static readonly string HH_Batteries_Alkaline = "Alkaline";
+        public static readonly string HH_Batteries_NiMhRechargeable = "NiMH Rechargeable";
+        public static readonly string HH_UploadedFileError = "Processing uploaded file failed";
+        public static readonly string HH_UploadedTemplateFileProcessed = "Uploaded template file processed successfully";
+        public static readonly string HH_UploadedLanguageFileProcessed = "Uploaded language file processed successfully";
+        public static readonly string HH_FirmwareUpgrade_InstallingPleaseWait = "Installing upgrade - please wait";
+        /// <summary>
+        /// The firmware and probe upgrade failure texts (here and line 437) have the same wording
+        /// but are separate fields, so either can be changed alone.
+        /// </summary>
+        public static readonly string HH_FirmwareUpgrade_UpgradeFailed = "Upgrade failed";
+        public static readonly string HH_ProbeUpgrade_NewerProbeFirmwareDetected = "The Probe firmware is newer than expected - please consider upgrading the Handheld firmware to the latest version available";
+        public static readonly string HH_ProbeUpgrade_UpgradingProbeFirmware = "Upgrading the Probe firmware";
+        public static readonly string HH_ProbeUpgrade_Success = "Upgrade completed successfully";
+        public static readonly string HH_ProbeUpgrade_Fail = "Upgrade failed";
+        public static readonly string HH_ProbeCommunication_ProbeNotConnected = "The probe is not connected";
+        public static readonly string HH_ProbeCommunication_ProbeCommunicationError = "Probe communication error";
+        public static readonly string HH_Other_BatteryLevelTooLowPleaseReplaceBatteryAndTryAgain = "Battery level too low - please replace the batteries and try again";
+        public static readonly string HH_Other_BatteryLevelCriticallyLowShuttingDown = "Battery level critically low - shutting down";
+        public static readonly string HH_Other_LanguageFileNotValid = "Language file not valid";
+        /// <summary>
+        /// This text applies only when running in the desktop emulator, not on the device.
+        /// </summary>
+        public static readonly string HH_Other_NotImplementedForTheDesktopEmulator = "Not implemented for the Desktop Emulator";
+        /// <summary>
+        /// This is copied from NativeStrings once, when Lang is initialized, so Lang cannot be
+        /// initialized without also initializing NativeStrings. If that member could ever change
+        /// later, this field would keep the earlier value.
+        /// </summary>
+        public static readonly string HH_Other_ErrorLoggedPleaseReboot = NativeStrings.ErrorLoggedPleaseReboot;
+        /// <summary>
+        /// Like the line above, this is copied once at initialization, so the text comes from
+        /// NativeStrings and not from a literal in this file.
+        /// </summary>
+        public static readonly string HH_Other_PowerModuleCommunicationFailure = NativeStrings.HandheldPowerBoardCommunicationFailure;
+        public static readonly string HH_Other_RestartRequired = "restart required";
+        public static readonly string HH_Other_PressDecimalToClearFilter = "press '.' to clear the filter";
+        public static readonly string HH_Other_PressureSensorMissing = "Pressure sensor not detected";
+    }
+}

@@ -1,0 +1,15 @@
+namespace Talrarel.Globals.Batteries
+{
+    public class VoltageInfo
+    {
+        public int PercentFull { get; private set; }
+
+        public int Millivolts { get; private set; }
+
+        public VoltageInfo(int percentFull, int millivolts)
+        {
+            PercentFull = percentFull;
+            Millivolts = millivolts;
+        }
+    }
+}

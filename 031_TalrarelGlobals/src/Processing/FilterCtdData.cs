@@ -1,0 +1,85 @@
+using System;
+
+namespace Talrarel.Globals.Processing
+{
+    static class FilterCtdData
+    {
+        public static MatlabArray<double> PerformCalculation(MatlabArray<double> Conductivity, MatlabArray<double> CorrectedPressure, double MinimumDepth, int MaximumDepthSample)
+        {
+            var SamplesPerScan = CorrectedPressure.Length;
+
+            var FilteredConductivity = Conductivity.Clone();
+
+            var Window = 5;
+            const int SpikeLimit = 3;
+
+            for (var i = 1; i <= SamplesPerScan; i++)
+            {
+                int FilterMin;
+                if (i < System.Math.Round(Window / 2.0, MidpointRounding.AwayFromZero) + 1)
+                {
+                    FilterMin = 1;
+                }
+                else
+                {
+                    FilterMin = (int) System.Math.Round(i - Window/2.0, MidpointRounding.AwayFromZero);
+                }
+
+                int FilterMax;
+                if (i > System.Math.Round(SamplesPerScan - Window/2.0, MidpointRounding.AwayFromZero) - 1)
+                {
+                    FilterMax = SamplesPerScan;
+                }
+                else
+                {
+                    FilterMax = (int) System.Math.Round(i + Window/2.0, MidpointRounding.AwayFromZero);
+                }
+
+                var Mean = 0.0;
+
+                int j;
+                for (j = FilterMin; j <= FilterMax; j++)
+                {
+                    Mean += Conductivity[j];
+                }
+
+                Mean = Mean/(FilterMax - FilterMin + 1);
+
+                var Std = 0.0;
+
+                for (var k = FilterMin; k <= FilterMax; k++)
+                {
+                    Std += System.Math.Pow(Conductivity[k] - Mean, 2);
+                }
+
+                Std = System.Math.Sqrt(Std/(FilterMax - FilterMin + 1));
+
+                for (var l = FilterMin; l <= FilterMax; l++)
+                {
+                    if (System.Math.Abs(Conductivity[l] - Mean) > (Std*SpikeLimit))
+                    {
+                        FilteredConductivity[l] = Mean;
+                    }
+                }
+            }
+
+            for (var i = MaximumDepthSample + 1; i >= 1; i--)
+            {
+                if (CorrectedPressure[i] < MinimumDepth || double.IsNaN(Conductivity[i]))
+                {
+                    FilteredConductivity[i] = FilteredConductivity[i + 1];
+                }
+            }
+
+            for (var i = MaximumDepthSample; i <= SamplesPerScan; i++)
+            {
+                if (CorrectedPressure[i] < MinimumDepth || double.IsNaN(Conductivity[i]))
+                {
+                    FilteredConductivity[i] = FilteredConductivity[i - 1];
+                }
+            }
+
+            return FilteredConductivity;
+        }
+    }
+}
