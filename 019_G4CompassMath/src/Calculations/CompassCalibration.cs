@@ -716,7 +716,8 @@ namespace G4CompassMath.Calculations
         /// </summary>
         public void RunCoverageAnalyzer()
         {
-            CoverageSetup covSetup = new CoverageSetup()
+            // Each analyzer gets its own setup: Compute writes the cell heights of its passes into it.
+            Func<CoverageSetup> newCovSetup = () => new CoverageSetup()
                 {
                     CellHeight = 0.0,
                     CellWidth = 20.00,
@@ -736,8 +737,8 @@ namespace G4CompassMath.Calculations
                 CoverageAnalyzerRoll.AddPoint(hpr.HeadingDeg, hpr.RollDeg);
             }
 
-            CoverageAnalyzerPitch.Compute(covSetup);
-            CoverageAnalyzerRoll.Compute(covSetup);
+            CoverageAnalyzerPitch.Compute(newCovSetup());
+            CoverageAnalyzerRoll.Compute(newCovSetup());
 
             CoverageMap pitchMap = CoverageAnalyzerPitch.GetMap();
             CoverageMap rollMap = CoverageAnalyzerRoll.GetMap();
