@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity.Resolution;
 using Talrarel.Globals.Persistence;
 
 namespace Talrarel.Framework.Ioc

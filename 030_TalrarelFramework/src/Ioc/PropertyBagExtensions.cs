@@ -57,7 +57,7 @@ namespace Talrarel.Framework.Ioc
 			{
 				throw;
 			}
-			catch (Microsoft.Practices.Unity.ResolutionFailedException exception)
+			catch (Unity.ResolutionFailedException exception)
 			{
 				throw new PersistenceException("Resolution failed", exception);
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using Talrarel.Globals.Persistence;
 
 namespace Talrarel.Framework.Ioc
@@ -93,14 +93,14 @@ namespace Talrarel.Framework.Ioc
                     // A second match aborts the search rather than picking one.
                     if (matchType != null)
                     {
-                        throw new ResolutionFailedException(genericType, null, new ArgumentException("Multiple matches found."), NewBuilderContext());
+                        throw new ResolutionFailedException(genericType, null, "Multiple matches found.", new ArgumentException("Multiple matches found."));
                     }
                     matchType = concreteType;
                 }
             }
             if (matchType == null)
             {
-                throw new ResolutionFailedException(genericType, null, new ArgumentException("No matches found."), NewBuilderContext());
+                throw new ResolutionFailedException(genericType, null, "No matches found.", new ArgumentException("No matches found."));
             }
             // Resolved through the container, so the match's dependencies and registered lifetime
             // apply.
@@ -117,14 +117,6 @@ namespace Talrarel.Framework.Ioc
             {
                 return null;
             }
-        }
-
-        /// <summary>
-        /// This context exists only to satisfy the ResolutionFailedException constructor.
-        /// </summary>
-        private static IBuilderContext NewBuilderContext()
-        {
-            return new BuilderContext(null, null, null, null, NamedTypeBuildKey.Make<object>(), null);
         }
 
         /// <summary>

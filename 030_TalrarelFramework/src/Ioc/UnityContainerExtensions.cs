@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using System.Reflection;
 using Talrarel.Globals;
 using System.IO;
@@ -15,7 +16,17 @@ namespace Talrarel.Framework.Ioc
         /// </summary>
         public static void RegisterAssemblyComponents(this UnityContainer container, Assembly assembly)
         {
-            var componentTypes = assembly.GetTypes();
+            Type[] componentTypes;
+            try
+            {
+                componentTypes = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                // Types whose base classes cannot be loaded (e.g. WPF views where no WPF is
+                // installed) are skipped; the loadable ones are still registered.
+                componentTypes = exception.Types.Where(t => t != null).ToArray();
+            }
             foreach (Type componentType in componentTypes)
             {
                 var attributes = componentType.GetCustomAttributes(typeof (ComponentAttribute), true);

@@ -40,7 +40,7 @@ namespace Talrarel.Framework.Units
 				{
 					// ReSharper disable PossibleInvalidOperationException
 					// this equals baseUnit's display decimal places adjusted by the scale of this unit
-					_displayDecimalPlaces = (int)Math.Ceiling(MeasurementType.BaseUnit.DisplayDecimalPlaces - Math.Log10(ConvertFromBaseUnit(1)));
+					_displayDecimalPlaces = (int)Math.Ceiling(MeasurementType.BaseUnit.DisplayDecimalPlaces - Math.Log10(ConvertFromBaseUnit(1) - ConvertFromBaseUnit(0)));
 					// ReSharper restore PossibleInvalidOperationException
 					if (_displayDecimalPlaces < 0 && _displayDecimalPlaces.HasValue)
 						_displayDecimalPlaces = 0;
@@ -57,7 +57,7 @@ namespace Talrarel.Framework.Units
 				if (!_displayMinimumGraphSpan.HasValue)
 				{
 					// ReSharper disable PossibleInvalidOperationException
-					_displayMinimumGraphSpan = ConvertFromBaseUnit(MeasurementType.BaseUnit.DisplayMinimumGraphSpan);
+					_displayMinimumGraphSpan = ConvertFromBaseUnit(MeasurementType.BaseUnit.DisplayMinimumGraphSpan) - ConvertFromBaseUnit(0);
 					// ReSharper restore PossibleInvalidOperationException
 				}
 

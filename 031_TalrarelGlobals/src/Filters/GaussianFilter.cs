@@ -18,7 +18,7 @@ namespace Talrarel.Globals.Filters
             {
                 offset = pointsOnEachSide - i;
 
-                valueToAdd = Math.Exp((-1.0 * Math.Pow(offset, 2.0)) / (2.0 * Math.Pow(sigma, 2.0)));
+                valueToAdd = System.Math.Exp((-1.0 * System.Math.Pow(offset, 2.0)) / (2.0 * System.Math.Pow(sigma, 2.0)));
                 returnArray[i] = valueToAdd;
             }
 

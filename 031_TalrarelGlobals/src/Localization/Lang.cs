@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows;
 using System.Xml;
 using System.Xml.Serialization;
-using Taltevan.IO;
 
 namespace Talrarel.Globals.Localization
 {
@@ -211,6 +210,10 @@ public static  readonly string Common_Change = "Change";
 public static  readonly string Common_Connect = "Connect";
 public static  readonly string Common_ConnectAutoDetect = "Auto Detect";
 public static  readonly string Common_ConnectManual = "Manual";
+public static  readonly string Common_NorthAbbreviation = "N";
+public static  readonly string Common_SouthAbbreviation = "S";
+public static  readonly string Common_EastAbbreviation = "E";
+public static  readonly string Common_WestAbbreviation = "W";
 public static  readonly string Common_Disconnect = "Disconnect";
         #region OI-59
 public static  readonly string Common_BeamCheckFile = "BeamCheck File";
@@ -1769,6 +1772,12 @@ public static  readonly string StatusCodeLookup_TextBoxLabel = "Enter A Status C
 public static  readonly string StatusCodeLookup_DialogTitle = "Status Code Look-up";
 public static  readonly string StatusCodeLookup_LookupButtonText = "Lookup";
 public static  readonly string StatusCodeLookup_Information = "Information of Flow system status code";
+        #endregion
+
+        #region Batteries
+public static  readonly string Batteries_Alkaline = "Alkaline";
+public static  readonly string Batteries_NiMhRechargeable = "NiMH Rechargeable";
+public static  readonly string Batteries_EnergizerUltimateLithium1Point5Volts = "Energizer Ultimate Lithium 1.5V";
         #endregion
 
         #region Translation

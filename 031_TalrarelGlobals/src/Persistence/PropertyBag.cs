@@ -1356,7 +1356,7 @@ namespace Talrarel.Globals.Persistence
                     // compare equal; array values such as "1,2" generally do not parse as one
                     // number and must match exactly.
                     if (Double.TryParse(str1, out value1) && Double.TryParse(str2, out value2) &&
-                        Math.Abs(value1 - value2) <= epsilon)
+                        System.Math.Abs(value1 - value2) <= epsilon)
                     {
                         continue;
                     }

@@ -23,7 +23,7 @@ namespace Talrarel.Globals.Processing
 
             // Example: MaximumDepth 10.3 and BinStep 1 give 11 bins. The last bin centre is moved
             // to MaximumDepth, so it lies deeper than a regular centre would.
-            int numberOfBins = (int)Math.Floor(MaximumDepth / BinStep) + 1;
+            int numberOfBins = (int)System.Math.Floor(MaximumDepth / BinStep) + 1;
 
             double difference = (BinStep * (numberOfBins)) - (BinStep / 2);
             double maxBin = difference;
@@ -97,8 +97,8 @@ namespace Talrarel.Globals.Processing
 
                         if (b >= numberOfBins) { b = numberOfBins; }
 
-                        double absdpdt = Math.Abs(dpdt[s]);
-                        double absdpdth = Math.Abs(dpdt[s]);
+                        double absdpdt = System.Math.Abs(dpdt[s]);
+                        double absdpdth = System.Math.Abs(dpdt[s]);
 
                         // Samples slower than MinimumVelocity or shallower than 0.05 are dropped.
                         // This keeps near-stationary and surface readings out of the averages.
@@ -309,13 +309,13 @@ namespace Talrarel.Globals.Processing
             {
                 if (bin2 < numberOfBins)
                 {
-                    ff10[bin2] = Math.Abs(DownTemperature[bin2 + 1] - DownTemperature[bin2]) / (Bin[bin2 + 1] - Bin[bin2]);
-                    ff11[bin2] = Math.Abs(UpTemperature[bin2 + 1] - UpTemperature[bin2]) / (Bin[bin2 + 1] - Bin[bin2]);
+                    ff10[bin2] = System.Math.Abs(DownTemperature[bin2 + 1] - DownTemperature[bin2]) / (Bin[bin2 + 1] - Bin[bin2]);
+                    ff11[bin2] = System.Math.Abs(UpTemperature[bin2 + 1] - UpTemperature[bin2]) / (Bin[bin2 + 1] - Bin[bin2]);
                 }
                 if (bin2 == numberOfBins)
                 {
-                    ff10[bin2] = Math.Abs(DownTemperature[bin2 - 1] - DownTemperature[bin2]) / (Bin[bin2] - Bin[bin2 - 1]);
-                    ff11[bin2] = Math.Abs(UpTemperature[bin2 - 1] - UpTemperature[bin2]) / (Bin[bin2] - Bin[bin2 - 1]);
+                    ff10[bin2] = System.Math.Abs(DownTemperature[bin2 - 1] - DownTemperature[bin2]) / (Bin[bin2] - Bin[bin2 - 1]);
+                    ff11[bin2] = System.Math.Abs(UpTemperature[bin2 - 1] - UpTemperature[bin2]) / (Bin[bin2] - Bin[bin2 - 1]);
                 }
             }
 
@@ -337,7 +337,7 @@ namespace Talrarel.Globals.Processing
 
                 if (Bin[bin2] <= nansize)
                 {
-                    ff4[bin2] = Math.Pow(Bin[bin2] / nansize, 2);
+                    ff4[bin2] = System.Math.Pow(Bin[bin2] / nansize, 2);
 
                     if (ff7[bin2] < 0.25)
                     {
