@@ -38,6 +38,7 @@ namespace Components3 {
         [System.Runtime.InteropServices.DispIdAttribute(17)]
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         public virtual extern void AddItemColorMap([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string szText, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] Components3.ColorMap ColorMap, [System.Runtime.InteropServices.InAttribute()] double minVal, [System.Runtime.InteropServices.InAttribute()] double maxVal);
+        public virtual extern event Components3.IGraphicsLegendEvents_OnLegendEventEventHandler OnLegendEvent;
     }
     
     [System.Runtime.InteropServices.ComImportAttribute()]

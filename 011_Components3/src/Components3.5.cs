@@ -66,6 +66,20 @@ namespace Components3
         public virtual extern YdfBurstTable get_BurstTables([In, MarshalAs(UnmanagedType.Struct)] object index);
         [DispId(0x1a), MethodImpl(MethodImplOptions.InternalCall), SpecialName][return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern YdfSampleStructure get_SubStructures([MarshalAs(UnmanagedType.Struct), In] object index);
+        public virtual extern uint SampleCount
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
+        [SpecialName]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public virtual extern YdfSample get_Samples([In] uint index);
+        public virtual extern bool Loaded
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
     }
 }
 

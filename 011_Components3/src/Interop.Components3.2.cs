@@ -523,6 +523,9 @@ namespace Components3
         public virtual extern void Render();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0x17)]
         public virtual extern void SetParams([In] double dStartValue, [In] double dEndValue, [In] double dStep);
+        public virtual extern event IAxisEvents_OnMouseEventEventHandler OnMouseEvent;
+        public virtual extern event IAxisEvents_OnViewChangedEventHandler OnViewChanged;
+        public virtual extern event IAxisEvents_OnLoadCustomLabelsEventHandler OnLoadCustomLabels;
     }
 
     [ClassInterface(ClassInterfaceType.None), Guid("0E80BCDE-67A4-4D93-AE99-3151F590C3BE"), ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate)]

@@ -132,6 +132,12 @@ namespace Components3
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(309)]
 		public virtual extern void SetData([In] uint nPosition, [In] uint nCount, [In] [ComAliasName("Components3.UINT_PTR")] uint pDataPtr);
+		public virtual extern object BadValue
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Struct)]
+			get;
+		}
 	}
 
 	/// <summary>
@@ -246,6 +252,12 @@ namespace Components3
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(53)]
 		public virtual extern bool ProgramDevice([In] [MarshalAs(UnmanagedType.BStr)] string sDeviceName);
+		public virtual extern IStatusHandler StatusHandler
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In, MarshalAs(UnmanagedType.Interface)]
+			set;
+		}
 	}
 
 	/// <summary>
@@ -306,6 +318,119 @@ namespace Components3
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(51)]
 		public virtual extern void RedrawTopmostAndLegend();
+		public virtual extern event IGraphicsEvents_OnMouseEventEventHandler OnMouseEvent;
+		public virtual extern event IGraphicsEvents_OnUserZoomEventHandler OnUserZoom;
+		public virtual extern event IGraphicsEvents_OnUserScrollEventHandler OnUserScroll;
+		public virtual extern event IGraphicsEvents_OnLimitsChangedEventHandler OnLimitsChanged;
+		[DispId(1)]
+		public virtual extern GraphicsLayers Layers
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+		[DispId(2)]
+		public virtual extern GraphicsView View
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+		[DispId(5)]
+		public virtual extern uint hwnd
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+		}
+		[DispId(6)]
+		public virtual extern bool AutoZoom
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In]
+			set;
+		}
+		[DispId(7)]
+		public virtual extern double MinZoomX
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In]
+			set;
+		}
+		[DispId(8)]
+		public virtual extern double MinZoomY
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In]
+			set;
+		}
+		[DispId(9)]
+		public virtual extern bool AllowYZoom
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In]
+			set;
+		}
+		[DispId(11)]
+		public virtual extern MouseInputManager MouseInput
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+		[DispId(12)]
+		public virtual extern bool ShowScrollBar
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In]
+			set;
+		}
+		[DispId(13)]
+		public virtual extern uint ScrollBarHeight
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			get;
+		}
+		[DispId(14)]
+		public virtual extern uint BackColor
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: ComAliasName("stdole.OLE_COLOR")]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[param: In, ComAliasName("stdole.OLE_COLOR")]
+			set;
+		}
+		[DispId(15)]
+		public virtual extern GraphicsGrid Grid
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+		[DispId(16)]
+		public virtual extern GraphicsLegend Legend
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
+		[DispId(17)]
+		public virtual extern GraphicsLegend RightLegend
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[return: MarshalAs(UnmanagedType.Interface)]
+			get;
+		}
 	}
 
 	/// <summary>

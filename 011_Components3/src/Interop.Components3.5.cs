@@ -821,5 +821,11 @@ namespace Components3
             [In, ComAliasName("Components3.UINT_PTR")] uint pDataPtr);
 
         #endregion
+        object BadValue
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+        }
     }
 }

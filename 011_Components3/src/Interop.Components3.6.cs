@@ -124,6 +124,20 @@ namespace Components3
         /// </summary>
         [System.Runtime.InteropServices.DispIdAttribute(62)]
         bool RemoveSamples([System.Runtime.InteropServices.InAttribute()] uint nStartSample, [System.Runtime.InteropServices.InAttribute()] uint nCount);
+        uint SampleCount
+        {
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+            get;
+        }
+        [System.Runtime.CompilerServices.SpecialNameAttribute()]
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        YdfSample get_Samples([System.Runtime.InteropServices.InAttribute()] uint index);
+        bool Loaded
+        {
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+            get;
+        }
     }
     
     /// <summary>

@@ -100,6 +100,8 @@ namespace Components3
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(13)]
         public virtual extern void CancelDrag();
+        public virtual extern event IMouseInputManagerEvents_OnDragCommandEventHandler OnDragCommand;
+        public virtual extern event IMouseInputManagerEvents_OnDragRightClickEventHandler OnDragRightClick;
     }
     
     /// <summary>

@@ -55,5 +55,20 @@ namespace Components3
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(62)]
         public virtual extern bool GetYdffMessage([In] uint nIndex, out double pTime, [MarshalAs(UnmanagedType.BStr)] out string pText);
+        public virtual extern YssSensorInfo SensorInfo
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        [SpecialName]
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        public virtual extern YdfTable get_Tables([In, MarshalAs(UnmanagedType.Struct)] object index);
+        public virtual extern eYdfSessionState SessionState
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
     }
 }

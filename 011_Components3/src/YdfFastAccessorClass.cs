@@ -20,5 +20,11 @@ namespace Components3
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(12)]
         public virtual extern void SetConversion([In] double nMul, [In] double nOff);
+        public virtual extern object TargetBadValue
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+        }
     }
 }

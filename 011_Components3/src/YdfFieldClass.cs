@@ -18,5 +18,11 @@ namespace Components3
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(31)]
         public virtual extern void InitNew([In, MarshalAs(UnmanagedType.BStr)] string szName, [In, MarshalAs(UnmanagedType.BStr)] string szUnit, [In] byte nDataType, [In] ushort nFieldCount);
+        public virtual extern string UnitName
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
     }
 }

@@ -1,5 +1,3 @@
-using Taltevan.Shared;
-
 namespace Taltevan.C3
 {
     /// <summary>

@@ -1,6 +1,3 @@
-using Data = Taltevan.C3.Data;
-using BasicControls;
-
 namespace Taltevan.C3.Export
 {
     /// <summary>
