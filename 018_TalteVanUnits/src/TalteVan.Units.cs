@@ -176,6 +176,23 @@ namespace TalteVan.Units
                 return "";
             return measurement.ConvertToDisplayUnit(value).ToString(measurement.GetDisplayFormat(), CultureInfo.CurrentCulture);
         }
+        /// <summary>
+        /// The converted number in the display decimals, without the unit.
+        /// </summary>
+        public static string ConvertToDisplayDecimalsOnly(this Measurement measurement, double value)
+        {
+            return measurement.ConvertToDisplayUnitAndFormat(value);
+        }
+        /// <summary>
+        /// Like Format, but trailing zeros are kept, so every value shows exactly the display
+        /// decimals and values of one size keep one length (1.5 with 3 decimals gives "1.500").
+        /// </summary>
+        public static string FormatFixedLength(this Measurement measurement, double value)
+        {
+            if(double.IsNaN(value))
+                return "";
+            return value.ToString("F" + measurement.DisplayDecimals.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
+        }
         public static string ConvertToDisplayUnitAndFormatWithUnitName(this Measurement measurement, double value)
         {
             if(double.IsNaN(value))
@@ -252,6 +269,8 @@ namespace TalteVan.Units
                 (Depth = CreateMeasurement(Lang.Measurements_Depth, "Depth", LengthMeasurementType.Instance, displayUnitsSettings)),
                 (Distance = CreateMeasurement(Lang.Measurements_Distance, "Distance", LengthMeasurementType.Instance, displayUnitsSettings)),
                 (Discharge = CreateMeasurement(Lang.Measurements_Discharge, "Discharge", FlowMeasurementType.Instance, displayUnitsSettings)),
+                (Elevation = CreateMeasurement(Lang.Measurements_Elevation, "Elevation", LengthMeasurementType.Instance, displayUnitsSettings)),
+                (Flow = CreateMeasurement(Lang.Measurements_Flow, "Flow", FlowMeasurementType.Instance, displayUnitsSettings)),
                 (FractionDecimal = CreateMeasurement(Lang.Measurements_FractionDecimal, "Fraction Decimal", FractionMeasurementType.Instance, displayUnitsSettings)),
                 (FractionPercent = CreateMeasurement(Lang.Measurements_FractionPercent, "Fraction Percent", FractionMeasurementType.Instance, displayUnitsSettings)),
                 (Frequency = CreateMeasurement(Lang.Measurements_Frequency, "Frequency", FrequencyMeasurementType.Instance, displayUnitsSettings)),
@@ -287,6 +306,8 @@ namespace TalteVan.Units
         public static Measurement Depth { get; private set; }
         public static Measurement Distance { get; private set; }
         public static Measurement Discharge { get; private set; }
+        public static Measurement Elevation { get; private set; }
+        public static Measurement Flow { get; private set; }
         public static Measurement FractionDecimal { get; private set; }
         public static Measurement FractionPercent { get; private set; }
         public static Measurement Frequency { get; private set; }
@@ -347,6 +368,14 @@ namespace TalteVan.Units
                 propertyBag.SetPropertyBag(mds.Measurement.InvariantName, item);
             }
             SettingsManager.SaveSettings(DisplayUnitsSettingsName, propertyBag);
+        }
+        /// <summary>
+        /// The measurements in use keep their units; the saved choices are read when the
+        /// application starts next.
+        /// </summary>
+        public static void SaveDisplayUnitsForNextApplicationRun(IEnumerable<MeasurementDisplaySettings> measurementsDisplaySettings)
+        {
+            SaveDisplayUnits(measurementsDisplaySettings);
         }
         /// <summary>
         /// Renaming this key makes every user's saved units and decimals unreachable, and the

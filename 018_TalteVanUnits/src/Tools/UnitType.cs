@@ -18,6 +18,16 @@ namespace TalteVan.Units.Tools
         /// <summary>
         /// Custom profile
         /// </summary>
-        Custom
+        Custom,
+
+        /// <summary>
+        /// The English system under the name the settings screens use
+        /// </summary>
+        Imperial = English,
+
+        /// <summary>
+        /// The custom profile under the name the settings screens use
+        /// </summary>
+        UserSpecified = Custom
     }
 }

@@ -19,6 +19,12 @@ namespace TalteVan.Globals
         public const double DefaultSamplingRate = 2;
 
         /// <summary>
+        /// SHA-256 (hex) of the administrator password that IsAdminPasswordValid accepts. Empty, so
+        /// no password is accepted until an administrator sets this.
+        /// </summary>
+        public static readonly string AdminPasswordHash = "";
+
+        /// <summary>
         /// Settings live on the storage card, so this path is only usable after the drives have
         /// mounted.
         /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace TalteVan.Globals
@@ -5,20 +6,21 @@ namespace TalteVan.Globals
     public static class GlobalPaths
 	{
 		/// <summary>
-		/// On Windows CE paths have no drive letter, so a colon in the temp file path means the
-		/// build is running on a desktop.
+		/// Only the device runs Windows CE; any other system (Windows or Mono on a PC) is a desktop.
 		/// </summary>
-		public static readonly bool IsRunningOnDesktop = Path.GetFullPath(Path.GetTempFileName()).Contains(":");
+		public static readonly bool IsRunningOnDesktop = Environment.OSVersion.Platform != PlatformID.WinCE;
 		/// <summary>
-		/// The desktop build maps the device's root folders onto a folder under C:/Temp/FT2 so the
-		/// same relative layout is kept.
+		/// The desktop build maps the device's root folders onto the folder named by the
+		/// TALTEVAN_FT2_ROOT environment variable, or Temp/FT2 under the user's home, so the same
+		/// relative layout is kept.
 		/// </summary>
-		public static readonly string FlashDiskPath = (IsRunningOnDesktop ? "C:/Temp/FT2/FlashDisk" : "/FlashDisk");
+		private static readonly string DesktopRootFolder = Environment.GetEnvironmentVariable("TALTEVAN_FT2_ROOT") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Temp/FT2");
+		public static readonly string FlashDiskPath = (IsRunningOnDesktop ? DesktopRootFolder + "/FlashDisk" : "/FlashDisk");
 		/// <summary>
 		/// On the device this yields "/SD Card"; upgrade installations and all recorded data live
 		/// on the card rather than in flash.
 		/// </summary>
-		public static readonly string StorageCardPath = (IsRunningOnDesktop ? "C:/Temp/FT2" : "") + "/SD Card";
+		public static readonly string StorageCardPath = (IsRunningOnDesktop ? DesktopRootFolder : "") + "/SD Card";
 
 		public static readonly string FactoryInstallationFolder = FlashDiskPath + "/FT_FactoryInstallation";
 		public static readonly string FactoryFirmwareInstallationFolder = FactoryInstallationFolder + "/Firmware";

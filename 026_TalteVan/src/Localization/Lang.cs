@@ -7,7 +7,7 @@ namespace TalteVan.Localization
     /// a changed value reaches them without recompiling them. All fields are set by the type
     /// initializer in the order they appear, the first time any member of Lang is used.
     /// </summary>
-    public static class Lang
+    public static partial class Lang
     {
         public static readonly string HH_Enums_DisplayTheme_Dark = "Dark";
         public static readonly string HH_Enums_DisplayTheme_Light = "Light";
@@ -585,5 +585,192 @@ namespace TalteVan.Localization
         public static readonly string HH_Other_RestartRequired = "restart required";
         public static readonly string HH_Other_PressDecimalToClearFilter = "press '.' to clear the filter";
         public static readonly string HH_Other_PressureSensorMissing = "Pressure sensor not detected";
+
+        public static readonly string Common_Language = "Language";
+        public static readonly string Common_Utc = "UTC";
+
+        public static readonly string Measurements_Amplitude = "Amplitude";
+        public static readonly string Measurements_Angle = "Angle";
+        public static readonly string Measurements_Area = "Area";
+        public static readonly string Measurements_Counts = "Counts";
+        public static readonly string Measurements_Depth = "Depth";
+        public static readonly string Measurements_Discharge = "Discharge";
+        public static readonly string Measurements_Distance = "Distance";
+        public static readonly string Measurements_Elevation = "Elevation";
+        public static readonly string Measurements_Flow = "Flow";
+        public static readonly string Measurements_FractionDecimal = "Fraction Decimal";
+        public static readonly string Measurements_FractionPercent = "Fraction Percent";
+        public static readonly string Measurements_Frequency = "Frequency";
+        public static readonly string Measurements_GpsPosition = "GPS Position";
+        public static readonly string Measurements_Pressure = "Pressure";
+        public static readonly string Measurements_ProfileRange = "Profile Range";
+        public static readonly string Measurements_Salinity = "Salinity";
+        public static readonly string Measurements_Snr = "SNR";
+        public static readonly string Measurements_SoundSpeed = "Sound Speed";
+        public static readonly string Measurements_Temperature = "Temperature";
+        public static readonly string Measurements_Time = "Time";
+        public static readonly string Measurements_TimeSpan = "Time Span";
+        public static readonly string Measurements_Voltage = "Voltage";
+        public static readonly string Measurements_WaterVelocity = "Water Velocity";
+
+        public static readonly string UnitType_Custom = "Custom";
+        public static readonly string UnitType_English = "English";
+        public static readonly string UnitType_Metric = "Metric";
+
+        public static readonly string Units_Angle_Degree = "Degree";
+        public static readonly string Units_Angle_Degree_Abbreviation = "°";
+        public static readonly string Units_Angle_Radian = "Radian";
+        public static readonly string Units_Angle_Radian_Abbreviation = "rad";
+
+        public static readonly string Units_Area_SquareFoot = "Square Foot";
+        public static readonly string Units_Area_SquareFoot_Abbreviation = "ft²";
+        public static readonly string Units_Area_SquareMeter = "Square Meter";
+        public static readonly string Units_Area_SquareMeter_Abbreviation = "m²";
+
+        public static readonly string Units_Counts_Counts = "Counts";
+        public static readonly string Units_Counts_Counts_Abbreviation = "counts";
+
+        public static readonly string Units_Flow_AcreFeetPerDay = "Acre Feet per Day";
+        public static readonly string Units_Flow_AcreFeetPerDay_Abbreviation = "acre-ft/day";
+        public static readonly string Units_Flow_AcreFeetPerHour = "Acre Feet per Hour";
+        public static readonly string Units_Flow_AcreFeetPerHour_Abbreviation = "acre-ft/h";
+        public static readonly string Units_Flow_CubicFeetPerSecond = "Cubic Feet per Second";
+        public static readonly string Units_Flow_CubicFeetPerSecond_Abbreviation = "ft³/s";
+        public static readonly string Units_Flow_CubicMetersPerSecond = "Cubic Meters per Second";
+        public static readonly string Units_Flow_CubicMetersPerSecond_Abbreviation = "m³/s";
+        public static readonly string Units_Flow_LitersPerSecond = "Liters per Second";
+        public static readonly string Units_Flow_LitersPerSecond_Abbreviation = "L/s";
+        public static readonly string Units_Flow_MegalitersPerDay = "Megaliters per Day";
+        public static readonly string Units_Flow_MegalitersPerDay_Abbreviation = "ML/day";
+        public static readonly string Units_Flow_MillionUkGallonsPerDay = "Million UK Gallons per Day";
+        public static readonly string Units_Flow_MillionUkGallonsPerDay_Abbreviation = "MGD (UK)";
+        public static readonly string Units_Flow_MillionUsGallonsPerDay = "Million US Gallons per Day";
+        public static readonly string Units_Flow_MillionUsGallonsPerDay_Abbreviation = "MGD (US)";
+        public static readonly string Units_Flow_UkGallonsPerMinute = "UK Gallons per Minute";
+        public static readonly string Units_Flow_UkGallonsPerMinute_Abbreviation = "gpm (UK)";
+        public static readonly string Units_Flow_UsGallonsPerMinute = "US Gallons per Minute";
+        public static readonly string Units_Flow_UsGallonsPerMinute_Abbreviation = "gpm (US)";
+
+        public static readonly string Units_Fraction_Decimal = "Decimal";
+        public static readonly string Units_Fraction_Percent = "Percent";
+        public static readonly string Units_Fraction_Percent_Abbreviation = "%";
+
+        public static readonly string Units_Frequency_Gigahertz = "Gigahertz";
+        public static readonly string Units_Frequency_Gigahertz_Abbreviation = "GHz";
+        public static readonly string Units_Frequency_Hertz = "Hertz";
+        public static readonly string Units_Frequency_Hertz_Abbreviation = "Hz";
+        public static readonly string Units_Frequency_Kilohertz = "Kilohertz";
+        public static readonly string Units_Frequency_Kilohertz_Abbreviation = "kHz";
+        public static readonly string Units_Frequency_Megahertz = "Megahertz";
+        public static readonly string Units_Frequency_Megahertz_Abbreviation = "MHz";
+
+        public static readonly string Units_GpsPosition_DecimalDegrees = "Decimal Degrees";
+        public static readonly string Units_GpsPosition_DecimalDegrees_Abbreviation = "DD";
+        public static readonly string Units_GpsPosition_DegreesDecimalMinutes = "Degrees Decimal Minutes";
+        public static readonly string Units_GpsPosition_DegreesDecimalMinutes_Abbreviation = "DM";
+        public static readonly string Units_GpsPosition_DegreesMinutesDecimalSeconds = "Degrees Minutes Decimal Seconds";
+        public static readonly string Units_GpsPosition_DegreesMinutesDecimalSeconds_Abbreviation = "DMS";
+
+        public static readonly string Units_Length_Centimeter = "Centimeter";
+        public static readonly string Units_Length_Centimeter_Abbreviation = "cm";
+        public static readonly string Units_Length_Fathom = "Fathom";
+        public static readonly string Units_Length_Fathom_Abbreviation = "fms";
+        public static readonly string Units_Length_Foot = "Foot";
+        public static readonly string Units_Length_Foot_Abbreviation = "ft";
+        public static readonly string Units_Length_Inch = "Inch";
+        public static readonly string Units_Length_Inch_Abbreviation = "in";
+        public static readonly string Units_Length_Kilometer = "Kilometer";
+        public static readonly string Units_Length_Kilometer_Abbreviation = "km";
+        public static readonly string Units_Length_Meter = "Meter";
+        public static readonly string Units_Length_Meter_Abbreviation = "m";
+        public static readonly string Units_Length_Mile = "Mile";
+        public static readonly string Units_Length_Mile_Abbreviation = "mi";
+        public static readonly string Units_Length_Millimeter = "Millimeter";
+        public static readonly string Units_Length_Millimeter_Abbreviation = "mm";
+        public static readonly string Units_Length_Yard = "Yard";
+        public static readonly string Units_Length_Yard_Abbreviation = "yd";
+
+        public static readonly string Units_Pressure_Bar = "Bar";
+        public static readonly string Units_Pressure_Bar_Abbreviation = "bar";
+        public static readonly string Units_Pressure_Decibar = "Decibar";
+        public static readonly string Units_Pressure_Decibar_Abbreviation = "dbar";
+        public static readonly string Units_Pressure_FootWater = "Feet of Water";
+        public static readonly string Units_Pressure_FootWater_Abbreviation = "ft H₂O";
+        public static readonly string Units_Pressure_MeterWater = "Meters of Water";
+        public static readonly string Units_Pressure_MeterWater_Abbreviation = "m H₂O";
+        public static readonly string Units_Pressure_Pascal = "Pascal";
+        public static readonly string Units_Pressure_Pascal_Abbreviation = "Pa";
+        public static readonly string Units_Pressure_PoundForcePerSquareInch = "Pounds per Square Inch";
+        public static readonly string Units_Pressure_PoundForcePerSquareInch_Abbreviation = "psi";
+
+        public static readonly string Units_Salinity_PracticalSalinityScale = "Practical Salinity Scale";
+        public static readonly string Units_Salinity_PracticalSalinityScale_Abbreviation = "PSS-78";
+
+        public static readonly string Units_Snr_Decibels = "Decibels";
+        public static readonly string Units_Snr_Decibels_Abbreviation = "dB";
+
+        public static readonly string Units_Speed_CentimetersPerSecond = "Centimeters per Second";
+        public static readonly string Units_Speed_CentimetersPerSecond_Abbreviation = "cm/s";
+        public static readonly string Units_Speed_FeetPerSecond = "Feet per Second";
+        public static readonly string Units_Speed_FeetPerSecond_Abbreviation = "ft/s";
+        public static readonly string Units_Speed_FurlongsPerFortnight = "Furlongs per Fortnight";
+        public static readonly string Units_Speed_FurlongsPerFortnight_Abbreviation = "fur/ftn";
+        public static readonly string Units_Speed_InchesPerSecond = "Inches per Second";
+        public static readonly string Units_Speed_InchesPerSecond_Abbreviation = "in/s";
+        public static readonly string Units_Speed_KilometersPerHour = "Kilometers per Hour";
+        public static readonly string Units_Speed_KilometersPerHour_Abbreviation = "km/h";
+        public static readonly string Units_Speed_Knots = "Knots";
+        public static readonly string Units_Speed_Knots_Abbreviation = "kn";
+        public static readonly string Units_Speed_MetersPerSecond = "Meters per Second";
+        public static readonly string Units_Speed_MetersPerSecond_Abbreviation = "m/s";
+        public static readonly string Units_Speed_MilesPerHour = "Miles per Hour";
+        public static readonly string Units_Speed_MilesPerHour_Abbreviation = "mph";
+        public static readonly string Units_Speed_MillimetersPerSecond = "Millimeters per Second";
+        public static readonly string Units_Speed_MillimetersPerSecond_Abbreviation = "mm/s";
+        public static readonly string Units_Speed_YardsPerSecond = "Yards per Second";
+        public static readonly string Units_Speed_YardsPerSecond_Abbreviation = "yd/s";
+
+        public static readonly string Units_Temperature_Celsius = "Celsius";
+        public static readonly string Units_Temperature_Celsius_Abbreviation = "°C";
+        public static readonly string Units_Temperature_Fahrenheit = "Fahrenheit";
+        public static readonly string Units_Temperature_Fahrenheit_Abbreviation = "°F";
+        public static readonly string Units_Temperature_Kelvin = "Kelvin";
+        public static readonly string Units_Temperature_Kelvin_Abbreviation = "K";
+
+        public static readonly string Units_TimeDisplay_DataCollectionTime = "Data Collection Time";
+        public static readonly string Units_TimeDisplay_DataCollectionTime_Abbreviation = "DC Time";
+        public static readonly string Units_TimeDisplay_LocalPCTime = "Local PC Time";
+        public static readonly string Units_TimeDisplay_LocalPCTime_Abbreviation = "PC Time";
+        public static readonly string Units_TimeDisplay_Utc = "UTC";
+        public static readonly string Units_TimeDisplay_Utc_Abbreviation = "UTC";
+
+        public static readonly string Units_TimeSpan_Minutes = "Minutes";
+        public static readonly string Units_TimeSpan_Minutes_Abbreviation = "min";
+        public static readonly string Units_TimeSpan_Seconds = "Seconds";
+        public static readonly string Units_TimeSpan_Seconds_Abbreviation = "s";
+
+        public static readonly string Units_Voltage_Millivolts = "Millivolts";
+        public static readonly string Units_Voltage_Millivolts_Abbreviation = "mV";
+        public static readonly string Units_Voltage_Volts = "Volts";
+        public static readonly string Units_Voltage_Volts_Abbreviation = "V";
+
+        public static readonly string Units_Volume_AcreFoot = "Acre Foot";
+        public static readonly string Units_Volume_AcreFoot_Abbreviation = "acre-ft";
+        public static readonly string Units_Volume_CubicFoot = "Cubic Foot";
+        public static readonly string Units_Volume_CubicFoot_Abbreviation = "ft³";
+        public static readonly string Units_Volume_CubicMeter = "Cubic Meter";
+        public static readonly string Units_Volume_CubicMeter_Abbreviation = "m³";
+        public static readonly string Units_Volume_Liter = "Liter";
+        public static readonly string Units_Volume_Liter_Abbreviation = "L";
+        public static readonly string Units_Volume_Megaliter = "Megaliter";
+        public static readonly string Units_Volume_Megaliter_Abbreviation = "ML";
+        public static readonly string Units_Volume_MillionUkGallon = "Million UK Gallons";
+        public static readonly string Units_Volume_MillionUkGallon_Abbreviation = "MG (UK)";
+        public static readonly string Units_Volume_MillionUsGallon = "Million US Gallons";
+        public static readonly string Units_Volume_MillionUsGallon_Abbreviation = "MG (US)";
+        public static readonly string Units_Volume_UkGallon = "UK Gallons";
+        public static readonly string Units_Volume_UkGallon_Abbreviation = "gal (UK)";
+        public static readonly string Units_Volume_UsGallon = "US Gallons";
+        public static readonly string Units_Volume_UsGallon_Abbreviation = "gal (US)";
     }
 }

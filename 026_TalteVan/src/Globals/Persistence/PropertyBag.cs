@@ -593,7 +593,9 @@ namespace TalteVan.Globals.Persistence
 		{
 			try
 			{
-				return JObject.Parse(text);
+				// Dates stay strings, as SetDateTime wrote them, so GetDateTime can parse them.
+				using (var reader = new Newtonsoft.Json.JsonTextReader(new StringReader(text)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+					return JObject.Load(reader);
 			}
 			catch (Exception e)
 			{
