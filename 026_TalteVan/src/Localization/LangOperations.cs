@@ -17,7 +17,7 @@ namespace TalteVan.Localization
 
         public static readonly string LanguagesFolder = Path.Combine(GlobalConstants.ApplicationExeFolder, "Languages");
 
-        public static readonly string CustomLanguagesFolder = Path.Combine(GlobalConstants.ApplicationSettingsFolder, "Languages");
+        public static readonly string CustomLanguagesFolder = Path.Combine(GlobalConstants.ApplicationSettingsFolder, "Custom Languages");
 
         public static bool CheckCultureNameIsValid(string cultureName)
         {

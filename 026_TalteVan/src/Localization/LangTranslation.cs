@@ -151,10 +151,10 @@ namespace TalteVan.Localization
         }
 
         /// <summary>
-        /// Splits CSV text into rows of values. Quoted values may hold commas, line breaks and
-        /// doubled quotes; blank lines are skipped.
+        /// Splits CSV text into rows of values (separated by commas, or by the separator given).
+        /// Quoted values may hold separators, line breaks and doubled quotes; blank lines are skipped.
         /// </summary>
-        private static List<string[]> ParseCsvRows(string text)
+        internal static List<string[]> ParseCsvRows(string text, char separator = ',')
         {
             var rows = new List<string[]>();
             var values = new List<string>();
@@ -176,7 +176,7 @@ namespace TalteVan.Localization
                 }
                 else if (c == '"')
                     inQuotes = true;
-                else if (c == ',')
+                else if (c == separator)
                 {
                     values.Add(value.ToString());
                     value.Clear();

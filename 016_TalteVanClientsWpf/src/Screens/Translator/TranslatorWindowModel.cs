@@ -1,22 +1,23 @@
-using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Globals;
 using TalteVan.Localization;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows;
 
-namespace TalteVan.Clients.Wpf.Screens.Translator
+namespace TalteVan.Translator
 {
     /// <summary>
     /// View model for the translator window. It owns the rows, the filtered view of them, and the
-    /// dirty flag the rows report to.
+    /// dirty flag the rows report to. Both translator windows use it: the translator program's and
+    /// the RSQ program's.
     /// </summary>
-    public sealed class TranslatorWindowModel : ModelBase
+    public sealed class TranslatorWindowModel : INotifyPropertyChanged
     {
         #region Fields
 
@@ -51,7 +52,7 @@ namespace TalteVan.Clients.Wpf.Screens.Translator
             get
             {
                 // A trailing "*" marks unsaved changes.
-                return "RSQ Translator " + GlobalConstants.BuildVersionAndDateInfo + ": " + (this.WorkingFilePath ?? "(new file)") + (this._isDirty ? "*" : "");
+                return "RSQ Translator " + GlobalUtilities.GetBuildVersionAndDateString() + ": " + (this.WorkingFilePath ?? "(new file)") + (this._isDirty ? "*" : "");
             }
         }
 
@@ -237,7 +238,7 @@ namespace TalteVan.Clients.Wpf.Screens.Translator
                 {
                     try
                     {
-                        var container = new TranslatorService.TranslatorContainer(new Uri("https://api.datamarket.azure.com/Bing/MicrosoftTranslator/"))
+                        var container = new Microsoft.TranslatorContainer(new Uri("https://api.datamarket.azure.com/Bing/MicrosoftTranslator/"))
                         {
                             Credentials = new NetworkCredential("<TRANSLATOR_ACCOUNT_KEY>", "<TRANSLATOR_ACCOUNT_KEY>")
                         };
@@ -278,10 +279,29 @@ namespace TalteVan.Clients.Wpf.Screens.Translator
 
         private static void UpdateField(TranslatedFieldModel field, string newValue)
         {
-            PlatformUtilities.DispatcherInvoke(() =>
+            Application.Current?.Dispatcher?.Invoke(() =>
             {
                 field.TranslatedValue = newValue;
             });
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged only when it differs; returns whether it did.
+        /// </summary>
+        private bool SetProperty<T>(ref T field, T value, string propertyName)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+            field = value;
+            NotifyPropertyChanged(propertyName);
+            return true;
         }
 
         #endregion
