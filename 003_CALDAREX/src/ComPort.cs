@@ -1,5 +1,7 @@
 using System;
 using System.IO.Ports;
+using CALDAREX.IO;
+using Parity = CALDAREX.IO.Parity;
 
 namespace CALDAREX
 {
@@ -11,6 +13,8 @@ namespace CALDAREX
         private bool _isDisposed = false;
 
         SerialPort port = new SerialPort();
+        int receivedByteCount;
+        int transmittedByteCount;
 
         /// <summary>
         /// Open the named port. The port name may depend on the machine/OS: "COM1"
@@ -75,6 +79,15 @@ namespace CALDAREX
             port.BreakState = set;
         }
 
+        /// <summary>
+        /// RTS/CTS hardware handshake; set it before Open.
+        /// </summary>
+        public bool FlowControl
+        {
+            get { return port.Handshake == Handshake.RequestToSend; }
+            set { port.Handshake = value ? Handshake.RequestToSend : Handshake.None; }
+        }
+
         public int BaudRate
         {
             get { return port.BaudRate; }
@@ -100,6 +113,15 @@ namespace CALDAREX
             port.Parity = pty;
             return true;
         }
+
+        void ICommunicationStreamRS232.SetCommOptions(Parity parity, int dataBits, int stopBits)
+        {
+            SetCommOptions(parity, dataBits, stopBits);
+        }
+
+        public int ReceivedByteCount { get { return receivedByteCount; } }
+
+        public int TransmittedByteCount { get { return transmittedByteCount; } }
 
         /// <summary>
         /// Number of bytes currently available in the read buffer.
@@ -176,6 +198,7 @@ namespace CALDAREX
         public void WriteBuffer(byte[] buffer, int offset, int count)
         {
             port.Write(buffer, offset, count);
+            transmittedByteCount += count;
         }
 
         public int ReadBuffer(byte[] buffer, int offset, int count)
@@ -185,6 +208,7 @@ namespace CALDAREX
             {
                 read = 0;
             }
+            receivedByteCount += read;
             return read;
         }
 

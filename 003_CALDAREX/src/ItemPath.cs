@@ -35,6 +35,14 @@ namespace CALDAREX
             {
                 get { return this.index; }
             }
+
+            /// <summary>
+            /// The name, or for an index element its decimal text.
+            /// </summary>
+            public override string ToString()
+            {
+                return IsIndex ? this.index.ToString() : this.name;
+            }
         }
 
         PathElement[] elements;
@@ -52,6 +60,11 @@ namespace CALDAREX
         public int Length
         {
             get { return this.length; }
+        }
+
+        public PathElement LastElement
+        {
+            get { return this[this.length - 1]; }
         }
 
         public PathElement this[int index]

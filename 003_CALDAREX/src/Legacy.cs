@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CALDAREX.IO;
 using CALDAREX.Collections;
 using System.Linq;
 
@@ -15,6 +16,22 @@ namespace CALDAREX
                 throw new ArgumentNullException();
 
             this.stream = stream;
+        }
+
+        /// <summary>
+        /// Others may keep writing the file while it is read, as a recording in progress is.
+        /// </summary>
+        public static StreamWrapper OpenFileForRead(string path)
+        {
+            return new StreamWrapper(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        }
+
+        /// <summary>
+        /// Creates the file, replacing one that exists; others may read it while it is written.
+        /// </summary>
+        public static StreamWrapper OpenFileForWrite(string path)
+        {
+            return new StreamWrapper(new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read));
         }
 
         #region IFileStream Members

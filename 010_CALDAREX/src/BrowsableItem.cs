@@ -44,4 +44,62 @@ namespace CALDAREX
 
     public delegate void ErrorHandler(ErrorInfo errorInfo);
 
+    /// <summary>
+    /// One entry of a browsable list: either a node, whose children the browsed object lists
+    /// through Value and Node, or a leaf holding a scalar value.
+    /// </summary>
+    public class BrowsableItem
+    {
+        private IBrowsable obj;
+        private BrowsableItem parent;
+        private PeldetroVariant index;
+        private PeldetroVariant scalarValue;
+        private System.Collections.Generic.List<BrowsableItem> children;
+
+        public BrowsableItem(string name, IBrowsable obj, bool isReadOnly)
+        {
+            Name = name;
+            Category = "";
+            IsReadOnly = isReadOnly;
+            this.obj = obj;
+        }
+
+        public string Name { get; private set; }
+        public string Category { get; set; }
+        public bool IsReadOnly { get; private set; }
+        public bool HasChildren { get { return obj != null; } }
+
+        /// <summary>
+        /// Setting it hands the value to the parent object under the index the item was listed
+        /// with.
+        /// </summary>
+        public PeldetroVariant ScalarValue
+        {
+            get { return scalarValue; }
+            set
+            {
+                parent.obj.SetChildValue(index, value);
+                scalarValue = value;
+            }
+        }
+
+        public System.Collections.Generic.List<BrowsableItem> EnumChildren()
+        {
+            children = new System.Collections.Generic.List<BrowsableItem>();
+            if (obj != null)
+                obj.EnumChildren(this);
+            return children;
+        }
+
+        public void Value(string name, PeldetroVariant index, PeldetroVariant value, string category)
+        {
+            children.Add(new BrowsableItem(name, null, IsReadOnly) { parent = this, index = index, scalarValue = value, Category = category });
+        }
+
+        public void Node(string name, IBrowsable obj, string category, bool isReadOnly)
+        {
+            children.Add(new BrowsableItem(name, obj, IsReadOnly || isReadOnly) { parent = this, Category = category });
+        }
+    }
+
 }

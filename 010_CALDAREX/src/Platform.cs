@@ -4,6 +4,14 @@ namespace CALDAREX
 
 	public static class Platform
 	{
+		/// <summary>
+		/// Sets the port provider of this platform, the one on System.IO.Ports.
+		/// </summary>
+		public static void Init()
+		{
+			PortProvider = new SerialPortProvider();
+		}
+
 		private static IPortProvider portProvider;
 		public static IPortProvider PortProvider
 		{

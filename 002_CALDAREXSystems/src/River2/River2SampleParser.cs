@@ -1,10 +1,6 @@
 using System;
-using YdfStructure = CALDAREX.Ydf.YdfStructure;
 using YdfSampleStructure = CALDAREX.Ydf.YdfSampleStructure;
-using YdfItemStructure = CALDAREX.Ydf.YdfItemStructure;
 using YdfDataAccess = CALDAREX.Ydf.YdfDataAccess;
-using YdfDataLayout = CALDAREX.Ydf.YdfDataLayout;
-using YdfDataArrayAccess = CALDAREX.Ydf.YdfDataArrayAccess;
 using YdfSample = CALDAREX.Ydf.YdfSample;
 using YdfTable = CALDAREX.Ydf.YdfTable;
 using YdfBurstData = CALDAREX.Ydf.YdfBurstData;

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using C4.Units;
 using CALDAREX.SessionModel;
 
 namespace CALDAREX.Systems.Rs2

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using C4.Units;
 using CALDAREX.Systems;
 
 

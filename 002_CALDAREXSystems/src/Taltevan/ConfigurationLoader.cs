@@ -1,8 +1,6 @@
 using CALDAREX.Collections;
 using CALDAREX.Ycp;
-using C4.Yms;
 using CALDAREX.Yss;
-using C4.Ytds;
 using CALDAREX.Peldetro;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,7 @@ namespace CALDAREX.SessionModel
 		private YssSensorInfo sensorInfo;
         private bool running;
         private YdfFrameParser ydfParser;
-        private IErrorHandler dataErrorHandler;
+        private ErrorHandler dataErrorHandler;
         
         public YssBasicDataSampler(YssMaster yss)
             : this(yss, null)
@@ -38,7 +38,7 @@ namespace CALDAREX.SessionModel
 		{
 			get { return sensorInfo; }
 		}
-        public IErrorHandler DataErrorHandler
+        public ErrorHandler DataErrorHandler
         {
             get { return dataErrorHandler; }
             set { dataErrorHandler = value; if (ydfParser != null) ydfParser.ErrorHandler = value; }
@@ -52,17 +52,17 @@ namespace CALDAREX.SessionModel
         /// Stops any running session, rebuilds the sensor info and data session, then starts
         /// sampling with explicit timings.
         /// </summary>
-        public void StartEx(UInt32 samplesToCollect, YssSampleTimings timings, IAbortHandler abortHandler)
+        public void StartEx(UInt32 samplesToCollect, YssSampleTimings timings, System.Threading.WaitHandle abortHandler = null)
         {
             PreStart(abortHandler);
             yss.StartSampleEx(samplesToCollect, timings, abortHandler);
         }
-        public void Start(IAbortHandler abortHandler)
+        public void Start(System.Threading.WaitHandle abortHandler = null)
         {
             PreStart(abortHandler);
             yss.StartSampling(abortHandler);
         }
-        public void PreStart(IAbortHandler abortHandler)
+        public void PreStart(System.Threading.WaitHandle abortHandler = null)
         {
             yss.ReadSensorStatus(abortHandler);
             // A parser still present or a device already sampling means a previous run is active;
@@ -122,7 +122,7 @@ namespace CALDAREX.SessionModel
                 elapsedTime = Environment.TickCount - startTime;
             }
         }
-        public void Stop(IAbortHandler abortHandler)
+        public void Stop(System.Threading.WaitHandle abortHandler = null)
         {
             // Clearing the parser first marks the sampler stopped even if StopSampling throws.
             ydfParser = null;
@@ -131,7 +131,7 @@ namespace CALDAREX.SessionModel
 
         private void InitDataSession()
         {
-            dataSession = new DataSession(InstrumentInfo.FromYcp(sensorInfo.systemInfo, DateTime.Now), sensorInfo.Configuration, sensorInfo.SampleTables);
+            dataSession = new DataSession(sensorInfo);
         }
     }
 }

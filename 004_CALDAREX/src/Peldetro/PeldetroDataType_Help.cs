@@ -129,6 +129,63 @@ namespace CALDAREX.Peldetro
 				(byte) normDataType > 15 ) ? false : true;
 		}
 
+		/// <summary>
+		/// Char through QWord; Time64 is numeric but not an integer.
+		/// </summary>
+		public static bool IsInteger( this PeldetroDataType dataType )
+		{
+			PeldetroDataType normDataType = Normalize( dataType );
+			return normDataType >= PeldetroDataType.Char && normDataType <= PeldetroDataType.QWord;
+		}
+
+		public static bool IsSignedInteger( this PeldetroDataType dataType )
+		{
+			switch( Normalize( dataType ) )
+			{
+				case PeldetroDataType.Char:
+				case PeldetroDataType.Short:
+				case PeldetroDataType.Long:
+				case PeldetroDataType.Int64:
+					return true;
+			}
+			return false;
+		}
+
+		public static bool IsFloatingPoint( this PeldetroDataType dataType )
+		{
+			PeldetroDataType normDataType = Normalize( dataType );
+			return normDataType == PeldetroDataType.ShortReal || normDataType == PeldetroDataType.Real;
+		}
+
+		public static UInt16 DataSize( this PeldetroDataType dataType )
+		{
+			return PeldetroHelp.DataSize( dataType );
+		}
+
+		/// <summary>
+		/// The C# type that holds a value of this code; codes without one give their PELDETRO name.
+		/// </summary>
+		public static string CSharpName( this PeldetroDataType dataType )
+		{
+			switch( Normalize( dataType ) )
+			{
+				case PeldetroDataType.String:
+				case PeldetroDataType.FixedString: return "string";
+				case PeldetroDataType.Char: return "sbyte";
+				case PeldetroDataType.Byte: return "byte";
+				case PeldetroDataType.Short: return "short";
+				case PeldetroDataType.Word: return "ushort";
+				case PeldetroDataType.Long: return "int";
+				case PeldetroDataType.DWord: return "uint";
+				case PeldetroDataType.Int64: return "long";
+				case PeldetroDataType.QWord: return "ulong";
+				case PeldetroDataType.ShortReal: return "float";
+				case PeldetroDataType.Real: return "double";
+				case PeldetroDataType.Time64: return "DateTime";
+			}
+			return PeldetroHelp.TypeName( dataType );
+		}
+
 		public static bool HasUnit( this PeldetroDataType dataType )
 		{
 			return ( 0 != ( 0x20 & (byte) dataType ) ) ? true : false;

@@ -4,7 +4,7 @@ using CALDAREX.Collections;
 
 namespace CALDAREX.Peldetro
 {
-	public static class PeldetroHelp
+	internal static class PeldetroHelp
 	{
 		/// <summary>
 		/// The normalized code indexes descTable directly, so a code past the last table entry
@@ -24,6 +24,15 @@ namespace CALDAREX.Peldetro
 			// Zero for variable-size codes such as String, Array and Structure; their sizes come
 			// from the stream or from their members.
 			return descTable[ normalized ].size;
+		}
+
+		/// <summary>
+		/// The PELDETRO definitions this assembly carries are embedded as "C4.Peldetro." plus the
+		/// file name.
+		/// </summary>
+		public static PeldetroTypeSet LoadPeldetroResource( string name )
+		{
+			return PeldetroV6ResourceCodec.Decode( new ByteArrayView( ResourceLoader.LoadBinaryResource( "C4.Peldetro." + name ) ) );
 		}
 
 		#region Encoding / Decoding
@@ -93,7 +102,7 @@ namespace CALDAREX.Peldetro
 			if( dataType.HasUnitMultiplier() )
 				multiplier = buffer.Read<float>();
 
-			return new PeldetroType( dataType, size, unit, multiplier );
+			return new PeldetroType( dataType, unit, multiplier, size );
 		}
 
 		public static void SaveTypeDef( PeldetroType type, PeldetroBuffer buffer )

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using CALDAREX.Collections;
-using CALDAREX.Analysis;
 using CALDAREX.Peldetro;
 using CALDAREX.Yss;
 

@@ -4,9 +4,7 @@ using System.Text;
 
 using CALDAREX.Collections;
 using CALDAREX.Peldetro;
-using CALDAREX.Ydi;
 using CALDAREX.Ycp;
-using CALDAREX.Ycpi;
 
 namespace CALDAREX.Ydf
 {

@@ -3,7 +3,6 @@ namespace CALDAREX.Ydff
 	using System;
 	using System.Collections.Generic;
 
-	using CALDAREX.Communication;
 	using CALDAREX.Collections;
 	using CALDAREX.Ydf;
 

@@ -2,9 +2,7 @@ using System;
 using CALDAREX.Collections;
 using CALDAREX.Peldetro;
 using CALDAREX.Ydf;
-using CALDAREX.Ydi;
 using CALDAREX.Ycp;
-using CALDAREX.Ycpi;
 
 namespace CALDAREX.Yss
 {

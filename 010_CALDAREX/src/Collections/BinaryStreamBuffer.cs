@@ -342,7 +342,7 @@ namespace CALDAREX.Collections
                 var bytes = (ByteArrayView)(object)val;
                 // The view's bytes are written raw with no length prefix. Any raw data marks the
                 // buffer as CustomData.
-                Write(bytes);
+                Write(bytes, 0);
 
                 peldetroDataType = PeldetroDataType.CustomData;
                 return;
@@ -395,7 +395,7 @@ namespace CALDAREX.Collections
             // CustomData when types are mixed.
             if (newDataType != prevDataType)
             {
-                if(prevDataType == PeldetroDataType.Void)
+                if(prevDataType == PeldetroDataType.NoData)
                     peldetroDataType = newDataType;
                 else
                     peldetroDataType = PeldetroDataType.CustomData;
@@ -506,7 +506,7 @@ namespace CALDAREX.Collections
             // may already have changed.
             if (newDataType != peldetroDataType)
             {
-                if(peldetroDataType == PeldetroDataType.Void)
+                if(peldetroDataType == PeldetroDataType.NoData)
                     peldetroDataType = newDataType;
                 else
                     peldetroDataType = PeldetroDataType.CustomData;
@@ -539,7 +539,7 @@ namespace CALDAREX.Collections
 
             if (dataType != peldetroDataType)
             {
-                if(peldetroDataType == PeldetroDataType.Void)
+                if(peldetroDataType == PeldetroDataType.NoData)
                     peldetroDataType = dataType;
                 else
                     peldetroDataType = PeldetroDataType.CustomData;

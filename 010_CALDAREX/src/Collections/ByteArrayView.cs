@@ -251,6 +251,34 @@ namespace CALDAREX.Collections
         }
 
         /// <summary>
+        /// Write an arbitrary bit field of the byte array, laid out as ReadBits32 reads it; the
+        /// bits around the field keep their values.
+        /// </summary>
+        /// <exception cref="C4Exception">The bit offset or size is out of range.</exception>
+        public void WriteBits32(int offsetInBits, int sizeInBits, uint value)
+        {
+            if (sizeInBits > 32)
+            {
+                throw new C4Exception(ErrorCode.ParameterOutOfRange);
+            }
+            int end = offsetInBits + sizeInBits;
+            if (((end + 7) >> 3) > length)
+            {
+                throw new C4Exception(ErrorCode.Buffer_OutOfBounds);
+            }
+            for (int bit = 0; bit < sizeInBits; bit++)
+            {
+                int pos = offsetInBits + bit;
+                int index = sourceOffset + (pos >> 3);
+                byte mask = (byte)(1 << (pos & 7));
+                if (((value >> bit) & 1) != 0)
+                    sourceData[index] |= mask;
+                else
+                    sourceData[index] &= (byte)~mask;
+            }
+        }
+
+        /// <summary>
         /// Read 1, 2, 4 or 8 bytes from the byte array.
         /// </summary>
         /// <param name="offset">Offset at which the data starts.</param>

@@ -280,7 +280,7 @@ namespace CALDAREX.Collections
         /// </summary>
         /// <param name="path">The path.</param>
         /// <returns>The node</returns>
-        public Collection CreateNode(string path)
+        public Collection CreateNode(ItemPath path)
         {
             return nodes.CreateNode(path);
         }

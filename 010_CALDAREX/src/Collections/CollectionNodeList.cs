@@ -176,7 +176,7 @@ namespace CALDAREX.Collections
         /// </summary>
         /// <param name="nodePath">The path.</param>
         /// <returns>The node</returns>
-        public Collection CreateNode(string nodePath)
+        public Collection CreateNode(ItemPath nodePath)
         {
             var en = FindItem(nodePath, true);
             return en.value;

@@ -3,7 +3,6 @@ using CALDAREX.Collections;
 using CALDAREX.Connect;
 using CALDAREX.Connect.Modems;
 using CALDAREX.IO;
-using CALDAREX.Platform;
 using CALDAREX.Ycp;
 using CALDAREX.Peldetro;
 using System;

@@ -38,7 +38,7 @@ namespace CALDAREX.Fls
             var sysInfo = ycp.GetSystemInfo(1000, statusHandler?.AbortEvent, 1000);
             // A target that does not list the YSS service cannot take firmware, so the work stops
             // before anything is written.
-            if (!sysInfo.SupportedServices.Contains(YcpServiceCode.YSS))
+            if (!sysInfo.SupportedServices.Contains(YcpServiceCode.Sensor))
                 throw new C4Exception(ErrorCode.Fls_TargetNotSupported);
 
             // An empty device name is passed, so the target chooses the device.
@@ -116,12 +116,12 @@ namespace CALDAREX.Fls
             // failure goes to the caller.
             try
             {
-                packet = this.ycp.WaitForResultPacket(PeldetroDataType.Unknown, 3000, statusHandler?.AbortEvent);
+                packet = this.ycp.WaitForResultPacket(PeldetroDataType.NoData, 3000, statusHandler?.AbortEvent);
             }
             catch
             {
                 this.ycp.SendCommand("FlsReadFirmware", name);
-                packet = this.ycp.WaitForResultPacket(PeldetroDataType.Unknown, 3000, statusHandler?.AbortEvent);
+                packet = this.ycp.WaitForResultPacket(PeldetroDataType.NoData, 3000, statusHandler?.AbortEvent);
             }
             PeldetroDataType fileType = packet.ResultDataType;
             UInt64 localFileSize = 0;
@@ -168,7 +168,7 @@ namespace CALDAREX.Fls
             if (deviceName == null)
                 deviceName = "";
             this.ycp.SendCommand("FlsWriteFirmware", name, deviceName);
-            var packet = this.ycp.WaitForResultPacket(PeldetroDataType.Unknown, 3000, statusHandler?.AbortEvent);
+            var packet = this.ycp.WaitForResultPacket(PeldetroDataType.NoData, 3000, statusHandler?.AbortEvent);
             ValvazoTransferOptions valvazoOptions = new ValvazoTransferOptions();
             // A Word reply holds the largest chunk size the target accepts. Any other reply keeps
             // the default transfer options.

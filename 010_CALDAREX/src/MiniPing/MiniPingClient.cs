@@ -3,8 +3,6 @@ using System.Linq;
 using System.Threading;
 
 using CALDAREX;
-using C4.CodecSegy;
-using C4.Time;
 using CALDAREX.Peldetro;
 using CALDAREX.Ycp;
 using CALDAREX.Yss;

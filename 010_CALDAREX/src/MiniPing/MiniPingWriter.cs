@@ -4,7 +4,6 @@ using CALDAREX.Ydf;
 using CALDAREX.Ydff;
 using CALDAREX.Peldetro;
 using CALDAREX.SessionModel;
-using C4.Time;
 using CALDAREX.Yss;
 
 namespace CALDAREX.MiniPing

@@ -21,13 +21,13 @@ namespace CALDAREX.MiniPing
         internal const ushort SIN_PING_DATA_0 = 0x00 + 100 + SIN_PING_HEADER;
 
         internal static YdfFieldInfo[] fieldsMaster = new YdfFieldInfo[]{
-            new YdfFieldInfo("SampleNumber", PeldetroDataType.UInt32, "", 1/*Scale*/),
-            new YdfFieldInfo("SampleTime", PeldetroDataType.DateTime, "", 1/*Scale*/)
+            new YdfFieldInfo("SampleNumber", PeldetroDataType.DWord, "", 1/*Scale*/),
+            new YdfFieldInfo("SampleTime", PeldetroDataType.Time64, "", 1/*Scale*/)
         };
 
         internal static YdfFieldInfo[] fieldsBurstCSA = new YdfFieldInfo[]{
-            new YdfFieldInfo("Cosine", PeldetroDataType.SByte, "", 1/*Scale*/),
-            new YdfFieldInfo("Sine", PeldetroDataType.SByte, "", 1/*Scale*/),
+            new YdfFieldInfo("Cosine", PeldetroDataType.Char, "", 1/*Scale*/),
+            new YdfFieldInfo("Sine", PeldetroDataType.Char, "", 1/*Scale*/),
             new YdfFieldInfo("Amp", PeldetroDataType.Byte, "", 1/*Scale*/)
         };
         internal static YdfFieldInfo[] fieldsBurstA = new YdfFieldInfo[]{

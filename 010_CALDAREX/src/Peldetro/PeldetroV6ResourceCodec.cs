@@ -156,7 +156,7 @@ namespace CALDAREX.Peldetro
                 string memName = ReadName(infoHeap);
                 PeldetroType memType = ReadTypeDef();
                 // Member offsets passed here are recomputed by the PeldetroStructureType constructor.
-                members[i] = new PeldetroMemberDef(memName, memType, offset, 0);
+                members[i] = new PeldetroMemberDef(memName, memType, offset);
                 offset += memType.DataSize;
             }
             PeldetroStructureType st = new PeldetroStructureType(name, "", members);

@@ -146,7 +146,7 @@ namespace CALDAREX.Peldetro
 				case PeldetroDataType.Byte:
 					this.dataBuffer.Write((int)0, newVal.ToByte());
 					break;
-				case PeldetroDataType.Int8:
+				case PeldetroDataType.Char:
 					this.dataBuffer.Write((int)0, newVal.ToSbyte());
 					break;
 				case PeldetroDataType.Short:
@@ -255,7 +255,7 @@ namespace CALDAREX.Peldetro
 				case PeldetroDataType.Byte:
 					val = (PeldetroVariant)this.dataBuffer.Read<byte>(0);
 					break;
-				case PeldetroDataType.Int8:
+				case PeldetroDataType.Char:
 					val = (PeldetroVariant)this.dataBuffer.Read<sbyte>(0);
 					break;
 				case PeldetroDataType.Short:

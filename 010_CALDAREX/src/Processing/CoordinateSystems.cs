@@ -267,6 +267,25 @@ namespace CALDAREX.Processing
             return outputVelocity;
         }
 
+        /// <summary>
+        /// Each row (cell) of the profile holds 4 values and is transformed like TransformVelocity;
+        /// both profiles must have 4 columns and the same number of rows.
+        /// </summary>
+        static public unsafe void TransformVelocityProfile(float[,] inputVelocity, Matrix transformMatrix4x4, float[,] outputVelocity)
+        {
+            if (inputVelocity == null || inputVelocity.GetLength(1) != 4)
+                throw new ArgumentException();
+            if (outputVelocity == null || outputVelocity.GetLength(1) != 4 || outputVelocity.GetLength(0) != inputVelocity.GetLength(0))
+                throw new ArgumentException();
+
+            int rows = inputVelocity.GetLength(0);
+            if (rows == 0)
+                return;
+            fixed (float* input = &inputVelocity[0, 0], output = &outputVelocity[0, 0])
+                for (int i = 0; i < rows; i++)
+                    InternalTransformVelocity(input + 4 * i, transformMatrix4x4, output + 4 * i);
+        }
+
         static public float[,] TransformVelocityProfile(float[,] inputVelocity, Matrix transformMatrix4x4)
         {
             float[,] outputVelocity = new float[inputVelocity.GetLength(0), 4];

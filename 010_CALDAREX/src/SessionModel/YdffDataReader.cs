@@ -122,7 +122,7 @@ namespace CALDAREX.SessionModel
 				var code = (YdfFrameCode)dataFrame.Code;
 				// Codes within the S-frame range go to the S-frame parser; every other code goes
 				// to the plain frame parser.
-				if (code >= YdfFrameCode.SFrameFirst && code <= YdfFrameCode.SFrameLast)
+				if (code >= YdfFrameCode.SFrameFirstCode && code <= YdfFrameCode.SFrameLastCode)
 					sFrameParser.ParseSFrame(code, dataFrame.RawData, dataFrame.FileOffset);
 				else
 					dataFrameParser.ParseYdfFrame(code, dataFrame.RawData, dataFrame.FileOffset);
@@ -175,9 +175,11 @@ namespace CALDAREX.SessionModel
 				// The cast fails for items that are not header items, and those are skipped.
 				if (headerItem != null) // Should always be true
 				{
-					if (String.Compare(headerItem.Name, "PELDETRO_DEFS_RESOURCE", StringComparison.OrdinalIgnoreCase) == 0)
+					if (String.Compare(headerItem.Name, "PELDETRO_DEFS_RESOURCE", StringComparison.OrdinalIgnoreCase) == 0 ||
+						String.Compare(headerItem.Name, "PELDETRO_DEFS_RESOURCE_V6", StringComparison.OrdinalIgnoreCase) == 0)
 					{
-						// As of YDF 5 the PELDETRO definitions are placed here
+						// As of YDF 5 the PELDETRO definitions are placed here (V6 files name the
+						// item PELDETRO_DEFS_RESOURCE_V6)
 						peldetroBinaryResourceHeaderItem = headerItem;
 					}
 					else if (String.Compare(headerItem.Name, "SampleInfo", StringComparison.OrdinalIgnoreCase) == 0)
@@ -252,7 +254,6 @@ namespace CALDAREX.SessionModel
 							var peldetroMemberDef = new PeldetroMemberDef(
 								"rawBytes",
                                 new PeldetroArrayType(new PeldetroType(PeldetroDataType.Byte, "", 1, 0), (ushort)rawBytes.Length), 
-								(UInt16)0, 
 								(UInt16)0);
 
 							type = new PeldetroStructureType(

@@ -209,7 +209,7 @@ namespace CALDAREX.SessionModel
                 {
                     // V6 and later put each complex sample in its own sframe with a rising id.
                     // Older versions use start, burst and end frames.
-                    if (ydffFormatVersion >= YdffFormatVersion.YdffYdfPeldetroV6Experimental)
+                    if (ydffFormatVersion >= YdffFormatVersion.YdffYdfPeldetroV6ExperimentalWithCompression)
                     {
                         YdfSample[] sampleInFrame = { sample };
                         WriteSFrame(ydf_next_sframe_id, sampleInFrame);
@@ -383,7 +383,7 @@ namespace CALDAREX.SessionModel
             YdffDataWriter writer = new YdffDataWriter();
             writer.StartFile(path, dataSession, ydffFormatVersion);
 
-            if (ydffFormatVersion >= YdffFormatVersion.YdffYdfPeldetroV6Experimental)
+            if (ydffFormatVersion >= YdffFormatVersion.YdffYdfPeldetroV6ExperimentalWithCompression)
             {
                 WriteSamplesYdf10(writer, dataSession, ydffFormatVersion);
             }

@@ -258,7 +258,7 @@ namespace CALDAREX.SessionModel
 
                 YdfFrameCode code = (YdfFrameCode)packet.SubType;
 
-                if (code >= YdfFrameCode.SFrameFirst && code <= YdfFrameCode.SFrameLast)
+                if (code >= YdfFrameCode.SFrameFirstCode && code <= YdfFrameCode.SFrameLastCode)
                 {
                     // S-frame codes only reach frameParser, which Attach creates only when Sensor2
                     // is supported.

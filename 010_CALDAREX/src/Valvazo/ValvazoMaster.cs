@@ -33,7 +33,7 @@ namespace CALDAREX.Valvazo
 
             var packet = new Ycp.YcpPacket(0, 0, 0);
             // The payload is the 4-byte offset followed by the chunk, hence Length + 4.
-            packet.Init((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.Data, data.Length + 4);
+            packet.Init((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.WriteData, data.Length + 4);
             packet.Data.Write<uint>(dwOffset);
             packet.Data.Write<ByteArrayView>(data);
             ycp.WritePacket(packet);
@@ -49,7 +49,7 @@ namespace CALDAREX.Valvazo
             var packet = InternalWaitForValvazoPacket(timeoutMs, abortEvent);
             if (packet == null)
                 return false;
-            if (packet.SubType != (byte)ValvazoSubType.ACK)
+            if (packet.SubType != (byte)ValvazoPacketType.WriteOk)
                 return false;
             if (packet.Data.BytesLeft != 4)
                 return false;
@@ -61,12 +61,12 @@ namespace CALDAREX.Valvazo
         {
             ByteArrayView data = new ByteArrayView(4);
             data.Write<uint>((int)0, (uint)dwTotalSize);
-            ycp.WritePacket((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.Done, data);
+            ycp.WritePacket((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.WriteDone, data);
         }
 
         void WriteAbort()
         {
-            ycp.WritePacket((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.Abort, (byte[])null, 0);
+            ycp.WritePacket((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.WriteAbort, (byte[])null, 0);
         }
 
         /// <summary>
@@ -80,9 +80,9 @@ namespace CALDAREX.Valvazo
             var timer = new PTimer();
             while (true)
             {
-                if ((packet != null) && (packet.SubType == (byte)ValvazoSubType.Ok))
+                if ((packet != null) && (packet.SubType == (byte)ValvazoPacketType.Ok))
                     return true;
-                if ((packet != null) && (packet.SubType == (byte)ValvazoSubType.Error))
+                if ((packet != null) && (packet.SubType == (byte)ValvazoPacketType.Error))
                     return false;
                 int ms = timeoutMs - timer.Milliseconds;
                 if (ms <= 0)
@@ -103,7 +103,7 @@ namespace CALDAREX.Valvazo
                 bufSmallPacket.Write<ushort>(8, bytesToRead);
                 qwCurrentOffset = dwOffset;
                 this.bReadEof = false;
-                ycp.WritePacket((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.ReadSum, bufSmallPacket.Range(0, 10));
+                ycp.WritePacket((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.ReadDataSum, bufSmallPacket.Range(0, 10));
             }
             else
             {
@@ -111,7 +111,7 @@ namespace CALDAREX.Valvazo
                 bufSmallPacket.Write<ushort>(4, bytesToRead);
                 qwCurrentOffset = dwOffset;
                 this.bReadEof = false;
-                ycp.WritePacket((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.ReadSum, bufSmallPacket.Range(0, 6));
+                ycp.WritePacket((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.ReadDataSum, bufSmallPacket.Range(0, 6));
             }
         }
 
@@ -127,13 +127,13 @@ namespace CALDAREX.Valvazo
             var packet = InternalWaitForValvazoPacket(timeoutMs, abortEvent);
             if (packet == null)
                 return false;
-            if (packet.SubType == (byte)ValvazoSubType.Eof)
+            if (packet.SubType == (byte)ValvazoPacketType.ReadEof)
             {
                 nBytesRead = 0;
                 bReadEof = true;
                 return true;
             }
-            if (packet.SubType != (byte)ValvazoSubType.DataSum)
+            if (packet.SubType != (byte)ValvazoPacketType.DataSum)
                 return false;
             if (packet.Data.BytesLeft < 14)
             {
@@ -151,7 +151,7 @@ namespace CALDAREX.Valvazo
 
         void SendReadDone()
         {
-            ycp.WritePacket((byte)ValvazoPacketType.DataItem, (byte)ValvazoSubType.ReadDone, (byte[])null, 0);
+            ycp.WritePacket((byte)Ycp.YcpPacketType.ValvazoPacket, (byte)ValvazoPacketType.ReadDone, (byte[])null, 0);
         }
 
         bool IsReadEof()
@@ -413,11 +413,11 @@ namespace CALDAREX.Valvazo
         }
 
         /// <summary>
-        /// Waits only for packets of the DataItem type.
+        /// Waits only for packets of the ValvazoPacket type.
         /// </summary>
         private Ycp.YcpPacket InternalWaitForValvazoPacket(int timeoutMs, WaitHandle abortEvent)
         {
-            return ycp.WaitForPacket((byte)ValvazoPacketType.DataItem, timeoutMs, abortEvent);
+            return ycp.WaitForPacket((byte)Ycp.YcpPacketType.ValvazoPacket, timeoutMs, abortEvent);
         }
 
         /// <summary>

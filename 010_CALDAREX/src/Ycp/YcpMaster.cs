@@ -106,7 +106,7 @@ namespace CALDAREX.Ycp
         /// <summary>
         /// Wait for next YCP packet of a specified type, or any if type is 0
         /// </summary>
-        public YcpPacket WaitForPacket(byte type, int timeoutMs, System.Threading.WaitHandle abortEvent) {
+        public YcpPacket WaitForPacket(byte type, int timeoutMs, System.Threading.WaitHandle abortEvent = null) {
             if (timeoutMs == 0) {
                 // check available packets immediately
                 ycpReader.Read();

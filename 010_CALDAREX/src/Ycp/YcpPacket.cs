@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CALDAREX.Collections;
-using C4.Crc;
 using CALDAREX.Ycp;
 using CALDAREX.Peldetro;
 
@@ -82,7 +81,7 @@ namespace CALDAREX.Ycp
 		{
 			// The subtype packs the command type with the parameter data type; the command name is
 			// always written first into the data.
-			Init((byte)YcpPacketType.Command, YcpHelp.YCP_MAKE_CMD_CODE(commandType, paramType), 0);
+			Init((byte)YcpPacketType.CommandPacket, YcpHelp.YCP_MAKE_CMD_CODE(commandType, paramType), 0);
 			data.Write(name);
 			// Resets the buffer's data type after writing the name, so the name itself does not
 			// count as the command parameter.
@@ -131,61 +130,61 @@ namespace CALDAREX.Ycp
 		/// Gets the result data type, ie. Byte or Int32, CrLf, Ok e.t.c.
 		/// (subtype 0-15 if type==YcpReader.PacketResult)
 		/// </summary>
-		public PeldetroDataType ResultDataType => type != (byte)YcpPacketType.Result ? PeldetroDataType.NoData : YcpHelp.YCP_GET_RESULT_DATATYPE(subType);
+		public PeldetroDataType ResultDataType => type != (byte)YcpPacketType.ResultPacket ? PeldetroDataType.NoData : YcpHelp.YCP_GET_RESULT_DATATYPE(subType);
 
 		/// <summary>
 		/// Gets the command type, (Host, Command, piped ...) 
 		/// (subtype 0-15 if type==YcpReader.PacketCommand)
 		/// </summary>
-		public YcpCommandType CommandType => type != (byte)YcpPacketType.Command ? YcpCommandType.Invalid : YcpHelp.YCP_GET_CMD_TYPE(subType);
+		public YcpCommandType CommandType => type != (byte)YcpPacketType.CommandPacket ? YcpCommandType.Invalid : YcpHelp.YCP_GET_CMD_TYPE(subType);
 
 		/// <summary>
 		/// Gets the command param data type
 		/// (subtype 0-15 if type==YcpReader.PacketCommand)
 		/// </summary>
-		public PeldetroDataType ParamType => type != (byte)YcpPacketType.Command ? PeldetroDataType.NoData : YcpHelp.YCP_GET_CMD_DATATYPE(subType);
+		public PeldetroDataType ParamType => type != (byte)YcpPacketType.CommandPacket ? PeldetroDataType.NoData : YcpHelp.YCP_GET_CMD_DATATYPE(subType);
 
 		/// <summary>
 		/// True if this is a result packet
 		/// </summary>
-		public bool IsResult => type == (byte)YcpPacketType.Result;
+		public bool IsResult => type == (byte)YcpPacketType.ResultPacket;
 
 		/// <summary>
 		/// True if this is a result packet with OK indication and type is valid
 		/// </summary>
-		public bool IsResultOk => type == (byte)YcpPacketType.Result && YcpHelp.YCP_RESULT_IS_OK(subType);
+		public bool IsResultOk => type == (byte)YcpPacketType.ResultPacket && YcpHelp.YCP_RESULT_IS_OK(subType);
 
 		/// <summary>
 		/// True if this is a result packet with FAIL indication and type is valid
 		/// </summary>
-		public bool IsResultFail => type == (byte)YcpPacketType.Result && YcpHelp.YCP_RESULT_IS_FAIL(subType);
+		public bool IsResultFail => type == (byte)YcpPacketType.ResultPacket && YcpHelp.YCP_RESULT_IS_FAIL(subType);
 
 		/// <summary>
 		/// True if this is a result packet with FIRST (of multiple results) indication
 		/// </summary>
-		public bool IsResultFirst => type == (byte)YcpPacketType.Result && YcpHelp.YCP_RESULT_IS_FIRST(subType);
+		public bool IsResultFirst => type == (byte)YcpPacketType.ResultPacket && YcpHelp.YCP_RESULT_IS_FIRST(subType);
 
 		/// <summary>
 		/// True if this is a result packet with LAST (of multiple results) indication
 		/// </summary>
-		public bool IsResultLast => type == (byte)YcpPacketType.Result && YcpHelp.YCP_RESULT_IS_LAST(subType);
+		public bool IsResultLast => type == (byte)YcpPacketType.ResultPacket && YcpHelp.YCP_RESULT_IS_LAST(subType);
 
 		/// <summary>
 		/// True if this is a result packet and has an embedded var name
 		/// </summary>
-		public bool HasResultVarName => type == (byte)YcpPacketType.Result && (subType & 0x02) != 0;
+		public bool HasResultVarName => type == (byte)YcpPacketType.ResultPacket && (subType & 0x02) != 0;
 
 		/// <summary>
 		/// True if this is a command packet
 		/// </summary>
-		public bool IsCommand => type == (byte)YcpPacketType.Command;
+		public bool IsCommand => type == (byte)YcpPacketType.CommandPacket;
 
 		/// <summary>
 		/// Corrects the packets data type so it will match the packet data, if packet is a command
 		/// </summary>
 		internal void FixCommandDataType()
 		{
-			if (type == (byte)YcpPacketType.Command)
+			if (type == (byte)YcpPacketType.CommandPacket)
 			{
 				var packetType = YcpHelp.YCP_GET_CMD_DATATYPE(subType);
 				var dataType = Data.peldetroDataType;

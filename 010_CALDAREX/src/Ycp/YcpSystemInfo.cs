@@ -73,7 +73,7 @@ namespace CALDAREX.Ycp
 		{
 			// Subtype 2 is the older info layout. Trailing fields are read only when enough bytes
 			// remain, so shorter packets leave those members unchanged.
-			if (packet.type == (byte)YcpPacketType.UserTransfer && packet.SubType == 2)
+			if (packet.type == (byte)YcpPacketType.SystemPacket && packet.SubType == 2)
 			{
 				/* peldetro:name=info
 				peldetro:short=Instrument identification information
@@ -117,7 +117,7 @@ namespace CALDAREX.Ycp
 				return sysInfo;
 			}
 
-			if (packet.type == (byte)YcpPacketType.UserTransfer && packet.SubType == 4)
+			if (packet.type == (byte)YcpPacketType.SystemPacket && packet.SubType == 4)
 			{
 				/*
 				peldetro:name=IdentificationInfo
@@ -142,7 +142,7 @@ namespace CALDAREX.Ycp
 				return sysInfo;
 			}
 
-			if (packet.type == (byte)YcpPacketType.UserTransfer && packet.SubType == 6)
+			if (packet.type == (byte)YcpPacketType.SystemPacket && packet.SubType == 6)
 			{
 				if (sysInfo == null)
 					sysInfo = new YcpSystemInfo();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CALDAREX.IO;
 using CALDAREX.Collections;
-using C4.Crc;
 
 namespace CALDAREX.Ycp
 {

@@ -85,7 +85,7 @@ namespace CALDAREX.Ydf
 			byte badValue = 0;
 
 			if (flags.UsesBadData)
-				badValue = dataType.BadByte();
+				badValue = BadValue.BadByte(dataType);
 
 			// The count is only present in the stream when the flag is set, otherwise the field
 			// holds one element.

@@ -114,7 +114,7 @@ namespace CALDAREX.Ydf
 			// Only the type's standard bad byte can be marked; the flag is set for any nonzero
 			// value.
 			if (field.BadDataByte != 0 &&
-				field.BadDataByte != field.DataType.BadByte())
+				field.BadDataByte != BadValue.BadByte(field.DataType))
 				throw new C4Exception(ErrorCode.Ydf_FieldNotYdf6Compatible,
 					"'" + field.FullPath + "' has custom bad value");
 

@@ -130,7 +130,7 @@ namespace CALDAREX.Ydf
                 int sampleSize = structure.TotalSampleSize;
                 int sampleStart = sampleIndex * sampleSize;
                 ByteArrayView sampleBuffer = rawData.Range(sampleStart, sampleSize);
-                return new YdfSample(sampleBuffer, this, sampleIndex);
+                return new YdfSample(sampleBuffer, this, sampleIndex, null);
             }
         }
 

@@ -62,7 +62,7 @@ namespace CALDAREX.Ydf
         }
         public PeldetroVariant ReadFieldDirect(YdfDirectDataAccess access, int elemIndex = 0)
         {
-            if (access.dataType == PeldetroDataType.Invalid) { return new PeldetroVariant(); }
+            if (access.dataType == PeldetroDataType.NoData) { return new PeldetroVariant(); }
             // A zero-width field holds no bytes; it reads as the one-based sample number instead,
             // e.g. sample index 4 reads as 5.
             if (access.ElemSizeBits == 0) {
@@ -96,7 +96,7 @@ namespace CALDAREX.Ydf
         }
         public PeldetroVariant ReadFieldOrDefault(PeldetroVariant defaultValue, YdfDataAccess access, int elemIndex = 0)
         {
-            if (access.directDataAccess.dataType == PeldetroDataType.Invalid) { return defaultValue; }
+            if (access.directDataAccess.dataType == PeldetroDataType.NoData) { return defaultValue; }
             int idx = (access.directDataAccess.startBitIn + access.directDataAccess.ElemSizeBits * elemIndex) / 8;
             // A field lying past the end of this buffer yields the default instead of reading out
             // of range, e.g. a shorter record than the structure describes.

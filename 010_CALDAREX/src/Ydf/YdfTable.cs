@@ -308,7 +308,7 @@ namespace CALDAREX.Ydf
 				return;
 			}
 
-			tableData.ReadFieldUnchecked<T[]>(access, startSample, sampleCount, ttarget, targetOffset);
+			tableData.ReadFieldUnchecked<T>(access, startSample, sampleCount, ttarget, targetOffset);
 		}
 
 		/* it is required that all bursts have the same structure
@@ -359,7 +359,7 @@ namespace CALDAREX.Ydf
 			if (access.directDataAccess.ElemSizeBits == 0)
 				throw new C4Exception(ErrorCode.Ydf_InvalidSample);
 
-			tableData.WriteFieldUnchecked<T[]>(access, startSample, sampleCount, sourceData, sourceOffset);
+			tableData.WriteFieldUnchecked<T>(access, startSample, sampleCount, sourceData, sourceOffset);
 		}
 
 		public override void WriteField2D<T>(YdfDataAccess access, T[,] sourceData, int startSample = 0, int sampleCount = -1, int sourceOffset = 0)
@@ -404,20 +404,42 @@ namespace CALDAREX.Ydf
 
 		YdfSampleStructure structure;
 
-		public void ReadFieldUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T ttarget, int targetOffset)
+		/* The unchecked accessors take the range as checked by YdfTable and go chunk by chunk, each
+		 * part through a burst view over the chunk, so table and burst data share one reader and
+		 * writer. An element index was already applied to the access, so -1 is passed on.
+		 */
+		public void ReadFieldUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[] ttarget, int targetOffset) where T : struct
 		{
+			ForEachChunk(startSample, sampleCount, (view, first, count, done) => view.ReadField<T>(access, -1, first, count, ttarget, targetOffset + done));
 		}
 
-		public void ReadField2DUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[,] ttarget, int targetOffset)
+		public void ReadField2DUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[,] ttarget, int targetOffset) where T : struct
 		{
+			ForEachChunk(startSample, sampleCount, (view, first, count, done) => view.ReadField2D<T>(access, first, count, ttarget, targetOffset + done));
 		}
 
-		public void WriteFieldUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T ttarget, int targetOffset)
+		public void WriteFieldUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[] ttarget, int targetOffset) where T : struct
 		{
+			ForEachChunk(startSample, sampleCount, (view, first, count, done) => view.WriteField<T>(access, ttarget, -1, first, count, targetOffset + done));
 		}
 
-		public void WriteField2DUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[,] ttarget, int targetOffset)
+		public void WriteField2DUnchecked<T>(YdfDataAccess access, int startSample, int sampleCount, T[,] ttarget, int targetOffset) where T : struct
 		{
+			ForEachChunk(startSample, sampleCount, (view, first, count, done) => view.WriteField2D<T>(access, ttarget, first, count, targetOffset + done));
+		}
+
+		void ForEachChunk(int startSample, int sampleCount, Action<YdfBurstData, int, int, int> action)
+		{
+			int done = 0;
+			while (done < sampleCount)
+			{
+				int sample = startSample + done;
+				int first = sample % samplesPerChunk;
+				int count = Math.Min(sampleCount - done, samplesPerChunk - first);
+				var view = new YdfBurstData(structure) { RawData = dataChunks[sample / samplesPerChunk] };
+				action(view, first, count, done);
+				done += count;
+			}
 		}
 
 		#region Eqality Methods

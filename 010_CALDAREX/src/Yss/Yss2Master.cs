@@ -32,13 +32,13 @@ namespace CALDAREX.Yss
         {
             // Stale packets are discarded first so the reply read is the one to this request.
             this.ycp.ClearReadBuffer();
-            this.ycp.WritePacket(Yss2ServiceType, (byte)YssPacketType2.GetSensorStatus, (byte[])null, 0);
+            this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.Status, (byte[])null, 0);
             this.InternalWaitForStatus(4000, abortHandler);
         }
 
         public void PreStart(System.Threading.WaitHandle abortEvent)
         {
-            this.ycp.WritePacket(Yss2ServiceType, (byte)YssPacketType2.PreStart, (byte[])null, 0);
+            this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.PreStart, (byte[])null, 0);
             this.InternalWaitForStatus(4000, abortEvent);
         }
 
@@ -48,7 +48,7 @@ namespace CALDAREX.Yss
         /// </summary>
         public void Start(uint sampleCount = uint.MaxValue, uint outputFlags = 0, System.Threading.WaitHandle abortEvent = null)
         {
-            var packet = new CALDAREX.Ycp.YcpPacket(Yss2ServiceType, (byte)YssPacketType2.Start, 0);
+            var packet = new CALDAREX.Ycp.YcpPacket(Yss2ServiceType, (byte)Yss2PacketType.Start, 0);
             packet.Data.Write<uint>(sampleCount);
             packet.Data.Write<uint>(outputFlags);
             this.ycp.WritePacket(packet);
@@ -57,13 +57,13 @@ namespace CALDAREX.Yss
 
         public void Stop(System.Threading.WaitHandle abortHandler)
         {
-            this.ycp.WritePacket(Yss2ServiceType, (byte)YssPacketType2.Stop, (byte[])null, 0);
+            this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.Stop, (byte[])null, 0);
             this.InternalWaitForStatus(4000, abortHandler);
         }
 
         internal CALDAREX.Ycp.YcpPacket WaitYdfPacket(int msTimeout)
         {
-            return this.ycp.WaitForPacket((byte)YssSensorType.Raw, msTimeout, (System.Threading.WaitHandle)null);
+            return this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YdfFramePacket, msTimeout, (System.Threading.WaitHandle)null);
         }
 
         /// <summary>
@@ -76,9 +76,9 @@ namespace CALDAREX.Yss
             var packet = this.ycp.WaitForPacket(Yss2ServiceType, 4000, abortEvent);
             if (packet == null)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_ResponseTimeout);
-            if (packet.SubType != (byte)YssPacketType2.Status)
+            if (packet.SubType != (byte)Yss2PacketType.Status)
             {
-                if (packet != null && packet.SubType == (byte)YssPacketType2.ErrorInfo)
+                if (packet != null && packet.SubType == (byte)Yss2PacketType.Fail)
                 {
                     uint e = packet.Data.Read<uint>();
                     string s = packet.Data.Read<string>();
@@ -207,7 +207,7 @@ namespace CALDAREX.Yss
         public void ReadSensorStatus(System.Threading.WaitHandle abortHandler)
         {
             this.ycp.ClearReadBuffer();
-            this.ycp.WritePacket((byte)YssSensorType.Sampling, (byte)YssPacketType.SensorGetStatus, (byte[])null, 0);
+            this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.GetSamplingStatus, (byte[])null, 0);
             this.InternalWaitForSensorStatus(4000, abortHandler);
         }
         
@@ -280,7 +280,7 @@ namespace CALDAREX.Yss
                 && systemInfo.BuildTime == oldCompareInfo.BuildTime && systemInfo.ConfigTime == oldCompareInfo.ConfigTime
                 && systemInfo.SerialNumber == oldCompareInfo.SerialNumber)
             {
-                if (sensorInfo.sampleTables.Length != 0 || systemInfo.SensorStatus == CALDAREX.Ycp.YcpSensorStatus.NotInitialized)
+                if (sensorInfo.sampleTables.Length != 0 || systemInfo.SensorStatus == YssStatus.Stopped)
                 {
                     sensorInfo.systemInfo = systemInfo;
                     return;
@@ -342,13 +342,13 @@ namespace CALDAREX.Yss
 
         public void PreStartSampling(System.Threading.WaitHandle abortHandler)
         {
-            this.ycp.WritePacket((byte)YssSensorType.Sampling, (byte)YssPacketType.SensorPreStart, (byte[])null, 0);
+            this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.PreStartSampling, (byte[])null, 0);
             this.InternalWaitForSensorStatus(4000, abortHandler);
         }
 
         public void StartSampling(System.Threading.WaitHandle abortHandler)
         {
-            this.ycp.WritePacket((byte)YssSensorType.Sampling, (byte)YssPacketType.SensorStart, (byte[])null, 0);
+            this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StartSampling, (byte[])null, 0);
             this.InternalWaitForSensorStatus(4000, abortHandler);
         }
 
@@ -358,7 +358,7 @@ namespace CALDAREX.Yss
         /// </summary>
         public void StartSampleEx(uint sampleCount, YssSampleTimings sampleTimings, System.Threading.WaitHandle abortHandler)
         {
-            var packet = new Ycp.YcpPacket((byte)YssSensorType.Sampling, (byte)YssPacketType.StreamStartSampleEx, 0);
+            var packet = new Ycp.YcpPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StartSampleEx, 0);
             packet.Data.Write<ushort>(0);
             packet.Data.Write<uint>(sampleCount);
             packet.Data.Write<uint>((uint)sampleTimings.sampleDuration);
@@ -370,7 +370,7 @@ namespace CALDAREX.Yss
 
         public void StartSample(ushort streamId, System.Threading.WaitHandle abortHandler)
         {
-            var packet = new Ycp.YcpPacket((byte)YssSensorType.Sampling, (byte)YssPacketType.StreamStartSample, 0);
+            var packet = new Ycp.YcpPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StartSample, 0);
             packet.Data.Write<ushort>(streamId);
             this.ycp.WritePacket(packet);
             this.InternalWaitForStreamStatus(4000, abortHandler);
@@ -379,13 +379,13 @@ namespace CALDAREX.Yss
 
         public void StopSampling(System.Threading.WaitHandle abortHandler)
         {
-            this.ycp.WritePacket((byte)YssSensorType.Sampling, (byte)YssPacketType.SensorStop, (byte[])null, 0);
+            this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StopSampling, (byte[])null, 0);
             this.InternalWaitForSensorStatus(4000, abortHandler);
         }
 
         internal Ycp.YcpPacket WaitYdfPacket(int msTimeout)
         {
-            return this.ycp.WaitForPacket((byte)YssSensorType.Raw, msTimeout, (System.Threading.WaitHandle)null);
+            return this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YdfFramePacket, msTimeout, (System.Threading.WaitHandle)null);
         }
 
         /// <summary>
@@ -395,20 +395,20 @@ namespace CALDAREX.Yss
         /// </summary>
         CALDAREX.Ycp.YcpPacket InternalWaitForYssPacket(YssPacketType subType, int timeoutMs, System.Threading.WaitHandle abortHandler)
         {
-            var packet = this.ycp.WaitForPacket((byte)YssSensorType.Sampling, 4000, abortHandler);
+            var packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, 4000, abortHandler);
             if (packet == null)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_ResponseTimeout);
             if (packet.SubType != (byte)subType)
             {
                 var errors = new System.Collections.Generic.List<ErrorInfo>();
-                while (packet != null && packet.SubType == (byte)YcpSubType.Response_ErrorItem)
+                while (packet != null && packet.SubType == (byte)YssPacketType.PreStartError)
                 {
                     uint e = packet.Data.Read<uint>();
                     string s = packet.Data.Read<string>();
                     errors.Add(new ErrorInfo((ErrorCode)e, s));
-                    packet = this.ycp.WaitForPacket((byte)(YssSensorType.Sampling), 4000, abortHandler);
+                    packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, 4000, abortHandler);
                 }
-                if (packet != null && packet.SubType == (byte)YcpSubType.Response_ErrorInfo)
+                if (packet != null && packet.SubType == (byte)YssPacketType.Fail)
                 {
                     uint e = packet.Data.Read<uint>();
                     string s = packet.Data.Read<string>();

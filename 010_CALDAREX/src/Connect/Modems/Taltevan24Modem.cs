@@ -19,8 +19,8 @@ namespace CALDAREX.Connect.Modems
 
         public event Action OnStateUpdated;
 
-        private YcpPacketFilter s24FramePacketFilter = new YcpPacketFilter(YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.TransmitRadioFrame, doBackingCopy: true);
-        private YcpPacketFilter s24StatePacketFilter = new YcpPacketFilter(YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.ReceiveRadioModemState, doBackingCopy: true);
+        private YcpPacketFilter s24FramePacketFilter = new YcpPacketFilter(YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.RadioFrame);
+        private YcpPacketFilter s24StatePacketFilter = new YcpPacketFilter(YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.State);
 
         public Taltevan24Modem(YcpMaster ycp, bool usePacketFilters = true)
         {
@@ -82,9 +82,9 @@ namespace CALDAREX.Connect.Modems
             // answer to this request.
             ycp.ClearReadBuffer();
 
-            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.ReceiveModemInfo, null, 0);
+            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.ModemInfo, null, 0);
 
-            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.ReceiveModemInfo, responseTimeoutMs, abortEvent);
+            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.ModemInfo, responseTimeoutMs, abortEvent);
             if (packet == null)
             {
                 throw new C4Exception(ErrorCode.ResponseTimeout);
@@ -105,7 +105,7 @@ namespace CALDAREX.Connect.Modems
         /// Polls for a reply of the given subtype until timeoutMs runs out and returns null once it
         /// has, e.g. timeoutMs 1000 started at tick 5000 gives up after tick 6000.
         /// </summary>
-        private YcpPacket WaitPacketOrNull(TaltevanBleModemPacketType packetType, int timeoutMs, WaitHandle abortEvent)
+        private YcpPacket WaitPacketOrNull(Taltevan24ModemPacketType packetType, int timeoutMs, WaitHandle abortEvent)
         {
             int startTime = Environment.TickCount;
             int endTime = startTime + timeoutMs;
@@ -129,7 +129,7 @@ namespace CALDAREX.Connect.Modems
                     return null;
                 }
 
-                YcpPacket packet = ycpNow.WaitForPacket((byte)TaltevanBleModemPacketType.Taltevan24ModemPacket, millisecondsTimeout, abortEvent);
+                YcpPacket packet = ycpNow.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, millisecondsTimeout, abortEvent);
                 if (packet == null) continue;
 
                 if (packet.SubType == (byte)packetType)
@@ -139,7 +139,7 @@ namespace CALDAREX.Connect.Modems
 
                 // State packets that arrive while waiting are still reported to listeners, and the
                 // loop keeps waiting.
-                if (packet.SubType == (byte)ModemPacketSubType.ReceiveRadioModemState)
+                if (packet.SubType == (byte)Taltevan24ModemPacketType.State)
                 {
                     OnStatePacket(packet);
                     continue;
@@ -147,7 +147,7 @@ namespace CALDAREX.Connect.Modems
 
                 // A DataException reply ends the wait by throwing with the modem's error message.
                 // Any other subtype is dropped.
-                if (packet.SubType == (byte)TaltevanBleModemPacketType.DataException)
+                if (packet.SubType == (byte)Taltevan24ModemPacketType.Error)
                 {
                     uint syncPoint = packet.Data.Read<uint>();
                     string errorMessage = packet.Data.Read<string>();
@@ -186,7 +186,7 @@ namespace CALDAREX.Connect.Modems
                     ICommunicationStreamRS232 stream = null;
                     try
                     {
-                        stream = Connector.ConnectSerial(port, ModemBaudRate, doHandshake: true);
+                        stream = Connector.ConnectSerial(port, ModemBaudRate, flowControl: true);
                         TaltevanBleModem.DetectModem(stream, abortEvent);
 
                         var address = new ConnectionAddress(ConnectionType.Serial, port, 0, stream.BaudRate, "", true);
@@ -225,24 +225,24 @@ namespace CALDAREX.Connect.Modems
         }
 
         /// <summary>
-        /// Handshake: the modem must answer the hello with BaudChangeSuccessful before its info is
+        /// Handshake: the modem must answer the hello with kSt24_Ok before its info is
         /// asked for. Each step waits only detectResponseTimeoutMs, so a port without a modem fails
         /// fast.
         /// </summary>
         public static ModemInfo DetectModem(YcpMaster ycp, WaitHandle abortEvent)
         {
-            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.HelloAfterBaudChange, null, 0);
+            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)kTaltevan24ModemSubPackets.kSt24_HostReady, null, 0);
 
-            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.BaudChangeSuccessful, detectResponseTimeoutMs, abortEvent);
+            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)kTaltevan24ModemSubPackets.kSt24_Ok, detectResponseTimeoutMs, abortEvent);
             if (packet == null)
             {
                 throw new C4Exception(ErrorCode.ResponseTimeout);
             }
 
             // Get modem info
-            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.ReceiveModemInfo, null, 0);
+            ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.ModemInfo, null, 0);
 
-            packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)ModemPacketSubType.ReceiveModemInfo, detectResponseTimeoutMs, abortEvent);
+            packet = ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)Taltevan24ModemPacketType.ModemInfo, detectResponseTimeoutMs, abortEvent);
             if (packet == null)
             {
                 throw new C4Exception(ErrorCode.ResponseTimeout);
@@ -285,9 +285,9 @@ namespace CALDAREX.Connect.Modems
             {
                 try
                 {
-                    ICommunicationStreamRS232 usbCommStream = Connector.ConnectSerial(comName, 2000000, doHandshake: false);
+                    ICommunicationStreamRS232 usbCommStream = Connector.ConnectSerial(comName, 2000000, flowControl: false);
                     {
-                        modemAddress = new ConnectionAddress(ConnectionType.Serial, comName, 0, 0, "", doHandshake: false);
+                        modemAddress = new ConnectionAddress(ConnectionType.Serial, comName, 0, 0, "", flowControl: false);
                         return usbCommStream;
                     }
                 }

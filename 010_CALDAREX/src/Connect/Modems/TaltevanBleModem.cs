@@ -111,9 +111,9 @@ namespace CALDAREX.Connect.Modems
 		public event Action OnModemStatsUpdated;
 
 		YcpMaster ycp;
-		YcpPacketFilter bleSystemPacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RemoteSystemStats, true);
-		YcpPacketFilter bleStatsPacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.Stats, true);
-		YcpPacketFilter bleStatePacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.LinkState, true);
+		YcpPacketFilter bleSystemPacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.SystemStats, true);
+		YcpPacketFilter bleStatsPacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.ModemStats, true);
+		YcpPacketFilter bleStatePacketFilter = new YcpPacketFilter(YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.State, true);
 
 		bool usePacketFilters;
 
@@ -289,7 +289,7 @@ namespace CALDAREX.Connect.Modems
 		public void UpdateState(WaitHandle abortEvent = null)
 		{
 			SetupWaitState(ModemState.Unknown);
-			ycp.WritePacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.QueryModemState);
+			ycp.WritePacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.State);
 			// This waits on the event directly, so it completes only when the packet filter
 			// delivers a state packet; abortEvent is not consulted.
 			if (!targetStateEvent.WaitOne(responseTimeoutMs))
@@ -300,7 +300,7 @@ namespace CALDAREX.Connect.Modems
 
 		public void Scan(ScanMode scanMode, string nameFilter, byte durationSeconds = 5, byte maxResultAgeSeconds = 30, WaitHandle abortEvent = null)
 		{
-			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RequestScan);
+			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.Scan);
 			Trace.WriteLine(String.Format("BLE Scan {0}", scanMode));
 
 			packet.Data.Write<byte>((byte)scanMode);
@@ -350,7 +350,7 @@ namespace CALDAREX.Connect.Modems
 		}
 		void InternalConnect(string peerAddress, byte requestTimeoutSeconds, bool waitForConnection, WaitHandle abortEvent)
 		{
-			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RequestConnect);
+			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.Connect);
 			// Leading '*' characters are stripped before the address is sent, so "*AA" and "AA"
 			// request the same peer.
 			peerAddress = peerAddress.TrimStart('*');
@@ -375,19 +375,19 @@ namespace CALDAREX.Connect.Modems
 
 		public void SelectPhyRate(ushort phyRateKbps, WaitHandle abortEvent = null)
 		{
-			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RequestPhyRate);
+			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.SelectPhyRate);
 			packet.Data.Write<UInt16>(phyRateKbps);
 			ycp.WritePacket(packet);
 
 			// should return 'ack' vs the actual phyrate
-			ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.ModemStatus, responseTimeoutMs, abortEvent);
+			ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.OK, responseTimeoutMs, abortEvent);
 		}
 
 		public void Disconnect(WaitHandle abortEvent)
 		{
 			// A disconnect is a connect request with an empty peer address; the modem is then
 			// expected to report Idle.
-			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RequestConnect);
+			YcpPacket packet = new YcpPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.Connect);
 			packet.Data.Write<string>("");
 			packet.Data.Write<byte>(1);
 
@@ -443,7 +443,7 @@ namespace CALDAREX.Connect.Modems
 				{
 					if (packet.SubType == (byte)packetType)
 						return packet;
-					if (packet.SubType == (byte)TaltevanBleModemPacketType.LinkState)
+					if (packet.SubType == (byte)TaltevanBleModemPacketType.State)
 						OnStatePacket(packet);
 					if (packet.SubType == (byte)TaltevanBleModemPacketType.Error)
 					{
@@ -513,7 +513,7 @@ namespace CALDAREX.Connect.Modems
 				YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, tmo, abortEvent);
 				if (packet != null)
 				{
-					if (packet.SubType == (byte)TaltevanBleModemPacketType.LinkState)
+					if (packet.SubType == (byte)TaltevanBleModemPacketType.State)
 					{
 						OnStatePacket(packet);	// may not have filter installed
 						// OnStatePacket consumed the payload, so the data is rewound to reread the
@@ -590,7 +590,7 @@ namespace CALDAREX.Connect.Modems
 				YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, tmo, abortEvent);
 				if (packet != null)
 				{
-					if (packet.SubType == (byte)TaltevanBleModemPacketType.LinkState)
+					if (packet.SubType == (byte)TaltevanBleModemPacketType.State)
 					{
 						OnStatePacket(packet);	// may not have filter installed
 						packet.Data.Rewind();
@@ -658,8 +658,8 @@ namespace CALDAREX.Connect.Modems
 		public static ModemInfo DetectModem(YcpMaster ycp, WaitHandle abortEvent)
 		{
 			// check link protocol by reseting parser
-			ycp.WritePacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.RequestConnect);		// respond with generic link packet
-			YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.LinkState, detectResponseTimeoutMs, abortEvent);
+			ycp.WritePacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.Connect);		// respond with generic link packet
+			YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.State, detectResponseTimeoutMs, abortEvent);
 			if (packet == null)
 				throw new C4Exception(ErrorCode.ResponseTimeout);
 

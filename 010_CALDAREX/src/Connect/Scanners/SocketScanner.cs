@@ -94,11 +94,11 @@ namespace CALDAREX.Connect.Scanners
 				// Allows 4 seconds for the system-info reply. Any failure is reported as
 				// SensorNotFound.
 				YcpSystemInfo systemInfo = ycp.GetSystemInfo(4000);								// Detect device is connected to IP:port.
-				ci.Update(DateTime.Now, ConnectionState.SensorFound, systemInfo.InstrumentType, systemInfo.InstrumentSubType, systemInfo.SerialNumber, null);
+				ci.Update(DateTime.Now, ConnectionState.SensorFound, systemInfo.InstrumentType, systemInfo.InstrumentSubType, systemInfo.SerialNumber, null, 0);
 			}
 			catch (Exception ex)																	// Some error. Don't show exception, just report the scan is done.
 			{
-				ci.Update(DateTime.Now, ConnectionState.SensorNotFound, "", "", "", null);
+				ci.Update(DateTime.Now, ConnectionState.SensorNotFound, "", "", "", null, 0);
 			}
 			finally
 			{

@@ -3,6 +3,7 @@ using System.Threading;
 
 using CALDAREX;
 using CALDAREX.Ycp;
+using CALDAREX.Peldetro;
 using CALDAREX.Yss;
 using CALDAREX.SessionModel;
 using CALDAREX.Ydf;

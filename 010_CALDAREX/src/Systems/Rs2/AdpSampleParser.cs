@@ -4,7 +4,6 @@ using System.Numerics;
 using System.Linq;
 
 using CALDAREX.Ydf;
-using CALDAREX.Ydf.LinqLike;
 using CALDAREX.Systems.Base;
 
 namespace CALDAREX.Systems.Rs2

@@ -3,6 +3,7 @@ using System.Linq;
 using System;
 
 using CALDAREX.Collections;
+using CALDAREX.Ycp;
 using CALDAREX.Yss;
 using CALDAREX.Peldetro;
 
