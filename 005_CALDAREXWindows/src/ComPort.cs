@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Threading;
 using System.IO.Ports;
-using CALDAREX.Wireless.Ports;
-using Parity = CALDAREX.Wireless.Ports.Parity;
+using CALDAREX.IO;
+using Parity = CALDAREX.IO.Parity;
 using System.ComponentModel;
 namespace CALDAREX.Windows
 {
@@ -22,6 +22,8 @@ object sec = new object();
 /// take the start of an array.
 /// </summary>
 byte[] buf16 = new byte[16];
+int receivedByteCount;
+int transmittedByteCount;
 
 /// <summary>
 /// Open the specified port using standard serial port settings
@@ -237,6 +239,15 @@ return true;
 }
 }
 
+void ICommunicationStreamRS232.SetCommOptions(Parity parity, int dataBits, int stopBits)
+{
+SetCommOptions(parity, dataBits, stopBits);
+}
+
+public int ReceivedByteCount { get { return receivedByteCount; } }
+
+public int TransmittedByteCount { get { return transmittedByteCount; } }
+
 /// <summary>
 /// Returns the number of bytes that are ready to be read from the input buffer.
 /// </summary>
@@ -353,6 +364,7 @@ uint bytes;
 if (!Win32Api.WriteFile(handle, buffer, (uint)count, out bytes, IntPtr.Zero)
 || bytes != (uint)count) 
 throw new Win32Exception();
+transmittedByteCount += count;
 return;
 }
  
@@ -366,6 +378,7 @@ uint bytes;
 if (!Win32Api.WriteFile(handle, buf16, (uint)ncopy, out bytes, IntPtr.Zero)
 || bytes != (uint)ncopy)
 throw new Win32Exception();
+transmittedByteCount += ncopy;
 count -= ncopy;
 }
 }
@@ -411,6 +424,7 @@ break;
 }
 ret = (int)totalBytesRead;
 }
+receivedByteCount += ret;
 }
 return ret;
 }

@@ -123,5 +123,6 @@ namespace CALDAREX
         C4_Ycp_Reader_Blocked = 28676,
         C4_NotConnected = 28677,
         C4_PortNotFound = 28678,
+        ComPortOpenError = 28679,
     }
 }

@@ -5,11 +5,13 @@ namespace Colibri
 	using System.Threading;
 	using System.Collections.Generic;
 
-	using CALDAREX;
+	using CALDAREX.IO;
 	using CALDAREX.Windows;
 
 	using Colibri.PXA;
 	using Colibri.PXA.Imports;
+	using BtModem = Colibri.Vybrid.BtModem;
+	using ToradexUtils = Colibri.Vybrid.ToradexUtils;
 
 
 	/// <summary>
@@ -74,7 +76,7 @@ namespace Colibri
 		private static AdcPin pinAdcBatteryLevel = new AdcPin(AdcChannel.Channel3, SodimmPins.VBAT_MEAS_PLUS);
 		private static GpioPin pinEnableBatteryMeasurement = GpioPin.FromSodimmPin(SodimmPins.VBAT_EN_MEAS_PLUS, PinDirection.Output, false);
 		private static Keypad keypad = new Keypad();
-		private static BtModem btModem = new BtModem();
+		private static BtModem btModem = new BtModem(on => PowerBluetooth = on, OpenBluetoothPort, BluetoothFactoryReset);
 		private static PowerButton powerButton = new PowerButton();
 
 		/// <summary>

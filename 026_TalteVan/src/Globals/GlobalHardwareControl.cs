@@ -535,7 +535,7 @@ namespace TalteVan.Globals
 		}
 		#endregion
 
-		public static void ClosePort(CALDAREX.ICommunicationStreamRS232 port)
+		public static void ClosePort(CALDAREX.IO.ICommunicationStreamRS232 port)
 		{
 			if(port is CALDAREX.Windows.ComPort)
 			{

@@ -18,7 +18,22 @@ internal class BtModem
 
   private const int MODEM_FACTORY_BAUD = 9600;
 
-  CALDAREX.ICommunicationStreamRS232 port;
+  CALDAREX.IO.ICommunicationStreamRS232 port;
+
+  /// <summary>
+  /// The owning board's Bluetooth power switch, port and reset line, so the older board and the
+  /// Vybrid board share this driver.
+  /// </summary>
+  readonly Action<bool> powerBluetooth;
+  readonly Func<CALDAREX.IO.ICommunicationStreamRS232> openBluetoothPort;
+  readonly Action bluetoothFactoryReset;
+
+  internal BtModem(Action<bool> powerBluetooth, Func<CALDAREX.IO.ICommunicationStreamRS232> openBluetoothPort, Action bluetoothFactoryReset)
+  {
+    this.powerBluetooth = powerBluetooth;
+    this.openBluetoothPort = openBluetoothPort;
+    this.bluetoothFactoryReset = bluetoothFactoryReset;
+  }
 
   /// <summary>
   /// Tries the desired baud first; only when the modem does not answer, or a reset is forced, does
@@ -27,14 +42,14 @@ internal class BtModem
   public void BluetoothModemSetBaudRate(int desiredBaudRate, bool forceFactoryReset)
   {
     // Power must be on before opening the port, since enabling it remaps the UART pins.
-    Mainboard.PowerBluetooth = true; // will remap UART pinmuxes
-    port = Mainboard.OpenBluetoothPort();
+    powerBluetooth(true); // will remap UART pinmuxes
+    port = openBluetoothPort();
 
     port.BaudRate = desiredBaudRate;
 
     if (forceFactoryReset || !PutModemInAtMode())
     {
-      Mainboard.BluetoothFactoryReset();
+      bluetoothFactoryReset();
       port.BaudRate = MODEM_FACTORY_BAUD;
 
       // After a factory reset, the BT modem UART is always at 9600.  If we have a host that can
@@ -114,7 +129,7 @@ internal class BtModem
     }
   }
 
-  public void BluetoothModemConfigure(CALDAREX.ICommunicationStreamRS232 port, string btDeviceName)
+  public void BluetoothModemConfigure(CALDAREX.IO.ICommunicationStreamRS232 port, string btDeviceName)
   {
     this.port = port;
 

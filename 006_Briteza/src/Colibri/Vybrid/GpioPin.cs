@@ -135,7 +135,7 @@ class GpioPin
 		if(result == WAIT_OBJECT_0)
 		{
 			CoreDll.InterruptMask(this.systemInterrupt, true);
-			return WaitResult.Event;
+			return WaitResult.ObjectSignaled;
 		}
 
 		if(result == WAIT_TIMEOUT)

@@ -1,5 +1,5 @@
 using System.Text;
-using CALDAREX;
+using CALDAREX.IO;
 
 namespace TalteVan.Globals.Common
 {

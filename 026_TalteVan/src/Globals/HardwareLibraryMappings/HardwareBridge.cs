@@ -4,7 +4,7 @@ using System.Linq;
 
 using Colibri.Vybrid;
 
-using CALDAREX;
+using CALDAREX.IO;
 
 
 namespace TalteVan.Globals.HardwareLibraryMappings
@@ -76,7 +76,7 @@ namespace TalteVan.Globals.HardwareLibraryMappings
         /// If available, the preferred method to open the ADV port is via the <see cref="Colibri.Mainboard.CurrentlyAttachedProbe"/>> 
         /// property.
         /// </remarks>
-        public static CALDAREX.ICommunicationStreamRS232 MainboardOpenAdvPort()
+        public static CALDAREX.IO.ICommunicationStreamRS232 MainboardOpenAdvPort()
         {
             // Returns the driver's stream unchanged. Close it through MainboardClosePort, which
             // routes to the same driver because IsOldCpu cannot change in between.
@@ -90,7 +90,7 @@ namespace TalteVan.Globals.HardwareLibraryMappings
         /// Physically does not open but returns a handle to power monitor port.
         /// </summary>
         /// <returns></returns>
-        public static CALDAREX.ICommunicationStreamRS232 MainboardOpenPowerMonitorPort()
+        public static CALDAREX.IO.ICommunicationStreamRS232 MainboardOpenPowerMonitorPort()
         {
             if (IsOldCpu)
                 return Colibri.Mainboard.OpenPowerMonitorPort();
@@ -218,7 +218,7 @@ namespace TalteVan.Globals.HardwareLibraryMappings
         /// <summary>
         /// Opens a com port and returns the stream to communicate to the Bluetooth module. The Bluetooth module must be powered on for communication to occur.
         /// </summary>
-        public static CALDAREX.ICommunicationStreamRS232 MainboardOpenBluetoothPort()
+        public static CALDAREX.IO.ICommunicationStreamRS232 MainboardOpenBluetoothPort()
         {
             if (IsOldCpu)
                 return Colibri.Mainboard.OpenBluetoothPort();
@@ -497,7 +497,7 @@ namespace TalteVan.Globals.HardwareLibraryMappings
         private static void ColibriOnButton(Colibri.ButtonCode buttonCode, int durationMilliseconds)
         {
             if (_onButton != null)
-                _onButton(buttonCode, durationMilliseconds);
+                _onButton((MainboardButtonCode)buttonCode, durationMilliseconds);
         }
 
         /// <summary>
@@ -507,7 +507,7 @@ namespace TalteVan.Globals.HardwareLibraryMappings
         private static void ColibriVybridOnButton(Colibri.Vybrid.ButtonCode buttonCode, int durationMilliseconds)
         {
             if (_onButton != null)
-                _onButton(buttonCode, durationMilliseconds);
+                _onButton((MainboardButtonCode)buttonCode, durationMilliseconds);
         }
 
         #endregion Event OnButton
@@ -524,9 +524,9 @@ namespace TalteVan.Globals.HardwareLibraryMappings
                 // Returns the driver's button code directly as MainboardButtonCode. No translation
                 // happens here, unlike the CPU mode property.
                 if (IsOldCpu)
-                    return Colibri.Mainboard.CurrentlyPressedButton;
+                    return (MainboardButtonCode)Colibri.Mainboard.CurrentlyPressedButton;
 
-                return Colibri.Vybrid.Mainboard.CurrentlyPressedButton;
+                return (MainboardButtonCode)Colibri.Vybrid.Mainboard.CurrentlyPressedButton;
             }
         }
 
