@@ -115,6 +115,25 @@ namespace SP5Resolver
             InPlaceDataInvalidation = false;
         }
 
+        /// <summary>
+        /// Starts from the parameterless defaults. The beam angle sets the system velocity
+        /// ambiguity the way the defaults do for 25 degrees (10 * sin(beam angle)), and the missing
+        /// data option sets MissingDataHandling. This resolver has no window, height, clipping,
+        /// flow, Q/E threshold or step stages, so those values have nothing here to set.
+        /// </summary>
+        public SP5ResolverSettings(double beamAngle_rad, int windowSize, double heightMeters,
+            double profileClippingLimit, double flowAngleThreshold,
+            double flowSpeedThreshold, double flowSpeedThresholdCated,
+            double qThreshold, double qThresholdCated,
+            double eThreshold, double eThresholdCated,
+            double rStepMmCat, double rStepPctCat, double nStepPctCat,
+            MissingDataHandlingOptions missingDataHandlingOptions)
+            : this()
+        {
+            SystemVelocityAmbiguity = 10d * Math.Sin(beamAngle_rad);
+            MissingDataHandling = missingDataHandlingOptions;
+        }
+
         public double SystemVelocityAmbiguity { get; set; }
 
         //  Profile Quality Controls

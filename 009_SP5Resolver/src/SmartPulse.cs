@@ -36,7 +36,8 @@ namespace SP5Resolver
     {
         Invalid = 0,
         Original = 1,
-        Supplemented = 2
+        Supplemented = 2,
+        Velocity = 3
     }
 
     /// <summary>
@@ -51,7 +52,15 @@ namespace SP5Resolver
         Dynamic = (int)SmartPulseType.Dynamic | (int)PingType.BB,
         DynamicPCSupplemented = (int)SmartPulseType.Dynamic | (int)PingType.PCBB,
         HiRes = (int)SmartPulseType.HiRes | (int)PingType.PC,
-        Shallow = (int)SmartPulseType.Shallow | (int)PingType.PC
+        Shallow = (int)SmartPulseType.Shallow | (int)PingType.PC,
+
+        // The four beam solutions of a four-beam (RS2) ADP sample, in the order TalteVan.Framework's
+        // profile resolver hands them over: 3- and 4-beam pulse coherent, 4- and 3-beam
+        // broadband. The pulse part (0x20 and up) stays clear of the SmartPulse types.
+        Pc3BeamSolution = 0x20 | (int)PingType.PC,
+        PC = 0x24 | (int)PingType.PC,
+        BB4BeamSolution = 0x28 | (int)PingType.BB,
+        BB3BeamSolution = 0x2C | (int)PingType.BB
     }
 
     public enum SmartPulseType
@@ -87,6 +96,7 @@ namespace SP5Resolver
         Invalid = 0,
         Drop,           //  Don't write POE and do not  include
         Supplement,     //  Self-Supplment or Over-Look-Supplment when Ping Pair otherwise
-        LeaveHoles      //  Write POE but it will have 0,0 cells with low SNR
+        LeaveHoles,     //  Write POE but it will have 0,0 cells with low SNR
+        InterpolateAndLogOthers
     }
 }

@@ -6,14 +6,12 @@ using CALDAREX.Ydf;
 using CALDAREX.Peldetro;
 using CALDAREX.Ycp;
 using CALDAREX.SessionModel;
-using C4.JsonRpc;
 using System.Threading;
 using CALDAREX.Processing;
 using CALDAREX.Systems.Rs2;
 using CALDAREX.Collections;
 using CALDAREX.Connect;
 using CALDAREX.Yss;
-using CALDAREX.Windows;
 using Newtonsoft.Json;
 using CALDAREX.Connect.Scanners;
 using System.IO;
@@ -51,9 +49,18 @@ namespace CALDAREX.PRIVOTIX
         bool connected = false;
 
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet =
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "OutputDebugString", CharSet =
 System.Runtime.InteropServices.CharSet.Auto)]
-public static extern void OutputDebugString(string message);
+static extern void OutputDebugStringWin32(string message);
+
+        // Mono on Linux has no kernel32: there the message goes to the attached debugger's log.
+        public static void OutputDebugString(string message)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Debugger.Log(0, null, message);
+            else
+                OutputDebugStringWin32(message);
+        }
 
         public int tester;
 
@@ -110,7 +117,7 @@ public static extern void OutputDebugString(string message);
 
         public void OnConnect(ConnectionInfo connectionInfo)
         {
-            if (connectionInfo.State == ConnectionState.Opened || connectionInfo.State == ConnectionState.Discovered)
+            if (connectionInfo.State == ConnectionState.SensorFound)
             {
                 Console.WriteLine(string.Format("{0} Serial: {1}", connectionInfo, connectionInfo.SerialNumber));
                 Console.WriteLine("Instrument: " + connectionInfo.InstrumentType + " SubType:  " + connectionInfo.InstrumentSubType + " ");
@@ -152,19 +159,23 @@ public static extern void OutputDebugString(string message);
                 ScanUsb = true,
                 ScanInterval = TimeSpan.FromSeconds(2),
             };
-            scanner.OnConnection += OnConnect;
+            // A delegate to a struct's method holds a boxed copy of the struct: OnConnect records
+            // what it finds there, and the copy is taken back when the scan ends.
+            ScanConnectionHandler onConnect = OnConnect;
+            scanner.OnConnection += onConnect;
             scanner.Start();
             var scanStart = DateTime.Now;
             while (true)
             {
                 System.Threading.Thread.Sleep(10);
-                if (connected == true)
+                if (((TaltevanConnectionHelper)onConnect.Target).connected == true)
                     break;
                 var runningTime = DateTime.Now - scanStart;
                 if (runningTime.TotalSeconds >= scanForSecs)
                     break;
             }
             scanner.Stop(true);
+            this = (TaltevanConnectionHelper)onConnect.Target;
             return connected;
         }
 
@@ -172,7 +183,7 @@ public static extern void OutputDebugString(string message);
         public bool ConnectCom(int comIdx)
         {
             string comStr = string.Format("COM{0}", comIdx);
-            m_connectionInfo = new ConnectionInfo(new ConnectionAddress(ConnectionType.SerialPort, comStr, 0, 57600), DateTime.Now);
+            m_connectionInfo = new ConnectionInfo(new ConnectionAddress(ConnectionType.Serial, comStr, 0, 57600), DateTime.Now, ConnectionState.Detecting);
             return Connect();
         }
 
@@ -184,7 +195,7 @@ public static extern void OutputDebugString(string message);
             var target_name = deviceName;
             scanner.ScanConnectionHandler = (connection_info) =>
             {
-                if (connection_info.State == ConnectionState.Opened)
+                if (connection_info.State == ConnectionState.SensorFound)
                 {
                     if (target_name.Length == 0 || connection_info.SerialNumber == target_name)
                     {
@@ -227,7 +238,7 @@ public static extern void OutputDebugString(string message);
             m_ycp = m_connection.Ycp;
             m_sysInfo = m_ycp.GetSystemInfo(4000);
             m_yss = new YssMaster(m_connection.Ycp);
-            m_yss.StopSampling();
+            m_yss.StopSampling(null);
             m_sampler = new YssDataSampler(m_yss);
             m_sampler.PreStart();
             YssSensorInfo yssInfo = m_sampler.SensorInfo;
@@ -250,7 +261,7 @@ public static extern void OutputDebugString(string message);
             }
             else if (m_device == DeviceMode.RS5)
             {
-                m_yss.StopSampling();
+                m_yss.StopSampling(null);
                 // Setup RiverSurveyor 5
                 m_ycp.SetVarValue("Time", DateTime.Now);
                 rs5parser = new AdpSampleParser(m_sampler.DataSession.Tables[0].Structure);
@@ -274,7 +285,7 @@ public static extern void OutputDebugString(string message);
                     beamElevations[j + i * 2] = elev[j];
                     beamAzimuths[j + i * 2] = azi[j];
                 }
-                beamToInstMatrix[i] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elev, azi);
+                beamToInstMatrix[i] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elev, azi, SystemOrientation.Up);
             }
             m_sampleStructure = m_datasession.Tables[0].Structure;
 
@@ -296,7 +307,7 @@ public static extern void OutputDebugString(string message);
         public void StartSampling()
         {
             var st = new YssSampleTimings { sampleDuration = sampleRate, timeBetweenSamples = 0 };
-            m_yss.SetSampleTimings(st);
+            m_yss.SetSampleTimings(st, null);
             m_sampler.OnSample += OnSample;
             m_sampler.Start();
         }
@@ -304,9 +315,9 @@ public static extern void OutputDebugString(string message);
         public void StopSampling()
         {
             if (m_yss != null)
-                m_yss.StopSampling();
+                m_yss.StopSampling(null);
             if (m_sampler != null)
-                m_sampler.Stop();
+                m_sampler.Stop(null);
         }
 
         public void SetRecordingFile(string filename)
@@ -376,7 +387,7 @@ public static extern void OutputDebugString(string message);
                             ++beamElevatedCount;
                         }
                     }
-                    beamToInstMatrix[i] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elev, azi);
+                    beamToInstMatrix[i] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elev, azi, SystemOrientation.Up);
                 }
             }
             m_Samples.Clear();
@@ -413,7 +424,7 @@ public static extern void OutputDebugString(string message);
             }
             try
             {
-                beamToInstMatrix[0] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuthF);
+                beamToInstMatrix[0] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuthF, SystemOrientation.Up);
             }
             catch (Exception ex)
             {
@@ -421,7 +432,7 @@ public static extern void OutputDebugString(string message);
                 var azimuths = new float[] { 0, (float)(Math.PI / 2), (float)(Math.PI), (float)(3 * Math.PI / 2) };
                 beamElevations = Array.ConvertAll(elevationF, x => (double)x);
                 beamAzimuths = Array.ConvertAll(azimuths, x => (double)x);
-                beamToInstMatrix[0] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuths);
+                beamToInstMatrix[0] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuths, SystemOrientation.Up);
             }
             for (int i = 4; i < 8; i++)
             {
@@ -430,7 +441,7 @@ public static extern void OutputDebugString(string message);
             }
             try
             {
-                beamToInstMatrix[2] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuthF);
+                beamToInstMatrix[2] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuthF, SystemOrientation.Up);
             }
             catch (Exception ex)
             {
@@ -438,7 +449,7 @@ public static extern void OutputDebugString(string message);
                 var azimuths = new float[] { (float)(Math.PI / 4), (float)(Math.PI * 3 / 4), (float)((Math.PI * 5 / 4)), (float)(Math.PI * 7 / 4) };
                 beamElevations = Array.ConvertAll(elevationF, x=>(double)x);
                 beamAzimuths = Array.ConvertAll(azimuths, x => (double)x);
-                beamToInstMatrix[2] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuths);
+                beamToInstMatrix[2] = Processing.CoordinateSystems.SetupBeamToXyzMatrix(4, elevationF, azimuths, SystemOrientation.Up);
             }
         }
 
@@ -862,7 +873,7 @@ public static extern void OutputDebugString(string message);
             double processingLag = processinLag;
 
             return new SP5Profile(pingCount, beamSetId, codeLen, codeSep, codeRep, blankingDistance, pulseLength, adp.pulseLag_m, processingLag, adp.correlationLag_m,
-                                         adp.cellSize_m, adp.cellStart_m, adp.velAmbiguity_mps, profileType, ResolveLevel.UnifiedProfile, CombineLevel.Velocity, beamProfileArray);
+                                         adp.cellSize_m, adp.cellStart_m, adp.velAmbiguity_mps, profileType, ResolveLevel.Resolved, CombineLevel.Velocity, beamProfileArray);
         }
 
         private void FindProfileDepth(AdpSample adpSample, out Double depth, out Double[] beamDepths)
@@ -972,7 +983,7 @@ public static extern void OutputDebugString(string message);
                 var btDepthMedian = depth;
 
                 SP5Resolver.SP5ResolverSettings resolverSettings = new SP5ResolverSettings(
-                    beamAngle_rad: (Double)4.226182617,
+                    beamAngle_rad: (Double)0.4363323129985824,
                     windowSize: 1,
                     heightMeters: 0.1, // 10 cm high
                     profileClippingLimit: 2,
@@ -988,10 +999,10 @@ public static extern void OutputDebugString(string message);
                     nStepPctCat: 1.0, // 1 % 
                     missingDataHandlingOptions: MissingDataHandlingOptions.InterpolateAndLogOthers
                     );
-                var fpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 0, ProfileType.FP);
-                var lpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 1, ProfileType.LP);
-                var hbpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 2, ProfileType.HBP);
-                var mpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 3, ProfileType.MP);
+                var fpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 0, ProfileType.Fixed);
+                var lpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 1, ProfileType.Dynamic);
+                var hbpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 2, ProfileType.Shallow);
+                var mpProfile = ConstructExternalResolverProfileFromAdpProfile(adpSample, 3, ProfileType.HiRes);
                 sp5Profile = SP5Resolver.SP5Resolver.GetUnifiedProfile(resolverSettings, beamDepths, btDepthMedian, fpProfile, lpProfile, mpProfile, hbpProfile);
             }
             catch (Exception e)
@@ -1117,14 +1128,14 @@ public static extern void OutputDebugString(string message);
             int pos = 0, cnt = 0;
             var buffer = new BinaryStreamBuffer();
 
-            sample.RawData.GetRawBuffer(ref data, ref pos, ref cnt);
+            sample.RawData.GetRawBuffer(out data, out pos, out cnt);
             buffer.Write(cnt);
             buffer.Write(data, pos, cnt);
             if (sample.Bursts != null)
             {
                 foreach (YdfBurstData burst in sample.Bursts)
                 {
-                    burst.RawData.GetRawBuffer(ref data, ref pos, ref cnt);
+                    burst.RawData.GetRawBuffer(out data, out pos, out cnt);
                     buffer.Write(cnt);
                     buffer.Write(data, pos, cnt);
                 }
@@ -1478,7 +1489,10 @@ public static extern void OutputDebugString(string message);
             }
             else
             {
+                writer.WritePropertyName("Structures");
+                writer.WriteStartArray();
                 StructureAsJSON(m_sampleStructure, writer);
+                writer.WriteEndArray();
             }
             if (m_Samples.Count > 0)
                 if (rs5parser != null)
