@@ -35,7 +35,7 @@ namespace TalteVan.Globals
         /// <summary>
         /// A file name without a folder part needs no folder, so nothing is created for it.
         /// </summary>
-        public static void CreateFolderForFileIfNeeded(string filePath)
+        public static void CreateFolderForFileIfNeeded(this string filePath)
         {
             var folderPath = Path.GetDirectoryName(filePath);
             if (!string.IsNullOrEmpty(folderPath))
@@ -115,7 +115,7 @@ namespace TalteVan.Globals
         /// Errors that come from files, storage or stored data rather than from a fault in the
         /// program. Callers report or skip these and let every other exception through.
         /// </summary>
-        public static bool IsCommonException(Exception exception)
+        public static bool IsCommonException(this Exception exception)
         {
             return exception is IOException
                    || exception is UnauthorizedAccessException

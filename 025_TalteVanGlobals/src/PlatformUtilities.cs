@@ -10,7 +10,7 @@ namespace TalteVan.Globals
     /// Static access to the host's IPlatformUtilities, handed in by LibraryInitializer. Every member
     /// except IsInitialized and IsCommonException needs that initialization first.
     /// </summary>
-    public static class PlatformUtilities
+    public static partial class PlatformUtilities
     {
         private static IPlatformUtilities _platformUtilities;
 

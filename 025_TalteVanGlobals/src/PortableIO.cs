@@ -5,7 +5,7 @@ namespace TalteVan.Globals
     /// <summary>
     /// File access for code shared by all hosts; it goes through the platform's file operations.
     /// </summary>
-    public static class PortableIO
+    public static partial class PortableIO
     {
         public static Stream FileOpenRead(string path)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CALDAREX.Systems.Rs2;
+using AdpSample = CALDAREX.Systems.Rs2.AdpSample;
 using TalteVan.Framework.Calculations.AdpProfileResolution.Adp;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.RawSample.River;
@@ -326,7 +327,7 @@ namespace TalteVan.Framework.Calculations
             {
                 return 0;
             }
-            return MeasurementTypeImplementations.SpeedMeasurementType.MetersPerSecondUnit.ConvertToBaseUnit(Math.Sqrt(GlobalUtilities.Power2(gpsRecord.velocityNed_mps[0]) + GlobalUtilities.Power2(gpsRecord.velocityNed_mps[1])));
+            return MeasurementTypeImplementations.SpeedMeasurementType.MetersPerSecondUnit.ConvertToBaseUnit(Math.Sqrt(GlobalUtilities.Pow2(gpsRecord.velocityNed_mps[0]) + GlobalUtilities.Pow2(gpsRecord.velocityNed_mps[1])));
         }
 
         /// <summary>

@@ -263,7 +263,7 @@ namespace TalteVan.Framework.Calculations
 			var correctedTotalDischarge = double.NaN;
 			// Moving-bed correction is applied only with bottom-track reference, and it is
 			// recomputed from every sample on each update.
-			if (_transectSetup.SystemConfiguration.TrackReference == TrackReference.BottomTrack && processedSample != null) {
+			if (_transectSetup.SystemConfiguration.TrackReference == Data.TrackReference.BottomTrack && processedSample != null) {
 				if (_transectSetup.SystemConfiguration.MovingBedCorrection.CorrectionType == MovingBedCorrectionType.Loop) {
 					correctedTotalDischarge = LoopMethod.GetCorrectedTotalDischarge(_data.ToArray(), _transectSetup.SystemConfiguration.MovingBedCorrection.MovingBedVelocity, GetUserSetupFromTransectSetup(_transectSetup));
 				} else if (_transectSetup.SystemConfiguration.MovingBedCorrection.CorrectionType == MovingBedCorrectionType.Smba) {

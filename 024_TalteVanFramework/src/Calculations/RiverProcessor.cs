@@ -6,7 +6,6 @@ using CALDAREX.Processing;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 using MathNet.Numerics;
-using TalteVan.Framework.River;
 using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Globals;
 
@@ -3479,7 +3478,7 @@ namespace TalteVan.Framework.Calculations
                     }
                     break;
                 }
-                case ProfileExtrapolation.ExtrapolationType.ConstantFit:
+                case ProfileExtrapolation.ExtrapolationType.Constant:
                 {
                     int firstGoodCell;
                     int lastGoodCell;
@@ -3617,7 +3616,7 @@ namespace TalteVan.Framework.Calculations
                     }
                     break;
                 }
-                case ProfileExtrapolation.ExtrapolationType.ConstantFit:
+                case ProfileExtrapolation.ExtrapolationType.Constant:
                 {
                     int firstGoodCell;
                     int lastGoodCell;

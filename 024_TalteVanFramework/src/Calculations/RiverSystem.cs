@@ -110,7 +110,7 @@ namespace TalteVan.Framework.Calculations
                 }
 
                 Beam2XyzMatrix[beamSetIndex] =
-                    CoordinateSystems.SetupBeamToXyzMatrix(beamCount[beamSetIndex], beamElevations[beamSetIndex], beamAzimuths[beamSetIndex], SystemOrientation.NORMAL);
+                    CoordinateSystems.SetupBeamToXyzMatrix(beamCount[beamSetIndex], beamElevations[beamSetIndex], beamAzimuths[beamSetIndex], SystemOrientation.Down);
             }
 
             // Flattened in the same row-major, 16-per-set order used when reading from the file,

@@ -156,7 +156,7 @@ namespace TalteVan.Framework.Calculations
 			// above.
 			var validStationSamples = _stationSamplesStationTable.Where(st => st.StationSetup.Active).ToList();
 
-			if (_riverUserSetup.StationaryDischargeMethod == StationaryDischargeMethod.Mid)
+			if (_riverUserSetup.StationaryDischargeMethod == StationaryDischargeMethod.MidSection)
 			{
 				_processor.RecomputeMidSectionDischarge(validStationSamples, _riverUserSetup);
 			}
@@ -263,108 +263,109 @@ namespace TalteVan.Framework.Calculations
 		/// </summary>
 		public static RiverSample GenerateBlankRiverSample()
 		{
+			var fourNaN = new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN });
 			return new RiverSample(
-				sampleNo: 1,
-				systemTime: DateTime.UtcNow,
-				gpsTime: DateTime.UtcNow,
-				adpData: new AdpData(
-					cells: 0,
-					cell1Range: 0,
-					cellSize: 0,
+				sampleNumber: 1,
+				sampleTime: DateTime.UtcNow,
+				actualSampleTime: DateTime.UtcNow,
+				adp: new AdpData(
+					pingCount: 0,
+					beamSetId: 0,
+					codeLength: 0,
+					codeSeparation: 0,
+					codeRepetitions: 0,
 					blankingDistance: 0,
-					profileCorrelation: 0,
-					profileAmplitude: double.NaN,
-					profileSpeed: double.NaN,
-					profileDirection: double.NaN,
-					errorVelocity: 0.0,
-					verticalVelocity: double.NaN,
-					eastAcrossVelocity: double.NaN,
-					northRefVelocity: double.NaN,
+					pulseLength: double.NaN,
+					pulseLag: double.NaN,
+					correlationLag: double.NaN,
+					cellSize: 0,
+					cellStart: 0,
+					ambiguityVelocity: double.NaN,
 					profileType: ProfileType.Other
 				),
-				btData: new BtData(
-					validPings: 0,
-					ensembles: 0,
-					avgRange: 0,
-					btRange: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btBeamVel: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btInstVel: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btEarthVel: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btMag: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btDir: new ReadOnlyCollection<double>(new[] { double.NaN, double.NaN, double.NaN, double.NaN }),
-					btType: BtPingType.Other
+				bt: new BtData(
+					pingCount: 0,
+					goodPingCount: 0,
+					beamSetId: 0,
+					range: fourNaN,
+					velocity: fourNaN,
+					velocityStdDev: fourNaN,
+					contrast: fourNaN,
+					strength: fourNaN,
+					recoveredFraction: fourNaN,
+					pingType: BtPingType.Other
 				),
-				gpsData: new GpsSampleSummary(
-					maxTimeDiff: TimeSpan.Zero,
-					avgTimeDiff: TimeSpan.Zero,
-					minTimeDiff: TimeSpan.Zero,
-					gpsLag: TimeSpan.Zero,
-					maxHdop: double.NaN,
-					avgHdop: double.NaN,
-					minHdop: double.NaN,
-					estimatedPositionalError: double.NaN,
-					qualityIndex: 0,
-					geoidalSeparation: double.NaN,
-					ageOfDiff: double.NaN
+				gps: new GpsSampleSummary(
+					startDeviceTime: TimeSpan.Zero,
+					startSatelliteTime: TimeSpan.Zero,
+					endDeviceTime: TimeSpan.Zero,
+					endSatelliteTime: TimeSpan.Zero,
+					startLatitude: double.NaN,
+					startLongitude: double.NaN,
+					endLatitude: double.NaN,
+					endLongitude: double.NaN,
+					gsvSatellitesInView: 0,
+					rmcMagneticVariation: double.NaN,
+					hdtHeading: double.NaN
 				),
-				ggaData: new GgaData(
-					actualTime: TimeSpan.Zero,
-					gpsTime: TimeSpan.Zero,
-					latitudeDecimalDegrees: double.NaN,
-					longitudeDecimalDegrees: double.NaN,
+				gga: new GgaData(
+					deviceTime: TimeSpan.Zero,
+					satelliteTime: TimeSpan.Zero,
+					latitude: double.NaN,
+					longitude: double.NaN,
+					fixQuality: 0,
+					satelliteCount: 0,
 					hdop: double.NaN,
-					numSatellites: 0,
-					qualityIndex: 0,
-					ageOfDiff: double.NaN,
-					geoidalSeparation: double.NaN,
-					diffTime: TimeSpan.Zero,
-					diffStation: 0
+					altitude: double.NaN,
+					heightOfGeoid: double.NaN,
+					differentialDataAge: TimeSpan.Zero,
+					differentialStationId: 0
 				),
-				vtgData: new VtgData(
-					gpsTime: TimeSpan.Zero,
-					courseOverGround: double.NaN,
-					speedMps: double.NaN,
-					speedKnots: double.NaN,
-					positioningSystemMode: 78
+				vtg: new VtgData(
+					deviceTime: TimeSpan.Zero,
+					tmgTrue: double.NaN,
+					tmgMag: double.NaN,
+					speed: double.NaN,
+					faaMode: 78
 				),
-				sensorData: new SensorData(
+				sensors: new SensorData(
 					temperature: double.NaN,
-					voltage: double.NaN,
-					heading: double.NaN,
+					salinity: double.NaN,
+					batteryVoltage: double.NaN,
 					soundSpeed: double.NaN
 				),
-				vbData: new VbData(
-					numAmbiguous: 0,
-					numInvalid: 0,
-					numValid: 0,
-					firstAmbiguityRange: double.NaN,
-					secondAmbiguityRange: double.NaN,
-					thirdAmbiguityRange: double.NaN,
-					burtRange: double.NaN
+				vb: new VbData(
+					pingCount: 0,
+					goodPingCount: 0,
+					beamSetId: 0,
+					range: double.NaN,
+					rangeStdDev: double.NaN,
+					contrast: double.NaN,
+					strength: double.NaN
 				),
-				compassData: new CompassData(
-					magVarCorrection: double.NaN,
+				compass: new CompassData(
+					heading: double.NaN,
 					pitch: double.NaN,
 					roll: double.NaN,
-					heading: double.NaN,
-					pitchStd: double.NaN,
-					rollStd: double.NaN,
-					headingStd: double.NaN,
-					headingOffset: double.NaN,
-					mag: XyzData.UndefinedValue,
-					pitchRollAccel: XyzData.UndefinedValue,
-					samplingTime: 0
+					headingStdDev: double.NaN,
+					pitchStdDev: double.NaN,
+					rollStdDev: double.NaN,
+					magneticError: double.NaN,
+					temperature: double.NaN,
+					accelerometer: XyzData.UndefinedValue,
+					magnetometer: XyzData.UndefinedValue,
+					magneticFlux: 0
 				),
 				systemStatus: new SystemStatusData(0, 0, 0),
 				profileBeams: new ReadOnlyCollection<AdpProfileResolution.Adp.AdpProfileBeam>(Enumerable.Range(0, 4).Select(ix => new AdpProfileResolution.Adp.AdpProfileBeam(
-					velocity: new ReadOnlyCollection<double>(new double[0]),
-					correlation: new ReadOnlyCollection<double>(new double[0]),
-					sourceSnr: new ReadOnlyCollection<double>(new double[0]),
-					sourceAmplitude: new ReadOnlyCollection<double>(new double[0]),
-					available: new ReadOnlyCollection<double>(new double[0]))
+					cellSnr: new ReadOnlyCollection<double>(new double[0]),
+					cellVelocity: new ReadOnlyCollection<double>(new double[0]),
+					cellVelocityStdDev: new ReadOnlyCollection<double>(new double[0]),
+					cellVelocityExpectedStdDev: new ReadOnlyCollection<double>(new double[0]),
+					cellCorrelationScore: new ReadOnlyCollection<double>(new double[0]))
 				).ToArray()),
-				gpsCombinedDataRecord: new ReadOnlyCollection<GpsCombinedDataRecord>(new GpsCombinedDataRecord[0]),
-				userNotes: null);
+				gpsRecords: new ReadOnlyCollection<GpsCombinedDataRecord>(new GpsCombinedDataRecord[0]),
+				rawGpsData: null);
 		}
 
 		#endregion Private Functions

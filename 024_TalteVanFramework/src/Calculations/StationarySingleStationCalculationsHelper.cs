@@ -1,5 +1,8 @@
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Stationary;
+using Station = TalteVan.Framework.Data.Stationary.Station;
+using StationType = TalteVan.Framework.Data.Stationary.StationType;
+using VelocityMethod = TalteVan.Framework.Data.Stationary.VelocityMethod;
 
 namespace TalteVan.Framework.Calculations
 {

@@ -11,7 +11,7 @@ using TalteVan.Globals.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
 using TalteVan.Units.MeasurementTypeImplementations;
-using PBE = TalteVan.Framework.Tools.PropertyBagExtensions;
+using PBE = TalteVan.Framework.Common.PropertyBagExtensions;
 
 namespace TalteVan.Framework.Data
 {
@@ -149,7 +149,7 @@ namespace TalteVan.Framework.Data
                 Lang.Common_AdvancedDataCollectionSettings,
                 new ISectionItem[]
                     {
-                        manualModeField ?? new SubSection(Lang.Common_AdvancedDataCollectionSettings_ManualMode,
+                        (ISectionItem)manualModeField ?? new SubSection(Lang.Common_AdvancedDataCollectionSettings_ManualMode,
                              manualModeChildren, false),
                         new Field(Lang.Common_AdvancedDataCollectionSettings_BottomTrackRawMode,
                              GetBottomTrackRawModeDisplayText(BottomTrackRawMode),

@@ -8,7 +8,7 @@ using TalteVan.Globals.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
 using TalteVan.Units.MeasurementTypeImplementations;
-using PBE = TalteVan.Framework.Tools.PropertyBagExtensions;
+using PBE = TalteVan.Framework.Common.PropertyBagExtensions;
 
 namespace TalteVan.Framework.Data
 {

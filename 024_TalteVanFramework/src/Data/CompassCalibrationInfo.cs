@@ -153,7 +153,7 @@ namespace TalteVan.Framework.Data
 
 			// Converted to display time before the staleness check, so the age below is measured
 			// in the same local frame as DateTime.Now.
-			var calibrationTime = CalibrationTime.ConvertUtcTimeToDisplayTime(dataCollectionTimeOffset);
+			var calibrationTime = UnitsUtilities.ConvertUtcTimeToDisplayTime(CalibrationTime, dataCollectionTimeOffset);
 		 
 			var calibrationTimeStatus = ReportItemStatus.Ok;
 			 
@@ -175,7 +175,7 @@ namespace TalteVan.Framework.Data
 			                   , Lang.Common_CompassCalibration
 			                   , new ISectionItem[]
 			                     {
-										 Field.CreateField(Lang.Common_CompassCalibration_Time,calibrationTime.ToString("yyyy-MM-dd HH:mm") + " (" + dataCollectionTimeOffset.GetDisplayTimeZoneName(true) + ")"),
+										 Field.CreateField(Lang.Common_CompassCalibration_Time,calibrationTime.ToString("yyyy-MM-dd HH:mm") + " (" + UnitsUtilities.GetDisplayTimeZoneName(dataCollectionTimeOffset, true) + ")"),
 			                       new Field(Lang.Common_CompassCalibration_Duration , CalibrationDuration.TotalSeconds , Measurements.TimeSpan , null , ReportItemStatus.Ok) ,
 								   new Field(Lang.Common_CompassCalibration_Status, CalibrationError < MaxCalibrationError 
 			                                ? Lang.Common_Passed

@@ -45,7 +45,7 @@ namespace TalteVan.Framework.Data
             Calculations = new DataFileCalculations();
             // SupplementalData exists only in manual discharge mode and stays null otherwise, so
             // code reading it must check the mode or test for null.
-            if (Configuration.DataCollectionMode == DataCollectionMode.ManualDischarge)
+            if (Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 SupplementalData = new List<SupplementalDataRecord>();
             }
@@ -70,7 +70,7 @@ namespace TalteVan.Framework.Data
             Configuration = new DataCollectionConfiguration(propertyBag.GetPropertyBag("Configuration"));
             Stations = new List<Station>(propertyBag.GetPropertyBagList("Stations").Select(Station.Deserialize));
             Calculations = propertyBag.GetSerializable("Calculations", DataFileCalculations.Deserialize);
-            if (Configuration.DataCollectionMode == DataCollectionMode.ManualDischarge)
+            if (Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 SupplementalData = new List<SupplementalDataRecord>(propertyBag.GetPropertyBagList("SupplementalData").Select(SupplementalDataRecord.Deserialize));
             }
@@ -158,7 +158,7 @@ namespace TalteVan.Framework.Data
             propertyBag.SetSerializable("Calculations", Calculations);
             // Must match the constructor: the key is written only in manual discharge mode and
             // read only in that mode.
-            if (Configuration.DataCollectionMode == DataCollectionMode.ManualDischarge)
+            if (Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 propertyBag.SetSerializableList("SupplementalData", SupplementalData);
             }
@@ -182,7 +182,7 @@ namespace TalteVan.Framework.Data
                 return;
             }
 
-            if (Configuration.DataCollectionMode == DataCollectionMode.ManualDischarge)
+            if (Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 result = DataFileHelper.VerifyDischargeStationsOrder(Stations);
                 if (!result)

@@ -1,7 +1,7 @@
 using System;
-using TalteVan.Framework.Calculations.ProfileExtrapolation;
-using TalteVan.Framework.Serialization;
+using static TalteVan.Framework.Calculations.ProfileExtrapolation;
 using TalteVan.Framework.Tools.SerializationAttributes;
+using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
 using TalteVan.Localization;

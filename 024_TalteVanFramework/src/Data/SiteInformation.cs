@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TalteVan.Framework.Reports;
-using TalteVan.Framework.Serialization;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
 using TalteVan.Localization;

@@ -1,5 +1,4 @@
 using System;
-using TalteVan.Framework.Serialization;
 using TalteVan.Framework.Tools.SerializationAttributes;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;

@@ -1,5 +1,4 @@
 using System.Globalization;
-using TalteVan.Framework.Serialization;
 using TalteVan.Framework.Tools.SerializationAttributes;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
@@ -23,6 +22,21 @@ namespace TalteVan.Framework.Data
             InstrumentVersion = instrumentVersion;
             SerialNumber = serialNumber;
             HasCompass = hasCompass;
+        }
+
+        /// <summary>
+        /// Reads the keys Serialize writes. Session information from older instruments may lack
+        /// the sub-type and the compass flag: they read as empty and false.
+        /// </summary>
+        public SystemInformation(PropertyBag propertyBag)
+            : this(propertyBag.GetString(nameof(InstrumentFamily)),
+                propertyBag.GetString(nameof(InstrumentType)),
+                propertyBag.GetString(nameof(InstrumentSubType), string.Empty),
+                propertyBag.GetString(nameof(InstrumentFullName)),
+                propertyBag.GetInt(nameof(InstrumentVersion)),
+                propertyBag.GetString(nameof(SerialNumber)),
+                propertyBag.GetBool(nameof(HasCompass), false))
+        {
         }
 
         public string InstrumentFamily { get; }

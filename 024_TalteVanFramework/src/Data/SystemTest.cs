@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using TalteVan.Framework.Reports;
-using TalteVan.Framework.Serialization;
 using TalteVan.Framework.Tools;
 using TalteVan.Framework.Tools.SerializationAttributes;
+using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
 using TalteVan.Localization;
@@ -141,7 +141,7 @@ namespace TalteVan.Framework.Data
         {
             Field testTime = SystemTestPerformed
                 ? Field.CreateField(Lang.Common_SystemTest_TestTime,
-                                $"{TestTime.ConvertUtcTimeToDisplayTime(dataCollectionTimeOffset):yyyy-MM-dd HH:mm} ({UnitsUtilities.GetDisplayTimeZoneName(dataCollectionTimeOffset, true)})")
+                                $"{UnitsUtilities.ConvertUtcTimeToDisplayTime(TestTime, dataCollectionTimeOffset):yyyy-MM-dd HH:mm} ({UnitsUtilities.GetDisplayTimeZoneName(dataCollectionTimeOffset, true)})")
                 : new Field(Lang.Common_SystemTest_TestTime, Lang.Common_SystemTest_TestNotPerformed, ReportItemStatus.Error);
 
             Section section = new Section("SystemTest", Lang.Common_SystemTest,

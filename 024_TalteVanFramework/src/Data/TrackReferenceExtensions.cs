@@ -1,4 +1,4 @@
-using TalteVan.Framework.Reference;
+using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
 using TalteVan.Localization;

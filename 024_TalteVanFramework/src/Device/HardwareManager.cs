@@ -50,7 +50,7 @@ namespace TalteVan.Framework.Device
 
         public void Beep(bool isMajorEvent)
         {
-            if (FrameworkSettings.BeeperUsage == BeeperUsage.Off || FrameworkSettings.BeeperUsage == BeeperUsage.MajorEvents && !isMajorEvent)
+            if (FrameworkSettings.BeeperUsage == BeeperUsage.Never || FrameworkSettings.BeeperUsage == BeeperUsage.MajorEvents && !isMajorEvent)
             {
                 return;
             }

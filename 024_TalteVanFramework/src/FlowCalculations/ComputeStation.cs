@@ -57,7 +57,7 @@ namespace TalteVan.Framework.FlowCalculations
       // station ends up with no computed results.
       station.Calculations.ClearValues();
 
-      if (dataCollectionConfiguration.DataCollectionMode != DataCollectionMode.TransectAveraging)
+      if (dataCollectionConfiguration.DataCollectionMode != DataCollectionMode.Discharge)
       {
         return;
       }

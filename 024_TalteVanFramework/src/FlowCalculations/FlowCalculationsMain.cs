@@ -457,7 +457,7 @@ namespace TalteVan.Framework.FlowCalculations
             {
                 // At least one station must have measured velocity; depth-only and user-entered
                 // stations don't count.
-                if (!validInput && station.VelocityMethod != VelocityMethod.DepthOnly && station.VelocityMethod != VelocityMethod.UserEntered)
+                if (!validInput && station.VelocityMethod != VelocityMethod.DepthOnly && station.VelocityMethod != VelocityMethod.ManualEntry)
                 {
                     validInput = true;
                 }

@@ -2,7 +2,6 @@ using System;
 using TalteVan.Framework.Data;
 using System.Diagnostics.CodeAnalysis;
 using CALDAREX;
-using C4.Misc;
 
 namespace TalteVan.Framework.FlowCalculations
 {

@@ -127,7 +127,7 @@ namespace TalteVan.Framework.FlowCalculations
     public override double ComputeUncertaintyOverall( TUncertaintyCalculation type, IList<Station> stations, Panel[] panels, double sectionAverageVelocity )
     {
       // IVE is only calculated for SVarea
-      if (_dischargeEquation != DischargeEquation.SvArea)
+      if (_dischargeEquation != DischargeEquation.MidSection)
       {
         return Double.NaN;
       }
@@ -163,7 +163,7 @@ namespace TalteVan.Framework.FlowCalculations
         List<TalteVan.Framework.Handheld.UnitType> units = stations.SelectMany( s => s.PointMeasurements.Select(m => m.HandheldInfo.Units) ).ToList();
         // If any point was taken in English units, the floor becomes 0.10 ft in metres. Otherwise
         // it is 0.02.
-        double lowerLimit = units.Any( unit => unit == TalteVan.Framework.Handheld.UnitType.English ) ? 0.10 * MetricConv.Ft2m : 0.02;
+        double lowerLimit = units.Any( unit => unit == TalteVan.Framework.Handheld.UnitType.English ) ? MeasurementTypeImplementations.LengthMeasurementType.FootUnit.ConvertToBaseUnit(0.10) : 0.02;
 
         Ud = ComputeStandardUncertainty( stationTypes, locations, depths, lowerLimit);
         SDepth = Ud;

@@ -105,7 +105,7 @@ namespace TalteVan.Framework.FlowTracker1
                         break;
                     case "CalculationsEngine":
                         // Only FT1 files can hit this code path here.
-                        dataFileProperties.CalculationsEngine = Calculations.CalculationsEngine.FlowTracker1;
+                        dataFileProperties.CalculationsEngine = Data.Calculations.CalculationsEngine.FlowTracker1;
                         break;
                     default:
                         throw new NotImplementedException(propertyName);
@@ -504,7 +504,7 @@ namespace TalteVan.Framework.FlowTracker1
                     if (isFirstOrLastStation)
                     {
                         // EdgeOfWater 0 means the left bank. Any other value means the right bank.
-                        stationType = ydfEowSide == 0 ? StationType.Left : StationType.Right;
+                        stationType = ydfEowSide == 0 ? StationType.LeftBank : StationType.RightBank;
                     }
                     else
                     {
@@ -679,7 +679,7 @@ namespace TalteVan.Framework.FlowTracker1
         /// Only returns valid values for TRDI and FT1 reader, when Calculations.BoundaryAvoidanceStatus
         /// was saved instead of BoundaryData.
         /// </summary>
-        public static BoundaryData GetFakeBoundaryDataFromFt1BoundaryQc(Calculations.BoundaryAvoidanceStatus bas)
+        public static BoundaryData GetFakeBoundaryDataFromFt1BoundaryQc(Data.Calculations.BoundaryAvoidanceStatus bas)
         {
             //What FT2 call distanceToBed is more like dinstanceFromTransducerToBed which then gets adjusted based
             //on actual sample depth for FT1.  However the ADCP is more like this unadjusted number.  But we do not
@@ -692,22 +692,22 @@ namespace TalteVan.Framework.FlowTracker1
             // Mirrors the integer overload. Keep the two in step.
             switch (bas)
             {
-                case Calculations.BoundaryAvoidanceStatus.Best:
+                case Data.Calculations.BoundaryAvoidanceStatus.Best:
                     distanceToSidelobe = 0.0;
                     distanceToBed = 1.0;
                     sidelobeRadius = 0.0;
                     break;
-                case Calculations.BoundaryAvoidanceStatus.Good:
+                case Data.Calculations.BoundaryAvoidanceStatus.Good:
                     distanceToSidelobe = 0.0;
                     distanceToBed = 1.0;
                     sidelobeRadius = 0.01;
                     break;
-                case Calculations.BoundaryAvoidanceStatus.Fair:
+                case Data.Calculations.BoundaryAvoidanceStatus.Fair:
                     distanceToSidelobe = 0.0;
                     distanceToBed = 1.0;
                     sidelobeRadius = 0.02;
                     break;
-                case Calculations.BoundaryAvoidanceStatus.Poor:
+                case Data.Calculations.BoundaryAvoidanceStatus.Poor:
                     distanceToSidelobe = 0.0;
                     distanceToBed = 1.0;
                     sidelobeRadius = 0.04;

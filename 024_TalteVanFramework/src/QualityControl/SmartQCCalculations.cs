@@ -23,7 +23,7 @@ namespace TalteVan.Framework.QualityControl
 
             warning |= SmartQCVelocitySpikes.CheckForVelocitySpikePercentWarning(smartQCUserSettings, pointMeasurement);
             warning |= SmartQCSnr.CheckForSnrWarning(smartQCUserSettings, pointMeasurement, dataFile);
-            if (dataFile.Configuration.DataCollectionMode == DataCollectionMode.RiverSurveyor)
+            if (dataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 warning |= SmartQCVelocityAngle.CheckForLargeVelocityAngleWarning(smartQCUserSettings, pointMeasurement);
             }
@@ -54,7 +54,7 @@ namespace TalteVan.Framework.QualityControl
                         station.Calculations.Warnings |= pm.Calculations.Warnings;
                     }
                 }
-                if (dataFile.Configuration.DataCollectionMode == DataCollectionMode.RiverSurveyor)
+                if (dataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
                 {
                     // Before the file is ended, each station's own rated discharge is checked.
                     // Afterwards, the file's final total discharge is passed in instead.
@@ -75,7 +75,7 @@ namespace TalteVan.Framework.QualityControl
         public static QualityControlWarnings PostStation(DataFile dataFile, Guid stationId)
         {
             QualityControlWarnings notification = QualityControlWarnings.None;
-            if(dataFile.Configuration.DataCollectionMode == DataCollectionMode.RiverSurveyor)
+            if(dataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
             {
                 var smartQCUserSettings = new SmartQCUserSettings(dataFile.Configuration);
                 // Throws if no station has this id.

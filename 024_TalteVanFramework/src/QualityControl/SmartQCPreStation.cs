@@ -20,7 +20,7 @@ namespace TalteVan.Framework.QualityControl
                                                                   SmartQCUserSettings smartQCUserSettings, double proposedLocationX, double proposedEffectiveDepth)
         {
             var depthWarning = QualityControlWarnings.None;
-            if (!double.IsNaN(smartQCUserSettings.PercentDepthChangeThreshold) && locationOrigin != EdgeOrigin.None)
+            if (!double.IsNaN(smartQCUserSettings.PercentDepthChangeThreshold) && locationOrigin != EdgeOrigin.Undefined)
             {
                 // Determine closest effective depth
 
@@ -68,7 +68,7 @@ namespace TalteVan.Framework.QualityControl
                                                                               SmartQCUserSettings smartQCUserSettings, double proposedLocationX)
         {
             var locationWarning = QualityControlWarnings.None;
-            if (locationOrigin != EdgeOrigin.None && transectOrigin != EdgeOrigin.None &&
+            if (locationOrigin != EdgeOrigin.Undefined && transectOrigin != EdgeOrigin.Undefined &&
                 location.Count() >= 2)
             {
                 var canCompute = false; // Flag that lets us know if the stations needed for determining the new station spacing are there
@@ -190,7 +190,7 @@ namespace TalteVan.Framework.QualityControl
                                                                             double[] location, double proposedLocationX, bool isNewStation)
         {
             QualityControlWarnings locationWarning = QualityControlWarnings.None;
-            if (locationOrigin != EdgeOrigin.None)
+            if (locationOrigin != EdgeOrigin.Undefined)
             {
                 if (proposedLocationX >= location.Last()) // New Last station
                 {

@@ -79,7 +79,7 @@ namespace TalteVan.Framework.Reports
         /// <summary>
         /// A shared instance with null name and value, so IsBlank is true for it.
         /// </summary>
-        public static readonly Field BlankField = new Field(null, null);
+        public static readonly Field BlankField = new Field(null, (string)null);
 
         /// <summary>
         /// Fields are immutable, so change marking returns a copy with the same name, value and

@@ -146,7 +146,7 @@ namespace TalteVan.Framework.Reports
             // Keeps the runtime kind, so the cast on the Section path stays valid. Status is
             // recomputed from the new items.
             return currentValuesSubSection is Section currentValuesSection
-                ? new Section(currentValuesSection.SectionId, currentValuesSection.Name, items, currentValuesSection.DoNotShowOkStatus, currentValuesSection.ActionLabels)
+                ? new Section(currentValuesSection.SectionId, currentValuesSection.Name, items, currentValuesSection.DoNotShowOkStatus, currentValuesSection.ActionLabels.ToArray())
                 : new SubSection(currentValuesSubSection.Name, items, currentValuesSubSection.DoNotShowOkStatus);
         }
     }

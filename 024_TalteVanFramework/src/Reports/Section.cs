@@ -9,7 +9,7 @@ namespace TalteVan.Framework.Reports
     /// </summary>
     public class Section : SubSection
     {
-        public Section(string sectionId, string name, IEnumerable<ISectionItem> items, bool doNotShowOkStatus = false, IEnumerable<string> actionLabels = null)
+        public Section(string sectionId, string name, IEnumerable<ISectionItem> items, bool doNotShowOkStatus = false, params string[] actionLabels)
             : base(name, items, doNotShowOkStatus)
         {
             SectionId = sectionId;

@@ -28,7 +28,7 @@ namespace TalteVan.Framework.Utilities
         /// </summary>
         static ConfigurationTemplatesManager()
         {
-            foreach (DataCollectionMode mode in GlobalUtilities.GetEnumValues<DataCollectionMode>())
+            foreach (DataCollectionMode mode in GlobalUtilities.EnumGetValues<DataCollectionMode>())
             {
                 GlobalUtilities.CreateFolderIfMissing(Path.Combine(StorageFolder, mode.ToString()));
             }

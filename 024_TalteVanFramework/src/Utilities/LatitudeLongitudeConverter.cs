@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using TalteVan.Globals;
+using TalteVan.Framework.Tools;
 using TalteVan.Localization;
 
 namespace TalteVan.Framework.Utilities
@@ -13,6 +14,23 @@ namespace TalteVan.Framework.Utilities
     public static class LatitudeLongitudeConverter
     {
         #region Public Methods
+
+        /// <summary>
+        /// NumberToString for a latitude or longitude named by its axis.
+        /// </summary>
+        public static string NumberToString(this double degrees, GeographicCoordinateAxis axis,
+            bool alignLatitudeWithLongitude, LatitudeLongitudeFormat format)
+        {
+            return NumberToString(degrees, axis == GeographicCoordinateAxis.Latitude, alignLatitudeWithLongitude, format);
+        }
+
+        /// <summary>
+        /// StringToNumber for a latitude or longitude named by its axis.
+        /// </summary>
+        public static double StringToNumber(this string latitudeLongitudeString, GeographicCoordinateAxis axis, bool isLocalized)
+        {
+            return StringToNumber(latitudeLongitudeString, axis == GeographicCoordinateAxis.Latitude, isLocalized);
+        }
 
         /// <summary>
         /// Formats the magnitude with a fixed number of digits, then adds either a leading sign or

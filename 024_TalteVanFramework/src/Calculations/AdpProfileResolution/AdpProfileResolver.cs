@@ -130,7 +130,7 @@ namespace TalteVan.Framework.Calculations.AdpProfileResolution
                 adpData = new AdpData(profile.PingCount, profile.BeamSetId, profile.CodeLength, profile.CodeSeparation,
                     profile.CodeRepetitions, profile.BlankingDistance, profile.PulseLength, profile.PulseLag,
                     profile.CorrelationLag, profile.CellSize, profile.CellStart, profile.VelocityAmbiguity,
-                    profile.PingType.FromResolverPingType());
+                    ProfileTypeExtensions.FromResolverPingType(profile.PingType));
                 profileBeams = new ReadOnlyCollection<AdpProfileBeam>(profile.BeamProfiles.Select(profileBeam =>
                 {
                     return new AdpProfileBeam(new ReadOnlyCollection<double>(profileBeam.SNR),
@@ -282,7 +282,7 @@ namespace TalteVan.Framework.Calculations.AdpProfileResolution
             return new SP5Resolver.SP5Profile(adpProfile.Pings, adpProfile.BeamSetId, adpProfile.CodeLength,
                 adpProfile.CodeSeparation, adpProfile.CodeRepetitions, adpProfile.BlankingDistance, adpProfile.PulseLength,
                 adpProfile.PulseLag, processLag, adpProfile.CorrelationLag, adpProfile.CellSize, adpProfile.CellStart,
-                adpProfile.VelocityAmbiguity, profileType, ResolveLevel.Profile, CombineLevel.NoCombineBeamSolutions,
+                adpProfile.VelocityAmbiguity, profileType, ResolveLevel.RAW, CombineLevel.Original,
                 adpProfile.Beams.Select(b =>
                 {
                     // Correlation scores are converted from the fraction base unit to percent

@@ -670,13 +670,13 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
                 {
                     qReferenceValue = optimized ? qPowerPowerOptimizeMean : qPowerPowerMean;
                     extrapQSensitivity.ReferenceQSensitivityMethod =
-                        optimized ? ReferenceQSensitivityMethod.PowerPower1 : ReferenceQSensitivityMethod.PowerPower;
+                        optimized ? ReferenceQSensitivityMethod.PowerPowerOptimized : ReferenceQSensitivityMethod.PowerPower;
                 }
                 else if (topMethod == ExtrapolationMethod.Constant)
                 {
                     qReferenceValue = optimized ? qConstantNoSlipOptimizeMean : qConstantNoSlipMean;
                     extrapQSensitivity.ReferenceQSensitivityMethod = optimized
-                        ? ReferenceQSensitivityMethod.ConstantNoSlip1
+                        ? ReferenceQSensitivityMethod.ConstantNoSlipOptimized
                         : ReferenceQSensitivityMethod.ConstantNoSlip;
                 }
                 else
@@ -685,8 +685,8 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
                     // slope.
                     qReferenceValue = optimized ? q3PointSlopeNoSlipOptimizeMean : q3PointSlopeNoSlipMean;
                     extrapQSensitivity.ReferenceQSensitivityMethod = optimized
-                        ? ReferenceQSensitivityMethod.ThreePointSlopeNoSlip1
-                        : ReferenceQSensitivityMethod.ThreePointSlopeNoSlip;
+                        ? ReferenceQSensitivityMethod.ThreePointNoSlipOptimized
+                        : ReferenceQSensitivityMethod.ThreePointNoSlip;
                 }
             }
 

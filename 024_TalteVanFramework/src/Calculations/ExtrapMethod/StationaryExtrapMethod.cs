@@ -643,22 +643,22 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
                     case ExtrapolationMethod.PowerFit:
                         baseValue = isOptimal ? meanVelocityPowerPowerOptimize : meanVelocityPowerPower;
                         emv.ReferenceMeanVelocitySensitivityMethod = isOptimal
-                            ? ReferenceMeanVelocitySensitivityMethod.PowerFitOptimal
-                            : ReferenceMeanVelocitySensitivityMethod.Default;
+                            ? ReferenceMeanVelocitySensitivityMethod.PowerPowerOptimized
+                            : ReferenceMeanVelocitySensitivityMethod.PowerPower;
                         break;
                     case ExtrapolationMethod.Constant:
                         baseValue = isOptimal ? meanVelocityConstantNoSlipOptimize : meanVelocityConstantNoSlip;
                         emv.ReferenceMeanVelocitySensitivityMethod = isOptimal
-                            ? ReferenceMeanVelocitySensitivityMethod.ConstantNoSlipOptimal
-                            : ReferenceMeanVelocitySensitivityMethod.ConstantNoSlipDefault;
+                            ? ReferenceMeanVelocitySensitivityMethod.ConstantNoSlipOptimized
+                            : ReferenceMeanVelocitySensitivityMethod.ConstantNoSlip;
                         break;
                     // Any top method other than PowerFit or Constant uses the three-point-slope
                     // values.
                     default:
                         baseValue = isOptimal ? meanVelocity3PointSlopeNoSlipOptimize : meanVelocity3PointSlopeNoSlip;
                         emv.ReferenceMeanVelocitySensitivityMethod = isOptimal
-                            ? ReferenceMeanVelocitySensitivityMethod.ThreePointSlopeNoSlipOptimal
-                            : ReferenceMeanVelocitySensitivityMethod.ThreePointSlopeNoSlipDefault;
+                            ? ReferenceMeanVelocitySensitivityMethod.ThreePointNoSlipOptimized
+                            : ReferenceMeanVelocitySensitivityMethod.ThreePointNoSlip;
                         break;
                 }
             }

@@ -6,6 +6,10 @@ namespace TalteVan.Framework.Communication.Handheld
     public enum DeviceStatus
     {
         /// <summary>
+        /// No command has completed yet, so the status is not known.
+        /// </summary>
+        None,
+        /// <summary>
         /// Device not connected
         /// </summary>
         NotConnected,

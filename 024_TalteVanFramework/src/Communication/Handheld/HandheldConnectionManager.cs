@@ -367,7 +367,7 @@ namespace TalteVan.Framework.Communication.Handheld
 			// seconds. Progress goes 60, 65 and so on up to 80.
 			for (var i = 0; i < 5; i++)
 			{
-				if (communicator.DeviceStatus != DeviceStatus.Unknown && communicator.DeviceInfo != null)
+				if (communicator.DeviceStatus != DeviceStatus.None && communicator.DeviceInfo != null)
 				{
 					break; // Got it
 				}
@@ -391,7 +391,7 @@ namespace TalteVan.Framework.Communication.Handheld
 				// Communication successful. If app is unknown it might be for a different product. Enough dependencies to just throw.
 				progressCallback.Call(Localization.Lang.PC_HandheldCommunication_CommunicationFailedUnrecognizedDeviceType, 100);
 			}
-			else if (status == DeviceStatus.Unknown || communicator.DeviceStatus == DeviceStatus.NotResponding)
+			else if (status == DeviceStatus.None || communicator.DeviceStatus == DeviceStatus.NotResponding)
 			{
 				progressCallback.Call(Localization.Lang.PC_HandheldCommunication_CommunicationFailedNoResponce, 100);
 			}

@@ -1,4 +1,5 @@
 using CALDAREX;
+using CALDAREX.IO;
 
 namespace TalteVan.Framework.Communication.Probe
 {

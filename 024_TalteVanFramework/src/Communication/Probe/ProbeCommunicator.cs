@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using CALDAREX;
+using CALDAREX.IO;
 using CALDAREX.Fls;
 using CALDAREX.SessionModel;
 using CALDAREX.Systems.Adv;
 using CALDAREX.Ycp;
 using CALDAREX.Ydf;
+using TalteVan.Framework.HardwareDriver.C4Lib;
 using CALDAREX.Yss;
 using CALDAREX.Peldetro;
 using TalteVan.Framework.Data;
@@ -224,7 +226,7 @@ namespace TalteVan.Framework.Communication.Probe
                                                      {
                                                          try
                                                          {
-                                                             yssMaster.StopSampling();
+                                                             yssMaster.StopSampling(null);
                                                          }
                                                          catch (Exception)
                                                          {
@@ -339,7 +341,7 @@ namespace TalteVan.Framework.Communication.Probe
 
                         if (_mode == ProbeOperationMode.Off) continue; //turning off - skip ahead
                         // Sampling is stopped before the setup is written.
-                        yssMaster.StopSampling();
+                        yssMaster.StopSampling(null);
                         #region config - system set commands w/ thread interrupt support
 
                         ConfigureProbe(ycpMaster, yssMaster);
@@ -405,10 +407,10 @@ namespace TalteVan.Framework.Communication.Probe
                             while (_mode != ProbeOperationMode.Off &&
                                    (_mode == ProbeOperationMode.Diagnostics || _lastDiagnosticsSample == null))
                             {
-                                yssMaster.ReadSensorStatus();
+                                yssMaster.ReadSensorStatus(null);
                                 if (yssMaster.SensorStatus.SamplingStatus != YssStatus.Sampling)
                                 {
-                                    yssMaster.StartSample(1);
+                                    yssMaster.StartSample(1, null);
                                     diagnosticsSampleTimeoutTime = DateTime.UtcNow.AddMilliseconds(2000); //2 seconds startup delay
                                 }
                                 // Reads in short bursts until a new row appears or two seconds
@@ -432,13 +434,13 @@ namespace TalteVan.Framework.Communication.Probe
                             {
                                 yssSystem.ReadSamples(1000);
                                 checkReadAndEnqueueDiagnosticsData();
-                                yssMaster.ReadSensorStatus();
+                                yssMaster.ReadSensorStatus(null);
                                 if (yssMaster.SensorStatus.SamplingStatus != YssStatus.Sampling) break;
                             }
 
                             if (_mode == ProbeOperationMode.DataCollection)
                             {
-                                yssMaster.StartSampling();
+                                yssMaster.StartSampling(null);
                                 var i = 0;
                                 var dataSampleTimeout = DateTime.UtcNow.AddSeconds(5);
                                 while (_mode == ProbeOperationMode.DataCollection)
@@ -555,16 +557,16 @@ namespace TalteVan.Framework.Communication.Probe
             // "1.23" and 19 becomes "0.19".
             var versionString = string.Format(CultureInfo.InvariantCulture, "{0}.{1:00}", firmwareVersionInteger / 100, firmwareVersionInteger % 100);
             
-            var beamCount = sensorInfo.Configuration["Info.advInfo.BeamCount"].Get<int>();
+            var beamCount = sensorInfo.SensorConfiguration["Info.advInfo.BeamCount"].Get<int>();
             // An unexpected beam count is only reported; the rest of the code treats anything
             // other than 2 as three-beam.
             if (beamCount != 2 && beamCount != 3) PlatformDependencies.SendSystemNotification("Probe number of beams not valid: " + beamCount.ToString(NumberFormatInfo.InvariantInfo));
 
             var beamStatistics = Enumerable.Range(0, beamCount).Select(ix => new Data.Probe.BeamStatistics(
-                sensorInfo.Configuration["Info.advInfo.NominalNoiseLevel"][ix].Get<Single>().ToCleanDouble(),
+                sensorInfo.SensorConfiguration["Info.advInfo.NominalNoiseLevel"][ix].Get<Single>().ToCleanDouble(),
                 LengthMeasurementType.MeterUnit.ConvertToBaseUnit(
-                    sensorInfo.Configuration["Info.advInfo.NominalPeakPosition"].Get<Single>("m").ToCleanDouble()),
-                sensorInfo.Configuration["Info.advInfo.NominalPeakLevel"][ix].Get<Single>("dB").ToCleanDouble())).ToArray();
+                    sensorInfo.SensorConfiguration["Info.advInfo.NominalPeakPosition"].Get<Single>("m").ToCleanDouble()),
+                sensorInfo.SensorConfiguration["Info.advInfo.NominalPeakLevel"][ix].Get<Single>("dB").ToCleanDouble())).ToArray();
 
             var mountingLocation = false;
             var headBottomZOffset = XyzData.UndefinedValue;
@@ -579,12 +581,12 @@ namespace TalteVan.Framework.Communication.Probe
             }
             else if (firmwareVersionInteger >= 120)
             {
-                mountingLocation = sensorInfo.Configuration["Info.instrumentOptions.pressure"].Get<int>() != 0;
+                mountingLocation = sensorInfo.SensorConfiguration["Info.instrumentOptions.pressure"].Get<int>() != 0;
                 headBottomZOffset = new XyzData(
-                    sensorInfo.Configuration["Info.pressureInfo.sensor2AdvOffset"][0].Get<Single>("m").ToCleanDouble(),
-                    sensorInfo.Configuration["Info.pressureInfo.sensor2AdvOffset"][1].Get<Single>("m").ToCleanDouble(),
-                    sensorInfo.Configuration["Info.pressureInfo.sensor2AdvOffset"][2].Get<Single>("m").ToCleanDouble());
-                headBottomZ = sensorInfo.Configuration["Info.advInfo.headBottomZOffset"].Get<Single>("m").ToCleanDouble();
+                    sensorInfo.SensorConfiguration["Info.pressureInfo.sensor2AdvOffset"][0].Get<Single>("m").ToCleanDouble(),
+                    sensorInfo.SensorConfiguration["Info.pressureInfo.sensor2AdvOffset"][1].Get<Single>("m").ToCleanDouble(),
+                    sensorInfo.SensorConfiguration["Info.pressureInfo.sensor2AdvOffset"][2].Get<Single>("m").ToCleanDouble());
+                headBottomZ = sensorInfo.SensorConfiguration["Info.advInfo.headBottomZOffset"].Get<Single>("m").ToCleanDouble();
             }
 
 
@@ -595,7 +597,7 @@ namespace TalteVan.Framework.Communication.Probe
             }
             else if (firmwareVersionInteger >= 123)
             {
-                headDragFactor = sensorInfo.Configuration["Info.pressureInfo.headDragFactor"].Get<Single>().ToCleanDouble();
+                headDragFactor = sensorInfo.SensorConfiguration["Info.pressureInfo.headDragFactor"].Get<Single>().ToCleanDouble();
                 // A zero drag factor is treated as missing.
                 if (headDragFactor == 0) headDragFactor = double.NaN;
             }
@@ -609,7 +611,7 @@ namespace TalteVan.Framework.Communication.Probe
                 PlatformDependencies.SendSystemNotification("Probe hardware configuration invalid - missing PS info", 10000);
     
             return new Data.Probe.ProbeInfo(friendlyName, serialNumber, versionString, beamCount, beamStatistics, mountingLocation,
-                headBottomZOffset, headDragFactor, headBottomZ, sensorInfo.Configuration.ParseStructures());
+                headBottomZOffset, headDragFactor, headBottomZ, sensorInfo.SensorConfiguration.ParseStructures());
         }
 
         private void ConfigureProbe(YcpMaster ycpMaster, YssMaster yssMaster)
@@ -683,7 +685,7 @@ namespace TalteVan.Framework.Communication.Probe
             if (rawNativeSample == null) return new Single[]{Single.NaN,Single.NaN,Single.NaN};
             var corScoreField = rawNativeSample.Structure.GetFieldAccessOrNullAccess("ADV.CorScore", "%");
             var corScoreDirectFieldAccess = corScoreField.DirectDataAccess;
-            if (corScoreDirectFieldAccess.DataType == PeldetroDataType.Undefined) return new Single[] { Single.NaN, Single.NaN, Single.NaN };
+            if (corScoreDirectFieldAccess.DataType == PeldetroDataType.NoData) return new Single[] { Single.NaN, Single.NaN, Single.NaN };
             return new[]
                        {
                            (Single)rawNativeSample.ReadField(corScoreField, 0),

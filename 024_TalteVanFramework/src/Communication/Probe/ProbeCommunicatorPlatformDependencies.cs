@@ -1,12 +1,18 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using CALDAREX;
+using CALDAREX.IO;
+using TalteVan.Framework.Device;
+using TalteVan.Globals;
+using TalteVan.Globals.HardwareLibraryMappings;
 
 namespace TalteVan.Framework.Communication.Probe
 {
 	/// <summary>
-	/// Implementation of IProbeCommunicatorPlatform that is used with desktop platform and optionally for testing purposes in lab.
+	/// Implementation of IProbeCommunicatorPlatform that is used with desktop platform and optionally for testing purposes in lab,
+	/// and (made with the CPU speed driver) by the handheld program.
 	/// </summary>
 	public class ProbeCommunicatorPlatformDependencies : IProbeCommunicatorPlatformDependencies
 	{
@@ -23,6 +29,15 @@ namespace TalteVan.Framework.Communication.Probe
 			_driverMessageCallback = driverMessageCallback;
 		}
 
+		/// <summary>Prep for communications from the handheld program: the probe is powered, opened and reported on through
+		/// the handheld's hardware, and its firmware comes with the program (ProbeFirmware folder). In desktop mode the
+		/// probe is reached through the serial port the TALTEVAN_PROBE_PORT environment variable names.</summary>
+		/// <param name="cpuSpeedDriver">Driver that keeps the CPU fast while the probe is in use.</param>
+		public ProbeCommunicatorPlatformDependencies(CpuSpeedDriver cpuSpeedDriver)
+		{
+			_cpuSpeedDriver = cpuSpeedDriver;
+		}
+
 		#endregion
 
 		#region IProbeCommunicatorPlatformDependencies
@@ -32,7 +47,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// </summary>
 		public bool IsRunningOnDesktop
 		{
-			get { return true; }
+			get { return _cpuSpeedDriver == null || GlobalConstants.IsRunningOnDesktop; }
 		}
 
 		/// <summary>
@@ -40,7 +55,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// </summary>
 		public bool IsLabAdv
 		{
-			get { return true; }
+			get { return _cpuSpeedDriver == null; }
 		}
 
 		/// <summary>
@@ -51,6 +66,11 @@ namespace TalteVan.Framework.Communication.Probe
 		public void CpuSpeedDriverProbeClient(bool probeOn)
 		{
 			// Desktop PC
+			if (_cpuSpeedDriver == null) return;
+			if (probeOn)
+				_cpuSpeedDriver.ClientOn(CpuSpeedDriverClient.Probe);
+			else
+				_cpuSpeedDriver.ClientOff(CpuSpeedDriverClient.Probe);
 		}
 
 		/// <summary>
@@ -59,6 +79,12 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <param name="port">Port to close.</param>
 		public void ClosePort(ICommunicationStreamRS232 port)
 		{
+			if (_cpuSpeedDriver != null)
+			{
+				GlobalHardwareControl.ClosePort(port);
+				return;
+			}
+
 			// Verify port is right object type
 			var comPort = port as ComPort;
 			// Only ComPort instances, which are what OpenProbePort returns, can be closed here;
@@ -89,6 +115,11 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <param name="timeout">Milliseconds for message, can be ignored.</param>
 		public void SendSystemNotification(string message, int timeout)
 		{
+			if (_cpuSpeedDriver != null)
+			{
+				GlobalHardwareControl.SendSystemNotification(message, timeout);
+				return;
+			}
 			// The callback is not checked for null, so this throws if none was supplied to the
 			// constructor.
 			_driverMessageCallback(message, timeout);
@@ -109,6 +140,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// </summary>
 		public void ProbePowerOn()
 		{
+			if (_cpuSpeedDriver != null) GlobalHardwareControl.ProbePowerOn();
 		}
 
 		/// <summary>
@@ -117,6 +149,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// </summary>
 		public void ProbePowerOff()
 		{
+			if (_cpuSpeedDriver != null) GlobalHardwareControl.ProbePowerOff();
 		}
 
 		/// <summary>
@@ -126,7 +159,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <returns>True if attached.</returns>
 		public bool CheckProbeAttached()
 		{
-			return true;
+			return _cpuSpeedDriver == null || GlobalHardwareControl.CheckProbeAttached();
 		}
 
 		/// <summary>
@@ -135,11 +168,19 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <returns>New communication port object.</returns>
 		public ICommunicationStreamRS232 OpenProbePort()
 		{
+			if (_cpuSpeedDriver != null && !GlobalConstants.IsRunningOnDesktop)
+				return HardwareBridge.MainboardOpenAdvPort();
+
+			var portName = _cpuSpeedDriver == null
+				? "COM" + _comPortNumber.ToString(NumberFormatInfo.InvariantInfo)
+				: Environment.GetEnvironmentVariable("TALTEVAN_PROBE_PORT");
+			if (string.IsNullOrEmpty(portName))
+				throw new IOException("No probe port configured (TALTEVAN_PROBE_PORT)");
 			// The probe port runs at 230400 baud, unlike the handheld serial link at 115200.
 			var comPort = new ComPort { BaudRate = 230400 };
 			// The port name is built with the invariant culture, so a port number of 3 always
 			// gives "COM3".
-			var success = comPort.Open("COM" + _comPortNumber.ToString(NumberFormatInfo.InvariantInfo));
+			var success = comPort.Open(portName);
 			if (!success)
 			{
 				// A port that failed to open is disposed before throwing, so the caller gets
@@ -156,7 +197,7 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <returns>True if enabled.</returns>
 		public bool GetEnableDiagnostics()
 		{
-			return false;
+			return _cpuSpeedDriver != null && FrameworkSettings.EnableDiagnostics;
 		}
 
 		/// <summary>
@@ -165,7 +206,13 @@ namespace TalteVan.Framework.Communication.Probe
 		/// <returns>Probe firmware file path.</returns>
 		public string GetProbeFirmwarePath()
 		{
-			return _probeAdvFirmwareFile;
+			if (_cpuSpeedDriver == null)
+				return _probeAdvFirmwareFile;
+
+			// The handheld firmware installs the probe firmware ("v" and its version) next to the
+			// program; the last name in order is used.
+			var folder = Path.Combine(GlobalConstants.ApplicationExeFolder, "ProbeFirmware");
+			return Directory.Exists(folder) ? Directory.GetFiles(folder, "v*").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).LastOrDefault() : null;
 		}
 
 		#endregion
@@ -175,6 +222,7 @@ namespace TalteVan.Framework.Communication.Probe
 		private readonly int _comPortNumber;
 		private readonly string _probeAdvFirmwareFile;
 		private readonly Action<string, int> _driverMessageCallback;
+		private readonly CpuSpeedDriver _cpuSpeedDriver;
 
 		#endregion
 	}

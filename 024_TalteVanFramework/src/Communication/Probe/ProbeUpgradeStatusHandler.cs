@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using CALDAREX;
 using TalteVan.Localization;
 
@@ -27,7 +28,28 @@ namespace TalteVan.Framework.Communication.Probe
             _platformDependencies.SendSystemNotification(success ? Lang.HH_ProbeUpgrade_Success : Lang.HH_ProbeUpgrade_Fail);
         }
 
-        public IErrorHandler ErrorHandler { get { return this; } }
+        public ErrorHandler ErrorHandler { get { return errorInfo => Error(errorInfo.ErrorCode, errorInfo.ErrorMessage); } }
+
+        /// <summary>
+        /// The firmware loader polls this handle (WaitOne(0)); it reads as set when CheckAbort
+        /// asks to abort.
+        /// </summary>
+        public WaitHandle AbortEvent { get { return new AbortCheckWaitHandle(this); } }
+
+        private sealed class AbortCheckWaitHandle : WaitHandle
+        {
+            private readonly IAbortHandler _abortHandler;
+
+            public AbortCheckWaitHandle(IAbortHandler abortHandler)
+            {
+                _abortHandler = abortHandler;
+            }
+
+            public override bool WaitOne(int millisecondsTimeout)
+            {
+                return _abortHandler.CheckAbort(millisecondsTimeout);
+            }
+        }
 
         public void Progress(int current, int total)
         {
@@ -60,13 +82,13 @@ namespace TalteVan.Framework.Communication.Probe
         }
 
         /// <summary>
-        /// Requests an abort only when the probe mode is Unknown and the percent has not changed
+        /// Requests an abort only when the probe is no longer wanted (mode Off) and the percent has not changed
         /// for more than 7 seconds. The time starts at its default value, so before the first
         /// Progress call only the mode check matters.
         /// </summary>
         public bool CheckAbort(int milliseconds)
         {
-            return _probeCommunicator.Mode == ProbeMode.Unknown
+            return _probeCommunicator.Mode == ProbeOperationMode.Off
                    && _lastProgressReportTime.AddSeconds(7) < DateTime.UtcNow;
         }
 

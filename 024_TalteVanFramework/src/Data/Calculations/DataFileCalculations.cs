@@ -3,7 +3,6 @@ using TalteVan.Framework.Utilities;
 using TalteVan.Framework.Common;
 using TalteVan.Globals.Persistence;
 using TalteVan.Units;
-using TalteVan.Units.DataQuantities;
 
 namespace TalteVan.Framework.Data.Calculations
 {

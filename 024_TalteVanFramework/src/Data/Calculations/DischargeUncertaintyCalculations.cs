@@ -1,6 +1,5 @@
 using TalteVan.Globals.Persistence;
 using TalteVan.Units;
-using TalteVan.Units.DataQuantities;
 using TalteVan.Framework.Common;
 
 namespace TalteVan.Framework.Data.Calculations

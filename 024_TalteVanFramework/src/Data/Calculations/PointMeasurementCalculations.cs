@@ -2,7 +2,6 @@ using TalteVan.Framework.Common;
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals.Persistence;
 using TalteVan.Units;
-using TalteVan.Units.DataQuantities;
 
 namespace TalteVan.Framework.Data.Calculations
 {

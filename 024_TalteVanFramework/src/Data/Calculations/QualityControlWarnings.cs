@@ -134,6 +134,9 @@ namespace TalteVan.Framework.Data.Calculations
         /// <summary>
         /// Indicates that discharge cannot be calculated.  Analyze is halted.
         /// </summary>
-        ValidationFailed = 0x10000000
+        ValidationFailed = 0x10000000,
+
+        // The data file or its configuration was missing when the warnings were asked for.
+        File_LogicalError = 0x20000000
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using TalteVan.Framework.Calculations;
-using TalteVan.Framework.Calculations.ProcessRiverState;
+using static TalteVan.Framework.Calculations.ProcessRiverState;
 using TalteVan.Globals;
 using TalteVan.Localization;
 namespace TalteVan.Framework.Data.MovingBoat

@@ -301,11 +301,11 @@ namespace TalteVan.Framework.Data.MovingBoat
                    Field.CreateFieldWithErrorOnMissing(Lang.MovingBoat_DistanceToBank, edge.DistanceToBank, Units.Measurements.Distance),
                     new Field(Lang.MovingBoat_EdgeMethod, edge.EdgeMethod, ReportItemStatus.Ok),
                     edge.EdgeMethod != EdgeMethod.Slope ? null : new Field(Lang.MovingBoat_UserEdgeCoefficient, edge.UserEdgeCoefficient.ToString(NumberFormatInfo.InvariantInfo), ReportItemStatus.Ok),
-                    edge.EdgeMethod != EdgeMethod.Automatic ? null : Field.CreateFieldWithErrorOnMissing(Lang.MovingBoat_EstimatedFlow, edge.EstimatedFlow, Units.Measurements.Discharge),
+                    edge.EdgeMethod != EdgeMethod.UserEstimate ? null : Field.CreateFieldWithErrorOnMissing(Lang.MovingBoat_EstimatedFlow, edge.EstimatedFlow, Units.Measurements.Discharge),
                     new Field(Lang.MovingBoat_NumberOfAutoEdgeProfiles, edge.NumberOfEdgeProfiles > 0 ? edge.NumberOfEdgeProfiles.ToString(CultureInfo.InvariantCulture) : Lang.Common_NotAssigned, ReportItemStatus.Ok),
                     new Field(Lang.MovingBoat_ShowEdgeDialog, edge.ShowEdgeDialog.ToYesNo(), ReportItemStatus.Ok),
                     Field.CreateFieldWithErrorOnMissing(Lang.Common_Stationary_GaugeHeight, edge.GaugeHeight, Units.Measurements.Depth),
-                    Field.CreateField(Lang.Common_Stationary_GaugeHeightObservationTime, edge.GaugeHeightObservationTime.ConvertUtcTimeToDisplayTime(SoftwareInformation.DataCollectionLocalTimeUtcOffset).ToString("yyyy-MM-dd HH:mm") + " (" + UnitsUtilities.GetDisplayTimeZoneName(SoftwareInformation.DataCollectionLocalTimeUtcOffset, true) + ")")
+                    Field.CreateField(Lang.Common_Stationary_GaugeHeightObservationTime, UnitsUtilities.ConvertUtcTimeToDisplayTime(edge.GaugeHeightObservationTime, SoftwareInformation.DataCollectionLocalTimeUtcOffset).ToString("yyyy-MM-dd HH:mm") + " (" + UnitsUtilities.GetDisplayTimeZoneName(SoftwareInformation.DataCollectionLocalTimeUtcOffset, true) + ")")
                 }.Where(item => item != null).ToArray(), false);
             }
 
@@ -317,7 +317,7 @@ namespace TalteVan.Framework.Data.MovingBoat
                 "SystemConfiguration",
                 Lang.Common_SystemConfiguration,
                         new ISectionItem[]{Field.CreateFieldWithErrorOnMissingOrZeroAndWarningOutsideOfThreshold(Lang.Common_TransducerDepth, SystemConfiguration.TransducerDepth, Measurements.Depth,
-                            minimumErrorValue: double.NegativeInfinity, minimumWarningValueThreshold: TransducerDepthWarningThreshold),
+                            minThresholdValue: TransducerDepthWarningThreshold),
                         Field.CreateFieldWithErrorOnMissing(Lang.Common_ScreeningDistance, SystemConfiguration.ScreeningDistance, Measurements.Depth),
                         Field.CreateFieldWithErrorOnMissing(Lang.Measurements_Salinity, SystemConfiguration.Salinity, Measurements.Salinity),
                         Field.CreateField(Lang.Common_TemperatureOverride, SystemConfiguration.TemperatureOverride, Measurements.Temperature, Lang.Common_NotSpecified),
@@ -374,7 +374,7 @@ namespace TalteVan.Framework.Data.MovingBoat
             // The advanced section is shown when diagnostics are asked for, or whenever a
             // non-default manual or raw bottom-track mode is active, so those modes are never
             // hidden.
-            if (enableDiagnosticsParameters || AdvancedDataCollectionSettings.ManualModeEnabled || AdvancedDataCollectionSettings.BottomTrackRawMode != BottomTrackRawMode.Off)
+            if (enableDiagnosticsParameters || AdvancedDataCollectionSettings.ManualModeEnabled || AdvancedDataCollectionSettings.BottomTrackRawMode != 0)
             {
                 advancedParametersSection = AdvancedDataCollectionSettings.GetReportSection(reportFormat);
             }
@@ -408,7 +408,7 @@ namespace TalteVan.Framework.Data.MovingBoat
                     return new SubSection(
                         Lang.Common_MovingBedCorrection,
                         SystemConfiguration.MovingBedCorrection.CorrectionType.Translate(),
-                        SystemConfiguration.MovingBedCorrection.CorrectionType == MovingBedCorrectionType.Off
+                        SystemConfiguration.MovingBedCorrection.CorrectionType == MovingBedCorrectionType.None
                             ? new ISectionItem[0]
                             : new Field[]
                             {

@@ -189,10 +189,9 @@ namespace TalteVan.Framework.Data.SessionStorage
             if (readerWriter == null) throw new InvalidOperationException();
 
             DataSessionProperties newProperties = Properties.CloneWithChanges(
-                dataWasEdited: false,
                 isLocked: isLocked,
-                lastSaveApplicationString: PlatformUtilities.GetRunningApplicationInfo(),
-                lastSaveTime: DateTime.UtcNow);
+                applicationLastEditedWith: PlatformUtilities.GetRunningApplicationInfo(),
+                lastEditTime: DateTime.UtcNow);
 
             readerWriter.Save(newProperties);
             // Properties is replaced only after the write succeeds, so a failed save leaves the
@@ -211,15 +210,15 @@ namespace TalteVan.Framework.Data.SessionStorage
         {
             // update some properties
             DataSessionProperties newProperties;
-            // Saving a data collection session to a permanent file records the local UTC offset at
-            // save time. The positional true and null are passed straight to CloneWithChanges.
+            // Saving a data collection session to a permanent file marks it original, created by this
+            // program, completed now, with the local UTC offset at save time.
             if (IsDataCollection && !isTemporaryFile)
                 newProperties = Properties.CloneWithChanges(true, null,
                     PlatformUtilities.GetRunningApplicationInfo(), null, DateTime.UtcNow,
                     TimeZoneInfo.Local.GetUtcOffset(DateTime.Now));
             else
-                newProperties = Properties.CloneWithChanges(dataWasEdited: false, isLocked: false,
-                    lastSaveApplicationString: PlatformUtilities.GetRunningApplicationInfo(), lastSaveTime: DateTime.UtcNow);
+                newProperties = Properties.CloneWithChanges(isLocked: false,
+                    applicationLastEditedWith: PlatformUtilities.GetRunningApplicationInfo(), lastEditTime: DateTime.UtcNow);
 
             using TemporaryStorageFile destination = TemporaryStorageManager.GetTemporaryFile();
             // The session is written to a temporary file first and then moved over the

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using TalteVan.Framework.Tools;
-using TalteVan.Framework.Tools.EnumExtensions;
-using TalteVan.Framework.Tools.TscFile;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
@@ -53,6 +51,17 @@ namespace TalteVan.Framework.Data.SessionStorage
         /// <summary>
         /// Construct from PropertyBag.
         /// </summary>
+        /// <summary>
+        /// Properties of a session made now by the running program: an original data collection
+        /// session when isDataCollection is set. The UTC offset is this computer's unless given.
+        /// </summary>
+        public DataSessionProperties(DataCollectionProcess process, bool isDataCollection, TimeSpan? dataCollectionLocalTimeUtcOffset = null)
+            : this(process, isDataCollection, false, PlatformUtilities.GetRunningApplicationInfo(), DateTime.UtcNow, DateTime.UtcNow,
+                dataCollectionLocalTimeUtcOffset ?? TimeZoneInfo.Local.GetUtcOffset(DateTime.Now),
+                PlatformUtilities.GetRunningApplicationInfo(), DateTime.UtcNow)
+        {
+        }
+
         public DataSessionProperties(PropertyBag propertyBag)
             : this(
                 propertyBag.GetEnum<DataCollectionProcess>("Process"),

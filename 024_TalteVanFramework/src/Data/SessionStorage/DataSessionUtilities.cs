@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TalteVan.Framework.Tools.MathExt;
 using TalteVan.Globals;
 
 namespace TalteVan.Framework.Data.SessionStorage

@@ -4,6 +4,7 @@ namespace TalteVan.Framework.Data.Stationary
 
     using System;
     using Calculations;
+    using StationaryDischargeMethod = TalteVan.Framework.Calculations.StationaryDischargeMethod;
     using Globals;
     using Localization;
 

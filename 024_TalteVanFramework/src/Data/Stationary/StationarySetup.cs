@@ -197,9 +197,9 @@ namespace TalteVan.Framework.Data.Stationary
 			};
 			// The id carries the instrument subtype, so it changes once the instrument connects.
 			Section systemInformationSection = skipMeasurementSpecificSettings ? null : new Section(
-				id: "SystemInformation-" + (SystemInformation.IsBlank ? "Connecting" : SystemInformation.InstrumentSubType), name: Lang.Common_SystemInfo,
-				items: systemInformationSectionItems.Where(si => si != null).AdjustOrder(reportFormat), collapsed: false,
-				dataCollectionButtonNames: new [] { Lang.Common_LoadTemplate, Lang.Common_SaveAsTemplate });
+				sectionId: "SystemInformation-" + (SystemInformation.IsBlank ? "Connecting" : SystemInformation.InstrumentSubType), name: Lang.Common_SystemInfo,
+				items: systemInformationSectionItems.Where(si => si != null).AdjustOrder(reportFormat),
+				actionLabels: new [] { Lang.Common_LoadTemplate, Lang.Common_SaveAsTemplate });
 
 			var siteInformationSection = SiteInformation.GetStationaryReportSection(reportFormat);
 
@@ -229,7 +229,7 @@ namespace TalteVan.Framework.Data.Stationary
 				new Field(Lang.Common_HeadingSource, SystemConfiguration.HeadingSource, ReportItemStatus.Ok)
 			};
 			var systemConfigurationSection = new Section("SystemConfiguration", Lang.Common_SystemConfiguration,
-				systemConfigurationSectionItems.Where(item => item != null).AdjustOrder(reportFormat), dataCollectionButtonNames: new[] { Lang.Common_Change }, collapsed: false);
+				systemConfigurationSectionItems.Where(item => item != null).AdjustOrder(reportFormat), actionLabels: new[] { Lang.Common_Change });
 
 			ISectionItem[] qualityConfigurationSectionItems =
 			{
@@ -238,7 +238,7 @@ namespace TalteVan.Framework.Data.Stationary
 				new Field(Lang.Common_MeasurementQualityType, QualityConfiguration.MeasurementQualityType, ReportItemStatus.Ok)
 			};
 			var qualityConfigurationSection = new Section("QualityConfiguration", Lang.Common_QualityConfiguration,
-				qualityConfigurationSectionItems.Where(item => item != null).AdjustOrder(reportFormat), dataCollectionButtonNames: new [] { Lang.Common_Change }, collapsed: true);
+				qualityConfigurationSectionItems.Where(item => item != null).AdjustOrder(reportFormat), actionLabels: new [] { Lang.Common_Change });
 
 			// Field names use the invariant culture for the number, e.g. station 3 of type Ice
 			// gives "#3. " followed by the translated type name.
@@ -255,7 +255,7 @@ namespace TalteVan.Framework.Data.Stationary
 				// Add a blank field after each field
 				stationTemplateFields = stationTemplateFields.SelectMany(st => new[] { st, Field.BlankField }).ToArray();
 			}
-			var stationTemplatesSection = new Section("StationTemplates", Lang.Common_StationTemplates, stationTemplateFields, dataCollectionButtonNames: new[] { Lang.Common_Change }, collapsed: true);
+			var stationTemplatesSection = new Section("StationTemplates", Lang.Common_StationTemplates, stationTemplateFields, actionLabels: new[] { Lang.Common_Change });
 
 			// Null sections are filtered out, so the section order here is the display order of
 			// whatever is present.

@@ -104,7 +104,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                 if (!GlobalUtilities.TryDeleteFile(outputFileName)) return;
             }
 
-            DataFileComplete.Create(outputFileName, DataFile, PointMeasurementDetailsProvider);
+            DataFileComplete.Create(outputFileName, DataFile, PointMeasurementDetailsProvider, null);
         }
 
         #region Protected Functions
@@ -251,7 +251,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                             break;
                         case "DischargeReference":
                             // Rule: If we have point-gage supplemental data, then change it to PointGage
-                            config.Discharge.DischargeReference = (Dis.SupplementalData.Any() ? DischargeReference.PointGage : DischargeReference.None);
+                            config.Discharge.DischargeReference = (Dis.SupplementalData.Any() ? DischargeReference.Rated : DischargeReference.Measured);
                             break;
                         default:
                             // do nothing with other configuration parameters when importing
@@ -864,7 +864,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             {
                 stationType = (iStation == 0
                                    ? StationType.LeftBank
-                                   : ((iStation == numStations) ? StationType.RightBank : StationType.Island));
+                                   : ((iStation == numStations) ? StationType.RightBank : StationType.IslandEdge));
             }
             else if (disPms[0].IceD > 0)
             {

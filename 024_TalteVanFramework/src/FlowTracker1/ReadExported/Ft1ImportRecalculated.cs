@@ -26,7 +26,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             if (FlowCalculationsMain.ValidationWillPass(DataFile))
                 CalculationsHelper.DataFileRecalculateAll(DataFile);
             else
-                DataFile.Calculations.Warnings = DataFile.Calculations.Warnings | Calculations.QualityControlWarnings.ValidationFailed;
+                DataFile.Calculations.Warnings = DataFile.Calculations.Warnings | Data.Calculations.QualityControlWarnings.ValidationFailed;
         }
         protected override PointMeasurementDetails FillPointMeasurementDetails(DisPointMeasurement pIn, DatSample[] datSamples, ProbeInfo probeInfo, int boundaryAvoidanceStatusIndex)
         {

@@ -150,7 +150,7 @@ namespace TalteVan.Framework.HardwareDriver.C4Lib
         /// Only top-level entries that are structures are kept, each stored under its structure
         /// type name; other values are skipped.
         /// </summary>
-        private static PropertyBag ParseStructures(PeldetroStructureList structures)
+        internal static PropertyBag ParseStructures(this PeldetroStructureList structures)
         {
             PropertyBag structuresBag = new PropertyBag();
 
@@ -275,21 +275,21 @@ namespace TalteVan.Framework.HardwareDriver.C4Lib
         private static OutputType GetOutputType(PeldetroDataType peldetroDataType, string unitName, double unitMultiplier, bool hasBadData)
         {
             // Masks off flag bits so that only the base data type is compared below.
-            var type = (PeldetroDataType)(byte)(peldetroDataType & PeldetroDataType.MaskType);
+            var type = (PeldetroDataType)(byte)(peldetroDataType & PeldetroDataType.TypeMask);
 
             //If bad data is possible, a unit multiplier is provided (not 1), or there is a unit name which isn't "count(s)", numeric data is sent back as a double.
             bool hasUnits = hasBadData || (unitMultiplier != 1.0) || (!String.IsNullOrWhiteSpace(unitName) && new[] { "Count", "Counts" }.All(un => !un.Equals(unitName, StringComparison.OrdinalIgnoreCase)));
 
-            if (type == PeldetroDataType.Float) return OutputType.Float;
+            if (type == PeldetroDataType.ShortReal) return OutputType.Float;
             // Time values are always doubles, whatever their units.
-            if ((type == PeldetroDataType.Double) || (type == PeldetroDataType.Time)) return OutputType.Double;
+            if ((type == PeldetroDataType.Real) || (type == PeldetroDataType.Time64)) return OutputType.Double;
 
             //With no units, integer data can remain as Integers or Long.
-            if ((type == PeldetroDataType.Int32) || (type == PeldetroDataType.Int64) || (type == PeldetroDataType.UInt64) || (type == PeldetroDataType.Double)) return hasUnits ? OutputType.Double : OutputType.Long;
+            if ((type == PeldetroDataType.Long) || (type == PeldetroDataType.Int64) || (type == PeldetroDataType.QWord) || (type == PeldetroDataType.Real)) return hasUnits ? OutputType.Double : OutputType.Long;
             // Small integer types become Integer without units and Double with units.
-            if ((type == PeldetroDataType.Int8) || (type == PeldetroDataType.UInt8) || (type == PeldetroDataType.Int16) || (type == PeldetroDataType.UInt16)) return hasUnits ? OutputType.Double : OutputType.Integer;
+            if ((type == PeldetroDataType.Char) || (type == PeldetroDataType.Byte) || (type == PeldetroDataType.Short) || (type == PeldetroDataType.Word)) return hasUnits ? OutputType.Double : OutputType.Integer;
             // A DateTime that has units is handed back as a double rather than a date.
-            if (type == PeldetroDataType.DateTime) return hasUnits ? OutputType.Double : OutputType.DateTime;
+            if (type == PeldetroDataType.Time64) return hasUnits ? OutputType.Double : OutputType.DateTime;
 
             //If last chance, use a string for any unconverted data, or bytes.
             return OutputType.String;

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Threading;
 using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.Data.Json;
 using TalteVan.Framework.Data.RawSample.River;
-using TalteVan.Framework.Exceptions;
 using TalteVan.Framework.HardwareDriver.C4Lib;
 using TalteVan.Framework.HardwareDriver.Data;
 using TalteVan.Globals;
@@ -211,7 +209,7 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                         var ycpMaster = new YssMaster(_c4ConnectionHolder.C4Connection.Ycp);
                         // The instrument is stopped on every pass so configuration always starts
                         // from a non-sampling state.
-                        ycpMaster.StopSampling();
+                        ycpMaster.StopSampling(null);
                         if (IsDisposed) {continue;}
                         var currentSamplingConfiguration = SamplingConfiguration;
                         // Once a configuration has produced samples, a failed session is not
@@ -238,12 +236,12 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                         }
                         catch (CALDAREX.C4Exception ce) when(ce.Message?.Contains("while sampling") == true)
                         {
-                            ycpMaster.StopSampling();
+                            ycpMaster.StopSampling(null);
                             continue;
                         }
                         catch (InvalidOperationException) //sampling stopped
                         {
-                            ycpMaster.StopSampling();
+                            ycpMaster.StopSampling(null);
                             continue;
                         }
 
@@ -318,7 +316,7 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                                         // 4000 ms for the reply. C4 errors are ignored so that a
                                         // failed correction does not end the session.
                                         _c4ConnectionHolder.C4Connection.Ycp.SendCommand("RTK_RtcmStream", pendingRtcmCorrectionBytes);
-                                        _c4ConnectionHolder.C4Connection.Ycp.WaitForResultPacket(CALDAREX.Peldetro.PeldetroDataType.Uint8, 4000);
+                                        _c4ConnectionHolder.C4Connection.Ycp.WaitForResultPacket(CALDAREX.Peldetro.PeldetroDataType.Byte, 4000);
                                     }
                                     catch (Exception e) when(C4Helper.IsC4Exception(e))
                                     {                                       
@@ -348,7 +346,7 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                                                 if (IsDisposed) {break;}
                                                 // Restarting makes the instrument apply the new
                                                 // reference depth and report it in the next samples.
-                                                sampler.Stop();
+                                                sampler.Stop(null);
                                                 sampler.Start();
                                                 break;
                                             }
@@ -392,9 +390,9 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                                                         {
                                                             if (IsDisposed == false)
                                                             {
-                                                                sampler.Stop();
+                                                                sampler.Stop(null);
                                                             }
-                                                            GlobalUtilities.ThreadSleepWithCancel(3000, () => IsDisposed == true);
+                                                            GlobalUtilities.SleepWithCancel(3000, () => IsDisposed == true);
                                                             if (IsDisposed == false)
                                                             {
                                                                 sampler.Start();
@@ -545,7 +543,7 @@ namespace TalteVan.Framework.HardwareDriver.Connection
                             // the sampler that was started first.
                             if (sampler.IsRunning)
                             {
-                                sampler.Stop();
+                                sampler.Stop(null);
                             }
                             sampleNumberAndDepthHelper.Dispose();
                         }

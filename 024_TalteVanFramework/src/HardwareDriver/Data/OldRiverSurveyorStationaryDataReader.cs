@@ -40,7 +40,7 @@ namespace TalteVan.Framework.HardwareDriver.Data
 
                         // Only the stationary RS3 format is accepted; the header is checked before
                         // the data body is read.
-                        if (adcpSessionInfo.RawDataFormat != AdcpDataFormat.StationaryRs3)
+                        if (adcpSessionInfo.RawDataFormat != Connection.AdcpSessionRawDataFormat.RiverSurveyor)
                         {
                             throw new IOException("Not a RiverSurveyor Stationary file");
                         }
@@ -103,7 +103,7 @@ namespace TalteVan.Framework.HardwareDriver.Data
                         {
                             // A start edge of 0 makes the first station the left bank; the last
                             // station always gets the opposite bank.
-                            var bank = last.userSetup.startEdge == 0 ? StationType.Left : StationType.Right;
+                            var bank = last.userSetup.startEdge == 0 ? StationType.LeftBank : StationType.RightBank;
 
                             {
                                 var oldFirst = stationsAndSamples.First();

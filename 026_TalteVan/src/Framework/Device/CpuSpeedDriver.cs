@@ -22,7 +22,7 @@ namespace TalteVan.Framework.Device
 				HardwareBridge.MainboardCpuMode = MainboardCpuPowerMode.Minimum;
 
 			// Get the client requirements
-			var clients = GlobalUtilities.GetEnumValues<CpuSpeedDriverClient>();
+			var clients = GlobalUtilities.EnumGetValues<CpuSpeedDriverClient>();
 			// Indexed by the enum's numeric value, so the array covers gaps in the enum; unused
 			// slots default to Minimum.
 			_clientCpuRequirements = new MainboardCpuPowerMode[(Int32)clients.Max() + 1];

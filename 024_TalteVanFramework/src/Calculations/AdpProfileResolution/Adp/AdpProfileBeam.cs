@@ -40,6 +40,21 @@ namespace TalteVan.Framework.Calculations.AdpProfileResolution.Adp {
         }
 
         /// <summary>
+        /// Reads the arrays Serialize writes.
+        /// </summary>
+        public AdpProfileBeam(PropertyBag propertyBag) : this(
+            ToCollection(propertyBag.GetValueWithUnitsArray("CellSnr", MeasurementTypes.Snr)),
+            ToCollection(propertyBag.GetValueWithUnitsArray("CellVelocity", MeasurementTypes.Speed)),
+            ToCollection(propertyBag.GetValueWithUnitsArray("CellVelocityStdDev", MeasurementTypes.Speed)),
+            ToCollection(propertyBag.GetValueWithUnitsArray("CellVelocityExpectedStdDev", MeasurementTypes.Speed)),
+            ToCollection(propertyBag.GetValueWithUnitsArray("CellCorrelationScore", MeasurementTypes.Fraction))) {
+        }
+
+        private static ReadOnlyCollection<double> ToCollection(double[] values) {
+            return new ReadOnlyCollection<double>(values);
+        }
+
+        /// <summary>
         /// SNR (dB) by cell.
         /// </summary>
         [PropertyBagSerialization("dB")]

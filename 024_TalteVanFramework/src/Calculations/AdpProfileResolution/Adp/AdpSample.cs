@@ -1,6 +1,7 @@
 namespace TalteVan.Framework.Calculations.AdpProfileResolution.Adp {
     using System.Collections.ObjectModel;
     using CALDAREX.Systems;
+    using Rs2 = CALDAREX.Systems.Rs2;
     using CALDAREX.Ydf;
     using TalteVan.Globals;
     using TalteVan.Globals.Tools;

@@ -10,7 +10,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
         /// riv-file mapping.
         /// </summary>
         public static MovingBoatSampleType GenerateMovingBoatSampleType(RivSample rivSample) {
-            return rivSample.step.FromRivFile();
+            return MovingBoatSampleTypeTypeExtensions.FromRivFile(rivSample.step);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
                 LengthMeasurementType.MillimeterUnit.ConvertToBaseUnit((float)rivSample.adpProfile.cellSizeInMm),
                 LengthMeasurementType.MillimeterUnit.ConvertToBaseUnit((float)rivSample.adpProfile.cellStartInMm),
                 rivSample.adpProfile.ambiguityVelocityInMs,
-                rivSample.adpProfile.velocityProfileType.FromRiverSurveyorProfileType()
+                ProfileTypeExtensions.FromRiverSurveyorProfileType(rivSample.adpProfile.velocityProfileType)
               ),
                new BtData(
                  (int)rivSample.adpBtrack.pings,

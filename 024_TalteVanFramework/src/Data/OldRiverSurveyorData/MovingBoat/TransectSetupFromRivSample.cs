@@ -26,10 +26,10 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
             var systemTest = new SystemTest(
                 rivSample.userSetup.systemTest_Time,
                 Encoding.ASCII.GetString(rivSample.system.serialNumber),
-                rivSample.userSetup.systemTest_Battery < 120 ? SystemTestItemResult.Fail : SystemTestItemResult.Pass,
-                rivSample.userSetup.systemTest_TemperatureSensor != 0 ? SystemTestItemResult.Fail : SystemTestItemResult.Pass,
-                rivSample.userSetup.systemTest_Compass != 0 ? SystemTestItemResult.Fail : SystemTestItemResult.Pass,
-                rivSample.userSetup.systemTest_Digital != 0 ? SystemTestItemResult.Fail : SystemTestItemResult.Pass,
+                rivSample.userSetup.systemTest_Battery < 120 ? SystemTestItemResult.Failed : SystemTestItemResult.Passed,
+                rivSample.userSetup.systemTest_TemperatureSensor != 0 ? SystemTestItemResult.Failed : SystemTestItemResult.Passed,
+                rivSample.userSetup.systemTest_Compass != 0 ? SystemTestItemResult.Failed : SystemTestItemResult.Passed,
+                rivSample.userSetup.systemTest_Digital != 0 ? SystemTestItemResult.Failed : SystemTestItemResult.Passed,
                 rivSample.userSetup.systemTest_Battery / 10.0);
 
             // Compass calibration data

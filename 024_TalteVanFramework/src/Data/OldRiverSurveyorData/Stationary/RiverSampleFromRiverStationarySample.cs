@@ -35,7 +35,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                         0, 0,
                         LengthMeasurementType.MillimeterUnit.ConvertToBaseUnit(riverStationarySample.adpProfile.cellSizeInMm),
                         LengthMeasurementType.MillimeterUnit.ConvertToBaseUnit(riverStationarySample.adpProfile.cellStartInMm),
-                        riverStationarySample.adpProfile.ambiguityVelocityInMs, riverStationarySample.adpProfile.velocityProfileType.FromRiverSurveyorProfileType()),
+                        riverStationarySample.adpProfile.ambiguityVelocityInMs, ProfileTypeExtensions.FromRiverSurveyorProfileType(riverStationarySample.adpProfile.velocityProfileType)),
                 new BtData((int)riverStationarySample.adpBtrack.pings, (int)riverStationarySample.adpBtrack.goodPings,
                         (int)riverStationarySample.adpBtrack.transducerType,
                         new ReadOnlyCollection<double>(Enumerable.Range(0, riverStationarySample.adpBtrack.beamRange.Length)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalteVan.Framework.Calculations;
-using TalteVan.Framework.Calculations.ProfileExtrapolation;
+using static TalteVan.Framework.Calculations.ProfileExtrapolation;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.HardwareDriver.C4Lib;
@@ -11,6 +11,10 @@ using TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
 {
+    using Station = TalteVan.Framework.Data.Stationary.Station;
+    using StationType = TalteVan.Framework.Data.Stationary.StationType;
+    using VelocityMethod = TalteVan.Framework.Data.Stationary.VelocityMethod;
+
     public class StationParsingFromRiverStationarySample
     {
         public static Station GenerateStation(RiverStationarySample rawSample)
@@ -50,9 +54,9 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                 legacyStationSetupUnderTest.StationAveragingInterval,
                 legacyStationSetupUnderTest.GaugeHeightObservationTime,
                 new ExtrapolationConfiguration(
-                    new ProfilePart(legacyExtrapolationSetupUnderTest.DiscardType.FromDiscardCellType(), legacyExtrapolationSetupUnderTest.DiscardPercent / 100.0, legacyExtrapolationSetupUnderTest.DiscardCells),
-                    new ExtrapolationFit(((byte)legacyExtrapolationSetupUnderTest.FitTypeTop).FromRivFile(), new ProfilePart(((byte)legacyExtrapolationSetupUnderTest.EntireProfileTop).FromStaFile(), legacyExtrapolationSetupUnderTest.PercentageTop / 100.0, legacyExtrapolationSetupUnderTest.CellsTop), legacyExtrapolationSetupUnderTest.ExponentTop),
-                    new ExtrapolationFit(((byte)legacyExtrapolationSetupUnderTest.FitTypeBottom).FromDisFile(), new ProfilePart(((byte)legacyExtrapolationSetupUnderTest.EntireProfileBottom).FromStaFile(), legacyExtrapolationSetupUnderTest.PercentageBottom / 100.0, legacyExtrapolationSetupUnderTest.CellsBottom), legacyExtrapolationSetupUnderTest.ExponentBottom)),
+                    new ProfilePart(ProfilePartTypeExtensions.FromDiscardCellType(legacyExtrapolationSetupUnderTest.DiscardType), legacyExtrapolationSetupUnderTest.DiscardPercent / 100.0, legacyExtrapolationSetupUnderTest.DiscardCells),
+                    new ExtrapolationFit(ExtrapolationMethodExtensions.FromRivFile((byte)legacyExtrapolationSetupUnderTest.FitTypeTop), new ProfilePart(ProfilePartTypeExtensions.FromStaFile((byte)legacyExtrapolationSetupUnderTest.EntireProfileTop), legacyExtrapolationSetupUnderTest.PercentageTop / 100.0, legacyExtrapolationSetupUnderTest.CellsTop), legacyExtrapolationSetupUnderTest.ExponentTop),
+                    new ExtrapolationFit(ExtrapolationMethodExtensions.FromDisFile((byte)legacyExtrapolationSetupUnderTest.FitTypeBottom), new ProfilePart(ProfilePartTypeExtensions.FromStaFile((byte)legacyExtrapolationSetupUnderTest.EntireProfileBottom), legacyExtrapolationSetupUnderTest.PercentageBottom / 100.0, legacyExtrapolationSetupUnderTest.CellsBottom), legacyExtrapolationSetupUnderTest.ExponentBottom)),
                 XyData.UndefinedValue,
                 VelocityCoefficientMethod.Manual,
                 9.479,
@@ -209,10 +213,10 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
             // is 0.
             var systemTest = new SystemTest(rivSample.userSetup.systemTest_Time, 
                 serialNumber, 
-                (rivSample.userSetup.systemTest_Battery >= 120 ? SystemTestItemResult.Pass : SystemTestItemResult.Fail),
-                (rivSample.userSetup.systemTest_TemperatureSensor == 0 ? SystemTestItemResult.Pass : SystemTestItemResult.Fail),
-                (rivSample.userSetup.systemTest_Compass == 0 ? SystemTestItemResult.Pass : SystemTestItemResult.Fail),
-                (rivSample.userSetup.systemTest_Digital == 0 ? SystemTestItemResult.Pass : SystemTestItemResult.Fail),
+                (rivSample.userSetup.systemTest_Battery >= 120 ? SystemTestItemResult.Passed : SystemTestItemResult.Failed),
+                (rivSample.userSetup.systemTest_TemperatureSensor == 0 ? SystemTestItemResult.Passed : SystemTestItemResult.Failed),
+                (rivSample.userSetup.systemTest_Compass == 0 ? SystemTestItemResult.Passed : SystemTestItemResult.Failed),
+                (rivSample.userSetup.systemTest_Digital == 0 ? SystemTestItemResult.Passed : SystemTestItemResult.Failed),
                 rivSample.userSetup.systemTest_Battery / 10.0);
             
             // Compass Calibration
@@ -227,11 +231,11 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
             var fixedUserSalinity = rivSample.userSetup.userSalinityInPpt;
             var fixedWaterTemperature = double.NaN; // default -> not setting
             var fixedDepth = double.NaN; // default -> not setting
-            var depthRefType = rivSample.userSetup.depthReference.FromRivFile();
-            var gpsReferenceType = rivSample.userSetup.trackReference.FromRivFile();
+            var depthRefType = DepthReferenceExtensions.FromRivFile(rivSample.userSetup.depthReference);
+            var gpsReferenceType = TrackReferenceExtensions.FromRivFile(rivSample.userSetup.trackReference);
             // A discharge method of 0 means mean; any other value means user range gauge
             // reference.
-            var dischargeMethod = rivSample.userSetup.stationaryDischargeMethod == 0 ? DischargeMethod.Mean : DischargeMethod.UserRangeGaugeReference;
+            var dischargeMethod = rivSample.userSetup.stationaryDischargeMethod == 0 ? DischargeMethod.MeanSection : DischargeMethod.MidSection;
             // The heading source is always the internal compass and no GPS projection line is
             // used, whatever the sample says.
             var headingSource = HeadingSource.InternalCompass;
@@ -245,7 +249,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
             var physicalLocationTemperature = rivSample.userSetup.waterTemperatureInC;
             // Measurement quality is read with the sta-file mapping, not the riv-file one used for
             // the references above.
-            var measurementQualityType = rivSample.userSetup.measurementQuality.FromStaFile();
+            var measurementQualityType = MeasurementQualityTypeExtensions.FromStaFile(rivSample.userSetup.measurementQuality);
 
             // The sample holds no auxiliary stations, so an empty array is passed for them.
             return new StationarySetup(softwareInformation,

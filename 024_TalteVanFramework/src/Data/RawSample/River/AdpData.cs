@@ -1,5 +1,4 @@
 using TalteVan.Framework.Tools;
-using TalteVan.Framework.Tools.EnumExtensions;
 using TalteVan.Framework.Tools.SerializationAttributes;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;

@@ -66,15 +66,15 @@ namespace TalteVan.Framework.Data.RawSample.River
         {
             switch (resolverPingType)
             {
-                case SP5Resolver.PingType.PingType_Invalid:
+                case SP5Resolver.PingType.Invalid:
                     return ProfileType.Invalid;
-                case SP5Resolver.PingType.PingType_BottomTrack:
+                case SP5Resolver.PingType.BB:
                     return ProfileType.BB;
-                case SP5Resolver.PingType.PingType_WaterModeOC:
+                case SP5Resolver.PingType.PC:
                     return ProfileType.PC;
-                case SP5Resolver.PingType.PingType_WaterModeIC:
+                case SP5Resolver.PingType.IC:
                     return ProfileType.IC;
-                case SP5Resolver.PingType.PingType_WaterModeOCBT:
+                case SP5Resolver.PingType.PCBB:
                     return ProfileType.PCBB;
                 // Resolver ping types not listed here become Other. Only an explicitly invalid
                 // ping becomes Invalid.

@@ -1,4 +1,4 @@
-using CALDAREX.Systems.Rs2.AdpSample;
+using static CALDAREX.Systems.Rs2.AdpSample;
 using TalteVan.Framework.Tools;
 using TalteVan.Framework.Tools.SerializationAttributes;
 using TalteVan.Globals.Persistence;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using TalteVan.Framework.Tools;
-using TalteVan.Framework.Tools.SimpleXmlWriter;
 using TalteVan.Globals;
 
 namespace TalteVan.Framework.Data.SessionStorage.SessionIO

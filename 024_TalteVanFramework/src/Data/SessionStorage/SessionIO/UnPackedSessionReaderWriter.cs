@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using TalteVan.Framework.Tools;
 using TalteVan.Globals;
-using TalteVan.Globals.Tools.WireFormatCodes;
 
 namespace TalteVan.Framework.Data.SessionStorage.SessionIO
 {

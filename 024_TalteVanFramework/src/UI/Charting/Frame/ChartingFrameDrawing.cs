@@ -50,16 +50,16 @@ namespace TalteVan.Framework.UI.Charting.Frame
             }
 
             // axis labels
-            if (configuration.BottomAxis.LabelVisibility == AxisLabelVisibility.Visible)
+            if (configuration.BottomAxis.LabelVisibility == Visibility.Visible)
             {
                 // The label with units is tried first and the plain label is the fallback; each is
                 // drawn only if it is narrower than the data width, otherwise the axis gets no
                 // label.
-                if (configuration.BottomAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.BottomAxis.LabelWithUnits, ChartTheme.FontSize, useBoldFont: true) < layout.DataWidth)
+                if (configuration.BottomAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.BottomAxis.LabelWithUnits, ChartTheme.FontSize, isBold: true) < layout.DataWidth)
                 {
                     renderer.DrawBoldText(configuration.BottomAxis.LabelWithUnits, ChartTheme.FontSize, ChartTheme.TextColor, layout.DataCenterX, layout.BottomLabelY, false);
                 }
-                else if (renderer.MeasureTextWidth(configuration.BottomAxis.Label, ChartTheme.FontSize, useBoldFont: true) < layout.DataWidth)
+                else if (renderer.MeasureTextWidth(configuration.BottomAxis.Label, ChartTheme.FontSize, isBold: true) < layout.DataWidth)
                 {
                     renderer.DrawBoldText(configuration.BottomAxis.Label, ChartTheme.FontSize, ChartTheme.TextColor, layout.DataCenterX, layout.BottomLabelY, false);
                 }
@@ -67,25 +67,25 @@ namespace TalteVan.Framework.UI.Charting.Frame
 
             // Vertical labels are drawn rotated, so their text width is checked against the data
             // height instead of the width.
-            if (configuration.LeftAxis.LabelVisibility == AxisLabelVisibility.Visible)
+            if (configuration.LeftAxis.LabelVisibility == Visibility.Visible)
             {
-                if (configuration.LeftAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.LeftAxis.LabelWithUnits, ChartTheme.FontSize, useBoldFont: true) < layout.DataHeight)
+                if (configuration.LeftAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.LeftAxis.LabelWithUnits, ChartTheme.FontSize, isBold: true) < layout.DataHeight)
                 {
                     renderer.DrawBoldText(configuration.LeftAxis.LabelWithUnits, ChartTheme.FontSize, ChartTheme.TextColor, layout.LeftLabelX, layout.DataCenterY, true);
                 }
-                else if (renderer.MeasureTextWidth(configuration.LeftAxis.Label, ChartTheme.FontSize, useBoldFont: true) < layout.DataHeight)
+                else if (renderer.MeasureTextWidth(configuration.LeftAxis.Label, ChartTheme.FontSize, isBold: true) < layout.DataHeight)
                     {
                     renderer.DrawBoldText(configuration.LeftAxis.Label, ChartTheme.FontSize, ChartTheme.TextColor, layout.LeftLabelX, layout.DataCenterY, true);
                 }
             }
 
-            if (configuration.RightAxis.LabelVisibility == AxisLabelVisibility.Visible)
+            if (configuration.RightAxis.LabelVisibility == Visibility.Visible)
             {
-                if (configuration.RightAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.RightAxis.LabelWithUnits, ChartTheme.FontSize, useBoldFont: true) < layout.DataHeight)
+                if (configuration.RightAxis.DisplayUnitsWithLabel && renderer.MeasureTextWidth(configuration.RightAxis.LabelWithUnits, ChartTheme.FontSize, isBold: true) < layout.DataHeight)
                 {
                     renderer.DrawBoldText(configuration.RightAxis.LabelWithUnits, ChartTheme.FontSize, ChartTheme.TextColor, layout.RightLabelX, layout.DataCenterY, true);
                 }
-                else if (renderer.MeasureTextWidth(configuration.RightAxis.Label, ChartTheme.FontSize, useBoldFont: true) < layout.DataHeight)
+                else if (renderer.MeasureTextWidth(configuration.RightAxis.Label, ChartTheme.FontSize, isBold: true) < layout.DataHeight)
                 {
                     renderer.DrawBoldText(configuration.RightAxis.Label, ChartTheme.FontSize, ChartTheme.TextColor, layout.RightLabelX, layout.DataCenterY, true);
                 }
@@ -93,7 +93,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
 
             // grid lines
             var roundFontSize = (Int32)ChartTheme.FontSize / 3;
-            if (configuration.BottomAxis.GridValuesVisibility == AxisGridValuesVisibility.Visible)
+            if (configuration.BottomAxis.GridValuesVisibility == Visibility.Visible)
             {
                 // Horizontal positions are measured from the data area's left edge; the last
                 // argument lets labels reach into the margin on each side.
@@ -119,7 +119,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
                     renderer.DrawText(gridLine.Label, ChartTheme.FontSize, false, ChartTheme.TextColor, x2, layout.BottomGridValuesY, gridLine.Alignment, VerticalAlignment.Center);
                 }
             }
-            if (configuration.LeftAxis.GridValuesVisibility == AxisGridValuesVisibility.Visible)
+            if (configuration.LeftAxis.GridValuesVisibility == Visibility.Visible)
             {
                 foreach (var gridLine in GetGridLineLocations(context.LeftAxisRange.Min, context.LeftAxisRange.Max, configuration.LeftAxis.InvertDirection, configuration.LeftAxis.MinGridLineSpacing, layout.DataHeight, roundFontSize, configuration.LeftAxis.Measurement, renderer))
                 {
@@ -143,7 +143,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
                 }
                 // When the left axis already shows values, the right axis only gets short tick
                 // marks past the right edge instead of a second set of full-width grid lines.
-                if (configuration.RightAxis.GridValuesVisibility == AxisGridValuesVisibility.Visible)
+                if (configuration.RightAxis.GridValuesVisibility == Visibility.Visible)
                 {
                     foreach (var gridLine in GetGridLineLocations(context.RightAxisRange.Min, context.RightAxisRange.Max, configuration.RightAxis.InvertDirection, configuration.RightAxis.MinGridLineSpacing, layout.DataHeight, roundFontSize, configuration.RightAxis.Measurement, renderer))
                     {
@@ -162,7 +162,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
                     }
                 }
             }
-            else if (configuration.RightAxis.GridValuesVisibility == AxisGridValuesVisibility.Visible)
+            else if (configuration.RightAxis.GridValuesVisibility == Visibility.Visible)
             {
                 foreach (var gridLine in GetGridLineLocations(context.RightAxisRange.Min, context.RightAxisRange.Max, configuration.RightAxis.InvertDirection, configuration.RightAxis.MinGridLineSpacing, layout.DataHeight, roundFontSize, configuration.RightAxis.Measurement, renderer))
                 {
@@ -238,7 +238,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
                 }
                 if (invertDirection)
                 {
-                    gridLineValues = gridLineValues.Reverse().ToArray();
+                    gridLineValues = Enumerable.Reverse(gridLineValues).ToArray();
                 }
 
                 var result = new FrameDrawingGridLineInfo[gridLineValues.Length];

@@ -1,5 +1,7 @@
 using TalteVan.Globals.Tools;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace TalteVan.Framework.UI.InputFields.Selection
 {
@@ -9,17 +11,13 @@ namespace TalteVan.Framework.UI.InputFields.Selection
     public sealed class EnumSelectionField<T> : SelectionField<T>
         where T : struct
     {
-        public EnumSelectionField(Action<T> valueChanged = null)
-            : base(valueChanged)
+        public EnumSelectionField(string label, IEnumerable<T> values = null)
+            : base(label,
+                // Items are added in the order EnumTranslator returns them (or the values are
+                // given in), and that order is the order shown. Boxing to object first is needed
+                // because a generic T cannot be cast directly to Enum.
+                (values ?? EnumTranslator.GetEnumValues<T>()).Select(v => new SelectionFieldItem<T>(v, EnumTranslator.Translate((Enum)(object)v))))
         {
-            // Items are added in the order EnumTranslator returns them, and that order is the
-            // order shown.
-            foreach (var v in EnumTranslator.GetEnumValues<T>())
-            {
-                // Boxing to object first is needed because a generic T cannot be cast directly to
-                // Enum.
-                _items.Add(new SelectionFieldItem<T>(v, EnumTranslator.Translate((Enum)(object)v)));
-            }
         }
     }
 }

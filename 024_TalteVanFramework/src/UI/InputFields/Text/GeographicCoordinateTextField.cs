@@ -1,4 +1,5 @@
 using TalteVan.Framework.Tools;
+using TalteVan.Framework.Utilities;
 using TalteVan.Localization;
 
 namespace TalteVan.Framework.UI.InputFields.Text

@@ -4,9 +4,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using CALDAREX;
+using CALDAREX.IO;
 using TalteVan.Framework.Communication.Desktop.Commands;
 using TalteVan.Framework.Device;
 using TalteVan.Globals;
+using HardwareLibraryMappings = TalteVan.Globals.HardwareLibraryMappings;
 using TalteVan.Localization;
 
 namespace TalteVan.Framework.Communication.Desktop
