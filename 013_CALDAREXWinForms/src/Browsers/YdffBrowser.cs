@@ -7,7 +7,6 @@ using CALDAREX.Collections;
 using CALDAREX.Ydf;
 using CALDAREX.Ydff;
 using CALDAREX.Peldetro;
-using C4.Math;
 using CALDAREX.IO;
 
 
@@ -234,31 +233,31 @@ namespace CALDAREX.WinForms.Browsers
 			string GetDataFrameFullString(YdffYdfFrame2 item)
 			{
 				var code = item.Code;
-				if (item.Code < (ushort)YdfFrameCode.ChildBegin) {
+				if (item.Code < (ushort)YdfFrameCode.ChildTable) {
 					//Data Frame
 					return GetSampleText(item.Code, item.RawData);
 				}
-				if (item.Code == (ushort)YdfFrameCode.SampleBegin2 || item.Code == (ushort)YdfFrameCode.SampleBegin) {
+				if (item.Code == (ushort)YdfFrameCode.ComplexSampleStart || item.Code == (ushort)YdfFrameCode.ComplexSampleEnd) {
 					// The first byte is the sin and the sample bytes start at offset 2; with 2
 					// bytes or fewer there is nothing to decode and an empty string is returned.
 					byte sin1 = item.RawData.Read<byte>(0);
 					if (item.RawData.Length > 2) {
 						return GetSampleText(sin1, item.RawData[2, item.RawData.Length - 2]);
 					}
-				} else if (code == (ushort)YdfFrameCode.ChildBegin) {
+				} else if (code == (ushort)YdfFrameCode.ChildTable) {
 					//子テーブル
 					var childTable = YdfFrameParser.ReadChildTableRecord(item.RawData);
 					// Sample bytes follow the child table record and start at offset 10.
 					var childTableData = item.RawData[10, item.RawData.Length - 10];
 					return GetSampleText(childTable.sin, childTableData);
-				} else if (code == (ushort)YdfFrameCode.VariableStreamData) {
+				} else if (code == (ushort)YdfFrameCode.SRootSample) {
 					// Bytes 0-3 hold the frame number, 4-5 the sample count, byte 6 the sin;
 					// stream sample bytes start at offset 7.
 					var sampleCount = item.RawData.Read<ushort>(4);
 					var sin = item.RawData.Read<byte>(6);
 					ByteArrayView streamData = item.RawData[7, item.RawData.Length - 7];
 					return GetSampleText(sin, streamData);
-				} else if (code == (ushort)YdfFrameCode.VariableStreamEnd) {
+				} else if (code == (ushort)YdfFrameCode.SBurstDataRows) {
 					var sampleCount = item.RawData.Read<ushort>(4);
 					var sin = item.RawData.Read<byte>(6);
 					ByteArrayView streamData = item.RawData[7, item.RawData.Length - 7];
@@ -294,38 +293,38 @@ namespace CALDAREX.WinForms.Browsers
 						}
 					}
 
-				} else if (marker == YdffMarker.DataBeginSection) {
+				} else if (marker == YdffMarker.DataSectionBegin) {
 					type = "DataBegin";
 					details = "";
-				} else if (marker == YdffMarker.DataEndSection) {
+				} else if (marker == YdffMarker.DataSectionEnd) {
 					type = "DataEnd";
 					details = "";
-				} else if (marker == YdffMarker.XYData4 || marker == YdffMarker.XYData8) {
+				} else if (marker == YdffMarker.OtherItem || marker == YdffMarker.OtherItemEx) {
 					var item = (YdffOtherItemEx)rawItem;
 					type = type + $"({item.Type})";
 					var count = item.DataSize / item.ItemSize;
 					details = $"[{item.Time}] {count}x{item.ItemSize}b";
-				} else if (marker == YdffMarker.Message) {
+				} else if (marker == YdffMarker.LogMessage) {
 					var item = (YdffLogMessage)rawItem;
 					details = $"[{item.Time}] {item.Message}";
 				} else if (marker == YdffMarker.YdfFrame2 ||
-					  marker == YdffMarker.YdfFrame1 ||
-					  marker == YdffMarker.DataBeginMarker ||
-					  marker == YdffMarker.DataFrame ||
-					  marker == YdffMarker.DataEndMarker
+					  marker == YdffMarker.YdfFrameItem1Obsolete ||
+					  marker == YdffMarker.ChildTableStart ||
+					  marker == YdffMarker.DataItem ||
+					  marker == YdffMarker.ChildTableEnd
 					  ) {
 					var item = (YdffYdfFrame2)rawItem;
 					details = GetDataFrameDetails(item);
 				} else if (marker == YdffMarker.PeldetroStructureDef) {
 					var item = (YdffPeldetroStructureDef)rawItem;
 					details = $"Type={item.Type}";
-				} else if (marker == YdffMarker.Start) {
+				} else if (marker == YdffMarker.Virtual_StartSection) {
 					//YDFF開始
 					var item = (YdffStartSection)rawItem;
 					type = "Start";
 					// The instrument version is stored scaled by 100; 123 is shown as v1.23.
 					details = $"YDFFv{item.YdffVersion} instrument={item.InstrumentType}(v{item.InstrumentVersion/100.0:N2}) SN={item.SerialNumber} ";
-				} else if (marker == YdffMarker.End) {
+				} else if (marker == YdffMarker.Virtual_UnknownData) {
 					type = "UNKNOWN";
 					details = "";
 				} else {
@@ -349,11 +348,11 @@ namespace CALDAREX.WinForms.Browsers
 					var frame = dataItems[i] as YdffYdfFrame2;
 					if (frame != null) {
 
-						if (frame.Code == (ushort)YdfFrameCode.SampleBegin) {
+						if (frame.Code == (ushort)YdfFrameCode.ComplexSampleEnd) {
 							var sin = frame.RawData.Read<byte>(0);
 							pending[sin] = frame;
 						}
-						if (frame.Code == (ushort)YdfFrameCode.ChildBegin) {
+						if (frame.Code == (ushort)YdfFrameCode.ChildTable) {
 							var tableRecord = YdfFrameParser.ReadChildTableRecord(frame.RawData);
 							pending[tableRecord.sin] = frame;
 						}
@@ -375,7 +374,7 @@ namespace CALDAREX.WinForms.Browsers
 					if (item != null) {
 						// Names are matched case-insensitively; a later type-definition item
 						// replaces an earlier one.
-						if (string.Compare(item.Name, "PELDETRO_DEFS_RESOURCE", true) == 0) {
+						if (string.Compare(item.Name, "PELDETRO_DEFS_RESOURCE", true) == 0 || string.Compare(item.Name, "PELDETRO_DEFS_RESOURCE_V6", true) == 0) {
 							trdRes = item;
 						} else if (string.Compare(item.Name, "SampleInfo", true) == 0) {
 							list2.Add(item);
@@ -415,7 +414,7 @@ namespace CALDAREX.WinForms.Browsers
 			{
 				var code = item.Code;
 				byte sinNumber = 0;
-				if (code < (ushort)YdfFrameCode.ChildBegin) {
+				if (code < (ushort)YdfFrameCode.ChildTable) {
 					//Data Frame
 					sinNumber = (byte)code;
 					var sampleInfo = ydfStructures.GetBySinOrNull((ushort)sinNumber);
@@ -426,34 +425,34 @@ namespace CALDAREX.WinForms.Browsers
 					} else {
 						return $"Samples({sinNumber}?) {item.DataSize}b";
 					}
-				} else if (code == (ushort)YdfFrameCode.SampleBegin2) {
+				} else if (code == (ushort)YdfFrameCode.ComplexSampleStart) {
 					sinNumber = item.RawData.Read<byte>(0);
 					var bursts = item.RawData.Read<byte>(1);
 					var sampleInfo = ydfStructures.GetBySinOrNull(sinNumber);
 					return $"SampleStart({sinNumber}:{sampleInfo?.Name}) bursts={bursts}";
-				} else if (code == (ushort)YdfFrameCode.SampleBegin) {
+				} else if (code == (ushort)YdfFrameCode.ComplexSampleEnd) {
 					sinNumber = item.RawData.Read<byte>(0);
 					var bursts = item.RawData.Read<byte>(1);
 					var sampleInfo = ydfStructures.GetBySinOrNull(sinNumber);
 					return $"SampleEnd({sinNumber}:{sampleInfo?.Name}) bursts={bursts}";
-				} else if (code == (ushort)YdfFrameCode.ChildBegin) {
+				} else if (code == (ushort)YdfFrameCode.ChildTable) {
 					var childTable = YdfFrameParser.ReadChildTableRecord(item.RawData);
 					var sampleInfo = ydfStructures.GetBySinOrNull(childTable.sin);
 					return $"  Burst({childTable.parentSampleNumber}:{childTable.sin}:{sampleInfo?.Name}) x{childTable.sampleCount}";
-				} else if (code == (ushort)YdfFrameCode.ChildStructureInfo) {
+				} else if (code == (ushort)YdfFrameCode.ChildTableStart) {
 					var childTable = YdfFrameParser.ReadChildTableRecord(item.RawData);
 					var sampleInfo = ydfStructures.GetBySinOrNull(childTable.sin);
 					return $"BurstStart({childTable.sin}:{sampleInfo?.Name},sample={childTable.parentSampleNumber}) samples={childTable.sampleCount}";
-				} else if (code == (ushort)YdfFrameCode.ChildEnd) {
+				} else if (code == (ushort)YdfFrameCode.ChildTableEnd) {
 					var childTable = YdfFrameParser.ReadChildTableRecord(item.RawData);
 					var sampleInfo = ydfStructures.GetBySinOrNull(childTable.sin);
 					return $"BurstEnd({childTable.sin}:{sampleInfo?.Name},sample={childTable.parentSampleNumber}) samples={childTable.sampleCount}";
-				} else if (code == (ushort)YdfFrameCode.VariableStreamStart) {
+				} else if (code == (ushort)YdfFrameCode.SFrameStart) {
 					var frameNumber = item.RawData.Read<uint>(0);
 					var sampleCount = item.RawData.Read<ushort>(4);
 					var codeText = ((YdfFrameCode)code).ToString();
 					return $"{codeText}: frame={frameNumber}:0 frameCount={sampleCount}";
-				} else if (code == (ushort)YdfFrameCode.VariableStreamData) {
+				} else if (code == (ushort)YdfFrameCode.SRootSample) {
 					var frameNumber = item.RawData.Read<uint>(0);
 					var sampleCount = item.RawData.Read<ushort>(4);
 					sinNumber = item.RawData.Read<byte>(6);
@@ -468,7 +467,7 @@ namespace CALDAREX.WinForms.Browsers
 					} else {
 						return $"  {codeText}: frame={frameNumber}:{sampleCount} ({sinNumber}?) {dataCount}b";
 					}
-				} else if (code == (ushort)YdfFrameCode.VariableStreamEnd) {
+				} else if (code == (ushort)YdfFrameCode.SBurstDataRows) {
 					var frameNumber = item.RawData.Read<uint>(0);
 					var sampleCount = item.RawData.Read<ushort>(4);
 					sinNumber = item.RawData.Read<byte>(6);

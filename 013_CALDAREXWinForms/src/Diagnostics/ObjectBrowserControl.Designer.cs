@@ -33,7 +33,9 @@ namespace CALDAREX.WinForms.Diagnostics
             // 
             // propertyGrid
             // 
-            this.propertyGrid.CanShowVisualStyleGlyphs = false;
+            // Set by name: Mono's PropertyGrid has no such property, and a direct call stops this
+            // control from loading there.
+            typeof(System.Windows.Forms.PropertyGrid).GetProperty("CanShowVisualStyleGlyphs")?.SetValue(this.propertyGrid, false, null);
             this.propertyGrid.CommandsVisibleIfAvailable = false;
             this.propertyGrid.Dock = System.Windows.Forms.DockStyle.Fill;
             this.propertyGrid.HelpVisible = false;

@@ -260,7 +260,7 @@ namespace CALDAREX.WinForms.DeveloperTools.YdfDataModelGenerator
             if (f.UnitsMultiplier != 1.0 || f.UnitName != "")
             {
                 if (PeldetroDataType_Help.IsInteger(dt))
-                    dt = PeldetroDataType_Help.DataSize(dt) <= 4 ? PeldetroDataType.PELDETRO_INT32 : PeldetroDataType.PELDETRO_INT64; // always convert
+                    dt = PeldetroDataType_Help.DataSize(dt) <= 4 ? PeldetroDataType.Long : PeldetroDataType.Int64; // always convert
             }
 
             return PeldetroDataType_Help.CSharpName(dt);

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CALDAREX.Base;
 using CALDAREX.Ydf;
 
 namespace CALDAREX.WinForms.DeveloperTools.YdfDataModelGenerator

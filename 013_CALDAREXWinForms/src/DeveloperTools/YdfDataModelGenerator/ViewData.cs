@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using CALDAREX.Ydf;
-using CALDAREX.Base;
 using CALDAREX.SessionModel;
 
 namespace CALDAREX.WinForms.DeveloperTools.YdfDataModelGenerator

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Linq;
 using CALDAREX.Ydf;
 using CALDAREX.SessionModel;
-using CALDAREX.UI;
 
 namespace CALDAREX.WinForms.DeveloperTools.YdfDataModelGenerator
 {

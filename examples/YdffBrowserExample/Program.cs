@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Forms;
+using CALDAREX.SessionModel;
+using CALDAREX.WinForms.Browsers;
+using CALDAREX.WinForms.Diagnostics;
+
+namespace YdffBrowserExample
+{
+    /// <summary>
+    /// Shows the .ydff file named on the command line in the YdffBrowser; the button opens the
+    /// ObjectBrowserDialog on the file's data session.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static int Main(string[] args)
+        {
+            if (args.Length != 1) {
+                Console.Error.WriteLine("usage: YdffBrowserExample FILE.ydff");
+                return 1;
+            }
+            string filePath = args[0];
+
+            Application.EnableVisualStyles();
+            var form = new Form { Text = System.IO.Path.GetFileName(filePath), Width = 1000, Height = 700 };
+            var browser = new YdffBrowser { Dock = DockStyle.Fill };
+            var button = new Button { Text = "Object browser...", Dock = DockStyle.Bottom };
+            button.Click += (s, e) => ObjectBrowserDialog.ShowDialog(form, filePath, DataSession.LoadYdffFile(filePath), true);
+            form.Controls.Add(browser);
+            form.Controls.Add(button);
+            browser.LoadFile(filePath, null);
+
+            Application.Run(form);
+            return 0;
+        }
+    }
+}
