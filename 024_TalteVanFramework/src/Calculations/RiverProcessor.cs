@@ -2656,9 +2656,9 @@ namespace TalteVan.Framework.Calculations
                 thisStationMeasurementResults.TotalDischarge = lastStation == null
                     ? thisStationMeasurementResults.StationDischarge
                     : lastStationMeasurementResults.TotalDischarge + thisStationMeasurementResults.StationDischarge;
-                // The first station keeps whatever TotalArea it already had.
+                // Like the discharge, the area total starts with the first station's own area.
                 thisStationMeasurementResults.TotalArea = lastStation == null
-                    ? thisStationMeasurementResults.TotalArea
+                    ? (float)(wDepth * width)
                     : lastStationMeasurementResults.TotalArea + (float)(wDepth * width);
             }
         }

@@ -33,16 +33,15 @@ namespace TalteVan.Framework.Calculations
 
 			double equatorialRadius, eccintricitySquared;
 			var Long2 = Long;
-			// Longitudes below -180 are wrapped by adding 360, for example -190 becomes 170.
-			// Longitudes above 180 become 360 minus the value, for example 190 becomes 170, which
-			// reflects rather than wraps.
+			// Longitudes below -180 are wrapped by adding 360, for example -190 becomes 170, and
+			// longitudes above 180 by subtracting it, for example 190 becomes -170.
 			if (Long < -180)
 			{
 				Long2 = Long + 360;
 			}
 			if (Long > 180)
 			{
-				Long2 = 360 - Long;
+				Long2 = Long - 360;
 			}
 			zoneLetter = "N";
 			// The letter is only a hemisphere marker, "N" or "S", and not a UTM latitude band.
@@ -144,7 +143,7 @@ namespace TalteVan.Framework.Calculations
 			}
 			if (Long > 180)
 			{
-				Long2 = 360 - Long;
+				Long2 = Long - 360;
 			}
 			// A positive latitude with a forced "S" letter is mirrored to the south, so the point
 			// is projected as if it were in the southern hemisphere.
@@ -222,7 +221,7 @@ namespace TalteVan.Framework.Calculations
 			}
 			if (Long > 180)
 			{
-				Long2 = 360 - Long;
+				Long2 = Long - 360;
 			}
 
 			// Convert deg to radians
