@@ -151,6 +151,8 @@ namespace Components3
         object GetSimpleVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In] uint timeoutMs);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         bool SetVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In, MarshalAs(UnmanagedType.Interface)] PeldetroFixedValue pValue, [In, Optional, DefaultParameterValue(0u)] uint timeoutMs);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        bool SetSimpleVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In, MarshalAs(UnmanagedType.Struct)] object value, [In] uint timeoutMs);
     }
 
     [ComImport, Guid("75E84511-0996-416C-AA99-BDE007F4C05B"), CoClass(typeof(YcpMasterClass))]
@@ -208,6 +210,8 @@ namespace Components3
         public virtual extern object GetSimpleVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In] uint timeoutMs);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public virtual extern bool SetVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In, MarshalAs(UnmanagedType.Interface)] PeldetroFixedValue pValue, [In, Optional, DefaultParameterValue(0u)] uint timeoutMs);
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        public virtual extern bool SetSimpleVarValue([In, MarshalAs(UnmanagedType.BStr)] string szName, [In, MarshalAs(UnmanagedType.Struct)] object value, [In] uint timeoutMs);
     }
 
     [Guid("6FDF6F97-F61B-4183-AD18-D81B5FB48E53"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
@@ -218,6 +222,11 @@ namespace Components3
         {
             [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
             [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        byte SubType
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
             get;
         }
     }
@@ -256,6 +265,11 @@ namespace Components3
         }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         bool CheckService([In] eYcpServiceCode serviceCode);
+        int TimeDifferenceUs
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+            get;
+        }
     }
 
     [ComImport, Guid("686EC9E3-8325-47FC-8604-501194F1F3C1")]

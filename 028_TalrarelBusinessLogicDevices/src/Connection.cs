@@ -221,7 +221,7 @@ namespace Talrarel.BusinessLogic.Devices
         {
             try
             {
-                var temp = RealTimeSession.sensorInfo.Structures["Setup"];
+                var temp = RealTimeSession.sensorInfo.get_Structures("Setup");
                 var newName = (string)(temp.Get("daqSetup.AppName", "", 1));
                 if (newName != "USW")
                 {
@@ -320,7 +320,7 @@ namespace Talrarel.BusinessLogic.Devices
                 var freeMemoryMb = 0d;
                 var boardVersion = InstrumentBoardVersion.Unknown;
 
-                var temp = RealTimeSession.sensorInfo.Structures["Info"];
+                var temp = RealTimeSession.sensorInfo.get_Structures("Info");
                 var dspBoardRevision = (byte)(temp.Get("systemComponentInfo.dspBoardRevision", "", 4));
                 if (dspBoardRevision == 0)
                 {
@@ -454,7 +454,7 @@ namespace Talrarel.BusinessLogic.Devices
                     i++;
                     for (fileIndex = 0; fileIndex < RealTimeSession.yfs.FileCount; fileIndex++)
                     {
-                        fileInfo = RealTimeSession.yfs.Files[fileIndex];
+                        fileInfo = RealTimeSession.yfs[fileIndex];
                         try
                         {
                             file = GlobalUtilities.GetDownloadFileLocation(_downloadedFilesFolder, fileInfo.Name);
@@ -943,7 +943,7 @@ namespace Talrarel.BusinessLogic.Devices
             }
 
 
-            var temp = RealTimeSession.sensorInfo.Structures["IQSetup"];
+            var temp = RealTimeSession.sensorInfo.get_Structures("IQSetup");
             return (byte)temp.Get("indexingmodeinfo.isindexing", "", 4) == 1;
         }
 
@@ -1194,32 +1194,32 @@ namespace Talrarel.BusinessLogic.Devices
                 rdr = RealTimeSession.yssDataReader;
                 var ampTable = rdr.DataSession.Tables[1]; // Not used but can read it - Amp table
 
-                var systemSetupInformation = RealTimeSession.sensorInfo.Structures["IQSetup"];
+                var systemSetupInformation = RealTimeSession.sensorInfo.get_Structures("IQSetup");
                 var isDummyOutputDataEnabled = (byte)(systemSetupInformation.Get("advancedSetup.enableDummyOutputData", "", 4));
 
                 var count = iq_table.SampleCount;
 
-                var sampleNumberCol = iq_table.GetColumn("SampleNumber");
-                var depthCol = iq_table.GetColumn("Depth");
-                var stageCol = iq_table.GetColumn("Stage");
-                var flowCol = iq_table.GetColumn("Flow");
-                var tempCol = iq_table.GetColumn("Temp");
+                var sampleNumberCol = iq_table.GetColumn("SampleNumber", 0);
+                var depthCol = iq_table.GetColumn("Depth", 0);
+                var stageCol = iq_table.GetColumn("Stage", 0);
+                var flowCol = iq_table.GetColumn("Flow", 0);
+                var tempCol = iq_table.GetColumn("Temp", 0);
                 if (RealTimeSession.sensorInfo.SystemInfo.InstrumentVersion >= 2204)
                 {
-                    iq_table.GetColumn("SoundSpeed");
+                    iq_table.GetColumn("SoundSpeed", 0);
                 }
-                var pressureCol = iq_table.GetColumn("AdjustedPressure");
-                var battCol = iq_table.GetColumn("Batt");
-                var pitchCol = iq_table.GetColumn("Pitch");
-                var rollCol = iq_table.GetColumn("Roll");
-                var systemInWaterCol = iq_table.GetColumn("SystemInWater");
-                var systemStatusCol = iq_table.GetColumn("SystemStatus");
-                var meanCol = iq_table.GetColumn("Vel_Mean");
-                var xyzCol = iq_table.GetColumn("VelXYZ");
+                var pressureCol = iq_table.GetColumn("AdjustedPressure", 0);
+                var battCol = iq_table.GetColumn("Batt", 0);
+                var pitchCol = iq_table.GetColumn("Pitch", 0);
+                var rollCol = iq_table.GetColumn("Roll", 0);
+                var systemInWaterCol = iq_table.GetColumn("SystemInWater", 0);
+                var systemStatusCol = iq_table.GetColumn("SystemStatus", 0);
+                var meanCol = iq_table.GetColumn("Vel_Mean", 0);
+                var xyzCol = iq_table.GetColumn("VelXYZ", 0);
                 var yCol = iq_table.GetColumn("VelXYZ", 1);
                 var zCol = iq_table.GetColumn("VelXYZ", 2);
                 var eCol = iq_table.GetColumn("VelXYZ", 3);
-                var beam1Col = iq_table.GetColumn("Vel");
+                var beam1Col = iq_table.GetColumn("Vel", 0);
                 var beam2Col = iq_table.GetColumn("Vel", 1);
                 var beam3Col = iq_table.GetColumn("Vel", 2);
                 var beam4Col = iq_table.GetColumn("Vel", 3);
@@ -1245,74 +1245,74 @@ namespace Talrarel.BusinessLogic.Devices
                 var allBeam2 = new Components3.DoubleArrayClass();
                 var allBeam3 = new Components3.DoubleArrayClass();
                 var allBeam4 = new Components3.DoubleArrayClass();
-                allSampleNumber.Size = count;
-                allDepth.Size = count;
-                allStage.Size = count;
-                allFlow.Size = count;
-                allTemp.Size = count;
-                allSoundSpeed.Size = count;
-                allPressure.Size = count;
-                allBatt.Size = count;
-                allPitch.Size = count;
-                allRoll.Size = count;
-                allSystem.Size = count;
-                allStatus.Size = count;
-                allMean.Size = count;
-                allX.Size = count;
-                allY.Size = count;
-                allZ.Size = count;
-                allE.Size = count;
-                allBeam1.Size = count;
-                allBeam2.Size = count;
-                allBeam3.Size = count;
-                allBeam4.Size = count;
+                allSampleNumber.Alloc(count);
+                allDepth.Alloc(count);
+                allStage.Alloc(count);
+                allFlow.Alloc(count);
+                allTemp.Alloc(count);
+                allSoundSpeed.Alloc(count);
+                allPressure.Alloc(count);
+                allBatt.Alloc(count);
+                allPitch.Alloc(count);
+                allRoll.Alloc(count);
+                allSystem.Alloc(count);
+                allStatus.Alloc(count);
+                allMean.Alloc(count);
+                allX.Alloc(count);
+                allY.Alloc(count);
+                allZ.Alloc(count);
+                allE.Alloc(count);
+                allBeam1.Alloc(count);
+                allBeam2.Alloc(count);
+                allBeam3.Alloc(count);
+                allBeam4.Alloc(count);
 
                 if (systemInWaterCol.ReadDoubleArray(0, count, "", allSystem))
                 {
-                    realTimeData.SystemInWater = allSystem[count - 1];
+                    realTimeData.SystemInWater = ((double[])allSystem.ToSafeArray())[count - 1];
                 }
                 if (sampleNumberCol.ReadDoubleArray(0, count, "", allSampleNumber))
                 {
-                    realTimeData.SampleNumber = allSampleNumber[count - 1];
+                    realTimeData.SampleNumber = ((double[])allSampleNumber.ToSafeArray())[count - 1];
                 }
                 if (count > 0)
                 {
-                    var tm0 = iq_table.Samples[count - 1].ReadFieldEx("SampleTime", 0, "", 13);
+                    var tm0 = iq_table.get_Samples(count - 1).ReadFieldEx("SampleTime", 0, "", 13);
                     if (tm0 != null) realTimeData.Time = (DateTime)tm0;
                 }
-                if (depthCol.ReadDoubleArray(0, count, "", allDepth)) realTimeData.Depth = allDepth[count - 1];
-                if (stageCol.ReadDoubleArray(0, count, "", allStage)) realTimeData.Stage = allStage[count - 1];
+                if (depthCol.ReadDoubleArray(0, count, "", allDepth)) realTimeData.Depth = ((double[])allDepth.ToSafeArray())[count - 1];
+                if (stageCol.ReadDoubleArray(0, count, "", allStage)) realTimeData.Stage = ((double[])allStage.ToSafeArray())[count - 1];
                 if (flowCol.ReadDoubleArray(0, count, "", allFlow))
                 {
-                    realTimeData.Flow = allFlow[count - 1];
+                    realTimeData.Flow = ((double[])allFlow.ToSafeArray())[count - 1];
                     if (realTimeData.SystemInWater == 0)
                     {
                         realTimeData.Flow = double.NaN;
                     }
                 }
                 if (tempCol.ReadDoubleArray(0, count, "", allTemp))
-                    realTimeData.Temperature = allTemp[count - 1];
+                    realTimeData.Temperature = ((double[])allTemp.ToSafeArray())[count - 1];
                 if (RealTimeSession.sensorInfo.SystemInfo.InstrumentVersion >= 2201)
                 {
                     if (tempCol.ReadDoubleArray(0, count, "", allSoundSpeed))
-                        realTimeData.SoundSpeed = allSoundSpeed[count - 1];
+                        realTimeData.SoundSpeed = ((double[])allSoundSpeed.ToSafeArray())[count - 1];
                 }
                 if (pressureCol.ReadDoubleArray(0, count, "", allPressure))
-                    realTimeData.Pressure = allPressure[count - 1];
+                    realTimeData.Pressure = ((double[])allPressure.ToSafeArray())[count - 1];
                 if (battCol.ReadDoubleArray(0, count, "", allBatt))
-                    realTimeData.BatteryVoltage = allBatt[count - 1];
-                if (pitchCol.ReadDoubleArray(0, count, "", allPitch)) realTimeData.Pitch = allPitch[count - 1];
-                if (rollCol.ReadDoubleArray(0, count, "", allRoll)) realTimeData.Roll = allRoll[count - 1];
+                    realTimeData.BatteryVoltage = ((double[])allBatt.ToSafeArray())[count - 1];
+                if (pitchCol.ReadDoubleArray(0, count, "", allPitch)) realTimeData.Pitch = ((double[])allPitch.ToSafeArray())[count - 1];
+                if (rollCol.ReadDoubleArray(0, count, "", allRoll)) realTimeData.Roll = ((double[])allRoll.ToSafeArray())[count - 1];
                 if (RealTimeSession.sensorInfo.SystemInfo.InstrumentVersion >= 80)
                 {
                     if (systemStatusCol.ReadDoubleArray(0, count, "", allStatus))
-                        realTimeData.SystemStatus = allStatus[count - 1];
+                        realTimeData.SystemStatus = ((double[])allStatus.ToSafeArray())[count - 1];
                 }
                 else realTimeData.SystemStatus = double.NaN;
 
                 if (meanCol.ReadDoubleArray(0, count, "", allMean))
                 {
-                    realTimeData.MeanVelocity = allMean[count - 1];
+                    realTimeData.MeanVelocity = ((double[])allMean.ToSafeArray())[count - 1];
                     if (realTimeData.MeanVelocity == BadLong || realTimeData.MeanVelocity == BadShort)
                     {
                         realTimeData.MeanVelocity = double.NaN;
@@ -1324,7 +1324,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (xyzCol.ReadDoubleArray(0, count, "", allX))
                 {
-                    realTimeData.VelocityX = allX[count - 1];
+                    realTimeData.VelocityX = ((double[])allX.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityX == BadLong || realTimeData.VelocityX == BadShort)
                     {
                         realTimeData.VelocityX = double.NaN;
@@ -1336,7 +1336,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (yCol.ReadDoubleArray(0, count, "", allY))
                 {
-                    realTimeData.VelocityY = allY[count - 1];
+                    realTimeData.VelocityY = ((double[])allY.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityY == BadLong || realTimeData.VelocityY == BadShort)
                     {
                         realTimeData.VelocityY = double.NaN;
@@ -1348,7 +1348,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (zCol.ReadDoubleArray(0, count, "", allZ))
                 {
-                    realTimeData.VelocityZ = allZ[count - 1];
+                    realTimeData.VelocityZ = ((double[])allZ.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityZ == BadLong || realTimeData.VelocityZ == BadShort)
                     {
                         realTimeData.VelocityZ = double.NaN;
@@ -1360,7 +1360,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (eCol.ReadDoubleArray(0, count, "", allE))
                 {
-                    realTimeData.VelocityE = allE[count - 1];
+                    realTimeData.VelocityE = ((double[])allE.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityE == BadLong || realTimeData.VelocityE == BadShort)
                     {
                         realTimeData.VelocityE = double.NaN;
@@ -1372,7 +1372,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (beam1Col.ReadDoubleArray(0, count, "", allBeam1))
                 {
-                    realTimeData.VelocityBeam1 = allBeam1[count - 1];
+                    realTimeData.VelocityBeam1 = ((double[])allBeam1.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityBeam1 == BadLong || realTimeData.VelocityBeam1 == BadShort)
                     {
                         realTimeData.VelocityBeam1 = double.NaN;
@@ -1384,7 +1384,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (beam2Col.ReadDoubleArray(0, count, "", allBeam2))
                 {
-                    realTimeData.VelocityBeam2 = allBeam2[count - 1];
+                    realTimeData.VelocityBeam2 = ((double[])allBeam2.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityBeam2 == BadLong || realTimeData.VelocityBeam2 == BadShort)
                     {
                         realTimeData.VelocityBeam2 = double.NaN;
@@ -1396,7 +1396,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (beam3Col.ReadDoubleArray(0, count, "", allBeam3))
                 {
-                    realTimeData.VelocityBeam3 = allBeam3[count - 1];
+                    realTimeData.VelocityBeam3 = ((double[])allBeam3.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityBeam3 == BadLong || realTimeData.VelocityBeam3 == BadShort)
                     {
                         realTimeData.VelocityBeam3 = double.NaN;
@@ -1408,7 +1408,7 @@ namespace Talrarel.BusinessLogic.Devices
                 }
                 if (beam4Col.ReadDoubleArray(0, count, "", allBeam4))
                 {
-                    realTimeData.VelocityBeam4 = allBeam4[count - 1];
+                    realTimeData.VelocityBeam4 = ((double[])allBeam4.ToSafeArray())[count - 1];
                     if (realTimeData.VelocityBeam4 == BadLong || realTimeData.VelocityBeam4 == BadShort)
                     {
                         realTimeData.VelocityBeam4 = double.NaN;
@@ -1510,7 +1510,7 @@ namespace Talrarel.BusinessLogic.Devices
             var downloadedFileSize = existsFileName ? new FileInfo(downloadFileName).Length : 0;
             if (downloadedFileSize >= fileInfo.Size)
                 return true;
-            GlobalUtilities.CreateFolderForFileIfNeeded(downloadFileName);
+            CommonUtilities.CreateFolderForFileIfNeeded(downloadFileName);
             var createdYfs = false;
             if (RealTimeSession.yfs == null)
             {

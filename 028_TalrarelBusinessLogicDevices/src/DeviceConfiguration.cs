@@ -8,7 +8,6 @@ namespace Talrarel.BusinessLogic.Devices
     using Talrarel.Globals;
     using Talrarel.Globals.Localization;
     using Talrarel.Globals.Persistence;
-    using Talrarel.Globals.Display;
     using Components3;
     using Taltevan.C3;
     using Talrarel.Framework;

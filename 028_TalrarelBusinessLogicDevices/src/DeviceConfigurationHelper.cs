@@ -246,17 +246,17 @@ namespace Talrarel.BusinessLogic.Devices
 
             // check for both cells by rotated skew offsets
             if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y, lastVelCellEdge + deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z),
-                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
+                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.AsEnumerable().Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
                 isVelocityCellInsideChannel = false;
             if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y, firstVelCellEdge + deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z),
-                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
+                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.AsEnumerable().Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
                 isVelocityCellInsideChannel = false;
 
             if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y + skewCellLengthVelocityY, deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z + skewCellLengthVelocityZ),
-                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
+                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.AsEnumerable().Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
                 isVelocityCellInsideChannel = false;
             if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y - skewCellLengthVelocityY, deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z + skewCellLengthVelocityZ),
-                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
+                            deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.AsEnumerable().Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).ToArray()))
                 isVelocityCellInsideChannel = false;
 
             if (isVelocityCellInsideChannel)
@@ -430,7 +430,7 @@ namespace Talrarel.BusinessLogic.Devices
             // four points one unit beyond maxY, maxZ and minY, so everything above the profile
             // counts as inside; for pipes the Z points are followed by the Z2 points in reverse,
             // so the shape runs along one edge and back along the other.
-            if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y, deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z), deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(new Point[] { new Point(maxY + 1, deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Last().Z), new Point(maxY + 1, maxZ + 1), new Point(minY - 1, maxZ + 1), new Point(minY - 1, deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.First().Z) }).ToArray()))
+            if (!GlobalUtilities.CheckPointInsidePolygon(new Point(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y, deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z), deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe ? deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.AsEnumerable().Reverse().Select(p => new Point(p.Y, p.Z2))).ToArray() : deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Select(p => new Point(p.Y, p.Z)).Concat(new Point[] { new Point(maxY + 1, deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.Last().Z), new Point(maxY + 1, maxZ + 1), new Point(minY - 1, maxZ + 1), new Point(minY - 1, deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape.First().Z) }).ToArray()))
                 return false;
             return true;
         }
@@ -568,9 +568,9 @@ namespace Talrarel.BusinessLogic.Devices
                     return false;
             }
 
-            // IqBase models with Elite accept Index anywhere and other methods only in open
+            // Open-channel (base) models with Elite accept Index anywhere and other methods only in open
             // channels.
-            if (iqType == IqType.IqBase)
+            if (iqType == IqType.OpenChannel)
             {
                 if (isEliteOptionEnabled)
                 {

@@ -74,14 +74,14 @@ namespace Talrarel.BusinessLogic.Devices
                 this.SerialNumber = sensorInfo.SystemInfo.SerialNumber;
                 // A missing applicationOptions.enableIqElite field comes back as DBNull and is
                 // read as 0, meaning the option is disabled. Any nonzero byte means it is enabled.
-                IsEliteOptionEnabled = 0 != (byte)GlobalUtilities.DbNullReplace(sensorInfo.Structures["Info"].Get("applicationOptions.enableIqElite", "", Components3.eYdfFieldFormat.YDF_UINT8), (byte)0);
+                IsEliteOptionEnabled = 0 != (byte)GlobalUtilities.DbNullReplace(sensorInfo.get_Structures("Info").Get("applicationOptions.enableIqElite", "", Components3.eYdfFieldFormat.YDF_UINT8), (byte)0);
 
                 // This is set to true no matter what the file says.
                 IsAnalogOutputOptionEnabled = true;
 
                 this.IqType = DeviceConfiguration.GetIqTypeFromSensorInfo(sensorInfo);
 
-                var ppsettings = sensorInfo.Structures["IQSetup"];
+                var ppsettings = sensorInfo.get_Structures("IQSetup");
                 // FileName and SiteName are not checked for DBNull the way OperatorName is. A
                 // missing field would make the cast throw.
                 this.FileName = (string)ppsettings.Get("basicSetup.fileName", "", Components3.eYdfFieldFormat.YDF_CHAR);

@@ -113,7 +113,7 @@ namespace Talrarel.BusinessLogic.Devices
             // Beam 4 uses the "VB" subsample, and beams 1 to 3 use "PrfHeader-<n>". The number is
             // formatted with the invariant culture so the key matches regardless of the current
             // culture.
-            Components3.YdfSample sample = subsamplesTable.Samples[(uint)subsampleIndex].SubSamples[samplesName];
+            Components3.YdfSample sample = subsamplesTable.get_Samples((uint)subsampleIndex).get_SubSamples(samplesName);
 
             // The stored byte is cast straight to the enum. A value outside 0 to 2 gives an
             // unnamed EPingMethod and does not throw.
@@ -129,7 +129,7 @@ namespace Talrarel.BusinessLogic.Devices
             string bottomName = beamId == 4 ? "VbProfile" : "Profile-" + beamId.ToString(System.Globalization.CultureInfo.InvariantCulture);
             // The burst table is chosen with the same rule as the header: beam 4 reads "VbProfile"
             // and other beams read "Profile-<n>". Its SampleCount is the number of cells.
-            Components3.YdfTable burstsTable = subsamplesTable.BurstTables[bottomName].Bursts[(uint)subsampleIndex];
+            Components3.YdfTable burstsTable = subsamplesTable.get_BurstTables(bottomName).get_Bursts((uint)subsampleIndex);
             CellCount = (int)burstsTable.SampleCount;
             // A zero or negative cell size is replaced by half the pulse length. For example, a
             // 0.4 m pulse gives 0.2 m cells. This has to happen before any depth is computed.

@@ -5,8 +5,6 @@ namespace Talrarel.BusinessLogic.Devices
     using System.IO;
     using System.Linq;
 
-    using Talrarel.BusinessLogic.Devices.Data;
-    using Talrarel.BusinessLogic.Devices.FileData;
     using Talrarel.Framework;
     using Talrarel.Framework.Units;
     using Talrarel.Globals.Data;
@@ -71,7 +69,7 @@ namespace Talrarel.BusinessLogic.Devices
             var c3Session = new Components3.YdfDataSessionClass();
 
             // Flow.ydf does not have a workspace project file. We cannot apply any corrections.
-            if (!c3Session.OpenDirectFile(deviceFileData.FilePath))
+            if (!c3Session.OpenDirectFile(deviceFileData.FilePath, 0, null))
             {
                 throw new IOException();
             }
@@ -102,8 +100,8 @@ namespace Talrarel.BusinessLogic.Devices
                 try
                 {
                     var processBeamProfilesFunc = default(Func<ProfileDataPerBeam, int, Point[]>);
-                    flowTable = c3Session.Tables["flowData"];
-                    flowSubsampleTable = c3Session.Tables["FlowSubData"];
+                    flowTable = c3Session.get_Tables("flowData");
+                    flowSubsampleTable = c3Session.get_Tables("FlowSubData");
 
                     var endFileDataBuilderInfo = deviceFileData.DeviceConfiguration.BeamInfo;
                     var beam1SnrScale = endFileDataBuilderInfo[0].SnrScale;
@@ -244,14 +242,14 @@ namespace Talrarel.BusinessLogic.Devices
         /// </summary>
         internal static double[,] GetTransformationMatrix(Components3.YdfDataSession c3Session, double reverseFlow)
         {
-            var info = c3Session.SensorInfo.Structures["Info"];
-            var el = Math.Sin(info.Get("beamInfo[0].beamElevation", UnitString.Radians));
-            var cel = Math.Cos(info.Get("beamInfo[0].beamElevation", UnitString.Radians));
-            var ccos = Math.Cos(info.Get("beamInfo[0].beamAzimuth", UnitString.Radians));
+            var info = c3Session.SensorInfo.get_Structures("Info");
+            var el = Math.Sin((double)info.Get("beamInfo[0].beamElevation", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
+            var cel = Math.Cos((double)info.Get("beamInfo[0].beamElevation", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
+            var ccos = Math.Cos((double)info.Get("beamInfo[0].beamAzimuth", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
 
-            var fl = Math.Sin(info.Get("beamInfo[1].beamElevation", UnitString.Radians));
-            var cfl = Math.Cos(info.Get("beamInfo[1].beamElevation", UnitString.Radians));
-            var fcos = Math.Cos(info.Get("beamInfo[1].beamAzimuth", UnitString.Radians));
+            var fl = Math.Sin((double)info.Get("beamInfo[1].beamElevation", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
+            var cfl = Math.Cos((double)info.Get("beamInfo[1].beamElevation", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
+            var fcos = Math.Cos((double)info.Get("beamInfo[1].beamAzimuth", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE));
 
             // ox and oy are the divisors for the 2x2 inverse of beams 1 and 2. If the two beams
             // have the same elevation and azimuth, ox and oy are zero and the entries become
@@ -270,7 +268,7 @@ namespace Talrarel.BusinessLogic.Devices
             {
                 // Beams 3 and 4 map one-to-one onto axes 3 and 4. Each diagonal entry is 1 /
                 // (sin(elevation) * cos(azimuth)), with its sign flipped when reverse flow is set.
-                matrix[i, i] = reverseFlow / (Math.Sin(info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamElevation", UnitString.Radians)) * Math.Cos(info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamAzimuth", UnitString.Radians)));
+                matrix[i, i] = reverseFlow / (Math.Sin((double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamElevation", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE)) * Math.Cos((double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamAzimuth", UnitString.Radians, (byte)Components3.FastArrayType.FAT_DOUBLE)));
             }
 
             return matrix;
@@ -335,10 +333,10 @@ namespace Talrarel.BusinessLogic.Devices
             // Good cells for beams 0 to 3 come from the "UswFlow" subsample of the given subsample
             // index.
             var subSampleName = "UswFlow";
-            var subSample = subsamplesTable.Samples[(uint)subsampleIndex].SubSamples[subSampleName];
+            var subSample = subsamplesTable.get_Samples((uint)subsampleIndex).get_SubSamples(subSampleName);
             for (int beamIndex = 0; beamIndex < 4; beamIndex++)
             {
-                this.GoodCells[beamIndex] = (ushort)subSample.ReadFieldEx("NumberGoodCells", (uint)beamIndex, string.Empty);
+                this.GoodCells[beamIndex] = (ushort)subSample.ReadFieldEx("NumberGoodCells", (uint)beamIndex, string.Empty, 6);
             }
         }
 
@@ -422,7 +420,7 @@ namespace Talrarel.BusinessLogic.Devices
             var c3Session = new Components3.YdfDataSessionClass();
 
             // Flow.ydf does not have a workspace project file. We cannot apply any corrections.
-            if (!c3Session.OpenDirectFile(deviceFileData.FilePath))
+            if (!c3Session.OpenDirectFile(deviceFileData.FilePath, 0, null))
             {
                 throw new IOException();
             }
@@ -448,8 +446,8 @@ namespace Talrarel.BusinessLogic.Devices
                 var flowSubsampleTable = (Components3.YdfTable)null;
                 try
                 {
-                    flowTable = c3Session.Tables["flowData"];
-                    flowSubsampleTable = c3Session.Tables["FlowSubData"];
+                    flowTable = c3Session.get_Tables("flowData");
+                    flowSubsampleTable = c3Session.get_Tables("FlowSubData");
 
                     this.Depth = ((double[])DeviceFileData.GetTableFieldData<double>(flowTable, "Depth", (uint)sampleIndex, 1, 0, BaseUnits.Length.IqUnitName, double.NaN))[0];
                     if (double.IsNaN(this.Depth))
@@ -508,10 +506,10 @@ namespace Talrarel.BusinessLogic.Devices
         private void GetGoodCellsPerBeam(Components3.YdfTable subsamplesTable, int subsampleIndex)
         {
             var subSampleName = "UswFlow";
-            var subSample = subsamplesTable.Samples[(uint)subsampleIndex].SubSamples[subSampleName];
+            var subSample = subsamplesTable.get_Samples((uint)subsampleIndex).get_SubSamples(subSampleName);
             for (int beamIndex = 0; beamIndex < 4; beamIndex++)
             {
-                this.GoodCells[beamIndex] = (ushort)subSample.ReadFieldEx("NumberGoodCells", (uint)beamIndex, string.Empty);
+                this.GoodCells[beamIndex] = (ushort)subSample.ReadFieldEx("NumberGoodCells", (uint)beamIndex, string.Empty, 6);
             }
         }
     }

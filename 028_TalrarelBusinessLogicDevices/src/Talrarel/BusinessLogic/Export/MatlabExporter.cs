@@ -10,7 +10,6 @@ using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.Units;
 using Talrarel.Globals;
 using Talrarel.Globals.Localization;
-using Talrarel.Globals.Workspace;
 using csmatio.io;
 using csmatio.types;
 using Components3;
@@ -94,7 +93,7 @@ namespace Talrarel.BusinessLogic.Export
                 // failed open throws unless the session reports the failed state.
                 if (!dataSession.OpenDirectFile(filePath, 0x200000u, null) && dataSession.SessionState != eYdfSessionState.C3Failed)
                     throw new IOException();
-                var ydfTable = dataSession.Tables["flowData"];
+                var ydfTable = dataSession.get_Tables("flowData");
                 if (ydfTable != null)
                     sampleCount = (int) ydfTable.SampleCount;
                 else
@@ -130,10 +129,10 @@ namespace Talrarel.BusinessLogic.Export
             dataSession2.YdfSession.GetFieldNames(true);
             var ofm = new DeviceConfiguration(dsSourceFile);
             
-            var src = dsSourceFile.SensorInfo.Structures["IQSetup"]; 
+            var src = dsSourceFile.SensorInfo.get_Structures("IQSetup"); 
             
-            var currentTable = dsSourceFile.Tables["FlowSubData"];
-            var flowTable = dsSourceFile.Tables["FlowData"];
+            var currentTable = dsSourceFile.get_Tables("FlowSubData");
+            var flowTable = dsSourceFile.get_Tables("FlowData");
 
             var flowSamples = flowTable.SampleCount;
 
@@ -157,7 +156,7 @@ namespace Talrarel.BusinessLogic.Export
             // every profile row uses it.
             double[,] TransformationMatrix = GetTransformationMatrix(dsSourceFile, reverseFlowDouble);
 
-            var iqStateStructure = dataSession2.SensorInfo.Structures["iqState"];
+            var iqStateStructure = dataSession2.SensorInfo.get_Structures("iqState");
             IqState iqState = null;
             // With no iqState structure in the file, iqState stays null and is passed on as null
             // to GetIQStateMatlabStucture, which reads its members directly.
@@ -1387,7 +1386,7 @@ namespace Talrarel.BusinessLogic.Export
         /// </summary>
         internal static double[,] GetTransformationMatrix(YdfDataSession c3Session, double reverseFlow)
         {
-            var Info = c3Session.SensorInfo.Structures["Info"];
+            var Info = c3Session.SensorInfo.get_Structures("Info");
 
             double beam0EleSin = Math.Sin((double)Info.Get("beamInfo[0].beamElevation", "rad", (byte)FastArrayType.FAT_DOUBLE));
             double beam0EleCos = Math.Cos((double)Info.Get("beamInfo[0].beamElevation", "rad", (byte)FastArrayType.FAT_DOUBLE));

@@ -62,7 +62,7 @@ namespace Talrarel.BusinessLogic.Export
                 }
                 else
                 {
-                    YdfTable ydfTableRef = session.Tables["flowData"];
+                    YdfTable ydfTableRef = session.get_Tables("flowData");
                     if(ydfTableRef != null)
                     {
                         sampleCount = (int)ydfTableRef.SampleCount;
@@ -99,8 +99,8 @@ namespace Talrarel.BusinessLogic.Export
             var cancel = new CancellationTokenSource();
             C3Session = DeviceFileData.OpenFileAndApplyWorkspaceFileChanges(filePath, cancel, sampleFlags, currentSoundSpeedRatio);
             SoundSpeedRatio = currentSoundSpeedRatio;
-            FlowTable = C3Session.Tables["flowData"];
-            FlowSubsampleTable = C3Session.Tables["FlowSubData"];
+            FlowTable = C3Session.get_Tables("flowData");
+            FlowSubsampleTable = C3Session.get_Tables("FlowSubData");
 
             return true;
 
@@ -182,7 +182,7 @@ namespace Talrarel.BusinessLogic.Export
                 case Devices.ProfileDerivedData.DerivedDataType.Snr:
                     {
                     // Read the scale & offsets for Amplitude<->SNR conversion
-                    PeldetroFixedValue infoValues = this.C3Session.SensorInfo.Structures["Info"];
+                    PeldetroFixedValue infoValues = this.C3Session.SensorInfo.get_Structures("Info");
                     // Default SNR scale and offset per beam, kept when the instrument info is
                     // older or holds near-zero values.
                     double[] snrScale = new double[] { 0.1, 0.1, 0.1, 0.1, 0.1 };
@@ -334,7 +334,7 @@ namespace Talrarel.BusinessLogic.Export
         {
             const string subsample = "UswFlow";
 
-            YdfSample subsampleData = subsamplesTable.Samples[(uint)subsampleIndex].SubSamples[subsample];
+            YdfSample subsampleData = subsamplesTable.get_Samples((uint)subsampleIndex).get_SubSamples(subsample);
             for (int bi = 0; bi < 4; bi++)
             {
                 object val = subsampleData.ReadFieldEx("NumberGoodCells", (uint)bi, "", 6);

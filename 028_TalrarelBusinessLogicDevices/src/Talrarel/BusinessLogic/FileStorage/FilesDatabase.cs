@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Globals;
-using Talrarel.Globals.Extensions;
 using Talrarel.Globals.Persistence;
 
 namespace Talrarel.BusinessLogic.FileStorage
