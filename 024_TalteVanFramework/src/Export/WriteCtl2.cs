@@ -54,7 +54,7 @@ namespace TalteVan.Framework.Export
             // The frequency is taken from the first probe that has details. It is written as NaN
             // when no point measurement carries probe details.
             double systemFrequency = GetSystemFrequency(dataFile, pointMeasurementDetailsProvider);
-            result.AppendLine(((localize) ? Lang.PC_Export_AdvSystemFrequency : "ADV_System_Frequency") + separator + Frequency.DisplayUnit.Abbreviation + separator + systemFrequency.ToString(@"F2"));
+            result.AppendLine(((localize) ? Lang.PC_Export_AdvSystemFrequency : "ADV_System_Frequency") + separator + Frequency.DisplayUnit.Abbreviation + separator + Frequency.ConvertToDisplayUnit(systemFrequency).ToString(@"F2"));
 
             WriteAllProbeInfo(dataFile.Stations, result, localize, separator);
 

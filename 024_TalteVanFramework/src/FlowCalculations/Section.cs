@@ -40,8 +40,8 @@ namespace TalteVan.Framework.FlowCalculations {
             if (TransectOrigin != EdgeOrigin.Undefined && LocationOrigin != EdgeOrigin.Undefined) {
                 ComputeDischarge(configuration.Discharge.DischargeEquation, stations);
                 // Uncertainty runs after ComputeDischarge because it reads the Panels filled
-                // there, but before AverageVelocity is set, so AverageVelocity.X is read while
-                // AverageVelocity still holds its default.
+                // there, and after AverageVelocity, whose X sets the IVE velocity floor.
+                AverageVelocity = AreaWeightedAverageVelocity(stations);
                 ComputeUncertainty(configuration.Discharge.DischargeEquation, configuration.Discharge.DischargeUncertainty, stations);
             }
 

@@ -59,7 +59,7 @@ namespace TalteVan.Framework.Utilities
                 throw new ArgumentException();
 
             // Copy (doing this because the data file has already been created for the user when this is saved, we don't want to save that information since it may be the wrong data collection type - think of HCP and switching to another manufacturer... we don't want a mix of HCP and ADV in one file!)
-            dataFile = new DataFile(dataFile.Properties, dataFile.Configuration);
+            dataFile = new DataFile(dataFile.Properties.Clone(), dataFile.Configuration);
 
             // Clear unnecessary properties
             dataFile.Properties.Comment = null;

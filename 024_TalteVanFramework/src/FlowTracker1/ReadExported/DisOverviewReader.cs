@@ -147,8 +147,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                     // on, becomes the comment, which is empty when none follows.
                     if (tokens[1].IndexOf('%') != -1)
                     {
-                        // The substring ends one character before the '%', not at it.
-                        MountingCorrection = Util.ExpectDouble(tokens[1].Substring(0, indexOfPercentage - 1));
+                        MountingCorrection = Util.ExpectDouble(tokens[1].Substring(0, indexOfPercentage));
                         MountingCorrectionSoftwareComment = String.Join(" ", new ArraySegment<string>(tokens, 2, tokens.Length - 2));
                     }
                     else
@@ -332,12 +331,9 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                     {
                         Double v = Util.ExpectDouble(tokens[1]);
                         String unit = tokens[2];
-                        // Unlike the other speed values, Verr is stored as read without base-unit
-                        // conversion. The unit token is only checked, so the stored number is in
-                        // whichever of m/s or ft/s the file used.
                         if (unit == "m/s" || unit == "ft/s")
                         {
-                            MeanVerr = v;
+                            MeanVerr = unit == "m/s" ? v : Units.MeasurementTypeImplementations.SpeedMeasurementType.FeetPerSecondUnit.ConvertToBaseUnit(v);
                         }
                         else
                         {

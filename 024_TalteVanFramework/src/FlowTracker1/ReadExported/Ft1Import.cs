@@ -230,7 +230,8 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                         config.SoundSpeed = (Ctl.TemperatureMode == "MEASURED" ? double.NaN : Ctl.DefaultSoundSpeed);
                         break;
                     case "MountingCorrection":
-                        config.MountingCorrection = Ctl.MountingCorrection;
+                        // The CTL gives percent; the configuration holds a fraction.
+                        config.MountingCorrection = Ctl.MountingCorrection / 100;
                         break;
                 }
             }

@@ -31,11 +31,10 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
         protected override PointMeasurementDetails FillPointMeasurementDetails(DisPointMeasurement pIn, DatSample[] datSamples, ProbeInfo probeInfo, int boundaryAvoidanceStatusIndex)
         {
             double temp = double.NaN, batt = double.NaN, soundSpeed = double.NaN;
-            // Outside General mode a station has one summary row, so matching by station suffices;
-            // in General mode a station may hold several depths, so the fractional depth must
-            // match too.
+            // In General mode a station has one summary row, so matching by station suffices;
+            // otherwise a station may hold several depths, so the fractional depth must match too.
             List<SumPointMeasurement> sumMeasurements =
-                (CollectionMode() != DataCollectionMode.General)
+                (CollectionMode() == DataCollectionMode.General)
                     ? Sum.PointMeasurements.Where(m => m.Station == pIn.Station).ToList()
                     : Sum.PointMeasurements.Where(m => m.Station == pIn.Station &&
                                                        TalteVan.Globals.GlobalUtilities.DoublesAreEqual(m.FractionalDepth, pIn.FractionalDepth)).ToList();

@@ -232,6 +232,17 @@ namespace TalteVan.Framework.Communication.Desktop
             {IsBackground = true}.Start();
         }
 
+        /// <summary>
+        /// Serves a port the caller opened (an in-memory line in tests) instead of the USB and
+        /// Bluetooth ports: no port thread runs, the caller calls DataReceived when data arrives.
+        /// </summary>
+        internal DesktopCommunicator(ICommunicationStreamRS232 port)
+        {
+            _commandProcessor = new CommandProcessor(this);
+            _currentSerialPort = port;
+            _mode = DesktopCommunicatorMode.CommunicationOn;
+        }
+
         private static ICommunicationStreamRS232 OpenUsbPort()
         {
             if (GlobalConstants.IsRunningOnDesktop)
@@ -301,7 +312,7 @@ namespace TalteVan.Framework.Communication.Desktop
         /// Fills the receive buffer and hands each completed line to ProcessRequest; control bytes
         /// and bytes above 127 split lines and are dropped.
         /// </summary>
-        private void DataReceived()
+        internal void DataReceived()
         {
             try
             {
