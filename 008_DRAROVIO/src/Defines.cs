@@ -30,6 +30,11 @@ namespace DRAROVIO
         /// </summary>
         public static Dictionary<string,string> msg;
 
+        /// <summary>
+        /// Vertical units of the cmbUnits combo, in its item order: milliseconds, metres.
+        /// </summary>
+        public enum units { nanoseconds, meters };
+
         /********************************************************************************/
         /* MessageBox_Top																*/
         /********************************************************************************/
@@ -44,4 +49,9 @@ namespace DRAROVIO
             return result;
         }
     }
+
+    /// <summary>
+    /// Polarity radio button stored in the configuration, in SEGY.setPolarity's order.
+    /// </summary>
+    public enum rdoPolarityState { Normal, Rect, Clip };
 }

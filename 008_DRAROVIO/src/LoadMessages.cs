@@ -33,7 +33,7 @@ namespace DRAROVIO
             // GetModuleHandle with a null name returns the handle of the executable that started
             // the process, not of this assembly's DLL. The handle is not reference-counted and
             // must not be freed.
-            IntPtr module = GetModuleHandle(null);
+            IntPtr module = (Environment.OSVersion.Platform == PlatformID.Unix) ? TestDLL.dlopen(null, 2) : GetModuleHandle(null);
             // The keys are copied first because Defines.msg is assigned to inside the loop, and
             // changing a Dictionary's value while enumerating its live Keys collection throws
             // InvalidOperationException in .NET Framework.

@@ -903,7 +903,7 @@ public class coRTL
         if ((libId == System.IntPtr.Zero))
             return false;
 
-        IntPtr cortl_getintf_ptr = GetProcAddress(libId, "cortl_getintf");
+        IntPtr cortl_getintf_ptr = (Environment.OSVersion.Platform == PlatformID.Unix) ? TestDLL.dlsym(libId, "cortl_getintf") : GetProcAddress(libId, "cortl_getintf");
         if (cortl_getintf_ptr == System.IntPtr.Zero)
             return false;
 

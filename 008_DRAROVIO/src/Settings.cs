@@ -45,7 +45,7 @@ namespace DRAROVIO
             }
             // Trailing separators are stripped so the joins below can add exactly one backslash,
             // e.g. "C:\proj\" plus "a.sgy" gives "C:\proj\a.sgy".
-            projectPath = projectPath.Trim(new char[] { '/', '\\' });
+            projectPath = projectPath.TrimEnd(new char[] { '/', '\\' });
 
             bad_read = false;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using SharpGL;
 using System.Linq;
 
-using coRTL.dll;
 
 namespace DRAROVIO
 {

@@ -774,7 +774,7 @@ namespace DRAROVIO
 
             for (int i = 0; i < num_traces; i++)
             {
-                double val = segy.getValue(trace, i, useFilter: true, 1, !frmSet.rdoAlignTrace.Checked);
+                double val = segy.getValue(trace, i, noTVG: false, 1, !frmSet.rdoAlignTrace.Checked);
                 int x = (int)Math.Round((val - minVal) / (maxVal - minVal) * (double)(width - 1));
                 if (x < 0)
                 {
@@ -804,7 +804,7 @@ namespace DRAROVIO
                     }
                     else
                     {
-                        double valOrg = segy.getValue(trace, i, useFilter: false, 1, !frmSet.rdoAlignTrace.Checked);
+                        double valOrg = segy.getValue(trace, i, noTVG: true, 1, !frmSet.rdoAlignTrace.Checked);
                         x = (int)Math.Round((valOrg - minVal) / (maxVal - minVal) * (double)(width - 1));
                     }
 

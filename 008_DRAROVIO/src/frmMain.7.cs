@@ -49,7 +49,7 @@ namespace DRAROVIO
                 }
             }
 
-            target.UpdateDatabase(geo);
+            target.UpdateDatabase(geo, 0, true);
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 
-using MyLib3;
 
 namespace DRAROVIO
 {

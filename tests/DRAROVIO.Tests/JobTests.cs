@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Linq;
+using DRAROVIO;
+using Xunit;
+
+namespace DRAROVIO.Tests
+{
+    public class JobTests
+    {
+        [Fact]
+        public void ReadsSegyLineWithSeveralTraces()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 400, (t, i) => 100 * t + i));
+
+                Assert.Equal(new[] { 5 }, segy.ntraces.ToArray());
+                Assert.Equal(400, segy.maxsamps);
+                Assert.Equal(5, segy.data_type);
+                Assert.Equal(10000, segy.Nyquist);
+                Assert.Equal(237.0, segy.getValue(2, 37, true, 0));
+                Assert.Equal(3, segy.traces[3].sec);
+            }
+        }
+    
+        [Fact]
+        public void PicksReflectorAndExportsXyz()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 400, (t, i) => i == 200 ? 1000 : 1));
+                s.LoadTracks();
+                // Clicks on reflector 1 at trace 1 and trace 3, sample 200 (10 ms two-way time).
+                var line = new Line(1, 200, s.Dir, segy.fname, 0, s.Main.settings, 0);
+                line.AddPoint(3, 200);
+                line.write2xyz(s.Main, 1, null);
+
+                string[] rows = File.ReadAllLines(Path.Combine(s.Dir, "Sort", "line1.reflector1.xyz"));
+                Assert.Equal(new[] { "500010.00,6000000.00,7.50", "500030.00,6000000.00,7.50" }, rows);
+            }
+        }
+    
+        [Fact]
+        public void DetectsSeabedOnSyntheticTraces()
+        {
+            using (var s = new Survey())
+            {
+                // The seabed echo deepens by 4 samples a trace, from sample 120; weak noise above.
+                // The pick is the first sample where the echo falls again.
+                var segy = s.Read(s.WriteSegy("line1.sgy", 6, 400, (t, i) =>
+                    i == 120 + 4 * t ? 900f : i == 121 + 4 * t ? 500f : (i % 7) - 3f));
+                var seabed = new Seabed(s.Dir, segy.fname, 0);
+                seabed.calcSeabed(ref segy, 1.0, 0, false);
+
+                Assert.Equal(new[] { 121, 125, 129, 133, 137, 141 }, seabed.depth);
+            }
+        }
+
+        [Fact]
+        public void AppliesExponentialTvgGain()
+        {
+            using (var s = new Survey())
+            {
+                s.Main.frmSet.rdoTVGExponential.Checked = true;
+                s.Main.frmSet.nudTVGExp.Value = 2;
+                s.Main.frmSet.nudTVGGain.Value = 4;
+                var segy = s.Read(s.WriteSegy("line1.sgy", 3, 201, (t, i) => 10f));
+                double[] gain;
+                new TVG().generate(s.Main, segy.maxsamps, out gain);
+                segy.setTVG1(gain);
+
+                // Gain rises from 0 to the set 4 as (e^(2x) - 1) / (e^2 - 1) over the trace.
+                Assert.Equal(40.0, segy.getValue(1, 200), 6);
+                Assert.Equal(40 * (Math.E - 1) / (Math.E * Math.E - 1), segy.getValue(1, 100), 6);
+                Assert.Equal(10.0, segy.getValue(1, 100, true));
+            }
+        }
+
+        [Fact]
+        public void BandPassFilterKeepsTheBandOnly()
+        {
+            using (var s = new Survey())
+            {
+                // About 1 kHz plus 8 kHz at 20 kHz sampling (25 and 205 cycles a 512-sample
+                // trace); the pass band is 0.5 to 2 kHz.
+                Func<int, double> low = i => 100 * Math.Sin(2 * Math.PI * 25 * i / 512.0);
+                var segy = s.Read(s.WriteSegy("line1.sgy", 2, 512, (t, i) => (float)(low(i) + 100 * Math.Sin(2 * Math.PI * 205 * i / 512.0))));
+                segy.filter_data(true, 500, 2000, 1.0, new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true });
+
+                for (int i = 100; i < 400; i += 37)
+                    Assert.Equal(low(i), segy.getValue(1, i, true), 0);
+            }
+        }
+
+        [Fact]
+        public void ExportsFenceFileOfTheLine()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 300, (t, i) => i == 100 ? 1000 : 1));
+                segy.generateImage(new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true });
+                s.LoadTracks();
+                s.Main.seabed.calcSeabed(ref segy, 1.0, 0, false);
+                new Fence(s.Main).exportToFile();
+
+                using (var r = new BinaryReader(File.OpenRead(Path.Combine(s.Dir, "DRAROVIO", "line1.sgy.fence"))))
+                {
+                    Assert.Equal(300, r.ReadInt32());
+                    Assert.Equal(5, r.ReadInt32());
+                    r.ReadInt32();
+                    var x = Enumerable.Range(0, 5).Select(i => r.ReadDouble()).OrderBy(v => v);
+                    Assert.Equal(new[] { 500000.0, 500010, 500020, 500030, 500040 }, x);
+                }
+                s.Main.frmSet.UpdateFenceFiles(s.Dir + "\\DRAROVIO\\");
+                Assert.Equal(new object[] { "line1.sgy" }, s.Main.frmSet.lstFenceFiles.Items.Cast<object>());
+            }
+        }
+
+        [Fact]
+        public void SavesAndLoadsConfiguration()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+            using (var s = new Survey())
+            {
+                var set = s.Main.frmSet;
+                Isopach(set);
+                var config = new Configuration();
+                Line tvg;
+                config.Load(s.Main, set, s.Main.vt, new frmFence(s.Main), out tvg);
+                set.nudZoomX.Value = 2.5m;
+                set.cmbCTable.SelectedIndex = 3;
+                set.txtLow.Text = "1.5";
+                set.chkTVG.Checked = true;
+                set.AddIsopachControls(2);
+                set.isopach_controls[1].to.SelectedIndex = 4;
+                set.isopach_controls[1].transparency_value.Value = 40;
+                config.Update(s.Main, set, s.Main.vt, new frmFence(s.Main), null);
+                config.WriteToFile(file);
+            }
+            using (var s = new Survey())
+            {
+                var set = s.Main.frmSet;
+                Isopach(set);
+                var config = new Configuration();
+                config.ReadFromFile(file);
+                Line tvg;
+                config.Load(s.Main, set, s.Main.vt, new frmFence(s.Main), out tvg);
+
+                Assert.Equal(2.5m, set.nudZoomX.Value);
+                Assert.Equal(3, set.cmbCTable.SelectedIndex);
+                Assert.Equal("1.5", set.txtLow.Text);
+                Assert.True(set.chkTVG.Checked);
+                Assert.Equal(2, set.isopach_controls.Count);
+                Assert.Equal(4, set.isopach_controls[1].to.SelectedIndex);
+                Assert.Equal(40, set.isopach_controls[1].transparency_value.Value);
+            }
+            File.Delete(file);
+        }
+
+        /// <summary>
+        /// The isopach lists as the main form's start fills them: seabed, then the reflectors.
+        /// </summary>
+        static void Isopach(frmSettings set)
+        {
+            foreach (var cmb in new[] { set.cmbIsopachPolygonFrom, set.cmbIsopachPolygonTo })
+            {
+                cmb.Items.Add("Seabed");
+                for (int i = 0; i < 20; i++)
+                    cmb.Items.Add("Reflector " + (i + 1));
+            }
+            set.cmbIsopachPolygonFrom.SelectedIndex = 0;
+            set.cmbIsopachPolygonTo.SelectedIndex = 1;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using DRAROVIO;
+using Xunit;
+
+namespace DRAROVIO.Tests
+{
+    public class RuleTests
+    {
+        [Fact]
+        public void LicenceCheckRefusesWithoutDongle()
+        {
+            using (var s = new Survey())
+            {
+                // The dongle library is there, so the refusal is the check's own.
+                Assert.True(new TestDLL().CheckDLLExists("nps64.dll"));
+                Assert.False(new Hardlock().Check());
+            }
+        }
+
+        [Fact]
+        public void ExportedEdtReadsBackAsTrack()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 400, (t, i) => i == 200 ? 1000 : 1));
+                s.LoadTracks();
+                var line = new Line(1, 200, s.Dir, segy.fname, 0, s.Main.settings, 0);
+                line.AddPoint(3, 200);
+                string edt = line.write2edt(s.Main, null);
+
+                var all = new All();
+                all.OpenRead(edt);
+                all.ReadHeader();
+                Assert.Equal(2, all.version);
+                Assert.Equal(2, all.rec_count);
+                double time = 0, easting = 0, northing = 0;
+                all.ReadRecord(ref time, ref easting, ref northing);
+                all.ReadRecord(ref time, ref easting, ref northing);
+                all.CloseRead();
+                Assert.Equal(new[] { 43203.0, 500030, 6000000 }, new[] { time, easting, northing });
+            }
+        }
+
+        [Fact]
+        public void NavigationFromRawLoggerPositions()
+        {
+            using (var s = new Survey())
+            {
+                string segy = s.WriteSegy("line1.sgy", 4, 100, (t, i) => 1f);
+                // The logger's device 2 fixes every 2 s from 12:00:00, moving 20 m a fix.
+                File.WriteAllLines(Path.Combine(s.Dir, "Raw", "line1.raw"), new[] { "FTP NEW 2", "DEV 2 4 \"Navigation\"", "EOH" }
+                    .Concat(Enumerable.Range(0, 4).Select(k => string.Format("POS 2 {0} {1} 7000000", 43200 + 2 * k, 700000 + 20 * k))));
+                s.Main.settings.use_nav_from[0] = (int)Navigation.USE_NAV_FROM.RAW;
+                s.Read(segy);
+                s.LoadTracks();
+
+                Assert.Equal(new[] { 700000.0, 700010, 700020, 700030 }, s.Main.vt.tracks.positions[0].X[0]);
+                Assert.Equal(2, s.Main.settings.raw_nav_device[0]);
+            }
+        }
+
+        [Fact]
+        public void TargetsPersistInTheTargetDatabase()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 400, (t, i) => 1f));
+                s.LoadTracks();
+                new Target(s.Dir, s.Main.geo).AddTarget(s.Main.vt.tracks, ref segy, s.Main.geo, 1.5, true, true, 2, 100, "line1.sgy", null, 0, 7.5);
+
+                var t = new Target(s.Dir, s.Main.geo).targets.Single();
+                Assert.Equal(new object[] { "12:00:02", "2020-04-09", "line1.sgy", 7.5, 1.5, 500020.0 },
+                    new object[] { t.name, t.date, t.segy_file, t.depth, t.isopach, t.x_pos });
+            }
+        }
+    }
+}
