@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using Divelements.SandRibbon;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Talrarel.Ctd.CtdFiles;
 using Talrarel.Ctd.Data;

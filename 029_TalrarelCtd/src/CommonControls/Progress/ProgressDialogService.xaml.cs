@@ -3,8 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Threading;
 using Talrarel.Framework.Ioc;
-using Talrarel.Framework.IO.Processing;
-using Talrarel.Framework.Threading;
 using Talrarel.Framework.UI;
 
 namespace Talrarel.Ctd.CommonControls.Progress

@@ -3,11 +3,8 @@ using System.Windows;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Win32.SafeHandles;
-using Talrarel.Ctd.BusinessLogic.Compression;
-using Talrarel.Ctd.CtdFileFormats;
 using Talrarel.Ctd.CtdFiles;
 using Talrarel.Ctd.SharedModels.Files;
-using Talrarel.Ctd.WpfUtilities;
 
 namespace Talrarel.Ctd.Dialogs.Export
 {

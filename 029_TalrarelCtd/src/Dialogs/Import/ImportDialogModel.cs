@@ -20,8 +20,12 @@ namespace Talrarel.Ctd.Dialogs.Import
     /// the background against stored files (new, identical or changed), checks the project and
     /// merge inputs, and runs the import on a worker thread.
     /// </summary>
-    public class ImportDialogModel : INotifyPropertyChanged
+    public class ImportDialogModel : INotifyPropertyChanged, Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         private readonly CtdFileManager _ctdFileManager;
         private readonly ProjectManager _projectManager;
 
@@ -216,7 +220,7 @@ namespace Talrarel.Ctd.Dialogs.Import
                                             // difference, including length, gives Varying.
                                             var areTheSame = AreByteArraysTheSame(sourceFileData, destinationFileData);
 
-                                            UpdateFileMergeStatus(fileName, areTheSame ? FileMergeStatus.Identical : FileMergeStatus.Varying);
+                                            UpdateFileMergeStatus(fileName, areTheSame ? FileMergeStatus.Existing : FileMergeStatus.ExistingWithDifferentRaw);
                                         }
                                     }
                                 }
@@ -242,7 +246,7 @@ namespace Talrarel.Ctd.Dialogs.Import
 
                                 var areTheSame = AreByteArraysTheSame(sourceFileData, destinationFileData);
 
-                                UpdateFileMergeStatus(fileName, areTheSame ? FileMergeStatus.Identical : FileMergeStatus.Varying);
+                                UpdateFileMergeStatus(fileName, areTheSame ? FileMergeStatus.Existing : FileMergeStatus.ExistingWithDifferentRaw);
                             }
                         }
                     }
@@ -434,7 +438,7 @@ namespace Talrarel.Ctd.Dialogs.Import
             {
                 inputsOk = false;
             }
-            else if (ImportProjectSetting == ImportProjectSetting.None)
+            else if (ImportProjectSetting == ImportProjectSetting.ImportProjectInformation)
             {
                 inputsOk = true;
             }
@@ -633,7 +637,7 @@ namespace Talrarel.Ctd.Dialogs.Import
                                                 // Under Ignore an existing file keeps its record and
                                                 // storage untouched; any other setting removes the
                                                 // old record before the new one is written.
-                                                if (ImportMergeSetting == ImportMergeSetting.Ignore)
+                                                if (ImportMergeSetting == ImportMergeSetting.KeepExistingVersion)
                                                     continue;
                                                 else
                                                     _ctdFileManager.RemoveFileRecordFromDatabase(existingCtdFile.Id);
@@ -695,7 +699,7 @@ namespace Talrarel.Ctd.Dialogs.Import
                                         f => f.FileName == fileNameWithoutExtension);
                                 if (existingCtdFile != null)
                                 {
-                                    if (ImportMergeSetting == ImportMergeSetting.Ignore)
+                                    if (ImportMergeSetting == ImportMergeSetting.KeepExistingVersion)
                                         continue;
                                     else
                                         _ctdFileManager.RemoveFileRecordFromDatabase(existingCtdFile.Id);
@@ -726,7 +730,7 @@ namespace Talrarel.Ctd.Dialogs.Import
 
         private void ApplyProjectSettings(CtdDiskFileInfo ctdFile)
         {
-            // With ImportProjectSetting.None the project list in the file is left as it was.
+            // With ImportProjectSetting.ImportProjectInformation the project list in the file is left as it was.
             if (ImportProjectSetting == ImportProjectSetting.AssignToExistingProject)
                 ctdFile.SetNewProjectsList(new[] { SelectedExistingProject.Name });
 

@@ -11,8 +11,6 @@ namespace Talrarel.Ctd.Dialogs.Maps
     using Globals.Localization;
     using Map;
     using Microsoft.Research.DynamicDataDisplay.Charts.Maps;
-    using Microsoft.Research.DynamicDataDisplay.Charts.Maps.RenderingGrid;
-    using Microsoft.Research.DynamicDataDisplay.Common.Auxiliary;
 
     /// <summary>
     /// Interaction logic for TestMapSettingsDialog.xaml

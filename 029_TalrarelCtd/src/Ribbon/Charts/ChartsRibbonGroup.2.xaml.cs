@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Microsoft.Research.DynamicDataDisplay.DataSources;
 using Talrarel.Ctd.CtdFiles;
 using Talrarel.Ctd.Settings;
 using Talrarel.Framework.Ioc;

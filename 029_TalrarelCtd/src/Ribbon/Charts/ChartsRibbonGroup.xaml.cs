@@ -17,12 +17,12 @@ namespace Talrarel.Ctd.Ribbon.Charts
 		/// </summary>
 		private void DownSamplesActivate( Object sender, RoutedEventArgs e1 )
 		{
-			ViewModel.SampleListType = SampleListType.Down;
+			ViewModel.SampleListType = SampleListType.DownOnly;
 		}
 
 		private void UpSamplesActivate( Object sender, RoutedEventArgs e1 )
 		{
-			ViewModel.SampleListType = SampleListType.Up;
+			ViewModel.SampleListType = SampleListType.UpOnly;
 		}
 
 		private void DownAnUpSamplesActivate( Object sender, RoutedEventArgs e1 )

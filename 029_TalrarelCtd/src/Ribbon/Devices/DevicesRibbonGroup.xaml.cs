@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Markup;
-using Talrarel.Ctd.WpfUtilities;
 using Talrarel.Framework.UI;
 using Talrarel.Globals.Localization;
 

@@ -16,7 +16,7 @@ namespace Talrarel.Ctd.SharedModels.Files
     /// Holds the FileModels that match the current DataFilter, newest cast first. It is rebuilt
     /// when the filter changes and patched when a single file is updated.
     /// </summary>
-    [Component]
+    [Component(Lifestyle.Singleton)]
     public sealed class FileListModel : ReadOnlyObservableCollection<FileModel>, IDisposable
     {
         #region Public members

@@ -25,8 +25,12 @@ namespace Talrarel.Ctd.UserControls.Charts
     /// files.
     /// </summary>
     [Component]
-    public sealed class ChartsControlModel : INotifyPropertyChanged, IDisposable
+    public sealed class ChartsControlModel : INotifyPropertyChanged, IDisposable, Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         #region Fields
 
         /// <summary>
@@ -377,7 +381,7 @@ namespace Talrarel.Ctd.UserControls.Charts
         {
             // Must run on the UI thread; the timer and _updateAxesInfo have no locking.
             Application.Current.Dispatcher.VerifyAccess();
-            if (AppSettings.ChartsAxisSynchronization == ChartsAxisSynchronization.None)
+            if (AppSettings.ChartsAxisSynchronization == ChartsAxisSynchronizationType.None)
             {
                 return;
             }

@@ -7,8 +7,12 @@ namespace Talrarel.Ctd.UserControls.Files
     /// Transient, so each resolve gets its own instance and its own control reference.
     /// </summary>
     [Component(Lifestyle.Transient)]
-    public sealed class FilesControlModel
+    public sealed class FilesControlModel : Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         private FilesControl _filesControl;
 
         public FileListModel Files { get; private set; }

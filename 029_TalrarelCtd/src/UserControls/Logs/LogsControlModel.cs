@@ -6,8 +6,12 @@ using Talrarel.Framework.Ioc;
 namespace Talrarel.Ctd.UserControls.Logs
 {
     [Component]
-    public sealed class LogsControlModel : IDisposable
+    public sealed class LogsControlModel : IDisposable, Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         private const int MaxLogRecords = 1000;
         private readonly Logger _logger;
 

@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.Charts;
 using Microsoft.Research.DynamicDataDisplay.Charts.Maps;
-using Microsoft.Research.DynamicDataDisplay.Charts.Navigation;
 using Talrarel.Ctd.CtdFiles;
 using Talrarel.Ctd.GeoreferencedImages;
 using Talrarel.Ctd.Map;
@@ -29,8 +28,12 @@ namespace Talrarel.Ctd.UserControls.Map
     /// constructor and unsubscribes in Dispose. The chart is attached later through SetChart.
     /// </summary>
     [Component(Lifestyle.Singleton)]
-    public sealed class MapControlModel : IDisposable, INotifyPropertyChanged
+    public sealed class MapControlModel : IDisposable, INotifyPropertyChanged, Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         #region Class Member Declarations
         
         private PointsGraph _pointsGraph;

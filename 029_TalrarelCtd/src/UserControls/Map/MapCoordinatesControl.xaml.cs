@@ -1,16 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Common.Auxiliary;
-using Microsoft.Research.DynamicDataDisplay.Filters;
-using Microsoft.Research.DynamicDataDisplay.PointMarkers;
-using Talrarel.Ctd.BusinessLogic.Files;
-using Talrarel.Ctd.CommonControls;
 using Talrarel.Ctd.CommonControls.Progress;
 using Talrarel.Ctd.CtdMeasurements;
-using Talrarel.Ctd.Files;
-using Talrarel.Ctd.Files.EventConsolidation;
-using Talrarel.Ctd.Graphics;
 using Talrarel.Ctd.Ribbon.Filter;
 using Talrarel.Ctd.Settings;
 using Talrarel.Ctd.SharedModels.Files;

@@ -115,7 +115,7 @@ namespace Talrarel.Ctd.UserControls.Selection
         {
             get
             {
-                if (AppSettings.ChartsSampleListType != SampleListType.Down)
+                if (AppSettings.ChartsSampleListType != SampleListType.DownOnly)
                 {
                     return Visibility.Collapsed;
                 }
@@ -128,7 +128,7 @@ namespace Talrarel.Ctd.UserControls.Selection
         {
             get
             {
-                if (AppSettings.ChartsSampleListType != SampleListType.Up)
+                if (AppSettings.ChartsSampleListType != SampleListType.UpOnly)
                 {
                     return Visibility.Collapsed;
                 }

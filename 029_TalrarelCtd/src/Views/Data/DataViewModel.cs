@@ -11,8 +11,12 @@ namespace Talrarel.Ctd.Views.Data
     /// Holds the child models for the data tabs and the current tab index.
     /// </summary>
     [Component]
-    public class DataViewModel : INotifyPropertyChanged
+    public class DataViewModel : INotifyPropertyChanged, Talrarel.Framework.UI.IControlModel
     {
+        /// <summary>Handed in by the container; the view base classes ask for it.</summary>
+        [Unity.Dependency]
+        public Talrarel.Framework.Ioc.IResolver Resolver { get; set; }
+
         /// <summary>
         /// These indexes follow the order of the data tabs; changing the tab order requires
         /// changing them.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Research.DynamicDataDisplay;
-using Talrarel.Ctd.BusinessLogic.Compression;
 using Talrarel.Ctd.Charts;
-using Talrarel.Ctd.CtdFileFormats;
 using Talrarel.Ctd.CtdFiles;
 using Talrarel.Ctd.CtdMeasurements;
 using Talrarel.Ctd.Settings;

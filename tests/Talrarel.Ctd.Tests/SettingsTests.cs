@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using Microsoft.Research.DynamicDataDisplay.Charts.Maps;
+using Talrarel.Ctd.Devices;
+using Talrarel.Ctd.Map;
+using Talrarel.Ctd.Map.CoordinateConversions;
+using Talrarel.Ctd.Messaging;
+using Talrarel.Ctd.Ribbon.Devices;
+using Talrarel.Ctd.Settings;
+using Talrarel.Globals.Localization;
+using Xunit;
+
+namespace Talrarel.Ctd.Tests
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void TileAddressesAndCachePaths()
+        {
+            var layer = new TileLayer(new TileLayerConfiguration("Sea", "https://{S}.tiles.example/{Z}/{X}/{Y}.png?q={Q}", 18, new[] { "a", "b" }, "Someone"));
+            // Level 1 holds four tiles; index (-1, 0) is the north-west one.
+            Assert.Equal("https://a.tiles.example/1/0/0.png?q=0", layer.CreateRequestUri(new TileIndex(-1, 0, 1)));
+            Assert.Equal("https://b.tiles.example/2/3/2.png?q=31", layer.CreateRequestUri(new TileIndex(1, -1, 2)));
+            Assert.Equal("Someone", layer.MapDataProvidedByMessage);
+            Assert.Equal(Path.Combine(Constants.MapTilesCacheFolder, "Sea"), Constants.GetMapCacheFolder("Sea"));
+
+            var p = D3Mercator.GeographicToD3Mercator(new Point(13, 45));
+            Assert.Equal(45, D3Mercator.D3MercatorToGeographic(p).Y, 9);
+            Assert.Equal(WebMercator.MaxLatitude, D3Mercator.LatitudeToD3Mercator(WebMercator.MaxLatitude), 9);
+            Assert.InRange(p.Y, 23.8, 23.9);
+        }
+
+        [Fact]
+        public void CustomMapsAreKeptInTheSettings()
+        {
+            var saved = MapSettings.GetAllCustomMaps();
+            try
+            {
+                MapSettings.SaveAllCustomMaps(new[]
+                    {
+                        new TileLayerConfiguration("Sea chart", "https://{S}.example/{Q}", 19, new[] { "a", "b" }, null),
+                        new TileLayerConfiguration("bad/name", "https://example/{Q}", 19, null, null),
+                        new TileLayerConfiguration("Shallow", "https://example/{Q}", 3, null, null)
+                    });
+                // Entries with a bad name or a zoom level out of 5 to 50 are skipped.
+                var maps = MapSettings.GetAllCustomMaps();
+                Assert.Equal(new[] { "Sea chart" }, maps.Select(m => m.LayerName));
+                Assert.Equal(new[] { "a", "b" }, maps[0].Subdomains);
+                Assert.IsType<TileLayer>(MapSettings.GetMapByName("Sea chart"));
+                Assert.IsType<OfflineMapLayer>(MapSettings.GetMapByName(BackgroundLayerHelper.OfflineMapName));
+                Assert.Null(MapSettings.GetMapByName(BackgroundLayerHelper.NoMapName));
+                Assert.Equal(new[] { "x", "y" }, MapSettings.SplitSubdomainsString("x\r\n\ty\n"));
+            }
+            finally
+            {
+                MapSettings.SaveAllCustomMaps(saved);
+            }
+        }
+
+        [Fact]
+        public void ImportedLanguageIsChosenForTheNextStart()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ctd-test-" + Guid.NewGuid().ToString("N") + ".lang");
+            try
+            {
+                var translation = Lang.ParseTranslationData("CultureName,de\r\nCommon_Device,Gerät\r\n");
+                Lang.ExportToCsv(file, translation);
+                var again = Lang.ParseTranslationData(File.ReadAllText(file));
+                Assert.Equal("de", again.CultureName);
+                Assert.Equal("Gerät", again.Single(f => f.Id == "Common_Device").TranslatedValue);
+                Assert.Equal(Lang.Common_Devices, again.Single(f => f.Id == "Common_Devices").TranslatedValue);
+
+                AppSettings.SetLanguageFile(file);
+                Assert.True(AppSettings.IsRestartRequired);
+                Assert.Equal(file, LangOperations.GetBestLanguageFile());
+            }
+            finally
+            {
+                AppSettings.SetLanguageFile(null);
+                AppSettings.IsRestartRequired = false;
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void DevicesAreAddedAndRemoved()
+        {
+            using (var context = new CtdTestContext())
+            using (var deviceManager = new DeviceManager(context.DatabaseConnector, new Logger(), context.CtdFileManager, Path.Combine(context.Folder, "Backup")))
+            {
+                var ribbon = new DevicesRibbonGroupModel(context.DatabaseConnector, deviceManager);
+                ribbon.NewDeviceSerialNumber = "cc-1001";
+                Assert.True(ribbon.AddNewDevice());
+                Assert.Equal(new[] { "CC-1001" }, ribbon.Devices);
+                // A listed serial number, or one with other characters, cannot be added again.
+                Assert.False(ribbon.AddNewDevice());
+                ribbon.NewDeviceSerialNumber = "cc/1";
+                Assert.False(ribbon.IsNewDeviceSerialNumberValid);
+
+                var device = deviceManager.Devices.Single();
+                Assert.True(deviceManager.GetDeviceIsListed(device.Id));
+                Assert.False(deviceManager.GetDeviceIsActive(device.Id));
+                ribbon.RemoveDeviceSerialNumber = "CC-1001";
+                ribbon.RemoveDevice();
+                Assert.Empty(ribbon.Devices);
+                Assert.False(deviceManager.GetDeviceIsListed(device.Id));
+
+                // Device commands go through the instrument connection; a device that is not
+                // connected takes none.
+                deviceManager.FormatMemory(device);
+                Assert.False(device.IsBusy);
+            }
+        }
+    }
+}
