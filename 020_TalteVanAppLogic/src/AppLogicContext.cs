@@ -2,8 +2,6 @@ using TalteVan.AppLogic.Screens.Shared.Connection;
 using TalteVan.AppLogic.Screens.Shared.NetworkRtkConnection;
 using TalteVan.Framework;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.ErrorChecking;
-using TalteVan.Framework.Sensors;
 using TalteVan.Framework.Utilities;
 
 namespace TalteVan.AppLogic

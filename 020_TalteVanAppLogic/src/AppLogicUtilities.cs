@@ -1,5 +1,4 @@
 using TalteVan.Framework.Data;
-using TalteVan.Framework.ErrorChecking;
 using TalteVan.Globals;
 
 namespace TalteVan.AppLogic

@@ -1,4 +1,3 @@
-using TalteVan.Framework.ErrorChecking;
 
 namespace TalteVan.AppLogic
 {

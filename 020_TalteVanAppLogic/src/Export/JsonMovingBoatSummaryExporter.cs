@@ -140,7 +140,7 @@ namespace TalteVan.AppLogic.Export
                 setups.Add(setup);
             }
 
-            exportPropertyBag.SetSerializableList("Setup", setups);
+            exportPropertyBag.SetPropertyBagList("Setup", setups);
 
             var units = new PropertyBag();
 
@@ -165,7 +165,7 @@ namespace TalteVan.AppLogic.Export
 
             var measurementResults = AddMeasurementResultsSummary(session);
 
-            exportPropertyBag.SetSerializableList("Measurement Results", measurementResults);
+            exportPropertyBag.SetPropertyBagList("Measurement Results", measurementResults);
 
             return exportPropertyBag;
         }

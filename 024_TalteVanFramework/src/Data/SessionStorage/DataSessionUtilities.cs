@@ -16,6 +16,11 @@ namespace TalteVan.Framework.Data.SessionStorage
         public const string BeamCheckFilesFolder = "/BeamCheckData";
         public const string CompassCalibrationFilesFolder = "/CompassCalibrations";
         public const string CompassCalibrationFileExtension = ".ccal";
+        /// <summary>
+        /// The calibration made during the session, and the one it replaced.
+        /// </summary>
+        public const string CompassCalibrationFilePath = CompassCalibrationFilesFolder + "/SessionCalibration" + CompassCalibrationFileExtension;
+        public const string CompassCalibrationOriginalBackupFilePath = CompassCalibrationFilesFolder + "/SessionCalibration_Original" + CompassCalibrationFileExtension;
         public const string DefaultUnknownInstrumentSerialNumber = "###";
         
         /// <summary>

@@ -13,6 +13,13 @@ namespace TalteVan.Framework.UI.Mvvm
         private string _title;
         private ValidationResult _lastValidation = ValidationResult.DefaultSuccessContextValidation;
 
+        /// <summary>
+        /// For screens whose dialog supplies its own title.
+        /// </summary>
+        protected ScreenModelBase() : this(null)
+        {
+        }
+
         protected ScreenModelBase(string title)
         {
             this.Title = title;

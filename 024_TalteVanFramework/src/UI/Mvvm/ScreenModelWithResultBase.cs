@@ -9,6 +9,10 @@ namespace TalteVan.Framework.UI.Mvvm
     {
         private T _result;
         
+        protected ScreenModelWithResultBase() : this(null)
+        {
+        }
+
         protected ScreenModelWithResultBase(string title) : base(title)
         {
         }

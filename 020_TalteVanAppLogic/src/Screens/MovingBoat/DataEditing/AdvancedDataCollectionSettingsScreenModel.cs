@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using TalteVan.AppLogic.ScreenResults;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Framework.UI.InputFields;
@@ -30,7 +29,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 		{
 			// A null property name means every property changed, so it refreshes too; any other
 			// change than Text is ignored.
-			if (GlobalUtilities.IsNullOrValue(e.PropertyName, nameof(BaseTextField.Text)) == false)
+			if (GlobalUtilities.IsNullOrValue(e.PropertyName, nameof(TextFieldBase<int>.Text)) == false)
 				return;
 
 			// If manual mode is disabled, N/A is displayed.
@@ -42,8 +41,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 			}
 
 			// A cell size of zero or less for the selected profile method has no profile start.
-			if ((ManualModeProfileMethod.SelectedNativeValue == ProfileType.PCMode && ManualModePCCellSize.SelectedNativeValue <= 0) ||
-				(ManualModeProfileMethod.SelectedNativeValue == ProfileType.BBMode && ManualModeBBCellSize.SelectedNativeValue <= 0))
+			if ((ManualModeProfileMethod.SelectedNativeValue == ProfileType.PC && ManualModePCCellSize.SelectedNativeValue <= 0) ||
+				(ManualModeProfileMethod.SelectedNativeValue == ProfileType.BB && ManualModeBBCellSize.SelectedNativeValue <= 0))
 			{
 				ManualModeProfileStartDisplay.SetNativeValue(double.NaN);
 				return;
@@ -52,7 +51,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 			// Only the cell size of the selected profile method is used; the other method's size
 			// is ignored.
 			var profileStart = AdvancedDataCollectionSettings.GetProfileStartForCellSize(ManualModeProfileMethod.SelectedNativeValue,
-				ManualModeProfileMethod.SelectedNativeValue == ProfileType.PCMode ? ManualModePCCellSize.SelectedNativeValue : ManualModeBBCellSize.SelectedNativeValue);
+				ManualModeProfileMethod.SelectedNativeValue == ProfileType.PC ? ManualModePCCellSize.SelectedNativeValue : ManualModeBBCellSize.SelectedNativeValue);
 			ManualModeProfileStartDisplay.SetNativeValue(profileStart);
 		}
 
@@ -67,7 +66,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 
 			var enableManual = ManualModeEnabled.SelectedNativeValue;
 			var profileMethod = ManualModeProfileMethod.SelectedNativeValue;
-			var cellSize = profileMethod == ProfileType.PCMode ? ManualModePCCellSize.SelectedNativeValue : ManualModeBBCellSize.SelectedNativeValue;
+			var cellSize = profileMethod == ProfileType.PC ? ManualModePCCellSize.SelectedNativeValue : ManualModeBBCellSize.SelectedNativeValue;
 			// The cell count comes from the last validation, while the other values are read
 			// straight from their selections.
 			var cellCount = ManualModeCellCount.LastValidation.Value;

@@ -1,5 +1,4 @@
 using System;
-using TalteVan.AppLogic.ScreenResults;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.UI.InputFields;
 using TalteVan.Framework.UI.InputFields.Selection;
@@ -34,22 +33,22 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 		{
 			if (Mode == EdgeConfigurationMode.StartEdge)
 			{
-				LeftBank.IsVisible = StartEdge.SelectedNativeValue == EdgeType.LeftEdge;
-				RightBank.IsVisible = StartEdge.SelectedNativeValue == EdgeType.RightEdge;
+				LeftBank.IsVisible = StartEdge.SelectedNativeValue == EdgeType.LeftBank;
+				RightBank.IsVisible = StartEdge.SelectedNativeValue == EdgeType.RightBank;
 			}
 			else if (Mode == EdgeConfigurationMode.EndEdge)
 			{
 				// In end-edge mode the end is the bank opposite the start, so each bank shows only
 				// when it is not the start.
-				LeftBank.IsVisible = StartEdge.SelectedNativeValue != EdgeType.LeftEdge;
-				RightBank.IsVisible = StartEdge.SelectedNativeValue != EdgeType.RightEdge;
+				LeftBank.IsVisible = StartEdge.SelectedNativeValue != EdgeType.LeftBank;
+				RightBank.IsVisible = StartEdge.SelectedNativeValue != EdgeType.RightBank;
 			}
 		}
 
 		private void UpdateGaugeHeightObservationTimeToCurrentTimeForBothBanks(bool isRealTime)
 		{
-			UpdateGaugeHeightObservationTimeToCurrentTime(LeftBank, EdgeType.LeftEdge, isRealTime);
-			UpdateGaugeHeightObservationTimeToCurrentTime(RightBank, EdgeType.RightEdge, isRealTime);
+			UpdateGaugeHeightObservationTimeToCurrentTime(LeftBank, EdgeType.LeftBank, isRealTime);
+			UpdateGaugeHeightObservationTimeToCurrentTime(RightBank, EdgeType.RightBank, isRealTime);
 		}
 
 		/// <summary>
@@ -89,7 +88,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 
 			if (Mode == EdgeConfigurationMode.EndEdge)
 			{
-				if (StartEdge.SelectedNativeValue == EdgeType.LeftEdge)
+				if (StartEdge.SelectedNativeValue == EdgeType.LeftBank)
 				{
 					RightBank.GaugeHeight.SetNativeValue(edgeConfiguration.LeftBank.GaugeHeight);
 				}

@@ -22,14 +22,14 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 		/// </summary>
 		public MeasurementValueTextField DistanceToBank { get; } = new MeasurementValueTextField(Lang.MovingBoat_DistanceToBank, Measurements.Distance, true, 0, 1000);
 		public EnumSelectionField<EdgeMethod> EdgeMethod { get; } = new EnumSelectionField<EdgeMethod>(Lang.MovingBoat_EdgeMethod);
-		public MeasurementValueTextField EstimatedFlow { get; } = new MeasurementValueTextField(Lang.MovingBoat_EstimatedFlow, Measurements.Discharge, true, 0);
-		public BoolSelectionField AutoEdgeProfilesEnabled { get; } = new BoolSelectionField(Lang.MovingBoat_EnableAutoEdgeProfiles);
+		public MeasurementValueTextField EstimatedFlow { get; } = new MeasurementValueTextField(Lang.MovingBoat_EstimatedFlow, Measurements.Discharge, true, 0, null);
+		public BoolSelectionField AutoEdgeProfilesEnabled { get; } = new BoolSelectionField(Lang.MovingBoat_EnableAutoEdgeProfiles, Lang.Common_Yes, Lang.Common_No);
 		/// <summary>
 		/// At least 1 profile is required; zero means auto edge profiles are off, which is the
 		/// switch's job.
 		/// </summary>
 		public IntTextField NumberOfEdgeProfiles { get; } = new IntTextField(Lang.MovingBoat_NumberOfAutoEdgeProfiles, 1, 10000);
-		public BoolSelectionField ShowEdgeDialog { get; } = new BoolSelectionField(Lang.MovingBoat_ShowEdgeDialog);
+		public BoolSelectionField ShowEdgeDialog { get; } = new BoolSelectionField(Lang.MovingBoat_ShowEdgeDialog, Lang.Common_Yes, Lang.Common_No);
 		public MeasurementValueTextField GaugeHeight { get; } = new MeasurementValueTextField(Lang.Common_Stationary_GaugeHeight, Measurements.Depth, true);
 		public DateTimeTextField GaugeHeightObservationTime { get; }
 		public DoubleTextField UserEdgeCoefficient { get; } = new DoubleTextField(Lang.MovingBoat_UserEdgeCoefficient, "F4", true);
@@ -86,13 +86,13 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
         private void UpdateFieldVisibility()
 		{
 			// Only show the estimated flow if the the method is an estimated flow mode.
-			EstimatedFlow.IsVisible = EdgeMethod.SelectedNativeValue == Framework.Data.MovingBoat.EdgeMethod.Estimated;
+			EstimatedFlow.IsVisible = EdgeMethod.SelectedNativeValue == Framework.Data.MovingBoat.EdgeMethod.UserEstimate;
 
             // Only show the number of profiles if it's set to yes
 			NumberOfEdgeProfiles.IsVisible = AutoEdgeProfilesEnabled.SelectedNativeValue;
 			
 			// The user coefficient matters only for the user-coefficient edge method.
-			UserEdgeCoefficient.IsVisible = EdgeMethod.SelectedNativeValue == Framework.Data.MovingBoat.EdgeMethod.UserEdgeCoefficient;
+			UserEdgeCoefficient.IsVisible = EdgeMethod.SelectedNativeValue == Framework.Data.MovingBoat.EdgeMethod.Slope;
 		}
 
 		protected override ValidationResult ValidateInternal()

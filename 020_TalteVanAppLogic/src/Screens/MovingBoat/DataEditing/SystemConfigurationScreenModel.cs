@@ -46,8 +46,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 			MovingBedCorrection.IsVisible = TrackReference.SelectedNativeValue == Framework.Data.TrackReference.BottomTrack && MovingBedCorrection.Items.Count > 1;
 			// Each heading adjustment field is shown only for the heading source it corrects; the
 			// other stays hidden but keeps its value.
-			GpsCompassHeadingAlignment.IsVisible = HeadingSource.SelectedNativeValue == Framework.Data.HeadingSource.GpsCourse;
-			InternalCompassHeadingCorrection.IsVisible = HeadingSource.SelectedNativeValue == Framework.Data.HeadingSource.Compass;
+			GpsCompassHeadingAlignment.IsVisible = HeadingSource.SelectedNativeValue == Framework.Data.HeadingSource.GpsCompass;
+			InternalCompassHeadingCorrection.IsVisible = HeadingSource.SelectedNativeValue == Framework.Data.HeadingSource.InternalCompass;
 		}
 
 		private void UpdateTransducerDepthWarningVisibility()
@@ -72,8 +72,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 				return validationResult;
 
 			// GGA and VTG track references are rejected unless the coordinate system is Local.
-			if (CoordinateSystem.SelectedNativeValue != Framework.Data.CoordinateSystem.Local && (TrackReference.SelectedNativeValue == Framework.Data.TrackReference.GGA || TrackReference.SelectedNativeValue == Framework.Data.TrackReference.VTG))
-				return new ValidationResult(ValidationType.ContextSpecific, false, Lang.MovingBoat_SystemConfiguration_Gps_Enu_Error, this);
+			if (CoordinateSystem.SelectedNativeValue != Framework.Data.CoordinateSystem.Enu && (TrackReference.SelectedNativeValue == Framework.Data.TrackReference.Gga || TrackReference.SelectedNativeValue == Framework.Data.TrackReference.Vtg))
+				return new ValidationResult(ValidationType.Context, false, Lang.MovingBoat_SystemConfiguration_Gps_Enu_Error, this);
 
 			// Each value is read from the field's last validation, so this relies on
 			// ValidateInputFields having just succeeded for every field.

@@ -61,10 +61,10 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
         private bool _isRunning;
         private bool _isInternalBleConnectionUsed;
         private bool _isEnabledInSessionSummary;
-        private MovingBoatSampleType _realTimeCurrentStep = MovingBoatSampleType.None;
-        public MovingBoatSampleType RealTimeNextStep { get; private set; } = MovingBoatSampleType.DataCollection;
+        private MovingBoatSampleType _realTimeCurrentStep = MovingBoatSampleType.Idle;
+        public MovingBoatSampleType RealTimeNextStep { get; private set; } = MovingBoatSampleType.Preview;
         public double StationaryDataCollectionDepthLock { get; set; } = double.NaN;
-        public ProfileType StationaryDataCollectionProfileTypeLock { get; set; } = ProfileType.Bottom | ProfileType.Step;
+        public ProfileType StationaryDataCollectionProfileTypeLock { get; set; } = ProfileType.Invalid;
 
         private MovingBoatCalculationsHelper _calculations;
         private MovingBoatDisplayDataModel _displayData;
@@ -103,7 +103,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                 _transectSetup = realTimeTransectSetup
                     .CloneWithChanges(SoftwareInformation.CreateWithCurrentInfo(), _adcpSessionInfo.SystemInfo, null, null,
                         C4Helper.GetCompassCalibrationInfoFromAdcpSessionInfo(_adcpSessionInfo, false));
-                _isEnabledInSessionSummary = (AdcpMeasurementType == AdcpMeasurementType.SingleTransectDischargeMeasurement);
+                _isEnabledInSessionSummary = (AdcpMeasurementType == AdcpMeasurementType.Transect);
                 _isInternalBleConnectionUsed = AppLogicContext.Connection.IsInternalBleConnectionUsed;
                 SetSamples(new ObservableAppendOnlyThreadSafeCollection<MovingBoatSampleModel>(), true);
             }
@@ -117,7 +117,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                 _transectSetup = adcpMeasurementConfiguration.Setup;
                 OriginalFieldTransectSetup = DataSession.RawSession.GetAdcpMeasurementOriginalFieldConfiguration(AdcpMeasurementId).Setup;
                 _isEnabledInSessionSummary = adcpMeasurementConfiguration.IsEnabledInSessionSummary
-                                             && (AdcpMeasurementType == AdcpMeasurementType.SingleTransectDischargeMeasurement);
+                                             && (AdcpMeasurementType == AdcpMeasurementType.Transect);
                 _isInternalBleConnectionUsed = adcpMeasurementConfiguration.IsInternalBleConnectionUsed;
                 _unloadedSamplesConfiguration = adcpMeasurementConfiguration.SampleConfigurations;
                 _unloadedSummary = adcpMeasurementConfiguration.Summary;
@@ -149,7 +149,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                                         PlatformUtilities.DispatcherInvoke(() =>
                                             AdcpSessionInfo = _realTimeSamplingDriver.AdcpSessionInfo);
                                     }
-                                    if (_realTimeSamplingDriver.IsSampling && (_realTimeCurrentStep != MovingBoatSampleType.None))
+                                    if (_realTimeSamplingDriver.IsSampling && (_realTimeCurrentStep != MovingBoatSampleType.Idle))
                                     {
                                         // Three polls with nothing pending, about 1.5 s, mark the
                                         // run as stopped; any new sample sets it running again and
@@ -209,6 +209,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
         }
 
         public MovingBoatDataSessionModel DataSession { get; }
+
+        /// <summary>
+        /// Offset of the data collection's local time from UTC, in hours.
+        /// </summary>
+        public double DataCollectionUtcTimeOffset => DataSession.RawSession.Properties.DataCollectionLocalTimeUtcOffset.TotalHours;
         public AdcpMeasurementType AdcpMeasurementType { get; }
         public MovingBoatQCWarningsModel QCWarnings { get; }
 
@@ -318,13 +323,13 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                 {
                     // Leaving the DataCollection step throws away its samples and calculations, so
                     // the stored measurement starts with the first real step.
-                    if (prevSampleType == MovingBoatSampleType.DataCollection)
+                    if (prevSampleType == MovingBoatSampleType.Preview)
                     {
                         SelectedSampleIndex = -1;
                         SetSamples(new ObservableAppendOnlyThreadSafeCollection<MovingBoatSampleModel>(), true);
                     }
 
-                    if (_realTimeCurrentStep == MovingBoatSampleType.DataCollection)
+                    if (_realTimeCurrentStep == MovingBoatSampleType.Preview)
                     {
                         // DataCollection starts sampling with recording off; the next step
                         // switches the same driver to recording with the stationary depth and
@@ -336,7 +341,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                             TransectSetup.SystemConfiguration.SoundSpeedOverride,
                             TransectSetup.AdvancedDataCollectionSettings));
                     }
-                    else if (prevSampleType == MovingBoatSampleType.DataCollection)
+                    else if (prevSampleType == MovingBoatSampleType.Preview)
                     {
                         _realTimeSamplingDriver.StartRecordingAfterNoRecordingSamplingStarted(
                                 StationaryDataCollectionDepthLock, StationaryDataCollectionProfileTypeLock);
@@ -348,7 +353,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                 // With active SMBA settings, a stationary station step starts its counts at 1
                 // rather than 0.
                 RealTimeCurrentStepSampleCount = (DataSession.ActiveSmbaDataCollectionSettings == null)
-                    || (_realTimeCurrentStep != MovingBoatSampleType.StationaryStationDataCollection)
+                    || (_realTimeCurrentStep != MovingBoatSampleType.Smba)
                     ? 0 : 1;
                 RealTimeCurrentStepSamplesWithOneOrMoreValidCellsCount = RealTimeCurrentStepSampleCount;
 
@@ -363,29 +368,29 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
         private MovingBoatSampleType GetRealTimeNextStep()
         {
             if (!_isRealTime)
-                return MovingBoatSampleType.None;
+                return MovingBoatSampleType.Idle;
             if (_realTimeCurrentStep == MovingBoatSampleType.Idle)
-                return MovingBoatSampleType.None;
-            if (_realTimeCurrentStep == MovingBoatSampleType.None)
-                return MovingBoatSampleType.DataCollection;
+                return MovingBoatSampleType.Idle;
+            if (_realTimeCurrentStep == MovingBoatSampleType.Idle)
+                return MovingBoatSampleType.Preview;
             switch (AdcpMeasurementType)
             {
-                case AdcpMeasurementType.StationaryStationDischargeMeasurement:
-                    return _realTimeCurrentStep == MovingBoatSampleType.DataCollection 
-                        ? MovingBoatSampleType.StationaryStationDataCollection : MovingBoatSampleType.Idle;
-                case AdcpMeasurementType.StationaryBackgroundMeasurement:
-                    return _realTimeCurrentStep == MovingBoatSampleType.DataCollection
-                        ? MovingBoatSampleType.StationaryBackgroundDataCollection : MovingBoatSampleType.Idle;
-                case AdcpMeasurementType.SingleTransectDischargeMeasurement:
+                case AdcpMeasurementType.Smba:
+                    return _realTimeCurrentStep == MovingBoatSampleType.Preview 
+                        ? MovingBoatSampleType.Smba : MovingBoatSampleType.Idle;
+                case AdcpMeasurementType.Stationary:
+                    return _realTimeCurrentStep == MovingBoatSampleType.Preview
+                        ? MovingBoatSampleType.Smba : MovingBoatSampleType.Idle;
+                case AdcpMeasurementType.Transect:
                     switch (_realTimeCurrentStep)
                     {
-                        case MovingBoatSampleType.DataCollection:
-                            return MovingBoatSampleType.LeftEdgeDataCollection;
-                        case MovingBoatSampleType.LeftEdgeDataCollection:
-                            return MovingBoatSampleType.MovingBoatDataCollection;
-                        case MovingBoatSampleType.MovingBoatDataCollection:
-                            return MovingBoatSampleType.RightEdgeDataCollection;
-                        case MovingBoatSampleType.RightEdgeDataCollection:
+                        case MovingBoatSampleType.Preview:
+                            return MovingBoatSampleType.StartEdge;
+                        case MovingBoatSampleType.StartEdge:
+                            return MovingBoatSampleType.TransectSection;
+                        case MovingBoatSampleType.TransectSection:
+                            return MovingBoatSampleType.EndEdge;
+                        case MovingBoatSampleType.EndEdge:
                             return MovingBoatSampleType.Idle;
                         default:
                             return MovingBoatSampleType.Idle;
@@ -609,7 +614,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
             try
             {
                 using (var stream = DataSession.RawSession.GetAdcpMeasurementYdffDataStream(AdcpMeasurementId))
-                    adcpData = AdcpDataReader.LoadFromYdff(stream, true, ProfileType.Bottom | ProfileType.Step);
+                    adcpData = AdcpDataReader.LoadFromYdff(stream, true, ProfileType.Invalid);
                 var samples = adcpData.Samples.ToList();
                 // Trims leading samples recorded before the first saved configuration, so the file
                 // and the configuration line up by index; the same trim is repeated below on
@@ -726,7 +731,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
         /// </summary>
         internal ReadOnlyCollection<MovingBoatSampleConfiguration> GetRawSampleConfiguration() =>
             new ReadOnlyCollection<MovingBoatSampleConfiguration>(_samples.Where(s => !s.IsMissing)
-                .Where(s => s.SampleType != MovingBoatSampleType.DataCollection)
+                .Where(s => s.SampleType != MovingBoatSampleType.Preview)
                 .Select(s => s.ToRawSampleConfiguration())
                 .ToArray());
 
@@ -800,7 +805,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
             // Dropping the reference after the DataCollection step means the first sample of a new
             // step sets its own expected number, since DataCollection samples were cleared and
             // sampling restarted.
-            if (currentLastSample?.SampleType == MovingBoatSampleType.DataCollection && sampleType != MovingBoatSampleType.DataCollection)
+            if (currentLastSample?.SampleType == MovingBoatSampleType.Preview && sampleType != MovingBoatSampleType.Preview)
                 currentLastSample = null;
             // For example, a last sample numbered 41 expects 42 or higher; gaps are allowed, but a
             // repeat or a lower number throws.
@@ -843,7 +848,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
 
             if (_isRealTimeAutoEdgeProcessingEnabled)
             {
-                if (_realTimeCurrentStep == MovingBoatSampleType.LeftEdgeDataCollection)
+                if (_realTimeCurrentStep == MovingBoatSampleType.StartEdge)
                 {
                     var edge = _transectSetup.EdgeConfiguration[_transectSetup.EdgeConfiguration.StartEdge];
                     // Zero edge profiles turns off automatic completion for that edge, leaving the
@@ -855,10 +860,10 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
                     {
                         // Reaching the start edge profile count moves straight on to the crossing
                         // without waiting for the user.
-                        RealTimeCurrentStep = MovingBoatSampleType.MovingBoatDataCollection;
+                        RealTimeCurrentStep = MovingBoatSampleType.TransectSection;
                     }
                 }
-                else if (_realTimeCurrentStep == MovingBoatSampleType.RightEdgeDataCollection)
+                else if (_realTimeCurrentStep == MovingBoatSampleType.EndEdge)
                 {
                     // The right edge step is measured at the edge opposite the start edge, so its
                     // profile count is taken from the other edge.
@@ -878,7 +883,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
             // DataCollection step were cleared when the step changed, so only station samples
             // remain.
             if ((DataSession.ActiveSmbaDataCollectionSettings != null) 
-                && (_realTimeCurrentStep == MovingBoatSampleType.StationaryStationDataCollection)
+                && (_realTimeCurrentStep == MovingBoatSampleType.Smba)
                 && (_samples.Count >= DataSession.ActiveSmbaDataCollectionSettings.NumberOfSamplesPerStation))
             {
                 DataSession.CommitRealTimeAdcpMeasurement();
@@ -960,18 +965,18 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
             IsStationarySummary = true;
             StationarySession = stationarySession;
 
-            var edgeType = EdgeType.None;
+            var edgeType = EdgeType.LeftBank;
             // A background station is shown with bank edges; every other station type gets no
             // edge.
-            if (stationarySession.Stations.FirstOrDefault()?.Station.StationType == Framework.Data.Stationary.StationType.Background)
-                edgeType = EdgeType.Bank; // Show background in BOAT mode for a Background station location
+            if (stationarySession.Stations.FirstOrDefault()?.Station.StationType == Framework.Data.Stationary.StationType.RightBank)
+                edgeType = EdgeType.RightBank; // Show background in BOAT mode for a Background station location
 
             _isRealTime = false;
             DataSession = new MovingBoatDataSessionModel(
                 MovingBoatDataSession.CreateRealTimeSession(
                     (string)TemporaryStorageManager.GetTemporaryFile(".rsqmb"), dataCollectionLocalTimeUtcOffset));
             QCWarnings = new MovingBoatQCWarningsModel(this);
-            AdcpMeasurementType = AdcpMeasurementType.StationaryStationDischargeMeasurement;
+            AdcpMeasurementType = AdcpMeasurementType.Smba;
             AdcpMeasurementId = "Stationary";
             AdcpMeasurementDisplayName = Lang.Enum_DataCollectionProcess_Stationary;
             _adcpSessionInfo = adcpSessionInfo;

@@ -24,6 +24,7 @@ using System.Linq;
 
 namespace TalteVan.AppLogic.Screens.Shared.BeamCheckMeasurements
 {
+    using DataSession = TalteVan.Framework.Data.SessionStorage.DataSession;
     /// <summary>
     /// Charts the stored beam-check amplitude profiles, one line per beam for the chosen sample,
     /// and lets the user delete files.
@@ -72,8 +73,8 @@ namespace TalteVan.AppLogic.Screens.Shared.BeamCheckMeasurements
             // units.
             var defaultRanges = new XyzRange(0, MeasurementExtensions.ConvertToDisplayUnit(Measurements.Depth, 3), 0, 200, 0, 100);
             var chartConfiguration = new ChartConfiguration(
-                new AxisConfiguration(Lang.Measurements_Amplitude, true, Visibility.FixedVisible, Visibility.FixedVisible, Measurements.Amplitude, false, 1),
-                new AxisConfiguration(Lang.Common_Range, true, Visibility.FixedVisible, Visibility.FixedVisible, Measurements.Distance, true, double.NaN),
+                new AxisConfiguration(Lang.Measurements_Amplitude, true, Visibility.Visible, Visibility.Visible, Measurements.Amplitude, false, 1),
+                new AxisConfiguration(Lang.Common_Range, true, Visibility.Visible, Visibility.Visible, Measurements.Distance, true, double.NaN),
                 false,
                 true);
             Chart = new ChartModel(chartConfiguration, IntSize.Zero, defaultRanges.XRange, defaultRanges.YRange, defaultRanges.ZRange);

@@ -24,7 +24,7 @@ namespace TalteVan.AppLogic.Screens.Shared.Connection
         /// Starts as disconnected with NaN and invalid health, the same value UpdateStatus uses
         /// when there is no driver.
         /// </summary>
-        private ConnectionStatus _healthStatus = new ConnectionStatus(ConnectionState.Disconnected, double.NaN, ConnectionHealth.Invalid);
+        private ConnectionStatus _healthStatus = new ConnectionStatus(ConnectionState.Disconnected, double.NaN, ConnectionHealth.NotAvailable);
         private SystemInformation _systemInfo;
 
         private string _connectingMessagesLog;
@@ -125,7 +125,7 @@ namespace TalteVan.AppLogic.Screens.Shared.Connection
 
         private void UpdateStatus()
         {
-            Status = _connectionDriver?.Status ?? new ConnectionStatus(ConnectionState.Disconnected, double.NaN, ConnectionHealth.Invalid);
+            Status = _connectionDriver?.Status ?? new ConnectionStatus(ConnectionState.Disconnected, double.NaN, ConnectionHealth.NotAvailable);
             SystemInfo = _connectionDriver?.AdcpSessionInfo?.SystemInfo;
 
             // Once connected, the in-progress log is cleared.

@@ -1,7 +1,6 @@
 using TalteVan.AppLogic.Screens.Controls;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.UI.Mvvm;
-using TalteVan.Globals.Tools.CommonExtensionMethods;
 using TalteVan.Localization;
 using System.Collections.ObjectModel;
 using System.Linq;

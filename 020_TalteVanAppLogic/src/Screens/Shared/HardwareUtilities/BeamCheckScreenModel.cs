@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using CALDAREX.MiniPing;
 using CALDAREX.Ycp;
-using TalteVan.AppLogic.Projects.Management;
 using TalteVan.AppLogic.Screens.Controls;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.SessionStorage;
@@ -28,6 +27,7 @@ using TalteVan.Units;
 
 namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
 {
+    using DataSession = TalteVan.Framework.Data.SessionStorage.DataSession;
     /// <summary>
     /// Live amplitude-versus-range chart for each beam; a background thread pings the instrument
     /// and can record up to about 100 samples into the data session.

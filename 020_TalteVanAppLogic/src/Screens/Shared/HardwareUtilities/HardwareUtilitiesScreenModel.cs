@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using CALDAREX.Fls;
 using CALDAREX.Systems.Taltevan;
 using CALDAREX.Ycp;
-using TalteVan.AppLogic.Projects.Management;
 using TalteVan.AppLogic.Screens.Controls;
 using TalteVan.Framework.HardwareDriver.C4Lib;
 using TalteVan.Framework.HardwareDriver.Connection;
@@ -24,7 +23,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
         {
             return new OperationStatusHandler((handler, reportType) =>
             {
-                if (reportType is OperationStatusHandlerReportType.OnReportedProgressPercentChanged)
+                if (reportType is OperationStatusHandlerReportType.ReportProgress)
                     PlatformUtilities.DispatcherInvoke(() =>
                     {
                         if (busyStatus.IsBusy && busyStatus.ProgressPercent < handler.ReportedProgressPercent)
@@ -49,7 +48,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
         {
             ConnectionDriver? connection = AppLogicContext.Connection.ConnectionDriver;
 
-            if (connection is null || AppLogicContext.Connection.Status.State is ConnectionState.None)
+            if (connection is null || AppLogicContext.Connection.Status.State is ConnectionState.Disconnected)
                 throw new IOException(Lang.Common_InstrumentNotConnected);
 
             if (connection.IsSamplingOrUtilitiesOperationInProgress)

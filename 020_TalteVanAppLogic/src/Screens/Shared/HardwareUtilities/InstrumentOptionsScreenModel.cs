@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading.Tasks;
 using CALDAREX.Systems.Taltevan;
 using CALDAREX.Ycp;
-using TalteVan.AppLogic.Projects.Management;
 using TalteVan.AppLogic.Screens.Controls;
 using TalteVan.Framework.HardwareDriver.C4Lib;
 using TalteVan.Framework.HardwareDriver.Connection;
@@ -11,6 +10,7 @@ using TalteVan.Framework.UI.InputFields.Text;
 using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Globals;
 using TalteVan.Localization;
+using TalteVan.Globals.Persistence;
 
 namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
 {

@@ -99,7 +99,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
                         // Polls every 100 ms until the driver leaves the waiting state; disposal
                         // or cancel ends the wait.
                         while (
-                            connectionDriver.Status.State == ConnectionState.WaitingForConnection)
+                            connectionDriver.Status.State == ConnectionState.Connecting)
                         {
                             Thread.Sleep(100);
 
@@ -205,21 +205,21 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
             }
         }
 
-        public RepairInstrumentWithoutFirmwareScreenModel()
+        public RepairInstrumentWithoutFirmwareScreenModel(Func<string, ConnectionDriver> getConnectionDriverFunc)
             : base(Lang.HardwareUtilities_RepairInstrument)
         {
-            SerialNumber = new StringTextField(Lang.InstrumentInfo_SerialNumber, "", false, null, (field, value) => !string.IsNullOrEmpty(value) ? "" : Lang.Common_ValidationError_InvalidValue);
+            SerialNumber = new StringTextField(Lang.InstrumentInfo_SerialNumber, 1);
 
-            FirmwareFilePath = new StringTextField(Lang.HardwareUtilities_FirmwareFile, "", false, null, (field, value) => !string.IsNullOrEmpty(value) ? "" : Lang.Common_ValidationError_InvalidValue);
+            FirmwareFilePath = new StringTextField(Lang.HardwareUtilities_FirmwareFile, 1);
 
-            FirmwareFileName = new StringTextField(Lang.HardwareUtilities_FirmwareFileName, "", false);
+            FirmwareFileName = new StringTextField(Lang.HardwareUtilities_FirmwareFileName);
 
             BusyStatus = new BusyStatusModel();
 
             SerialNumber.PropertyChanged += ListenSerialNumberChanged;
             FirmwareFilePath.PropertyChanged += ListenFirmwareFilePathChanged;
 
-            _getConnectionDriverFunc = CommunicationSetupScreenModel.GetConnectionDriver;
+            _getConnectionDriverFunc = getConnectionDriverFunc;
         }
     }
 }

@@ -78,7 +78,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
 
                     // Sampling already in progress is stopped first so the test sampler below can
                     // start its own session.
-                    if (sensorStatus.SamplingStatus == YssStatus.Started)
+                    if (sensorStatus.SamplingStatus == YssStatus.Sampling)
                     {
                         yssMaster.StopSampling(null);
                     }
@@ -170,7 +170,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
                     {
                         if (yssDataSampler.IsRunning)
                         {
-                            yssDataSampler.Stop();
+                            yssDataSampler.Stop(null);
                         }
                     }
 
@@ -207,7 +207,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
 
                         // Compass stays NA when the system reports no compass, so it does not
                         // count against the result.
-                        SystemTestItemResult compassTestResult = SystemTestItemResult.NA;
+                        SystemTestItemResult compassTestResult = SystemTestItemResult.NotPerformed;
 
                         if (sessionInfo.RiverSystem.HasCompass)
                         {
@@ -216,15 +216,15 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
                                     && !double.IsNaN(s.compass.pitch_deg)
                                     && !double.IsNaN(s.compass.roll_deg));
 
-                            compassTestResult = allHeadingPitchRollValuesGood ? SystemTestItemResult.Pass : SystemTestItemResult.Fail;
+                            compassTestResult = allHeadingPitchRollValuesGood ? SystemTestItemResult.Passed : SystemTestItemResult.Failed;
                         }
 
                         result = new SystemTest(DateTime.UtcNow,
                             sessionInfo.SystemInfo.SerialNumber,
-                            allBatteryVoltagesGood ? SystemTestItemResult.Pass : SystemTestItemResult.Fail,
-                            allTemperatureSensorValuesGood ? SystemTestItemResult.Pass : SystemTestItemResult.Fail,
+                            allBatteryVoltagesGood ? SystemTestItemResult.Passed : SystemTestItemResult.Failed,
+                            allTemperatureSensorValuesGood ? SystemTestItemResult.Passed : SystemTestItemResult.Failed,
                             compassTestResult,
-                            SystemTestItemResult.NA,
+                            SystemTestItemResult.NotPerformed,
                             minBatteryVoltage);
 
                         // Builds one line for pass, or a header with one "\r\n - " line for each
@@ -233,14 +233,14 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
                             + (result.AllPerformedChecksPassed
                                 ? Lang.Common_Passed
                                 : (Lang.Common_Failed + ":"))
-                            + (result.Battery != SystemTestItemResult.Fail ? "" :
+                            + (result.Battery != SystemTestItemResult.Failed ? "" :
                                 ("\r\n - " + Lang.Common_SystemTest_Battery
                                     + " " + Lang.Common_Failed
                                     + $" ({Measurements.Voltage.ConvertToDisplayUnitAndFormatWithUnitName(result.BatteryVoltage)})"))
-                            + (result.TemperatureSensor != SystemTestItemResult.Fail ? "" :
+                            + (result.TemperatureSensor != SystemTestItemResult.Failed ? "" :
                                 ("\r\n - " + Lang.Common_SystemTest_TemperatureSensor
                                     + " " + Lang.Common_Failed))
-                            + (result.Compass != SystemTestItemResult.Fail ? "" :
+                            + (result.Compass != SystemTestItemResult.Failed ? "" :
                                 ("\r\n - " + Lang.Common_SystemTest_Compass
                                     + " " + Lang.Common_Failed));
                     }

@@ -1,5 +1,4 @@
 using System;
-using TalteVan.Framework.UI.Interfaces;
 using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.AppLogic.Screens.Shared.NetworkRtkConnection

@@ -138,7 +138,7 @@ namespace TalteVan.AppLogic.Screens.Shared.Settings
 
       // At least one data collection process must stay enabled.
       if (DataCollectionProcesses.All(dcp => !dcp.IsEnabled.SelectedNativeValue))
-        return new ValidationResult(ValidationType.MalformedInput, false, Lang.Common_PleaseMakeASelection + ": " + Lang.Settings_DataCollectionProcesses, this);
+        return new ValidationResult(ValidationType.Context, false, Lang.Common_PleaseMakeASelection + ": " + Lang.Settings_DataCollectionProcesses, this);
 
       if (save)
       {

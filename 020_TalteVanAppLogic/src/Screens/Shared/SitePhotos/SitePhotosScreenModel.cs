@@ -9,6 +9,7 @@ using TalteVan.Localization;
 
 namespace TalteVan.AppLogic.Screens.Shared.SitePhotos
 {
+    using DataSession = TalteVan.Framework.Data.SessionStorage.DataSession;
     /// <summary>
     /// Lists, adds and deletes photos stored under "/SitePhotos" in the data session.
     /// </summary>

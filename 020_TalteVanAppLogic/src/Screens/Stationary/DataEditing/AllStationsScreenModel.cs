@@ -77,7 +77,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                     if (otherBankStation != null)
                     {
                         var copyOfOtherBankStation = otherBankStation.CloneWithChanges(
-                            newStationType: newStation.StationType.GetOtherBank());
+                            stationType: newStation.StationType.GetOtherBank());
                         // The clone is inserted before the original and the original is then
                         // removed, so the replacement takes the original's index.
                         _stations.Insert(_stations.IndexOf(otherBankStation), copyOfOtherBankStation);
@@ -104,7 +104,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                                 : _stations[index].ScreeningDistance,
                             enableCompass: velocityMethodApplyToAll ? newStation.EnableCompass : _stations[index].EnableCompass,
                             velocityMethod: velocityMethodApplyToAll ? newStation.VelocityMethod : _stations[index].VelocityMethod,
-                            extrapolationConfigurationCustom: extrapolationApplyToAll ? newStation.ExtrapolationConfiguration : _stations[index].ExtrapolationConfiguration
+                            extrapolationConfiguration: extrapolationApplyToAll ? newStation.ExtrapolationConfiguration : _stations[index].ExtrapolationConfiguration
                         );
                     }
                 }
@@ -156,24 +156,24 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                     !Stations.Last().StationType.IsBank() ||
                     Stations.First().StationType == Stations.Last().StationType)
                 {
-                    return new ValidationResult(ValidationType.ContextualError, false,
+                    return new ValidationResult(ValidationType.Context, false,
                         Lang.Stationary_EdgeStationsMissingOrIncorrect, this);
                 }
 
                 //Ensure islands end stations are present
                 for (var i = 0; i < Stations.Count; i++)
                 {
-                    if (Stations[i].StationType == StationType.IslandStart)
+                    if (Stations[i].StationType == StationType.IslandEdge)
                     {
                         // An island start at the end of the list, or one not directly followed by
                         // an island end, fails validation. The matched end is skipped.
-                        if (i < (Stations.Count - 1) && Stations[i + 1].StationType == StationType.IslandEnd)
+                        if (i < (Stations.Count - 1) && Stations[i + 1].StationType == StationType.IslandEdge)
                         {
                             i++;
                         }
                         else
                         {
-                            return new ValidationResult(ValidationType.ContextualError, false,
+                            return new ValidationResult(ValidationType.Context, false,
                                 Lang.Stationary_MissingIslandEndStation, this);
                         }
                     }

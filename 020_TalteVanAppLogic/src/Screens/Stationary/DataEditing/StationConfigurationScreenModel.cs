@@ -4,28 +4,25 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using TalteVan.AppLogic.ConnectionDrivers;
-using TalteVan.AppLogic.NavigationParameters;
-using TalteVan.AppLogic.Screens.RemoteCommands.EventCommands;
-using TalteVan.AppLogic.Screens.Stationary.DataCollection;
 using TalteVan.Framework.Calculations.GpsProjectionLine;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.Data.AdcpFileFormats;
-using TalteVan.Framework.Data.MovingBoat.TransectSetup;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.UI.InputFields;
 using TalteVan.Framework.UI.InputFields.Selection;
 using TalteVan.Framework.UI.InputFields.Text;
 using TalteVan.Framework.UI.Mvvm;
-using TalteVan.Framework.UI.Navigation;
-using TalteVan.Framework.UI.Navigation.NavigationHandling;
-using TalteVan.Framework.UI.Notifications;
 using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.Units;
+using Station = TalteVan.Framework.Data.Stationary.Station;
+using StationType = TalteVan.Framework.Data.Stationary.StationType;
+using VelocityMethod = TalteVan.Framework.Data.Stationary.VelocityMethod;
+using StationTypeExtensions = TalteVan.Framework.Data.Stationary.StationTypeExtensions;
+using static TalteVan.Framework.Data.MovingBoat.TransectSetup;
 
 namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 {
+    using GpsProjectionLine = TalteVan.Framework.Data.Stationary.GpsProjectionLine;
     public sealed class StationConfigurationScreenModel : ScreenModelWithResultBase<Station>, IDisposable
     {
         private readonly Station _originalStation;
@@ -68,7 +65,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
             // The warning is not shown for ice-covered stations, where the depth rules differ;
             // unparsable text also hides it.
-            if (StationType.SelectedNativeValue != TalteVan.Framework.Data.Stationary.StationType.IceCovered && success)
+            if (StationType.SelectedNativeValue != TalteVan.Framework.Data.Stationary.StationType.Ice && success)
             {
                 DisplayTransducerDepthWarning = MeasurementExtensions.ConvertFromDisplayUnit(Measurements.Depth,
                     transducerDepth) > Blank.TransducerDepthWarningThreshold;
@@ -331,7 +328,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
         private void UpdateControls()
         {
-            bool isIce = StationType.SelectedNativeValue == TalteVan.Framework.Data.Stationary.StationType.IceCovered;
+            bool isIce = StationType.SelectedNativeValue == TalteVan.Framework.Data.Stationary.StationType.Ice;
             WaterSurfaceToBottomOfIce.IsVisible = isIce;
             IceThickness.IsVisible = isIce;
             IsSlushPresent.IsVisible = isIce;
@@ -342,7 +339,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
         private void UpdateVelocityCoefficientMethodControls()
         {
-            TalteVan.Framework.Data.Stationary.StationType previousStationType = TalteVan.Framework.Data.Stationary.StationType.Unknown;
+            TalteVan.Framework.Data.Stationary.StationType previousStationType = TalteVan.Framework.Data.Stationary.StationType.OpenWater;
             Station previousStation = GetPreviousStation();
 
             if (previousStation != null)
@@ -359,7 +356,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
             // Coefficient controls never appear for the mid-section method.
             ShowVelocityCoefficientMethodControls = !_isMidSectionMethod && (originalStationStateChangedFromBankToNonBank || originalStationStateChangedFromNonBankToBank || originalStationStateChangedFromNonIslandToIsland || originalStationStateChangedFromIslandToNonBankOrNonIsland);
-            ShowChezysCoefficientControls = ShowVelocityCoefficientMethodControls && VelocityCoefficientMethod.SelectedNativeValue == Framework.Data.Stationary.VelocityCoefficientMethod.Chezy;
+            ShowChezysCoefficientControls = ShowVelocityCoefficientMethodControls && VelocityCoefficientMethod.SelectedNativeValue == Framework.Data.Stationary.VelocityCoefficientMethod.Chezys;
         }
 
         private Station GetPreviousStation()
@@ -462,18 +459,18 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                         return validation;
                     }
                     // Bypass the location validation if auto updating location from GPS
-                    return new ValidationResult(ValidationType.Contextual, false, validation.ErrorMessage, this);
+                    return new ValidationResult(ValidationType.Context, false, validation.ErrorMessage, this);
                 }
                 return validation;
             }
 
             if (_useGpsForLocation && _gpsLocation.IsUndefined)
             {
-                return new ValidationResult(ValidationType.Contextual, false, IsAddingNewStation ? Lang.Stationary_GpsLocationNotRecordedForThisStationPleaseWaitOrUncheckUseGps : Lang.Stationary_GpsLocationNotRecordedForThisStation, this);
+                return new ValidationResult(ValidationType.Context, false, IsAddingNewStation ? Lang.Stationary_GpsLocationNotRecordedForThisStationPleaseWaitOrUncheckUseGps : Lang.Stationary_GpsLocationNotRecordedForThisStation, this);
             }
             if (!IsTransducerDepthValidForUnderIceMethod())
             {
-                return new ValidationResult(ValidationType.Contextual, false,
+                return new ValidationResult(ValidationType.Context, false,
                     double.IsNaN(WaterSurfaceToBottomOfSlush.LastValidation.Value) ? Lang.Stationary_TransducerDepth_Ice : Lang.Stationary_TransducerDepth_IceAndSlush, this);
             }
             Station station = new Station(StationType.LastValidation.Value,
@@ -481,7 +478,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                 Location.LastValidation.Value, _useGpsForLocation,
                 _originalStation?.UseStation ?? true, TransducerDepth.LastValidation.Value,
                 IceThickness.LastValidation.Value, WaterSurfaceToBottomOfIce.LastValidation.Value, WaterSurfaceToBottomOfSlush.LastValidation.Value, UserWaterDepth.LastValidation.Value,
-                ScreeningDistance.LastValidation.Value, GaugeHeight.LastValidation.Value, AuxiliaryGaugeHeight.LastValidation.Value, VelocityMethod.LastValidation.Value == Framework.Data.Stationary.VelocityMethod.MidSection,
+                ScreeningDistance.LastValidation.Value, GaugeHeight.LastValidation.Value, AuxiliaryGaugeHeight.LastValidation.Value, VelocityMethod.LastValidation.Value == Framework.Data.Stationary.VelocityMethod.AzimuthOrEnu,
                 VelocityCorrectionFactor.LastValidation.Value,
                 StationAveragingInterval.LastValidation.Value, DateTime.SpecifyKind(GaugeHeightObservationTime.LastValidation.Value, DateTimeKind.Utc),
                 ExtrapolationConfiguration, _gpsLocation, VelocityCoefficientMethod.LastValidation.Value, ChezysCoefficient.LastValidation.Value, VelocityMethod.LastValidation.Value,
@@ -521,7 +518,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
         /// </summary>
         private bool IsTransducerDepthValidForUnderIceMethod()
         {
-            if (StationType.LastValidation.Value != TalteVan.Framework.Data.Stationary.StationType.IceCovered)
+            if (StationType.LastValidation.Value != TalteVan.Framework.Data.Stationary.StationType.Ice)
             {
                 return true; // Not relevant, return true
             }
@@ -728,7 +725,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
             if (IsAddingNewStation)
             {
                 Station previousStation = GetPreviousStation();
-                TalteVan.Framework.Data.Stationary.StationType previousStationType = TalteVan.Framework.Data.Stationary.StationType.Unknown;
+                TalteVan.Framework.Data.Stationary.StationType previousStationType = TalteVan.Framework.Data.Stationary.StationType.OpenWater;
 
                 if (previousStation != null)
                 {
@@ -754,7 +751,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
             // The Chezy result overrides the default chosen above, but only when the coefficient
             // controls are shown and the text parses; otherwise the earlier default or nothing is
             // applied.
-            if (VelocityCoefficientMethod.SelectedNativeValue == Framework.Data.Stationary.VelocityCoefficientMethod.Chezy && _showVelocityCoefficientMethodControls && (double.TryParse(ChezysCoefficient.Text, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out chezysCoefficient)))
+            if (VelocityCoefficientMethod.SelectedNativeValue == Framework.Data.Stationary.VelocityCoefficientMethod.Chezys && _showVelocityCoefficientMethodControls && (double.TryParse(ChezysCoefficient.Text, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out chezysCoefficient)))
             {
                 double sqrtG = Math.Sqrt(GravitationalAccelerationConstant);
                 // Chezy-based factor: with C = 9.479 and sqrt(g) about 3.132, value is about 3.026
@@ -795,14 +792,14 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
         private bool IsIsland(TalteVan.Framework.Data.Stationary.StationType stationType)
         {
-            return stationType == TalteVan.Framework.Data.Stationary.StationType.Island;
+            return stationType == TalteVan.Framework.Data.Stationary.StationType.IslandEdge;
         }
 
         private bool IsBankOrIsland(TalteVan.Framework.Data.Stationary.StationType stationType)
         {
             return (stationType == TalteVan.Framework.Data.Stationary.StationType.LeftBank ||
                 stationType == TalteVan.Framework.Data.Stationary.StationType.RightBank ||
-                stationType == TalteVan.Framework.Data.Stationary.StationType.Island);
+                stationType == TalteVan.Framework.Data.Stationary.StationType.IslandEdge);
         }
 
         public void Dispose()

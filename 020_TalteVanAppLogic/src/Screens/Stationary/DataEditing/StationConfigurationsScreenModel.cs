@@ -13,6 +13,8 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
     using Globals;
     using Localization;
     using Units;
+    using Station = TalteVan.Framework.Data.Stationary.Station;
+    using StationType = TalteVan.Framework.Data.Stationary.StationType;
 
     public class StationConfigurationsScreenModel : ScreenModelWithResultBase<Station>
     {
@@ -59,7 +61,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                     // as well, so the field is not limited to a bank.
                     if (AppLogicContext.Connection.ConnectionDriver?.IsSamplingOrUtilitiesOperationInProgress ?? false)
                         allowedStationTypesForStation = allowedStationTypesForStation
-                                                       .Concat(new[] {Framework.Data.Stationary.StationType.Normal, Framework.Data.Stationary.StationType.Ice, Framework.Data.Stationary.StationType.Island})
+                                                       .Concat(new[] {Framework.Data.Stationary.StationType.OpenWater, Framework.Data.Stationary.StationType.Ice, Framework.Data.Stationary.StationType.IslandEdge})
                                                        .ToArray();
                 }
                 else
@@ -111,7 +113,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                                                                    FrameworkConstants.MinSensibleDate,
                                                                    FrameworkConstants.MaxSensibleDate);
             else
-                GaugeHeightObservationTime = new DateTimeTextField(Lang.Common_Stationary_GaugeHeightObservationTime, TimeSpan.Zero);
+                GaugeHeightObservationTime = new DateTimeTextField(Lang.Common_Stationary_GaugeHeightObservationTime, TimeSpan.Zero, FrameworkConstants.MinSensibleDate, FrameworkConstants.MaxSensibleDate);
 
             Location.SetNativeValue(startingValue);
             Distance.SetNativeValue(0);
@@ -212,22 +214,22 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
             new MeasurementValueTextField(Lang.Common_Stationary_Location, Measurements.Distance);
 
         public MeasurementValueTextField Distance { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_Distance, Measurements.Distance, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_Distance, Measurements.Distance, true, 0.0, null);
 
         public MeasurementValueTextField IceThickness { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_IceThickness, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_IceThickness, Measurements.Depth, true, 0.0, null);
 
         public MeasurementValueTextField WaterSurfaceToBottomOfIce { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_WaterSurfaceToBottomOfIce, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_WaterSurfaceToBottomOfIce, Measurements.Depth, true, 0.0, null);
 
         public BoolSelectionField IsSlushPresent { get; } = new BoolSelectionField(Lang.Common_Stationary_IsSlushPresent,
                                                                                    Lang.Common_Yes, Lang.Common_No);
 
         public MeasurementValueTextField WaterSurfaceToBottomOfSlush { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_WaterSurfaceToBottomOfSlush, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_WaterSurfaceToBottomOfSlush, Measurements.Depth, true, 0.0, null);
 
         public MeasurementValueTextField TransducerDepth { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_TransducerDepth, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_TransducerDepth, Measurements.Depth, true, 0.0, null);
 
         public bool TransducerDepthApplyToAll
         {
@@ -239,10 +241,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
         }
 
         public MeasurementValueTextField TransducerDepthBelowIce { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_TransducerDepthBelowIce, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_TransducerDepthBelowIce, Measurements.Depth, true, 0.0, null);
 
         public MeasurementValueTextField UserWaterDepth { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_UserWaterDepth, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_UserWaterDepth, Measurements.Depth, true, 0.0, null);
 
         public bool UserWaterDepthApplyToAll
         {
@@ -254,7 +256,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
         }
 
         public MeasurementValueTextField ScreeningDistance { get; } =
-            new MeasurementValueTextField(Lang.Common_ScreeningDistance, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_ScreeningDistance, Measurements.Depth, true, 0.0, null);
 
         public bool ScreeningDistanceApplyToAll
         {
@@ -266,10 +268,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
         }
 
         public MeasurementValueTextField GaugeHeight { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_GaugeHeight, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_GaugeHeight, Measurements.Depth, true, 0.0, null);
 
         public MeasurementValueTextField AuxiliaryGaugeHeight { get; } =
-            new MeasurementValueTextField(Lang.Common_Stationary_AuxiliaryGaugeHeight, Measurements.Depth, minValue: 0.0);
+            new MeasurementValueTextField(Lang.Common_Stationary_AuxiliaryGaugeHeight, Measurements.Depth, true, 0.0, null);
 
         public BoolSelectionField EnableCompass { get; } =
             new BoolSelectionField(Lang.Common_CoordinateSystem, Lang.Enum_CoordinateSystem_Enu, Lang.Enum_CoordinateSystem_Xyz);
@@ -340,7 +342,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                                       1 + _allStations.Count(s => s != _originalStation &&
                                                                   s.Location < Location.LastValidation.Value),
                                       _originalStation?.AdcpDataId, Location.LastValidation.Value,
-                                      _originalStation?.UseStation ?? true, TransducerDepth.LastValidation.Value,
+                                      false, _originalStation?.UseStation ?? true, TransducerDepth.LastValidation.Value,
                                       IceThickness.LastValidation.Value,
                                       WaterSurfaceToBottomOfIce.LastValidation.Value,
                                       WaterSurfaceToBottomOfSlush.LastValidation.Value, UserWaterDepth.LastValidation.Value,
@@ -350,7 +352,13 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
                                       VelocityCorrectionFactor.LastValidation.Value,
                                       StationAveragingInterval.LastValidation.Value,
                                       DateTime.SpecifyKind(GaugeHeightObservationTime.LastValidation.Value, DateTimeKind.Utc),
-                                      ExtrapolationConfiguration);
+                                      ExtrapolationConfiguration,
+                                      // A template has no GPS position; the settings this screen does not edit are kept.
+                                      XyData.UndefinedValue,
+                                      (_originalStation ?? Station.Blank).VelocityCoefficientMethod,
+                                      (_originalStation ?? Station.Blank).ChezysCoefficient,
+                                      (_originalStation ?? Station.Blank).VelocityMethod,
+                                      (_originalStation ?? Station.Blank).FlowAngleCorrection);
             SetResult(station);
             return ValidationResult.DefaultSuccessContextValidation;
         }

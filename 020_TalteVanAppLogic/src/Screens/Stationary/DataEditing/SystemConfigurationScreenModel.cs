@@ -10,6 +10,7 @@ using Measurements = TalteVan.Units.Measurements;
 
 namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 {
+    using GpsProjectionLine = TalteVan.Framework.Data.Stationary.GpsProjectionLine;
     /// <summary>
     /// Edits a copy of a SystemConfiguration; the screen's result is a new SystemConfiguration
     /// built from the fields, never the instance passed in.

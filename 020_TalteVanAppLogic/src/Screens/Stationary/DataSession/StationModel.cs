@@ -2,6 +2,7 @@ using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.UI.Mvvm;
+using Station = TalteVan.Framework.Data.Stationary.Station;
 
 namespace TalteVan.AppLogic.Screens.Stationary.DataSession
 {

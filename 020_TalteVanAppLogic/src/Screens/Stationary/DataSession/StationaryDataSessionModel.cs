@@ -21,6 +21,8 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using StationType = TalteVan.Framework.Data.Stationary.StationType;
+using DepthReference = TalteVan.Framework.Data.DepthReference;
 
 namespace TalteVan.AppLogic.Screens.Stationary.DataSession
 {
@@ -288,7 +290,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                     var stationaryExtrapData       = stationaryExtrapMethod.CalculateExtrapData(s.CalculationsHelperData, s.CalculationsResultsData, riverStateAzimuth);
                     if (stationaryExtrapData != null)
                     {
-                        var selctFit                   = stationaryExtrapMethod.GetSelectFit(stationaryExtrapData, FitMethod.Power, ExtrapolationMethod.FullFit, ExtrapolationMethod.FullFit, 0.1667);
+                        var selctFit                   = stationaryExtrapMethod.GetSelectFit(stationaryExtrapData, FitMethod.Automatic, ExtrapolationMethod.PowerFit, ExtrapolationMethod.PowerFit, 0.1667);
                         if (selctFit != null)
                             ApplyAutoSelectFitOnSelectedStation(s, selctFit, id);
                     }
@@ -300,16 +302,16 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
         {
             var exp                           = selectFit.ExponentAuto;
             var autoTopMethod                 = selectFit.TopMethodAuto;
-            // A constant top fit uses the top profile part; any other method uses rounding. Both
-            // use 0.2.
-            var topProfilePart                = new ProfilePart(autoTopMethod == ExtrapolationMethod.Constant ? ProfilePartType.Top : ProfilePartType.Rounding, 0.2);
+            // A constant top fit uses the top cell and a no-slip bottom the bottom fraction of
+            // 0.2; any other method uses the full profile.
+            var topProfilePart                = new ProfilePart(autoTopMethod == ExtrapolationMethod.Constant ? ProfilePartType.NumberOfCells : ProfilePartType.Full, 0.2, 1);
             var topExtrapFit                  = new ExtrapolationFit(autoTopMethod, topProfilePart, exp);
 
             var autoBottomMethod              = selectFit.BottomMethodAuto;
-            var bottomProfilePart             = new ProfilePart(autoBottomMethod == ExtrapolationMethod.PowerCurve5thPower ? ProfilePartType.Bottom : ProfilePartType.Rounding, 0.2);
+            var bottomProfilePart             = new ProfilePart(autoBottomMethod == ExtrapolationMethod.NoSlip ? ProfilePartType.Fraction : ProfilePartType.Full, 0.2, 1);
             var bottomExtrapFit               = new ExtrapolationFit(autoBottomMethod, bottomProfilePart, exp);
 
-            var setting                       = station.Station.ExtrapolationConfiguration.CloneWithChanges(top: topExtrapFit, bottom: bottomExtrapFit);
+            var setting                       = station.Station.ExtrapolationConfiguration.CloneWithChanges(topExtrapolation: topExtrapFit, bottomExtrapolation: bottomExtrapFit);
 
 
             var newStation                    = station.Station.CloneWithChanges(extrapolationConfiguration: setting);
@@ -521,7 +523,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
             }
 
             //Check for sanity
-            if (_stationarySetup.SystemConfiguration.DepthReference == DepthReference.BroadbandDepth)
+            if (_stationarySetup.SystemConfiguration.DepthReference == DepthReference.VerticalBeam)
             {
                 //The vertical beam depth must not be NaN and must be stable between the last 2 samples in order to start data collection
                 var averageVbRange = startSamples.Average(s => s.Vb.Range);
@@ -562,10 +564,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                 btReadyCheckOutput = Lang.Stationary_StartDataCollection_BottomTrackVelocityNotDetected;
 
             //Compute WT mode here as well
-            if (startSamples.All(s => s.Adp.ProfileType == ProfileType.Narrowband))
-                profileTypeLock = ProfileType.Narrowband;
+            if (startSamples.All(s => s.Adp.ProfileType == ProfileType.PC))
+                profileTypeLock = ProfileType.PC;
             else
-                profileTypeLock = ProfileType.Broadband;
+                profileTypeLock = ProfileType.BB;
 
             //Combine status messages before returning
             if (btReadyCheckOutput != null)
@@ -628,7 +630,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
 
                     // The saved data gets a fresh data collection ID, separate from the preview
                     // measurement's ID.
-                    var stationWithNewId = _stations[RealTimeStationIndex].Station.CloneWithChanges(adcpDataId: RawSession.GenerateNewAdcpMeasurementId(AdcpMeasurementType.StationDataCollect, DateTime.UtcNow));
+                    var stationWithNewId = _stations[RealTimeStationIndex].Station.CloneWithChanges(adcpDataId: RawSession.GenerateNewAdcpMeasurementId(AdcpMeasurementType.Stationary, DateTime.UtcNow, null));
                     RawSession.AddStationData(stationWithNewId.AdcpDataId, new StationaryAdcpMeasurementConfiguration(
                         _dataCollectionDepthLock,
                         _dataCollectionProfileTypeLock,
@@ -788,11 +790,11 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                 stationarySetup.CompassCalibration,
                 Framework.Data.MovingBoat.SystemConfiguration.Blank,
                 EdgeConfiguration.Blank.CloneWithChanges(
-                    firstEdge: startEdge),
+                    startEdge: startEdge),
                 ExtrapolationConfiguration.Blank,
                 stationarySetup.CalculationThresholds,
                 AdvancedDataCollectionSettings.Blank,
-                IsSubsectionStatus.Deactivated);
+                IsSubsectionStatus.No);
         }
 
         #endregion Adding/updating/removing stations
@@ -820,10 +822,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
             //Note that we save the transect setup from the transect that's about to be edited because the transect might be edited while acquiring a station, at which point the new settings aren't supposed to apply. For example say we're acquiring data with settings A when we're supposed to be acquiring data with settings B, but then the user edits the setting to C. If we didn't save B here, all samples being acquired would come out as C instead of B.
             DataCollectionHelperAdcpMeasurement = MovingBoatAdcpMeasurementModel.CreateNew(
                 _displayHelperAdcpMeasurement.DataSession,
-                AdcpMeasurementType.StationPreview,
-                CreateTransectSetupFromStationarySetup(StationarySetup, EdgeType.None));
+                AdcpMeasurementType.Stationary,
+                CreateTransectSetupFromStationarySetup(StationarySetup, EdgeType.LeftBank));
 
-            _dataCollectionHelperAdcpMeasurement.RealTimeCurrentStep = MovingBoatSampleType.ReadyCheck;
+            _dataCollectionHelperAdcpMeasurement.RealTimeCurrentStep = MovingBoatSampleType.Preview;
 
             var cachedDataCollectionMeasurement = _dataCollectionHelperAdcpMeasurement;
 
@@ -851,7 +853,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                             //Conditional logic is in the inner loop because the measurement could switch to data collection from preview midway
 
                             //Once data collection has started, apply the locked depth and profile type and move on from the ready check.
-                            if (cachedDataCollectionMeasurement.RealTimeCurrentStep == MovingBoatSampleType.ReadyCheck &&
+                            if (cachedDataCollectionMeasurement.RealTimeCurrentStep == MovingBoatSampleType.Preview &&
                                 DataCollectionMode == StationaryDataCollectionMode.DataCollectionSampling)
                             {
                                 cachedDataCollectionMeasurement.StationaryDataCollectionDepthLock = _dataCollectionDepthLock;
@@ -867,7 +869,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                             {
                                 _currentCalculationsHelper.UpdateStationSamples(_realTimeStationIndex, samples);
                                 _stations[_realTimeStationIndex].CalculationsHelperData.UpdateSamples(samples);
-                                _displayHelperAdcpMeasurement.StationaryUpdateSamplesAfterRealTimeStationAddedSamples(_stations.Select(s => new RiverData(s.CalculationsResultsData.StationRiverSample, s.CalculationsResultsData.StationRiverMoving, ProcessRiverState.MovingBoatStepType.RealtimeFile)).ToList());
+                                _displayHelperAdcpMeasurement.StationaryUpdateSamplesAfterRealTimeStationAddedSamples(_stations.Select(s => new RiverData(s.CalculationsResultsData.StationRiverSample, s.CalculationsResultsData.StationRiverMoving, ProcessRiverState.MovingBoatStepType.MovingBoatStartEdge)).ToList());
                                 // Samples left can never go below 0. Before the first sample it is
                                 // -1, so progress shows 0.
                                 RealTimeNumberOfSamplesLeft = Math.Max(0, _stations[_realTimeStationIndex].Station.StationAveragingInterval - samples.Count);
@@ -1017,16 +1019,16 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
             else
                 reference = reference.CloneWithChanges(location: 2 * Stations[Stations.Count - 1].Station.Location - Stations[Stations.Count - 2].Station.Location);
 
-            if (stationTypeHint == StationType.Normal)
+            if (stationTypeHint == StationType.OpenWater)
             {
-                if (Stations.LastOrDefault()?.Station.StationType == StationType.Pier)
+                if (Stations.LastOrDefault()?.Station.StationType == StationType.IslandEdge)
                 {
-                    var pierCount = Stations.Count(st => st.Station.StationType == StationType.Pier);
+                    var pierCount = Stations.Count(st => st.Station.StationType == StationType.IslandEdge);
 
                     // An odd number of piers means a pier has been opened but not closed, so the
                     // next normal station is proposed as a pier.
                     if (pierCount % 2 != 0)
-                        reference = reference.CloneWithChanges(stationType: StationType.Pier);
+                        reference = reference.CloneWithChanges(stationType: StationType.IslandEdge);
                 }
             }
 
@@ -1060,7 +1062,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                 result = result.CloneWithChanges(stationType: result.StationType.GetOtherBank());
 
                 if (result.StationType.IsBank() && Stations.Any(st => st.Station.StationType == result.StationType))
-                    result = result.CloneWithChanges(stationType: StationType.Normal);
+                    result = result.CloneWithChanges(stationType: StationType.OpenWater);
             }
 
             return result;

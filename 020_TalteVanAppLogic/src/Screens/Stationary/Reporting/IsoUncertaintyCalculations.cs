@@ -169,7 +169,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                         verticalUvj = Uvj(vvArr, tempSamplesLength, false);
 
                         // Uqk
-                        validCellsInAveragedVerticalUQUvSum += qk2 * (TalteVan.Globals.GlobalUtilities.Power2(u29) + TalteVan.Globals.GlobalUtilities.Power2(u36Or37) + TalteVan.Globals.GlobalUtilities.Power2(verticalUvj));
+                        validCellsInAveragedVerticalUQUvSum += qk2 * (TalteVan.Globals.GlobalUtilities.Pow2(u29) + TalteVan.Globals.GlobalUtilities.Pow2(u36Or37) + TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj));
                         // Accumulates the discharge once for each valid cell, so staQSum grows
                         // with the cell count.
                         vvSum += qkSum;
@@ -190,10 +190,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                     double stationDischarge = station.CalculationsResultsData.StationMeasurementResults.StationDischarge;
                     // Each term is weighted by the station discharge squared and later normalised
                     // by the squared total discharge.
-                    Udv += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(u29);
-                    Udp += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(u36Or37);
-                    Ubq += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(Uvp2);
-                    Uvp += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(verticalUvj);
+                    Udv += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(u29);
+                    Udp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(u36Or37);
+                    Ubq += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(Uvp2);
+                    Uvp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj);
                 }
 
                 sumUqUqSum += validCellsInAveragedVerticalUQUvSum;
@@ -203,11 +203,11 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
             }
 
             // uqk holds every active station's discharge, including stations with no valid cells.
-            var q2 = TalteVan.Globals.GlobalUtilities.Power2(uqk.Sum());
-            var sumuqq = TalteVan.Globals.GlobalUtilities.Power2(staQSum);
+            var q2 = TalteVan.Globals.GlobalUtilities.Pow2(uqk.Sum());
+            var sumuqq = TalteVan.Globals.GlobalUtilities.Pow2(staQSum);
 
             // Produces NaN when staQSum is zero, for example when no station has valid cells.
-            double tot1 = System.Math.Sqrt(TalteVan.Globals.GlobalUtilities.Power2(u27) + TalteVan.Globals.GlobalUtilities.Power2(u28) + sumUqUqSum / sumuqq);
+            double tot1 = System.Math.Sqrt(TalteVan.Globals.GlobalUtilities.Pow2(u27) + TalteVan.Globals.GlobalUtilities.Pow2(u28) + sumUqUqSum / sumuqq);
 
             double totUvp = System.Math.Sqrt(Uvp / q2) / 100;
             double totUdv = System.Math.Sqrt(Udv / q2) / 100;
@@ -306,10 +306,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
 
                     // This is the magnitude of the averaged profile velocity for cell v, built
                     // from its two components.
-                    stdvy.Add(Math.Sqrt(TalteVan.Globals.GlobalUtilities.Power2(station.CalculationsHelperData.StationTableItem.StationRiverMoving.PResult.VelocityInMs[0][v]) + TalteVan.Globals.GlobalUtilities.Power2(station.CalculationsHelperData.StationTableItem.StationRiverMoving.PResult.VelocityInMs[1][v])));
+                    stdvy.Add(Math.Sqrt(TalteVan.Globals.GlobalUtilities.Pow2(station.CalculationsHelperData.StationTableItem.StationRiverMoving.PResult.VelocityInMs[0][v]) + TalteVan.Globals.GlobalUtilities.Pow2(station.CalculationsHelperData.StationTableItem.StationRiverMoving.PResult.VelocityInMs[1][v])));
                 }
 
-                var sumstd2 = (TalteVan.Globals.GlobalUtilities.Power2(stdvtf.Average())) + (TalteVan.Globals.GlobalUtilities.Power2(stdvx.Average()));
+                var sumstd2 = (TalteVan.Globals.GlobalUtilities.Pow2(stdvtf.Average())) + (TalteVan.Globals.GlobalUtilities.Pow2(stdvx.Average()));
                 // The division uses the total sample count rather than the count that survived the
                 // NaN filter.
                 sumstd2 /= station.CalculationsHelperData.Samples.Count;
@@ -329,11 +329,11 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
 
                 // Adds all per-station terms together; the same terms are also accumulated
                 // separately below.
-                Udv += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * (TalteVan.Globals.GlobalUtilities.Power2(U) + TalteVan.Globals.GlobalUtilities.Power2(u30) + TalteVan.Globals.GlobalUtilities.Power2(Uvp4) + (TalteVan.Globals.GlobalUtilities.Power2(vyvt) / validCells));
-                Udp += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(U);
-                Ubq += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(u30);
-                Uvp2 += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Power2(Uvp4);
-                Uvp += TalteVan.Globals.GlobalUtilities.Power2(stationDischarge) * (TalteVan.Globals.GlobalUtilities.Power2(vyvt) / validCells);
+                Udv += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * (TalteVan.Globals.GlobalUtilities.Pow2(U) + TalteVan.Globals.GlobalUtilities.Pow2(u30) + TalteVan.Globals.GlobalUtilities.Pow2(Uvp4) + (TalteVan.Globals.GlobalUtilities.Pow2(vyvt) / validCells));
+                Udp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(U);
+                Ubq += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(u30);
+                Uvp2 += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(Uvp4);
+                Uvp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * (TalteVan.Globals.GlobalUtilities.Pow2(vyvt) / validCells);
 
                 stdvtf.Clear();
                 stdvx.Clear();
@@ -345,11 +345,11 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                 uqk[i] = station.CalculationsResultsData.StationMeasurementResults.StationDischarge;
             }
 
-            var q2 = TalteVan.Globals.GlobalUtilities.Power2(uqk.Sum());
+            var q2 = TalteVan.Globals.GlobalUtilities.Pow2(uqk.Sum());
 
             // The total combines the station-count term, the instrument term, and the per-station
             // sum; with fewer than three stations q2 is zero, giving NaN or infinity.
-            Udv = Math.Sqrt(TalteVan.Globals.GlobalUtilities.Power2(Uj) + TalteVan.Globals.GlobalUtilities.Power2(Uq) + Udv / q2);
+            Udv = Math.Sqrt(TalteVan.Globals.GlobalUtilities.Pow2(Uj) + TalteVan.Globals.GlobalUtilities.Pow2(Uq) + Udv / q2);
 
             var totUvp = Math.Sqrt(Uvp / q2);
             var totUdp = Math.Sqrt(Udp / q2);
@@ -381,7 +381,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
             double xStd = 0;
             for (int i = 0; i < count; i++)
             {
-                xStd += TalteVan.Globals.GlobalUtilities.Power2(velocity[i] - xAvg);
+                xStd += TalteVan.Globals.GlobalUtilities.Pow2(velocity[i] - xAvg);
             }
 
             return Math.Sqrt(xStd / (count - 1));

@@ -17,5 +17,7 @@ namespace TalteVan.Framework.UI.Charting.Drawing
         public float X { get; }
 
         public float Y { get; }
+
+        public bool IsUndefined => float.IsNaN(X) || float.IsNaN(Y);
     }
 }

@@ -312,7 +312,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
             }
 
             var reverseHorizontalAxis = ChartType != MovingBoatChartType.Profile &&
-                Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Right;
+                Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.RightBank;
 
             if (ChartType != MovingBoatChartType.Profile &&
                 ChartsDisplayData.DisplayData.Measurement.IsStationarySummary &&
@@ -350,7 +350,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
                         LeftAxisParameter?.Measurement,
                         false),
                 GetAxisConfiguration(LeftAxisParameter, false, enableLeftByLeftEdgeStation ? -1 : double.NaN, isPercentDischargeAsProfileParameter),
-                GetAxisConfiguration(RightAxisParameter, _collapseRightAxisIfNoData, enableLeftByLeftEdgeStation ? -1 : double.NaN, false));
+                GetAxisConfiguration(RightAxisParameter, _collapseRightAxisIfNoData, enableLeftByLeftEdgeStation ? -1 : double.NaN, false),
+                false);
 
             var result = new ChartModel(
                 chartConfiguration,

@@ -405,11 +405,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
         /// </summary>
         private static readonly ProfileType[] WaterProfilingTypeParameterLegendValues =
         {
-            ProfileType.LogProfile,
-            ProfileType.PowerProfileWithUserExponent,
-            ProfileType.PowerProfileWithEquivalentExponent,
-            ProfileType.ConstantProfile,
-            ProfileType.ExponentialProfile
+            ProfileType.IC,
+            ProfileType.HD,
+            ProfileType.PC,
+            ProfileType.BB,
+            ProfileType.PCBB
         };
 
         /// <summary>

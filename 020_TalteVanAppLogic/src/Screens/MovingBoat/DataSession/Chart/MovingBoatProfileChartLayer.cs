@@ -1,7 +1,5 @@
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Calculations;
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Commands;
+using static TalteVan.Framework.Calculations.ProfileExtrapolation;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
-using TalteVan.Framework.Calculations.ProfileExtrapolation;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.UI.Charting.Control;
@@ -257,11 +255,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
                         var extrapolationConfiguration = (sample.StationaryStation?.Station.ExtrapolationConfiguration) ??
                                                          (DisplayData.Measurement.TransectSetup.ExtrapolationConfiguration);
                         var points = ExtrapolatedProfileDataArray.GetExrapolatedProfileDataArray(sample, profileSectionType, item.Value, extrapolationConfiguration, _isMovingBoatDischargeData);
-                        // Each section type has its own colour: Top, PowerLaw for the middle fit,
+                        // Each section type has its own colour: Top, MidSection for the middle fit,
                         // and any other section type for the bottom fit; these must match the
                         // colours in DrawLegend.
-                        var lineColor = profileSectionType == ProfileSectionType.Top ? ExtrapolationTopFitColor :
-                                        (profileSectionType == ProfileSectionType.PowerLaw ? ExtrapolationMiddleFitColor :
+                        var lineColor = profileSectionType == ProfileSectionType.TopSection ? ExtrapolationTopFitColor :
+                                        (profileSectionType == ProfileSectionType.MidSection ? ExtrapolationMiddleFitColor :
                                         ExtrapolationBottomFitColor);
                         renderer.DrawPolyline(
                                 lineColor,

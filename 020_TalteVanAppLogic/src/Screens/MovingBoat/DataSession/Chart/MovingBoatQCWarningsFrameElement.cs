@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Commands;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.QCWarnings;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.UI.Charting.Control;
@@ -100,7 +99,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
                 {
                     continue;    
                 }
-                if (sample.QCWarningsLevel == MovingBoatQCWarningsLevel.Normal)
+                if (sample.QCWarningsLevel == MovingBoatQCWarningsLevel.None)
                 {
                     continue;
                 }

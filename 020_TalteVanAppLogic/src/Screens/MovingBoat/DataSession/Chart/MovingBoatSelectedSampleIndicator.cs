@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Commands;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.QCWarnings;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.UI.Charting.Control;

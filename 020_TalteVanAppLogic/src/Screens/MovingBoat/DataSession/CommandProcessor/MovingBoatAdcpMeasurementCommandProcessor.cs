@@ -27,20 +27,20 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor
             }
 
             // Setup always leads to the stationary test, whatever the measurement type.
-            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Setup)
+            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Idle)
             {
-                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.StationaryTest;
+                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.Preview;
                 return GoToNextStepPostCommandOperation.None;
             }
 
             // Leaving the stationary test is blocked until the instrument has delivered at least
             // one sample, for every measurement type.
-            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StationaryTest && rtAdcpMeas.RealTimeCurrentStepSampleCount == 0)
+            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Preview && rtAdcpMeas.RealTimeCurrentStepSampleCount == 0)
             {
                 return GoToNextStepPostCommandOperation.ShowPleaseWaitForInstrumentToStartSampling;
             }
             // Discharge order is stationary test, start edge, moving boat, end edge.
-            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Discharge && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StationaryTest)
+            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Transect && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Preview)
             {
                 rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.StartEdge;
                 // The edge dialog is shown only if the start edge's configuration asks for it.
@@ -50,7 +50,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor
                     return GoToNextStepPostCommandOperation.None;
             }
 
-            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Discharge && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StartEdge)
+            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Transect && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StartEdge)
             {
                 // Start edge and crossing each need at least one sample before moving on.
                 if (rtAdcpMeas.RealTimeCurrentStepSampleCount == 0)
@@ -58,11 +58,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor
                     return GoToNextStepPostCommandOperation.ShowNoSamplesCollectedError;
                 }
 
-                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.MovingBoat;
+                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.TransectSection;
                 return GoToNextStepPostCommandOperation.None;
             }
 
-            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Discharge && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.MovingBoat)
+            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Transect && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.TransectSection)
             {
                 if (rtAdcpMeas.RealTimeCurrentStepSampleCount == 0)
                 {
@@ -80,22 +80,22 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor
 
             // Moving-bed tests skip the edges and go straight from the stationary test to the test
             // itself.
-            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.StationaryMovingBedTest && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StationaryTest)
+            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Smba && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Preview)
             {
-                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.StationaryMovingBedTest;
+                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.Smba;
                 return GoToNextStepPostCommandOperation.None;
             }
 
-            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.LoopMovingBedTest && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StationaryTest)
+            if (rtAdcpMeas.AdcpMeasurementType == AdcpMeasurementType.Loop && rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Preview)
             {
-                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.LoopMovingBedTest;
+                rtAdcpMeas.RealTimeCurrentStep = MovingBoatSampleType.Loop;
                 return GoToNextStepPostCommandOperation.None;
             }
 
 
             // can happen from multiple steps.
 
-            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.EndEdge || rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.LoopMovingBedTest || rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.StationaryMovingBedTest)
+            if (rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.EndEdge || rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Loop || rtAdcpMeas.RealTimeCurrentStep == MovingBoatSampleType.Smba)
             {
                 // commit the real-time measurement once sampling has finished
                 if (MovingBoatSampleType.EndEdge == rtAdcpMeas.RealTimeCurrentStep || rtAdcpMeas.RealTimeCurrentStepSampleCount != 0)
@@ -111,10 +111,10 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor
                     {
                         switch (rtAdcpMeas.AdcpMeasurementType)
                         {
-                            case AdcpMeasurementType.LoopMovingBedTest:
+                            case AdcpMeasurementType.Loop:
                                 return GoToNextStepPostCommandOperation.ShowApplyLoopDialog;
 
-                            case AdcpMeasurementType.StationaryMovingBedTest:
+                            case AdcpMeasurementType.Smba:
                                 return GoToNextStepPostCommandOperation.ShowApplySmbaDialog;
                         }
                     }

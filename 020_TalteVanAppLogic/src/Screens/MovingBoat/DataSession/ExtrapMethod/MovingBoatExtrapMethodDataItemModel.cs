@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.FileImportExport;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data.MovingBoat;
@@ -40,12 +39,12 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
         }
 
         /// <summary>
-        /// Profile-averaging samples are wrapped as RiverData with the Profiling step type. The
+        /// Profile-averaging samples are wrapped as RiverData with the running step type. The
         /// setup and river system come from the session, not from the station.
         /// </summary>
         public MovingBoatExtrapMethodDataItemModel(StationaryDataSessionModel stationaryDataSessionModel, StationModel stationaryStationModel)
             : this(stationaryStationModel.CalculationsHelperData.SamplesUsedForProfileAveraging.Select(s => new RiverData(s.Key, s.Value,
-                       ProcessRiverState.MovingBoatStepType.Profiling)),
+                       ProcessRiverState.MovingBoatStepType.MovingBoatRunning)),
                 stationaryDataSessionModel.DisplayHelperAdcpMeasurement.TransectSetup, stationaryDataSessionModel.AdcpSessionInfo.RiverSystem,
                 null, stationaryStationModel)
         {

@@ -53,13 +53,13 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
       public EnumSelectionField<ExtrapolationMethod> TopExtrapolationMethodType { get; } =
          new EnumSelectionField<ExtrapolationMethod>(Lang.ExtrapMethod_Top, new[]
          {
-            ExtrapolationMethod.PowerCurveFit, ExtrapolationMethod.Constant, ExtrapolationMethod.SurfaceEc
+            ExtrapolationMethod.PowerFit, ExtrapolationMethod.Constant, ExtrapolationMethod.ThreePointSlope
          });
 
       public EnumSelectionField<ExtrapolationMethod> BottomExtrapolationMethodType { get; } =
          new EnumSelectionField<ExtrapolationMethod>(Lang.ExtrapMethod_Bottom, new[]
          {
-            ExtrapolationMethod.PowerCurveFit, ExtrapolationMethod.NoSlip
+            ExtrapolationMethod.PowerFit, ExtrapolationMethod.NoSlip
          });
 
       /// <summary>
@@ -100,7 +100,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
                                + ExtrapFitMethodType;
 
          // Assign Default FitMethod
-         FitMethodType.SelectedNativeValue = FitMethod.Program;
+         FitMethodType.SelectedNativeValue = FitMethod.Automatic;
          FitMethodType.PropertyChanged += (sender, args) =>
          {
             if (GlobalUtilities.IsNullOrValue(args.PropertyName, "SelectedNativeValue"))
@@ -110,7 +110,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          };
 
          // Assign Default TopExtrapolationMethod
-         TopExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerCurveFit;
+         TopExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerFit;
          TopExtrapolationMethodType.PropertyChanged += (sender, args) =>
          {
             if (GlobalUtilities.IsNullOrValue(args.PropertyName, "SelectedNativeValue"))
@@ -120,7 +120,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          };
 
          // Assign Default BottomExtrapolationMethod
-         BottomExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerCurveFit;
+         BottomExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerFit;
          BottomExtrapolationMethodType.PropertyChanged += (sender, args) =>
          {
             if (GlobalUtilities.IsNullOrValue(args.PropertyName, "SelectedNativeValue"))
@@ -176,7 +176,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          // The method fields can be edited only under a user-defined fit. FitMethodChanged keeps
          // this in sync.
          IsEnableControls = FitMethodType.SelectedNativeValue ==
-                            FitMethod.UserDefinedExtrapMethod;
+                            FitMethod.Manual;
 
          // The measurements are copied into a list, so the sequence is enumerated once here and
          // every later pass sees the same items.
@@ -287,7 +287,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
 
          // The user-defined fit is set first so that GetSelectFit keeps the row's top, bottom and
          // exponent values instead of overwriting them with the automatic choice.
-         FitMethodType.SelectedNativeValue = FitMethod.UserDefinedExtrapMethod;
+         FitMethodType.SelectedNativeValue = FitMethod.Manual;
          TopExtrapolationMethodType.SelectedNativeValue = extrapQSensitivityModel.TopExtrapolationMethod;
          BottomExtrapolationMethodType.SelectedNativeValue = extrapQSensitivityModel.BottomExtrapolationMethod;
          Exponent.SetNativeValue(extrapQSensitivityModel.Exponent);
@@ -357,7 +357,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          // any other fit method, the automatic result is written back into the fields so they show
          // what was used. These writes raise the fields' change handlers while
          // _updateOnPropertyChanged is set.
-         if (FitMethodType.SelectedNativeValue == FitMethod.UserDefinedExtrapMethod)
+         if (FitMethodType.SelectedNativeValue == FitMethod.Manual)
          {
             return;
          }
@@ -398,32 +398,32 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
             // tops start at LeftAngle, a constant top at UnmeasuredTop, and a no-slip bottom at
             // UnmeasuredBottom. The custom case below follows the same pairing.
             var tmpQPowerPowerInitialLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
-               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.PowerCurveFit,
-               ExtrapolationMethod.PowerCurveFit, ProfilePartType.LeftAngle, ProfilePartType.LeftAngle, 0.1667);
+               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.PowerFit,
+               ExtrapolationMethod.PowerFit, ProfilePartType.Full, ProfilePartType.Full, 0.1667);
 
             // Same methods as the row above, but with the exponent optimized by the fit instead of
             // the 0.1667 default.
             var tmpQPowerPowerOptimizeLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
-               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.PowerCurveFit,
-               ExtrapolationMethod.PowerCurveFit, ProfilePartType.LeftAngle, ProfilePartType.LeftAngle,
+               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.PowerFit,
+               ExtrapolationMethod.PowerFit, ProfilePartType.Full, ProfilePartType.Full,
                _selectFit.PpExponent);
 
             var tmpQConstantNoSlipLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
                adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.Constant,
-               ExtrapolationMethod.NoSlip, ProfilePartType.UnmeasuredTop, ProfilePartType.UnmeasuredBottom, 0.1667);
+               ExtrapolationMethod.NoSlip, ProfilePartType.NumberOfCells, ProfilePartType.Fraction, 0.1667);
 
             var tmpQConstantNoSlip1DLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
                adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.Constant,
-               ExtrapolationMethod.NoSlip, ProfilePartType.UnmeasuredTop, ProfilePartType.UnmeasuredBottom,
+               ExtrapolationMethod.NoSlip, ProfilePartType.NumberOfCells, ProfilePartType.Fraction,
                _selectFit.NsExponent);
 
             var tmpQ3PointSlopeNoSlipLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
-               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.SurfaceEc,
-               ExtrapolationMethod.NoSlip, ProfilePartType.LeftAngle, ProfilePartType.UnmeasuredBottom, 0.1667);
+               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.ThreePointSlope,
+               ExtrapolationMethod.NoSlip, ProfilePartType.Full, ProfilePartType.Fraction, 0.1667);
 
             var tmpQ3PointSlopeNoSlipOptimizeLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
-               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.SurfaceEc,
-               ExtrapolationMethod.NoSlip, ProfilePartType.LeftAngle, ProfilePartType.UnmeasuredBottom,
+               adcpMeasurement.TransectSetup, adcpMeasurement.RiverSystem, ExtrapolationMethod.ThreePointSlope,
+               ExtrapolationMethod.NoSlip, ProfilePartType.Full, ProfilePartType.Fraction,
                _selectFit.NsExponent);
 
             tmpQPowerPowerInitialLeft.Add(tmpQPowerPowerInitialLeft1D);
@@ -434,7 +434,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
             tmpQ3PointSlopeNoSlipOptimizeLeft.Add(tmpQ3PointSlopeNoSlipOptimizeLeft1D);
 
             //If resulted for the fit
-            if (_selectFit.FitMethod == FitMethod.UserDefinedExtrapMethod)
+            if (_selectFit.FitMethod == FitMethod.Manual)
             {
                var topExtrapolationMethod = _selectFit.SelectedFitData.TopMethod;
                var bottomExtrapolationMethod = _selectFit.SelectedFitData.BottomMethod;
@@ -442,17 +442,17 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
 
                // The start locations follow the methods. A constant top starts at UnmeasuredTop, a
                // no-slip bottom at UnmeasuredBottom, and anything else at LeftAngle.
-               var topStartLocation = ProfilePartType.LeftAngle;
+               var topStartLocation = ProfilePartType.Full;
 
                if (topExtrapolationMethod == ExtrapolationMethod.Constant)
                {
-                  topStartLocation = ProfilePartType.UnmeasuredTop;
+                  topStartLocation = ProfilePartType.NumberOfCells;
                }
 
-               var bottomStartLocation = ProfilePartType.LeftAngle;
+               var bottomStartLocation = ProfilePartType.Full;
                if (bottomExtrapolationMethod == ExtrapolationMethod.NoSlip)
                {
-                  bottomStartLocation = ProfilePartType.UnmeasuredBottom;
+                  bottomStartLocation = ProfilePartType.Fraction;
                }
 
                var tmpQSelectFitLeft1D = _extrapMethod.CalculateExtrapQ(riverData,
@@ -529,53 +529,53 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          // three-point/no-slip optimized, then the custom row. ExtrapDischargeSensitivityChanged
          // reads a row back by this index. The last argument marks the row that
          // CalculateExtrapQSensitivity chose as its reference.
-         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.PowerCurveFit,
-            ExtrapolationMethod.PowerCurveFit, Lang.Enum_ExtrapolationMethod_PowerFit,
+         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.PowerFit,
+            ExtrapolationMethod.PowerFit, Lang.Enum_ExtrapolationMethod_PowerFit,
             Lang.Enum_ExtrapolationMethod_PowerFit, 0.1667,
             _extrapQSensitivity.QPowerPowerPercentDifference.ToString("F2"),
-            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.QpowerpowerInitial));
+            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.PowerPower));
 
-         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.PowerCurveFit,
-            ExtrapolationMethod.PowerCurveFit, Lang.Enum_ExtrapolationMethod_PowerFit,
+         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.PowerFit,
+            ExtrapolationMethod.PowerFit, Lang.Enum_ExtrapolationMethod_PowerFit,
             Lang.Enum_ExtrapolationMethod_PowerFit, _selectFit.PpExponent,
             _extrapQSensitivity.QPowerPowerOptimizePercentDifference.ToString("F2"),
-            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.QpowerpowerOptimize));
+            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.PowerPowerOptimized));
 
          ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.Constant,
             ExtrapolationMethod.NoSlip, Lang.Enum_ExtrapolationMethod_Constant,
             Lang.Enum_ExtrapolationMethod_NoSlip, 0.1667,
             _extrapQSensitivity.QConstantNoSlipPercentDifference.ToString("F2"),
-            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.QconstantNoSlip1D));
+            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.ConstantNoSlip));
 
          ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.Constant,
             ExtrapolationMethod.NoSlip, Lang.Enum_ExtrapolationMethod_Constant,
             Lang.Enum_ExtrapolationMethod_NoSlip, _selectFit.NsExponent,
             _extrapQSensitivity.QConstantNoSlipOptimizePercentDifference.ToString("F2"),
-            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.QconstantNoSlip1DOptimize));
+            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.ConstantNoSlipOptimized));
 
-         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.SurfaceEc,
+         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.ThreePointSlope,
             ExtrapolationMethod.NoSlip, Lang.Enum_ExtrapolationMethod_ThreePointSlope,
             Lang.Enum_ExtrapolationMethod_NoSlip, 0.1667,
             _extrapQSensitivity.Q3PointSlopeNoSlipPercentDifference.ToString("F2"),
-            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.Q3PointSlopeNoSlip));
+            _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.ThreePointNoSlip));
 
-         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.SurfaceEc,
+         ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(ExtrapolationMethod.ThreePointSlope,
             ExtrapolationMethod.NoSlip, Lang.Enum_ExtrapolationMethod_ThreePointSlope,
             Lang.Enum_ExtrapolationMethod_NoSlip, _selectFit.NsExponent,
             _extrapQSensitivity.Q3PointSlopeNoSlipOptimizePercentDifference.ToString("F2"),
             _extrapQSensitivity.ReferenceQSensitivityMethod ==
-            ReferenceQSensitivityMethod.Q3PointSlopeNoSlipOptimize));
+            ReferenceQSensitivityMethod.ThreePointNoSlipOptimized));
 
          // The seventh row exists only under a user-defined fit, so the table has either six or
          // seven rows.
-         if (_selectFit.FitMethod == FitMethod.UserDefinedExtrapMethod)
+         if (_selectFit.FitMethod == FitMethod.Manual)
          {
             ExtrapQSensitivityMethods.Add(new MovingBoatExtrapMethodQSensitivityModel(
                _selectFit.SelectedFitData.TopMethod, _selectFit.SelectedFitData.BottomMethod,
                _selectFit.SelectedFitData.TopMethod.Translate(), _selectFit.SelectedFitData.BottomMethod.Translate(),
                _selectFit.SelectedFitData.Exponent,
                _extrapQSensitivity.Q3PointSlopeNoSlipOptimizePercentDifference.ToString("F2"),
-               _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.CustomProfileOption));
+               _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.Manual));
          }
       }
 
@@ -596,39 +596,39 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
             new Range(0, 100));
 
          // Index 0, FitLayer. Each layer below takes the next index in ExtrapMethodChartLayer.
-         Chart.AddLayer(new SimpleLineLayer("Fit")
+         Chart.AddLayer(new SimpleLineLayer("Fit", VerticalAxisSide.Left)
          {
             LineColor = 0xFF000000
          });
 
-         Chart.AddLayer(new SimpleRectangleLayer("ValidMedian")
+         Chart.AddLayer(new SimpleRectangleLayer("ValidMedian", VerticalAxisSide.Left)
          {
             RectangleColor = 0xFF000000,
             RectangleSize = 0.01
          });
 
-         Chart.AddLayer(new SimpleLineLayer("ValidMedianInnerQuartile")
+         Chart.AddLayer(new SimpleLineLayer("ValidMedianInnerQuartile", VerticalAxisSide.Left)
          {
             LineColor = 0xFF000000
          });
 
-         Chart.AddLayer(new SimpleRectangleLayer("InvalidMedian")
+         Chart.AddLayer(new SimpleRectangleLayer("InvalidMedian", VerticalAxisSide.Left)
          {
             RectangleColor = 0xFFFF0000,
             RectangleSize = 0.01
          });
 
-         Chart.AddLayer(new SimpleLineLayer("InvalidMedianInnerQuartile")
+         Chart.AddLayer(new SimpleLineLayer("InvalidMedianInnerQuartile", VerticalAxisSide.Left)
          {
             LineColor = 0xFFFF0000
          });
 
-         Chart.AddLayer(new SimpleLineLayer("RawData")
+         Chart.AddLayer(new SimpleLineLayer("RawData", VerticalAxisSide.Left)
          {
             LineColor = 0xFFB0B0B0
          });
 
-         Chart.AddLayer(new SimpleCircleLayer("SurfaceCells")
+         Chart.AddLayer(new SimpleCircleLayer("SurfaceCells", VerticalAxisSide.Left)
          {
             CircleColor = 0xFF00FF00
          });
@@ -920,7 +920,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
       {
          var fitMethod = FitMethodType.SelectedNativeValue;
 
-         IsEnableControls = fitMethod == FitMethod.UserDefinedExtrapMethod;
+         IsEnableControls = fitMethod == FitMethod.Manual;
 
          if (!_updateOnPropertyChanged)
          {
@@ -966,20 +966,20 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          // non-power top needs a non-power bottom. When the bottom has to change, setting it
          // raises BottomExtrapolationMethodChanged, which does the recompute. Returning here
          // avoids computing twice.
-         if (TopExtrapolationMethodType.SelectedNativeValue == ExtrapolationMethod.PowerCurveFit)
+         if (TopExtrapolationMethodType.SelectedNativeValue == ExtrapolationMethod.PowerFit)
          {
-            if (BottomExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerCurveFit)
+            if (BottomExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerFit)
             {
-               BottomExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerCurveFit;
+               BottomExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerFit;
                return;
             }
          }
          else
          {
-            if (TopExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerCurveFit)
+            if (TopExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerFit)
             {
                if (BottomExtrapolationMethodType.SelectedNativeValue ==
-                   ExtrapolationMethod.PowerCurveFit)
+                   ExtrapolationMethod.PowerFit)
                {
                   BottomExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.NoSlip;
                   return;
@@ -1020,20 +1020,20 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
          // Mirror of the rule in TopExtrapolationMethodChanged. A power bottom forces a power top,
          // and a non-power bottom forces the top off power, to Constant. The forced write
          // re-enters TopExtrapolationMethodChanged, which then finds a valid pair and recomputes.
-         if (BottomExtrapolationMethodType.SelectedNativeValue == ExtrapolationMethod.PowerCurveFit)
+         if (BottomExtrapolationMethodType.SelectedNativeValue == ExtrapolationMethod.PowerFit)
          {
-            if (TopExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerCurveFit)
+            if (TopExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerFit)
             {
-               TopExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerCurveFit;
+               TopExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.PowerFit;
                return;
             }
          }
          else
          {
-            if (BottomExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerCurveFit)
+            if (BottomExtrapolationMethodType.SelectedNativeValue != ExtrapolationMethod.PowerFit)
             {
                if (TopExtrapolationMethodType.SelectedNativeValue ==
-                   ExtrapolationMethod.PowerCurveFit)
+                   ExtrapolationMethod.PowerFit)
                {
                   TopExtrapolationMethodType.SelectedNativeValue = ExtrapolationMethod.Constant;
                   return;

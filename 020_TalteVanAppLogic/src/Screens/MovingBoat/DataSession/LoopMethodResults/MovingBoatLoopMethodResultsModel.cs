@@ -1,4 +1,3 @@
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Integrated;
 using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
@@ -10,6 +9,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults
 {
@@ -182,18 +182,18 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults
 
                         // The correction records the id of the loop it came from, so choosing
                         // another loop changes the correction even when the velocity is the same.
-                        var movingBedCorrection = new MovingBedCorrection(MovingBedCorrectionType.Manual, MovingBedVelocity, Double.NaN,
+                        var movingBedCorrection = new MovingBedCorrection(MovingBedCorrectionType.Loop, MovingBedVelocity, Double.NaN,
                             new[] { _loopMeasurement.AdcpMeasurementId });
 
                         // The setup is replaced only when the track reference or the serialized
                         // correction differs, so repeated calls with unchanged values leave
                         // transects untouched.
-                        if (measurement.TransectSetup.SystemConfiguration.TrackReference != TrackReference.Manual ||
+                        if (measurement.TransectSetup.SystemConfiguration.TrackReference != TrackReference.BottomTrack ||
                             measurement.TransectSetup.SystemConfiguration.MovingBedCorrection.Serialize().ToString() !=
                             movingBedCorrection.Serialize().ToString())
                         {
                             var newSystemConfiguration = measurement.TransectSetup.SystemConfiguration
-                                                                    .CloneWithChanges(trackReference: TrackReference.Manual,
+                                                                    .CloneWithChanges(trackReference: TrackReference.BottomTrack,
                                                                         movingBedCorrection: movingBedCorrection);
 
                             measurement.TransectSetup = measurement.TransectSetup.CloneWithChanges(
@@ -217,10 +217,10 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults
             }
 
             // Calculate the moving bed velocity
-            if (_loopMeasurement.TransectSetup.SystemConfiguration.TrackReference != TrackReference.Manual)
+            if (_loopMeasurement.TransectSetup.SystemConfiguration.TrackReference != TrackReference.BottomTrack)
             {
                 var newSystemConfiguration = _loopMeasurement.TransectSetup.SystemConfiguration
-                                                             .CloneWithChanges(trackReference: TrackReference.Manual,
+                                                             .CloneWithChanges(trackReference: TrackReference.BottomTrack,
                                                                                movingBedCorrection: null);
 
                 _loopMeasurement.TransectSetup = _loopMeasurement.TransectSetup.CloneWithChanges(

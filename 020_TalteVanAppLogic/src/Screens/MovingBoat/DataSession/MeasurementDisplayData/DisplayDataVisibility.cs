@@ -14,7 +14,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
             // time series.
             if (measurement.IsRealTime) {
                 IsSamplesSectionVisible =       measurement.RealTimeCurrentStep > 0;
-                IsEdgesSectionVisible =         measurement.AdcpMeasurementType == AdcpMeasurementType.Discharge
+                IsEdgesSectionVisible =         measurement.AdcpMeasurementType == AdcpMeasurementType.Transect
                                                 && (int)measurement.RealTimeCurrentStep > 1;
                 IsNavigationSectionVisible =    (int)measurement.RealTimeCurrentStep > 2;
                 IsTransectSectionVisible =      (int)measurement.RealTimeCurrentStep > 2;
@@ -24,7 +24,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
                 IsSamplesSectionVisible =       true;
                 // Finished measurements show every section, except edges, which only discharge
                 // measurements have.
-                IsEdgesSectionVisible =         measurement.AdcpMeasurementType == AdcpMeasurementType.Discharge;
+                IsEdgesSectionVisible =         measurement.AdcpMeasurementType == AdcpMeasurementType.Transect;
                 IsNavigationSectionVisible =    true;
                 IsTransectSectionVisible =      true;
                 IsTimeSeriesSectionVisible =    true;

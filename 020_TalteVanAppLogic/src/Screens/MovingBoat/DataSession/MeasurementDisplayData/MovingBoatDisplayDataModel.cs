@@ -102,7 +102,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
             // Only a real-time measurement still in its preview or start step counts as preview
             // data.
             IsPreviewData=Measurement.IsRealTime&&(Measurement.RealTimeCurrentStep==MovingBoatSampleType.Preview||
-                                                   Measurement.RealTimeCurrentStep==MovingBoatSampleType.Start);
+                                                   Measurement.RealTimeCurrentStep==MovingBoatSampleType.Preview);
 
             Parameters=new MovingBoatParameters(this);
             Charts=new ChartsDisplayData(this, true);
@@ -113,7 +113,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
             // chosen here.
             var config=!Measurement.IsStationarySummary? _displayDataConfiguration:_stationaryDisplayDataConfiguration;
 
-            var samplesTableParameters=config.GetStringArray("SamplesTableParameters");
+            var samplesTableParameters=config.GetStringArray("SamplesTableParameters", null);
             if(samplesTableParameters!=null)
             {
                 var parameters=new List<MovingBoatTableDataDisplayParameterInfo>();
@@ -188,7 +188,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
                 ResetDefaultSamplesTableParameters();
             }
 
-            var sidebarFields=config.GetStringArray("SidebarFields");
+            var sidebarFields=config.GetStringArray("SidebarFields", null);
             if(sidebarFields!=null)
             {
                 // Unknown names and parameters no longer allowed in the sidebar are dropped one by
@@ -435,7 +435,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
             // multi-element parameters are left out. Groups and their members are sorted purely by
             // name, with no priority given to General.
             var items = Parameters.Where(p =>
-                                         (p.ParameterType==MovingBoatParameterType.Double||
+                                         (p.ParameterType==MovingBoatParameterType.TimeSeries||
                                           p.ParameterType==MovingBoatParameterType.Text)&&p.ElementCount==1 &&
                                          p.UseParameterInSideBar).ToList().GroupBy(p => p.Group)
                                   .OrderBy(g => g.Key.Name).SelectMany(g =>
@@ -500,10 +500,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayDat
             }
             _isDisposed=true;
 
-            foreach(var ch in this.GetPropertiesOfType<MovingBoatChartHolderModel>().Where(ch => ch!=null))
-            {
-                ch.Dispose();
-            }
+            Charts.Dispose();
         }
 
         #endregion

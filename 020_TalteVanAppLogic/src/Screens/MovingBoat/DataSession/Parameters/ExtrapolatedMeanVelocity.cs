@@ -1,6 +1,8 @@
 using System;
 using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
+using CoordinateSystem = TalteVan.Framework.Data.CoordinateSystem;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 {
@@ -35,12 +37,12 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
                             sectionVelocity[beams] = sampleModel.RiverData.RiverMoving.BottomVelocity[(int)coordinateSystem, beams];
                             break;
                         }
-                    case TrackReference.GpsGga:
+                    case TrackReference.Gga:
                         {
                             sectionVelocity[beams] = sampleModel.RiverData.RiverMoving.GpsGgaVelocity[beams];
                             break;
                         }
-                    case TrackReference.GpsVtg:
+                    case TrackReference.Vtg:
                         {
                             sectionVelocity[beams] = sampleModel.RiverData.RiverMoving.GpsVtgVelocity[beams];
                             break;
@@ -137,9 +139,9 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
             }
             else
             {
-                topVelocity = GetExtrapolatedVelocity(result, extrapolationSetup, ProfileExtrapolation.ProfileSectionType.Top, midVelocity);
+                topVelocity = GetExtrapolatedVelocity(result, extrapolationSetup, ProfileExtrapolation.ProfileSectionType.TopSection, midVelocity);
             }
-            botVelocity = GetExtrapolatedVelocity(result, extrapolationSetup, ProfileExtrapolation.ProfileSectionType.Bot, midVelocity);
+            botVelocity = GetExtrapolatedVelocity(result, extrapolationSetup, ProfileExtrapolation.ProfileSectionType.BottomSection, midVelocity);
 
             for (int i = 0; i < 2; i++)
             {
@@ -315,17 +317,17 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
             double fitDepthTop = topEffectiveDepth;
             double fitDepthBot = botEffectiveDepth;
 
-            ProfileExtrapolation.ExtrapolationType fit = ProfileExtrapolation.ExtrapolationType.Power;
+            ProfileExtrapolation.ExtrapolationType fit = ProfileExtrapolation.ExtrapolationType.PowerFit;
             ProfileExtrapolation.ProfileRangeType all = default(ProfileExtrapolation.ProfileRangeType);
             double exp = 1.0 / 6.0;
 
-            if (section == ProfileExtrapolation.ProfileSectionType.Top)
+            if (section == ProfileExtrapolation.ProfileSectionType.TopSection)
             {
                 fit = extrapolation.FitTypeTop;
                 all = extrapolation.EntireProfileTop;
                 exp = extrapolation.ExponentTop;
             }
-            else if (section == ProfileExtrapolation.ProfileSectionType.Bot)
+            else if (section == ProfileExtrapolation.ProfileSectionType.BottomSection)
             {
                 fit = extrapolation.FitTypeBottom;
                 all = extrapolation.EntireProfileBottom;
@@ -334,12 +336,12 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
             double expPlus = 1.0 + exp;
 
-            if (fit == ProfileExtrapolation.ExtrapolationType.Power)
+            if (fit == ProfileExtrapolation.ExtrapolationType.PowerFit)
             {
                 // With first and last both fixed at -1, the fit depths come out as water depth
                 // minus (cell start - cell size) for the top and water depth minus cell start for
                 // the bottom, while avgVelocity stays zero.
-                if (all == ProfileExtrapolation.ProfileRangeType.Entire || all == ProfileExtrapolation.ProfileRangeType.ThreeBeam)
+                if (all == ProfileExtrapolation.ProfileRangeType.Full || all == ProfileExtrapolation.ProfileRangeType.Full)
                 {
                     //Use all cells
                     int first = -1;
@@ -363,7 +365,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
                 // leaves the unscaled values.
                 if (denominator > 0)
                 {
-                    if (section == ProfileExtrapolation.ProfileSectionType.Top)
+                    if (section == ProfileExtrapolation.ProfileSectionType.TopSection)
                     {
                         // The ratio of the power-law integral over the top zone to that over the
                         // fit span.
@@ -371,7 +373,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
                         avgVelocity[0] *= (topEffectiveDepth - fitDepthBot) * (depthToUse / (waterDepth - fitDepthTop));
                         avgVelocity[1] *= (topEffectiveDepth - fitDepthBot) * (depthToUse / (waterDepth - fitDepthTop));
                     }
-                    else if (section == ProfileExtrapolation.ProfileSectionType.Bot)
+                    else if (section == ProfileExtrapolation.ProfileSectionType.BottomSection)
                     {
                         double depthToUse = Math.Pow(botEffectiveDepth, expPlus) / denominator;
 

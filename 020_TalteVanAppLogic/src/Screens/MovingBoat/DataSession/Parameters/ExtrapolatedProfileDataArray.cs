@@ -57,14 +57,14 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
             switch (profileExtrapolationSectionType)
             {
-                case ProfileExtrapolation.ProfileSectionType.Top:
+                case ProfileExtrapolation.ProfileSectionType.TopSection:
                     binSize = extrap.TopWidthInM / (binCount - 1);
                     depth = waterDepth + 0.5 * binSize;
                     binSizeCell = extrap.TopWidthInM / (binCount - 1);
                     depthCell = 0.0 + surface;
                     minDepth = topEffectiveDepth - 0.5 * binSize;
                     break;
-                case ProfileExtrapolation.ProfileSectionType.Bot:
+                case ProfileExtrapolation.ProfileSectionType.BottomSection:
                     // The bottom zone divides its width by 18 steps for the evaluated depths but
                     // by 19 for the plotted depths, so the two spacings differ.
                     binSize = extrap.BotWidthInM / (binCount - 2);
@@ -73,7 +73,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
                     depthCell = result.CellStartInM + lastCellIndex * result.CellSizeInM;
                     minDepth = 0.0;
                     break;
-                case ProfileExtrapolation.ProfileSectionType.Mid:
+                case ProfileExtrapolation.ProfileSectionType.MidSection:
                     binSize = extrap.MidWidthInM / (binCount - 1);
                     depth = topEffectiveDepth + 0.5 * binSize;
                     binSizeCell = extrap.MidWidthInM / (binCount - 1);
@@ -108,7 +108,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
             // A three-point-slope top zone is drawn as a line fitted to per-cell discharge rather
             // than from the extrapolation coefficients.
-            if (profileExtrapolationSectionType == ProfileExtrapolation.ProfileSectionType.Top
+            if (profileExtrapolationSectionType == ProfileExtrapolation.ProfileSectionType.TopSection
                 && extrapolationSetup.FitTypeTop == ProfileExtrapolation.ExtrapolationType.ThreePointSlope)
             {
                 double slope = 0;

@@ -14,6 +14,11 @@ using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
+using CoordinateSystem = TalteVan.Framework.Data.CoordinateSystem;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
+using DepthReference = TalteVan.Framework.Data.DepthReference;
+using TalteVan.Framework.Utilities;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 {
@@ -33,7 +38,172 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
             // into display time.
             _dataCollectionUtcTimeOffset = TimeSpan.FromHours(displayData.Measurement.DataCollectionUtcTimeOffset);
             // Groups is built after DisplayData is set, and receives this instance.
-            Groups = new MovingBoatParameterGroups(this);
+            Groups = new MovingBoatParameterGroups();
+
+            // Every parameter is built once here. The stationary tab parameters are listed only for
+            // a stationary summary, whose samples are stations; a few general parameters read the
+            // station instead of the sample there.
+            var isStationary = displayData.Measurement.IsStationarySummary;
+            var beams = new[] { Lang.Common_Beam + " 1", Lang.Common_Beam + " 2", Lang.Common_Beam + " 3", Lang.Common_Beam + " 4" };
+            var xy = new[] { Lang.Common_X, Lang.Common_Y };
+            var components = new[] { Lang.Common_X, Lang.Common_Y, Lang.Common_Z, Lang.Common_Error };
+            var gpsRecords = Enumerable.Range(0, MaxGpsRecordsPerSample).ToArray();
+
+            MovingBoatParameter TimeSeries(string invariantName, string name, MovingBoatParameterGroup group, Measurement measurement,
+                Func<MovingBoatSampleModel, int, double> getValue, IList<string> elementNames = null, bool isDiagnostic = false, bool isChartingOnly = false) =>
+                new MovingBoatParameter(invariantName, name, group, MovingBoatParameterType.TimeSeries, measurement, null, elementNames, null, false,
+                    !isChartingOnly, true, !isChartingOnly, !isChartingOnly, isDiagnostic, getValue);
+
+            MovingBoatParameter Text(string invariantName, string name, MovingBoatParameterGroup group, MovingBoatTextParameterType textType,
+                Func<MovingBoatSampleModel, bool, string> getText) =>
+                new MovingBoatParameter(invariantName, name, group, MovingBoatParameterType.Text, textParameterType: textType, getTextParameterDisplayValueFunc: getText);
+
+            MovingBoatParameter Profile(string invariantName, string name, MovingBoatParameterGroup group, Measurement measurement,
+                Func<MovingBoatSampleModel, int, double[]> getCells, IList<string> elementNames = null, bool cellScreening = false, bool isDiagnostic = false, bool isChartingOnly = false) =>
+                BuildProfileParameter(invariantName, name, group, measurement, elementNames?.ToArray(), null, cellScreening, true, !isChartingOnly, getCells, isDiagnostic);
+
+            // General
+            Items.Add(SampleNumber = Text(nameof(SampleNumber), Lang.Common_SampleNumber, Groups.General, MovingBoatTextParameterType.SampleNumber, isStationary ? GetStringStationNumber : (Func<MovingBoatSampleModel, bool, string>)GetStringSampleNumber));
+            Items.Add(SampleTime = Text(nameof(SampleTime), Lang.Parameters_General_SampleTime, Groups.General, MovingBoatTextParameterType.SampleTime, GetStringSampleTime));
+            Items.Add(TotalDuration = TimeSeries(nameof(TotalDuration), Lang.Parameters_General_TotalDuration, Groups.General, Measurements.TimeSpan, GetDoubleTotalDuration));
+            Items.Add(SampleType = Text(nameof(SampleType), Lang.Parameters_General_SampleType, Groups.General, MovingBoatTextParameterType.SampleType, GetStringSampleType));
+            Items.Add(UseBottomTrack = Text(nameof(UseBottomTrack), isStationary ? Lang.Parameters_General_UseStation : Lang.Parameters_General_UseBottomTrack, Groups.General, MovingBoatTextParameterType.UseBottomTrack, isStationary ? GetStringStationType : (Func<MovingBoatSampleModel, bool, string>)GetStringUseBottomTrack));
+            Items.Add(DisabledBeams = Text(nameof(DisabledBeams), Lang.Parameters_General_DisabledBeams, Groups.General, MovingBoatTextParameterType.DisabledBeams, GetStringDisabledBeams));
+            Items.Add(Step = TimeSeries(nameof(Step), Lang.Parameters_General_Step, Groups.General, null, GetDoubleStep, isDiagnostic: true));
+
+            // Compass and system
+            Items.Add(Heading = TimeSeries(nameof(Heading), Lang.Parameters_System_Heading, Groups.Compass, Measurements.Angle, GetDoubleHeading));
+            Items.Add(Pitch = TimeSeries(nameof(Pitch), Lang.Parameters_System_Pitch, Groups.Compass, Measurements.Angle, GetDoublePitch));
+            Items.Add(Roll = TimeSeries(nameof(Roll), Lang.Parameters_System_Roll, Groups.Compass, Measurements.Angle, GetDoubleRoll));
+            Items.Add(MagneticError = TimeSeries(nameof(MagneticError), Lang.Parameters_Compass_MagneticError, Groups.Compass, Measurements.FractionPercent, GetDoubleMagneticError));
+            Items.Add(Voltage = TimeSeries(nameof(Voltage), Lang.Parameters_System_Voltage, Groups.System, Measurements.Voltage, GetDoubleVoltage));
+            Items.Add(Temperature = TimeSeries(nameof(Temperature), Lang.Parameters_System_Temperature, Groups.System, Measurements.Temperature, GetDoubleTemperature));
+            Items.Add(CellSize = TimeSeries(nameof(CellSize), Lang.Parameters_System_CellSize, Groups.System, Measurements.Depth, GetDoubleCellSize));
+            Items.Add(CellStart = TimeSeries(nameof(CellStart), Lang.Parameters_System_CellStart, Groups.System, Measurements.Depth, GetDoubleCellStart));
+
+            // GPS
+            Items.Add(NumberOfSatellites = TimeSeries(nameof(NumberOfSatellites), Lang.Parameters_Gps_NumberOfSatellites, Groups.Gps, null, GetDoubleNumberOfSatellites));
+            Items.Add(FixQuality = TimeSeries(nameof(FixQuality), Lang.Parameters_Gps_FixQuality, Groups.Gps, null, GetDoubleFixQuality));
+            Items.Add(Hdop = TimeSeries(nameof(Hdop), Lang.Parameters_Gps_Hdop, Groups.Gps, null, GetDoubleHdop));
+            Items.Add(Altitude = TimeSeries(nameof(Altitude), Lang.Parameters_Gps_Altitude, Groups.Gps, Measurements.Distance, GetDoubleAltitude));
+            Items.Add(Latitude = TimeSeries(nameof(Latitude), Lang.Parameters_Gps_Latitude, Groups.Gps, Measurements.GpsPosition, GetDoubleLatitude));
+            Items.Add(Longitude = TimeSeries(nameof(Longitude), Lang.Parameters_Gps_Longitude, Groups.Gps, Measurements.GpsPosition, GetDoubleLongitude));
+            Items.Add(LatitudeText = Text(nameof(LatitudeText), Lang.Parameters_Gps_Latitude, Groups.Gps, MovingBoatTextParameterType.LatitudeType, GetStringLatitudeText));
+            Items.Add(LongitudeText = Text(nameof(LongitudeText), Lang.Parameters_Gps_Longitude, Groups.Gps, MovingBoatTextParameterType.LongitudeType, GetStringLongitudeText));
+            Items.Add(GpsUtc = TimeSeries(nameof(GpsUtc), Lang.Parameters_Gps_Utc, Groups.Gps, null, GetDoubleGpsUtc));
+            Items.Add(GpsAge = TimeSeries(nameof(GpsAge), Lang.Parameters_Gps_Age, Groups.Gps, null, GetDoubleGpsAge));
+            Items.Add(GpsGeoid = TimeSeries(nameof(GpsGeoid), Lang.Parameters_Gps_Geoid, Groups.Gps, Measurements.Distance, GetDoubleGpsGeoid));
+            Items.Add(Utm = TimeSeries(nameof(Utm), Lang.Parameters_Gps_Utm, Groups.Gps, Measurements.Distance, GetDoubleUtm, xy));
+            Items.Add(GcBc = TimeSeries(nameof(GcBc), Lang.Parameters_Gps_GcBc, Groups.Gps, Measurements.Angle, GetDoubleGcBc, isDiagnostic: true));
+            Items.Add(DbtDgps = TimeSeries(nameof(DbtDgps), Lang.Parameters_Gps_DbtDgps, Groups.Gps, null, GetDoubleDbtDgps, isDiagnostic: true));
+            Items.Add(HdtHeading = TimeSeries(nameof(HdtHeading), Lang.Parameters_Gps_HdtHeading, Groups.Gps, Measurements.Angle, GetDoubleGpsHdt));
+
+            // Raw GPS records, one element per record of the sample
+            Items.Add(GgaTimeStamp = TimeSeries(nameof(GgaTimeStamp), Lang.Parameters_RawGps_GgaTimeStamp, Groups.RawGps, null, GetDoubleGga, gpsRecords.Select(GetStringGgaTimeStamp).ToArray()));
+            Items.Add(GgaLatitude = TimeSeries(nameof(GgaLatitude), Lang.Parameters_RawGps_GgaLatitude, Groups.RawGps, null, GetDoubleGgaLatitude, gpsRecords.Select(GetStringGgaLatitude).ToArray()));
+            Items.Add(GgaLongitude = TimeSeries(nameof(GgaLongitude), Lang.Parameters_RawGps_GgaLongitude, Groups.RawGps, null, GetDoubleGgaLongitude, gpsRecords.Select(GetStringGgaLongitude).ToArray()));
+            Items.Add(GgaQuality = TimeSeries(nameof(GgaQuality), Lang.Parameters_RawGps_GgaQuality, Groups.RawGps, null, GetDoubleGgaQuality, gpsRecords.Select(GetStringGgaQuality).ToArray()));
+            Items.Add(GgaAltitude = TimeSeries(nameof(GgaAltitude), Lang.Parameters_RawGps_GgaAltitude, Groups.RawGps, null, GetDoubleGgaAltitude, gpsRecords.Select(GetStringGgaAltitude).ToArray()));
+            Items.Add(GgaUtc = TimeSeries(nameof(GgaUtc), Lang.Parameters_RawGps_GgaUtc, Groups.RawGps, null, GetDoubleGgaUtc, gpsRecords.Select(GetStringGgaUtc).ToArray()));
+            Items.Add(VtgTimeStamp = TimeSeries(nameof(VtgTimeStamp), Lang.Parameters_RawGps_VtgTimeStamp, Groups.RawGps, null, GetDoubleVtgTimeStamp, gpsRecords.Select(GetStringVtgTimeStamp).ToArray()));
+            Items.Add(VtgTmgTrue = TimeSeries(nameof(VtgTmgTrue), Lang.Parameters_RawGps_VtgTmgTrue, Groups.RawGps, null, GetDoubleVtmTmgTrue, gpsRecords.Select(GetStringVtgTmgTrue).ToArray()));
+            Items.Add(VtgTmgMag = TimeSeries(nameof(VtgTmgMag), Lang.Parameters_RawGps_VtgTmgMag, Groups.RawGps, null, GetDoubleVtmTmgMag, gpsRecords.Select(GetStringVtgTmgMag).ToArray()));
+            Items.Add(VtgSogMps = TimeSeries(nameof(VtgSogMps), Lang.Parameters_RawGps_VtgSogMps, Groups.RawGps, null, GetDoubleVtmSpeed, gpsRecords.Select(GetStringVtgSpeed).ToArray()));
+            Items.Add(VtgMode = TimeSeries(nameof(VtgMode), Lang.Parameters_RawGps_VtgMode, Groups.RawGps, null, GetDoubleVtmMode, gpsRecords.Select(GetStringVtgMode).ToArray()));
+            Items.Add(RawGpsStrings = Text(nameof(RawGpsStrings), Lang.Parameters_RawGps_RawGpsStrings, Groups.RawGps, MovingBoatTextParameterType.RawGpsStrings, GetStringRawGpsString));
+
+            // Discharge
+            Items.Add(TotalDischarge = TimeSeries(nameof(TotalDischarge), Lang.Parameters_Summary_TotalDischarge, Groups.Summary, Measurements.Discharge, isStationary ? GetDoubleStationTotalDischarge : (Func<MovingBoatSampleModel, int, double>)GetDoubleTotalDischarge));
+            Items.Add(TopDischarge = TimeSeries(nameof(TopDischarge), Lang.Parameters_Summary_TopDischarge, Groups.Summary, Measurements.Discharge, GetDoubleTopDischarge));
+            Items.Add(BottomDischarge = TimeSeries(nameof(BottomDischarge), Lang.Parameters_Summary_BottomDischarge, Groups.Summary, Measurements.Discharge, GetDoubleBottomDischarge));
+            Items.Add(MiddleDischarge = TimeSeries(nameof(MiddleDischarge), Lang.Parameters_Summary_MiddleDischarge, Groups.Summary, Measurements.Discharge, GetDoubleMiddleDischarge));
+            Items.Add(LeftDischarge = TimeSeries(nameof(LeftDischarge), Lang.Parameters_Summary_LeftDischarge, Groups.Summary, Measurements.Discharge, GetDoubleLeftDischarge));
+            Items.Add(RightDischarge = TimeSeries(nameof(RightDischarge), Lang.Parameters_Summary_RightDischarge, Groups.Summary, Measurements.Discharge, GetDoubleRightDischarge));
+            Items.Add(DischargePerCell = Profile(nameof(DischargePerCell), Lang.Parameters_Summary_DischargePerCell, Groups.Summary, Measurements.Discharge, GetTotalQParameterData, cellScreening: true));
+            Items.Add(Cells = TimeSeries(nameof(Cells), Lang.Parameters_Summary_Cells, Groups.Summary, null, GetDoubleCells));
+            Items.Add(MovingBedProbability = TimeSeries(nameof(MovingBedProbability), Lang.Parameters_Summary_MovingBedProbability, Groups.Summary, null, GetMovingBedTestProbability, isDiagnostic: true));
+            Items.Add(Depth = TimeSeries(nameof(Depth), Lang.Parameters_Summary_Depth, Groups.Summary, Measurements.Depth, isStationary ? GetStationDepth : (Func<MovingBoatSampleModel, int, double>)GetDepth));
+            Items.Add(BoatDirection = TimeSeries(nameof(BoatDirection), Lang.Parameters_Summary_BoatDirection, Groups.Summary, Measurements.Angle, GetBoatDirection));
+            Items.Add(MeanDirection = TimeSeries(nameof(MeanDirection), Lang.Parameters_Summary_MeanDirection, Groups.Summary, Measurements.Angle, GetMeanDirection));
+            Items.Add(BoatSpeed = TimeSeries(nameof(BoatSpeed), Lang.Parameters_Summary_BoatSpeed, Groups.Summary, Measurements.WaterSpeed, GetDoubleBoatSpeed));
+            Items.Add(BoatWaterSpeedRatio = TimeSeries(nameof(BoatWaterSpeedRatio), Lang.Parameters_Summary_BoatWaterSpeedRatio, Groups.Summary, null, GetBoatWaterSpeedRatio));
+            Items.Add(MeanSpeed = TimeSeries(nameof(MeanSpeed), Lang.Parameters_Summary_MeanSpeed, Groups.Summary, Measurements.WaterSpeed, GetMeanSpeed));
+            Items.Add(BoatVelocity = TimeSeries(nameof(BoatVelocity), Lang.Parameters_Summary_BoatVelocity, Groups.Summary, Measurements.WaterSpeed, GetDoubleBoatVelocity, xy));
+            Items.Add(MeanVelocity = TimeSeries(nameof(MeanVelocity), Lang.Parameters_Summary_MeanVelocity, Groups.Summary, Measurements.WaterSpeed, GetDoubleMeanVelocity, xy));
+            Items.Add(TrackXy = TimeSeries(nameof(TrackXy), Lang.Parameters_Summary_TrackXy, Groups.Summary, Measurements.Distance, GetDoubleTrackXy, xy));
+            Items.Add(TrackDistance = TimeSeries(nameof(TrackDistance), isStationary ? Lang.Common_Location : Lang.Parameters_Summary_TrackDistance, Groups.Summary, Measurements.Distance, isStationary ? GetStationLocation : (Func<MovingBoatSampleModel, int, double>)GetDoubleTrackDistance));
+            Items.Add(Dmg = TimeSeries(nameof(Dmg), Lang.Parameters_Summary_Dmg, Groups.Summary, Measurements.Distance, GetDmg));
+
+            // Bottom track
+            Items.Add(VerticalBeamRange = TimeSeries(nameof(VerticalBeamRange), Lang.Parameters_BottomTrack_VerticalBeamRange, Groups.BottomTrack, Measurements.Depth, GetBoatBeamVertTrackRange));
+            Items.Add(BottomTrackRange = TimeSeries(nameof(BottomTrackRange), Lang.Parameters_BottomTrack_BottomTrackRange, Groups.BottomTrack, Measurements.Depth, GetBoatBeamBTTrackRange));
+            Items.Add(BottomTrackBeamRange = TimeSeries(nameof(BottomTrackBeamRange), Lang.Parameters_BottomTrack_BottomTrackBeamRange, Groups.BottomTrack, Measurements.Depth, GetBottomTrackRange, beams));
+            Items.Add(AllBeamsBeamRange = TimeSeries(nameof(AllBeamsBeamRange), Lang.Parameters_BottomTrack_AllBeamsBeamRange, Groups.BottomTrack, Measurements.Depth, GetDoubleAllBeamsBeamRange, beams.Concat(new[] { Lang.Parameters_BottomTrack_DepthReferenceType_Vb }).ToArray()));
+            Items.Add(BottomTrackContrast = TimeSeries(nameof(BottomTrackContrast), Lang.Parameters_BottomTrack_BottomTrackContrast, Groups.BottomTrack, Measurements.Snr, GetBottomTrackBTContrast));
+            Items.Add(BottomTrackBeamContrast = TimeSeries(nameof(BottomTrackBeamContrast), Lang.Parameters_BottomTrack_BottomTrackBeamContrast, Groups.BottomTrack, Measurements.Snr, GetBottomTrackContrast, beams, isDiagnostic: true));
+            Items.Add(BottomTrackStrength = TimeSeries(nameof(BottomTrackStrength), Lang.Parameters_BottomTrack_BottomTrackStrength, Groups.BottomTrack, Measurements.Snr, GetBottomTrackBtStrength, isDiagnostic: true));
+            Items.Add(BottomTrackBeamStrength = TimeSeries(nameof(BottomTrackBeamStrength), Lang.Parameters_BottomTrack_BottomTrackBeamStrength, Groups.BottomTrack, Measurements.Snr, GetBottomTrackStrength, beams, isDiagnostic: true));
+            Items.Add(BottomVelocity = TimeSeries(nameof(BottomVelocity), Lang.Parameters_BottomTrack_BottomVelocity, Groups.BottomTrack, Measurements.WaterSpeed, (s, e) =>
+            {
+                var coordinateSystem = DisplayData.Measurement.TransectSetup.SystemConfiguration.CoordinateSystem;
+                return GetDoubleBottomVelocityComponent(s, e, ref coordinateSystem);
+            }, components));
+            Items.Add(BottomTrackFrequency = TimeSeries(nameof(BottomTrackFrequency), Lang.Parameters_BottomTrack_BottomTrackFrequency, Groups.BottomTrack, Measurements.Frequency, GetDoubleBottomTrackFrequency));
+            Items.Add(TrackReferenceText = Text(nameof(TrackReferenceText), Lang.Parameters_BottomTrack_TrackReference, Groups.BottomTrack, MovingBoatTextParameterType.TrackReferenceType, TrackReferenceToString));
+            Items.Add(DepthReferenceText = Text(nameof(DepthReferenceText), Lang.Parameters_BottomTrack_DepthReference, Groups.BottomTrack, MovingBoatTextParameterType.DepthReferenceType, DepthReferenceToString));
+            Items.Add(BottomTrackPingTypeText = Text(nameof(BottomTrackPingTypeText), Lang.Parameters_BottomTrack_PingType, Groups.BottomTrack, MovingBoatTextParameterType.BottomTrackPingType, TrackReferenceTypeToString));
+
+            // Water track
+            Items.Add(SpeedInLastCell = TimeSeries(nameof(SpeedInLastCell), Lang.Parameters_WaterTrack_SpeedInLastCell, Groups.WaterTrack, Measurements.WaterSpeed, GetBottomVelocity));
+            Items.Add(Speed = Profile(nameof(Speed), Lang.Parameters_WaterTrack_Speed, Groups.WaterTrack, Measurements.WaterSpeed, GetSpeedParameterData, cellScreening: true));
+            Items.Add(Direction = Profile(nameof(Direction), Lang.Parameters_WaterTrack_Direction, Groups.WaterTrack, Measurements.Angle, GetDirectionParameterData, cellScreening: true));
+            Items.Add(ProfileVelocity = Profile(nameof(ProfileVelocity), Lang.Parameters_WaterTrack_ProfileVelocity, Groups.WaterTrack, Measurements.WaterSpeed, GetProfileVelocityParameterData, components, cellScreening: true));
+            Items.Add(Snr = Profile(nameof(Snr), Lang.Parameters_WaterTrack_Snr, Groups.WaterTrack, Measurements.Snr, (s, e) => s.RiverData?.RiverMoving.PResult.Amplitude[e].Select(v => Measurements.Snr.ConvertToDisplayUnit(v)).ToArray(), beams));
+            Items.Add(VelocityStandardDeviation = Profile(nameof(VelocityStandardDeviation), Lang.Parameters_WaterTrack_VelocityStandardDeviation, Groups.WaterTrack, Measurements.WaterSpeed, (s, e) => s.RiverData?.RiverMoving.PResult.VelocityStandardDeviation[e].Select(v => Measurements.WaterSpeed.ConvertToDisplayUnit(v)).ToArray(), beams, isDiagnostic: true));
+            Items.Add(VelocityExpectedStandardDeviation = Profile(nameof(VelocityExpectedStandardDeviation), Lang.Parameters_WaterTrack_VelocityExpectedStandardDeviation, Groups.WaterTrack, Measurements.WaterSpeed, (s, e) => s.GetRiverSample()?.ProfileBeams[e].CellVelocityExpectedStdDev.Select(v => Measurements.WaterSpeed.ConvertToDisplayUnit(v)).ToArray(), beams, isDiagnostic: true));
+            Items.Add(Correlation = Profile(nameof(Correlation), Lang.Parameters_WaterTrack_Correlation, Groups.WaterTrack, null, (s, e) => s.RiverData?.RiverMoving.PResult.VelocityCorrelation[e], beams, isDiagnostic: true));
+            Items.Add(WaterTrackFrequency = TimeSeries(nameof(WaterTrackFrequency), Lang.Parameters_WaterTrack_WaterTrackFrequency, Groups.WaterTrack, Measurements.Frequency, GetDoubleWaterTrackFrequency));
+            Items.Add(WaterProfilingTypeNumber = TimeSeries(nameof(WaterProfilingTypeNumber), Lang.Parameters_WaterTrack_WaterProfilingType, Groups.WaterTrack, null, GetDoubleProfileType));
+            Items.Add(WaterProfilingTypeText = Text(nameof(WaterProfilingTypeText), Lang.Parameters_WaterTrack_WaterProfilingType, Groups.WaterTrack, MovingBoatTextParameterType.WaterProfilingType, ProfileTypeToString));
+
+            // Stationary stations
+            StationaryStationType = Text(nameof(StationaryStationType), Lang.Common_Stationary_StationType, Groups.Summary, MovingBoatTextParameterType.SampleType, GetStringSampleStationType);
+            StationaryStationDischarge = TimeSeries(nameof(StationaryStationDischarge), Lang.Parameters_Stationary_StationDischarge, Groups.Summary, Measurements.Discharge, GetDoubleSampleStationDischarge);
+            StationaryNormalVelocityProfile = Profile(nameof(StationaryNormalVelocityProfile), Lang.Parameters_Stationary_NormalVelocity, Groups.Summary, Measurements.WaterSpeed, GetNormalVelocityProfileData);
+            StationaryMeanFlowAngle = TimeSeries(nameof(StationaryMeanFlowAngle), Lang.Parameters_Stationary_MeanFlowAngle, Groups.Summary, Measurements.Angle, GetDoubleMeanFlowAngle);
+            StationaryTrueVelocityForChartingOnly = TimeSeries(nameof(StationaryTrueVelocityForChartingOnly), Lang.Parameters_Stationary_TrueVelocity, Groups.Summary, Measurements.WaterSpeed, GetDoubleTrueVelocityForCharting, xy, isChartingOnly: true);
+            StationaryPercentMeasured = TimeSeries(nameof(StationaryPercentMeasured), Lang.Parameters_Summary_PercentMeasured, Groups.Summary, Measurements.FractionPercent, GetDoubleStationPercentMeasured);
+            StationaryPercentDischarge = TimeSeries(nameof(StationaryPercentDischarge), Lang.Parameters_Stationary_PercentDischarge, Groups.Summary, Measurements.FractionPercent, GetDoubleStationPercentDischarge);
+            StationaryPercentDischargeAsProfileParameterForChartingOnly = Profile(nameof(StationaryPercentDischargeAsProfileParameterForChartingOnly), Lang.Parameters_Stationary_PercentDischarge, Groups.Summary, Measurements.FractionPercent, GetPercentDischargeProfileData, isChartingOnly: true);
+            StationaryNormalVelocityTimeSeries = TimeSeries(nameof(StationaryNormalVelocityTimeSeries), Lang.Parameters_Stationary_MeanNormalVelocity, Groups.Summary, Measurements.WaterSpeed, GetBoatSpeed);
+            NormalVelocity = TimeSeries(nameof(NormalVelocity), Lang.Parameters_Stationary_TrueVelocity, Groups.Summary, Measurements.WaterSpeed, GetDoubleStationTrueVelocity, xy);
+            StationaryBoatSpeed = TimeSeries(nameof(StationaryBoatSpeed), Lang.Parameters_Summary_BoatSpeed, Groups.Summary, Measurements.WaterSpeed, GetDoubleBoatStationSpeed);
+            StationaryBoatWaterSpeedRatio = TimeSeries(nameof(StationaryBoatWaterSpeedRatio), Lang.Parameters_Summary_BoatWaterSpeedRatio, Groups.Summary, null, GetDoubleWaterStationWaterTrackWaterSpeedRatio);
+            StationaryArea = TimeSeries(nameof(StationaryArea), Lang.Parameters_Summary_Area, Groups.Summary, Measurements.Area, GetStationArea);
+            StationaryAveragingTime = TimeSeries(nameof(StationaryAveragingTime), Lang.Common_Stationary_AveragingTime, Groups.Summary, Measurements.TimeSpan, GetStationAveragingTime);
+            StationaryVelocityCorrectionFactor = Text(nameof(StationaryVelocityCorrectionFactor), Lang.Common_Stationary_VelocityCorrectionFactor, Groups.Summary, MovingBoatTextParameterType.VelocityCorrectionFactor, GetStringSampleVelocityCorrection);
+            StationaryVelocityMethod = Text(nameof(StationaryVelocityMethod), Lang.Parameters_Stationary_VelocityMethod, Groups.Summary, MovingBoatTextParameterType.VelocityMethod, GetStringSampleVelocityMethod);
+            StationaryFlowAngleCorrection = Text(nameof(StationaryFlowAngleCorrection), Lang.Parameters_Stationary_FlowAngleCorrection, Groups.Summary, MovingBoatTextParameterType.FlowAngleCorrection, GetStringSampleFlowAngleCorrection);
+            StationaryStationSamples = Text(nameof(StationaryStationSamples), Lang.Parameters_Stationary_StationSamples, Groups.Summary, MovingBoatTextParameterType.StationSamples, GetStationSamples);
+            if (isStationary)
+            {
+                foreach (var stationaryParameter in new[] { StationaryStationType, StationaryStationDischarge, StationaryNormalVelocityProfile, StationaryMeanFlowAngle,
+                    StationaryTrueVelocityForChartingOnly, StationaryPercentMeasured, StationaryPercentDischarge, StationaryPercentDischargeAsProfileParameterForChartingOnly,
+                    StationaryNormalVelocityTimeSeries, NormalVelocity, StationaryBoatSpeed, StationaryBoatWaterSpeedRatio, StationaryArea, StationaryAveragingTime,
+                    StationaryVelocityCorrectionFactor, StationaryVelocityMethod, StationaryFlowAngleCorrection, StationaryStationSamples })
+                    Items.Add(stationaryParameter);
+            }
+        }
+
+        /// <summary>
+        /// Number of elements of the raw GPS record parameters; records past this count are not shown.
+        /// </summary>
+        private const int MaxGpsRecordsPerSample = 10;
+
+        private static GpsCombinedDataRecord GetGpsRecord(MovingBoatSampleModel sample, int element)
+        {
+            var records = sample.RiverData?.RawDataSample?.GpsRecords;
+            return records != null && element < records.Count ? records[element] : null;
         }
 
         #endregion
@@ -334,7 +504,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 			// only when bottom track is not valid. Any other setting stays Invalid.
 			switch (depthReference)
 			{
-				case DepthReference.Auto:
+				case DepthReference.VerticalBeam:
 					if (depthStatus == DepthStatusType.VerticalBeam)
 					{
 						depthReferenceType = DepthReferenceType.DepthReferenceTypeVb;
@@ -393,7 +563,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
             // An error-or-better GGA status alone also makes VTG count as valid, whatever the VTG
             // status is; the switch below still requires the VTG status to be above Invalid.
-            var isVtgValid = (vtgStatus == GpsVtgStatusType.Autonomous || vtgStatus == GpsVtgStatusType.Differential || ggaStatus >= GpsGgaStatusType.Error);
+            var isVtgValid = (vtgStatus == GpsVtgStatusType.Autonomous || vtgStatus == GpsVtgStatusType.Differential || ggaStatus >= GpsGgaStatusType.Uncorrected);
 
             switch (trackReference)
             {
@@ -704,12 +874,12 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 	        if (Measurements.GpsPosition.DisplayUnit ==
 	            MeasurementTypeImplementations.GpsPositionMeasurementType.DegreesDecimalMinutes)
 	        {
-		        format = LatitudeLongitudeFormat.DegreesDecimalMinutes;
+		        format = LatitudeLongitudeFormat.DegreesDecimalMinutesDirection;
 	        }
 	        else if (Measurements.GpsPosition.DisplayUnit ==
 	                 MeasurementTypeImplementations.GpsPositionMeasurementType.DegreesMinutesDecimalSeconds)
 	        {
-		        format = LatitudeLongitudeFormat.DegreesMinutesDecimalSeconds;
+		        format = LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection;
 	        }
 
 	        returnValue = LatitudeLongitudeConverter.NumberToString(latitude, GeographicCoordinateAxis.Latitude, false,
@@ -737,12 +907,12 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 	        if (Measurements.GpsPosition.DisplayUnit ==
 	            MeasurementTypeImplementations.GpsPositionMeasurementType.DegreesDecimalMinutes)
 	        {
-		        format = LatitudeLongitudeFormat.DegreesDecimalMinutes;
+		        format = LatitudeLongitudeFormat.DegreesDecimalMinutesDirection;
 	        }
 	        else if (Measurements.GpsPosition.DisplayUnit ==
 	                 MeasurementTypeImplementations.GpsPositionMeasurementType.DegreesMinutesDecimalSeconds)
 	        {
-		        format = LatitudeLongitudeFormat.DegreesMinutesDecimalSeconds;
+		        format = LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection;
 	        }
 
 	        returnValue = LatitudeLongitudeConverter.NumberToString(longitude, GeographicCoordinateAxis.Longitude, false,
@@ -858,7 +1028,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
         {
             // element indexes the sample's GPS record list directly; an out-of-range element
             // throws rather than giving NaN.
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaDeviceTime.TotalSeconds ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaDeviceTime.TotalSeconds ?? double.NaN;
         }
 
         internal string GetStringGgaLatitude(int ix)
@@ -868,7 +1038,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleGgaLatitude(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaLatitude ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaLatitude ?? double.NaN;
         }
 
         internal string GetStringGgaLongitude(int ix)
@@ -878,7 +1048,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleGgaLongitude(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaLongitude ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaLongitude ?? double.NaN;
         }
 
         internal string GetStringGgaQuality(int ix)
@@ -888,7 +1058,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleGgaQuality(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaFixQuality ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaFixQuality ?? double.NaN;
         }
 
         internal string GetStringGgaAltitude(int ix)
@@ -898,7 +1068,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleGgaAltitude(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaAltitude ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaAltitude ?? double.NaN;
         }
 
         internal string GetStringGgaUtc(int ix)
@@ -908,7 +1078,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleGgaUtc(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].GgaSatelliteTime.TotalSeconds ?? double.NaN;
+            return GetGpsRecord(sample, element)?.GgaSatelliteTime.TotalSeconds ?? double.NaN;
         }
 
         internal string GetStringVtgTimeStamp(int ix)
@@ -918,7 +1088,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleVtgTimeStamp(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].VtgDeviceTime.TotalSeconds ?? double.NaN;
+            return GetGpsRecord(sample, element)?.VtgDeviceTime.TotalSeconds ?? double.NaN;
         }
 
         internal string GetStringVtgTmgTrue(int ix)
@@ -928,7 +1098,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleVtmTmgTrue(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].VtgTmgTrue ?? double.NaN;
+            return GetGpsRecord(sample, element)?.VtgTmgTrue ?? double.NaN;
         }
 
         internal string GetStringVtgTmgMag(int ix)
@@ -938,7 +1108,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleVtmTmgMag(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].VtgTmgMag ?? double.NaN;
+            return GetGpsRecord(sample, element)?.VtgTmgMag ?? double.NaN;
         }
 
         internal string GetStringVtgSpeed(int ix)
@@ -948,7 +1118,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleVtmSpeed(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].VtgSpeed ?? double.NaN;
+            return GetGpsRecord(sample, element)?.VtgSpeed ?? double.NaN;
         }
 
         internal string GetStringVtgMode(int ix)
@@ -958,7 +1128,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 
         internal double GetDoubleVtmMode(MovingBoatSampleModel sample, int element)
         {
-            return sample.RiverData?.RawDataSample.GpsRecords[element].VtgFaaMode ?? double.NaN;
+            return GetGpsRecord(sample, element)?.VtgFaaMode ?? double.NaN;
         }
 
         internal string GetStringRawGpsString(MovingBoatSampleModel sample, bool returnInvariantText)

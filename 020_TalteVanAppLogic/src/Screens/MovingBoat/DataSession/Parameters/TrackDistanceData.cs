@@ -1,6 +1,5 @@
 using System;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.Global;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
 {
@@ -39,13 +38,13 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
                             elapsedTime =
                                 sampleModel.RiverData.RiverMoving.Duration.TotalSeconds;
                             break;
-                        case TrackReference.GpsGga:
+                        case TrackReference.Gga:
                             velocity[iDir] =
                                 sampleModel.RiverData.RiverMoving.GpsGgaVelocity[iDir];
                             elapsedTime =
                                 sampleModel.RiverData.RiverMoving.GpsGgaDuration.TotalSeconds;
                             break;
-                        case TrackReference.GpsVtg:
+                        case TrackReference.Vtg:
                             velocity[iDir] =
                                 sampleModel.RiverData.RiverMoving.GpsVtgVelocity[iDir];
                             elapsedTime =

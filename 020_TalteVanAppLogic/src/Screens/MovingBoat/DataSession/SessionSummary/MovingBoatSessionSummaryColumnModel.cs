@@ -80,7 +80,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
             PropertyBag propertyBag = new PropertyBag();
             // Keys are sorted so the same flags always produce the same compact string, which
             // SaveConfiguration compares against the stored copy.
-            foreach (var prop in GetPropertiesWithNamesOfType<bool>().OrderBy(p => p.Key))
+            foreach (var prop in this.GetPropertiesWithNamesOfType<bool>().OrderBy(p => p.Key))
             {
                 propertyBag.SetBool(prop.Key, prop.Value);
             }

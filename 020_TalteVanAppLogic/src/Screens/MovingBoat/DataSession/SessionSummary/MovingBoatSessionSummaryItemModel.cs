@@ -34,7 +34,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
             AdcpMeasurementIdAbbr = adcpMeasurementId?.Split('_')[0];
             // Statistics rows take a localized name from their id; other rows derive the name from
             // the storage id.
-            AdcpMeasurementName = adcpMeasurementType == AdcpMeasurementType.Statistics 
+            AdcpMeasurementName = adcpMeasurementType == AdcpMeasurementType.Unsupported 
                 ? GetStatisticsNameFromId(adcpMeasurementId)
                 : AdcpMeasurementStorageInfo.GetDisplayNameFromId(AdcpMeasurementId);
 
@@ -52,7 +52,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
             _highlightRecords = false;
             // Only regular rows for transects can be enabled or disabled; statistics rows and
             // other measurement types never get the check box.
-            _showEnableDisableCheckBox = MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Regular && Measurement?.AdcpMeasurementType == AdcpMeasurementType.Transect;
+            _showEnableDisableCheckBox = MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.None && Measurement?.AdcpMeasurementType == AdcpMeasurementType.Transect;
         }
         public MovingBoatAdcpMeasurementModel Measurement { get; }
         public AdcpMeasurementType AdcpMeasurementType { get; }

@@ -6,7 +6,6 @@ using TalteVan.Framework;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Framework.UI.Mvvm;
-using TalteVan.Framework.UI.ViewModel.Datagrid;
 using TalteVan.Globals;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
@@ -319,19 +318,19 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
             // order, and later updated in place at the offsets that follow from that order.
             if (indexOfMean == -1)
             {
-                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Statistics,
+                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Unsupported,
                     StatisticsMeanId,
                     GetAdcpMeasurementSummaryStatistics(measImportStatDic,
                         MovingBoatSessionSummaryStatisticsType.Mean), MovingBoatSessionSummaryStatisticsType.Mean));
-                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Statistics,
+                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Unsupported,
                     StatisticsStdDevId,
                     GetAdcpMeasurementSummaryStatistics(measImportStatDic,
                         MovingBoatSessionSummaryStatisticsType.StdDev), MovingBoatSessionSummaryStatisticsType.StdDev));
-                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Statistics,
+                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Unsupported,
                     StatisticsCovId,
                     GetAdcpMeasurementSummaryStatistics(measImportStatDic,
                         MovingBoatSessionSummaryStatisticsType.Cov), MovingBoatSessionSummaryStatisticsType.Cov));
-                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Statistics,
+                SessionSummaryItems.Add(new MovingBoatSessionSummaryItemModel(null, AdcpMeasurementType.Unsupported,
                     StatisticsTotalsId,
                     GetAdcpMeasurementSummaryStatistics(measImportStatDic,
                         MovingBoatSessionSummaryStatisticsType.Totals), MovingBoatSessionSummaryStatisticsType.Totals));
@@ -508,7 +507,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
                     double.NaN, double.NaN, double.NaN, double.NaN,
                     double.NaN, double.NaN, double.NaN, double.NaN,
                     double.NaN, double.NaN, double.NaN, double.NaN, 
-                    double.NaN, double.NaN, double.NaN, 
+                    double.NaN, double.NaN, double.NaN, double.NaN,
                     double.NaN, DateTime.MinValue, double.NaN, DateTime.MinValue);
 
             return new AdcpMeasurementSummary(DateTime.UtcNow);

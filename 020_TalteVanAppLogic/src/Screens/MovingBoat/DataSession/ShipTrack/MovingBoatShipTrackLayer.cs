@@ -6,25 +6,22 @@ using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayData;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
 using TalteVan.Framework.Calculations;
-using TalteVan.Framework.Calculations.RiverCalculations;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
-using TalteVan.Framework.Tools.Geo;
 using TalteVan.Framework.UI.Charting;
 using TalteVan.Framework.UI.Charting.Control;
 using TalteVan.Framework.UI.Charting.Drawing;
 using TalteVan.Framework.UI.Charting.Frame;
 using TalteVan.Framework.UI.Charting.Layers;
 using TalteVan.Framework.UI.Charting.Tools;
-using TalteVan.Framework.UI.Charting.Tools.Colors;
 using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Globals;
-using TalteVan.Globals.Exceptions;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 using TalteVan.Units;
 
 using Range = TalteVan.Framework.UI.Charting.Tools.Range;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ShipTrack;
 
@@ -44,7 +41,7 @@ public sealed class MovingBoatShipTrackLayer : MovingBoatLayerBase, IShipTrackLa
 
     public MovingBoatShipTrackLayer(ChartModel chart, MovingBoatDisplayDataModel displayData, MovingBoatSampleType sampleType, TrackReference trackReference, bool useUtm, uint color,
         bool orientToSurveyDirection) :
-        base(trackReference.Translate(), chart, displayData, sampleType, isVisibleMeanBackground: false, isVisibleMeanSeries: true)
+        base(trackReference.Translate(), chart, displayData, sampleType, VerticalAxisSide.Left, false, true, false)
     {
         _color = color;
         _trackReference = trackReference;
@@ -111,7 +108,7 @@ public sealed class MovingBoatShipTrackLayer : MovingBoatLayerBase, IShipTrackLa
 
         var locationList = new List<XyData>();
         var velocityList = new List<XyData>();
-        if (trackReference != TrackReference.None)
+        if (trackReference != TrackReference.System)
         {
             for (int i = 0; i < samples.Count; i++)
             {
@@ -158,9 +155,9 @@ public sealed class MovingBoatShipTrackLayer : MovingBoatLayerBase, IShipTrackLa
             // The angle always comes from the configured reference's transect track, so every
             // layer turns by the same amount. The nested call passes false, so it never recurses
             // further.
-            if (trackReference != measurement.TransectSetup.SystemConfiguration.TrackReference || sampleType != MovingBoatSampleType.Transect)
+            if (trackReference != measurement.TransectSetup.SystemConfiguration.TrackReference || sampleType != MovingBoatSampleType.TransectSection)
             {
-                GlobalExtractRangeAndData(measurement, measurement.TransectSetup.SystemConfiguration.TrackReference, useUtm, useCompositeTracks, MovingBoatSampleType.Transect, out _,
+                GlobalExtractRangeAndData(measurement, measurement.TransectSetup.SystemConfiguration.TrackReference, useUtm, useCompositeTracks, MovingBoatSampleType.TransectSection, out _,
                     out targetLocationList!, out _, out _, out _, true, convertToDisplayUnits, false, out _);
             }
             else targetLocationList = locationList;
@@ -181,7 +178,7 @@ public sealed class MovingBoatShipTrackLayer : MovingBoatLayerBase, IShipTrackLa
                 angle = -Math.Atan2(mi, mx);
                 // A right-to-left start turns by a further half turn, so the crossing runs toward
                 // -X.
-                if (measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.RightToLeft) angle += Math.PI;
+                if (measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.RightBank) angle += Math.PI;
             }
             
 

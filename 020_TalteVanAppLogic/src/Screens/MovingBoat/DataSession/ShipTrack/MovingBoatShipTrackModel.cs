@@ -11,11 +11,8 @@ using TalteVan.Localization;
 using TalteVan.Units;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayData;
 using TalteVan.Globals.Persistence;
-using TalteVan.Framework.ProcessorConnection;
 using TalteVan.Framework.UI.Charting.Layers;
 using TalteVan.Framework.UI.Charting.Tools;
-using TalteVan.Framework.UI.Charting.Tools.Colors;
-using TalteVan.Framework.UI.Charting.Utilities;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ShipTrack;
 
@@ -171,23 +168,23 @@ public sealed class MovingBoatShipTrackModel : ModelBase, IDisposable
         // north.
         bool locationShiftViewEnabled = !_orientToSurveyDirection;
         
-        var horizontalAxisConfiguration = new AxisConfiguration(locationShiftViewEnabled ? Lang.Common_X : "", true, Visibility.Visible, Visibility.Visible, Measurements.Distance);
-        var verticalAxisConfiguration = new AxisConfiguration(locationShiftViewEnabled ? Lang.Common_Y : "", true, Visibility.Visible, Visibility.Visible, Measurements.Distance);
-        var rightAxisConfiguration = _collapseRightAxis ? (AxisConfiguration?)null : new AxisConfiguration(null, false, Visibility.Collapsed, Visibility.Collapsed);
+        var horizontalAxisConfiguration = new AxisConfiguration(locationShiftViewEnabled ? Lang.Common_X : "", true, Visibility.Visible, Visibility.Visible, Measurements.Distance, false);
+        var verticalAxisConfiguration = new AxisConfiguration(locationShiftViewEnabled ? Lang.Common_Y : "", true, Visibility.Visible, Visibility.Visible, Measurements.Distance, false);
+        var rightAxisConfiguration = _collapseRightAxis ? (AxisConfiguration?)null : new AxisConfiguration(null, false, Visibility.Collapsed, Visibility.Collapsed, null, false);
         var chartConfiguration = new ChartConfiguration(horizontalAxisConfiguration, verticalAxisConfiguration, rightAxisConfiguration, false, true, false);
         var chartModel = new ChartModel(chartConfiguration, IntSize.Zero, new Range(0, 100), new Range(0, 100), new Range(0, 100));
         
         // The river coordinate system gets no track layers. GGA and VTG appear only in the
         // stationary system. The configured reference is always shown, whatever the toggles say.
-        if (Measurement.TransectSetup.SystemConfiguration.CoordinateSystem != CoordinateSystem.River)
+        if (Measurement.TransectSetup.SystemConfiguration.CoordinateSystem != CoordinateSystem.Beam)
         {
-            if (_bottomTrackEnabled || Measurement.TransectSetup.SystemConfiguration.TrackReference == TrackReference.StationaryNavigation)
+            if (_bottomTrackEnabled || Measurement.TransectSetup.SystemConfiguration.TrackReference == TrackReference.BottomTrack)
             {
                 chartModel.AddLayer(new MovingBoatShipTrackLayer(chartModel, ChartsDisplayData.DisplayData,
-                    SampleType, TrackReference.StationaryNavigation, false, 0xFF0000FF, _orientToSurveyDirection));
+                    SampleType, TrackReference.BottomTrack, false, 0xFF0000FF, _orientToSurveyDirection));
             }
 
-            if (Measurement.TransectSetup.SystemConfiguration.CoordinateSystem == CoordinateSystem.Stationary)
+            if (Measurement.TransectSetup.SystemConfiguration.CoordinateSystem == CoordinateSystem.Enu)
             {
                 if (_ggaEnabled || Measurement.TransectSetup.SystemConfiguration.TrackReference == TrackReference.Gga)
                 {

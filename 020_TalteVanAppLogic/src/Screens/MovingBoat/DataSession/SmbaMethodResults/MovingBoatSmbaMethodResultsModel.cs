@@ -24,6 +24,7 @@ using TalteVan.Globals;
 using TalteVan.Globals.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
 {
@@ -52,10 +53,10 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
             _dataSession = dataSession;
 
             ChartConfiguration chartConfig = new ChartConfiguration(
-                new AxisConfiguration(Lang.SmbaMethodResults_Duration, true, Visibility.Automatic,
-                    Visibility.Automatic, Measurements.TimeSpan, false, 1),
+                new AxisConfiguration(Lang.SmbaMethodResults_Duration, true, Visibility.Visible,
+                    Visibility.Visible, Measurements.TimeSpan, false, 1),
                 new AxisConfiguration(Lang.SmbaMethodResults_MovingBedVelocity, true,
-                    Visibility.Automatic, Visibility.Automatic, Measurements.WaterSpeed, false, 0.001),
+                    Visibility.Visible, Visibility.Visible, Measurements.WaterSpeed, false, 0.001),
                 false, true);
 
             MovingBedVelocityChart = new ChartModel(chartConfig,
@@ -82,11 +83,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
             {
                 switch (measurement.AdcpMeasurementType)
                 {
-                    case AdcpMeasurementType.ShipTrackTransect:
+                    case AdcpMeasurementType.Transect:
                         TransectFiles.Add(new MovingBoatSmbaMethodResultsTransectFileModel(
                             measurement.AdcpMeasurementId));
                         break;
-                    case AdcpMeasurementType.SmbaTransect:
+                    case AdcpMeasurementType.Smba:
                         CreateSmbaMethodStatisticalParameters(measurement);
 
                         SmbaMethodFiles.Add(new MovingBoatSmbaMethodResultsSmbaFileModel(
@@ -215,7 +216,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
         {
             foreach(var measurement in _dataSession.AdcpMeasurements)
             {
-                if (measurement.AdcpMeasurementType == AdcpMeasurementType.ShipTrackTransect)
+                if (measurement.AdcpMeasurementType == AdcpMeasurementType.Transect)
                 {
                     MovingBoatSmbaMethodResultsTransectFileModel[] transects =
                         TransectFiles.Where(t => t.MeasurementId == measurement.AdcpMeasurementId).ToArray();
@@ -257,7 +258,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
                         }
 
                         MovingBedCorrection newMovingBedCorrection = new MovingBedCorrection(
-                            MovingBedCorrectionType.SmartPulseMethod, 
+                            MovingBedCorrectionType.Smba, 
                             averageMbVelocity, 
                             averageNearBedVelocity,
                             selectedMeasurements);

@@ -56,21 +56,21 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
         {
             switch (Method.SelectedNativeValue)
             {
-                case ExtrapolationMethod.Power:
-                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Cells;
+                case ExtrapolationMethod.PowerFit:
+                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.NumberOfCells;
                     break;
-                case ExtrapolationMethod.ThreeTwo:
-                case ExtrapolationMethod.Linear:
-                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Blank;
+                case ExtrapolationMethod.ThreePointSlope:
+                case ExtrapolationMethod.Constant:
+                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Full;
                     break;
                 case ExtrapolationMethod.NoSlip:
-                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Percentage;
+                    ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Fraction;
                     break;
             }
 
             // Only ThreeTwo and NoSlip take a coefficient; for other methods the field is hidden
             // and skipped.
-            Coefficient.IsVisible = Method.SelectedNativeValue == ExtrapolationMethod.ThreeTwo || Method.SelectedNativeValue == ExtrapolationMethod.NoSlip;
+            Coefficient.IsVisible = Method.SelectedNativeValue == ExtrapolationMethod.ThreePointSlope || Method.SelectedNativeValue == ExtrapolationMethod.NoSlip;
             // An empty field gets the default 0.1667 when it becomes visible, so switching methods
             // never leaves it blank; a typed value is kept.
             if (Coefficient.IsVisible && string.IsNullOrEmpty(Coefficient.Text))

@@ -46,7 +46,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
         /// <summary>
         /// The fraction is limited to 0..1, so 0.2 is 20 percent.
         /// </summary>
-        public MeasurementValueTextField Fraction { get; } = new MeasurementValueTextField(Framework.Data.ProfilePartType.Percentage.Translate(),
+        public MeasurementValueTextField Fraction { get; } = new MeasurementValueTextField(Framework.Data.ProfilePartType.Fraction.Translate(),
                                                                                            Measurements.FractionPercent,
                                                                                            true,
                                                                                            0,
@@ -55,7 +55,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
         /// <summary>
         /// The cell count is limited to 0..1000.
         /// </summary>
-        public IntTextField Cells { get; } = new IntTextField(Framework.Data.ProfilePartType.Cells.Translate(), 0, 1000, null);
+        public IntTextField Cells { get; } = new IntTextField(Framework.Data.ProfilePartType.NumberOfCells.Translate(), 0, 1000, null);
 
         /// <summary>
         /// Only the field matching the selected type is shown; the hidden one is ignored on
@@ -63,8 +63,8 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
         /// </summary>
         private void UpdateFieldVisibility()
         {
-            Fraction.IsVisible = ProfilePartType.SelectedNativeValue == Framework.Data.ProfilePartType.Percentage; 
-            Cells.IsVisible = ProfilePartType.SelectedNativeValue == Framework.Data.ProfilePartType.Cells;
+            Fraction.IsVisible = ProfilePartType.SelectedNativeValue == Framework.Data.ProfilePartType.Fraction; 
+            Cells.IsVisible = ProfilePartType.SelectedNativeValue == Framework.Data.ProfilePartType.NumberOfCells;
         }
 
         protected override ValidationResult ValidateInternal()

@@ -1,9 +1,7 @@
 using TalteVan.Framework.Data;
 using TalteVan.Framework.UI.InputFields;
-using TalteVan.Framework.UI.InputFields.Enums;
 using TalteVan.Framework.UI.InputFields.Selection;
 using TalteVan.Framework.UI.InputFields.Text;
-using TalteVan.Framework.UI.InputFields.Validations.StringLengthValidation;
 using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Localization;
 
@@ -14,15 +12,15 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.SiteInformation
     /// </summary>
     public class SiteInformationScreenModel : ScreenModelWithResultBase<Framework.Data.SiteInformation>
     {
-        public StringTextField SiteName { get; } = new StringTextField(Lang.Common_SiteName, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField StationNumber { get; } = new StringTextField(Lang.Common_StationNumber, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField Location { get; } = new StringTextField(Lang.Common_Location, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField Operator { get; } = new StringTextField(Lang.Common_Operator, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField Vessel { get; } = new StringTextField(Lang.Common_Vessel, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField MeasurementNumber { get; } = new StringTextField(Lang.Common_MeasurementNumber, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField GaugeHeightInformation { get; } = new StringTextField(Lang.Common_GaugeHeightInformation, maxLength: 256, allowNull: true, requiredEmptyField: false);
-        public StringTextField Comments { get; } = new StringTextField(Lang.Common_Comments, maxLength: 4096, allowNull: true, requiredEmptyField: false);
-        public BoolSelectionField ApplyToAll { get; } = new BoolSelectionField(Lang.SharedEditing_SiteInformation_ApplyCommonSiteInformationToOtherQRevSessions, false);
+        public StringTextField SiteName { get; } = new StringTextField(Lang.Common_SiteName, 0, 256);
+        public StringTextField StationNumber { get; } = new StringTextField(Lang.Common_StationNumber, 0, 256);
+        public StringTextField Location { get; } = new StringTextField(Lang.Common_Location, 0, 256);
+        public StringTextField Operator { get; } = new StringTextField(Lang.Common_Operator, 0, 256);
+        public StringTextField Vessel { get; } = new StringTextField(Lang.Common_Vessel, 0, 256);
+        public StringTextField MeasurementNumber { get; } = new StringTextField(Lang.Common_MeasurementNumber, 0, 256);
+        public StringTextField GaugeHeightInformation { get; } = new StringTextField(Lang.Common_GaugeHeightInformation, 0, 256);
+        public StringTextField Comments { get; } = new StringTextField(Lang.Common_Comments, 0, 4096);
+        public BoolSelectionField ApplyToAll { get; } = new BoolSelectionField(Lang.SharedEditing_SiteInformation_ApplyCommonSiteInformationToOtherQRevSessions, Lang.Common_Yes, Lang.Common_No, false);
 
         protected override ValidationResult ValidateInternal()
         {

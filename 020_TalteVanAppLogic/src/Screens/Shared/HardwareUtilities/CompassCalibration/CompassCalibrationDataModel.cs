@@ -104,25 +104,25 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
             // Pass threshold is a calibration error below 0.5 degrees.
             IsCalibrationGood = CalibrationError < 0.5;
 
-            var pitchConfig = new ChartConfiguration(new AxisConfiguration(Lang.Parameters_System_Heading, true, Visibility.Value, Visibility.AxisAndValue, Measurements.Angle, false, 30),
-                                                     new AxisConfiguration(Lang.Parameters_System_Pitch, true, Visibility.Value, Visibility.AxisAndValue, Measurements.Angle, false, 5),
-                                                     null);
+            var pitchConfig = new ChartConfiguration(new AxisConfiguration(Lang.Parameters_System_Heading, true, Visibility.Visible, Visibility.Visible, Measurements.Angle, false, 30),
+                                                     new AxisConfiguration(Lang.Parameters_System_Pitch, true, Visibility.Visible, Visibility.Visible, Measurements.Angle, false, 5),
+                                                     null, false);
             // The chart ranges must match the fixed range each coverage layer reports: heading 0
             // to 360, tilt -90 to 90.
             PitchChart = new ChartModel(pitchConfig, IntSize.Zero, new Range(0, 360), new Range(-90, 90), new Range(0, 100));
             PitchChart.AddLayer(new CompassCalibrationCoverageMapLayer(Lang.Parameters_System_Pitch, this, PitchCoverage, PitchRange,
                                                                        DataType == CompassCalibrationDataType.RealTime /* Draw data points */));
             
-            var rollConfig = new ChartConfiguration(new AxisConfiguration(Lang.Parameters_System_Heading, true, Visibility.Value, Visibility.AxisAndValue, Measurements.Angle, false, 30),
-                                                    new AxisConfiguration(Lang.Parameters_System_Roll, true, Visibility.Value, Visibility.AxisAndValue, Measurements.Angle, false, 5),
-                                                    null);
+            var rollConfig = new ChartConfiguration(new AxisConfiguration(Lang.Parameters_System_Heading, true, Visibility.Visible, Visibility.Visible, Measurements.Angle, false, 30),
+                                                    new AxisConfiguration(Lang.Parameters_System_Roll, true, Visibility.Visible, Visibility.Visible, Measurements.Angle, false, 5),
+                                                    null, false);
             RollChart = new ChartModel(rollConfig, IntSize.Zero, new Range(0, 360), new Range(-90, 90), new Range(0, 100));
             RollChart.AddLayer(new CompassCalibrationCoverageMapLayer(Lang.Parameters_System_Roll, this, RollCoverage, RollRange,
                                                                       DataType == CompassCalibrationDataType.RealTime /* Draw data points */));
 
-            var errorConfig = new ChartConfiguration(new AxisConfiguration(Lang.Calibration_ErrorDistribution, true, Visibility.Value, Visibility.Value, Measurements.Angle, false, 10000),
-                                                     new AxisConfiguration("", false, Visibility.Value, Visibility.Value, (Measurement) null, false, 10000),
-                                                     null);
+            var errorConfig = new ChartConfiguration(new AxisConfiguration(Lang.Calibration_ErrorDistribution, true, Visibility.Visible, Visibility.Visible, Measurements.Angle, false, 10000),
+                                                     new AxisConfiguration("", false, Visibility.Visible, Visibility.Visible, (Measurement) null, false, 10000),
+                                                     null, false);
             // These axis ranges do not drive the error drawing; the layer works in pixels from the
             // renderer size.
             CalibrationErrorChart = new ChartModel(errorConfig, IntSize.Zero, new Range(100, 1000), new Range(100, 1000), new Range(0, 100));
@@ -130,6 +130,11 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
         }
 
         public CompassCalibrationDataType DataType { get; }
+
+        /// <summary>
+        /// The instrument already holds a calibration, shown here as read from it.
+        /// </summary>
+        public bool IsPrecalibrated => DataType == CompassCalibrationDataType.FromDevice && CalibrationTime > TalteVan.Framework.FrameworkConstants.MinSensibleDate;
         public string InstrumentSerialNumber { get; }
         public DateTime CalibrationTime { get; }
         public TimeSpan CalibrationDuration { get => _calibrationDuration; set => SetProperty(ref _calibrationDuration, value); }

@@ -1,12 +1,9 @@
 using CALDAREX;
 using CALDAREX.Systems.Compass;
 using CALDAREX.Peldetro;
-using G4;
-using G4.Enums;
 using G4CompassMath.Calculations;
 using G4CompassMath.Data;
 using G4CompassMath.Enums;
-using QAMath;
 using TalteVan.AppLogic.Screens.Controls;
 using TalteVan.AppLogic.Screens.Shared.DataSession;
 using TalteVan.Framework;
@@ -16,12 +13,10 @@ using TalteVan.Framework.HardwareDriver;
 using TalteVan.Framework.HardwareDriver.C4Lib;
 using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Framework.HardwareDriver.Data;
-using TalteVan.Framework.PathFinder;
 using TalteVan.Framework.UI.InputFields.Selection;
 using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
-using TalteVan.Globals.Tools.CommonExtensionMethods;
 using TalteVan.Globals.Tools.TemporaryStorage;
 using TalteVan.Localization;
 using System;
@@ -164,6 +159,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
             // This flag is reset before the loop starts so that a finish request from an earlier
             // run does not end this one at once.
             _finishCalibrationRequested = false;
+            CalibrationData = new CompassCalibrationDataModel(CalibrationData.InstrumentSerialNumber);
             IsRunningRealTimeCalibration = true;
 
             await Task.Run(() =>
@@ -171,17 +167,17 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                 try
                 {
                     // Read values from instrument
-                    var setupValue = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("Setup", millisecondTimeout: 3000);
+                    var setupValue = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("Setup", timeoutMs: 3000);
                     // 255 is the fallback when the setup has no sensor orientation.
                     var orientation = (byte)setupValue.GetItemValue("userSetup.sensorOrientation", (byte)255);
                     var compMode = 0;
-                    var info = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("Info", millisecondTimeout: 3000);
+                    var info = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("Info", timeoutMs: 3000);
                     // Nine alignment entries are read as a row-major 3x3 matrix. Missing entries
                     // become NaN.
                     var compassAlignment = Enumerable.Range(0, 9).Select(ix => info.GetItemValue<double>("compassInfo.alignmentMatrix." + ix.ToString(NumberFormatInfo.InvariantInfo), double.NaN)).ToArray();
                     var currentSet = new CompassInfo((int)orientation, compMode, compassAlignment);
                     _c4ConnectionHolder.C4Connection.Ycp.SendCommand("Compass_HotCal2");
-                    _c4ConnectionHolder.C4Connection.Ycp.WaitForResultPacket(PeldetroDataType.boolean, millisecondTimeout: 4000);
+                    _c4ConnectionHolder.C4Connection.Ycp.WaitForResultPacket(PeldetroDataType.Byte, timeoutMs: 4000);
                     var prealign = new double[3, 3];
                     // The flat index maps to row ix / 3 and column ix % 3. For example, ix = 5
                     // gives row 1, column 2.
@@ -215,9 +211,9 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                             CompassRawSample sample;
                             try
                             {
-                                sample = compassDriver.WaitSample(millisecondTimeout: 1000);
+                                sample = compassDriver.WaitSample(timeoutMs: 1000);
                             }
-                            catch (C4Exception c4Exception) when (c4Exception.Code == ReturnCode.Timeout)
+                            catch (C4Exception c4Exception) when (c4Exception.Code == ErrorCode.ResponseTimeout)
                             {
                                 continue; // Expects to get a lot of "timeout" exceptions, retry by continuing main loop
                             }
@@ -225,7 +221,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                             // Only accelerometer-type data is collected. For any other data type
                             // the loop runs without gathering samples, which leads to the no-data
                             // error below.
-                            if (CalibrationData.DataType == CompassCalibrationDataType.Accelerometer)
+                            if (CalibrationData.DataType == CompassCalibrationDataType.RealTime)
                             {
                                 var mag = new XyzData(sample.mx, sample.my, sample.mz);
                                 var accl = new XyzData(sample.ax, sample.ay, sample.az);
@@ -283,7 +279,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                         computedCalibration.CalibrationTime = CalibrationData.CalibrationTime;
                         computedCalibration.CalibrationDuration = CalibrationData.CalibrationDuration;
 
-                        computedCalibration.ComputeAll(CalType.Accelerometer);
+                        computedCalibration.ComputeAll(CalType.kCompassCal_Auto, BinSizes.kBinSize_Auto.Translate(), false);
 
                         // ComputeAll may overwrite the duration, so the value measured by the app
                         // is assigned again afterwards.
@@ -322,7 +318,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                     var masterPass = computedCalibration.MasterPass; // pass full calibration set into the local variable before sending to the c4 service
                     C4Helper.RetryOnC4Exception(() =>
                     {
-                        var compassCalInfo = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("CompassCalInfo", millisecondTimeout: 3000);
+                        var compassCalInfo = _c4ConnectionHolder.C4Connection.Ycp.GetVarValue("CompassCalInfo", timeoutMs: 3000);
                         compassCalInfo["calibrationTime"].Set<DateTime>("", CalibrationData.CalibrationTime);
                         // The duration is stored as a DateTime offset from 2000-01-01 UTC. For
                         // example, 90 s is written as 2000-01-01 00:01:30.
@@ -344,7 +340,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                         compassCalInfo["pitchMax"].Set<short>("", (short)Math.Round(computedCalibration.TiltScore.PitchBandMaxInDegrees));
                         compassCalInfo["rollMin"].Set<short>("", (short)Math.Round(computedCalibration.TiltScore.RollBandMinInDegrees));
                         compassCalInfo["rollMax"].Set<short>("", (short)Math.Round(computedCalibration.TiltScore.RollBandMaxInDegrees));
-                        _c4ConnectionHolder.C4Connection.Ycp.SetVarValue("CompassCalInfo", compassCalInfo, millisecondTimeout: 4000);
+                        _c4ConnectionHolder.C4Connection.Ycp.SetVarValue("CompassCalInfo", compassCalInfo, timeoutMs: 4000);
                     });
                     _c4ConnectionHolder.UpdateAdcpSessionInfo();
                 }
@@ -354,10 +350,22 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
                 }
             });
 
-            _saveToDataSession.RawSession.PutBinary(DataSessionUtilities.CompassCalibrationFilePath, computedCalibration.GetCompactData());
+            _saveToDataSession.RawSession.PutBinary(DataSessionUtilities.CompassCalibrationFilePath, GetCompactData(computedCalibration));
+            _saveToDataSession.HasUnsavedChanges = true;
 
             if (updateError != null)
                 await showMessageAsync(updateError, true);
+        }
+
+        /// <summary>
+        /// The calibration in its .ccal file form.
+        /// </summary>
+        private static byte[] GetCompactData(G4CompassMath.Calculations.CompassCalibration calibration)
+        {
+            using var file = TemporaryStorageManager.GetTemporaryFile();
+            if (!calibration.SaveToCcalFile((string)file))
+                throw new IOException(Lang.Calibration_CompassCalibrationFailed);
+            return File.ReadAllBytes((string)file);
         }
 
         public void RequestFinishNewCalibration()

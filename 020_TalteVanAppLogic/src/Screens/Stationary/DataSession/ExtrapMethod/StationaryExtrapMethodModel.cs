@@ -42,7 +42,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
                 {
                     ExtrapolationMethod.PowerFit,
                     ExtrapolationMethod.Constant,
-                    ExtrapolationMethod.WeightedConstant
+                    ExtrapolationMethod.ThreePointSlope
                 });
 
         public EnumSelectionField<ExtrapolationMethod> BottomExtrapolationMethodType { get; } =
@@ -107,7 +107,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
             int stationNumber = _selectedStationModel.Station.StationNumber;
             ExtrapFitMethodType = Lang.Common_StationNumber + " " + stationNumber;
 
-            FitMethodType.SelectedNativeValue = FitMethod.PowerPower;
+            FitMethodType.SelectedNativeValue = FitMethod.Automatic;
             FitMethodType.PropertyChanged += (_, args) =>
             {
                 if (GlobalUtilities.IsNullOrValue(args.PropertyName, nameof(FitMethodType.SelectedNativeValue)))
@@ -184,7 +184,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
 
             // Manual controls are enabled only when no automatic fit method is selected.
             // FitMethodChanged keeps this in sync.
-            IsEnableControls = FitMethodType.SelectedNativeValue == FitMethod.None;
+            IsEnableControls = FitMethodType.SelectedNativeValue == FitMethod.Manual;
 
             _stationaryDataSession = stationaryDataSession;
             CalculateExtrapData(taglineAzimuth);
@@ -266,7 +266,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
             _updateOnPropertyChanged = false;
             StationaryExtrapMethodMeanVelocitySensitivityModel method = ExtrapMeanVelocitySensitivityMethods[(int)selectedIndex];
 
-            FitMethodType.SelectedNativeValue = FitMethod.None;
+            FitMethodType.SelectedNativeValue = FitMethod.Manual;
             TopExtrapolationMethodType.SelectedNativeValue = method.TopExtrapolationMethod;
             BottomExtrapolationMethodType.SelectedNativeValue = method.BottomExtrapolationMethod;
             Exponent.SetNativeValue(method.Exponent);
@@ -345,7 +345,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
 
             // The fields are overwritten with the automatic choice only when a fit method is
             // active. With None, the user's manual values are kept.
-            if (FitMethodType.SelectedNativeValue == FitMethod.None)
+            if (FitMethodType.SelectedNativeValue == FitMethod.Manual)
             {
                 return;
             }
@@ -375,52 +375,52 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
             double noSlipMean = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
                 ExtrapolationMethod.PowerFit, ExtrapolationMethod.PowerFit,
-                ProfilePartType.Middle, ProfilePartType.Middle, 0.1667);
+                ProfilePartType.Full, ProfilePartType.Full, 0.1667);
 
             double optN = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
                 ExtrapolationMethod.PowerFit, ExtrapolationMethod.PowerFit,
-                ProfilePartType.Middle, ProfilePartType.Middle, _selectFit!.PpExponent);
+                ProfilePartType.Full, ProfilePartType.Full, _selectFit!.PpExponent);
 
             double noSlipConstantMean = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
                 ExtrapolationMethod.Constant, ExtrapolationMethod.NoSlip,
-                ProfilePartType.First, ProfilePartType.Last, 0.1667);
+                ProfilePartType.NumberOfCells, ProfilePartType.Fraction, 0.1667);
 
             double optP = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
                 ExtrapolationMethod.Constant, ExtrapolationMethod.NoSlip,
-                ProfilePartType.First, ProfilePartType.Last, _selectFit.NsExponent);
+                ProfilePartType.NumberOfCells, ProfilePartType.Fraction, _selectFit.NsExponent);
 
             double threePointSlopeNoSlipMean = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
-                ExtrapolationMethod.WeightedConstant, ExtrapolationMethod.NoSlip,
-                ProfilePartType.Middle, ProfilePartType.Last, 0.1667);
+                ExtrapolationMethod.ThreePointSlope, ExtrapolationMethod.NoSlip,
+                ProfilePartType.Full, ProfilePartType.Fraction, 0.1667);
 
             double optT = _extrapMethod.CalculateExtrapMeanVelocity(
                 _selectedStationModel.CalculationsResultsData, _stationaryExtrapData,
-                ExtrapolationMethod.WeightedConstant, ExtrapolationMethod.NoSlip,
-                ProfilePartType.Middle, ProfilePartType.Last, _selectFit.NsExponent);
+                ExtrapolationMethod.ThreePointSlope, ExtrapolationMethod.NoSlip,
+                ProfilePartType.Full, ProfilePartType.Fraction, _selectFit.NsExponent);
 
             double optM = 0.0;
-            if (_selectFit.FitMethod == FitMethod.None)
+            if (_selectFit.FitMethod == FitMethod.Manual)
             {
                 ExtrapolationMethod topMethod = _selectFit.SelectedFitData.TopMethod;
                 ExtrapolationMethod botMethod = _selectFit.SelectedFitData.BottomMethod;
                 double exponent = _selectFit.SelectedFitData.Exponent;
-                ProfilePartType topPart = ProfilePartType.Middle;
+                ProfilePartType topPart = ProfilePartType.Full;
                 // The profile parts chosen here mirror the fixed pairs above: a constant top uses
                 // the first cell and a no-slip bottom uses the last cell. Otherwise the middle
                 // part is used.
                 if (topMethod == ExtrapolationMethod.Constant)
                 {
-                    topPart = ProfilePartType.First;
+                    topPart = ProfilePartType.NumberOfCells;
                 }
 
-                ProfilePartType botPart = ProfilePartType.Middle;
+                ProfilePartType botPart = ProfilePartType.Full;
                 if (botMethod == ExtrapolationMethod.NoSlip)
                 {
-                    botPart = ProfilePartType.Last;
+                    botPart = ProfilePartType.Fraction;
                 }
 
                 optM = _extrapMethod.CalculateExtrapMeanVelocity(_selectedStationModel.CalculationsResultsData,
@@ -472,37 +472,37 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
                 Lang.Enum_ExtrapolationMethod_PowerFit, Lang.Enum_ExtrapolationMethod_PowerFit,
                 _selectFit.PpExponent,
                 _extrapMeanVelocitySensitivity.MeanVelocityPowerPowerOptimizePercentDifference.ToString("F2"),
-                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.PowerPowerOptimize));
+                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.PowerPowerOptimized));
 
             ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
                 ExtrapolationMethod.Constant, ExtrapolationMethod.NoSlip,
                 Lang.Enum_ExtrapolationMethod_Constant, Lang.Enum_ExtrapolationMethod_NoSlip,
                 0.1667, _extrapMeanVelocitySensitivity.MeanVelocityConstantNoSlipPercentDifference.ToString("F2"),
-                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ConstantNoslip));
+                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ConstantNoSlip));
 
             ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
                 ExtrapolationMethod.Constant, ExtrapolationMethod.NoSlip,
                 Lang.Enum_ExtrapolationMethod_Constant, Lang.Enum_ExtrapolationMethod_NoSlip,
                 _selectFit.NsExponent,
                 _extrapMeanVelocitySensitivity.MeanVelocityConstantNoSlipOptimizePercentDifference.ToString("F2"),
-                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ConstantNoSlipOptimize));
+                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ConstantNoSlipOptimized));
 
             ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
-                ExtrapolationMethod.WeightedConstant, ExtrapolationMethod.NoSlip,
+                ExtrapolationMethod.ThreePointSlope, ExtrapolationMethod.NoSlip,
                 Lang.Enum_ExtrapolationMethod_ThreePointSlope, Lang.Enum_ExtrapolationMethod_NoSlip,
                 0.1667, _extrapMeanVelocitySensitivity.MeanVelocity3PointSlopeNoSlipPercentDifference.ToString("F2"),
-                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ThreePointSlopeNoslip));
+                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ThreePointNoSlip));
 
             ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
-                ExtrapolationMethod.WeightedConstant, ExtrapolationMethod.NoSlip,
+                ExtrapolationMethod.ThreePointSlope, ExtrapolationMethod.NoSlip,
                 Lang.Enum_ExtrapolationMethod_ThreePointSlope, Lang.Enum_ExtrapolationMethod_NoSlip,
                 _selectFit.NsExponent,
                 _extrapMeanVelocitySensitivity.MeanVelocity3PointSlopeNoSlipOptimizePercentDifference.ToString("F2"),
-                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ThreePointSlopeNoSlipOptimize));
+                _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ThreePointNoSlipOptimized));
 
             // The manual row appears only with FitMethod.None, matching optM. It shows the
             // 3-point-slope optimized difference, not a separate manual value.
-            if (_selectFit.FitMethod == FitMethod.None)
+            if (_selectFit.FitMethod == FitMethod.Manual)
             {
                 ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
                     _selectFit.SelectedFitData.TopMethod,
@@ -849,7 +849,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
         private void FitMethodChanged()
         {
             FitMethod fitMethodType = FitMethodType.SelectedNativeValue;
-            IsEnableControls = fitMethodType == FitMethod.None;
+            IsEnableControls = fitMethodType == FitMethod.Manual;
 
             if (!_updateOnPropertyChanged)
             {

@@ -1,0 +1,260 @@
+using System.IO;
+using System.Linq;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.QCWarnings;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults;
+using TalteVan.Framework.Data;
+using TalteVan.Framework.Data.MovingBoat;
+using TalteVan.Framework.Data.SessionStorage;
+using TalteVan.Framework.Calculations.ExtrapMethod;
+using TalteVan.Framework.HardwareDriver.Connection;
+using TalteVan.Globals.Persistence;
+using TalteVan.Globals.Tools;
+using Xunit;
+
+namespace TalteVan.AppLogic.Tests
+{
+    [Collection(TestPlatform.Collection)]
+    public class MovingBoatSessionTests
+    {
+        /// <summary>
+        /// A transect is collected from the (simulated) instrument with the go-to-next-step command:
+        /// start sampling, start edge (ended after its three profiles), crossing, end edge (which
+        /// commits the transect after its three profiles). The session is saved, reopened for post
+        /// processing and shows the same transect.
+        /// </summary>
+        [Fact]
+        public void TransectIsCollectedStepByStepSavedAndReopened()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var recording = Crossings.Recording(platform.InternalDataFolder, Crossings.Samples(400, 25));
+                var file = Path.Combine(platform.InternalDataFolder, "Transect.rsqmb");
+                MovingBoatAdcpMeasurementModel measurement = null;
+                AdcpMeasurementSummary summary = null;
+                using (var session = platform.Invoke(() =>
+                       {
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
+                           var s = new MovingBoatDataSessionModel(MovingBoatDataSession.CreateRealTimeSession(Path.Combine(platform.InternalDataFolder, "Collecting")));
+                           s.RawSession.SetTransectSetupTemplate(Crossings.Setup());
+                           measurement = s.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Transect);
+                           return s;
+                       }))
+                {
+                    GoToNextStep(platform, session, MovingBoatSampleType.Preview);
+                    platform.WaitUntil(() => measurement.RealTimeCurrentStepSampleCount > 0);
+                    GoToNextStep(platform, session, MovingBoatSampleType.StartEdge);
+                    platform.WaitUntil(() => measurement.RealTimeCurrentStep == MovingBoatSampleType.TransectSection && measurement.RealTimeCurrentStepSampleCount >= 10);
+                    GoToNextStep(platform, session, MovingBoatSampleType.EndEdge);
+                    platform.WaitUntil(() => session.RealTimeAdcpMeasurement == null);
+
+                    platform.Invoke(() =>
+                    {
+                        Assert.Same(measurement, session.SelectedAdcpMeasurement);
+                        Assert.False(measurement.IsRealTime);
+                        var types = measurement.Samples.Select(s => s.SampleType).ToArray();
+                        Assert.Equal(3, types.Count(t => t == MovingBoatSampleType.StartEdge));
+                        Assert.Equal(3, types.Count(t => t == MovingBoatSampleType.EndEdge));
+                        Assert.True(types.Count(t => t == MovingBoatSampleType.TransectSection) >= 10);
+                        Assert.Equal(types.OrderBy(t => t).ToArray(), types);
+                        // Sample numbers keep rising from the start edge on.
+                        Assert.Equal(measurement.Samples.Select(s => s.SampleNumber).OrderBy(n => n).ToArray(), measurement.Samples.Select(s => s.SampleNumber).ToArray());
+                        summary = measurement.Summary;
+                        Assert.True(summary.TotalDischarge > 0);
+                        Assert.Equal(1, session.SessionSummary.SessionSummaryItems.Count(i => i.Measurement == measurement));
+                        session.SaveAs(file);
+                    });
+                }
+
+                using (var reopened = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var transect = Assert.Single(reopened.AdcpMeasurements);
+                    Assert.Same(transect, reopened.SelectedAdcpMeasurement);
+                    Assert.True(transect.SamplesLoaded);
+                    Assert.Equal(measurement.Samples.Select(s => s.SampleNumber), transect.Samples.Select(s => s.SampleNumber));
+                    Assert.Equal(summary.TotalDischarge, transect.Summary.TotalDischarge, 6);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Post processing: a longer left edge raises the transect's left discharge and marks the
+        /// session changed; saving keeps the edit (and writes the session summary), and resetting
+        /// to the field settings restores the recorded discharge.
+        /// </summary>
+        [Fact]
+        public void EditedTransectIsSavedAndResetToFieldSettings()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var file = Crossings.SavedSession(platform.InternalDataFolder, Crossings.Samples(26));
+                double recordedLeft, editedLeft;
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var transect = session.SelectedAdcpMeasurement;
+                    recordedLeft = transect.Summary.LeftDischarge;
+                    var setup = transect.TransectSetup;
+                    transect.TransectSetup = setup.CloneWithChanges(edgeConfiguration: setup.EdgeConfiguration.CloneWithChanges(
+                        leftBank: setup.EdgeConfiguration.LeftBank.CloneWithChanges(distanceToBank: 6)));
+                    editedLeft = transect.Summary.LeftDischarge;
+                    Assert.Equal(2 * recordedLeft, editedLeft, 6);
+                    Assert.True(session.HasUnsavedChanges);
+                    session.Save(false);
+                    Assert.False(session.HasUnsavedChanges);
+                    Assert.True(session.RawSession.FileExists("/Summary.json"));
+                }
+
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var transect = session.SelectedAdcpMeasurement;
+                    Assert.Equal(6, transect.TransectSetup.EdgeConfiguration.LeftBank.DistanceToBank);
+                    Assert.Equal(editedLeft, transect.Summary.LeftDischarge, 6);
+
+                    session.ResetSelectedMeasurementToOriginalSettings();
+                    var reset = Assert.Single(session.AdcpMeasurements);
+                    Assert.Same(reset, session.SelectedAdcpMeasurement);
+                    Assert.Equal(3, reset.TransectSetup.EdgeConfiguration.LeftBank.DistanceToBank);
+                    Assert.Equal(recordedLeft, reset.Summary.LeftDischarge, 6);
+                    Assert.Same(reset, session.SessionSummary.SessionSummaryItems.First().Measurement);
+                }
+            }
+        }
+
+        /// <summary>
+        /// QC warnings: samples without bottom track (the track reference) are errors, a gap in the
+        /// sample numbers is a warning; the samples carry the level of their visible warnings.
+        /// </summary>
+        [Fact]
+        public void QCWarningsMarkSamplesWithoutBottomTrackAndMissingSamples()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var samples = Crossings.Samples(26, 1000, 10, 11).Where(s => s.SampleNumber != 15).ToArray();
+                var file = Crossings.SavedSession(platform.InternalDataFolder, samples);
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var transect = session.SelectedAdcpMeasurement;
+                    transect.QCWarnings.CreateQCWarnings();
+                    var warnings = transect.DisplayData.QCWarningsItems;
+                    Assert.Equal(new int?[] { 10, 11 }, warnings.Where(w => w.QCWarningsType == MovingBoatQCWarningsType.BottomTrack).Select(w => w.SampleNumber).ToArray());
+                    Assert.All(warnings.Where(w => w.QCWarningsType == MovingBoatQCWarningsType.BottomTrack), w => Assert.True(w.InvalidBottomTrackOrGps));
+                    Assert.Equal(16, Assert.Single(warnings, w => w.QCWarningsType == MovingBoatQCWarningsType.MissingSamples).SampleNumber);
+
+                    transect.ApplyQCWarningsToSamples();
+                    MovingBoatQCWarningsLevel Level(int number) => transect.Samples.Single(s => s.SampleNumber == number).QCWarningsLevel;
+                    Assert.Equal(MovingBoatQCWarningsLevel.Error, Level(10));
+                    Assert.Equal(MovingBoatQCWarningsLevel.Warning, Level(16));
+                    Assert.Equal(MovingBoatQCWarningsLevel.None, Level(12));
+
+                    foreach (var warning in warnings.Where(w => w.QCWarningsType == MovingBoatQCWarningsType.BottomTrack))
+                        warning.IsWarningVisible = false;
+                    transect.ApplyQCWarningsToSamples();
+                    Assert.Equal(MovingBoatQCWarningsLevel.None, Level(10));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Extrapolation fit: the profile of a 1/6 power-law channel is fitted with an exponent of
+        /// about 1/6, and the power/power fit with that exponent is the reference.
+        /// </summary>
+        [Fact]
+        public void ExtrapolationFitFindsThePowerLawExponent()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var file = Crossings.SavedSession(platform.InternalDataFolder, Crossings.Samples(26));
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var fit = new MovingBoatExtrapMethodModel(new[] { new MovingBoatExtrapMethodDataItemModel(session.SelectedAdcpMeasurement) }, true);
+                    Assert.Equal(1.0 / 6, double.Parse(fit.Exponent.Text, System.Globalization.CultureInfo.CurrentCulture), 2);
+                    var reference = Assert.Single(fit.ExtrapQSensitivityMethods, m => m.IsReferenceMethod);
+                    Assert.Equal(ExtrapolationMethod.PowerFit, reference.TopExtrapolationMethod);
+                    Assert.Equal(ExtrapolationMethod.PowerFit, reference.BottomExtrapolationMethod);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Loop method: a loop over a bed moving at 0.2 m/s gives its moving-bed velocity, and
+        /// applying it corrects the transects, whose corrected discharge then exceeds the measured one.
+        /// </summary>
+        [Fact]
+        public void LoopMovingBedVelocityCorrectsTheTransects()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var file = Crossings.SavedSession(platform.InternalDataFolder,
+                    (AdcpMeasurementType.Transect, Crossings.Samples(26)), (AdcpMeasurementType.Loop, Crossings.Loop(1, 0.2)));
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var loop = new MovingBoatLoopMethodResultsModel(session);
+                    // The loop's 20 samples drift 4 m over 19 sample intervals.
+                    Assert.Equal(4.0 / 19, loop.MovingBedVelocity, 3);
+                    Assert.True(loop.LoopCorrectionRecommended);
+
+                    loop.UpdateMovingBedCorrectionParameters();
+                    var transect = session.AdcpMeasurements.Single(m => m.AdcpMeasurementType == AdcpMeasurementType.Transect);
+                    Assert.Equal(MovingBedCorrectionType.Loop, transect.TransectSetup.SystemConfiguration.MovingBedCorrection.CorrectionType);
+                    transect.LoadSamples();
+                    Assert.True(transect.Summary.TotalDischargeCorrected > transect.Summary.TotalDischarge);
+                }
+            }
+        }
+
+        /// <summary>
+        /// SMBA: a stationary moving-bed test is recorded station by station with the saved SMBA
+        /// settings; a station ends by itself after its samples, and the results move on to the
+        /// next station.
+        /// </summary>
+        [Fact]
+        public void SmbaStationEndsAfterItsSamples()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var settings = new PropertyBag();
+                settings.SetInt("NumberOfMeasurements", 2);
+                settings.SetInt("NumberOfSamplesPerMeasurement", 5);
+                SettingsManager.SaveSettings("SmbaDataCollectionSettings", settings);
+                var recording = Crossings.Recording(platform.InternalDataFolder, Crossings.Samples(400, 25));
+                using (var session = platform.Invoke(() =>
+                       {
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
+                           var s = new MovingBoatDataSessionModel(MovingBoatDataSession.CreateRealTimeSession(Path.Combine(platform.InternalDataFolder, "Collecting")));
+                           s.RawSession.SetTransectSetupTemplate(Crossings.Setup());
+                           s.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Smba);
+                           return s;
+                       }))
+                {
+                    Assert.Equal(5, session.ActiveSmbaDataCollectionSettings.NumberOfSamplesPerStation);
+                    GoToNextStep(platform, session, MovingBoatSampleType.Preview);
+                    platform.WaitUntil(() => session.RealTimeAdcpMeasurement.RealTimeCurrentStepSampleCount > 0);
+                    GoToNextStep(platform, session, MovingBoatSampleType.Smba);
+                    platform.WaitUntil(() => session.RealTimeAdcpMeasurement == null);
+                    platform.Invoke(() =>
+                    {
+                        var station = Assert.Single(session.AdcpMeasurements);
+                        Assert.Equal(5, station.Samples.Count);
+                        Assert.All(station.Samples, s => Assert.Equal(MovingBoatSampleType.Smba, s.SampleType));
+                        var results = new MovingBoatSmbaMethodResultsModel(session);
+                        Assert.Single(results.SmbaMethodFiles);
+                        Assert.Equal(2, session.ActiveSmbaDataCollectionSettings.CurrentStationNumber);
+                    });
+                }
+            }
+        }
+
+        private static void GoToNextStep(TestPlatform platform, MovingBoatDataSessionModel session, MovingBoatSampleType expectedStep)
+        {
+            platform.Invoke(() =>
+            {
+                var next = session.ProcessGoToNextRealtimeStepCommand();
+                Assert.Equal(GoToNextStepPostCommandOperation.None, next);
+                Assert.Equal(expectedStep, session.RealTimeAdcpMeasurement.RealTimeCurrentStep);
+            });
+        }
+    }
+}
