@@ -26,10 +26,14 @@ namespace TalteVan.Loader
             }
             try
             {
-                GlobalHardwareControl.Initialize();
-                HardwareBridge.MainboardLcdBrightness = 100;
+                // As in the firmware's HardwareManager: a desktop has no board to set up.
+                if (!GlobalConstants.IsRunningOnDesktop)
+                {
+                    GlobalHardwareControl.Initialize();
+                    HardwareBridge.MainboardLcdBrightness = 100;
+                }
                 HardwareBridge.MainboardTranslateButtonsToWindowsKeys = false;
-                FrameworkSettings.UpdateHandheldInfo();
+                FrameworkSettings.UpdateHandheldInfo(null);
 
                 // The service key is read before waiting for storage, so recovery mode is
                 // reachable even when the drives never mount.

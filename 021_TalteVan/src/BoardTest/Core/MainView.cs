@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using CALDAREX;
+using CALDAREX.IO;
 using TalteVan.Framework.Device;
 using TalteVan.Globals;
 using TalteVan.Globals.Common;
@@ -289,7 +290,7 @@ namespace TalteVan.BoardTest.Core
 
 				keypadDriver.KeyEvent += (s, e) =>
 				{
-					if (e.State == KeypadKeyState.Pressed)
+					if (e.State == KeypadKeyState.Down)
 					{
 						lastKey = e.Key;
 					}

@@ -18,59 +18,59 @@ namespace TalteVan.BoardTest.Core {
             bool willRequireReset = false;
 
             // remove extended font setting since FT1 doesn't need it
-            willRequireReset |= Registry.LocalMachine.CheckAndRemoveSetting("Software\\TalteVan\\FlowTracker\\ExtendedFont");
+            willRequireReset |= RegistryUnsafe.CheckAndRemoveSetting(Registry.LocalMachine, "Software\\TalteVan\\FlowTracker\\ExtendedFont");
             // The separate font path entry is removed along with the ExtendedFont setting.
-            willRequireReset |= Registry.LocalMachine.CheckAndRemoveSetting("Software\\Microsoft\\FontPath\\FontPath");
+            willRequireReset |= RegistryUnsafe.CheckAndRemoveSetting(Registry.LocalMachine, "Software\\Microsoft\\FontPath\\FontPath");
 
             // set the following entries to: "HKEY_LOCAL_MACHINE\Time" "EnableMS" REG_DWORD 1
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting("Time\\EnableMS", (uint)1);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, "Time\\EnableMS", (uint)1);
 
             // set the following entries to: "HKEY_LOCAL_MACHINE\SOFTWARE\MICROSOFT\Clock" "AutoDS" REG_DWORD 0
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting("SOFTWARE\\MICROSOFT\\Clock\\AutoDS", (uint)0);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, "SOFTWARE\\MICROSOFT\\Clock\\AutoDS", (uint)0);
 
             // set the following entries to: "HKEY_LOCAL_MACHINE\Drivers\USB\FunctionDrivers\" "DefaultClientDriver"
             // REG_SZ "Serial_Class"
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting("Drivers\\USB\\FunctionDrivers\\DefaultClientDriver",
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, "Drivers\\USB\\FunctionDrivers\\DefaultClientDriver",
                                                                             "Serial_Class");
 
             // set the following entries to: "HKEY_LOCAL_MACHINE\Drivers\USB\FunctionDrivers\Serial_Class"
             // "Manufacturer" REG_SZ and "Product" REG_SZ
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, 
                 @"Drivers\USB\FunctionDrivers\Serial_Class\Manufacturer", "TalteVan");
             // These strings are the manufacturer and product names reported to the USB host.
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Drivers\USB\FunctionDrivers\Serial_Class\Product",
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\USB\FunctionDrivers\Serial_Class\Product",
                                                                             "FlowTracker2");
 
             // set the following entries to: "HKEY_LOCAL_MACHINE\Drivers\USB\FunctionDrivers\Serial_Class"
             // "idVendor" REG_DWORD xxxxx "idProduct" REG_DWORD xxxxx
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Drivers\USB\FunctionDrivers\Serial_Class\idVendor",
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\USB\FunctionDrivers\Serial_Class\idVendor",
                                                                             (uint)5773); // hex 169D
             // The vendor and product IDs the device reports to the USB host.
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Drivers\USB\FunctionDrivers\Serial_Class\idProduct",
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\USB\FunctionDrivers\Serial_Class\idProduct",
                                                                             (uint)40963); // hex A003
 
             // set the following entries to turn get rid of the auto-connect message
             // HKEY_CURRENT_USER\ControlPanel\Comm "AutoCnct" REG_DWORD 0
-            willRequireReset |= Registry.CurrentUser.CheckAndUpdateSetting(@"ControlPanel\Comm\AutoCnct", (uint)0);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.CurrentUser, @"ControlPanel\Comm\AutoCnct", (uint)0);
 
             // remove any desktop minimized icons (like Recycle Bin)
             willRequireReset |=
-                Registry.LocalMachine.CheckAndRemoveSetting(@"Explorer\Desktop\{000214A0-0000-0000-C000-000000000046}");
+                RegistryUnsafe.CheckAndRemoveSetting(Registry.LocalMachine, @"Explorer\Desktop\{000214A0-0000-0000-C000-000000000046}");
             // The two desktop entries differ only in the fourth hex digit of the first group (A0
             // and A1).
             willRequireReset |=
-                Registry.LocalMachine.CheckAndRemoveSetting(@"Explorer\Desktop\{000214A1-0000-0000-C000-000000000046}");
+                RegistryUnsafe.CheckAndRemoveSetting(Registry.LocalMachine, @"Explorer\Desktop\{000214A1-0000-0000-C000-000000000046}");
 
             // autohide start bar and disable always on top
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Software\Microsoft\Shell\AutoHide\.", (uint)1);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Software\Microsoft\Shell\AutoHide\.", (uint)1);
             // A trailing "\." addresses the key's default value rather than a named value.
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Software\Microsoft\Shell\OnTop\.", (uint)0);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Software\Microsoft\Shell\OnTop\.", (uint)0);
 
             // turn off the mouse icon, if it exists
-            willRequireReset |= Registry.LocalMachine.CheckAndUpdateSetting(@"Drivers\Display\Colibri\cursor", (uint)0);
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\Display\Colibri\cursor", (uint)0);
 
             // Check wallpaper setting to make sure that the correct file exists
-            willRequireReset |= Registry.CurrentUser.CheckAndUpdateSetting(@"ControlPanel\Desktop\Wallpaper",
+            willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.CurrentUser, @"ControlPanel\Desktop\Wallpaper",
                                                                            @"\FlashDisk\SplashScreen.png");
 
             // Check that file exists

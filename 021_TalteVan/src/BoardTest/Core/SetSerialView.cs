@@ -15,7 +15,7 @@ namespace TalteVan.BoardTest.Core
     /// </summary>
     sealed class SetSerialView : System.Windows.Forms.Form
     {
-        private const string FilePath = @"/FlashDisk/FT_FactorySettings.dat";
+        private static readonly string FilePath = GlobalPaths.FactoryConfigurationSettingsFile;
         private const string DefaultLabel = "Set the Handheld Serial Number (hit enter when done)";
         private readonly Label _label;
         private readonly TextBox _textBox;

@@ -33,6 +33,11 @@ namespace TalteVan.Framework.Device
         Numeric7,
         Numeric8,
         Numeric9,
-        Decimal
+        Decimal,
+        UpArrowLeft = 40,
+        Red,
+        Menu,
+        MenuCancel,
+        Home
     }
 }

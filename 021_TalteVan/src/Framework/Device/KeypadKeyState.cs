@@ -6,6 +6,7 @@ namespace TalteVan.Framework.Device
         /// Down is the first member and so the default, value 0.
         /// </summary>
         Down,
-        Up
+        Up,
+        None
     }
 }
