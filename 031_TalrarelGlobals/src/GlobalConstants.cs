@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Talrarel.Globals
 {
-    public static class GlobalConstants
+    public static partial class GlobalConstants
     {
         /// <summary>
         /// The folder the program runs from, ending with a separator (file names are appended to

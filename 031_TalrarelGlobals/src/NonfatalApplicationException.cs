@@ -10,5 +10,7 @@ namespace Talrarel.Globals
     public class NonfatalApplicationException : Exception
     {
         public NonfatalApplicationException(string message) : base(message) { }
+
+        public NonfatalApplicationException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

@@ -8,7 +8,7 @@ using Talrarel.Globals.Localization;
 
 namespace Talrarel.UI
 {
-    [Component]
+    [Component(Lifestyle.Singleton)]
     public class AppContextModel : ModelBase
     {
         #region Fields
@@ -222,8 +222,8 @@ namespace Talrarel.UI
             {
                 switch (reportType)
                 {
-                    case OperationStatusHandlerReportType.Progress:
-                    case OperationStatusHandlerReportType.InfoMessage:
+                    case OperationStatusHandlerReportType.ReportProgress:
+                    case OperationStatusHandlerReportType.ReportStatus:
                         SetBusy(Lang.Common_FormatRecorder + " (" + operationStatusHandler.ReportedProgressPercent.ToString("F2", System.Globalization.NumberFormatInfo.CurrentInfo) + "%)");
                         break;
                     default:

@@ -121,10 +121,10 @@ namespace Talrarel.UI
 				if (!GlobalUtilities.IsCommonException(ex)) throw;
 				root = PropertyBag.DeserializeFromString("");
 			}
-			DownloadedFilesFolder = root.GetString("DownloadedFilesFolder");
+			DownloadedFilesFolder = root.GetString("DownloadedFilesFolder", null);
 			// A blank or whitespace folder is kept as null, and Save then writes null.
 			if (String.IsNullOrWhiteSpace(DownloadedFilesFolder)) DownloadedFilesFolder = null;
-			_displayUnits = new UnitsConfiguration(root.GetPropertyBag("DisplayUnitsAll"));
+			_displayUnits = new UnitsConfiguration(root.GetPropertyBag("DisplayUnitsAll", null));
 
 			#region Configuration Tab Variables
 
@@ -137,8 +137,8 @@ namespace Talrarel.UI
 			else if (ConnectionMaxBaudRate < 9600)
 				ConnectionMaxBaudRate = 9600;
 			ScanBaudRatesBelow57600 = root.GetEnum("ScanBaudRatesBelow57600",
-				ScanBaudRatesBelow57600.LimitedListFaster);
-			ProfileDataExport = root.GetEnum("ProfileDataExport", ProfileDataExport.CombineRecordsByVelocityType);
+				ScanBaudRatesBelow57600.AskIfNoDevicesFound);
+			ProfileDataExport = root.GetEnum("ProfileDataExport", ProfileDataExport.AllCells);
 			IsVerifySystemClockChecked = root.GetBoolean("IsVerifySystemClockChecked", true);
 			MaximumTimeDifference = root.GetDouble("MaximumTimeDifference", 120.0);
 			IsVerifySiteMemoryChecked = root.GetBoolean("IsVerifySiteMemoryChecked", true);
@@ -146,7 +146,7 @@ namespace Talrarel.UI
 			IsCheckPressureCalibrationChecked = root.GetBoolean("IsCheckPressureCalibrationChecked", true);
 
 			// Miscellaneous settings
-			MainWindowConfiguration = new WindowConfiguration(root.GetPropertyBag("MainWindowConfiguration"));
+			MainWindowConfiguration = new WindowConfiguration(root.GetPropertyBag("MainWindowConfiguration", null));
 			ChannelShapeEditorImportFileFilterIndex = root.GetInt32("ChannelShapeEditorImportFileFilterIndex", 0);
 			CsvImportWizardUnitsIndex = root.GetInt32("CsvImportWizardUnitsIndex", 0);
 			CsvImportWizardIsPipeImport = root.GetBoolean("CsvImportWizardIsPipeImport", false);
@@ -357,7 +357,7 @@ namespace Talrarel.UI
 
 			// The folder must exist before SaveToFile. SettingsUpdated is raised only after the
 			// file has been written.
-			GlobalUtilities.CreateFolderForFileIfNeeded(PresentationConstants.SettingsPath);
+			CommonUtilities.CreateFolderForFileIfNeeded(PresentationConstants.SettingsPath);
 			root.SaveToFile(PresentationConstants.SettingsPath);
 			NotifySettingsUpdated();
 		}

@@ -15,8 +15,9 @@ namespace Talrarel.UI {
 
     #region ThirdParty
     using Components3;
+    using File = System.IO.File;
     using Divelements.SandRibbon;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
     #endregion
 
@@ -36,7 +37,6 @@ namespace Talrarel.UI {
     using Talrarel.UI.Dialogs.ComportBox;
     using Talrarel.UI.Dialogs.ComportList;
     using Talrarel.UI.Dialogs.Connect;
-    using Talrarel.UI.Dialogs.EditText;
     using Talrarel.UI.Dialogs.FlowDisplayFirmwareUpgrade;
     using Talrarel.UI.Dialogs.ManualPressureAdjustmentBox;
     using Talrarel.UI.Dialogs.ModifySystemConfigurationSettings;
@@ -60,7 +60,7 @@ namespace Talrarel.UI {
     /// <summary>
     /// This class is interaction logic for MainWindow.xaml.
     /// </summary>
-    [Component]
+    [Component(Lifestyle.Singleton)]
     public partial class MainWindow : RibbonWindow {
 
         #region Commands
@@ -532,13 +532,13 @@ namespace Talrarel.UI {
                     OperationStatusHandler statusHanlder = new OperationStatusHandler(ViewModel.ReportProgressAndCheckAbort);
                     if(ViewModel.AppContext.Connection.LoadIqConfigurationFile(filePath, statusHanlder)) {
                         MessageBox.Show(GetWindow(this), Lang.Common_Status_FinishedSuccessfully, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
-                        GlobalUtilities.TryDeleteFile(filePath);
+                        CommonUtilities.TryDeleteFile(filePath);
                     } else {
                         // A load that failed only with "Invalid path:" errors still counts as
                         // success, and the file is deleted.
                         if(statusHanlder.FirstReportedError.Contains("Invalid path:") && statusHanlder.IsInvalidPathErrorsOnly) {
                             MessageBox.Show(GetWindow(this), Lang.Common_Status_FinishedSuccessfully, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
-                            GlobalUtilities.TryDeleteFile(filePath);
+                            CommonUtilities.TryDeleteFile(filePath);
                         } else {
                             MessageBox.Show(GetWindow(this), statusHanlder.FirstReportedError, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
@@ -624,11 +624,11 @@ namespace Talrarel.UI {
                     OperationStatusHandler statusHanlder = new OperationStatusHandler(ViewModel.ReportProgressAndCheckAbort);
                     if(ViewModel.AppContext.Connection.LoadIqConfigurationFile(filePath, statusHanlder)) {
                         MessageBox.Show(GetWindow(this), Lang.Common_Status_FinishedSuccessfully, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
-                        GlobalUtilities.TryDeleteFile(filePath);
+                        CommonUtilities.TryDeleteFile(filePath);
                     } else {
                         if(statusHanlder.FirstReportedError.Contains("Invalid path:") && statusHanlder.IsInvalidPathErrorsOnly) {
                             MessageBox.Show(GetWindow(this), Lang.Common_Status_FinishedSuccessfully, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
-                            GlobalUtilities.TryDeleteFile(filePath);
+                            CommonUtilities.TryDeleteFile(filePath);
                         } else {
                             MessageBox.Show(GetWindow(this), statusHanlder.FirstReportedError, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
@@ -905,7 +905,7 @@ namespace Talrarel.UI {
         public void OpenRealTimeDisplay() {
             // The real-time display cannot open while the instrument is running with a real-time
             // output type other than NONE.
-            if(ViewModel.AppContext.Connection.DeviceInfo.IsRunning && ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType != RealTimeOutputType.NONE) {
+            if(ViewModel.AppContext.Connection.DeviceInfo.IsRunning && ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType != RealTimeOutputType.Ycp) {
                 MessageBox.Show(GetWindow(this), Lang.WarningMessage_RealTimeDataView, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
@@ -938,7 +938,7 @@ namespace Talrarel.UI {
                     MessageBox.Show(GetWindow(this), Lang.WarningMessage_VelocityIndexingCannotStart, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
-                if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.SDI_12) { // Indexing SDI-12 warning.
+                if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.Sdi12) { // Indexing SDI-12 warning.
                     MessageBox.Show(GetWindow(this), Lang.WarningMessage_VelocityIndexingSdi12WillChange, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
@@ -950,9 +950,9 @@ namespace Talrarel.UI {
 
             // An SDI-12 output is replaced by ASCII_DEC for the indexing display, and RestartSdi12
             // is set for that case.
-            if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.SDI_12) {
+            if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.Sdi12) {
                 dialog.ViewModel.RestartSdi12 = true;
-                dialog.ViewModel.VelocityIndexingOutputType = RealTimeOutputType.ASCII_DEC;
+                dialog.ViewModel.VelocityIndexingOutputType = RealTimeOutputType.Rs232;
             } else {
                 dialog.ViewModel.RestartSdi12 = false;
             }
@@ -1072,7 +1072,7 @@ namespace Talrarel.UI {
                 ViewModel.AppContext.OpenFile(fileDialog.FileName);
                 OpenSystemConfigurationView();
             }
-            catch(Microsoft.Practices.Unity.ResolutionFailedException exception) {
+            catch(Unity.ResolutionFailedException exception) {
                 // A view that cannot be resolved for the opened file closes that file again. The
                 // failure is reported as a nonfatal file-open error.
                 ViewModel.AppContext.CloseFile();
@@ -1118,7 +1118,7 @@ namespace Talrarel.UI {
                     OpenBeamCheck();
                 }
             }
-            catch(Microsoft.Practices.Unity.ResolutionFailedException exception) {
+            catch(Unity.ResolutionFailedException exception) {
                 // As with plan deployment, a resolution failure closes the file and is reported as
                 // a file-open error.
                 ViewModel.AppContext.CloseFile();
@@ -1308,12 +1308,12 @@ namespace Talrarel.UI {
             bool error = false;
             // Translate, save. restart IQ
             try {
-                GlobalUtilities.CreateFolderForFileIfNeeded(newFilename);
+                CommonUtilities.CreateFolderForFileIfNeeded(newFilename);
                 // The language file is parsed and written out again as CSV. Only IOException and
                 // InvalidDataException are turned into the import error message, and any other
                 // exception propagates.
                 Translation translation = Lang.ParseTranslationData(File.ReadAllText(fileName));
-                LangOperations.ExportToCsv(newFilename, translation);
+                Lang.ExportToCsv(newFilename, translation);
                 AppSettings.SetLanguageFile(newFilename);
                 MessageBox.Show(this, Lang.Main_Message_TheApplicationWillNowRestart, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
                 // Closing the window after the language is set applies the new language on the
@@ -1621,7 +1621,7 @@ namespace Talrarel.UI {
                 // Deployable configurations aligned for profiling deployment are started here with
                 // an ASCII "Start" command. The reply line is awaited for up to 5000 ms, and null
                 // means no line arrived in that time.
-                if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.PROFILING_DEPLOY) {
+                if(ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.DeployStartDateTime) {
                     ViewModel.AppContext.Connection.RealTimeSession.SendAsciiCommand("Start\r");
                     String name = ViewModel.AppContext.Connection.RealTimeSession.WaitAsciiLine(5000);
 

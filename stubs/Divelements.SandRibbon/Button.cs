@@ -34,7 +34,21 @@ namespace Divelements.SandRibbon
             set { SetValue(IsCheckedProperty, value); }
         }
 
-        public Popup Popup { get; set; }
+        private Popup _popup;
+
+        /// <summary>
+        /// The drop-down; a logical child, so it shares the button's data context.
+        /// </summary>
+        public Popup Popup
+        {
+            get { return _popup; }
+            set
+            {
+                if (_popup != null) RemoveLogicalChild(_popup);
+                _popup = value;
+                if (_popup != null) AddLogicalChild(_popup);
+            }
+        }
 
         public event RoutedEventHandler Activate
         {

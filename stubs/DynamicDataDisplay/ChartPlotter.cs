@@ -20,6 +20,11 @@ namespace Microsoft.Research.DynamicDataDisplay
 
         public UndoProvider UndoProvider { get; private set; }
 
+        public CoordinateTransform Transform
+        {
+            get { return Viewport.Transform; }
+        }
+
         public DataRect Visible
         {
             get { return Viewport.Visible; }
@@ -98,6 +103,7 @@ namespace Microsoft.Research.DynamicDataDisplay
 
 namespace Microsoft.Research.DynamicDataDisplay.Charts
 {
+    using System;
     /// <summary>
     /// A plotter laid over its parent plotter's plot area, with its own vertical range and the
     /// parent's horizontal range.
@@ -105,6 +111,7 @@ namespace Microsoft.Research.DynamicDataDisplay.Charts
     public class InjectedPlotter : ChartPlotter, IPlotterElement
     {
         private Plotter _plotter;
+        private double _parentMin = 0, _childMin = 0, _parentMax = 1, _childMax = 1;
 
         public InjectedPlotter()
         {
@@ -126,12 +133,34 @@ namespace Microsoft.Research.DynamicDataDisplay.Charts
             var parent = plotter as Plotter2D;
             if (parent != null)
             {
-                parent.Viewport.PropertyChanged += (s, e) =>
-                {
-                    var visible = Visible;
-                    Visible = new DataRect(parent.Visible.XMin, visible.YMin, parent.Visible.Width, visible.Height);
-                };
+                parent.Viewport.PropertyChanged += (s, e) => FollowParent();
             }
+        }
+
+        /// <summary>
+        /// Ties this plotter's vertical range to the parent's: parentMin lines up with childMin and
+        /// parentMax with childMax, linearly in between.
+        /// </summary>
+        public void SetVerticalTransform(double parentMin, double childMin, double parentMax, double childMax)
+        {
+            _parentMin = parentMin;
+            _childMin = childMin;
+            _parentMax = parentMax;
+            _childMax = childMax;
+            FollowParent();
+        }
+
+        private void FollowParent()
+        {
+            var parent = _plotter as Plotter2D;
+            if (parent == null || _parentMax == _parentMin)
+            {
+                return;
+            }
+            double scale = (_childMax - _childMin) / (_parentMax - _parentMin);
+            double yMin = _childMin + (parent.Visible.YMin - _parentMin) * scale;
+            double yMax = _childMin + (parent.Visible.YMax - _parentMin) * scale;
+            Visible = new DataRect(new Point(parent.Visible.XMin, Math.Min(yMin, yMax)), new Point(parent.Visible.XMax, Math.Max(yMin, yMax)));
         }
 
         void IPlotterElement.OnPlotterDetaching(Plotter plotter)

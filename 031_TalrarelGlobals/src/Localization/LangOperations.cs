@@ -3,7 +3,7 @@ using Microsoft.Win32;
 
 namespace Talrarel.Globals.Localization
 {
-    public static class LangOperations
+    public static partial class LangOperations
     {
         /// <summary>
         /// The settings key under HKEY_CURRENT_USER whose value LanguageFile names the language file

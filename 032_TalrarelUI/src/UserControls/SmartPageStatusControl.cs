@@ -30,7 +30,7 @@ namespace Talrarel.UI.UserControls
                 "SmartPageStatus", 
                 typeof(SmartPageStatus),
                 typeof(SmartPageStatusControl),
-                new PropertyMetadata(SmartPageStatus.None, SmartPageStatusChanged));
+                new PropertyMetadata(SmartPageStatus.CommonNotSet, SmartPageStatusChanged));
 
         public event EventHandler PopupClicked;
 
@@ -62,18 +62,18 @@ namespace Talrarel.UI.UserControls
             // Band bounds are inclusive enum comparisons, checked red, then yellow, then green. A
             // status in no band gets StatusNone_32.png, and one in the red band gets
             // StatusRed_32.png.
-            if (SmartPageStatus >= SmartPageStatus.Red_Start &&
-                SmartPageStatus <= SmartPageStatus.Red_End)
+            if (SmartPageStatus >= SmartPageStatus.SystemInfoRecorderUnder5Percent &&
+                SmartPageStatus <= SmartPageStatus.FlowIntervalDurationSettingsNotValid)
             {
                 color = "Red";
             }
-            else if (SmartPageStatus >= SmartPageStatus.Yellow_Start &&
-                SmartPageStatus <= SmartPageStatus.Yellow_End)
+            else if (SmartPageStatus >= SmartPageStatus.CommonSettingsNotVerified &&
+                SmartPageStatus <= SmartPageStatus.StandardSettingsSiteNameNotSpecified)
             {
                 color = "Yellow";
             }
-            else if (SmartPageStatus >= SmartPageStatus.Green_Start &&
-                SmartPageStatus <= SmartPageStatus.Green_End)
+            else if (SmartPageStatus >= SmartPageStatus.CommonOk &&
+                SmartPageStatus <= SmartPageStatus.CommonOk)
             {
                 color = "Green";
             }
@@ -85,11 +85,11 @@ namespace Talrarel.UI.UserControls
             // Create icon
             BitmapImage bi = new BitmapImage();
             bi.BeginInit();
-            // The URI names the entry assembly by full name, so the Status*_32.png images must be
-            // resources of the running executable.
+            // The URI names the entry assembly, so the Status*_32.png images must be resources of
+            // the running executable.
             bi.UriSource = new
                 System.Uri("pack://application:,,,/" +
-                Assembly.GetEntryAssembly().FullName + ";component/Images/Status" 
+                Assembly.GetEntryAssembly().GetName().Name + ";component/Images/Status" 
                 + color + "_32.png");
             bi.EndInit();
         

@@ -2,9 +2,9 @@ using System;
 using System.Windows.Controls;
 using Talrarel.Framework;
 using Talrarel.Framework.UI;
-using TALRAREL.BusinessLogic;
-using TALRAREL.Globals;
-using Microsoft.Practices.Unity;
+using Talrarel.BusinessLogic;
+using Talrarel.Globals;
+using Unity;
 
 namespace Talrarel.UI.Views
 {

@@ -57,10 +57,10 @@ namespace Talrarel.UI.Dialogs.ChartXYScaleConfiguration
         {
             // Each axis pair shares one handler, so a change to either limit of an axis rechecks
             // that pair.
-            ZaxisMinimum = new ValidatedDouble("F3", false, errorMessage: ZaxisChanged);
-            ZaxisMaximum = new ValidatedDouble("F3", false, errorMessage: ZaxisChanged);
-            YaxisMinimum = new ValidatedDouble("F3", false, errorMessage: YaxisChanged);
-            YaxisMaximum = new ValidatedDouble("F3", false, errorMessage: YaxisChanged);
+            ZaxisMinimum = new ValidatedDouble("F3", false, valueChangedEventHandler: ZaxisChanged);
+            ZaxisMaximum = new ValidatedDouble("F3", false, valueChangedEventHandler: ZaxisChanged);
+            YaxisMinimum = new ValidatedDouble("F3", false, valueChangedEventHandler: YaxisChanged);
+            YaxisMaximum = new ValidatedDouble("F3", false, valueChangedEventHandler: YaxisChanged);
             ZaxisMinimum.Value = zmin;
             ZaxisMaximum.Value = zmax;
             YaxisMinimum.Value = ymin;

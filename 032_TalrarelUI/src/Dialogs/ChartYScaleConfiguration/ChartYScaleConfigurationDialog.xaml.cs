@@ -41,10 +41,10 @@ namespace Talrarel.UI.Dialogs.ChartYScaleConfiguration
         public ChartYScaleConfigurationDialogModel(IResolver resolver, DataChartModel dataChartModel)
             : base(resolver)
         {
-            LeftYMin = new ValidatedDouble("F3", false, errorMessage: LeftYMinMaxChanged);
-            LeftYMax = new ValidatedDouble("F3", false, errorMessage: LeftYMinMaxChanged);
-            RightYMin = new ValidatedDouble("F3", false, errorMessage: RightYMinMaxChanged);
-            RightYMax = new ValidatedDouble("F3", false, errorMessage: RightYMinMaxChanged);
+            LeftYMin = new ValidatedDouble("F3", false, valueChangedEventHandler: LeftYMinMaxChanged);
+            LeftYMax = new ValidatedDouble("F3", false, valueChangedEventHandler: LeftYMinMaxChanged);
+            RightYMin = new ValidatedDouble("F3", false, valueChangedEventHandler: RightYMinMaxChanged);
+            RightYMax = new ValidatedDouble("F3", false, valueChangedEventHandler: RightYMinMaxChanged);
 
             // A 0..0 auto range would fail the min < max check as soon as it became the default.
             // Raising the maximum to 1 gives 0..1. This writes to the caller's DataChartModel.

@@ -61,7 +61,7 @@ namespace Talrarel.UI.Dialogs.EstimateBatteryLife
                                                                                                                                  BatteryCapacity.Value,
                                                                                                                                  false,
                                                                                                                                  false,
-                                                                                                                                 RealTimeOutputType.None);
+                                                                                                                                 RealTimeOutputType.Ycp);
         }
 
         /// <summary>

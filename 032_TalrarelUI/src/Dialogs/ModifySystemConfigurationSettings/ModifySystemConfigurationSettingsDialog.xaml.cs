@@ -51,10 +51,10 @@ namespace Talrarel.UI.Dialogs.ModifySystemConfigurationSettings
                 ViewModel.WaterDetectionMethod.IsValid &&
                 ViewModel.WaterDetectionSnr.IsValid &&
                 ViewModel.RecordSubsampleProfiles.IsValid &&
-                ((ViewModel.WaterTemperatureMode.Equals(IqTemperatureMode.MeasuredTemperatureMode)) || 
-                 (ViewModel.WaterTemperatureMode.Equals(IqTemperatureMode.UserTemperatureMode) && ViewModel.WaterUserTemperature.IsValid)) &&
-                ((ViewModel.WaterSoundSpeedMode.Equals(IqSoundSpeedMode.CalculatedSoundSpeedMode)) || 
-                 (ViewModel.WaterSoundSpeedMode.Equals(IqSoundSpeedMode.FixedSoundSpeedMode) && ViewModel.WaterFixedSoundSpeed.IsValid)))
+                ((ViewModel.WaterTemperatureMode.Equals(IqTemperatureMode.Measured)) || 
+                 (ViewModel.WaterTemperatureMode.Equals(IqTemperatureMode.User) && ViewModel.WaterUserTemperature.IsValid)) &&
+                ((ViewModel.WaterSoundSpeedMode.Equals(IqSoundSpeedMode.Computed)) || 
+                 (ViewModel.WaterSoundSpeedMode.Equals(IqSoundSpeedMode.Fixed) && ViewModel.WaterFixedSoundSpeed.IsValid)))
             {
                 // Settings are saved before DialogResult is set, because setting it closes the
                 // dialog.

@@ -101,7 +101,7 @@ namespace Talrarel.UI.Dialogs.RecalculateFlow
         {
             // Reverting deletes the workspace file and still returns true, so the caller is told
             // the file changed, the same as after a save.
-            GlobalUtilities.TryDeleteFile(
+            CommonUtilities.TryDeleteFile(
                 GlobalUtilities.GetWorkspaceFilePath(ViewModel.FilePath));
 
             DialogResult = true;

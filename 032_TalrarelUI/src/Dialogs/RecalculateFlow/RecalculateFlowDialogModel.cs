@@ -27,7 +27,7 @@ namespace Talrarel.UI.Dialogs.RecalculateFlow
             // copies as IsRecalculating.
             DeviceInfoSnapshot deviceInfo =
                 new DeviceInfoSnapshot(false, true, false, double.NaN, 0, 0, 0,
-                InstrumentBoardVersion.TNT3x, null, 
+                InstrumentBoardVersion.Unknown, null, 
                 fileInfo.DeviceConfiguration);
 
             // Site memory defaults to on when the file has no workspace file yet; otherwise the

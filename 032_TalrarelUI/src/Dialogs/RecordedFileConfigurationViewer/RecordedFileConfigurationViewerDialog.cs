@@ -23,7 +23,7 @@ namespace Talrarel.UI.Dialogs.RecordedFileConfigurationViewer
                 false,
                 double.NaN,
                 0, 0, 0,
-                InstrumentBoardVersion.TNT3x,
+                InstrumentBoardVersion.Unknown,
                 null,
                 deviceConfiguration));
         }

@@ -38,7 +38,7 @@ namespace Talrarel.UI.Dialogs.ServiceCommand
 				Thread.Sleep(1000 * ((_numberOfTries < 25 ? _numberOfTries : 25) - 15));
 			}
 
-			if (GlobalUtilities.IsAdminPasswordValid(_commandTextBox.Password))
+			if (CommonUtilities.IsAdminPasswordValid(_commandTextBox.Password))
 			{
 				DialogResult = true;
 

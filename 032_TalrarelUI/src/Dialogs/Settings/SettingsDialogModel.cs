@@ -272,11 +272,11 @@ namespace Talrarel.UI.Dialogs.Settings
 				this.NotifyPropertyChanged( "ConnectionMaxBaudRate" );
 				this.HasChanges = true;
 
-				// Below 57600, a From19200 scan setting is lowered to From9600 through the
+				// Below 57600, a Never scan setting is changed to Always through the
 				// property, so the change is notified and marked.
-				if( this._connectionMaxBaudRate < 57600 && this._scanBaudRatesBelow57600 == ScanBaudRatesBelow57600.From19200 )
+				if( this._connectionMaxBaudRate < 57600 && this._scanBaudRatesBelow57600 == ScanBaudRatesBelow57600.Never )
 				{
-					this.ScanBaudRatesBelow57600 = ScanBaudRatesBelow57600.From9600;
+					this.ScanBaudRatesBelow57600 = ScanBaudRatesBelow57600.Always;
 				}
 
 				this.UpdateIsScanBaudRatesBelow57600EnabledEnabled();

@@ -3,17 +3,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Filters;
-using Talrarel.UI.Utilities.D3;
+using TalteVan.UI.Controls.D3Charting;
 using Color = System.Drawing.Color;
 using Pen = System.Drawing.Pen;
 using PointF = System.Drawing.PointF;
 using Talrarel.Globals;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.BusinessLogic.Devices;
 using System.Windows.Media;
-using Talrarel.Framework.Errors;
 using Talrarel.Globals.Localization;
 
 
@@ -94,7 +92,7 @@ namespace Talrarel.UI.Views.BeamCheck
                         // Beam colour is picked by position, so BeamColors needs at least as many
                         // entries as BeamData.
                         var adjustedBeamColor = Color.FromArgb(PresentationConstants.BeamColors[beamIndex].ToArgb());
-                        if (_profileVariable == BeamCheckXAxis.Snr)
+                        if (_profileVariable == BeamCheckXAxis.SNR)
                         {
                             using (var snrPen = new Pen(adjustedBeamColor, 2) { LineJoin = System.Drawing.Drawing2D.LineJoin.Round })
                             {

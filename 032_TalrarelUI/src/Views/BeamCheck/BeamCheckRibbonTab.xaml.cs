@@ -1,11 +1,10 @@
 #region Using
 
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Talrarel.Framework.UI;
 using Talrarel.Globals.Localization;
-using Talrarel.UI.MainWindows;
 using Talrarel.UI.Views.BeamCheck;
 
 #endregion

@@ -5,7 +5,7 @@ using Talrarel.UI.Utilities;
 using Talrarel.BusinessLogic.Devices;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.Globals.Localization;
 
 namespace Talrarel.UI.Views.DataDownload
@@ -190,7 +190,7 @@ namespace Talrarel.UI.Views.DataDownload
             {
                 switch (reportType)
                 {
-                    case OperationStatusHandlerReportType.Progress:
+                    case OperationStatusHandlerReportType.ReportProgress:
                         // The defaults 0 and 1 keep the expression defined when no file is
                         // current.
                         long bytesAlreadyDownloaded = 0;

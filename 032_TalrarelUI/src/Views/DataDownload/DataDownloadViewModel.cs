@@ -4,7 +4,7 @@ using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.Ioc;
 using Talrarel.Framework.UI;
 using Talrarel.Framework.UI.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows;
 using Common = Talrarel.Globals.Localization.Lang;
 using Talrarel.Globals;

@@ -12,16 +12,12 @@ using System.Windows.Media.Imaging;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Win32;
 using Talrarel.Globals;
-using Talrarel.Globals.Data_Interface;
 using Talrarel.Globals.Localization;
 using Talrarel.Framework.Units;
 using Talrarel.UI.Dialogs.ChartYScaleConfiguration;
 using Talrarel.UI.Utilities;
-using Talrarel.UI.Utilities.D3.ChartPlotterNavigation;
-using Talrarel.UI.Utilities.D3.ChartPlotterNavigation.Mouse.Actions;
-using Talrarel.UI.Utilities.D3.Ticks;
-using Talrarel.UI.ViewModels.DataManagement;
-using VisualElementExtensions = Talrarel.UI.Utilities.D3.ChartPlotterNavigation.VisualElementExtensions;
+using TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation;
+using TalteVan.UI.Controls.D3Charting.Ticks;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Brushes = System.Drawing.Brushes;
@@ -437,10 +433,10 @@ namespace Talrarel.UI.Views.DataManagement
 
                 // NaN from the dialog means "not set" and becomes null. FitToAll then uses
                 // automatic limits for that side.
-                ViewModel.LeftYMin = dialog.ViewModel.LeftYMin.Value.NaNDoubleToNullDouble();
-                ViewModel.LeftYMax = dialog.ViewModel.LeftYMax.Value.NaNDoubleToNullDouble();
-                ViewModel.RightYMin = dialog.ViewModel.RightYMin.Value.NaNDoubleToNullDouble();
-                ViewModel.RightYMax = dialog.ViewModel.RightYMax.Value.NaNDoubleToNullDouble();
+                ViewModel.LeftYMin = GlobalUtilities.NaNDoubleToNullDouble(dialog.ViewModel.LeftYMin.Value);
+                ViewModel.LeftYMax = GlobalUtilities.NaNDoubleToNullDouble(dialog.ViewModel.LeftYMax.Value);
+                ViewModel.RightYMin = GlobalUtilities.NaNDoubleToNullDouble(dialog.ViewModel.RightYMin.Value);
+                ViewModel.RightYMax = GlobalUtilities.NaNDoubleToNullDouble(dialog.ViewModel.RightYMax.Value);
 
                 FitToAll();
             };

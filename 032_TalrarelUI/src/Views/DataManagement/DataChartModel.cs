@@ -89,8 +89,8 @@ namespace Talrarel.UI.Views.DataManagement
                 // Caching requirements only change when this chart plots a real field. Showing or
                 // hiding a chart whose two fields are both Unknown skips the refresh. The view is
                 // notified before the refresh runs.
-                if (LeftGraphConfiguration.DisplayField.FieldType != FieldType.Unknown ||
-                    RightGraphConfiguration.DisplayField.FieldType != FieldType.Unknown)
+                if (LeftGraphConfiguration.DisplayField.FieldType != FieldType.System ||
+                    RightGraphConfiguration.DisplayField.FieldType != FieldType.System)
                 {
                     DataManagementViewModel.UpdateFieldCachingRequirements();
                 }

@@ -9,7 +9,7 @@ using Microsoft.Research.DynamicDataDisplay;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.Units;
 using Talrarel.Globals;
-using Talrarel.UI.Utilities.D3;
+using TalteVan.UI.Controls.D3Charting;
 
 // D3 intro:  https://www.c-sharpcorner.com/UploadFile/1436cd/dynamic-datadisplay-introduction/
 

@@ -41,7 +41,7 @@ namespace Talrarel.UI.Views.DataManagement
                 NotifyPropertyChanged("IsSelected");
 
                 // Only native fields (not system fields) can be used to influence caching.
-                if (DisplayField.FieldType != FieldType.SystemField)
+                if (DisplayField.FieldType != FieldType.System)
                 {
                     _dataManagementViewModel.UpdateFieldCachingRequirements();
                 }

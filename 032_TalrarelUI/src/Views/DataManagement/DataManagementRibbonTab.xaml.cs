@@ -89,7 +89,7 @@ namespace Talrarel.UI.Views.DataManagement
                                .Where(field => field.IsSelected)
                                .SelectMany(
                                    f => Enumerable.Range(0, f.DisplayField.ElementCount).Select(
-                                        elementIndex => f.DisplayField.GetDisplayNameWithUnits(elementIndex).Quote()))
+                                        elementIndex => CommonUtilities.Quote(f.DisplayField.GetDisplayNameWithUnits(elementIndex))))
                        )
                 };
 
@@ -116,7 +116,7 @@ namespace Talrarel.UI.Views.DataManagement
                 File.WriteAllLines(
                     fileSelector.FileName,
                     spreadsheetRecords,
-                    spreadsheetRecords.All(line => line.CanEncodeToAscii()) ? Encoding.ASCII : Encoding.UTF8);
+                    spreadsheetRecords.All(line => CommonUtilities.CanEncodeToAscii(line)) ? Encoding.ASCII : Encoding.UTF8);
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace Talrarel.UI.Views.DataManagement
                 var maximumCells = 0;
                 // Only the SNR field requests SNR-derived data. Every other field, including
                 // correlation and signal strength, requests velocity-derived data.
-                var profileDataType = profileField == ProfileDisplayFields.Snr ? ProfileDerivedData.DerivedDataType.Snr : ProfileDerivedData.DerivedDataType.Velocity;
+                var profileDataType = profileField == ProfileDisplayFields.Snr ? ProfileDerivedData.DerivedDataType.Snr : ProfileDerivedData.DerivedDataType.VelocityXyz;
 
                 // The first pass only finds the widest profile so the header can be sized before
                 // any row is written. It must skip exactly the samples the second pass skips, or
@@ -462,10 +462,10 @@ namespace Talrarel.UI.Views.DataManagement
                     // stays fixed.
                     switch (beams[0].PingMethod)
                     {
-                        case ProfileDataPerBeam.EPingMethod.Hybrid:
+                        case ProfileDataPerBeam.EPingMethod.Incoherent:
                             header[++index1] = "IC";
                             break;
-                        case ProfileDataPerBeam.EPingMethod.Coded:
+                        case ProfileDataPerBeam.EPingMethod.PulseCoherent:
                             header[++index1] = "PC";
                             break;
                         case ProfileDataPerBeam.EPingMethod.Broadband:
@@ -477,10 +477,10 @@ namespace Talrarel.UI.Views.DataManagement
                     }
                     switch (beams[2].PingMethod)
                     {
-                        case ProfileDataPerBeam.EPingMethod.Hybrid:
+                        case ProfileDataPerBeam.EPingMethod.Incoherent:
                             header[++index1] = "IC";
                             break;
-                        case ProfileDataPerBeam.EPingMethod.Coded:
+                        case ProfileDataPerBeam.EPingMethod.PulseCoherent:
                             header[++index1] = "PC";
                             break;
                         case ProfileDataPerBeam.EPingMethod.Broadband:
@@ -590,7 +590,7 @@ namespace Talrarel.UI.Views.DataManagement
                         File.WriteAllLines(
                             fileName,
                             exportLineEnumerable,
-                            exportLineEnumerable.All(line => line.CanEncodeToAscii()) ? Encoding.ASCII : Encoding.UTF8);
+                            exportLineEnumerable.All(line => CommonUtilities.CanEncodeToAscii(line)) ? Encoding.ASCII : Encoding.UTF8);
                         isFileCreated = true;
                     }
                     else
@@ -599,7 +599,7 @@ namespace Talrarel.UI.Views.DataManagement
                         File.AppendAllLines(
                             fileName,
                             exportLineEnumerable,
-                            exportLineEnumerable.All(line => line.CanEncodeToAscii()) ? Encoding.ASCII : Encoding.UTF8);
+                            exportLineEnumerable.All(line => CommonUtilities.CanEncodeToAscii(line)) ? Encoding.ASCII : Encoding.UTF8);
                     }
 
                     // Cleared after each write so the next append carries only the new row.
@@ -1066,16 +1066,16 @@ namespace Talrarel.UI.Views.DataManagement
                 switch (field.DisplayField.FieldType)
                 {
                     case FieldType.Standard:
-                    case FieldType.Header:
+                    case FieldType.System:
                         field.IsSelected = true;
                         break;
-                    case FieldType.Advanced:
+                    case FieldType.Elite:
                         // Advanced fields are selected only for plus users or in service mode.
                         // Service fields are selected only in service mode. Fields of any other
                         // type keep their current state.
                         field.IsSelected = ViewModel.IsPlusUser || ViewModel.AppContext.IsServiceModeEnabled;
                         break;
-                    case FieldType.Service:
+                    case FieldType.ServiceMode:
                         field.IsSelected = ViewModel.AppContext.IsServiceModeEnabled;
                         break;
                 }
@@ -1221,7 +1221,7 @@ namespace Talrarel.UI.Views.DataManagement
                 {
                     var operationStatusHandler = new OperationStatusHandler(ViewModel.ReportProgressAndCheckAbort);
                     // This is the inverse of ProfileExport's flag: true means good cells only.
-                    var goodCellsOnly = AppSettings.ProfileDataExport == ProfileDataExport.GoodCells;
+                    var goodCellsOnly = AppSettings.ProfileDataExport == ProfileDataExport.GoodCellsOnly;
                     MatlabExporter.Export(fileName, ViewModel.AppContext.IsServiceModeEnabled, operationStatusHandler, goodCellsOnly);
                 }
                 finally

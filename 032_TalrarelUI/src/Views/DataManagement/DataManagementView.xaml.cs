@@ -10,7 +10,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Research.DynamicDataDisplay;
 using Talrarel.BusinessLogic;
 using Talrarel.BusinessLogic.Devices;
@@ -21,11 +21,11 @@ using Talrarel.UI.Utilities.Converters;
 using Talrarel.UI.Dialogs.RecordedFileConfigurationViewer;
 using System.Globalization;
 using Talrarel.UI.Utilities;
-using Talrarel.UI.Utilities.D3.ChartPlotterNavigation;
+using TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation;
 using Size = System.Windows.Size;
 using RectangleF = System.Drawing.RectangleF;
 using FieldType = Talrarel.BusinessLogic.Devices.FieldType;
-using Talrarel.UI.Utilities.D3.Ticks;
+using TalteVan.UI.Controls.D3Charting.Ticks;
 using Talrarel.Framework;
 using Talrarel.Framework.Units;
 
@@ -70,7 +70,7 @@ namespace Talrarel.UI.Views.DataManagement
                             // The cell only displays a value. A NoConvertField gets no unit
                             // converter, and the sample time field gets a fixed date format.
                             Mode = BindingMode.OneWay,
-                            Converter = (dataGridFieldModel.DisplayField.FieldType == FieldType.NoConvertField) ? (IValueConverter) null : new BaseUnitToDisplayStringConverter(dataGridFieldModel.DisplayField.Unit),
+                            Converter = (dataGridFieldModel.DisplayField.FieldType == FieldType.System) ? (IValueConverter) null : new BaseUnitToDisplayStringConverter(dataGridFieldModel.DisplayField.Unit),
                             StringFormat = dataGridFieldModel.DisplayField == DisplayFields.SampleTimeField ? "yyyy-MM-dd HH:mm:ss" : null
                         }
                     };
@@ -176,7 +176,7 @@ namespace Talrarel.UI.Views.DataManagement
             // visibility unless service mode is on, so a normal session never changes them. This
             // relies on the stored list having the same order as DataGridFieldsAll and at least as
             // many entries.
-            AppSettings.DataManagementGridFieldsVisibility = new ReadOnlyCollection<bool>(ViewModel.DataGridFieldsAll.Select((f, index) => ViewModel.AppContext.IsServiceModeEnabled || f.DisplayField.FieldType < FieldType.Calibration ? f.IsSelected : AppSettings.DataManagementGridFieldsVisibility[index]).ToArray());
+            AppSettings.DataManagementGridFieldsVisibility = new ReadOnlyCollection<bool>(ViewModel.DataGridFieldsAll.Select((f, index) => ViewModel.AppContext.IsServiceModeEnabled || f.DisplayField.FieldType < FieldType.ServiceMode ? f.IsSelected : AppSettings.DataManagementGridFieldsVisibility[index]).ToArray());
             AppSettings.DataManagementChartVisibility = new ReadOnlyCollection<bool>(ViewModel.Charts.Select(c => c.IsVisible).ToArray());
             // Left and right graph fields are stored in chart order and read back per chart index.
             AppSettings.DataManagementLeftGraphFields = new ReadOnlyCollection<DisplayField>(ViewModel.Charts.Select(c => c.LeftGraphConfiguration.DisplayField).ToArray());
@@ -233,7 +233,7 @@ namespace Talrarel.UI.Views.DataManagement
             // Replaces the default mouse navigation with one that also handles the right button.
             // Selection is never allowed.
             _profileChart.Children.RemoveAll(typeof(Microsoft.Research.DynamicDataDisplay.Navigation.MouseNavigation));
-            var customMouseNavigation = new CustomChartsMouseNavigation(includeRightButton: true) { CheckAllowSelectionFunction = () => false };
+            var customMouseNavigation = new CustomChartsMouseNavigation(true) { CheckAllowSelectionFunction = () => false };
             _profileChart.Children.Add(customMouseNavigation);
             _profileChart.MainVerticalAxis.AxisControl.TicksProvider = new SensibleMajorTicksProvider();
             _profileChart.MainHorizontalAxis.AxisControl.TicksProvider = new SensibleMajorTicksProvider();

@@ -274,7 +274,7 @@ namespace Talrarel.UI.Views.DataManagement
                 // Cell fields come first in FieldIndex order. All other fields share the key 1000
                 // and fall back to DisplayName, so the order assumes cell indexes stay below 1000.
                 // Each read returns a new array.
-                return this.DataGridFieldsAll.OrderBy(f => f.DisplayField.FieldType == FieldType.Cell ? f.DisplayField.FieldIndex : 1000).ThenBy(f => f.DisplayField.DisplayName).ToArray();
+                return this.DataGridFieldsAll.OrderBy(f => f.DisplayField.FieldType == FieldType.System ? f.DisplayField.FieldIndex : 1000).ThenBy(f => f.DisplayField.DisplayName).ToArray();
             }
         }
 
@@ -709,9 +709,9 @@ namespace Talrarel.UI.Views.DataManagement
         {
             switch (reportType)
             {
-                case OperationStatusHandlerReportType.OperationCanceled:
+                case OperationStatusHandlerReportType.CheckAbort:
                     break;
-                case OperationStatusHandlerReportType.OperationFinished:
+                case OperationStatusHandlerReportType.ReportStatus:
                     break;
             }
 
@@ -848,7 +848,7 @@ namespace Talrarel.UI.Views.DataManagement
             foreach (DataGridFieldModel field in this.DataGridFieldsAll)
             {
                 // Don't care about the system fields, so skip them
-                if (field.DisplayField.FieldType == FieldType.Cell)
+                if (field.DisplayField.FieldType == FieldType.System)
                 {
                     continue;
                 }
@@ -1213,7 +1213,7 @@ namespace Talrarel.UI.Views.DataManagement
                     ProfileDerivedData.DerivedDataType type = ProfileDerivedData.DerivedDataType.Snr;
                     if (this.ProfileField == ProfileDisplayFields.SignalStrength)
                     {
-                        type = ProfileDerivedData.DerivedDataType.SSDerived;
+                        type = ProfileDerivedData.DerivedDataType.Amp;
                     }
 
                     if (this.ProfileField == ProfileDisplayFields.Snr)

@@ -30,7 +30,7 @@ namespace Talrarel.UI.Views.DataManagement
 
             // Only native fields get a SampleField, carrying the base unit's name, or "" when
             // there is no unit.
-            if (FieldType == FieldType.SystemField)
+            if (FieldType == FieldType.System)
             {
                 // System field, no native code, must provide binding right away.
                 _systemFieldDisplayBinding = nativeName;
@@ -46,7 +46,7 @@ namespace Talrarel.UI.Views.DataManagement
             DisplayName = displayName;
             // The marker is appended only for ServiceModeOnlySystemField.
             DisplayNameWithFieldTypeInfo = DisplayName +
-                                           (fieldType == FieldType.ServiceModeOnlySystemField ? " (*ServiceMode only)" : "");
+                                           (fieldType == FieldType.ServiceMode ? " (*ServiceMode only)" : "");
             ShowInStatistics = showInStatistics;
             ShowInDataTable = showInDataTable;
         }
@@ -90,7 +90,7 @@ namespace Talrarel.UI.Views.DataManagement
         {
             // Element 2 of field 3 gives "[3,2]". A system field ignores elementIndex and returns
             // its native name.
-            return FieldType == FieldType.SystemField ? _systemFieldDisplayBinding : "[" + FieldIndex.ToString(NumberFormatInfo.InvariantInfo) + "," + elementIndex.ToString(NumberFormatInfo.InvariantInfo) + "]";
+            return FieldType == FieldType.System ? _systemFieldDisplayBinding : "[" + FieldIndex.ToString(NumberFormatInfo.InvariantInfo) + "," + elementIndex.ToString(NumberFormatInfo.InvariantInfo) + "]";
         }
     }
 }

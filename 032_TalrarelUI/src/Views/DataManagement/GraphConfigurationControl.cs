@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Talrarel.Framework.UI;
-using Talrarel.UI.ComponentModels;
 
 namespace Talrarel.UI.Views.DataManagement
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using Talrarel.BusinessLogic.Devices;
-using Talrarel.Framework.Logging;
 using Talrarel.Framework.Units;
 using Talrarel.Globals;
 
@@ -38,9 +37,9 @@ namespace Talrarel.UI.Views.DataManagement
 
                 // Loses the y dimension but is a little better performance wise.
                 // We have vertical lines now so these are still accurate enough.
-                ValueMin = Data.Where(a => a != null).Min(a => a.Min(p => p.X.NaNDoubleToNullDouble()));
+                ValueMin = Data.Where(a => a != null).Min(a => a.Min(p => GlobalUtilities.NaNDoubleToNullDouble(p.X)));
                 // Values mapped to null here take no part in the range.
-                ValueMax = Data.Where(a => a != null).Max(a => a.Max(p => p.X.NaNDoubleToNullDouble()));
+                ValueMax = Data.Where(a => a != null).Max(a => a.Max(p => GlobalUtilities.NaNDoubleToNullDouble(p.X)));
             }
 
             DeviceConfiguration = deviceConfiguration;

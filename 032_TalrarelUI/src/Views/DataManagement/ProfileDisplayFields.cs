@@ -17,9 +17,9 @@ namespace Talrarel.UI.Views.DataManagement
         /// distinct from each other.
         /// </summary>
         public static readonly ProfileDisplayField NoneProfileField = new ProfileDisplayField(-99, Lang.Parameter_None, null, FieldType.Standard, new string[] {});
-        public static readonly ProfileDisplayField Snr = new ProfileDisplayField(-98, Lang.Parameter_Snr, BaseUnits.Snr, FieldType.HiddenStandard5Beam, Default5BeamElementNames);
-        public static readonly ProfileDisplayField VelocityXyz = new ProfileDisplayField(-97, Lang.Parameter_VelocityXZ, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.HiddenStandard5Beam, new[] { "X", "Z", "X-Left", "X-Right" });
-        public static readonly ProfileDisplayField VelocityObs = new ProfileDisplayField(-96, Lang.Parameter_VelocityXOneBeam, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.HiddenStandard5Beam, Default4BeamElementNames);
+        public static readonly ProfileDisplayField Snr = new ProfileDisplayField(-98, Lang.Parameter_Snr, BaseUnits.Snr, FieldType.Elite, Default5BeamElementNames);
+        public static readonly ProfileDisplayField VelocityXyz = new ProfileDisplayField(-97, Lang.Parameter_VelocityXZ, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.Elite, new[] { "X", "Z", "X-Left", "X-Right" });
+        public static readonly ProfileDisplayField VelocityObs = new ProfileDisplayField(-96, Lang.Parameter_VelocityXOneBeam, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.Elite, Default4BeamElementNames);
 
         /// <summary>
         /// Order matters here: VelocityBeam, VelocityStandardDeviation, Correlation and
@@ -27,10 +27,10 @@ namespace Talrarel.UI.Views.DataManagement
         /// </summary>
         public static readonly ReadOnlyCollection<ProfileDisplayField> AllProfileDisplayFields = new ReadOnlyCollection<ProfileDisplayField>(new[]
         {
-            new ProfileDisplayField(ProfileFields.VelocityBeam, Lang.Parameter_Velocitybeam, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.HiddenStandard5Beam, Default4BeamElementNames),
-            new ProfileDisplayField(ProfileFields.VelocityStandardDeviation, Lang.Parameter_Standarddeviationvel, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.HiddenStandard5Beam, Default4BeamElementNames),
-            new ProfileDisplayField(ProfileFields.Correlation, Lang.Parameter_Correlation, BaseUnits.CorrelationScore, FieldType.HiddenStandard5Beam, Default4BeamElementNames),
-            new ProfileDisplayField(ProfileFields.SignalStrength, Lang.Parameter_Signalstrength, null, FieldType.HiddenStandard5Beam, Default5BeamElementNames),
+            new ProfileDisplayField(ProfileFields.VelocityBeam, Lang.Parameter_Velocitybeam, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.Elite, Default4BeamElementNames),
+            new ProfileDisplayField(ProfileFields.VelocityStandardDeviation, Lang.Parameter_Standarddeviationvel, PresentationConstants.DisplayUnits.VelocityUnits, FieldType.Elite, Default4BeamElementNames),
+            new ProfileDisplayField(ProfileFields.Correlation, Lang.Parameter_Correlation, BaseUnits.CorrelationScore, FieldType.Elite, Default4BeamElementNames),
+            new ProfileDisplayField(ProfileFields.SignalStrength, Lang.Parameter_Signalstrength, null, FieldType.Elite, Default5BeamElementNames),
             Snr,
             VelocityXyz,
             VelocityObs
@@ -55,10 +55,10 @@ namespace Talrarel.UI.Views.DataManagement
         /// one is kept.
         /// </summary>
         public static readonly ReadOnlyCollection<ProfileDisplayField> ProfileComboDisplayFieldsStandardAndElite =
-            new ReadOnlyCollection<ProfileDisplayField>(ProfileComboDisplayFields.Where(f => f.FieldType <= FieldType.HiddenStandard5Beam).ToArray());
+            new ReadOnlyCollection<ProfileDisplayField>(ProfileComboDisplayFields.Where(f => f.FieldType <= FieldType.Elite).ToArray());
 
         public static readonly ReadOnlyCollection<ProfileDisplayField> ProfileComboDisplayFieldsStandard =
-            new ReadOnlyCollection<ProfileDisplayField>(ProfileComboDisplayFields.Where(f => f.FieldType <= FieldType.Standard5Beam).ToArray());
+            new ReadOnlyCollection<ProfileDisplayField>(ProfileComboDisplayFields.Where(f => f.FieldType <= FieldType.Standard).ToArray());
     }
 
     public class ProfileDisplayField
@@ -87,8 +87,8 @@ namespace Talrarel.UI.Views.DataManagement
             DisplayName = displayName;
             // Only ServiceStandard5Beam fields get a suffix.
             DisplayNameWithFieldTypeInfo = DisplayName +
-                (fieldType == FieldType.HiddenStandard5Beam ? "" : "") +
-                (fieldType == FieldType.ServiceStandard5Beam ? " (*ServiceMode only)" : "");
+                (fieldType == FieldType.Elite ? "" : "") +
+                (fieldType == FieldType.ServiceMode ? " (*ServiceMode only)" : "");
             // The names are copied into an array, so later changes to the source sequence are not
             // seen. A null sequence throws here.
             ElementNames = new ReadOnlyCollection<string>(elementNames.ToArray());

@@ -5,13 +5,12 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows;
 using Microsoft.Research.DynamicDataDisplay;
-using Microsoft.Research.DynamicDataDisplay.Common.Auxiliary;
 using Microsoft.Research.DynamicDataDisplay.Navigation;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
 using Talrarel.Framework.Units;
 using Talrarel.Globals;
-using Talrarel.UI.Utilities.D3;
+using TalteVan.UI.Controls.D3Charting;
 using Rect = System.Windows.Rect;
 
 namespace Talrarel.UI.Views.DataManagement
@@ -130,7 +129,7 @@ namespace Talrarel.UI.Views.DataManagement
                                 double depth = PresentationConstants.LengthUnit.ConvertFromBaseUnit(elementPoints[j].Y);
 
                                 if (model.DeviceConfiguration.ChannelShapeConfiguration.IqOrientation ==
-                                    IqOrientation.InBottom)
+                                    IqOrientation.UpLooking)
                                 {
                                     // Depth becomes height relative to the instrument: at 0.3 and
                                     // a cell at 1.0 this gives -0.7.
@@ -247,7 +246,7 @@ namespace Talrarel.UI.Views.DataManagement
                         // for all profile display elements
 
                         if (model.DeviceConfiguration.ChannelShapeConfiguration.IqOrientation ==
-                            IqOrientation.InBottom)
+                            IqOrientation.UpLooking)
                         {
                             double waterLevel =
                                 DataToPixelY(PresentationConstants.LengthUnit.ConvertFromBaseUnit(0), dataRect,

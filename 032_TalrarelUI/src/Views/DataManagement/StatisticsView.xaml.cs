@@ -151,7 +151,7 @@ namespace Talrarel.UI.Views.DataManagement
 
                 // ASCII is used only when every line can be encoded in it; otherwise Encoding.UTF8
                 // is used, which writes a byte order mark.
-                File.WriteAllLines(browser.FileName, lines, lines.All(GlobalUtilities.CanEncodeToAscii) ? System.Text.Encoding.ASCII : System.Text.Encoding.UTF8);
+                File.WriteAllLines(browser.FileName, lines, lines.All(CommonUtilities.CanEncodeToAscii) ? System.Text.Encoding.ASCII : System.Text.Encoding.UTF8);
             }
             catch (Exception ex)
             {

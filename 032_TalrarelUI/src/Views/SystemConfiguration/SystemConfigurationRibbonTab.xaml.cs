@@ -4,13 +4,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using Divelements.SandRibbon;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
 using Talrarel.Globals;
 using Talrarel.Globals.Localization;
 using Talrarel.Globals.Utilities;
+using Taltevan.C3;
 using Talrarel.UI.Dialogs.EnableExtendedDiagnosticsRecording;
 using Talrarel.UI.Dialogs.FirmwareUpgradeDownloadData;
 using Talrarel.UI.Dialogs.FlowDisplayCalibration;
@@ -87,7 +88,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                 // rejects an SDI-12 format other than Tss when the device lacks the elite option.
                 // Example: elite off on both sides with a non-Tss format is rejected.
                 if (config.IsEliteOptionEnabled != ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.IsEliteOptionEnabled
-                    || (config.Sdi12OutputFormat != Sdi12OutputFormat.Tss
+                    || (config.Sdi12OutputFormat != Sdi12OutputFormat.Default
                         && !ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.IsEliteOptionEnabled))
                 {
                     throw new NonfatalApplicationException(Lang.Exceptions_DifferentConfigurationFile);
@@ -377,7 +378,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                 // culture so "3.25" reads as 3.25 whatever the PC's decimal separator. Values that
                 // fail to parse or fall outside 0 to 10 leave the flag false.
                 if (Double.TryParse(firmwareVersion,
-                        s: System.Globalization.NumberStyles.Float,
+                        style: System.Globalization.NumberStyles.Float,
                         provider: System.Globalization.NumberFormatInfo.InvariantInfo,
                         result: out dFirmwareVersion) &&
                     (dFirmwareVersion > 0 && dFirmwareVersion < 10))
@@ -517,7 +518,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                                 status = new OperationStatusHandler(ViewModel.ReportProgressAndCheckAbort);
                                 if (ViewModel.AppContext.Connection.LoadIqConfigurationFile(originalConfigFilePathName, status))
                                 {
-                                    GlobalUtilities.TryDeleteFile(originalConfigFilePathName);
+                                    CommonUtilities.TryDeleteFile(originalConfigFilePathName);
                                 }
                                 else
                                 {
@@ -526,7 +527,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                                     // failure leaves the file in place and shows both messages.
                                     if (status.FirstReportedError.Contains("Invalid path:") && status.IsInvalidPathErrorsOnly)
                                     {
-                                        GlobalUtilities.TryDeleteFile(originalConfigFilePathName);
+                                        CommonUtilities.TryDeleteFile(originalConfigFilePathName);
                                     }
                                     else
                                     {
@@ -1130,7 +1131,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             // connection reloads device info after the format.
             ushort portNumber = ViewModel.AppContext.Connection.ComPort.PortNumber;
             ViewModel.AppContext.Disconnect();
-            mainWindow.Connect(portNumber, newConnection: true, silent: false);
+            mainWindow.Connect(portNumber, true, false);
 
             this.RefreshDeviceInfoSnapshot();
         }
@@ -1142,7 +1143,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             {
                 // Handled exception types are absorbed here, so callers carry on with the previous
                 // snapshot.
-                ViewModel.RefreshDeviceInfoSnapshot();
+                ViewModel.RefreshDeviceInfoSnapshot(false);
             }
             catch (Exception ex)
             {
@@ -1185,7 +1186,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
 
             ushort portNumber = ViewModel.AppContext.Connection.ComPort.PortNumber;
             ViewModel.AppContext.Disconnect();
-            mainWindowRes.Connect(portNumber, newConnection: true, silent: false);
+            mainWindowRes.Connect(portNumber, true, false);
 
             this.RefreshDeviceInfoSnapshot();
         }
@@ -1218,7 +1219,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             // another element such as the nested calibration items.
             if (sender == e.OriginalSource)
             {
-                mainWindow.CalibratePressure(message);
+                mainWindow.CalibratePressure(message, false);
             }
         }
 

@@ -11,7 +11,6 @@ using Talrarel.UI.Dialogs.EstimateBatteryLife;
 using Talrarel.UI.UserControls.SystemStatusDisplay;
 using Talrarel.UI.Views.SystemConfiguration.Editors;
 using Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape;
-using Talrarel.UI.Views.SystemConfiguration.Utilities;
 
 namespace Talrarel.UI.Views.SystemConfiguration
 {
@@ -296,7 +295,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             string startDataCollectionMessage;
             // With SDI-12 real-time output, starting from here is refused and only a warning is
             // shown.
-            if (ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.RsSDI12)
+            if (ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.RealTimeOutputType == RealTimeOutputType.Sdi12)
             {
                 startDataCollectionMessage = Lang.SystemConfiguration_StartDataCollectionMessage;
                 MessageBox.Show(Window.GetWindow(this), startDataCollectionMessage, ApplicationName, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -313,7 +312,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             SmartPageStatus smartPageFlowSettingsStatus = ViewModel.AppContext.Connection.DeviceInfo.DeviceConfiguration.SmartPageFlowSettingsStatus;
 
             // An invalid channel shape blocks the start only when the owner's check returns false.
-            if (smartPageFlowSettingsStatus == SmartPageStatus.IsChannelShapeInvalid
+            if (smartPageFlowSettingsStatus == SmartPageStatus.ChannelSettingsInvalidChannelDefinition
                 && !owner.ChannelShapeCheck(Lang.WarningMessage_InvalidChannelShape))
             {
                 return;
@@ -369,7 +368,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                 return;
             }
             // else continue with deployed message
-            if (recorder.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.Deployed)
+            if (recorder.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.DeployStartDateTime)
             {
                 operationStatusMessage = "";
                 DateTime deviceTime;

@@ -7,7 +7,6 @@ using Talrarel.Framework.Ioc;
 using Talrarel.Framework.UI;
 using Talrarel.Globals;
 using Talrarel.Globals.Localization;
-using Talrarel.UI.Annotations;
 using Talrarel.UI.UserControls.SystemStatusDisplay;
 using Talrarel.UI.Views.SystemConfiguration.Editors;
 
@@ -77,7 +76,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                 }
 
                 _deviceInfoSnapshot = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("DeviceInfoSnapshot");
 
                 SystemStatusDisplayControlModel.DeviceInfoSnapshot = DeviceInfoSnapshot;
 
@@ -98,7 +97,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                 }
 
                 _systemConfigurationViewBackground = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("SystemConfigurationViewBackground");
             }
         }
 
@@ -177,7 +176,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                     return;
                 }
                 _busyMessage = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("BusyMessage");
             }
         }
 
@@ -191,7 +190,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                     return;
                 }
                 _isBusy = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("IsBusy");
             }
         }
 
@@ -205,7 +204,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                     return;
                 }
                 _operationProgressPercentage = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("OperationProgressPercentage");
             }
         }
 
@@ -221,7 +220,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                     return;
                 }
                 _isRecordSubsampleProfilesVisible = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged("IsRecordSubsampleProfilesVisible");
             }
         }
 
@@ -297,8 +296,8 @@ namespace Talrarel.UI.Views.SystemConfiguration
             {
                 switch (reportType)
                 {
-                    case OperationStatusHandlerReportType.Progress:
-                    case OperationStatusHandlerReportType.Success:
+                    case OperationStatusHandlerReportType.ReportProgress:
+                    case OperationStatusHandlerReportType.ReportStatus:
                         OperationProgressPercentage = operationStatusHandler.ReportedProgressPercent;
                         break;
                 }

@@ -1,8 +1,5 @@
 using System;
 using Microsoft.Research.DynamicDataDisplay.Charts;
-using TalteVan.Framework;
-using TalteVan.Globals;
-using TalteVan.Globals.Units;
 using Range = Microsoft.Research.DynamicDataDisplay.Charts.Range<double>;
 
 namespace TalteVan.UI.Controls.D3Charting.Ticks

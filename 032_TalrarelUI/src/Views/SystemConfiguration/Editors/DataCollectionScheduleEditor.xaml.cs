@@ -4,7 +4,6 @@ using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
 using Talrarel.Globals;
 using Talrarel.Globals.Localization;
-using Talrarel.UI.Views.SystemConfiguration.Pages;
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors
 {

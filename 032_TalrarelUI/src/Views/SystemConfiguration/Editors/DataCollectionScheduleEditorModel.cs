@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using Talrarel.BusinessLogic.Devices;
-using Talrarel.Framework.Events;
 using Talrarel.Framework.Ioc;
 using Talrarel.Framework.UI;
-using Talrarel.Globals.Device;
-using Talrarel.Globals.Extensions;
 using Talrarel.Globals.Localization;
 using Talrarel.UI.Utilities.Validation;
 
@@ -48,7 +45,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
             _alignSampleToHour = SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.AlignSampleToHour;
             // The start date and time apply only to Deferred alignment, so they are hidden for
             // every other mode.
-            if (SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.Deferred)
+            if (SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.AlignSampleToHour == AlignSampleToHour.DeployStartDateTime)
             {
                 _isStartTimeVisible = Visibility.Visible;
             }
@@ -84,14 +81,14 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
 
             AlignSampleList = new List<AlignSampleToHour>
             {
-                AlignSampleToHour.Off,
-                AlignSampleToHour.Arbitrary,
-                AlignSampleToHour.Hourly
+                AlignSampleToHour.DoNotAlign,
+                AlignSampleToHour.StartsAtTheTopOfAnHour,
+                AlignSampleToHour.EndsAtTheTopOfAnHour
             };
             // Deferred alignment is offered only for deployable devices.
             if (SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.IsDeployable)
             {
-                AlignSampleList.Add(AlignSampleToHour.Deferred);
+                AlignSampleList.Add(AlignSampleToHour.DeployStartDateTime);
             }
         }
 
@@ -131,7 +128,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 NotifyPropertyChanged("AlignSampleToHour");
                 // Switching to Deferred shows the start time fields, and switching to any other
                 // mode hides them again.
-                if (_alignSampleToHour == AlignSampleToHour.Deferred)
+                if (_alignSampleToHour == AlignSampleToHour.DeployStartDateTime)
                 {
                     IsStartTimeVisible = Visibility.Visible;
                     return;

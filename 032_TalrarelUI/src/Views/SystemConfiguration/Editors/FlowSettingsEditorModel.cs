@@ -58,10 +58,10 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
             _meanVelocityEquationType = deviceConfiguration.FlowSettingsConfiguration.MeanVelocityEquationType;
             // The IqStd mirror is set only for SkewCorrMean and LogCorrMean. Any other loaded type
             // leaves it at its enum default.
-            if (_meanVelocityEquationType == MeanVelocityEquationType.SkewCorrMean)
-                _meanVelocityEquationTypeIqStd = MeanVelocityEquationTypeIqStd.SkewCorrMean;
-            if (_meanVelocityEquationType == MeanVelocityEquationType.LogCorrMean)
-                _meanVelocityEquationTypeIqStd = MeanVelocityEquationTypeIqStd.LogCorrMean;
+            if (_meanVelocityEquationType == MeanVelocityEquationType.Theoretical)
+                _meanVelocityEquationTypeIqStd = MeanVelocityEquationTypeIqStd.Theoretical;
+            if (_meanVelocityEquationType == MeanVelocityEquationType.TheoreticalNoSkew)
+                _meanVelocityEquationTypeIqStd = MeanVelocityEquationTypeIqStd.Theoretical_No_Skew;
 
             // The offset is converted as a velocity. The two coefficients below are stored without
             // unit conversion.
@@ -140,17 +140,17 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 var list = new List<MeanVelocityEquationType>();
                 if (_useAllVelocityTypes)
                 {
-                    if (!_skewBeamsAreDisabled) list.Add(MeanVelocityEquationType.SkewCorrMean);
-                    if (!_isIqStd) list.Add(MeanVelocityEquationType.UserDefined);
-                    list.Add(MeanVelocityEquationType.LogCorrMean);
-                    list.Add(MeanVelocityEquationType.MaxEnt);
-                    list.Add(MeanVelocityEquationType.TopDownProfile);
+                    if (!_skewBeamsAreDisabled) list.Add(MeanVelocityEquationType.Theoretical);
+                    if (!_isIqStd) list.Add(MeanVelocityEquationType.Index);
+                    list.Add(MeanVelocityEquationType.TheoreticalNoSkew);
+                    list.Add(MeanVelocityEquationType.TheoreticalBeam1Only);
+                    list.Add(MeanVelocityEquationType.TheoreticalBeam2Only);
                 }
                 else
                 {
-                    if (!_skewBeamsAreDisabled) list.Add(MeanVelocityEquationType.SkewCorrMean);
-                    if (!_isIqStd) list.Add(MeanVelocityEquationType.UserDefined);
-                    list.Add(MeanVelocityEquationType.LogCorrMean);
+                    if (!_skewBeamsAreDisabled) list.Add(MeanVelocityEquationType.Theoretical);
+                    if (!_isIqStd) list.Add(MeanVelocityEquationType.Index);
+                    list.Add(MeanVelocityEquationType.TheoreticalNoSkew);
                 }
                 return list;
             }
@@ -167,40 +167,40 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 var list = new List<IndexVelocityType>();
                 if (_useAllVelocityTypes)
                 {
-                    list.Add(IndexVelocityType.Average);
-                    list.Add(IndexVelocityType.Mid8Focus);
+                    list.Add(IndexVelocityType.VxMain);
+                    list.Add(IndexVelocityType.VzMain);
                     if (!_skewBeamsAreDisabled)
                     {
-                        list.Add(IndexVelocityType.Mid8Remainder);
-                        list.Add(IndexVelocityType.Mid10Focus);
-                        list.Add(IndexVelocityType.Mid10Remainder);
+                        list.Add(IndexVelocityType.VxBeam3);
+                        list.Add(IndexVelocityType.VxBeam4);
+                        list.Add(IndexVelocityType.AllVx);
                     }
-                    list.Add(IndexVelocityType.LowestFocus);
-                    list.Add(IndexVelocityType.LowestRemainder);
+                    list.Add(IndexVelocityType.Beam1);
+                    list.Add(IndexVelocityType.Beam2);
                     if (!_skewBeamsAreDisabled)
                     {
-                        list.Add(IndexVelocityType.LowestNotAbsoluteFocus);
-                        list.Add(IndexVelocityType.LowestNotAbsoluteRemainder);
-                        list.Add(IndexVelocityType.LowestBuiFocus);
-                        list.Add(IndexVelocityType.LowestBuiRemainder);
+                        list.Add(IndexVelocityType.Beam3);
+                        list.Add(IndexVelocityType.Beam4);
+                        list.Add(IndexVelocityType.VxObs1);
+                        list.Add(IndexVelocityType.VxObs2);
                     }
                 }
                 else
                 {
-                    list.Add(IndexVelocityType.Average);
-                    list.Add(IndexVelocityType.Mid8Focus);
+                    list.Add(IndexVelocityType.VxMain);
+                    list.Add(IndexVelocityType.VzMain);
                     if (!_skewBeamsAreDisabled)
                     {
-                        list.Add(IndexVelocityType.Mid8Remainder);
-                        list.Add(IndexVelocityType.Mid10Focus);
-                        list.Add(IndexVelocityType.Mid10Remainder);
+                        list.Add(IndexVelocityType.VxBeam3);
+                        list.Add(IndexVelocityType.VxBeam4);
+                        list.Add(IndexVelocityType.AllVx);
                     }
-                    list.Add(IndexVelocityType.LowestFocus);
-                    list.Add(IndexVelocityType.LowestRemainder);
+                    list.Add(IndexVelocityType.Beam1);
+                    list.Add(IndexVelocityType.Beam2);
                     if (!_skewBeamsAreDisabled)
                     {
-                        list.Add(IndexVelocityType.LowestNotAbsoluteFocus);
-                        list.Add(IndexVelocityType.LowestNotAbsoluteRemainder);
+                        list.Add(IndexVelocityType.Beam3);
+                        list.Add(IndexVelocityType.Beam4);
                     }
                 }
                 return list;
@@ -220,10 +220,10 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 if (_meanVelocityEquationTypeIqStd == value) return;
                 _meanVelocityEquationTypeIqStd = value;
 
-                if (_meanVelocityEquationTypeIqStd == MeanVelocityEquationTypeIqStd.SkewCorrMean)
-                    _meanVelocityEquationType = MeanVelocityEquationType.SkewCorrMean;
-                if (_meanVelocityEquationTypeIqStd == MeanVelocityEquationTypeIqStd.LogCorrMean)
-                    _meanVelocityEquationType = MeanVelocityEquationType.LogCorrMean;
+                if (_meanVelocityEquationTypeIqStd == MeanVelocityEquationTypeIqStd.Theoretical)
+                    _meanVelocityEquationType = MeanVelocityEquationType.Theoretical;
+                if (_meanVelocityEquationTypeIqStd == MeanVelocityEquationTypeIqStd.Theoretical_No_Skew)
+                    _meanVelocityEquationType = MeanVelocityEquationType.TheoreticalNoSkew;
 
                 NotifyPropertyChanged("MeanVelocityEquationType");
                 NotifyPropertyChanged("MeanVelocityEquationTypeIqStd");
@@ -342,7 +342,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
         /// </summary>
         private void CheckMeanVelocityEquation(object sender, ValidatedValueChangedEventArgs e)
         {
-            string errorMessage = MeanVelocityEquationType != MeanVelocityEquationType.UserDefined ||
+            string errorMessage = MeanVelocityEquationType != MeanVelocityEquationType.Index ||
                 !MeanVelocityEquationCoefficient.IsValidStandalone || !MeanVelocityEquationStageCoefficient.IsValidStandalone || MeanVelocityEquationCoefficient.Value != 0 || MeanVelocityEquationStageCoefficient.Value != 0 ?
                 null : Lang.ValidationError_nonzeroequationparametersrequired;
             // The message is set as a global error on both fields, so each shows it regardless of
@@ -357,11 +357,11 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
         /// </summary>
         public bool CheckIsValid()
         {
-            if (MeanVelocityEquationType == MeanVelocityEquationType.UserDefined && (!MeanVelocityEquationOffset.IsValid ||
+            if (MeanVelocityEquationType == MeanVelocityEquationType.Index && (!MeanVelocityEquationOffset.IsValid ||
                 !MeanVelocityEquationCoefficient.IsValid || !MeanVelocityEquationStageCoefficient.IsValid))
                 return false;
-            // The initial volume value is checked only in ZeroValue mode.
-            if (FlowInitializeVolume == FlowInitializeVolume.ZeroValue && !InitialVolumeValue.IsValid)
+            // The initial volume value is checked only in Initialize mode.
+            if (FlowInitializeVolume == FlowInitializeVolume.Initialize && !InitialVolumeValue.IsValid)
                 return false;
             if (UseFlowThreshold && !FlowThreshold.IsValid)
                 return false;

@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
-using Talrarel.Framework.UI.Utilities;
 using Talrarel.Framework.Units;
 using Talrarel.Globals;
-using Talrarel.Globals.Devices;
 using Talrarel.Globals.Localization;
 using Talrarel.UI.Utilities.Validation;
-using Talrarel.UI.ViewModels.Devices;
-using Talrarel.UI.Views.Devices;
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors
 {

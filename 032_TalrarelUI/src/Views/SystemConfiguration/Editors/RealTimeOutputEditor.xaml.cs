@@ -97,7 +97,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
         {
             // A channel set to None passes whatever its range holds, since that range is not
             // written.
-            return this.DataVariable == AnalogOutputVariable.None || (this.MinValue.IsValid && this.MaxValue.IsValid);
+            return this.DataVariable == AnalogOutputVariable.NoOutput || (this.MinValue.IsValid && this.MaxValue.IsValid);
         }
     }
 
@@ -141,7 +141,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 // their stored values.
                 switch (this.ViewModel.RealTimeOutputType)
                 {
-                    case RealTimeOutputType.ModbusRtu:
+                    case RealTimeOutputType.Modbus:
                         deviceConfiguration.ModbusAddress = this.ViewModel.ModbusAddress.Value;
                         deviceConfiguration.ModbusBaudRate = this.ViewModel.ModbusBaudRate;
                         deviceConfiguration.ModbusParity = this.ViewModel.ModbusParity;
@@ -160,8 +160,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                         // None.
                         deviceConfiguration.AnalogOutputChannels = this.ViewModel.AnalogOutputVisibleChannelConfigurations
                             .Select(c => new AnalogOutputChannelConfiguration(c.ChannelNumber, c.DataVariable,
-                                          c.DataVariable == AnalogOutputVariable.None ? 0 : c.MinValue.Value,
-                                          c.DataVariable == AnalogOutputVariable.None ? 1 : c.MaxValue.Value, unitsConfiguration)).ToArray();
+                                          c.DataVariable == AnalogOutputVariable.NoOutput ? 0 : c.MinValue.Value,
+                                          c.DataVariable == AnalogOutputVariable.NoOutput ? 1 : c.MaxValue.Value, unitsConfiguration)).ToArray();
                         break;
                 }
 

@@ -1,12 +1,10 @@
 using System;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
 using Talrarel.Globals;
 using Talrarel.Globals.Localization;
-using Talrarel.Globals.Devices;
-using Talrarel.UI.ViewModels.Devices;
 using Talrarel.UI.Utilities.Validation;
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors
@@ -53,7 +51,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 deviceConfiguration.WaterTemperature = PresentationConstants.TemperatureUnit.ConvertToBaseUnit(ViewModel.WaterUserTemperature.Value);
                 deviceConfiguration.WaterSoundSpeedMode = ViewModel.WaterSoundSpeedMode;
                 deviceConfiguration.FlowSettingsConfiguration.UseIceDetection = ViewModel.IsIceDetectionEnabled;
-                if (ViewModel.WaterSoundSpeedMode == IqSoundSpeedMode.Calculated)
+                if (ViewModel.WaterSoundSpeedMode == IqSoundSpeedMode.Computed)
                 {
                     // if the mode is calculated the fixed value needs to be set to zero
                     deviceConfiguration.WaterSoundSpeed = 0;

@@ -2,15 +2,12 @@ using System.Linq;
 using System.Windows;
 using System;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.Framework.UI;
-using Talrarel.Globals.Devices;
 using Talrarel.UI.Utilities.Validation;
-using Talrarel.UI.ViewModels.Devices;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.BusinessLogic;
 using Talrarel.Globals;
-using Talrarel.UI.ViewModels;
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors
 {
@@ -79,7 +76,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 WaterUserTemperature.Value = 20d;
             }
 
-            if (SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.WaterSoundSpeedMode == IqSoundSpeedMode.UserFixed)
+            if (SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.WaterSoundSpeedMode == IqSoundSpeedMode.Fixed)
             {
                 _isFixedSoundSpeedVisible = Visibility.Visible;
             }
@@ -244,7 +241,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
 
                 // The field is shown only in UserFixed mode, and only while sound speed editing is
                 // enabled.
-                if (_waterSoundSpeedMode == IqSoundSpeedMode.UserFixed && IsSoundSpeedEnabled)
+                if (_waterSoundSpeedMode == IqSoundSpeedMode.Fixed && IsSoundSpeedEnabled)
                 {
                     IsFixedSoundSpeedVisible = Visibility.Visible;
                 }
@@ -279,15 +276,15 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
         {
             // Only the inputs the current mode pair uses are checked. In UserFixed mode only the
             // sound speed is checked.
-            if (_waterTemperatureMode == IqTemperatureMode.User && _waterSoundSpeedMode == IqSoundSpeedMode.Calculated)
+            if (_waterTemperatureMode == IqTemperatureMode.User && _waterSoundSpeedMode == IqSoundSpeedMode.Computed)
             {
                 return WaterSalinity.IsValid && WaterUserTemperature.IsValid;
             }
-            else if (_waterTemperatureMode == IqTemperatureMode.Monitor && _waterSoundSpeedMode == IqSoundSpeedMode.Calculated)
+            else if (_waterTemperatureMode == IqTemperatureMode.Measured && _waterSoundSpeedMode == IqSoundSpeedMode.Computed)
             {
                 return WaterSalinity.IsValid;
             }
-            else if (_waterSoundSpeedMode == IqSoundSpeedMode.UserFixed)
+            else if (_waterSoundSpeedMode == IqSoundSpeedMode.Fixed)
             {
                 return WaterFixedSoundSpeed.IsValid;
             }

@@ -40,7 +40,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 this.ViewModel.EquationType,
                 PresentationConstants.LengthUnit.ConvertToBaseUnit(this.ViewModel.MinStage.Value),
                 PresentationConstants.LengthUnit.ConvertToBaseUnit(this.ViewModel.MaxStage.Value),
-                this.ViewModel.EquationType == AreaEquationType.Linear ? this.ViewModel.ConstantA.Value : this.ViewModel.ConstantA.Value.ConvertDisplayToNativePowerConstantA(this.ViewModel.ConstantC.Value, PresentationConstants.LengthUnit),
+                this.ViewModel.EquationType == AreaEquationType.Quadratic ? this.ViewModel.ConstantA.Value : AreaEquationExtensions.ConvertDisplayToNativePowerConstantA(this.ViewModel.ConstantA.Value, this.ViewModel.ConstantC.Value, PresentationConstants.LengthUnit),
                 PresentationConstants.LengthUnit.ConvertToBaseUnit(this.ViewModel.ConstantB.Value),
                 this.ViewModel.EquationType == AreaEquationType.Power ? this.ViewModel.ConstantC.Value : PresentationConstants.AreaUnit.ConvertToBaseUnit(this.ViewModel.ConstantC.Value));
 

@@ -29,7 +29,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             MinStage.Value = PresentationConstants.LengthUnit.ConvertFromBaseUnit(areaEquation.MinStage);
             MaxStage.Value = PresentationConstants.LengthUnit.ConvertFromBaseUnit(areaEquation.MaxStage);
             // Only a power equation's A depends on the length unit. A linear A is shown unchanged.
-            ConstantA.Value = areaEquation.EquationType == AreaEquationType.Linear ? areaEquation.ConstantA : areaEquation.ConvertNativeToDisplayPowerConstantA(PresentationConstants.LengthUnit);
+            ConstantA.Value = areaEquation.EquationType == AreaEquationType.Quadratic ? areaEquation.ConstantA : areaEquation.ConvertNativeToDisplayPowerConstantA(PresentationConstants.LengthUnit);
             ConstantB.Value = PresentationConstants.LengthUnit.ConvertFromBaseUnit(areaEquation.ConstantB);
             // A power equation's C is shown unconverted. A linear C is an area and uses the area
             // unit.

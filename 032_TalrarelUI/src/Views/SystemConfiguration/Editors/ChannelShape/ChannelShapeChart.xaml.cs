@@ -9,8 +9,8 @@ using Microsoft.Research.DynamicDataDisplay.Charts;
 using Microsoft.Research.DynamicDataDisplay.Charts.Axes;
 using Microsoft.Research.DynamicDataDisplay.Navigation;
 using Talrarel.BusinessLogic.Devices;
-using Talrarel.UI.Utilities.D3.Ticks;
-using Talrarel.UI.Utilities.D3.ChartPlotterNavigation;
+using TalteVan.UI.Controls.D3Charting.Ticks;
+using TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation;
 
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
@@ -54,12 +54,12 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     if (d == null)
                         return;
 
-                    if (d.ChannelShapeConfiguration.ChannelType == ChannelType.CustomShape ||
-                        d.ChannelShapeConfiguration.ChannelType == ChannelType.CustomShape3D)
+                    if (d.ChannelShapeConfiguration.ChannelType == ChannelType.Irregular ||
+                        d.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe)
                     {
                         // The axis converters are reassigned on every DataContext change, so each
                         // branch sets them explicitly, including a reset to identity.
-                        if (d.ChannelShapeConfiguration.SurveyOrigin == SurveyOrigin.TransducerFace)
+                        if (d.ChannelShapeConfiguration.SurveyOrigin == SurveyOrigin.RightEdgeOfWater)
                         {
                             ((HorizontalAxis)Chart.MainHorizontalAxis).ConvertFromDouble = value => -value;
                             ((HorizontalAxis)Chart.MainHorizontalAxis).ConvertToDouble = value => -value;
@@ -81,21 +81,21 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     var dataRect = new DataRect(0, 0, 1, 1);
                     switch (d.ChannelShapeConfiguration.ChannelType)
                     {
-                        case ChannelType.CircularPipe:
+                        case ChannelType.RoundPipe:
                             // Pipe and channel shapes are centred horizontally on 0 with the
                             // bottom at 0.
                             dataRect = new DataRect(-d.ChannelShapeConfiguration.ChannelPipeDiameter / 2, 0, d.ChannelShapeConfiguration.ChannelPipeDiameter, d.ChannelShapeConfiguration.ChannelPipeDiameter);
                             break;
-                        case ChannelType.RectangularPipe:
+                        case ChannelType.EllipsePipe:
                             dataRect = new DataRect(-d.ChannelShapeConfiguration.ChannelPipeWidth / 2, 0, d.ChannelShapeConfiguration.ChannelPipeWidth, d.ChannelShapeConfiguration.ChannelPipeHeight);
                             break;
-                        case ChannelType.VTrapezoidalChannel:
-                        case ChannelType.UTrapezoidalChannel:
+                        case ChannelType.TrapezoidOpen:
+                        case ChannelType.TrapezoidClosed:
                             var width = Math.Max(d.ChannelShapeConfiguration.ChannelTopWidth, d.ChannelShapeConfiguration.ChannelBottomWidth);
                             dataRect = new DataRect(-width / 2, 0, width, d.ChannelShapeConfiguration.ChannelDepth);
                             break;
-                        case ChannelType.CustomShape:
-                        case ChannelType.CustomShape3D:
+                        case ChannelType.Irregular:
+                        case ChannelType.IrregularPipe:
                             // Points with a NaN coordinate are skipped. If no Y or no Z values
                             // remain, the rectangle stays at the 0..1 default.
                             var yValues = d.ChannelShapeConfiguration.ChannelCustomShape.Where(p => !double.IsNaN(p.Y)).Select(p => p.Y);
@@ -103,13 +103,13 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                             {
                                 var zValues = d.ChannelShapeConfiguration.ChannelCustomShape.Where(p => !double.IsNaN(p.Z)).Select(p => p.Z);
                                 // 3D shapes also take Z2 into the vertical range.
-                                if (d.ChannelShapeConfiguration.ChannelType == ChannelType.CustomShape3D)
+                                if (d.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe)
                                     zValues = zValues.Concat(d.ChannelShapeConfiguration.ChannelCustomShape.Where(p => !double.IsNaN(p.Z2)).Select(p => p.Z2));
                                 if (zValues.Any())
                                     dataRect = new DataRect(new Point(yValues.Min(), zValues.Min()), new Point(yValues.Max(), zValues.Max()));
                             }
                             break;
-                        case ChannelType.SevenPointArea:
+                        case ChannelType.Equation:
                             if (d.ChannelShapeConfiguration.AreaEquations.Any())
                             {
                                 var minStage = d.ChannelShapeConfiguration.AreaEquations.Min(ae => ae.MinStage);
@@ -144,14 +144,14 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                     dataRect = new DataRect(-5, 0, 10, 5);  //  The area may be 0, so use this as a default.
                             }
                             break;
-                        case ChannelType.NonStandard:
+                        case ChannelType.None:
                             dataRect = new DataRect(-5, 0, 10, 5);  //  The area may be 0, so use this as a default.
                             break;
                     }
                     // The seven-point area chart plots stage against area, already converted to
                     // display units above, so it skips the instrument point, the margin and the
                     // length conversion below.
-                    if (d.ChannelShapeConfiguration.ChannelType == ChannelType.SevenPointArea)
+                    if (d.ChannelShapeConfiguration.ChannelType == ChannelType.Equation)
                     {
                         _fixedViewportRestriction.SuggestedVisible = dataRect;
                         _chart.Visible = dataRect;
@@ -170,7 +170,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
                     // Matches the negating axis converters chosen above, so the viewport bounds
                     // are in the same mirrored frame as the horizontal axis.
-                    double flipX = (d.ChannelShapeConfiguration.ChannelType == ChannelType.CustomShape || d.ChannelShapeConfiguration.ChannelType == ChannelType.CustomShape3D) && d.ChannelShapeConfiguration.SurveyOrigin == SurveyOrigin.TransducerFace ? -1 : 1;
+                    double flipX = (d.ChannelShapeConfiguration.ChannelType == ChannelType.Irregular || d.ChannelShapeConfiguration.ChannelType == ChannelType.IrregularPipe) && d.ChannelShapeConfiguration.SurveyOrigin == SurveyOrigin.RightEdgeOfWater ? -1 : 1;
                     var areaForGraphUnits = new DataRect(new Point(flipX * PresentationConstants.LengthUnit.ConvertFromBaseUnit(dataRect.XMin), PresentationConstants.LengthUnit.ConvertFromBaseUnit(dataRect.YMin)), new Point(flipX * PresentationConstants.LengthUnit.ConvertFromBaseUnit(dataRect.XMax), PresentationConstants.LengthUnit.ConvertFromBaseUnit(dataRect.YMax)));
                     // NaN sizes, for example from an unset pipe dimension, leave the previous
                     // viewport in place.
@@ -241,8 +241,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             _chart.Children.RemoveAll(typeof(MouseNavigation));
             if (_channelShapeEditor == null)
                 return;
-            if (_channelShapeEditor.ViewModel.ChannelType != ChannelType.CustomShape && _channelShapeEditor.ViewModel.ChannelType != ChannelType.CustomShape3D &&
-                _channelShapeEditor.ViewModel.ChannelType != ChannelType.SevenPointArea)
+            if (_channelShapeEditor.ViewModel.ChannelType != ChannelType.Irregular && _channelShapeEditor.ViewModel.ChannelType != ChannelType.IrregularPipe &&
+                _channelShapeEditor.ViewModel.ChannelType != ChannelType.Equation)
                 return;
             var mouseNavigation = new CustomChartsMouseNavigation(true);
             mouseNavigation.SelectionApplied += _channelShapeEditor.ChartSelectionApplied;

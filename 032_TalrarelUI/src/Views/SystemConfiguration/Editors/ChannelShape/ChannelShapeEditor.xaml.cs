@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Talrarel.BusinessLogic.Devices;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Research.DynamicDataDisplay;
 using Talrarel.Framework.UI.Collections;
 using Talrarel.Globals;
@@ -16,8 +16,9 @@ using Talrarel.Framework.UI;
 using Talrarel.Globals.Localization;
 using Talrarel.Globals.Structures;
 using Talrarel.Globals.Utilities;
-using Talrarel.UI.Utilities.D3;
+using TalteVan.UI.Controls.D3Charting;
 using Components3;
+using File = System.IO.File;
 
 namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 {
@@ -64,11 +65,11 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
         {
             // Only Irregular1SurveyBottom has a second elevation. There, Z is labelled as the
             // bottom and the Z2 column is shown for the top.
-            _z1Column.Header = "Z " + (ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom
+            _z1Column.Header = "Z " + (ViewModel.ChannelType == ChannelType.IrregularPipe
                                           ? Lang.ChannelShapeEditor_bottom
                                           : "") + " (" + PresentationConstants.LengthUnitAbbreviation + ")";
             _z2Column.Header = Lang.ChannelShapeEditor_Ztop + " (" + PresentationConstants.LengthUnitAbbreviation + ")";
-            _z2Column.Visibility = ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom
+            _z2Column.Visibility = ViewModel.ChannelType == ChannelType.IrregularPipe
                                        ? Visibility.Visible
                                        : Visibility.Collapsed;
             _iqOrientationPullDown.ItemsSource = ViewModel.GetAllowedOrientations();
@@ -95,7 +96,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
         private void PipeHeightWidthChanged()
         {
-            if (ViewModel.ChannelType == ChannelType.EllipticalPipe && ViewModel.ChannelPipeWidth.IsValid &&
+            if (ViewModel.ChannelType == ChannelType.EllipsePipe && ViewModel.ChannelPipeWidth.IsValid &&
                 ViewModel.ChannelPipeHeight.IsValid)
             {
                 if (PresentationConstants.LengthUnit.ConvertToBaseUnit(ViewModel.ChannelPipeWidth.Value) >
@@ -160,11 +161,11 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 string message = null;
                 // The cell-placement check runs only when cells are configurable and set to
                 // Single. A null message means no problem was found.
-                if (ViewModel.IsVelocityCellConfigurable && ViewModel.IqVelocityCells == IqVelocityCells.Single)
+                if (ViewModel.IsVelocityCellConfigurable && ViewModel.IqVelocityCells == IqVelocityCells.Manual)
                 {
 
-                    if (ViewModel.ChannelType == ChannelType.RectangularOrTrapezoid ||
-                        ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom)
+                    if (ViewModel.ChannelType == ChannelType.Irregular ||
+                        ViewModel.ChannelType == ChannelType.IrregularPipe)
                     {
                         message =
                             DeviceConfigurationHelper.CheckMultiCellInsideIrregularChannel(
@@ -353,7 +354,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                         {
                             case 0:
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelType =
-                                    ChannelType.RectangularOrTrapezoid;
+                                    ChannelType.Irregular;
                                 deviceConfiguration.ChannelShapeConfiguration.SurveyOrigin =
                                     SurveyOrigin.LeftEdgeOfWater;
                                 var customPoints =
@@ -388,7 +389,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                 break;
                             case 1:
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelType =
-                                    ChannelType.Trapezoid;
+                                    ChannelType.TrapezoidOpen;
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelDepth
                                     = DeviceConfiguration.InvalidMetersToNaN((double)coll.GetItemValue("TrapezoidDepth", double.NaN));
 
@@ -404,7 +405,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                 break;
                             case 3:
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelType =
-                                    ChannelType.EllipticalPipe;
+                                    ChannelType.EllipsePipe;
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelPipeHeight
                                     = DeviceConfiguration.InvalidMetersToNaN((double)coll.GetItemValue("EllipseHeight", double.NaN));
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelPipeWidth
@@ -412,7 +413,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                 break;
                             case 4:
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelType =
-                                    ChannelType.Culvert;
+                                    ChannelType.TrapezoidClosed;
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelDepth
                                     = DeviceConfiguration.InvalidMetersToNaN((double)coll.GetItemValue("CulvertDepth", double.NaN));
                                 deviceConfiguration.ChannelShapeConfiguration.ChannelTopWidth
@@ -421,7 +422,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                     = DeviceConfiguration.InvalidMetersToNaN((double)coll.GetItemValue("CulvertBottom", double.NaN));
                                 break;
                             case 5:
-                                deviceConfiguration.ChannelShapeConfiguration.ChannelType = ChannelType.IQPlus;
+                                deviceConfiguration.ChannelShapeConfiguration.ChannelType = ChannelType.Equation;
 
                                 var areaEquations =
                                     new List<AreaEquation>();
@@ -452,7 +453,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                                 float.IsNaN(constA) || float.IsNaN(constB) || float.IsNaN(constC))
                                                 break;
 
-                                            areaEquations.Add(new AreaEquation(validEquationType == 0 ? AreaEquationType.Trapezoid : AreaEquationType.Irregular,
+                                            areaEquations.Add(new AreaEquation(validEquationType == 0 ? AreaEquationType.Quadratic : AreaEquationType.Power,
                                                                                minStage, maxStage, constA, constB,
                                                                                constC));
                                         }
@@ -492,8 +493,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     // Irregular1SurveyBottom. Imported points are always taken as measured from
                     // the left edge of water.
                     deviceConfiguration.ChannelShapeConfiguration.ChannelType = wizard.IsPipeImport
-                                                                                    ? ChannelType.Irregular1SurveyBottom
-                                                                                    : ChannelType.RectangularOrTrapezoid;
+                                                                                    ? ChannelType.IrregularPipe
+                                                                                    : ChannelType.Irregular;
                     deviceConfiguration.ChannelShapeConfiguration.SurveyOrigin = SurveyOrigin.LeftEdgeOfWater;
                     deviceConfiguration.ChannelShapeConfiguration.ChannelCustomShape =
                         wizard.ResultPositions.ToArray();
@@ -512,9 +513,9 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             }
         }
 
-        public void ChartSelectionApplied(object sender, ChartPlotterNavigation.SelectionAppliedEventArgs e)
+        public void ChartSelectionApplied(object sender, TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation.SelectionAppliedEventArgs e)
         {
-            if (ViewModel.ChannelType == ChannelType.IQPlus)
+            if (ViewModel.ChannelType == ChannelType.Equation)
             {
                 // Any chart action clears the equation selection first, so a drag always ends with
                 // nothing selected.
@@ -574,7 +575,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                             p =>
                             p.Y.IsValidStandalone && p.Z.IsValidStandalone &&
                             selectedArea.Contains(p.Y.Value, p.Z.Value) ||
-                            ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom && p.Z2.IsValidStandalone &&
+                            ViewModel.ChannelType == ChannelType.IrregularPipe && p.Z2.IsValidStandalone &&
                             selectedArea.Contains(p.Y.Value, p.Z2.Value)).ToList();
                 }
                 else
@@ -602,7 +603,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                                 firstPosition = position;
                             }
 
-                            if (ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom)
+                            if (ViewModel.ChannelType == ChannelType.IrregularPipe)
                             {
                                 delta = !position.Z2.IsValidStandalone
                                             ? double.MaxValue
@@ -666,8 +667,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
         {
             get
             {
-                return (ViewModel.ChannelType == ChannelType.RectangularOrTrapezoid ||
-                        ViewModel.ChannelType == ChannelType.Irregular1SurveyBottom) &&
+                return (ViewModel.ChannelType == ChannelType.Irregular ||
+                        ViewModel.ChannelType == ChannelType.IrregularPipe) &&
                        ViewModel.SurveyOrigin == SurveyOrigin.RightEdgeOfWater;
             }
         }
@@ -686,7 +687,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             // Max(MinStage, MaxStage) also covers entries with the two stages reversed.
             var maxStage = ViewModel.AreaEquations.Max(ae => (double?)Math.Max(ae.MinStage, ae.MaxStage));
             var areaEquation = AreaEquationEditor.ShowDialog(ViewModel.Resolver,
-                                                             new AreaEquation(AreaEquationType.Trapezoid,
+                                                             new AreaEquation(AreaEquationType.Quadratic,
                                                                               maxStage.HasValue
                                                                                   ? (double)maxStage
                                                                                   : double.NaN,
@@ -756,7 +757,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             ViewModel.ClonedDataForDrawing.DeviceConfiguration.ChannelShapeConfiguration.IqVelocityCells = ViewModel.IqVelocityCells;
             // An XY channel always has the instrument at the origin, both in the editor fields and
             // in the snapshot.
-            if (ViewModel.ChannelType == ChannelType.XY)
+            if (ViewModel.ChannelType == ChannelType.None)
             {
                 ViewModel.InstrumentY.Value = 0;
                 ViewModel.InstrumentZ.Value = 0;

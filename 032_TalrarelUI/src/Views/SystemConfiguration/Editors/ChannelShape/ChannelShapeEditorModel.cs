@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Talrarel.BusinessLogic.Devices;
 using Talrarel.Framework.UI;
 using Talrarel.Framework.UI.Collections;
@@ -12,7 +12,6 @@ using Talrarel.Globals.Localization;
 using Talrarel.Globals.Structures;
 using Talrarel.UI.Utilities;
 using Talrarel.UI.Utilities.Validation;
-using Talrarel.UI.Views.CommonViews.Charts;
 using ChannelType = Talrarel.BusinessLogic.Devices.ChannelType;
 using IqOrientation = Talrarel.BusinessLogic.Devices.IqOrientation;
 
@@ -161,24 +160,24 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 if (_useAllVelocityTypes)
                 {
                     if (!_skewBeamsAreDisabled)
-                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.One);
+                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Theoretical);
 
                     if (!_isIqStd)
-                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Two);
+                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Index);
 
-                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.Three);
-                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.Four);
-                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.Five);
+                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.TheoreticalNoSkew);
+                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.TheoreticalBeam1Only);
+                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.TheoreticalBeam2Only);
                 }
                 else
                 {
                     if (!_skewBeamsAreDisabled)
-                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.One);
+                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Theoretical);
 
                     if (!_isIqStd)
-                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Two);
+                        meanVelocityEquationTypes.Add(MeanVelocityEquationType.Index);
 
-                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.Three);
+                    meanVelocityEquationTypes.Add(MeanVelocityEquationType.TheoreticalNoSkew);
                 }
 
                 return meanVelocityEquationTypes;
@@ -196,41 +195,41 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 var indexVelocityTypes = new List<IndexVelocityType>();
                 if (_useAllVelocityTypes)
                 {
-                    indexVelocityTypes.Add(IndexVelocityType.BeamCellAverage);
-                    indexVelocityTypes.Add(IndexVelocityType.BeamAvgCell);
+                    indexVelocityTypes.Add(IndexVelocityType.VxMain);
+                    indexVelocityTypes.Add(IndexVelocityType.VzMain);
                     // The orthogonal types are added only in this branch, and only with skew
                     // beams, so older instruments never offer them.
                     if ( !_skewBeamsAreDisabled )
                     {
-                        indexVelocityTypes.Add( IndexVelocityType.BeamCellAverageSkewedX );
-                        indexVelocityTypes.Add( IndexVelocityType.VectorCellAverageSkewedX );
-                        indexVelocityTypes.Add( IndexVelocityType.BlendedVectorSkewOnlyX );
+                        indexVelocityTypes.Add( IndexVelocityType.VxBeam3 );
+                        indexVelocityTypes.Add( IndexVelocityType.VxBeam4 );
+                        indexVelocityTypes.Add( IndexVelocityType.AllVx );
                     }
-                    indexVelocityTypes.Add(IndexVelocityType.BeamCellAverageSkewedZ);
-                    indexVelocityTypes.Add(IndexVelocityType.VectorCellAverageSkewedZ);
+                    indexVelocityTypes.Add(IndexVelocityType.Beam1);
+                    indexVelocityTypes.Add(IndexVelocityType.Beam2);
                     if ( !_skewBeamsAreDisabled )
                     {
-                        indexVelocityTypes.Add( IndexVelocityType.BlendedVectorSkewOnlyZ );
-                        indexVelocityTypes.Add( IndexVelocityType.BeamCellAverageOrthogonal );
-                        indexVelocityTypes.Add( IndexVelocityType.VectorCellAverageOrthogonal );
-                        indexVelocityTypes.Add( IndexVelocityType.BlendedVectorOrthogonal );
+                        indexVelocityTypes.Add( IndexVelocityType.Beam3 );
+                        indexVelocityTypes.Add( IndexVelocityType.Beam4 );
+                        indexVelocityTypes.Add( IndexVelocityType.VxObs1 );
+                        indexVelocityTypes.Add( IndexVelocityType.VxObs2 );
                     }
                 }
                 else
                 {
-                    indexVelocityTypes.Add(IndexVelocityType.BeamCellAverage);
-                    indexVelocityTypes.Add(IndexVelocityType.BeamAvgCell);
+                    indexVelocityTypes.Add(IndexVelocityType.VxMain);
+                    indexVelocityTypes.Add(IndexVelocityType.VzMain);
                     if ( !_skewBeamsAreDisabled )
                     {
-                        indexVelocityTypes.Add( IndexVelocityType.BeamCellAverageSkewedX );
-                        indexVelocityTypes.Add( IndexVelocityType.VectorCellAverageSkewedX );
-                        indexVelocityTypes.Add( IndexVelocityType.BlendedVectorSkewOnlyX );
+                        indexVelocityTypes.Add( IndexVelocityType.VxBeam3 );
+                        indexVelocityTypes.Add( IndexVelocityType.VxBeam4 );
+                        indexVelocityTypes.Add( IndexVelocityType.AllVx );
                     }
-                    indexVelocityTypes.Add(IndexVelocityType.BeamCellAverageSkewedZ);
-                    indexVelocityTypes.Add(IndexVelocityType.VectorCellAverageSkewedZ);
+                    indexVelocityTypes.Add(IndexVelocityType.Beam1);
+                    indexVelocityTypes.Add(IndexVelocityType.Beam2);
                     if ( !_skewBeamsAreDisabled )
                     {
-                        indexVelocityTypes.Add( IndexVelocityType.BlendedVectorSkewOnlyZ );
+                        indexVelocityTypes.Add( IndexVelocityType.Beam3 );
                     }
                 }
                 return indexVelocityTypes;
@@ -527,7 +526,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             {
                 // True maps to SmartPulse and false to AvgInterval. Any other IqVelocityCells
                 // value reads as false, and setting false replaces it with AvgInterval.
-                IqVelocityCells iqVelocityCells = value ? IqVelocityCells.SmartPulse : IqVelocityCells.AvgInterval;
+                IqVelocityCells iqVelocityCells = value ? IqVelocityCells.SmartPulse : IqVelocityCells.Manual;
                 if ( _iqVelocityCells == iqVelocityCells )
                 {
                     return;
@@ -777,13 +776,13 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             if ( AppContext.IsServiceModeEnabled )
             {
                 //Add horizontal and vertical orientations.
-                return new [] { IqOrientation.HOrientation, IqOrientation.VOrientation };
+                return new [] { IqOrientation.UpLooking, IqOrientation.DownLooking };
             }
-            if ( ChannelType == ChannelType.Open || ChannelType == ChannelType.Irregular )
+            if ( ChannelType == ChannelType.TrapezoidOpen || ChannelType == ChannelType.Irregular )
             {
-                return new [] { IqOrientation.HOrientation };
+                return new [] { IqOrientation.UpLooking };
             }
-            return new[] { IqOrientation.HOrientation, IqOrientation.VOrientation };
+            return new[] { IqOrientation.UpLooking, IqOrientation.DownLooking };
         }
 
         /// <summary>
@@ -797,7 +796,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             {
                 //Since the firmware says there is fast sampling you can only use
                 //the fully immersed channel.
-                return new [] {ChannelType.FullyImmersed};
+                return new [] {ChannelType.None};
             }
 
             if (SystemConfigurationEditorViewModel.DeviceInfoSnapshot.DeviceConfiguration.IsPipeOptionEnabled )
@@ -825,7 +824,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
             // Without service mode, elite or pipe options, Pipe, Rectangular, Closed, Compound and
             // CustomIrregular are not offered.
-            return new [] { ChannelType.Irregular, ChannelType.Open, ChannelType.FullyImmersed };
+            return new [] { ChannelType.Irregular, ChannelType.TrapezoidOpen, ChannelType.None };
         }
 
         #endregion
@@ -916,7 +915,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
             // The group also stays visible when the device already uses an equation other than
             // One, so an existing setting is never hidden.
-            IsMeanVelocityGroupBoxVisible = deviceConfiguration.IsEliteOptionEnabled || AppContext.IsServiceModeEnabled || deviceConfiguration.FlowSettingsConfiguration.MeanVelocityEquationType != MeanVelocityEquationType.One;
+            IsMeanVelocityGroupBoxVisible = deviceConfiguration.IsEliteOptionEnabled || AppContext.IsServiceModeEnabled || deviceConfiguration.FlowSettingsConfiguration.MeanVelocityEquationType != MeanVelocityEquationType.Theoretical;
 
             // Copy initial values to properties which are databound to editing control
             _meanVelocityEquationType = deviceConfiguration.FlowSettingsConfiguration.MeanVelocityEquationType;
@@ -1034,7 +1033,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             {
                 deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition =
                 new PositionYzz2( PresentationConstants.LengthUnit.ConvertToBaseUnit(
-                    ChannelType != ChannelType.Compound
+                    ChannelType != ChannelType.Equation
                         ? InstrumentY.GetValueOrDefault( assignDefaultsForInvalidValues )
                         : deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Y ),
                     PresentationConstants.LengthUnit.ConvertToBaseUnit( (double)InstrumentZ.GetValueOrDefault( assignDefaultsForInvalidValues ) ) );
@@ -1048,8 +1047,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
             switch (ChannelType)
             {
-                case ChannelType.Open:
-                case ChannelType.Closed:
+                case ChannelType.TrapezoidOpen:
+                case ChannelType.TrapezoidClosed:
                     try
                     {
                         deviceConfiguration.ChannelShapeConfiguration.ChannelBottomWidth =
@@ -1070,7 +1069,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                         deviceConfiguration.ChannelShapeConfiguration.ChannelTopWidth = 0;
                     }
                     break;
-                case ChannelType.Pipe:
+                case ChannelType.RoundPipe:
                     try
                     {
                         deviceConfiguration.ChannelShapeConfiguration.ChannelPipeDiameter =
@@ -1081,7 +1080,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                         deviceConfiguration.ChannelShapeConfiguration.ChannelPipeDiameter = 0;
                     }
                     break;
-                case ChannelType.Rectangular:
+                case ChannelType.EllipsePipe:
                     try
                     {
                         deviceConfiguration.ChannelShapeConfiguration.ChannelPipeWidth =
@@ -1097,7 +1096,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     }
                     break;
                 case ChannelType.Irregular:
-                case ChannelType.CustomIrregular:
+                case ChannelType.IrregularPipe:
                     deviceConfiguration.ChannelShapeConfiguration.SurveyOrigin = SurveyOrigin;
                     try
                     {
@@ -1116,7 +1115,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     }
                     break;
 
-                case ChannelType.Compound:
+                case ChannelType.Equation:
                     try
                     {
                         // Each equation is written as a new AreaEquation built from its fields, so
@@ -1130,10 +1129,10 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     {
                         // On failure the equation count is kept, but every equation becomes a zero
                         // Linear one. Entries are never silently dropped.
-                        deviceConfiguration.ChannelShapeConfiguration.AreaEquations = AreaEquations.Select( ae => new AreaEquation( AreaEquationType.Linear, 0, 0, 0, 0, 0 ) ).ToArray();
+                        deviceConfiguration.ChannelShapeConfiguration.AreaEquations = AreaEquations.Select( ae => new AreaEquation( AreaEquationType.Quadratic, 0, 0, 0, 0, 0 ) ).ToArray();
                     }
                     break;
-                case ChannelType.FullyImmersed:
+                case ChannelType.None:
                     // This overwrites the instrument position written earlier in this method, so
                     // FullyImmersed always saves (0, 0) whatever the Y and Z fields hold.
                     deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition = new PositionYzz2(0, 0);
@@ -1141,22 +1140,22 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     // configuration. The setter calls RefreshValues, which calls this method
                     // again. On that pass the value is already HOrientation, so the setter returns
                     // early and the recursion stops after one level.
-                    IqOrientation = IqOrientation.HOrientation;
+                    IqOrientation = IqOrientation.UpLooking;
                     break;
             }
 
             //Force the orientation to be horizontal when it cannot be vertical.
-            if ( ChannelType == ChannelType.Irregular || ChannelType == ChannelType.Open || ChannelType == ChannelType.Compound || ChannelType == ChannelType.FullyImmersed)
+            if ( ChannelType == ChannelType.Irregular || ChannelType == ChannelType.TrapezoidOpen || ChannelType == ChannelType.Equation || ChannelType == ChannelType.None)
             {
                 // This is the same re-entrancy as above. It only terminates because the
                 // IqOrientation setter returns when the value is unchanged.
-                IqOrientation = IqOrientation.HOrientation;
+                IqOrientation = IqOrientation.UpLooking;
             }
 
             deviceConfiguration.ChannelShapeConfiguration.IqOrientation = IqOrientation;
 
             // Transfer IqVelocityCell dependent settings if option is enabled.
-            if ( IsVelocityCellConfigurable && IqVelocityCells == IqVelocityCells.AvgInterval )
+            if ( IsVelocityCellConfigurable && IqVelocityCells == IqVelocityCells.Manual )
             {
                 // Cell settings and IqVelocityCells are written only when cells are configurable
                 // and AvgInterval is chosen. Otherwise the target keeps whatever cell values it
@@ -1252,7 +1251,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 // This goes through the IqVelocityCells setter, which calls RefreshValues again.
                 // The nested call finds AvgInterval already set, so it does not recurse further.
                 // It runs before the drawing copy is built so that copy sees AvgInterval.
-                IqVelocityCells = IqVelocityCells.AvgInterval;
+                IqVelocityCells = IqVelocityCells.Manual;
             }
 
             TransferValuesToClonedDataForDrawing();
@@ -1276,7 +1275,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             ChannelPipeWidth.SetGlobalErrorMessage(errorMessage);
             ChannelPipeHeight.SetGlobalErrorMessage(errorMessage);
 
-            if ( ChannelType == ChannelType.Irregular || ChannelType == ChannelType.CustomIrregular )
+            if ( ChannelType == ChannelType.Irregular || ChannelType == ChannelType.IrregularPipe )
             {
                 // The standalone check runs first, so the global checks only see points whose
                 // coordinates are individually valid.
@@ -1287,7 +1286,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 PointsErrorMessage = null;
             }
 
-            if ( ChannelType == ChannelType.Compound )
+            if ( ChannelType == ChannelType.Equation )
             {
                 // The helper reads the drawing copy, which already holds the edited equations.
                 EquationsErrorMessage = DeviceConfigurationHelper.CheckAreaEquations( ClonedDataForDrawing.DeviceConfiguration );
@@ -1317,7 +1316,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
         private bool CheckInstrumentInsideRegularShapedChannel()
         {
             // For Fully Immersed, instrument height doesn't matter.
-            if (ChannelType == ChannelType.FullyImmersed)
+            if (ChannelType == ChannelType.None)
             {
                 // The position check treats values that cannot be judged yet as inside. The
                 // instrument-outside message then appears only once the field's own error is gone.
@@ -1331,20 +1330,20 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
             switch (ChannelType)
             {
-                case ChannelType.Closed:
-                case ChannelType.Open:
+                case ChannelType.TrapezoidClosed:
+                case ChannelType.TrapezoidOpen:
                     if (!ChannelDepth.IsValidStandalone || !ChannelTopWidth.IsValidStandalone || !ChannelBottomWidth.IsValidStandalone)
                     {
                         return true;
                     }
                     break;
-                case ChannelType.Pipe:
+                case ChannelType.RoundPipe:
                     if (!ChannelPipeDiameter.IsValidStandalone)
                     {
                         return true;
                     }
                     break;
-                case ChannelType.Rectangular:
+                case ChannelType.EllipsePipe:
                     if (!ChannelPipeWidth.IsValidStandalone || !ChannelPipeHeight.IsValidStandalone)
                     {
                         return true;
@@ -1369,30 +1368,30 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
 
             switch (ChannelType)
             {
-                case ChannelType.Open:
-                case ChannelType.Closed:
+                case ChannelType.TrapezoidOpen:
+                case ChannelType.TrapezoidClosed:
                     return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelDepth.IsValid && ChannelTopWidth.IsValid && ChannelBottomWidth.IsValid;
 
-                case ChannelType.Pipe:
+                case ChannelType.RoundPipe:
                     return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeDiameter.IsValid;
 
-                case ChannelType.Rectangular:
+                case ChannelType.EllipsePipe:
                     return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeHeight.IsValid && ChannelPipeWidth.IsValid;
 
                 case ChannelType.Irregular:
-                case ChannelType.CustomIrregular:
+                case ChannelType.IrregularPipe:
                     return InstrumentY.IsValid && InstrumentZ.IsValid && PointsErrorMessage == null;
 
-                case ChannelType.Compound:
+                case ChannelType.Equation:
                     return InstrumentZ.IsValid && EquationsErrorMessage == null;
 
-                case ChannelType.FullyImmersed:
+                case ChannelType.None:
                     return true;
 
                 default:
                     // This branch is reached only for a ChannelType not listed above. The flow
                     // checks below apply only there.
-                    if (MeanVelocityEquationType == MeanVelocityEquationType.Two)
+                    if (MeanVelocityEquationType == MeanVelocityEquationType.Index)
                     {
                         if (!MeanVelocityEquationOffset.IsValid)
                         {
@@ -1407,7 +1406,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                             return false;
                         }
                     }
-                    if (FlowInitializeVolume == FlowInitializeVolume.StartingSpecified)
+                    if (FlowInitializeVolume == FlowInitializeVolume.Initialize)
                     {
                         if (!InitialVolumeValue.IsValid)
                         {
@@ -1442,24 +1441,24 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                     //is the channel type fully immersed and the MeanVelocityEquation set to avg all?
                     var deviceConfiguration = SystemConfigurationEditorViewModel.DeviceInfoSnapshot.DeviceConfiguration;
                     // This compares the snapshot's saved channel type, not the edited ChannelType.
-                    if (deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.FullyImmersed &&
-                        MeanVelocityEquationType == MeanVelocityEquationType.One)
+                    if (deviceConfiguration.ChannelShapeConfiguration.ChannelType == ChannelType.None &&
+                        MeanVelocityEquationType == MeanVelocityEquationType.Theoretical)
                     {
                         return false;
                     }
 
                     //IsSkewBeamsDisabled is true and the MeanVelocityEquation is set to avg all?
-                    if (deviceConfiguration.DisableSkewBeams && MeanVelocityEquationType == MeanVelocityEquationType.One)
+                    if (deviceConfiguration.DisableSkewBeams && MeanVelocityEquationType == MeanVelocityEquationType.Theoretical)
                     {
                         return false;
                     }
 
                     //IsSkewBeamsDisabled is true and the MeanVelocityEquationType is set to actual calc 
                     //using skewed beams or using 3 beams only.
-                    if (deviceConfiguration.DisableSkewBeams && MeanVelocityEquationType == MeanVelocityEquationType.Two)
+                    if (deviceConfiguration.DisableSkewBeams && MeanVelocityEquationType == MeanVelocityEquationType.Index)
                     {
                         // Under type Two with skew beams disabled, these index types are rejected.
-                        if ((IndexVelocityType == IndexVelocityType.BlendedVectorSkewOnlyX) || (IndexVelocityType == IndexVelocityType.BlendedVectorSkewOnlyZ) || (IndexVelocityType == IndexVelocityType.BeamCellAverageOrthogonal) || (IndexVelocityType == IndexVelocityType.BeamCellAverageSkewedX) || (IndexVelocityType == IndexVelocityType.VectorCellAverageSkewedX))
+                        if ((IndexVelocityType == IndexVelocityType.AllVx) || (IndexVelocityType == IndexVelocityType.Beam3) || (IndexVelocityType == IndexVelocityType.Beam4) || (IndexVelocityType == IndexVelocityType.VxBeam3) || (IndexVelocityType == IndexVelocityType.VxBeam4))
                         {
                             return false;
                         }
@@ -1480,7 +1479,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 // and Z alone. An empty collection counts as valid here, and its size is judged by
                 // CheckChannelPointsValidGlobally.
                 return ChannelCustomShape.All(p => 
-                    p.Y.IsValid && p.Z.IsValid && (ChannelType != ChannelType.CustomIrregular || p.Z2.IsValid));
+                    p.Y.IsValid && p.Z.IsValid && (ChannelType != ChannelType.IrregularPipe || p.Z2.IsValid));
             }
             catch (Exception)
             {
@@ -1524,7 +1523,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             InstrumentZ.SetGlobalErrorMessage(Lang.ValidationError_Instrumentnotinsidechannel);
 
             // Warn if cells beyond limits too
-            if (IsVelocityCellConfigurable && IqVelocityCells == IqVelocityCells.AvgInterval)
+            if (IsVelocityCellConfigurable && IqVelocityCells == IqVelocityCells.Manual)
             {
                 // The cell range is checked only after the instrument is found outside the
                 // channel. In that case the cell message replaces the instrument message as the
@@ -1567,7 +1566,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
         private void CheckMeanVelocityEquation(object sender, ValidatedValueChangedEventArgs e)
         {
             //requires all three to be nonzero
-            string errorMessage = (MeanVelocityEquationType != MeanVelocityEquationType.Two
+            string errorMessage = (MeanVelocityEquationType != MeanVelocityEquationType.Index
                 || !MeanVelocityEquationCoefficient.IsValidStandalone
                 || !MeanVelocityEquationStageCoefficient.IsValidStandalone
                 || MeanVelocityEquationCoefficient.Value != 0
