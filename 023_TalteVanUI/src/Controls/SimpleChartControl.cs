@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using TalteVan.Framework.Utilities;
 
 namespace TalteVan.UI.Controls
 {
@@ -25,8 +26,9 @@ namespace TalteVan.UI.Controls
             _info = info;
         }
 
-        public override void Draw(DrawContext context)
+        public override void RenderToGraphics(GraphicsX graphics, Point offset)
         {
+            var context = new DrawContext(graphics, new Point(Frame.Left + offset.X, Frame.Top + offset.Y));
             context.DisableAntiAliasingMode();
 
             var min = _info.DataMinimumValue;
@@ -114,7 +116,7 @@ namespace TalteVan.UI.Controls
 
                     // A line with fewer than two drawable values cannot form a segment, so a
                     // single value becomes a short tick.
-                    var visibleValues = v.Where((double el, int ix) => !Double.IsNaN(v[ix]) && lineVisibilityCached.IsElementVisible(ix));
+                    var visibleValues = v.Where((double el, int ix) => !Double.IsNaN(v[ix]) && lineVisibilityCached.IsElementVisible(liIndex));
 
                     if (visibleValues.Count() < 2)
                     {
@@ -183,10 +185,9 @@ namespace TalteVan.UI.Controls
 
         private System.Drawing.Point DrawingPoint(int dataHeight, int bottomLabelPanelHeight, Point origin, double minRange, double maxRange, int liIndex, double[] v, int ix)
         {
-            // The value is read at liIndex, not ix, so every point of a line gets the same height.
-            var drawingY = double.IsNaN(v[liIndex]) ? InvalidDrawingYValue : 
+            var drawingY = double.IsNaN(v[ix]) ? InvalidDrawingYValue : 
                     origin.Y + Frame.Height - bottomLabelPanelHeight - 8 - 
-                        (int)Math.Round(((v[liIndex] - minRange) * dataHeight) / (maxRange - minRange));
+                        (int)Math.Round(((v[ix] - minRange) * dataHeight) / (maxRange - minRange));
             // Samples are spaced 4 pixels apart, starting 3 pixels right of the origin.
             var p = new System.Drawing.Point(origin.X + 3 + (int)Math.Round(ix * 4.0), drawingY);
             return p;

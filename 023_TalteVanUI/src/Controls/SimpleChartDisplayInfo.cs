@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using TalteVan.Framework.Communication.Hed;
-using TalteVan.Framework.Data.Hed;
 using TalteVan.Globals;
 using TalteVan.Globals.Common;
 using TalteVan.UI.Core;
@@ -13,6 +12,7 @@ using TalteVan.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
+using TalteVan.UI.Appearance;
 
 namespace TalteVan.UI.Controls
 {
@@ -61,6 +61,88 @@ namespace TalteVan.UI.Controls
 		public ReadOnlyCollection<string> ElementNames { get; private set; }
 
 		public VisibleChartElementsManager LineVisibility { get; private set; }
+
+		public Color LabelColor
+		{
+			get { return Theme.TextColor; }
+		}
+
+		public Color AxisColor
+		{
+			get { return Theme.ChartAxisColor; }
+		}
+
+		/// <summary>The element names, one label each along the bottom, or null.</summary>
+		public string[] BottomLabels
+		{
+			get { return ElementNames == null ? null : ElementNames.ToArray(); }
+		}
+
+		/// <summary>
+		/// One line per element over the last ExpectedNumberOfSamples rows; null with no data.
+		/// </summary>
+		public DataLine[] DataLines
+		{
+			get
+			{
+				var rows = Data.Skip(Math.Max(0, Data.Length - ExpectedNumberOfSamples)).ToArray();
+				if (rows.Length == 0)
+					return null;
+				return Enumerable.Range(0, rows.Max(r => r.Length))
+					.Select(e => new DataLine(rows.Select(r => e < r.Length ? r[e] : double.NaN).ToArray(), Theme.ChartVariableColors[e % Theme.ChartVariableColors.Length]))
+					.ToArray();
+			}
+		}
+
+		/// <summary>Smallest drawn value of the visible lines; positive infinity with none.</summary>
+		public double DataMinimumValue
+		{
+			get { return VisibleValues().DefaultIfEmpty(double.PositiveInfinity).Min(); }
+		}
+
+		/// <summary>Largest drawn value of the visible lines; positive infinity with none.</summary>
+		public double DataMaximumValue
+		{
+			get { var values = VisibleValues().ToArray(); return values.Length == 0 ? double.PositiveInfinity : values.Max(); }
+		}
+
+		/// <summary>Bottom of the value axis: the data range widened about its middle to MinRange.</summary>
+		public double DataMinimum
+		{
+			get { return (DataMinimumValue + DataMaximumValue) / 2 - AxisSpan() / 2; }
+		}
+
+		/// <summary>Top of the value axis: the data range widened about its middle to MinRange.</summary>
+		public double DataMaximum
+		{
+			get { return (DataMinimumValue + DataMaximumValue) / 2 + AxisSpan() / 2; }
+		}
+
+		private double AxisSpan()
+		{
+			var span = Math.Max(DataMaximumValue - DataMinimumValue, double.IsNaN(MinRange) ? 0 : MinRange);
+			// A flat line with no minimum range still needs a span to scale by.
+			return span > 0 ? span : 1;
+		}
+
+		private IEnumerable<double> VisibleValues()
+		{
+			var lines = DataLines ?? new DataLine[0];
+			return lines.Where((line, index) => LineVisibility.IsElementVisible(index)).SelectMany(line => line.Values).Where(v => !double.IsNaN(v));
+		}
+
+		public sealed class DataLine
+		{
+			public DataLine(double[] values, Color color)
+			{
+				Values = values;
+				Color = color;
+			}
+
+			public double[] Values { get; private set; }
+
+			public Color Color { get; private set; }
+		}
 
 		/// <summary>
 		/// E.g. "Name - All (unit)"; an element index past the names list shows as its 1-based

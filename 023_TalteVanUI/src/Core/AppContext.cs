@@ -102,8 +102,8 @@ namespace TalteVan.UI.Core
                 // Sleep and shutdown are refused while GPS is needed or either communicator is
                 // busy, so an active operation is not cut off.
                 if (HardwareManager.PowerModuleAndGpsDriver.IsGpsNeeded ||
-                    ProbeCommunicator.Mode != ProbeOperationMode.Idle ||
-                    DesktopCommunicator.Mode != DesktopCommunicatorMode.Idle)
+                    ProbeCommunicator.Mode != ProbeOperationMode.Off ||
+                    DesktopCommunicator.Mode != DesktopCommunicatorMode.Off)
                 {
                     GlobalHardwareControl.SendSystemNotification(Lang.HH_Other_FinishTheCurrentOperationToPowerOff);
                     return;

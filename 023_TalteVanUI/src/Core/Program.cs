@@ -38,6 +38,9 @@ namespace TalteVan.UI.Core
             try
             {
                 GlobalPaths.CreateMainFolders();
+                // The texts first: the measurements take their names from them.
+                TalteVan.Localization.LibraryInitializer.Initialize();
+                TalteVan.Units.LibraryInitializer.Initialize();
                 AppSettings.Init();
 
                 // Skipped when the language file is LANG_TEST_FILE.

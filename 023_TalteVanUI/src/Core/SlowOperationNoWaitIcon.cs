@@ -20,7 +20,7 @@ namespace TalteVan.UI.Core
         {
             lock (SyncLock)
             {
-                if (_count == 0) AppContext.HardwareManager.CpuSpeedDriver.ClientOn(CpuSpeedDriverClient.SlowOperationNoWait);
+                if (_count == 0) AppContext.HardwareManager.CpuSpeedDriver.ClientOn(CpuSpeedDriverClient.SlowOperationNoWaitIcon);
                 _count++;
             }
         }
@@ -39,7 +39,7 @@ namespace TalteVan.UI.Core
                 // A count below one means more disposals than constructions.
                 if (_count <= 0) throw new InvalidOperationException();
                 _count--;
-                if (_count == 0) AppContext.HardwareManager.CpuSpeedDriver.ClientOff(CpuSpeedDriverClient.SlowOperationNoWait);
+                if (_count == 0) AppContext.HardwareManager.CpuSpeedDriver.ClientOff(CpuSpeedDriverClient.SlowOperationNoWaitIcon);
             }
         }
         #endregion -Methods-

@@ -11,13 +11,13 @@ using TalteVan.UI.Tools;
 namespace TalteVan.UI.FormsX
 {
     /// <summary>
-    /// Button pressed with its own shortcut key or Down. Click fires when the key is released, not
+    /// Button pressed with its own shortcut key or Select. Click fires when the key is released, not
     /// when it is pressed.
     /// </summary>
     public class Button : Control, IFocusableControl
     {
-	    public Button(string text, ButtonType buttonType, EventHandler click) : this(text, buttonType, UIConstants.SoftButtonsY, KeypadKey.None, null, click) {}
-        public Button(string text, ButtonType buttonType, Bitmap icon, EventHandler click) : this(text, buttonType, UIConstants.SoftButtonsY, KeypadKey.None, icon, click) {}
+	    public Button(string text, ButtonType buttonType, EventHandler click) : this(text, buttonType, UIConstants.SoftButtonsY, KeypadKey.Undefined, null, click) {}
+        public Button(string text, ButtonType buttonType, Bitmap icon, EventHandler click) : this(text, buttonType, UIConstants.SoftButtonsY, KeypadKey.Undefined, icon, click) {}
 
         public Button(string text, ButtonType buttonType, int centerY, KeypadKey shortcutKey, EventHandler click) : this(text, buttonType, centerY, shortcutKey, null, click) {}
         public Button(string text, ButtonType buttonType, int centerY, KeypadKey shortcutKey, Bitmap icon, EventHandler click) : this(text, buttonType, new Point(buttonType.DefaultCenterX(), centerY), buttonType.DefaultSize(), icon, shortcutKey, click) {}
@@ -27,9 +27,9 @@ namespace TalteVan.UI.FormsX
 		{
 			ButtonType = buttonType;
             this._icon = icon;
-			// Only SoftButton0 through SoftButton9 are kept as shortcuts; any other key means no
+			// Only Numeric0 through Numeric9 are kept as shortcuts; any other key means no
 			// shortcut.
-			ShortcutKey = (int) shortcutKey >= (int) KeypadKey.SoftButton0 && (int) shortcutKey <= (int) KeypadKey.SoftButton9 ? shortcutKey : KeypadKey.None;
+			ShortcutKey = (int) shortcutKey >= (int) KeypadKey.Numeric0 && (int) shortcutKey <= (int) KeypadKey.Numeric9 ? shortcutKey : KeypadKey.Undefined;
 
 			Click += click;
 
@@ -125,7 +125,7 @@ namespace TalteVan.UI.FormsX
 
         public void HandleKeypadKey(KeypadKey key, KeypadKeyState state)
         {
-			if (key == KeypadKey.Down || key == ShortcutKey)
+			if (key == KeypadKey.Select || key == ShortcutKey)
             {
                 bool isPressed = state == KeypadKeyState.Down;
 				// A press is ignored while the button is disabled or hidden. A release is still
@@ -186,11 +186,11 @@ namespace TalteVan.UI.FormsX
                                             barLocation.Y + (innerHeight - textSize.Height)/2f);
 
             // Draw keypad shortcut
-            if (ShortcutKey != KeypadKey.None)
+            if (ShortcutKey != KeypadKey.Undefined)
             {
-                // The digit shown is the key's offset from SoftButton0, e.g. SoftButton3 shows
+                // The digit shown is the key's offset from Numeric0, e.g. Numeric3 shows
                 // "3".
-                string shortcutText = ((int) ShortcutKey - (int) KeypadKey.SoftButton0).ToString(CultureInfo.InvariantCulture);
+                string shortcutText = ((int) ShortcutKey - (int) KeypadKey.Numeric0).ToString(CultureInfo.InvariantCulture);
 	            Font shortcutFont = _font;
                 SizeF shortcutSize = graphics.GdiGraphics.MeasureString(shortcutText, shortcutFont);
                 graphics.GdiGraphics.DrawString(shortcutText, shortcutFont, new SolidBrush(backgroundColor.WithFactorValue(0.65)), barLocation.X + UIConstants.ButtonMargin, barLocation.Y + (innerHeight - shortcutSize.Height)/2f);

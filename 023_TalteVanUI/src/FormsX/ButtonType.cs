@@ -13,6 +13,8 @@ namespace TalteVan.UI.FormsX
         SoftLeftWithArrow,
         SoftRight,
         SoftRightWithArrow,
-        MenuButton
+        MenuButton,
+        Type6,
+        Normal
     }
 }

@@ -9,6 +9,7 @@ using SDSB = System.Drawing.SolidBrush;
 
 using TalteVan.Framework.Device;
 using TalteVan.Framework.Utilities;
+using TalteVan.Globals;
 
 namespace TalteVan.UI.FormsX
 {
@@ -42,8 +43,8 @@ namespace TalteVan.UI.FormsX
 
 			: this(
 			label, GetFrame(centerY, labelConfiguration), labelConfiguration,
-			GlobalUtilities.GetEnumValues<T>().Select(v => UI.Tools.EnumTranslator.Translate(v)),
-			GlobalUtilities.GetEnumValues<T>(),
+			GlobalUtilities.EnumGetValues<T>().Select(v => UI.Tools.EnumTranslator.Translate(v)),
+			GlobalUtilities.EnumGetValues<T>(),
 			click)
 		{
 		}
@@ -105,8 +106,8 @@ namespace TalteVan.UI.FormsX
 
 			: this(
 			label, frame, labelConfiguration,
-			GlobalUtilities.GetEnumValues<T>().Select(v => UI.Tools.EnumTranslator.Translate(v)),
-			GlobalUtilities.GetEnumValues<T>(),
+			GlobalUtilities.EnumGetValues<T>().Select(v => UI.Tools.EnumTranslator.Translate(v)),
+			GlobalUtilities.EnumGetValues<T>(),
 			click)
 		{
 		}
@@ -285,25 +286,25 @@ namespace TalteVan.UI.FormsX
 		{
 			switch (key)
 			{
-				case KeypadKey.LEFT:
-					IsLeftButtonPressed = state == KeypadKeyState.DOWN;
+				case KeypadKey.ArrowLeft:
+					IsLeftButtonPressed = state == KeypadKeyState.Down;
 					break;
 
-				case KeypadKey.RIGHT:
-					IsRightButtonPressed = state == KeypadKeyState.DOWN;
+				case KeypadKey.ArrowRight:
+					IsRightButtonPressed = state == KeypadKeyState.Down;
 					break;
 
-				case KeypadKey.ENT:
+				case KeypadKey.Select:
 					// Only the DOWN transition fires, so holding the key raises the event once per
 					// press.
-					if (state == KeypadKeyState.DOWN && SelectButtonPressed != null)
+					if (state == KeypadKeyState.Down && SelectButtonPressed != null)
 					{
 						SelectButtonPressed(this, new EventArgs());
 					}
 					break;
 
-				case KeypadKey.BKSP:
-					if (state == KeypadKeyState.DOWN && BackspaceButtonPressed != null)
+				case KeypadKey.Backspace:
+					if (state == KeypadKeyState.Down && BackspaceButtonPressed != null)
 					{
 						BackspaceButtonPressed(this, new EventArgs());
 					}

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using TalteVan.Framework.Device;
-using TalteVan.Framework.Globals;
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals;
 using TalteVan.UI.Appearance;

@@ -147,7 +147,7 @@ namespace TalteVan.UI.FormsX
             var v = _view ?? _menu.View;
 
             // If down key pressed, move to the next control
-            if (key == KeypadKey.Down && _controls.Count > 1)
+            if (key == KeypadKey.ArrowDown && _controls.Count > 1)
             {
                 // Up and Down act only on the press state, so releasing does not move focus twice.
                 // With one or no control they fall through to the focused control instead.
@@ -157,7 +157,7 @@ namespace TalteVan.UI.FormsX
                 }
             }
             // if Up key pressed, move to the previous control
-            else if (key == KeypadKey.Up && _controls.Count > 1)
+            else if (key == KeypadKey.ArrowUp && _controls.Count > 1)
             {
                 if (state == KeypadKeyState.Down)
                 {
@@ -165,7 +165,7 @@ namespace TalteVan.UI.FormsX
                 }
             }
             // if left soft key is pressed, send enter to that system
-            else if (key == KeypadKey.LeftSoft)
+            else if (key == KeypadKey.SoftLeft)
             {
                 if (v.LeftSoftButton != null)
                 {
@@ -180,12 +180,12 @@ namespace TalteVan.UI.FormsX
                             _menu.IsVisible = false;
                         }
 
-                        v.LeftSoftButton.HandleKeypadKey(KeypadKey.Enter, state);
+                        v.LeftSoftButton.HandleKeypadKey(KeypadKey.Select, state);
                     }
                 }
             }
             // if right soft key is pressed, send enter to that system
-            else if (key == KeypadKey.RightSoft)
+            else if (key == KeypadKey.SoftRight)
             {
                 if (v.RightSoftButton != null)
                 {
@@ -198,7 +198,7 @@ namespace TalteVan.UI.FormsX
                             _menu.IsVisible = false;
                         }
 
-                        v.RightSoftButton.HandleKeypadKey(KeypadKey.Enter, state);
+                        v.RightSoftButton.HandleKeypadKey(KeypadKey.Select, state);
                     }
                 }
             }
@@ -210,7 +210,7 @@ namespace TalteVan.UI.FormsX
                 if (FocusedControl == null || FocusedControl is Button)
                 {
                     // A button hotkey was pressed...
-                    if (key >= KeypadKey.D0 && key <= KeypadKey.D9 && CanChangeFocus())
+                    if (key >= KeypadKey.Numeric0 && key <= KeypadKey.Numeric9 && CanChangeFocus())
                     {
                         // Number-key shortcut: only consulted when nothing is focused or a button
                         // is focused, so a focused entry field still receives digits as input. The

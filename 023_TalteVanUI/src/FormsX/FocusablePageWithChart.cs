@@ -28,23 +28,23 @@ namespace TalteVan.UI.FormsX
         public override void HandleKeypadKey(Framework.Device.KeypadKey key, Framework.Device.KeypadKeyState state)
         {
             // Ignores press and hold states, so one press changes the selection once.
-            if (state != Framework.Device.KeypadKeyState.PressedAndReleased)
+            if (state != Framework.Device.KeypadKeyState.Up)
             {
                 return;
             }
 
-            if (key == Framework.Device.KeypadKey.DownArrow)
+            if (key == Framework.Device.KeypadKey.ArrowDown)
             {
                 // -1 means every line is visible.
                 _chartDisplayInfo.LineVisibility.VisibleElement = -1;
                 NotifyChanged();
             }
 
-            else if (key >= Framework.Device.KeypadKey.One && key <= Framework.Device.KeypadKey.Nine)
+            else if (key >= Framework.Device.KeypadKey.Numeric1 && key <= Framework.Device.KeypadKey.Numeric9)
             {
                 // Keys One to Nine choose element 0 to 8, which assumes the key values are
                 // consecutive in the enum.
-                _chartDisplayInfo.LineVisibility.VisibleElement = (int)key - (int)Framework.Device.KeypadKey.One;
+                _chartDisplayInfo.LineVisibility.VisibleElement = (int)key - (int)Framework.Device.KeypadKey.Numeric1;
                 NotifyChanged();
             }
         }

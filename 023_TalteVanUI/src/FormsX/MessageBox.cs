@@ -27,12 +27,12 @@ namespace TalteVan.UI.FormsX
 			// Each button pops this view before raising closed, so the handler runs with the box
 			// already gone and may push another view.
 			InitializeComponent(message,
-				leftButton != MessageBoxButtonType.None ? new Button(leftButton.Translate(), ButtonType.Ok, UIUtilities.TryLoadGlobalImage("Icons/{0}.png".FormatWith(leftButton)), delegate {
+				leftButton != MessageBoxButtonType.None ? new Button(leftButton.Translate(), ButtonType.SoftLeft, UIUtilities.TryLoadGlobalImage("Icons/{0}.png".FormatWith(leftButton)), delegate {
 					Navigator.PopView();
 					if (closed != null)
 						closed(this, new MessageBoxEventArgs(leftButton));
 				}) : null,
-				rightButton != MessageBoxButtonType.None ? new Button(rightButton.Translate(), ButtonType.Cancel, UIUtilities.TryLoadGlobalImage("Icons/{0}.png".FormatWith(rightButton)), delegate {
+				rightButton != MessageBoxButtonType.None ? new Button(rightButton.Translate(), ButtonType.SoftRight, UIUtilities.TryLoadGlobalImage("Icons/{0}.png".FormatWith(rightButton)), delegate {
 					Navigator.PopView();
 					if (closed != null)
 						closed(this, new MessageBoxEventArgs(rightButton));

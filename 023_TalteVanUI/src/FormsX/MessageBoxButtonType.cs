@@ -1,7 +1,6 @@
 using TalteVan.UI.Tools;
 using TalteVan.Framework.Device;
 using System.Windows.Forms;
-using TalteVan.UI.Resources;
 using TalteVan.UI.Controls;
 
 namespace TalteVan.UI.FormsX
@@ -19,6 +18,8 @@ namespace TalteVan.UI.FormsX
         No,
         Delete,
         Continue,
-        Redo
+        Redo,
+        NoSelected,
+        ContinueRedo
     }
 }

@@ -173,7 +173,7 @@ namespace TalteVan.UI.FormsX
 	    {
             // Selection exists only while a row handler is set.
             if (TableRowKeyPressed == null) throw new ArgumentException();
-            if (_filter != null) HandleKeypadKey(KeypadKey.Decimal, KeypadKeyState.Press);
+            if (_filter != null) HandleKeypadKey(KeypadKey.Decimal, KeypadKeyState.Down);
             
             _selectedRow = selectedRow + (_isFirstRowFixed ? 1 : 0);
 
@@ -189,9 +189,9 @@ namespace TalteVan.UI.FormsX
         #region -Methods-
         public void HandleKeypadKey(KeypadKey key, KeypadKeyState state)
         {
-            if (state != KeypadKeyState.Press) return;
+            if (state != KeypadKeyState.Down) return;
 
-            if ((key == KeypadKey.Enter || key == KeypadKey.F1) && _selectedRow < _cells.Length)
+            if ((key == KeypadKey.Select || key == KeypadKey.Backspace) && _selectedRow < _cells.Length)
             {
                 if (TableRowKeyPressed == null) return;
                 // The row is looked up by reference in the unfiltered array. This way the handler
@@ -203,7 +203,7 @@ namespace TalteVan.UI.FormsX
             }
  
             // Both arrows just affect the horizontal scroll position and don't change the selected row
-            if (key == KeypadKey.Left)
+            if (key == KeypadKey.ArrowLeft)
             {
                 if (_firstVisibleColumn > (_isFirstColumnFixed ? 1 : 0))
                 {
@@ -211,7 +211,7 @@ namespace TalteVan.UI.FormsX
                     NotifyChanged();
                 }
             }
-            else if (key == KeypadKey.Right)
+            else if (key == KeypadKey.ArrowRight)
             {
                 if (_firstVisibleColumn < _maxFirstColumn)
                 {
@@ -225,7 +225,7 @@ namespace TalteVan.UI.FormsX
                     NotifyChanged();
                 }
             }
-            else if (key == KeypadKey.Up)
+            else if (key == KeypadKey.ArrowUp)
             {
                 // Move the selection up and only scroll when it leaves the visible rows
                 if (TableRowKeyPressed != null && _selectedRow > (_isFirstRowFixed ? 1 : 0))
@@ -243,7 +243,7 @@ namespace TalteVan.UI.FormsX
                     NotifyChanged();
                 }
             }
-            else if (key == KeypadKey.Down)
+            else if (key == KeypadKey.ArrowDown)
             {
                 // Move the selection down and only scroll when it leaves the visible rows
                 if (TableRowKeyPressed != null && _selectedRow < _cells.Length - 1)
@@ -275,10 +275,10 @@ namespace TalteVan.UI.FormsX
                         changed = true;
                     }
                 }
-                else if (key >= KeypadKey.D0 && key <= KeypadKey.D9) // a value key
+                else if (key >= KeypadKey.Numeric0 && key <= KeypadKey.Numeric9) // a value key
                 {
                     if (_filter == null) _filter = new List<string>();
-                    _filter.Add(KeyMappingsForFiltering[(int)key - (int)KeypadKey.D0]);
+                    _filter.Add(KeyMappingsForFiltering[(int)key - (int)KeypadKey.Numeric0]);
                     // The header row is always kept in the filtered result. A data row stays if
                     // any cell contains a run of characters matching every filter position in
                     // order.

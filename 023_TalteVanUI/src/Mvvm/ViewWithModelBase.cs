@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Validation;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.Mvvm
 {

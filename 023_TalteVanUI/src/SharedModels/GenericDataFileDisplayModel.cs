@@ -1,6 +1,7 @@
 using System.Linq;
 using TalteVan.Framework.Data;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.SharedModels
 {

@@ -19,7 +19,7 @@ namespace TalteVan.UI.Tools
         {
             ControlY = firstControlY;
             _spacing = spacing;
-            ShortcutKey = KeypadKey.Key2;
+            ShortcutKey = KeypadKey.Numeric2;
         }
 
         public int ControlY { get; set; }

@@ -3,7 +3,6 @@ using TalteVan.Framework;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Calculations;
-using TalteVan.Framework.Device.ADCP;
 using TalteVan.Framework.Handheld;
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals;

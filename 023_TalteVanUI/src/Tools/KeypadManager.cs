@@ -63,79 +63,79 @@ namespace TalteVan.UI.Tools
             switch (nativeKey)
             {
                 case Keys.Enter:
-                    key = KeypadKey.Enter;
+                    key = KeypadKey.Select;
                     break;
                 case Keys.Up:
-                    key = KeypadKey.Up;
+                    key = KeypadKey.ArrowUp;
                     break;
                 case Keys.Down:
-                    key = KeypadKey.Down;
+                    key = KeypadKey.ArrowDown;
                     break;
                 case Keys.Left:
-                    key = KeypadKey.Left;
+                    key = KeypadKey.ArrowLeft;
                     break;
                 case Keys.Right:
-                    key = KeypadKey.Right;
+                    key = KeypadKey.ArrowRight;
                     break;
                 case Keys.F1:
-                    key = KeypadKey.F1;
+                    key = KeypadKey.SoftLeft;
                     break;
                 case Keys.F2:
-                    key = KeypadKey.F2;
+                    key = KeypadKey.SoftRight;
                     break;
                 case Keys.F3:
-                    key = KeypadKey.F3;
+                    key = KeypadKey.Brightness;
                     break;
                 case Keys.F4:
                     // On the keyboard, F4 stands in for a long press of the power button.
-                    key = KeypadKey.PowerButtonPress;
+                    key = KeypadKey.PowerLong;
                     break;
                 case Keys.Back:
                     key = KeypadKey.Backspace;
                     break;
                 case Keys.D0:
                 case Keys.NumPad0:
-                    key = KeypadKey.Alphanumeric0;
+                    key = KeypadKey.Numeric0;
                     break;
                 case Keys.D1:
                 case Keys.NumPad1:
-                    key = KeypadKey.Alphanumeric1;
+                    key = KeypadKey.Numeric1;
                     break;
                 case Keys.D2:
                 case Keys.NumPad2:
-                    key = KeypadKey.Alphanumeric2;
+                    key = KeypadKey.Numeric2;
                     break;
                 case Keys.D3:
                 case Keys.NumPad3:
-                    key = KeypadKey.Alphanumeric3;
+                    key = KeypadKey.Numeric3;
                     break;
                 case Keys.D4:
                 case Keys.NumPad4:
-                    key = KeypadKey.Alphanumeric4;
+                    key = KeypadKey.Numeric4;
                     break;
                 case Keys.D5:
                 case Keys.NumPad5:
-                    key = KeypadKey.Alphanumeric5;
+                    key = KeypadKey.Numeric5;
                     break;
                 case Keys.D6:
                 case Keys.NumPad6:
-                    key = KeypadKey.Alphanumeric6;
+                    key = KeypadKey.Numeric6;
                     break;
                 case Keys.D7:
                 case Keys.NumPad7:
-                    key = KeypadKey.Alphanumeric7;
+                    key = KeypadKey.Numeric7;
                     break;
                 case Keys.D8:
                 case Keys.NumPad8:
-                    key = KeypadKey.Alphanumeric8;
+                    key = KeypadKey.Numeric8;
                     break;
                 case Keys.D9:
                 case Keys.NumPad9:
-                    key = KeypadKey.Alphanumeric9;
+                    key = KeypadKey.Numeric9;
                     break;
                 case Keys.Decimal:
                 case Keys.OemPeriod:
-                    key = KeypadKey.AlphanumericDecimalPoint;
+                    key = KeypadKey.Decimal;
                     break;
                 case Keys.Escape:
                     // Escape closes the whole application without going through HandleKey.
@@ -161,7 +161,7 @@ namespace TalteVan.UI.Tools
         {
             // Power-button events arrive only on release, so the state is always Up; IsLongPress
             // selects press versus tap.
-            AppContext.SafeInvoke(() => HandleKey(e.IsLongPress ? KeypadKey.PowerButtonPress : KeypadKey.PowerButtonTap, KeypadKeyState.Up));
+            AppContext.SafeInvoke(() => HandleKey(e.IsLongPress ? KeypadKey.PowerLong : KeypadKey.PowerShort, KeypadKeyState.Up));
         }
 
         /// <summary>
@@ -185,15 +185,15 @@ namespace TalteVan.UI.Tools
 
             // While one key is held, any different key is turned into a release of the held key,
             // so the view never sees two keys down.
-            if (_pressedKey != KeypadKey.None && _pressedKey != key)
+            if (_pressedKey != KeypadKey.Undefined && _pressedKey != key)
             {
                 key = _pressedKey;
                 state = KeypadKeyState.Up;
             }
 
-            if (key == KeypadKey.PowerButtonTap || key == KeypadKey.PowerButtonPress)
+            if (key == KeypadKey.PowerShort || key == KeypadKey.PowerLong)
             {
-                AppContext.PowerButtonPressed(key == KeypadKey.PowerButtonPress);
+                AppContext.PowerButtonPressed(key == KeypadKey.PowerLong);
                 return;
             }
 
@@ -201,16 +201,16 @@ namespace TalteVan.UI.Tools
             {
                 // While asleep, any other key goes to PowerButtonPressed, which only wakes the
                 // device in this state.
-                AppContext.PowerButtonPressed(key == KeypadKey.PowerButtonTap);
+                AppContext.PowerButtonPressed(key == KeypadKey.PowerShort);
             }
             else
             {
                 // F3 on key-down steps the brightness level and is not passed to the view.
-                if (key == KeypadKey.F3 && state == KeypadKeyState.Down)
+                if (key == KeypadKey.Brightness && state == KeypadKeyState.Down)
                 {
                     AppSettings.ScreenBrightness = AppSettings.ScreenBrightness.NextLevel();
                     HardwareManager.ScreenBrightness = AppSettings.ScreenBrightness;
-                    if (AppSettings.ScreenBrightness == ScreenBrightness.Brightest)
+                    if (AppSettings.ScreenBrightness == ScreenBrightness.Maximum)
                     {
                         // A beep marks reaching the brightest level.
                         AppContext.HardwareManager.Beep(true);
@@ -220,7 +220,7 @@ namespace TalteVan.UI.Tools
                 {
                     // Remember the key while it is down and clear it on release, for the check
                     // above.
-                    _pressedKey = state == KeypadKeyState.Down ? key : KeypadKey.None;
+                    _pressedKey = state == KeypadKeyState.Down ? key : KeypadKey.Undefined;
                     _navigator.TopView.FocusManager.HandleKeypadKey(key, state);
                 }
             }

@@ -37,7 +37,7 @@ namespace TalteVan.UI.Validation
         /// </summary>
         public DoubleValidation(string name, Measurement measurement, int decimals, double minValue, double maxValue,
             bool isBlankAllowed, double blankValue, double invalidValue)
-            : base(name, measurement == null ? null : measurement.DisplayUnit.Abbreviation, minValue < 0 ? TextBoxKind.Signed : TextBoxKind.Unsigned, isBlankAllowed, blankValue)
+            : base(name, measurement == null ? null : measurement.DisplayUnit.Abbreviation, minValue < 0 ? TextBoxKind.Double : TextBoxKind.PositiveDouble, isBlankAllowed, blankValue)
         {
             Measurement = measurement;
             Decimals = decimals;

@@ -19,7 +19,7 @@ namespace TalteVan.UI.Validation
         }
 
         public StringValidation(string name, bool isBlankAllowed, int minLength, int maxLength, bool favorDigitsOnInput)
-            : base(name, null, favorDigitsOnInput ? TextBoxKind.Digits : TextBoxKind.AlphaNumeric, isBlankAllowed, "")
+            : base(name, null, favorDigitsOnInput ? TextBoxKind.StringFavorDigits : TextBoxKind.String, isBlankAllowed, "")
         {
             // Rejects a negative minimum or one above the maximum, so every accepted string has a
             // length range that is never empty.

@@ -74,7 +74,7 @@ namespace TalteVan.UI.Validation
         /// entry is unsigned.
         /// </summary>
         public IntValidation(string name, string unitAbbreviation, int minValue, int maxValue, bool isBlankAllowed, int invalidValue, int blankValue)
-            : base(name, unitAbbreviation, minValue < 0 ? TextBoxKind.Signed : TextBoxKind.Unsigned, isBlankAllowed, blankValue)
+            : base(name, unitAbbreviation, minValue < 0 ? TextBoxKind.Integer : TextBoxKind.PositiveInteger, isBlankAllowed, blankValue)
         {
             MinValue = minValue;
             MaxValue = maxValue;

@@ -16,6 +16,13 @@ namespace TalteVan.Framework.Configuration
         /// <summary>
         /// Japanese Method equation
         /// </summary>
-        Japanese
+        Japanese,
+        None,
+        DoubleIndex,
+        RadarFpa,
+        ShenNorthwestern,
+        ShenTraditional,
+        ISO748,
+        Velocity_Area
     }
 }

@@ -16,6 +16,10 @@ namespace TalteVan.Framework.Configuration
         /// <summary>
         /// Do not calculate uncertainty
         /// </summary>
-        None
+        None,
+        Standard,
+        ISO_Japanese,
+        RadarAppendix,
+        Other
     }
 }

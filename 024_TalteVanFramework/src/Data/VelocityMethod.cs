@@ -48,6 +48,11 @@ namespace TalteVan.Framework.Data
         /// <summary>
         /// Velocity curve measured along the vertical
         /// </summary>
-        VerticalVelocityCurve
+        VerticalVelocityCurve,
+        EightyPercent,
+        BottomTrackVelocity,
+        FourTenthsPointSixProfile,
+        FourTenthsPointSixAndPointEightProfile,
+        TenTwoSixSevenZero
     }
 }

@@ -96,8 +96,13 @@ namespace TalteVan.Framework.Handheld
                 case WadingRod.Ice:
                     return Math.Round(Measurements.Depth.ConvertToDisplayUnit(depth), Measurements.Depth.DisplayDecimals);
                 case WadingRod.Unknown:
+                case WadingRod.Handheld:
+                case WadingRod.Telescoping:
+                case WadingRod.Telescoping4m:
+                case WadingRod.DepthFromTop:
+                case WadingRod.DepthFromBottom:
                     // NaN, not an exception, so callers can show an empty reading when the rod is
-                    // not set.
+                    // not set or has no reading computed here.
                     return Double.NaN;
                 default:
                     // Any rod value added later must get a case here, or drawing throws.

@@ -8,6 +8,11 @@ namespace TalteVan.Framework.Handheld
         Unknown,
         TopSetting,
         Universal,
-        Ice
+        Ice,
+        Handheld,
+        Telescoping,
+        Telescoping4m,
+        DepthFromTop,
+        DepthFromBottom
     }
 }

@@ -15,7 +15,10 @@ namespace TalteVan.Framework.Utilities
         Disabled
         ,
         Manual,
-        AlwaysOn
+        AlwaysOn,
+        Auto,
+        Averaging,
+        DuringDataCollection
     }
 }
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.Controls.SmartDialog
 {

@@ -1,6 +1,5 @@
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Tools;
-using TalteVan.UI.Views.Help;
 using TalteVan.Framework;
 using TalteVan.Globals;
 using TalteVan.Localization;

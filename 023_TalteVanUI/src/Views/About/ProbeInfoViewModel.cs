@@ -1,6 +1,7 @@
 using TalteVan.Framework.Data.Probe;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using System;
 using System.Threading;
 
@@ -31,7 +32,7 @@ namespace TalteVan.UI.Views.About
                                                              while (!_isDisposed)
                                                              {
                                                                  AppContext.ProbeCommunicator.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(AppContext.DataCollectionModel.DataFile);
-                                                                 AppContext.ProbeCommunicator.Mode = TalteVan.Framework.Communication.Probe.ProbeOperationMode.FieldCalibration;
+                                                                 AppContext.ProbeCommunicator.Mode = TalteVan.Framework.Communication.Probe.ProbeOperationMode.DataCollection;
                                                                  Thread.Sleep(250);
                                                                  // The property raises change notifications, so it is
                                                                  // set on the UI thread through SafeInvoke.
@@ -50,7 +51,7 @@ namespace TalteVan.UI.Views.About
                                                          {
                                                              // Runs on every exit, including exceptions, so the
                                                              // probe does not stay in field calibration mode.
-                                                             AppContext.ProbeCommunicator.Mode = TalteVan.Framework.Communication.Probe.ProbeOperationMode.ScanProbe;
+                                                             AppContext.ProbeCommunicator.Mode = TalteVan.Framework.Communication.Probe.ProbeOperationMode.Off;
                                                          }
                                                      });
             // A background thread does not keep the process alive at shutdown.

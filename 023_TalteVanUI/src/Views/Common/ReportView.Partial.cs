@@ -41,6 +41,15 @@ namespace TalteVan.UI.Views.Common
         /// Null table or charts are treated as empty, so a report with neither still gets its soft
         /// buttons.
         /// </summary>
+        /// <summary>
+        /// A report of one station with its measurement distribution chart and only a left button.
+        /// </summary>
+        public ReportView(string title, IEnumerable<KeyValuePair<string, string>> table, IEnumerable<SimpleChartDisplayInfo> charts,
+            Station stationMeasurementsDistributionInfo, string leftButton, bool isBackButton = true) :
+            this(title, table, charts, stationMeasurementsDistributionInfo, leftButton, isBackButton, null, null, null, null)
+        {
+        }
+
         public ReportView(string title, IEnumerable<KeyValuePair<string, string>> table, IEnumerable<SimpleChartDisplayInfo> charts, 
              Station stationMeasurementsDistributionInfo, string leftButton, bool isBackButton, System.Drawing.Bitmap leftButtonIcon, 
              string rightButton, System.Drawing.Bitmap rightButtonIcon, Action<ButtonType> buttonAction) :

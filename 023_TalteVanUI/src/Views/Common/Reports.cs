@@ -79,10 +79,10 @@ namespace TalteVan.UI.Views.Common
                         s.Calculations.Temperature.ConvertToDisplayUnitAndFormat(Measurements.Temperature),
                         s.Gps == null
                             ? ""
-                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Latitude, true, false, LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes),
+                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Latitude, true, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection),
                         s.Gps == null
                             ? ""
-                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Longitude, false, false, LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes),
+                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Longitude, false, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection),
                     });
                 }
             }
@@ -129,10 +129,10 @@ namespace TalteVan.UI.Views.Common
                         pm.Calculations.Velocity.Z.ConvertToDisplayUnitAndFormat(Measurements.WaterSpeed),
                         s.Gps == null
                             ? ""
-                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Latitude, true, false, LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes),
+                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Latitude, true, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection),
                         s.Gps == null
                             ? ""
-                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Longitude, false, false, LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes),
+                            : LatitudeLongitudeConverter.NumberToString(s.Gps.Longitude, false, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection),
                     });
                 }
             }
@@ -324,10 +324,10 @@ namespace TalteVan.UI.Views.Common
                     arr.Add(Lang.HH_DataFileReview_EndHeight,
                         (dataFile.SupplementalData.Any() ? dataFile.SupplementalData.Last().GaugeHeight : Double.NaN).ConvertToDisplayUnitAndFormatWithUnitName(Measurements.Depth));
                     // Uncertainty rows appear only when an uncertainty method is configured.
-                    if(dataFile.Configuration.Discharge.DischargeUncertainty != DischargeUncertainty.NA)
+                    if(dataFile.Configuration.Discharge.DischargeUncertainty != DischargeUncertainty.None)
                     {
                         // Any setting other than ISO uses the IVE result.
-                        DischargeUncertaintyCalculations u = dataFile.Configuration.Discharge.DischargeUncertainty == DischargeUncertainty.ISO
+                        DischargeUncertaintyCalculations u = dataFile.Configuration.Discharge.DischargeUncertainty == DischargeUncertainty.Iso
                             ? dataFile.Calculations.UncertaintyIso
                             : dataFile.Calculations.UncertaintyIve;
 
@@ -409,13 +409,13 @@ namespace TalteVan.UI.Views.Common
                         l == null
                             ? ""
                             : LatitudeLongitudeConverter.NumberToString(l.Latitude, true, false,
-                                LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes));
+                                LatitudeLongitudeFormat.DegreesDecimalMinutesDirection));
                     arr.Add(
                         Lang.SS_Common_Gps + " - " + Lang.SS_Common_Longitude,
                         l == null
                             ? ""
                             : LatitudeLongitudeConverter.NumberToString(l.Longitude, false, false,
-                                LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes));
+                                LatitudeLongitudeFormat.DegreesDecimalMinutesDirection));
                     return arr;
                 }
             }
@@ -543,12 +543,12 @@ namespace TalteVan.UI.Views.Common
                         station.Gps == null
                             ? ""
                             : LatitudeLongitudeConverter.NumberToString(station.Gps.Latitude, true, false,
-                                LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes));
+                                LatitudeLongitudeFormat.DegreesDecimalMinutesDirection));
             arr.Add(Lang.SS_Common_Gps + " - " + Lang.SS_Common_Longitude,
                 station.Gps == null
                     ? ""
                     : LatitudeLongitudeConverter.NumberToString(station.Gps.Longitude, false, false,
-                        LatitudeLongitudeFormat.DegreesMinutesDecimalMinutes));
+                        LatitudeLongitudeFormat.DegreesDecimalMinutesDirection));
             return arr;
         }
 

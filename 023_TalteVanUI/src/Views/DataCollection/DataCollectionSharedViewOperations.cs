@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using TalteVan.Framework.Communication.Hed;
-using TalteVan.Framework.Data.Hed;
 using TalteVan.Globals;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;

@@ -4,6 +4,7 @@ using TalteVan.Framework.Data.Probe;
 using TalteVan.Framework.Device;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Framework.Utilities;
 
 namespace TalteVan.UI.Views.DataCollection

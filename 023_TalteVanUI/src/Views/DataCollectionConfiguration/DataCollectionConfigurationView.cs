@@ -56,7 +56,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration
                 positionIncrementer.ControlY,
                 positionIncrementer.ShortcutKey,
                 UIUtilities.LoadLocalImage(this, "DataFileProperties.png"),
-                (a, b) => Navigator.PushNormalView(new DataFilePropertiesView(isTemplate ? DataFilePropertiesViewMode.DataCollectionTemplate : DataFilePropertiesViewMode.DataCollection, this.Title, this._dataFile, this._saveAction)))));
+                (a, b) => Navigator.PushNormalView(new DataFilePropertiesView(isTemplate ? DataFilePropertiesViewMode.EditTemplate : DataFilePropertiesViewMode.EditFile, this.Title, this._dataFile, this._saveAction)))));
             positionIncrementer.Increment();
 
             // button: Data Collection

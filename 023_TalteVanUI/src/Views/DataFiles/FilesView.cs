@@ -6,9 +6,7 @@ using TalteVan.UI.FormsX;
 using TalteVan.UI.Tools;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Device;
-using TalteVan.Framework.Discharge;
 using TalteVan.Framework.Configuration;
-using TalteVan.UI.Graphics;
 using TalteVan.UI.Views.DataReview;
 using System.IO;
 using Localization = TalteVan.Localization.Lang;
@@ -37,7 +35,7 @@ namespace TalteVan.UI.Views.DataFiles
         public void InitializeComponent()
         {
             RefreshData();
-            LeftSoftButton = AddChild(new Button(Localization.HH_DataFiles_FoldersBackButton, ButtonType.SoftLeftWithArrow, delegate { Navigator.PopView(); }));
+            LeftSoftButton = AddChild(new Button(Localization.Lang.HH_DataFiles_FoldersBackButton, ButtonType.SoftLeftWithArrow, delegate { Navigator.PopView(); }));
         }
 
         public void RefreshData()
@@ -68,23 +66,23 @@ namespace TalteVan.UI.Views.DataFiles
                                    (index + 1).ToString(NumberFormatInfo.InvariantInfo),
                                    Path.GetFileNameWithoutExtension(f),
                                    UIUtilities.UtcToLocalTime(fileInfo.CreationTime).ToString("yyy-MM-dd HH:mm", NumberFormatInfo.InvariantInfo),
-                                   Math.Ceiling(fileInfo.Length / 1024.0).ToString("F0", NumberFormatInfo.InvariantInfo) + Localization.SS_Common_Kilobyte_Abbreviation
+                                   Math.Ceiling(fileInfo.Length / 1024.0).ToString("F0", NumberFormatInfo.InvariantInfo) + Localization.Lang.SS_Common_Kilobyte_Abbreviation
                                };
                 }).ToArray();
-            FocusManager.Add(_table = AddChild(new Table(data, true, new []{"", Localization.SS_Common_Name, Localization.SS_Common_Time, Localization.SS_Common_Size})));
+            FocusManager.Add(_table = AddChild(new Table(data, true, new []{"", Localization.Lang.SS_Common_Name, Localization.Lang.SS_Common_Time, Localization.Lang.SS_Common_Size})));
             _table.TableRowKeyPressed = delegate(object sender, TableRowKeyPressedEventArgs e)
                                             {
-                                                if (e.Key == KeypadKey.Enter)
+                                                if (e.Key == KeypadKey.Select)
                                                 {
                                                     // Opening the summary can be slow, so it runs under
                                                     // a busy indicator.
                                                     using(new SlowOperation()) 
-                                                        Navigator.PushNormalView(new DataFileSummaryView(DataFileManager.GetFullPath(_folder, files[e.Row]),Localization.HH_DataFiles_FilesBackButton));
+                                                        Navigator.PushNormalView(new DataFileSummaryView(DataFileManager.GetFullPath(_folder, files[e.Row]),Localization.Lang.HH_DataFiles_FilesBackButton));
                                                 }
-                                                else if (e.Key == KeypadKey.Delete)
+                                                else if (e.Key == KeypadKey.Backspace)
                                                 {
-                                                    Navigator.PushPopupView(new MessageBox(Localization.HH_DataFiles_DeleteFileConfirmation + ":\r\n" + files[e.Row],
-                                                                                Localization.SS_Common_Confirmation,
+                                                    Navigator.PushPopupView(new MessageBox(Localization.Lang.HH_DataFiles_DeleteFileConfirmation + ":\r\n" + files[e.Row],
+                                                                                Localization.Lang.SS_Common_Confirmation,
                                                                                 MessageBoxButtonType.Cancel,
                                                                                 MessageBoxButtonType.Delete,
                                                                                 delegate(object sender1, MessageBoxEventArgs e1) 

@@ -44,7 +44,7 @@ namespace TalteVan.UI.Views.DataReview
 
         private void StationsActionKeyPressed(Framework.Device.KeypadKey key)
 	    {
-	        if (key == Framework.Device.KeypadKey.Down)
+	        if (key == Framework.Device.KeypadKey.ArrowDown)
 	        {
                 // The title number is the 1-based position of the selected station in the file's
                 // station list.

@@ -35,7 +35,7 @@ namespace TalteVan.UI.Views.DataReview
             FocusManager.Add(st);
             st.TableRowKeyPressed += delegate (object sender, TableRowKeyPressedEventArgs e)
             {
-                if (e.Key == KeypadKey.Enter)
+                if (e.Key == KeypadKey.Select)
                     AppContext.Navigator.PushNormalView(new ReportView(Lang.HH_Reports_StationReview_Title + " #" + (e.Row + 1).ToString(NumberFormatInfo.InvariantInfo),
                         Reports.GetStationReviewData(dataFile, dataFile.Stations[e.Row], true), null, dataFile.Stations[e.Row],
                         Lang.HH_StationsTable_BackButton));

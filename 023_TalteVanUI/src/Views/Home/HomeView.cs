@@ -1,7 +1,5 @@
 using System.ComponentModel;
-using Microsoft.WindowsCE.Forms;
 using TalteVan.Framework.Configuration;
-using TalteVan.Framework.Diagnostics;
 using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
@@ -10,7 +8,6 @@ using TalteVan.UI.Tools;
 using TalteVan.UI.Views.About;
 using TalteVan.UI.Views.DataCollection.Discharge;
 using TalteVan.UI.Views.DataCollection.Discharge.EditStation;
-using TalteVan.UI.Views.DataCollection.XSContourMapping;
 using TalteVan.UI.Views.DataFiles;
 using TalteVan.UI.Views.DeviceConfiguration;
 using TalteVan.UI.Views.NewDataFile;

@@ -42,7 +42,7 @@ namespace TalteVan.UI.Views.NewDataFile
                              {
                                  TableRowKeyPressed = (sender, e) =>
                                                           {
-                                                              if (e.Key == KeypadKey.Enter)
+                                                              if (e.Key == KeypadKey.Select)
                                                               {
                                                                   string templateName;
 
@@ -59,9 +59,9 @@ namespace TalteVan.UI.Views.NewDataFile
                                                                               ConfigurationTemplatesManager.
                                                                                   IsDefaultTemplate(templateName)
                                                                                   ? DataFilePropertiesViewMode.
-                                                                                        OnlyDoneButton
+                                                                                        NewFileFromDefaults
                                                                                   : DataFilePropertiesViewMode.
-                                                                                        SaveAndDoneButtons,
+                                                                                        NewFileFromTemplate,
                                                                               Title,
                                                                               configuration,
                                                                               () =>

@@ -40,7 +40,7 @@ namespace TalteVan.UI.Views.Utilities
                 FocusManager.Add(scrollBox.AddChild(new Button(Lang.HH_Utilities_PressureSensor_Title, ButtonType.Large, controlPositionIncrementer.ControlY, controlPositionIncrementer.ShortcutKey, UIUtilities.LoadGlobalImage("Icons/PressureSensor.png"), delegate { Navigator.PushNormalView(new PressureSensor.PressureSensorView()); })));
                 controlPositionIncrementer.Increment();
             }
-            FocusManager.Add(scrollBox.AddChild(new Button(Lang.HH_Utilities_SystemMaintenance_Title, ButtonType.Large, controlPositionIncrementer.ControlY, KeypadKey.None, delegate { Navigator.PushNormalView(new SystemMaintenance.SystemMaintenanceView()); })));
+            FocusManager.Add(scrollBox.AddChild(new Button(Lang.HH_Utilities_SystemMaintenance_Title, ButtonType.Large, controlPositionIncrementer.ControlY, KeypadKey.Undefined, delegate { Navigator.PushNormalView(new SystemMaintenance.SystemMaintenanceView()); })));
             controlPositionIncrementer.Increment();
             LeftSoftButton = AddChild(new Button(Lang.HH_Home_BackButton, ButtonType.SoftLeftWithArrow, delegate { Navigator.PopView(); }));
         }

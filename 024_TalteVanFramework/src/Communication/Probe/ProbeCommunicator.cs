@@ -23,7 +23,7 @@ using TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.Framework.Communication.Probe
 {
-    public sealed class ProbeCommunicator : IDisposable
+    public sealed partial class ProbeCommunicator : IDisposable
     {
         private const int MaxDiagnosticsDataQueue = 20;
         private const int MaxDataCollectionDataQueue = 500;

@@ -78,7 +78,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge
             Menu = new Menu(this, ButtonType.SoftRight);
             var ipsi = new Tools.ControlPositionIncrementer(Tools.ControlPositionIncrementerType.Menu);
 
-            Menu.FocusManager.Add(Menu.AddChild(new Button(Lang.HH_DataCollection_FinishMeasurement, ButtonType.MenuButton, ipsi.ControlY, KeypadKey.None, UIUtilities.LoadGlobalImage("Icons/FinishDataCollection.png"),
+            Menu.FocusManager.Add(Menu.AddChild(new Button(Lang.HH_DataCollection_FinishMeasurement, ButtonType.MenuButton, ipsi.ControlY, KeypadKey.Undefined, UIUtilities.LoadGlobalImage("Icons/FinishDataCollection.png"),
                 (sender, e) =>
                 {
                     bool hasData = AppContext.DataCollectionModel.DataFile.Stations.Any();
@@ -222,7 +222,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge
                 })));
             ipsi.Increment();
 
-            Menu.FocusManager.Add(Menu.AddChild(new Button(Lang.HH_DataCollection_DiscardMeasurement, ButtonType.MenuButton, ipsi.ControlY, KeypadKey.None, UIUtilities.LoadGlobalImage("Icons/Delete.png"),
+            Menu.FocusManager.Add(Menu.AddChild(new Button(Lang.HH_DataCollection_DiscardMeasurement, ButtonType.MenuButton, ipsi.ControlY, KeypadKey.Undefined, UIUtilities.LoadGlobalImage("Icons/Delete.png"),
                 (sender, e) =>
                 {
                     Navigator.PushPopupView(new MessageBox(Lang.HH_DataCollection_DiscardMeasurement_Confirmation, Lang.SS_Common_Warning, MessageBoxButtonType.Cancel, MessageBoxButtonType.Ok,
@@ -276,12 +276,12 @@ namespace TalteVan.UI.Views.DataCollection.Discharge
             switch (key)
             {
                 // Open
-                case KeypadKey.Open:
+                case KeypadKey.Select:
                     OpenSelectedStation(false);
                     break;
 
                 // Delete
-                case KeypadKey.Delete:
+                case KeypadKey.Backspace:
                     // While other stations remain, the first station cannot be deleted; a lone
                     // station can be.
                     if (AppContext.DataCollectionModel.DataFile.Stations.Count > 1 && AppContext.DataCollectionModel.DataFile.Stations.FirstOrDefault() == AppContext.DataCollectionModel.SelectedStation)

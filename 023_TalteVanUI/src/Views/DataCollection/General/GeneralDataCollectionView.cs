@@ -4,12 +4,10 @@ using System.Linq;
 using TalteVan.Framework;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.Data.ProcessingModule;
 using TalteVan.Framework.Device;
 using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.UI.Controls;
-using TalteVan.UI.Controls.Chart;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Tools;
@@ -233,12 +231,12 @@ namespace TalteVan.UI.Views.DataCollection.General
 			{
 				TableRowKeyPressed = delegate(object sender, TableRowKeyPressedEventArgs e)
 				{
-					if (e.Key == KeypadKey.Enter)
+					if (e.Key == KeypadKey.Select)
 					{
 						// Row numbers are shown from 1, e.g. row index 0 becomes "#1".
 						AppContext.Navigator.PushNormalView(new ReportView(string.Format("{0} #{1}", Lang.HH_Reports_StationReview_Title, (e.Row + 1).ToString(NumberFormatInfo.InvariantInfo)), Title, Reports.GetStationReviewData(dataFile, dataFile.Stations[e.Row], true), null));
 					}
-					else if (e.Key == KeypadKey.Delete)
+					else if (e.Key == KeypadKey.Backspace)
 					{
 						Navigator.PushPopupView(
 							new MessageBox(Lang.HH_DataCollection_DeleteStation_Confirmation, Lang.SS_Common_Confirmation, MessageBoxButtonType.Delete, MessageBoxButtonType.Cancel,

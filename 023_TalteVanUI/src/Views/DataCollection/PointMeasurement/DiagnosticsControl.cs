@@ -35,32 +35,32 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
             NotifyChanged();
         }
 
-        public override void OnPaint(GraphicsX graphics)
+        public override void RenderToGraphics(GraphicsX graphics, Point offset)
         {
             // Read the field once so a concurrent SetData cannot swap the sample between the
             // checks and the drawing.
             var dataCached = _data;
             if (dataCached == null) return;
             // An empty profile range has no first or last bin to scale from, so nothing is drawn.
-            if (!dataCached.ProfileRange.IsAny()) return;
+            if (!dataCached.ProfileRange.Any()) return;
             const float Padding = 4;
             Font font = UIConstants.StandardFont;
-            var topRectangle = Frame.Inflated(-Padding, -Padding);
-            graphics.FillRectangle(Color.White, Frame);
-            graphics.DrawRectangle(Color.White, topRectangle);
+            var topRectangle = Rectangle.Inflate(Frame, -(int)Padding, -(int)Padding);
+            graphics.GdiGraphics.FillRectangle(Brushes.White, Frame);
+            graphics.GdiGraphics.DrawRectangle(Pens.White, topRectangle);
 
             double minX = dataCached.ProfileRange[0];
             double minY = dataCached.Beams.Min(b => b.Profile.Min());
 
-            double maxX = dataCached.ProfileRange[dataCached.ProfileRange.Length - 1];
+            double maxX = dataCached.ProfileRange[dataCached.ProfileRange.Count - 1];
             double maxY = dataCached.Beams.Max(b => b.Profile.Max());
 
             // Scales are shrunk by 4 to leave a 2-pixel margin on each side. A flat profile (max
             // equals min) makes the divisor zero.
             double xScale = (topRectangle.Width - 4) / (maxX - minX);
             double yScale = (topRectangle.Height - 4) / (maxY - minY);
-            // Four beams are assumed below: the labels index snrs 0 to 3.
-            var snrs = _data.Beams.ConvertAll(b => b.GetSnr(_probeInfo.SoundSpeed));
+            // The four corner labels show the beams' SNRs; a beam the probe lacks shows as NaN.
+            var snrs = Enumerable.Range(0, 4).Select(ix => ix < dataCached.Adv.Snr.GetBeamCount() ? dataCached.Adv.Snr.GetItem(ix) : double.NaN).ToArray();
             
             foreach (var beam in _data.Beams)
             {
@@ -82,10 +82,10 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
             const float LabelPadding = 4;
             // Labels go clockwise from bottom right: beam 0 bottom right, 1 bottom left, 2 top
             // left, 3 top right.
-            graphics.DrawString(Color.Black, labels[0], font, new PointF(Frame.Right - sizes[0].Width - LabelPadding, Frame.Bottom - Padding - sizes[0].Height - LabelPadding));
-            graphics.DrawString(Color.Black, labels[1], font, new PointF(Frame.Left + LabelPadding, Frame.Bottom - Padding - sizes[1].Height - LabelPadding));
-            graphics.DrawString(Color.Black, labels[2], font, new PointF(Frame.Left + LabelPadding, Frame.Top + Padding + LabelPadding));
-            graphics.DrawString(Color.Black, labels[3], font, new PointF(Frame.Right - sizes[3].Width - LabelPadding, Frame.Top + Padding + LabelPadding));
+            graphics.GdiGraphics.DrawString(labels[0], font, Brushes.Black, new PointF(Frame.Right - sizes[0].Width - LabelPadding, Frame.Bottom - Padding - sizes[0].Height - LabelPadding));
+            graphics.GdiGraphics.DrawString(labels[1], font, Brushes.Black, new PointF(Frame.Left + LabelPadding, Frame.Bottom - Padding - sizes[1].Height - LabelPadding));
+            graphics.GdiGraphics.DrawString(labels[2], font, Brushes.Black, new PointF(Frame.Left + LabelPadding, Frame.Top + Padding + LabelPadding));
+            graphics.GdiGraphics.DrawString(labels[3], font, Brushes.Black, new PointF(Frame.Right - sizes[3].Width - LabelPadding, Frame.Top + Padding + LabelPadding));
         }
     }
 }

@@ -4,7 +4,6 @@ using TalteVan.Framework.Data;
 using TalteVan.UI.Core;
 using TalteVan.UI.SharedModels;
 using TalteVan.Framework.Data.Probe;
-using TalteVan.Framework.Data.Processing;
 using TalteVan.Framework.Communication.Probe;
 
 namespace TalteVan.UI.Views.DataCollection.PointMeasurement

@@ -5,19 +5,16 @@ using TalteVan.UI.FormsX;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Tools;
+using TalteVan.UI.Controls;
 using TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings;
 using TalteVan.UI.Views.Utilities.PressureSensor;
-using TalteVan.UI.Views.DeviceConfiguration.WadingRodSettings;
 using TalteVan.UI.Views.Common;
-using TalteVan.UI.Views.Common.Reports;
-using TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates.TemplatesList;
+using static TalteVan.UI.Views.Common.Reports;
 using TalteVan.Framework;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Probe;
 using TalteVan.Framework.Handheld;
-using TalteVan.Framework.IO.Handheld;
-using TalteVan.Framework.IO.Winriver;
 using TalteVan.Localization;
 
 namespace TalteVan.UI.Views.DataCollection.PointMeasurement
@@ -225,7 +222,7 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
             // them.
             CalculationsHelper.PointMeasurementCalculate(_dataFile, newMeasurement);
 
-            var data = Reports.GetPointMeasurementReviewData(newMeasurement, AppContext.DataCollectionModel.DataFile.Configuration.DataCollectionMode == DataCollectionMode.Explorer);
+            var data = Reports.GetPointMeasurementReviewData(newMeasurement, AppContext.DataCollectionModel.DataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge);
 
             View.Navigator.PushPopupView(new ReportView(Lang.HH_DataCollection_PointMeasurement_Review_Title, data, ViewModel.ChartFields.Select(cf => new SimpleChartDisplayInfo(cf.Name, cf.Measurement, cf.MinRange, 0, cf.ElementNames, cf.Data)),
                                         Lang.SS_Common_Redo, false, UIUtilities.LoadGlobalImage(@"Icons/Redo.png"),

@@ -170,12 +170,12 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
 				// A full display unit spans 110 px, which is 10 ticks of 11 px. Only the
 				// fractional part positions the pointer.
 				Int32 dividerX = p.X + 57;
-				Point zero = new Point(dividerX, p.Y + Frame.Height - 16 - 10); //-16 for handle, -10 for margin
+				Point rodZero = new Point(dividerX, p.Y + Frame.Height - 16 - 10); //-16 for handle, -10 for margin
 				// In English units the value is scaled by 10 so that tenths map onto the 110 px
 				// span. Example, metric 2.35: 0.35 × 110 = 38.5 px above zero.
 				Int32 unit = AppSettings.Units == UnitType.English ? 10 : 1;
 				// ReSharper disable once PossibleLossOfFraction
-				Int32 yOffset = (Int32)Math.Round(zero.Y - (110.0 * (_wadingRodNumberToDisplayInDisplayUnits * unit - Math.Floor(_wadingRodNumberToDisplayInDisplayUnits * unit))));
+				Int32 yOffset = (Int32)Math.Round(rodZero.Y - (110.0 * (_wadingRodNumberToDisplayInDisplayUnits * unit - Math.Floor(_wadingRodNumberToDisplayInDisplayUnits * unit))));
 
 				if (AppSettings.WadingRod == WadingRod.Telescoping4m)
 				{
@@ -191,10 +191,10 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
 				// Ticks within 10 px of the top or bottom edge are skipped.
 				for (Int32 i = -5; i <= 15; i++)
 				{
-					Int32 y = zero.Y - i * 11;
+					Int32 y = rodZero.Y - i * 11;
 					if (y > p.Y + Frame.Height - 8 - 2 || y < p.Y + 8 + 2) continue;
 					graphics.DrawLine(Theme.Background,
-						zero.X + 1, zero.Y - i * 11, zero.X + (i % 10 == 0 ? 10 : 5), zero.Y - i * 11);
+						rodZero.X + 1, rodZero.Y - i * 11, rodZero.X + (i % 10 == 0 ? 10 : 5), rodZero.Y - i * 11);
 				}
 
 				graphics.DrawLine(textColor, dividerX - 12, yOffset, dividerX - 4, yOffset);

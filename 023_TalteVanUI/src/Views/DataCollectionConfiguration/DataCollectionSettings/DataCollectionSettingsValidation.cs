@@ -1,6 +1,7 @@
 using System;
 using TalteVan.Localization;
-using TalteVan.Units.Measurements;
+using TalteVan.Units;
+using static TalteVan.Units.Measurements;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings
@@ -15,7 +16,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings
             Lang.HH_Configuration_DataCollection_AveragingTime,
             Measurements.TimeSpan,
             10, 1000,
-            isRequired: false
+            isBlankAllowed: true
         );
 
         public static DoubleValidation Salinity = new DoubleValidation
@@ -23,21 +24,21 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings
             Lang.HH_Configuration_DataCollection_Salinity,
             Measurements.Salinity,
             0, 42,
-            isRequired: false
+            isBlankAllowed: true
         );
 
         /// <summary>
-        /// Temperature and sound speed are required, and their out-of-range limit values are set to
-        /// NaN.
+        /// A blank temperature or sound speed is NaN: the probe measures the temperature and the
+        /// sound speed is calculated (the boxes show "Measured" and "Calculated").
         /// </summary>
         public static DoubleValidation Temperature = new DoubleValidation
         (
             Lang.HH_Configuration_DataCollection_Temperature,
             Measurements.Temperature,
             -5, 50,
-            isRequired: true,
-            outOfRangeMinLimitValue: double.NaN,
-            outOfRangeMaxLimitValue: double.NaN
+            isBlankAllowed: true,
+            blankValue: double.NaN,
+            invalidValue: double.NaN
         );
 
         public static DoubleValidation SoundSpeed = new DoubleValidation
@@ -45,9 +46,9 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings
             Lang.HH_Configuration_DataCollection_SoundSpeed,
             Measurements.SoundSpeed,
             1400, 1580,
-            isRequired: true,
-            outOfRangeMinLimitValue: double.NaN,
-            outOfRangeMaxLimitValue: double.NaN
+            isBlankAllowed: true,
+            blankValue: double.NaN,
+            invalidValue: double.NaN
         );
 
         /// <summary>
@@ -58,7 +59,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings
             Lang.HH_Configuration_DataCollection_MountingCorrection,
             Measurements.FractionPercent,
             -0.05, 0.05,
-            isRequired: false
+            isBlankAllowed: true
         );
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using TalteVan.Framework.Configuration;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings

@@ -5,8 +5,8 @@ using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Tools;
+using TalteVan.UI.Mvvm;
 using TalteVan.UI.Validation;
-using TalteVan.UI.Views.DataCollection.DataCollectionDisplay;
 using TalteVan.UI.Views.Utilities.AutomatedBeamCheck;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
@@ -88,7 +88,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
 				})));
 			controlPositionIncrementer.Increment();
 
-			if (_mode == DataFilePropertiesViewMode.NewFile && _dataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
+			if (_mode.IsNewFile() && _dataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
 			{
 				FocusManager.Add(_dischargeModeDischargeEquation = container.AddChild(new ComboBox<DischargeEquation>(
 					Lang.HH_Configuration_Discharge_DischargeEquation,
@@ -118,7 +118,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
 			{
 				LeftSoftButton = AddChild(new Button(
 					backButton,
-					ButtonType.SoftLeftWithBackArrow,
+					ButtonType.SoftLeftWithArrow,
 					(sender, e) => {
 						DoneClick();
 					}));

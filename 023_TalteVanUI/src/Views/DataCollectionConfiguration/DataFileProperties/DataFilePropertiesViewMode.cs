@@ -1,10 +1,8 @@
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Validation;
-using TalteVan.UI.FormsX.Grid;
 using TalteVan.Framework.Data;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Core;
-using TalteVan.UI.Popups;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
 {

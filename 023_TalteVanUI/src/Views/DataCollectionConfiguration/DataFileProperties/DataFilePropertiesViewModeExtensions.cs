@@ -8,7 +8,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DataFileProperties
         /// </summary>
         public static bool IsNewFile(this DataFilePropertiesViewMode value)
         {
-            return value == DataFilePropertiesViewMode.New || value == DataFilePropertiesViewMode.NewFileFromTemplate;
+            return value == DataFilePropertiesViewMode.NewFileFromDefaults || value == DataFilePropertiesViewMode.NewFileFromTemplate;
         }
     }
 }

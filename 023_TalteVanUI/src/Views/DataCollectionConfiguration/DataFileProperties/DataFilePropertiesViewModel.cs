@@ -6,6 +6,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 using TalteVan.UI.Views.Utilities;
 using static TalteVan.Units.Measurements;

@@ -33,7 +33,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DischargeSettings
             // current equation, so it cannot be changed here.
             InitializeComponent(backButton,
                 isTemplate
-                    ? GlobalUtilities.GetEnumValues<DischargeEquation>()
+                    ? GlobalUtilities.EnumGetValues<DischargeEquation>()
                     : new[]
                     {
                         configuration.Discharge.DischargeEquation
@@ -74,8 +74,8 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DischargeSettings
 
             var uncertainties = new[]
             {
-                DischargeUncertainty.ISO,
-                DischargeUncertainty.Subdivision_60,
+                DischargeUncertainty.Iso,
+                DischargeUncertainty.Ive,
             };
             FocusManager.Add(_dischargeUncertainty =
                 scrollBox.AddChild(new ComboBox<DischargeUncertainty>(Lang.HH_Configuration_Discharge_DischargeUncertainty,
@@ -167,8 +167,8 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DischargeSettings
 
                 // The two uncertainty boxes share one row; exactly one is visible, and the
                 // Japanese method shows the fixed single-choice box whose callback does nothing.
-                _dischargeUncertainty.IsVisible = (ViewModel.DischargeEquation != DischargeEquation.JapaneseMethod);
-                _dischargeUncertaintyJapanese.IsVisible = (ViewModel.DischargeEquation == DischargeEquation.JapaneseMethod);
+                _dischargeUncertainty.IsVisible = (ViewModel.DischargeEquation != DischargeEquation.Japanese);
+                _dischargeUncertaintyJapanese.IsVisible = (ViewModel.DischargeEquation == DischargeEquation.Japanese);
             }
 
             // The Japanese-only box is never synced here because its only choice is fixed.

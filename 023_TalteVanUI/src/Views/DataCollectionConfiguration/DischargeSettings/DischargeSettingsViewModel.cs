@@ -2,6 +2,7 @@ using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.DischargeSettings
@@ -40,7 +41,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.DischargeSettings
             // only when the equation is Velocity_Area.
             if (_dischargeUncertainty == Framework.Configuration.DischargeUncertainty.Other)
             {
-                _dischargeUncertainty = Framework.Configuration.DischargeUncertainty.ISO;
+                _dischargeUncertainty = Framework.Configuration.DischargeUncertainty.Iso;
             }
             _dischargeReference = _configuration.Discharge.DischargeReference;
             // Numeric settings are held as display-unit strings and converted back to stored

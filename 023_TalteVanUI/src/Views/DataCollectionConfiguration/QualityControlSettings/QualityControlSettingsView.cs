@@ -5,7 +5,6 @@ using TalteVan.UI.FormsX;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.UI.Validation;
-using TalteVan.UI.Views.DataCollectionConfiguration.MySite;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.QualityControlSettings
 {

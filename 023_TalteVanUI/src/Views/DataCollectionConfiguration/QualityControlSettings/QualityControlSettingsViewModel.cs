@@ -1,6 +1,7 @@
 using TalteVan.Framework.Configuration;
 using TalteVan.Units;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DataCollectionConfiguration.QualityControlSettings

@@ -2,7 +2,6 @@ using TalteVan.UI.FormsX;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.Framework.Configuration;
-using TalteVan.Framework.IO.Handheld;
 using TalteVan.Localization;
 using System;
 using TalteVan.UI.Validation;
@@ -23,7 +22,7 @@ namespace TalteVan.UI.Views.DataCollectionConfiguration.VelocityMethods
         private ComboBox<bool> _sixPoint;
         private ComboBox<bool> _multiPoint;
 
-        public VelocityMethodsView(string backButton, DataCollectionConfiguration configuration, Action saveAction) : base(Lang.HH_Configuration_VelocityMethods_Title)
+        public VelocityMethodsView(string backButton, Framework.Configuration.DataCollectionConfiguration configuration, Action saveAction) : base(Lang.HH_Configuration_VelocityMethods_Title)
         {
             _saveAction = saveAction;
 

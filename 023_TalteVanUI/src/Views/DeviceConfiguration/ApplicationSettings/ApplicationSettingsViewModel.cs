@@ -6,6 +6,7 @@ using TalteVan.Framework.Utilities;
 using TalteVan.Units;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.UI.Validation;
 

@@ -97,7 +97,7 @@ namespace TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates
             _table.TableRowKeyPressed = delegate (object sender, TableRowKeyPressedEventArgs e)
                {
                     var templateName = data[e.Row][0];
-                    if (e.Key == KeypadKey.Enter)
+                    if (e.Key == KeypadKey.Select)
                     {
                         DataFile configuration;
                         try { configuration = ConfigurationTemplatesManager.Load(_templateType, templateName); }
@@ -153,7 +153,7 @@ namespace TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates
                                            using(new SlowOperation()) ConfigurationTemplatesManager.Save(templateName, configuration);
                                    }, popupTopButtons));
                     }
-                    else if (e.Key == KeypadKey.Delete)
+                    else if (e.Key == KeypadKey.Backspace)
                     {
                         Navigator.PushPopupView(new MessageBox(
                                 Localization.Lang.HH_ConfigurationTemplates_DeleteConfirmation + ": " + templateName,

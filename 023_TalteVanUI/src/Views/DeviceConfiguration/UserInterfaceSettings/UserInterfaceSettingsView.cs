@@ -9,9 +9,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Appearance;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;
-using TalteVan.UI.FormsX.Internal;
 using TalteVan.UI.Mvvm;
-using TalteVan.UI.Resources;
 using TalteVan.UI.Tools;
 using View = TalteVan.UI.FormsX.View;
 

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
-using TalteVan.Units.Measurements;
+using static TalteVan.Units.Measurements;
 
 namespace TalteVan.UI.Views.Files.Panels
 {

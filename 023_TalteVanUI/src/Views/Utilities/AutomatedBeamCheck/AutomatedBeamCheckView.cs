@@ -73,7 +73,7 @@ namespace TalteVan.UI.Views.Utilities.AutomatedBeamCheck
                 {
                     View.Navigator.PopView(true);
 
-                    var beamCheck = new BeamCheck(System.Guid.NewGuid(), FrameworkSettings.GetHandheldInfo(),
+                    var beamCheck = new Framework.Data.BeamCheck(System.Guid.NewGuid(), FrameworkSettings.GetHandheldInfo(),
                         ViewModel.ProbeInfo, ViewModel.CollectedData, _warnings);
                     AppContext.DataCollectionModel.BeamChecksSaveData(beamCheck);
 

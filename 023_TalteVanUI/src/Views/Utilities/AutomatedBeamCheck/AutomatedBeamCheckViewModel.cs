@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using TalteVan.Framework.Communication.Probe;
-using TalteVan.Framework.Data.Hed;
 using TalteVan.Framework.Data.Probe;
 using TalteVan.Framework.Data.Probe.Diagnostics;
 using TalteVan.UI.Controls;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.Localization;
 using TalteVan.Units;
@@ -59,7 +59,7 @@ namespace TalteVan.UI.Views.Utilities.AutomatedBeamCheck
 							// Settings and mode are sent on every pass, before each 250 ms wait
 							// for queued diagnostics.
 							AppContext.ProbeCommunicator.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(AppContext.DataCollectionModel.DataFile);
-							AppContext.ProbeCommunicator.Mode = ProbeOperationMode.ProbeDiagnostics;
+							AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Diagnostics;
 							Thread.Sleep(250);
 							var diagnosticsSamples = AppContext.ProbeCommunicator.GetQueuedDiagnosticsData();
 							if (diagnosticsSamples.Any())
@@ -108,7 +108,7 @@ namespace TalteVan.UI.Views.Utilities.AutomatedBeamCheck
 					{
 						// The probe is returned to standby however the loop ends, including on an
 						// exception.
-						AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Standby;
+						AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
 					}
 				})
 				{ IsBackground = true }.Start();

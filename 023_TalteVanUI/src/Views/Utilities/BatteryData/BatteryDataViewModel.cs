@@ -3,6 +3,7 @@ using TalteVan.Framework.BatteriesData;
 using TalteVan.Framework.Device;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.Utilities.BatteryData

@@ -65,7 +65,7 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
         /// </summary>
         public void HandleKeypadKey(KeypadKey key, KeypadKeyState state)
         {
-            if (state != KeypadKeyState.KeyDown)
+            if (state != KeypadKeyState.Down)
             {
                 return;
             }
@@ -74,11 +74,11 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
             {
                 this._selectButtonPressed();
             }
-            else if (key >= KeypadKey.Digit0 && key <= KeypadKey.Digit9)
+            else if (key >= KeypadKey.Numeric0 && key <= KeypadKey.Numeric9)
             {
                 // Digit1 maps to element 0, Digit2 to 1 and so on; Digit0 gives -1, which the
                 // visibility manager receives as it stands.
-                this._lineVisibility.VisibleElement = key - KeypadKey.Digit1;
+                this._lineVisibility.VisibleElement = key - KeypadKey.Numeric1;
                 NotifyChanged();
             }
         }

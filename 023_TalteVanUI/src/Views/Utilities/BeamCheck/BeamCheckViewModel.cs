@@ -12,6 +12,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Appearance;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.Units;
 
@@ -159,7 +160,7 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
                 }
                 finally
                 {
-                    AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Stream;
+                    AppContext.ProbeCommunicator.Mode = ProbeOperationMode.DataCollection;
                 }
             }) { IsBackground = true }.Start();
         }

@@ -5,6 +5,7 @@ using TalteVan.Framework.Communication.Desktop;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Framework.Communication;
 
 namespace TalteVan.UI.Views.Utilities.Communication
@@ -20,7 +21,7 @@ namespace TalteVan.UI.Views.Utilities.Communication
         /// </summary>
         public CommunicationViewModel()
         {
-            AppContext.DesktopCommunicator.Mode = DesktopCommunicatorMode.Active;
+            AppContext.DesktopCommunicator.Mode = DesktopCommunicatorMode.CommunicationOn;
             var statusUpdate = new Thread(delegate()
                                           {
                                               // In UI test mode no polling thread loop runs and
@@ -75,7 +76,7 @@ namespace TalteVan.UI.Views.Utilities.Communication
                 return;
             _isDisposed = true;
 
-            AppContext.DesktopCommunicator.Mode = DesktopCommunicatorMode.Passive;
+            AppContext.DesktopCommunicator.Mode = DesktopCommunicatorMode.Off;
         }
     }
 }

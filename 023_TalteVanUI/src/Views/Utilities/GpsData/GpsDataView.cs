@@ -70,8 +70,8 @@ namespace TalteVan.UI.Views.Utilities.GpsData
             {
                 // The second argument marks latitude (true) versus longitude (false), giving the
                 // converter the right hemisphere form.
-                _latitude.Value = ViewModel.GpsRecord == null ? null : LatitudeLongitudeConverter.NumberToString(ViewModel.GpsRecord.Latitude, true, false, LatitudeLongitudeFormat.DegreesMinutesSecondsDecimal);
-                _longitude.Value = ViewModel.GpsRecord == null ? null : LatitudeLongitudeConverter.NumberToString(ViewModel.GpsRecord.Longitude, false, false, LatitudeLongitudeFormat.DegreesMinutesSecondsDecimal);
+                _latitude.Value = ViewModel.GpsRecord == null ? null : LatitudeLongitudeConverter.NumberToString(ViewModel.GpsRecord.Latitude, true, false, LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection);
+                _longitude.Value = ViewModel.GpsRecord == null ? null : LatitudeLongitudeConverter.NumberToString(ViewModel.GpsRecord.Longitude, false, false, LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection);
                 // Invariant formatting keeps the decimal point fixed whatever language the
                 // interface uses.
                 _altitude.Value = ViewModel.GpsRecord == null ? null : ViewModel.GpsRecord.Altitude.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);

@@ -2,6 +2,7 @@ using System;
 using TalteVan.Framework.Data.Probe;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.Views.Utilities.GpsData
 {

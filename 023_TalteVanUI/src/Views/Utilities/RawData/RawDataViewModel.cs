@@ -9,6 +9,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Controls;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Units;
 
 namespace TalteVan.UI.Views.Utilities.RawData
@@ -85,7 +86,7 @@ namespace TalteVan.UI.Views.Utilities.RawData
                         // Settings and Probe mode are re-sent on every pass, roughly every 250 ms,
                         // rather than once at start.
                         AppContext.ProbeCommunicator.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(AppContext.DataCollectionModel.DataFile);
-                        AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Probe;
+                        AppContext.ProbeCommunicator.Mode = ProbeOperationMode.DataCollection;
                         Thread.Sleep(250);
 
                         // Only the newest queued sample is shown; older ones are dropped so the
@@ -126,7 +127,7 @@ namespace TalteVan.UI.Views.Utilities.RawData
                 {
                     // Runs even if communication throws. The probe goes idle unless a quick
                     // restart of the screen was requested.
-                    if (!_keepProbeOnForQuickRestartOfScreen) AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Idle;
+                    if (!_keepProbeOnForQuickRestartOfScreen) AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                 }
             }) { IsBackground = true }.Start();
         }

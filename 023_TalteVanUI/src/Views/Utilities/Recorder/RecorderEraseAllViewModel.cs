@@ -1,5 +1,6 @@
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.Utilities.Recorder

@@ -2,6 +2,7 @@ using System;
 using TalteVan.Globals;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Tools;
 using TalteVan.UI.Validation;
 

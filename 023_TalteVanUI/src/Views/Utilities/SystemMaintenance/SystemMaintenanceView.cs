@@ -26,7 +26,7 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance
 			var scroll = AddChild<ScrollBox>(new ScrollBox());
             var incrementer = new ControlPositionIncrementer(ControlPositionIncrementerType.ScrollBox);
 
-            FocusManager.Add(scroll.AddChild<Button>(new Button(Lang.HH_Utilities_SystemMaintenance_ForceProbeUpgrade_Title, ButtonType.Large, incrementer.ControlY, KeypadKey.None, (a, b) => View.Navigator.PushPopupView(new MessageBox(Lang.HH_Utilities_SystemMaintenance_ForceProbeUpgrade_ConfirmationWarning, Lang.SS_Common_Warning, MessageBoxButtonType.Cancel, MessageBoxButtonType.Ok, (sender, e) => { if (e.ButtonType == MessageBoxButtonType.Ok) { View.Navigator.PushPopupView(new ForceProbeUpgradeView()); } })))));
+            FocusManager.Add(scroll.AddChild<Button>(new Button(Lang.HH_Utilities_SystemMaintenance_ForceProbeUpgrade_Title, ButtonType.Large, incrementer.ControlY, KeypadKey.Undefined, (a, b) => View.Navigator.PushPopupView(new MessageBox(Lang.HH_Utilities_SystemMaintenance_ForceProbeUpgrade_ConfirmationWarning, Lang.SS_Common_Warning, MessageBoxButtonType.Cancel, MessageBoxButtonType.Ok, (sender, e) => { if (e.ButtonType == MessageBoxButtonType.Ok) { View.Navigator.PushPopupView(new ForceProbeUpgradeView()); } })))));
             incrementer.Increment();
             if (FrameworkSettings.EnableDiagnostics)
             {

@@ -251,7 +251,13 @@ namespace TalteVan.Framework.Communication.Desktop
                                   {
                                       BaudRate = 115200
                                   };
-                comPort.Open("COM200");
+                // Open reports a port it can't open by returning false; the caller expects an
+                // exception then, as from the handheld's port.
+                if (!comPort.Open("COM200"))
+                {
+                    comPort.Dispose();
+                    throw new IOException("Cannot open serial port");
+                }
                 return comPort;
             }
             else

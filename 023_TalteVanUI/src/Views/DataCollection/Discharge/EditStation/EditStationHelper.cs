@@ -14,9 +14,9 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
         public static IList<StationType> GetAvailableStationTypes(Station station)
         {
             var stations = AppContext.DataCollectionModel.DataFile.Stations;
-            // With no stations yet, only transect or single section may be chosen.
+            // With no stations yet, only a bank may be chosen.
             if (!stations.Any())
-                return new[] { StationType.Transect, StationType.SingleSection };
+                return new[] { StationType.LeftBank, StationType.RightBank };
             var firstStation = stations.First();
             var lastStation = stations.Last();
             if (station.Id == firstStation.Id)
@@ -25,14 +25,14 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
                 // is locked to what it already is.
                 if (firstStation != lastStation && lastStation.StationType.IsBank())
                     return new[] { firstStation.StationType };
-                return new[] { StationType.Transect, StationType.SingleSection };
+                return new[] { StationType.LeftBank, StationType.RightBank };
             }
             // A non-first station may never take the first station's type. It also may not take
             // the last station's bank type unless it is that last station.
             var disallowedStationTypes = new List<StationType> { firstStation.StationType };
             if (lastStation.StationType.IsBank() && station.Id != lastStation.Id)
                 disallowedStationTypes.Add(lastStation.StationType);
-            return GlobalUtilities.GetEnumValues<StationType>().Where(st => !disallowedStationTypes.Contains(st)).ToArray();
+            return GlobalUtilities.EnumGetValues<StationType>().Where(st => !disallowedStationTypes.Contains(st)).ToArray();
         }
 
         /// <summary>Determines variables and relationships that are equivalent to using no equation.</summary>
@@ -44,13 +44,13 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
                 return double.NaN;
             if (velocityMethod == VelocityMethod.EightyPercent)
                 return double.NaN;
-            if (stationType == StationType.Unmeasured)
+            if (stationType == StationType.Ice)
             {
                 // Unmeasured stations get 0.88 or 0.92 for these two methods. Every other
                 // combination not ruled out above gets 1.
-                if (velocityMethod == VelocityMethod.FiveSixTenthsMethod)
+                if (velocityMethod == VelocityMethod.FiveTenths)
                     return 0.88;
-                if (velocityMethod == VelocityMethod.SixTenthsMethod)
+                if (velocityMethod == VelocityMethod.SixTenths)
                     return 0.92;
             }
             return 1;

@@ -52,6 +52,27 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 		private readonly IList<StationType> _availableStationTypes;
 
 		/// <summary>
+		/// Edits <paramref name="station"/>, or adds a new station when it is null; a new station
+		/// starts as the first type its position allows.
+		/// </summary>
+		public EditStationView(Station station)
+			: base(station == null ? Lang.HH_DataCollection_EditStation_AddStation_Title : Lang.HH_DataCollection_EditStation_Title)
+		{
+			_station = station ?? new Station();
+			_availableStationTypes = EditStationHelper.GetAvailableStationTypes(_station);
+			if (station == null)
+				_station.StationType = _availableStationTypes.First();
+			if (!_availableStationTypes.Contains(_station.StationType))
+			{
+				CreateInvalidStationTypeView();
+				return;
+			}
+			InitializeComponent();
+			ViewModel = new EditStationViewModel(_station, station == null);
+			RecreateEditingControls();
+		}
+
+		/// <summary>
 		/// Fallback screen when the station type cannot be edited here. Its only action is Cancel,
 		/// which drops the in-progress station without asking.
 		/// </summary>
@@ -115,7 +136,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 
 			// Captured once, before the popup, so the measurements removed on OK are exactly the
 			// ones the warning covered.
-			PointMeasurement[] incompatiblePointMeasurements = _station.GetIncompatiblePointMeasurements();
+			Framework.Data.PointMeasurement[] incompatiblePointMeasurements = _station.GetIncompatiblePointMeasurements();
 			//if there are no incompatible point measurements, no warnings to show
 			if (!incompatiblePointMeasurements.Any())
 			{
@@ -132,7 +153,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 					{
 						return;
 					}
-					foreach (PointMeasurement pm in incompatiblePointMeasurements)
+					foreach (Framework.Data.PointMeasurement pm in incompatiblePointMeasurements)
 					{
 						_station.PointMeasurements.Remove(pm);
 					}
@@ -314,7 +335,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 				FocusManager.Add(_stationType = _scrollBox.AddChild(new ComboBox<StationType>(Lang.HH_DataCollection_EditStation_StationType, incrementer.ControlY, 0,
 					_availableStationTypes.Select(st => st.Translate()),
 					_availableStationTypes,
-					property:(a, b) =>
+					click:(a, b) =>
 					{
 						// The equality check stops a loop: RecreateEditingControls calls
 						// ViewModelPropertyChanged, which sets SelectedKey back.
@@ -328,14 +349,14 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 			incrementer.Increment();
 
 			//station types only have an open water velocity method
-			if (_openWaterVelocityMethodsChangedAfterVelocityMethodControlCreated || (ViewModel.StationType != StationType.Open && _openWaterVelocityMethod != null))
+			if (_openWaterVelocityMethodsChangedAfterVelocityMethodControlCreated || (ViewModel.StationType != StationType.OpenWater && _openWaterVelocityMethod != null))
 			{
 				// After the velocity method list is edited, the open-water combo is dropped even
 				// for open stations so it is rebuilt with the new list.
 				this.RemoveEditControl(ref _openWaterVelocityMethod);
 			}
 
-			if (ViewModel.StationType == StationType.Open)
+			if (ViewModel.StationType == StationType.OpenWater)
 			{
 				if (_openWaterVelocityMethod == null)
 				{
@@ -345,7 +366,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 					FocusManager.Add(_openWaterVelocityMethod = _scrollBox.AddChild(new ComboBox<VelocityMethod>(Lang.HH_DataCollection_EditStation_VelocityMethod + " (" + Lang.HH_DataCollection_EditStation_VelocityMethod_PushForOptions + ")", incrementer.ControlY, 0,
 																	velocityMethods.Select(vm => vm.Translate()),
 																	velocityMethods,
-																	property: (a, b) =>
+																	click: (a, b) =>
 																	{
 																		if (ViewModel.OpenWaterVelocityMethod != _openWaterVelocityMethod.SelectedKey)
 																		{
@@ -446,7 +467,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 					FocusManager.Add(_iceVelocityMethod = _scrollBox.AddChild(new ComboBox<VelocityMethod>(Lang.HH_DataCollection_EditStation_VelocityMethod, incrementer.ControlY, 0,
 																	 velocityMethods.Select(vm => vm.Translate()),
 																	 velocityMethods,
-																	 property: (a, b) =>
+																	 click: (a, b) =>
 																	 {
 																		 if (ViewModel.IceVelocityMethod != _iceVelocityMethod.SelectedKey)
 																		 {
@@ -460,7 +481,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 
 			//manual velocity only when necessary
 			this.RemoveEditControl(ref _manualVelocity);
-			if (ViewModel.GetCurrentVelocityMethod() == VelocityMethod.Manual)
+			if (ViewModel.GetCurrentVelocityMethod() == VelocityMethod.ManualEntry)
 			{
 				FocusManager.Add(_manualVelocity = _scrollBox.AddChild(new TextBox(EditStationValidation.ManualVelocityValidation, incrementer.ControlY, 0, property: (a, b) => ViewModel.ManualVelocity = _manualVelocity.Value)));
 				incrementer.Increment();
@@ -485,8 +506,8 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 			this.RemoveEditControl(ref _addSupplementalData);
 
 			//button to go to supplemental data view since defaults are created based on whether supplemental data exists
-			FocusManager.Add(_addSupplementalData = _scrollBox.AddChild(new Button(Lang.HH_DataCollection_SupplementalData_Add_Title, ButtonType.Large, incrementer.ControlY, mappedKey: KeypadKey.Undefined,
-			 onClick: (a, b) =>
+			FocusManager.Add(_addSupplementalData = _scrollBox.AddChild(new Button(Lang.HH_DataCollection_SupplementalData_Add_Title, ButtonType.Large, incrementer.ControlY, shortcutKey: KeypadKey.Undefined,
+			 click: (a, b) =>
 				 {
 					 Navigator.PushPopupView(new SupplementalDataRecordView(null, (SupplementalDataRecord r) => { }));
 				 })));

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Configuration;
 using TalteVan.UI.Core;
-using TalteVan.UI.Core.Base;
 using TalteVan.UI.Validation;
-using TalteVan.UI.Core.Models;
 using TalteVan.Localization;
-using TalteVan.Units.Measurements;
+using static TalteVan.Units.Measurements;
 
 namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 {
@@ -39,7 +37,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
             _unavailableLocations = AppContext.DataCollectionModel.DataFile.Stations.Where(s => s.Id != _station.Id).Select(s => s.Location).ToArray();
             
             // Set velocity method to Depth for SW, or None for normal.
-            VelocityMethod velocityMethodDefault = AppContext.DataCollectionModel.DataFile.Configuration.Discharge.DischargeEquation == DischargeEquation.ShenNorthwestern ? VelocityMethod.Depth : VelocityMethod.None;
+            VelocityMethod velocityMethodDefault = AppContext.DataCollectionModel.DataFile.Configuration.Discharge.DischargeEquation == DischargeEquation.ShenNorthwestern ? VelocityMethod.DepthOnly : VelocityMethod.None;
             _openWaterVelocityMethod = velocityMethodDefault;
             _iceVelocityMethod = velocityMethodDefault;
 
@@ -61,7 +59,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
             else if (_station.StationType == StationType.Ice)
                 _iceVelocityMethod = _station.VelocityMethod;
 
-            if (_station.VelocityMethod == VelocityMethod.Manual)
+            if (_station.VelocityMethod == VelocityMethod.ManualEntry)
                 _manualVelocity = EditStationValidation.ManualVelocityValidation.ConvertToDisplayUnitAndFormat(_station.ManualVelocity);
 
             _correctionFactor = EditStationValidation.CorrectionFactorValidation.ConvertToDisplayUnitAndFormat(_station.CorrectionFactor);
@@ -229,21 +227,21 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
             {
                 // Under Shen-Northwestern with only None or depth-only methods in the file, an
                 // existing Depth choice is kept instead of being replaced by a point method.
-                if (isShenNorthwesternMethod && OpenWaterVelocityMethod == VelocityMethod.Depth)
+                if (isShenNorthwesternMethod && OpenWaterVelocityMethod == VelocityMethod.DepthOnly)
                 {
-                    OpenWaterVelocityMethod = VelocityMethod.Depth;
+                    OpenWaterVelocityMethod = VelocityMethod.DepthOnly;
                     return;
                 }
                 // A shallow average depth selects the single 0.6 point method, and anything at or
                 // above the configured threshold selects the 0.2/0.8 pair.
                 OpenWaterVelocityMethod = avgDepthInMeters < AppContext.DataCollectionModel.DataFile.Configuration.Discharge.SixTenthsMethodDepth ?
-                                              VelocityMethod.PointSixMeasure :
-                                              VelocityMethod.PointTwoEightMeasure;
+                                              VelocityMethod.SixTenths :
+                                              VelocityMethod.TwoTenthsEightTenths;
             }
             else if (_stationType == StationType.Ice)
             {
                 // Short circuit for Shen-Northwestern equation - see above.
-                if (isShenNorthwesternMethod && _iceVelocityMethod == VelocityMethod.Depth)
+                if (isShenNorthwesternMethod && _iceVelocityMethod == VelocityMethod.DepthOnly)
                     return;
 
                 var waterSurfaceToBottomOfSlushResult = EditStationValidation.WaterSurfaceToBottomOfSlushValidation.Validate(_waterSurfaceToBottomOfSlush);
@@ -269,7 +267,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
                 // of the fixed 0.6 point method used for open water.
                 IceVelocityMethod = avgDepthInMeters < AppContext.DataCollectionModel.DataFile.Configuration.Discharge.SixTenthsMethodDepth ?
                                         AppContext.DataCollectionModel.DataFile.Configuration.Discharge.PreferredUnderIceMethod :
-                                        VelocityMethod.PointTwoEightMeasure;
+                                        VelocityMethod.TwoTenthsEightTenths;
             }
         }
 
@@ -405,7 +403,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
                 // Bottom of ice must be lower than avg depth; however, ignore if exactly equal (within 1e-5) and using None, Manual or Depth method
                 if (waterSurfaceToBottomOfIceResult.Value >= avgDepth &&
                     !(Math.Abs(waterSurfaceToBottomOfIceResult.Value - avgDepth) < 1e-5 &&
-                      (IceVelocityMethod == VelocityMethod.None || IceVelocityMethod == VelocityMethod.Manual || IceVelocityMethod == VelocityMethod.Depth)))
+                      (IceVelocityMethod == VelocityMethod.None || IceVelocityMethod == VelocityMethod.ManualEntry || IceVelocityMethod == VelocityMethod.DepthOnly)))
                 {
                     return new ValidationResult<double>(EditStationValidation.WaterSurfaceToBottomOfIceValidation, false, false, double.NaN, Lang.HH_Validation_NumberOutOfRange);
                 }
@@ -422,7 +420,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
                     if ((waterSurfaceToBottomOfSlushResult.Value <= waterSurfaceToBottomOfIceResult.Value ||
                         waterSurfaceToBottomOfSlushResult.Value >= avgDepth) &&
                         !(Math.Abs(waterSurfaceToBottomOfSlushResult.Value - avgDepth) < 1e-5 &&
-                          (IceVelocityMethod == VelocityMethod.None || IceVelocityMethod == VelocityMethod.Manual || IceVelocityMethod == VelocityMethod.Depth)))
+                          (IceVelocityMethod == VelocityMethod.None || IceVelocityMethod == VelocityMethod.ManualEntry || IceVelocityMethod == VelocityMethod.DepthOnly)))
                     {
                         return new ValidationResult<double>(EditStationValidation.WaterSurfaceToBottomOfSlushValidation, false, false, double.NaN, Lang.HH_Validation_NumberOutOfRange);
                     }
@@ -433,7 +431,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
             // Manual velocity
             var currentVelocityMethod = GetCurrentVelocityMethod();
             ValidationResult<double> manualVelocityResult = null;
-            if (currentVelocityMethod == VelocityMethod.Manual)
+            if (currentVelocityMethod == VelocityMethod.ManualEntry)
             {
                 manualVelocityResult = EditStationValidation.ManualVelocityValidation.Validate(_manualVelocity);
                 if (!manualVelocityResult.IsValid)

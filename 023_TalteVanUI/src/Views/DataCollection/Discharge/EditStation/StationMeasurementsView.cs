@@ -385,7 +385,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
 			})));
 			menuPositionIncrementer.Increment();
 			
-			if (AppContext.DataCollectionModel.DataFile.Configuration.DataCollectionMode == DataCollectionMode.Normal)
+			if (AppContext.DataCollectionModel.DataFile.Configuration.DataCollectionMode == DataCollectionMode.Discharge)
 			{
 				Menu.FocusManager.Add(Menu.AddChild(new Button(Localization.Lang.HH_DataCollection_SupplementalData_Title, ButtonType.MenuButton, menuPositionIncrementer.ControlY, menuPositionIncrementer.ShortcutKey, UIUtilities.LoadGlobalImage("Icons/SupplementalData.png"),
 					delegate(object a, EventArgs b)

@@ -3,6 +3,7 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.EditStation
     using System;
 
     using TalteVan.UI.Mvvm;
+    using TalteVan.Framework.UI.Mvvm;
     using TalteVan.UI.Validation;
 
     /// <summary>

@@ -1,11 +1,9 @@
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals;
 using TalteVan.Localization;
-using TalteVan.UI.Controls.Chart;
 using TalteVan.UI.Core;
 using TalteVan.UI.Validation;
 using TalteVan.Units;
-using TalteVan.Units.Core;
 
 namespace TalteVan.UI.Views.DataCollection.Discharge.SupplementalData
 {

@@ -1,6 +1,7 @@
 using TalteVan.Framework.Data;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DataCollection.Discharge.SupplementalData

@@ -76,13 +76,13 @@ namespace TalteVan.UI.Views.DataCollection.Discharge.SupplementalData
                                                // order.
                                                Navigator.PushNormalView(new SupplementalDataRecordView(AppContext.DataCollectionModel.DataFile.SupplementalData[e.Row], RefreshData));
                                            }
-                                           else if (e.Key == KeypadKey.Delete)
+                                           else if (e.Key == KeypadKey.Backspace)
                                            {
                                                Navigator.PushPopupView(new MessageBox(Lang.HH_DataCollection_SupplementalData_DeleteConfirmation, Lang.SS_Common_Confirmation, MessageBoxButtonType.Yes, MessageBoxButtonType.NoSelected, (sender1, e1) =>
                                                                                                                                                                                                    {
-                                                                                                                                                                                                       // Only a Delete result removes the record; any other
+                                                                                                                                                                                                       // Only a Yes result removes the record; any other
                                                                                                                                                                                                        // button does nothing.
-                                                                                                                                                                                                       if (e1.ButtonType != MessageBoxButtonType.Delete) return;
+                                                                                                                                                                                                       if (e1.ButtonType != MessageBoxButtonType.Yes) return;
                                                                                                                                                                                                        AppContext.DataCollectionModel.DataFile.SupplementalData.Remove(AppContext.DataCollectionModel.DataFile.SupplementalData[e.Row]);
                                                                                                                                                                                                        // The file is saved right after removal so the
                                                                                                                                                                                                        // deletion persists even if the view is left.

@@ -131,7 +131,7 @@ namespace TalteVan.UI.Views.DataCollection.General.AddGeneralStation
             // can be updated.
             if (FrameworkSettings.GpsMode == GpsMode.Manual || ViewModel.Gps != null)
             {
-                FocusManager.Add(_getGps = _scrollBox.AddChild(new Button(ViewModel.Gps == null ? Lang.HH_GpsWaitView_RecordGpsLocation : Lang.HH_GpsWaitView_UpdateGpsLocation, ButtonType.Normal, ci.ControlY, KeypadKey.Zero,
+                FocusManager.Add(_getGps = _scrollBox.AddChild(new Button(ViewModel.Gps == null ? Lang.HH_GpsWaitView_RecordGpsLocation : Lang.HH_GpsWaitView_UpdateGpsLocation, ButtonType.Normal, ci.ControlY, KeypadKey.Numeric0,
                     (a, b) => View.Navigator.PushPopupView(new GpsWaitForPositionView(gpsRecord =>
                     {
                         // A null record means the wait was left without a fix, so the existing

@@ -47,7 +47,7 @@ namespace TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates.NewConfig
                     }
 
                     Navigator.PopView();
-                    (Navigator.TopView as ConfigurationTemplatesView)?.RefreshData(ViewModel.TemplateName);
+                    (Navigator.TopView as ConfigurationTemplatesView)?.RefreshData(ViewModel.TemplateName, -1);
                 }
                 catch (Exception ex)
                 {

@@ -8,6 +8,7 @@ using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates.NewConfigurationTemplate

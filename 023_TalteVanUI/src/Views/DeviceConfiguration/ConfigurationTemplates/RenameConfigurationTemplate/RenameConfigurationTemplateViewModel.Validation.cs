@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
-using TalteVan.Framework.Device.ADCP;
-using TalteVan.Framework.Probe;
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals;
-using TalteVan.Globals.Devices.ADCP;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.Validation;
 using TalteVan.Units;
-using TalteVan.Units.Core;
 
 namespace TalteVan.UI.Views.DeviceConfiguration.ConfigurationTemplates.RenameConfigurationTemplate
 {

@@ -4,7 +4,7 @@ using TalteVan.Globals;
 using TalteVan.Globals.Tools;
 using TalteVan.UI.Controls.D3Charting;
 using TalteVan.UI.Mvvm;
-using TalteVan.Units.Measurements;
+using static TalteVan.Units.Measurements;
 using System.Globalization;
 using System.Linq;
 using System.Windows;

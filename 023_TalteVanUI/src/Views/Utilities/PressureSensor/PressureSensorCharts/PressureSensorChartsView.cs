@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using TalteVan.Framework.Discharge;
 using TalteVan.Globals;
 using TalteVan.UI.Core;
 using TalteVan.UI.Controls;
 using TalteVan.UI.FormsX;
-using TalteVan.UI.Graphics;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Tools;
-using UnhandledExceptionEventArgs = TalteVan.UI.Core.UnhandledExceptionEventArgs;
 using TalteVan.Localization;
 using TalteVan.Units;
 using TalteVan.Framework;
@@ -41,7 +38,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorCharts
                                                     {
                                                         new KeyValuePair<string, string>(Lang.HH_Utilities_PressureSensorCharts_AirPressure, Measurements.Pressure.ConvertToDisplayUnitAndFormatWithUnitName(viewModel.AirPressure)),
                                                         new KeyValuePair<string, string>(Lang.HH_Configuration_DataCollection_Salinity, Measurements.Salinity.ConvertToDisplayUnitAndFormatWithUnitName(viewModel.Salinity)),
-                                                        new KeyValuePair<string, string>(Lang.SS_Common_Latitude, viewModel.GpsPosition==null? "" : LatitudeLongitudeConverter.NumberToString(viewModel.GpsPosition.Latitude, true, false)),
+                                                        new KeyValuePair<string, string>(Lang.SS_Common_Latitude, viewModel.GpsPosition==null? "" : LatitudeLongitudeConverter.NumberToString(viewModel.GpsPosition.Latitude, true, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection)),
                                                         new KeyValuePair<string, string>(Lang.SS_Common_Altitude, viewModel.GpsPosition==null? "" : Measurements.Distance.ConvertToDisplayUnitAndFormatWithUnitName(viewModel.GpsPosition.Altitude)),
                                                         new KeyValuePair<string, string>(Lang.HH_Utilities_PressureSensorCharts_ProbeOffsetFromWadingRodBottom, Measurements.Distance.ConvertToDisplayUnitAndFormatWithUnitName(FrameworkSettings.ProbeOffsetFromWadingRodBottom))
                                                     },

@@ -10,6 +10,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Controls;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Units;
 
 namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorCharts
@@ -81,7 +82,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorCharts
                     {
                         // However the loop ends, including by an exception, the probe is returned
                         // to idle.
-                        AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Idle;
+                        AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                     }
                 })
             {

@@ -1,7 +1,5 @@
-using TalteVan.Tools.Calibration;
 using TalteVan.UI.Controls;
 using TalteVan.UI.FormsX;
-using TalteVan.UI.Resources;
 using TalteVan.UI.Tools;
 using System.CodeDom;
 

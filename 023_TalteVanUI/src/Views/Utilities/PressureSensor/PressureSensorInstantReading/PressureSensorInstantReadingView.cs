@@ -8,13 +8,12 @@ using TalteVan.Framework.Utilities;
 using TalteVan.Localization;
 using TalteVan.UI.Appearance;
 using TalteVan.UI.FormsX;
-using TalteVan.UI.Images;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Core;
 using TalteVan.UI.Tools;
 using TalteVan.UI.Views.DataCollection.PointMeasurement;
 using TalteVan.Units;
-using TalteVan.UI.Views.DataCollectionConfiguration.ProbeChannel;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReading
 {
@@ -95,7 +94,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
 		{
 			// The Dot key skips only while the skip label is visible, meaning before Start. The
 			// result has NaN pressure, and the Done handler uses that to show "skip".
-			if (_canSkip && _skipLabel != null && _skipLabel.IsVisible && !_doneStateProcessed && key == KeypadKey.Dot && state == KeypadKeyState.Down)
+			if (_canSkip && _skipLabel != null && _skipLabel.IsVisible && !_doneStateProcessed && key == KeypadKey.Decimal && state == KeypadKeyState.Down)
 			{
 				ViewModel.Result = new PressureSensorMeasurementDetails(DateTime.MinValue, double.NaN, double.NaN, double.NaN, double.NaN, null, XyzData.UndefinedValue, double.NaN, null, double.NaN);
 				ViewModel.InstantReadingStage = InstantReadingStage.Done;

@@ -11,6 +11,7 @@ using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using Thread = System.Threading.Thread;
 
 namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReading
@@ -77,7 +78,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
                             AppContext.SafeInvoke(probeDataRetrieved);
                         }
 
-                        if (_instantReadingStage == InstantReadingStage.Waiting)
+                        if (_instantReadingStage == InstantReadingStage.Preparing)
                         {
                             continue;
                         }
@@ -114,8 +115,8 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
                             }
 
                             // At least 6 samples are needed, and for readings other than
-                            // ToToTheAir a despiked water speed is also needed.
-                            if (data.Count < 6 || _readingType != InstantReadingType.ToToTheAir && double.IsNaN(despiker.DespikedWaterSpeed))
+                            // the calibration in air a despiked water speed is also needed.
+                            if (data.Count < 6 || _readingType != InstantReadingType.Calibration && double.IsNaN(despiker.DespikedWaterSpeed))
                             {
                                 continue;
                             }
@@ -129,7 +130,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
 
                                 Result = new PressureSensorMeasurementDetails(DateTime.UtcNow,
                                     avg,
-                                    _readingType == InstantReadingType.ToToTheAir ? avg : FrameworkSettings.LastAirPressureOrNan,
+                                    _readingType == InstantReadingType.Calibration ? avg : FrameworkSettings.LastAirPressureOrNan,
                                     AppContext.ProbeCommunicator.Salinity,
                                     data.Average(r => r.Sensors.Temperature),
                                     probeInfo,
@@ -153,7 +154,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
                 {
                     // The probe is always set back to Idle, including on a break, on dispose or
                     // after an exception.
-                    AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Idle;
+                    AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                 }
 
             }) { IsBackground = true }.Start();

@@ -5,6 +5,7 @@ using TalteVan.Framework.Communication.Probe;
 using TalteVan.Globals;
 using TalteVan.UI.Core;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.Views.Utilities.SystemMaintenance.BatteryLogger
 {
@@ -86,7 +87,7 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance.BatteryLogger
 	            {
 	                // Runs on exit and on exceptions, returning the probe to standby and normal
 	                // battery polling.
-	                AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Standby;
+	                AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                     AppContext.HardwareManager.PowerModuleAndGpsDriver.BatteryLevelFastUpdate = false;
                 }
 	        })

@@ -3,7 +3,6 @@ using TalteVan.Framework.Communication.Probe;
 using TalteVan.Localization;
 using TalteVan.UI.Core;
 using TalteVan.UI.FormsX;
-using UIUtilities = TalteVan.UI.Tools.Utilities;
 
 namespace TalteVan.UI.Views.Utilities.SystemMaintenance.ForceProbeUpgrade
 {
@@ -21,7 +20,7 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance.ForceProbeUpgrade
             // Settings are reset before the mode changes, so the self-test starts from default
             // probe settings.
             AppContext.ProbeCommunicator.ResetSettingsToDefaults();
-            AppContext.ProbeCommunicator.Mode = ProbeOperationMode.SelfTest;
+            AppContext.ProbeCommunicator.Mode = ProbeOperationMode.ForceFirmwareUpgrade;
 
             new Thread(() =>
                 {
@@ -31,7 +30,7 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance.ForceProbeUpgrade
                     while (!IsDisposed)
                     {
                         Thread.Sleep(100);
-                        if (AppContext.ProbeCommunicator.Mode != ProbeOperationMode.Startup)
+                        if (AppContext.ProbeCommunicator.Mode != ProbeOperationMode.Off)
                         {
                             continue;
                         }
@@ -70,7 +69,7 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance.ForceProbeUpgrade
             }
             // Returning the probe to Startup mode when the view closes ends the self-test; the
             // IsDisposed check keeps this from running twice.
-            AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Startup;
+            AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
             base.Dispose(disposing);
         }
     }

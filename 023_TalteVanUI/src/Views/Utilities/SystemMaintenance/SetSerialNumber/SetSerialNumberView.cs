@@ -2,7 +2,6 @@ using TalteVan.Globals;
 using TalteVan.Localization;
 using TalteVan.UI.FormsX;
 using Tools = TalteVan.UI.Tools;
-using UIUtilities = TalteVan.UI.Tools.Utilities;
 using TalteVan.UI.Validation;
 
 namespace TalteVan.UI.Views.Utilities.SystemMaintenance.SetSerialNumber

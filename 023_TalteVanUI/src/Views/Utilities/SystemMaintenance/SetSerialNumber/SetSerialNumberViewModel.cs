@@ -10,15 +10,11 @@ using TalteVan.Framework.Utilities;
 using TalteVan.Framework;
 
 using TalteVan.UI.Core;
-using TalteVan.UI.Core.ViewManagement;
 using TalteVan.UI.Mvvm;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.UI.FormsX;
 using TalteVan.UI.Validation;
 
-using CFO = TalteVan.UI.FormsX.FormsXConstants.Offsets;
-using CFF = TalteVan.UI.FormsX.FormsXConstants.Fonts;
-using AS = TalteVan.UI.FormsX.ApplicationStyles;
-using CFX = TalteVan.UI.FormsX.FormsXConstants;
 
 
 namespace TalteVan.UI.Views.Utilities.SystemMaintenance.SetSerialNumber
