@@ -33,6 +33,10 @@ namespace TalteVan.UI
 
       try
       {
+        // The texts first: the measurements take their names from them.
+        TalteVan.Localization.LibraryInitializer.Initialize();
+        TalteVan.Units.LibraryInitializer.Initialize();
+
         Application application = new Application();
         AppContext.Dispatcher = application.Dispatcher;
 

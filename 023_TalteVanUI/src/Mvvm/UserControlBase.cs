@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using TalteVan.Framework.UI.Mvvm;
 
 namespace TalteVan.UI.Mvvm
 {

@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace TalteVan.Globals
 {
-    public static class GlobalConstants
+    public static partial class GlobalConstants
     {
         public const string BuildVersion = "1.6.7";
         public const string CompanyName = "TalteVan";

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Xceed.Wpf.Toolkit;
 
 namespace TalteVan.UI.Controls.SmartDialog
 {

@@ -141,7 +141,7 @@ namespace TalteVan.UI.Utilities.ConverterImplementations
 
             // Fallback for any other type, so unknown enums still show readable words instead of a
             // raw name.
-            return value.ToString().ConvertPascalCaseToStringWithSpaces();
+            return GlobalUtilities.ConvertPascalCaseToStringWithSpaces(value.ToString());
         }
 
         /// <summary>

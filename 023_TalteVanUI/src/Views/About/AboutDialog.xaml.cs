@@ -5,7 +5,7 @@ using TalteVan.Globals;
 
 namespace TalteVan.UI.Views.About
 {
-    public class AboutDialogModel : Mvvm.ModelBase
+    public class AboutDialogModel : ModelBase
     {
         public AboutDialogModel()
         {

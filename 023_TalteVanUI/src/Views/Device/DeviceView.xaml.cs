@@ -19,12 +19,11 @@ using TalteVan.UI.Controls.InputBox;
 using TalteVan.UI.Controls.MessageBox;
 using TalteVan.UI.Mvvm.SharedModels;
 using TalteVan.UI.Mvvm.SharedModels.Device;
-using TalteVan.UI.Mvvm.ViewModels.Device;
 using TalteVan.UI.Utilities;
-using TalteVan.UI.Utilities.Collections;
+using TalteVan.UI.Mvvm;
+using Talrarel.Framework.UI.Collections;
 using TalteVan.UI.Views.Device.DownloadOptions;
 using TalteVan.UI.Views.Device.Templates;
-using Utilities = TalteVan.UI.Mvvm.Utilities;
 
 
 namespace TalteVan.UI.Views.Device
@@ -52,14 +51,14 @@ namespace TalteVan.UI.Views.Device
                             return;
                         // On disconnect the content view closes before the message is shown, so
                         // the user is not left browsing a dead device.
-                        if (e.PropertyName == "DeviceStatus" && ViewModel.HandheldCommunicator.DeviceStatus == DeviceStatus.Disconnected)
+                        if (e.PropertyName == "DeviceStatus" && ViewModel.HandheldCommunicator.DeviceStatus == DeviceStatus.NotConnected)
                         {
                             AppContext.MainWindow.ViewModel.CloseContentView();
                             MessageBoxEx.Show(Window.GetWindow(this), Lang.PC_Device_DeviceDisconnected, Lang.SS_Common_Information, MessageBoxIcon.CustomOrNone);
                         }
                     };
                     
-                    if (ViewModel.HandheldCommunicator.DeviceStatus == DeviceStatus.Connected)
+                    if (ViewModel.HandheldCommunicator.DeviceStatus == DeviceStatus.Ready)
                         await PopulateFilesAndCheckForCrashReports();
                 }
             };
@@ -115,7 +114,7 @@ namespace TalteVan.UI.Views.Device
                 if (!string.IsNullOrWhiteSpace(systemCommand.Response))
                 {
                     var result = await MessageBoxEx.ShowAsync(Window.GetWindow(this), systemCommand.Response, "SysCmd response",
-                                                              icon: MessageBoxIcon.CustomOrNone, buttons: new[] { "Copy to Clipboard", "Close" }, clickOnReturnDefaultResult: 0);
+                                                              icon: MessageBoxIcon.CustomOrNone, buttons: new[] { "Copy to Clipboard", "Close" }, defaultButton: 0);
                     if (result == null)
                         return;
 
@@ -356,10 +355,10 @@ namespace TalteVan.UI.Views.Device
                     // size, so the final percentage may not land exactly on 100.
                     bytesDownloaded += buffer.Length;
 
-                    // AppendNumber starts the suffix at 2. If "log.csv" exists, the new file
+                    // KeepBoth starts the suffix at 2. If "log.csv" exists, the new file
                     // becomes "log_2.csv", then "log_3.csv", and so on. The invariant format keeps
                     // the digits Western in every culture.
-                    if (File.Exists(localPath) && options.ConflictResolution == DownloadConflictResolution.AppendNumber)
+                    if (File.Exists(localPath) && options.ConflictResolution == DownloadConflictResolution.KeepBoth)
                     {
                         var localPath2 = localPath; var index = 1;
                         while (File.Exists(localPath2))
@@ -415,7 +414,7 @@ namespace TalteVan.UI.Views.Device
 
                 // warningButtonIndex marks Cancel, and only button 0 (Ok) goes on to delete.
                 var result = await MessageBoxEx.ShowAsync(Window.GetWindow(this), deleteConfirmation, Lang.SS_Common_Warning,
-                                                          buttons: new[] { Lang.SS_Common_Ok, Lang.SS_Common_Cancel }, warningButtonIndex: 1, icon: MessageBoxIcon.Warning);
+                                                          buttons: new[] { Lang.SS_Common_Ok, Lang.SS_Common_Cancel }, defaultButton: 1, icon: MessageBoxIcon.Warning);
                 if (result == null) return;
                 if (result.ButtonIndex != 0) return;
 
@@ -522,7 +521,7 @@ namespace TalteVan.UI.Views.Device
                 if (!selectedFolderItem.NativeInfo.IsDirectory)
                 {
                     var result = await MessageBoxEx.ShowAsync(Window.GetWindow(this), "Run file: " + selectedFolderItem.NativeInfo.Name, "Confirmation",
-                        buttons: new[] { "OK", "Cancel" }, warningButtonIndex: 1, icon: MessageBoxIcon.Question);
+                        buttons: new[] { "OK", "Cancel" }, defaultButton: 1, icon: MessageBoxIcon.Question);
                     if (result == null) return;
 
                     if (ViewModel == null)
@@ -624,7 +623,7 @@ namespace TalteVan.UI.Views.Device
             var result = await MessageBoxEx.ShowAsync(Window.GetWindow(this),
                                                       Lang.PC_Device_CrashReportsFoundSubmitToSupport,
                                                       Lang.SS_Common_Question, buttons: new[] { Lang.SS_Common_Yes, Lang.SS_Common_No, Lang.SS_DoNotShowAgain }, 
-                                                      clickOnReturnDefaultResult: 0, icon: MessageBoxIcon.Question);
+                                                      defaultButton: 0, icon: MessageBoxIcon.Question);
             // Button 0 is Yes, 1 is No, and 2 is "do not show again", which turns the check off
             // permanently.
             if (result == null || result.ButtonIndex == 1 || ViewModel == null)

@@ -4,7 +4,7 @@ using TalteVan.Framework.Communication.Handheld.Commands;
 using TalteVan.Globals;
 using TalteVan.UI.Mvvm.SharedModels;
 using TalteVan.UI.Mvvm.SharedModels.Device;
-using TalteVan.UI.Utilities.Collections;
+using Talrarel.Framework.UI.Collections;
 using TalteVan.UI.Views.Main;
 using System;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace TalteVan.UI.Views.Device
     /// View model for the connected device page: device info, upgrade availability, the folder
     /// listing with its selection state, and the current remote path.
     /// </summary>
-    public class DeviceViewModel : Mvvm.ModelBase, IDisposable
+    public class DeviceViewModel : ModelBase, IDisposable
     {
         public DeviceViewModel(HandheldCommunicator handheldCommunicator)
         {

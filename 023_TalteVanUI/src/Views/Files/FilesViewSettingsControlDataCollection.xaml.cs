@@ -2,7 +2,6 @@ using TalteVan.UI.Mvvm;
 
 namespace TalteVan.UI.Views.Files
 {
-    using TalteVan.UI.ViewModels.Files;
     using System;
     using System.Windows.Input;
 

@@ -19,12 +19,11 @@ using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 
 using TalteVan.Units;
-using TalteVan.Units.Conversions;
 
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Controls.MessageBox;
 
-using MigraDoc.Rendering;
+using MigraDocCore.Rendering;
 
 namespace TalteVan.UI.Views.Files
 {
@@ -38,16 +37,16 @@ namespace TalteVan.UI.Views.Files
             // element has no layout to render; it is hidden again at the end of the handler.
             SummaryChartsGrid.Visibility = Visibility.Visible;
 
-            MigraDoc.DocumentObjectModel.Document document = new MigraDoc.DocumentObjectModel.Document();
+            MigraDocCore.DocumentObjectModel.Document document = new MigraDocCore.DocumentObjectModel.Document();
             document.Info.Title = Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_FileInformation_DataCollectionEngine2;
 
-            MigraDoc.DocumentObjectModel.Style style = document.Styles["Normal"];
+            MigraDocCore.DocumentObjectModel.Style style = document.Styles["Normal"];
             style.Font.Name = "Verdana";
 
             style = document.Styles["Header"];
             // The right tab stop at 16 cm aligns the tab-prefixed date in the header with the
             // right edge of the text area.
-            style.ParagraphFormat.AddTabStop("16cm", MigraDoc.DocumentObjectModel.TabAlignment.Right);
+            style.ParagraphFormat.AddTabStop("16cm", MigraDocCore.DocumentObjectModel.TabAlignment.Right);
 
             style = document.Styles.AddStyle("Title", "Normal");
             style.Font.Name = "Verdana";
@@ -58,27 +57,27 @@ namespace TalteVan.UI.Views.Files
             style.Font.Name = "Verdana";
             style.Font.Size = 10;
 
-            MigraDoc.DocumentObjectModel.Section section = document.AddSection();
-            MigraDoc.DocumentObjectModel.HeaderFooter headerFooter = section.Headers.Primary;
+            MigraDocCore.DocumentObjectModel.Section section = document.AddSection();
+            MigraDocCore.DocumentObjectModel.HeaderFooter headerFooter = section.Headers.Primary;
             DateTime d = DateTime.Now;
             // The leading tab moves the date to the right-aligned tab stop.
             string date = "\t" + d.ToString();
             headerFooter.AddParagraph(date);
             headerFooter.Format.SpaceAfter = "0.5cm";
 
-            MigraDoc.DocumentObjectModel.Tables.Table table;
-            MigraDoc.DocumentObjectModel.Tables.Column column;
-            MigraDoc.DocumentObjectModel.Tables.Row row;
+            MigraDocCore.DocumentObjectModel.Tables.Table table;
+            MigraDocCore.DocumentObjectModel.Tables.Column column;
+            MigraDocCore.DocumentObjectModel.Tables.Row row;
 
             table = document.LastSection.AddTable();
             table.Borders.Visible = false;
             table.TopPadding = 5;
             table.BottomPadding = 5;
 
-            column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(4));
-            column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
-            column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(13));
-            column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Right);
+            column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(4));
+            column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
+            column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(13));
+            column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right);
             table.Rows.Height = 50;
 
             row = table.AddRow();
@@ -101,15 +100,15 @@ namespace TalteVan.UI.Views.Files
             }
 
             // The logo is fixed at 2 cm high, and its width follows from the locked aspect ratio.
-            MigraDoc.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(imagePath);
+            MigraDocCore.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(imagePath);
             image.Height = "2cm";
             image.LockAspectRatio = true;
-            row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+            row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_SummaryTitle);
             row.Cells[1].Style = "Title";
 
-            MigraDoc.DocumentObjectModel.Shapes.Charts.Chart chart; // Chart to be inserted into document
-            MigraDoc.DocumentObjectModel.Shapes.Charts.Series series;
+            MigraDocCore.DocumentObjectModel.Shapes.Charts.Chart chart; // Chart to be inserted into document
+            MigraDocCore.DocumentObjectModel.Shapes.Charts.Series series;
 
             // A zero width or height would make RenderTargetBitmap throw, so a view that has not
             // been laid out is left out of the report.
@@ -438,93 +437,93 @@ namespace TalteVan.UI.Views.Files
 
                         #region Beam Check SNR
                         chart = section.AddChart();
-                        chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                        chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                         chart.Width = "16cm";
                         chart.Height = "5cm";
 
                         table = chart.HeaderArea.AddTable();
                         table.Borders.Visible = false;
-                        column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(12));
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
+                        column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(12));
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
                         column = table.AddColumn();
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Center);
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center);
 
                         row = table.AddRow();
-                        row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
-                        MigraDoc.DocumentObjectModel.Tables.Cell leftCell, rightCell2, rightCell3;
+                        MigraDocCore.DocumentObjectModel.Tables.Cell leftCell, rightCell2, rightCell3;
                         leftCell = row.Cells[0];
                         leftCell.AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck + " " + Lang.PC_OpenFile_FileTab_StationTable_Snr + "(" + Measurements.Snr.DisplayUnit.Abbreviation + ")");
 
                         if (snrWarning)
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Fail);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         }
                         else
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Pass);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                         }
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(snr1);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Averaged Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(snr1Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(snr2);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Averaged Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(snr2Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         if (check.ProbeInfo.NumberOfBeams > 2)
                         {
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(snr3);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 0.5;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                             // Averaged Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(snr3Avg);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 2;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
                         }
 
                         // Configure Axes
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         // The X axis runs from sample 1 to the sample count, so its points are
                         // sample numbers, not times.
                         chart.XAxis.MaximumScale = count;
                         chart.XAxis.MinimumScale = 1;
                         // This second assignment overrides the Outside tick mark set two lines
                         // above.
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
                         chart.XAxis.TickLabels.Font.Size = 6;
                         chart.XAxis.Title.Font.Size = 8;
 
-                        chart.YAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         // The axis is padded by 10% of the data range on each side, then rounded
                         // outward to whole units. Example: SNR from 20 to 40 gives a range of 20,
                         // a scale of 18 to 42, and a major tick of floor(0.2 * 24 * 1000) / 1000 =
@@ -535,7 +534,7 @@ namespace TalteVan.UI.Views.Files
                         // decimals, so about five gridlines are drawn.
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
-                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Dash;
+                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
                         chart.YAxis.Title.Font.Size = 8;
                         chart.YAxis.TickLabels.Font.Size = 6;
 
@@ -549,19 +548,19 @@ namespace TalteVan.UI.Views.Files
 
                         #region Beam Check Noise
                         chart = section.AddChart();
-                        chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                        chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                         chart.Width = "16cm";
                         chart.Height = "5cm";
 
                         table = chart.HeaderArea.AddTable();
                         table.Borders.Visible = false;
-                        column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(12));
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
+                        column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(12));
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
                         column = table.AddColumn();
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Center);
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center);
 
                         row = table.AddRow();
-                        row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                         leftCell = row.Cells[0];
                         leftCell.AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck + " " + Lang.PC_OpenFile_BeamCheckFile_BeamStatistics_NoiseLevel + "(" + Measurements.Counts.DisplayUnit.Abbreviation + ")");
@@ -569,73 +568,73 @@ namespace TalteVan.UI.Views.Files
                         if (noiseWarning)
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Fail);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         }
                         else
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Pass);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                         }
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(noise1);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(noise1Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(noise2);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(noise2Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         if (check.ProbeInfo.NumberOfBeams > 2)
                         {
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(noise3);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 0.5;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(noise3Avg);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 2;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
                         }
 
                         // Configure Axes
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         chart.XAxis.MaximumScale = count;
                         chart.XAxis.MinimumScale = 1;
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
                         chart.XAxis.TickLabels.Font.Size = 6;
                         chart.XAxis.Title.Font.Size = 8;
 
-                        chart.YAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         chart.YAxis.MaximumScale = Math.Ceiling(noiseMax + 0.1 * (noiseMax - noiseMin));
                         chart.YAxis.MinimumScale = Math.Floor(noiseMin - 0.1 * (noiseMax - noiseMin));
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
-                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Dash;
+                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
                         chart.YAxis.Title.Font.Size = 8;
                         chart.YAxis.TickLabels.Font.Size = 6;
 
@@ -649,19 +648,19 @@ namespace TalteVan.UI.Views.Files
 
                         #region Beam Check PeakSnr
                         chart = section.AddChart();
-                        chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                        chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                         chart.Width = "16cm";
                         chart.Height = "5cm";
 
                         table = chart.HeaderArea.AddTable();
                         table.Borders.Visible = false;
-                        column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(12));
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
+                        column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(12));
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
                         column = table.AddColumn();
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Center);
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center);
 
                         row = table.AddRow();
-                        row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                         rightCell2 = row.Cells[0];
                         rightCell2.AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck + " " + Lang.PC_OpenFile_BeamCheckFile_BeamStatistics_PeakLevel + "(" + Measurements.Snr.DisplayUnit.Abbreviation + ")");
@@ -669,73 +668,73 @@ namespace TalteVan.UI.Views.Files
                         if (peakSnrWarning)
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Fail);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         }
                         else
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Pass);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                         }
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakSnr1);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakSnr1Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakSnr2);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakSnr2Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         if (check.ProbeInfo.NumberOfBeams > 2)
                         {
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(peakSnr3);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 0.5;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(peakSnr3Avg);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 2;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
                         }
 
                         // Configure Axes
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         chart.XAxis.MaximumScale = count;
                         chart.XAxis.MinimumScale = 1;
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
                         chart.XAxis.TickLabels.Font.Size = 6;
                         chart.XAxis.Title.Font.Size = 8;
 
-                        chart.YAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         chart.YAxis.MaximumScale = Math.Ceiling(peakSnrMax + 0.1 * (peakSnrMax - peakSnrMin));
                         chart.YAxis.MinimumScale = Math.Floor(peakSnrMin - 0.1 * (peakSnrMax - peakSnrMin));
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
-                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Dash;
+                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
                         chart.YAxis.Title.Font.Size = 8;
                         chart.YAxis.TickLabels.Font.Size = 6;
 
@@ -749,19 +748,19 @@ namespace TalteVan.UI.Views.Files
 
                         #region Beam Check PeakPos
                         chart = section.AddChart();
-                        chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                        chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                         chart.Width = "16cm";
                         chart.Height = "5cm";
 
                         table = chart.HeaderArea.AddTable();
                         table.Borders.Visible = false;
-                        column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(12));
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
+                        column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(12));
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
                         column = table.AddColumn();
-                        column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Center);
+                        column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center);
 
                         row = table.AddRow();
-                        row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                         rightCell3 = row.Cells[0];
                         rightCell3.AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck + " " + Lang.PC_OpenFile_BeamCheckFile_BeamStatistics_PeakPosition + "(" + Measurements.Distance.DisplayUnit.Abbreviation + ")");
@@ -769,68 +768,68 @@ namespace TalteVan.UI.Views.Files
                         if (peakPosWarning)
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Fail);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         }
                         else
                         {
                             row.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck_Pass);
-                            row.Cells[1].Shading.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            row.Cells[1].Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                         }
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakPos1);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakPos1Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Red;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Red;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakPos2);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 0.5;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         // Series Data
                         series = chart.SeriesCollection.AddSeries();
                         series.Add(peakPos2Avg);
-                        series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+                        series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
                         series.LineFormat.Width = 2;
-                        series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                        series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                         if (check.ProbeInfo.NumberOfBeams > 2)
                         {
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(peakPos3);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 0.5;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                             // Series Data
                             series = chart.SeriesCollection.AddSeries();
                             series.Add(peakPos3Avg);
-                            series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.Green;
+                            series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.Green;
                             series.LineFormat.Width = 2;
-                            series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                            series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
                         }
 
                         // Configure Axes
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         chart.XAxis.MaximumScale = count;
                         chart.XAxis.MinimumScale = 1;
-                        chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
+                        chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
                         chart.XAxis.TickLabels.Font.Size = 6;
                         chart.XAxis.Title.Font.Size = 8;
 
-                        chart.YAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                        chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                         // Peak position values can be small fractions, so the padded scale is
                         // rounded outward to three decimals rather than to whole units. The extra
                         // 0.001 on each side keeps the span above zero when every sample is equal.
@@ -838,7 +837,7 @@ namespace TalteVan.UI.Views.Files
                         chart.YAxis.MinimumScale = Math.Floor(1000 * (peakPosMin - 0.1 * (peakPosMax - peakPosMin) - 0.001)) / 1000;
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
-                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Dash;
+                        chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
                         chart.YAxis.Title.Font.Size = 8;
                         chart.YAxis.TickLabels.Font.Size = 6;
 
@@ -854,7 +853,7 @@ namespace TalteVan.UI.Views.Files
                         // The chart is used only for its bordered header area, which lists the
                         // warnings. No series is added to it.
                         chart = section.AddChart();
-                        chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                        chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                         chart.Width = "16cm";
                         // This box is shorter than the 5 cm data charts because it holds only text
                         // lines.
@@ -873,7 +872,7 @@ namespace TalteVan.UI.Views.Files
                             chart.HeaderArea.AddParagraph("\t\t" + Lang.PC_OpenFile_BeamCheckFile_NoWarnings);
                         }
                         chart.HeaderArea.AddParagraph(" ");
-                        chart.HeaderArea.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Solid;
+                        chart.HeaderArea.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Solid;
                         chart.HeaderArea.LineFormat.Width = 1;
                         #endregion Beam Check QC Messages
                     }
@@ -919,36 +918,36 @@ namespace TalteVan.UI.Views.Files
                 if (ViewModel.FlowTrackerDataFile.AirPressureMeasurements.Count > 1)
                 {
                     chart = section.AddChart();
-                    chart.Type = MigraDoc.DocumentObjectModel.Shapes.Charts.ChartType.Line;
+                    chart.Type = MigraDocCore.DocumentObjectModel.Shapes.Charts.ChartType.Line;
                     chart.Width = "16cm";
                     chart.Height = "5cm";
 
                     table = chart.HeaderArea.AddTable();
                     table.Borders.Visible = false;
-                    column = table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(12));
-                    column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Left);
+                    column = table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(12));
+                    column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left);
                     column = table.AddColumn();
-                    column.Format.Alignment = (MigraDoc.DocumentObjectModel.ParagraphAlignment.Center);
+                    column.Format.Alignment = (MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center);
 
                     row = table.AddRow();
-                    row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                     // Series Data
                     series = chart.SeriesCollection.AddSeries();
                     series.Add(absPressure);
-                    series.LineFormat.Color = MigraDoc.DocumentObjectModel.Colors.BlueViolet;
+                    series.LineFormat.Color = MigraDocCore.DocumentObjectModel.Colors.BlueViolet;
                     series.LineFormat.Width = 2;
-                    series.MarkerStyle = MigraDoc.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
+                    series.MarkerStyle = MigraDocCore.DocumentObjectModel.Shapes.Charts.MarkerStyle.None;
 
                     // Configure Axes
-                    chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                    chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                     chart.XAxis.MaximumScale = count;
                     chart.XAxis.MinimumScale = 1;
-                    chart.XAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
+                    chart.XAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.None;
                     chart.XAxis.TickLabels.Font.Size = 6;
                     chart.XAxis.Title.Font.Size = 8;
 
-                    chart.YAxis.MajorTickMark = MigraDoc.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
+                    chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
                     // Pressure is padded by 10% of the range plus 0.1 on each side, then rounded
                     // outward to two decimals. Example: 101.2 to 101.5 gives a scale of 101.07 to
                     // 101.63 and a tick of floor(0.2 * 0.56 * 100) / 100 = 0.11.
@@ -956,7 +955,7 @@ namespace TalteVan.UI.Views.Files
                     chart.YAxis.MinimumScale = Math.Floor(100 * (minValue - 0.1 * (maxValue - minValue) - 0.1)) / 100;
                     chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 100) / 100;
                     chart.YAxis.HasMajorGridlines = true;
-                    chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDoc.DocumentObjectModel.Shapes.DashStyle.Dash;
+                    chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
                     chart.YAxis.Title.Font.Size = 8;
                     chart.YAxis.TickLabels.Font.Size = 6;
 
@@ -972,11 +971,11 @@ namespace TalteVan.UI.Views.Files
                 table.Rows.Height = 16;
                 // The columns hold the row number, the time and the pressure, with widths of 2, 6
                 // and 6 cm.
-                table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(2)).Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
-                table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(6)).Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
-                table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromCentimeter(6));
+                table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(2)).Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(6)).Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
+                table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromCentimeter(6));
                 table.Borders.Visible = true;
-                table.Borders.Color = MigraDoc.DocumentObjectModel.Colors.Black;
+                table.Borders.Color = MigraDocCore.DocumentObjectModel.Colors.Black;
                 table.Borders.Width = 0.5;
 
                 // The table has one row per reading: its 1-based number, its local time, and the
@@ -984,7 +983,7 @@ namespace TalteVan.UI.Views.Files
                 for (int i = 0; i < count; i++)
                 {
                     row = table.AddRow();
-                    row.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                     row.Cells[0].AddParagraph(((i + 1).ToString())).Format.Font.Size = 8;
                     row.Cells[1].AddParagraph(measurementTime[i].ToString(CultureInfo.CurrentCulture)).Format.Font.Size = 8;
@@ -993,7 +992,7 @@ namespace TalteVan.UI.Views.Files
             }
 
             // Render the PDF document and write it to a file
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true, PdfSharp.Pdf.PdfFontEmbedding.Default)
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true, PdfSharpCore.Pdf.PdfFontEmbedding.Default)
             {
                 Document = document
             };
@@ -1020,7 +1019,7 @@ namespace TalteVan.UI.Views.Files
                     renderer = null;
                     document = null;
 
-                    document = new MigraDoc.DocumentObjectModel.Document();
+                    document = new MigraDocCore.DocumentObjectModel.Document();
                     renderer = new PdfDocumentRenderer();
                 }
                 catch (Exception ex)
@@ -1043,7 +1042,7 @@ namespace TalteVan.UI.Views.Files
                     renderer = null;
                     document = null;
 
-                    document = new MigraDoc.DocumentObjectModel.Document();
+                    document = new MigraDocCore.DocumentObjectModel.Document();
                     renderer = new PdfDocumentRenderer();
                 }
                 catch (Exception ex)

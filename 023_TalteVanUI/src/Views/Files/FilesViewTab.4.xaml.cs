@@ -1,22 +1,15 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
-using TalteVan.FlowTracker;
-using TalteVan.FlowTracker.Utilities;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
 using TalteVan.Framework.Utilities;
-using TalteVan.IconLibrary;
 using TalteVan.Localization;
-using TalteVan.SharedModels;
 using TalteVan.UI;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Utilities;
-using TalteVan.UI.Utilities.MVVM.Utilities;
-using TalteVan.UI.Views.Files.RemoteSiteSelection;
 using TalteVan.Units;
 using TalteVan.Units.MeasurementTypeImplementations;
 using System.Xml.Serialization;
-using Xceed.Wpf.Toolkit;
 
 namespace TalteVan.UI.Views.Files
 {

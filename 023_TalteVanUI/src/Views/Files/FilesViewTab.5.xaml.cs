@@ -1,11 +1,11 @@
 using System;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using TalteVan.Localization;
 using TalteVan.Units;
-using Paragraph = MigraDoc.DocumentObjectModel.Paragraph;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
+using Paragraph = MigraDocCore.DocumentObjectModel.Paragraph;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
 
 namespace TalteVan.UI.Views.Files
 {

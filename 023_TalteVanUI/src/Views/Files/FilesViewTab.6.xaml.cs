@@ -1,12 +1,12 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using TalteVan.Framework.Configuration;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
 using TalteVan.Units;
 
-using Document = MigraDoc.DocumentObjectModel.Document;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
+using Document = MigraDocCore.DocumentObjectModel.Document;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
 
 namespace TalteVan.UI.Views.Files
 {
@@ -15,7 +15,6 @@ namespace TalteVan.UI.Views.Files
     /// </summary>
     public partial class FilesViewTab : UserControlBase<FilesViewTabModel>
     {
-        private readonly bool _isUnwritableCharacters;
         private void PdfMakeDischargeTables(Document doc)
         {
             // When the characters cannot be written as text, the labels are added as images instead.

@@ -1,10 +1,8 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
-using TalteVan.Sessions;
-using TalteVan.TRDI;
 using TalteVan.UI.Mvvm;
 using TalteVan.Units;
 using System.Data;

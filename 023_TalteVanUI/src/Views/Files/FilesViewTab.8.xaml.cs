@@ -6,23 +6,17 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Printing;
 using TalteVan.Globals;
-using TalteVan.Globals.Exceptions;
-using TalteVan.UI.Enums;
 using TalteVan.UI.Mvvm;
-using TalteVan.UI.Win.Dialogs;
-using TalteVan.UI.Win.MessageBoxes;
-using TalteVan.UI.Win.Progress;
 using Point = System.Windows.Point;
-using TalteVan.FlowTracker.Properties;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 using TalteVan.UI.Views.Files.Charts;
 using TalteVan.UI.Views.Files.Panels;
 using Font = System.Drawing.Font;
-using PdfSharp;
+using PdfSharpCore;
 
 namespace TalteVan.UI.Views.Files
 {

@@ -12,8 +12,8 @@ using TalteVan.Localization;
 
 using TalteVan.Units;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace TalteVan.UI.Views.Files
 {

@@ -4,9 +4,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading.Tasks;
-using TalteVan.FlowTracker1.CommandsAndResponses;
-using TalteVan.FlowTracker1.DataFiles;
-using TalteVan.FlowTracker2.Firmware;
 using TalteVan.Localization;
 
 namespace TalteVan.UI.Views.FlowTracker1Import

@@ -123,7 +123,7 @@ namespace TalteVan.UI.Views.LabAdv
         /// Out-of-range beam indices yield NaN instead of throwing, so an unknown beam plots as a
         /// gap.
         /// </summary>
-        public static double SnrToAmplitude(double snr, ProbeInfo probeInfo, int beamIndex)
+        public static double SnrToAmplitude(double snr, Framework.Data.Probe.ProbeInfo probeInfo, int beamIndex)
         {
             return (snr / 0.43) + (beamIndex >= probeInfo.NumberOfBeams ? Double.NaN : probeInfo.NominalBeamStatistics[beamIndex].NoiseLevel);
         }

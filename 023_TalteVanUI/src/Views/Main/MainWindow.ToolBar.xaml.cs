@@ -82,16 +82,16 @@ namespace TalteVan.UI.Views.Main
             // With any other non-null content view except the files view, nothing happens.
             if (AppContext.MainWindow.ViewModel.ContentViewModel != null)
             {
-                if (AppContext.MainWindow.ViewModel.ContentViewModel is FilesViewModel)
+                if (AppContext.MainWindow.ViewModel.ContentViewModel is FilesViewTabModel)
                 {
-                    FilesViewModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewModel;
+                    FilesViewTabModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewTabModel;
                     filesViewModel.OpenFileFromMainToolBar();
                 }
             }
             else
             {
                 // Only an empty content area opens a new files view.
-                AppContext.MainWindow.ViewModel.OpenContentView<FilesViewModel>();
+                AppContext.MainWindow.ViewModel.OpenContentView<FilesViewTabModel>();
             }
         }
 
@@ -111,7 +111,7 @@ namespace TalteVan.UI.Views.Main
 
             // The "as" cast gives null for any other view, so the open-files check applies only to
             // the files view.
-            FilesViewModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewModel;
+            FilesViewTabModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewTabModel;
             if (filesViewModel != null && filesViewModel.AreFilesOpen)
             {
                 MessageBoxEx.Show(Window.GetWindow(this), Lang.PC_Device_CloseFilesBeforeConnecting, Lang.SS_Common_Error, MessageBoxIcon.Error);
@@ -291,7 +291,7 @@ namespace TalteVan.UI.Views.Main
         {
             // Lab mode opens only when the content area is empty or is a files view with no files
             // open.
-            FilesViewModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewModel;
+            FilesViewTabModel filesViewModel = AppContext.MainWindow.ViewModel.ContentViewModel as FilesViewTabModel;
             if (filesViewModel != null)
             {
                 if (filesViewModel.AreFilesOpen)

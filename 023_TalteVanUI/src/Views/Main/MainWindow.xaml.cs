@@ -60,7 +60,7 @@ namespace TalteVan.UI.Views.Main
           var result = await MessageBoxEx.ShowAsync(this,
                                                     Localization.Lang.PC_Main_CrashReportsFoundSubmitToSupport,
                                                     Localization.Lang.SS_Common_Question,
-                                                    yesNoResponses: new[] { Localization.Lang.SS_Common_Yes, Localization.Lang.SS_Common_No, Localization.Lang.SS_DoNotShowAgain },
+                                                    buttons: new[] { Localization.Lang.SS_Common_Yes, Localization.Lang.SS_Common_No, Localization.Lang.SS_DoNotShowAgain },
                                                     icon: MessageBoxIcon.Question);
           // Button order is Yes, No, Do not show again. A null result counts as No, so the reports
           // stay for the next launch.
@@ -110,7 +110,7 @@ namespace TalteVan.UI.Views.Main
         var result = await MessageBoxEx.ShowAsync(this,
                                                   Localization.Lang.PC_Main_CloseApplication,
                                                   Localization.Lang.SS_Common_Confirmation,
-                                                  yesNoResponses: MessageBoxEx.OkCancelButtons,
+                                                  buttons: MessageBoxEx.OkCancelButtons,
                                                   icon: MessageBoxIcon.Question);
         if (AppSettings.IsTouchModeEnabled)
           _toolBar.IsEnabled = true;

@@ -11,7 +11,7 @@ namespace TalteVan.UI.Views.Settings
     /// <summary>
     /// Model for a measurement.
     /// </summary>
-    public sealed class MeasurementModel : Mvvm.ModelBase
+    public sealed class MeasurementModel : ModelBase
     {
         #region Fields
 

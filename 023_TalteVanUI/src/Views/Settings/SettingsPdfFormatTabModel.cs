@@ -4,7 +4,6 @@ using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
-using TalteVan.UI.Properties;
 using TalteVan.UI.Views.Main;
 
 namespace TalteVan.UI.Views.Settings

@@ -42,7 +42,7 @@ namespace TalteVan.UI.Views.Settings
         /// <param name="e">RoutedEventArgs args.</param>
         private void SetAllToImperial(object sender, RoutedEventArgs e)
         {
-            SetUnitInternal(UnitType.Imperial);
+            SetUnitInternal(UnitType.English);
         }
 
         private void SetUnitInternal(UnitType unitType)

@@ -11,18 +11,11 @@ using System.Globalization;
 using System.Timers;
 using System.IO;
 using TalteVan.Framework;
-using TalteVan.Framework.MeasurementProcessor;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Configuration;
-using TalteVan.Integration.Data;
 using TalteVan.Globals;
-using TalteVan.Globals.Math;
 using TalteVan.UI.Controls.SmartDialog;
 using TalteVan.Localization;
-using TalteVan.Logging;
-using TalteVan.UI.Common;
-using TalteVan.UI.Configuration;
-using TalteVan.UI.Data;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Views.Files;
 using TalteVan.Units;
@@ -121,7 +114,7 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                         line.Split(CultureInfo.CurrentCulture.TextInfo.ListSeparator.FirstOrDefault());
 
                     // Configuration Tab
-                    DataCollectionMode dataCollectionMode = DataCollectionMode.Channel;
+                    DataCollectionMode dataCollectionMode = DataCollectionMode.Discharge;
                     int valueCount = values.Length;
 
                     // File
@@ -140,13 +133,13 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                     // columns, and missing or empty fields keep the defaults of the new DataFile.
                     if (valueCount > i)
                     {
-                        // The mode must match the translated name of Station in the current UI
+                        // The mode must match the translated name of General in the current UI
                         // language, ignoring case. Any other text, or no text, leaves the mode as
-                        // Channel.
-                        if (!String.IsNullOrEmpty(values[i]) && string.Equals(DataCollectionMode.Station.Translate(),
+                        // Discharge.
+                        if (!String.IsNullOrEmpty(values[i]) && string.Equals(DataCollectionMode.General.Translate(),
                                 values[i], StringComparison.CurrentCultureIgnoreCase))
                         {
-                            dataCollectionMode = DataCollectionMode.Station;
+                            dataCollectionMode = DataCollectionMode.General;
                         }
                     }
 
@@ -399,10 +392,10 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                         }
                     }
 
-                    // The columns after tilt angle are read only for Channel rows. For Station
+                    // The columns after tilt angle are read only for Discharge rows. For General
                     // rows, any further columns are ignored, and the discharge settings keep their
                     // defaults.
-                    if (dataCollectionMode == DataCollectionMode.Channel)
+                    if (dataCollectionMode == DataCollectionMode.Discharge)
                     {
                         // Discharge Method
                         i++;
@@ -411,8 +404,8 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                             if (!String.IsNullOrEmpty(values[i]))
                             {
                                 // Text that matches neither the MidSection nor the MeanSection
-                                // translation becomes Custom, not an error.
-                                var equation = DischargeEquation.Custom;
+                                // translation becomes None, not an error.
+                                var equation = DischargeEquation.None;
                                 if (string.Equals(DischargeEquation.MidSection.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     equation = DischargeEquation.MidSection;
@@ -433,17 +426,17 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                         {
                             if (!String.IsNullOrEmpty(values[i]))
                             {
-                                // Text that matches neither the ISO nor the Pg64 translation
+                                // Text that matches neither the ISO nor the IVE translation
                                 // becomes None.
                                 var methodUnc = DischargeUncertainty.None;
-                                if (string.Equals(DischargeUncertainty.ISO.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
+                                if (string.Equals(DischargeUncertainty.Iso.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    methodUnc = DischargeUncertainty.ISO;
+                                    methodUnc = DischargeUncertainty.Iso;
                                 }
 
-                                if (String.Equals(DischargeUncertainty.Pg64.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
+                                if (String.Equals(DischargeUncertainty.Ive.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    methodUnc = DischargeUncertainty.Pg64;
+                                    methodUnc = DischargeUncertainty.Ive;
                                 }
 
                                 dataFile.Configuration.Discharge.DischargeUncertainty = methodUnc;
@@ -456,11 +449,11 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                         {
                             if (!String.IsNullOrEmpty(values[i]))
                             {
-                                // Any text other than the Left translation becomes Middle.
-                                var methodRef = DischargeReference.Middle;
-                                if (string.Equals(DischargeReference.Left.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
+                                // Any text other than the Rated translation becomes Measured.
+                                var methodRef = DischargeReference.Measured;
+                                if (string.Equals(DischargeReference.Rated.Translate(), values[i], StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    methodRef = DischargeReference.Left;
+                                    methodRef = DischargeReference.Rated;
                                 }
 
                                 dataFile.Configuration.Discharge.DischargeReference = methodRef;
@@ -656,11 +649,11 @@ namespace TalteVan.UI.Views.TemplateFileMaker
                     // end up in the combined path.
                     var fileNameTemplate = fileName + ".ft_template";
                     string filePath = System.IO.Path.Combine(directoryPath, fileNameTemplate);
-                    // The default is true, so Station rows pass the station warning check without
-                    // running it. Only Channel rows are checked against those settings.
+                    // The default is true, so General rows pass the station warning check without
+                    // running it. Only Discharge rows are checked against those settings.
                     bool wsCheck = true;
 
-                    if (dataCollectionMode == DataCollectionMode.Channel)
+                    if (dataCollectionMode == DataCollectionMode.Discharge)
                     {
                         wsCheck = FilesViewTabHelper.CheckStationWarningSettings(dataFile.Configuration);
                     }

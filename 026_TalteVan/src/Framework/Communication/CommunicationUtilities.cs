@@ -7,7 +7,7 @@ using TalteVan.Globals;
 
 namespace TalteVan.Framework.Communication
 {
-    public static class CommunicationUtilities
+    public static partial class CommunicationUtilities
     {
         /// <summary>
         /// Protocol identifiers and limits shared by the handheld and the desktop software.

@@ -21,7 +21,7 @@ namespace TalteVan.UI.Mvvm.SharedModels.Device
         private bool _cancelTaskRequested;
         private bool _isDisposed;
 
-        private DeviceStatus _deviceStatus = DeviceStatus.DiscoverComplete;
+        private DeviceStatus _deviceStatus = DeviceStatus.None;
         public DeviceStatus DeviceStatus
         {
             get { return _deviceStatus; }

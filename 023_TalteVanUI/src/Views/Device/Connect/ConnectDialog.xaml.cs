@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
-using TalteVan.Framework.Atlantis;
 using TalteVan.Framework.Communication.Handheld;
 using TalteVan.UI.Controls.SmartDialog;
 

@@ -3,7 +3,7 @@ using TalteVan.Globals;
 using TalteVan.UI.Mvvm;
 using TalteVan.UI.Mvvm.SharedModels;
 using TalteVan.UI.Mvvm.SharedModels.Device;
-using TalteVan.UI.Utilities.Collections;
+using Talrarel.Framework.UI.Collections;
 using TalteVan.Framework.Communication.Handheld.Commands.Data;
 using TalteVan.Framework.Configuration;
 using TalteVan.Localization;

@@ -95,10 +95,12 @@ namespace TalteVan.UI.Views.Export.Options
                 // at a time.
                 var fileExportsSucceeded = "";
                 var fileExportsFailed = "";
+                var dataFileComplete = new DataFileComplete(fileName);
+                var dataFile = dataFileComplete.GetDataFile();
 
                 try
                 {
-                    File.WriteAllText(savePathWithoutExtension + ".dat.csv", fileName, Encoding.UTF8);
+                    WriteDat2.WriteFile(savePathWithoutExtension + ".dat.csv", dataFile, dataFileComplete.GetPointMeasurementDetails, isShowHeadersSelected, !isEnglishExportSelected);
                     fileExportsSucceeded = fileExportsSucceeded + Path.GetFileName(savePathWithoutExtension + ".dat.csv") + "\n";
                 }
                 catch (Exception e)
@@ -110,7 +112,7 @@ namespace TalteVan.UI.Views.Export.Options
 
                 try
                 {
-                    File.WriteAllText(savePathWithoutExtension + ".sum.csv", fileName, Encoding.UTF8);
+                    WriteSum2.WriteFile(savePathWithoutExtension + ".sum.csv", dataFile, isShowHeadersSelected, !isEnglishExportSelected);
                     fileExportsSucceeded = fileExportsSucceeded + Path.GetFileName(savePathWithoutExtension + ".sum.csv") + "\n";
                 }
                 catch (Exception e)
@@ -122,7 +124,7 @@ namespace TalteVan.UI.Views.Export.Options
 
                 try
                 {
-                    File.WriteAllText(savePathWithoutExtension + ".ctl.csv", fileName, Encoding.UTF8);
+                    WriteCtl2.WriteFile(savePathWithoutExtension + ".ctl.csv", dataFile, dataFileComplete.GetPointMeasurementDetails, !isEnglishExportSelected);
                     fileExportsSucceeded = fileExportsSucceeded + Path.GetFileName(savePathWithoutExtension + ".ctl.csv") + "\n";
                 }
                 catch (Exception e)
@@ -134,7 +136,7 @@ namespace TalteVan.UI.Views.Export.Options
 
                 try
                 {
-                    File.WriteAllText(savePathWithoutExtension + ".dis.csv", fileName, Encoding.UTF8);
+                    WriteDis2.WriteFile(savePathWithoutExtension + ".dis.csv", dataFile, dataFileComplete.GetPointMeasurementDetails, isShowHeadersSelected, !isEnglishExportSelected);
                     fileExportsSucceeded = fileExportsSucceeded + Path.GetFileName(savePathWithoutExtension + ".dis.csv") + "\n";
                 }
                 catch (Exception e)
@@ -144,8 +146,6 @@ namespace TalteVan.UI.Views.Export.Options
                         MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
 
-                var dataFileComplete = new DataFileComplete(fileName);
-                ExportText.Export(dataFileComplete, savePath, isShowHeadersSelected, isEnglishExportSelected);
                 // Progress is computed before the current file is counted. With 4 files it reports
                 // 0, 25, 50 and 75.
                 SetProgressOnNewThread((fileCount * 100) / fileNames.Length);

@@ -5,7 +5,6 @@ using System.Windows.Controls.DataVisualization.Charting;
 
 using TalteVan.Globals;
 using TalteVan.UI.Mvvm;
-using TalteVan.UI.Models.Pointdata;
 
 using TalteVan.Units;
 using TalteVan.Localization;

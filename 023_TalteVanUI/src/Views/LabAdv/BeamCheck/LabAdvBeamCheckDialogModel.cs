@@ -33,7 +33,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
 
         private BeamCheckData _data;
         private bool _isRecording;
-        private ProbeInfo _probeInfo;
+        private Framework.Data.Probe.ProbeInfo _probeInfo;
         private bool _isAveraging;
         private int _averagingNumberOfSamples;
         private double _averagingRange;
@@ -83,7 +83,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                     while (!_isDisposed)
                     {
                         // The mode is set again on every pass, not just once before the loop.
-                        ProbeCommunicator.Driver.Mode = ProbeOperationMode.ProvidingDiagnosticsData;
+                        ProbeCommunicator.Driver.Mode = ProbeOperationMode.Diagnostics;
                         Thread.Sleep(250);
 
                         DiagnosticsSample[] queuedRecords = ProbeCommunicator.Driver.GetQueuedDiagnosticsData();
@@ -200,7 +200,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                 }
                 finally
                 {
-                    ProbeCommunicator.Driver.Mode = ProbeOperationMode.Idle;
+                    ProbeCommunicator.Driver.Mode = ProbeOperationMode.Off;
                 }
             }) { IsBackground = true }.Start();
         }

@@ -1,13 +1,10 @@
-using TalteVan.FlowTracker;
-using TalteVan.FlowTracker.Controls;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 using TalteVan.UI;
 using TalteVan.UI.Controls.MessageBox;
 using TalteVan.UI.Controls.SmartDialog;
-using TalteVan.UI.DataContext;
-using TalteVan.UI.Validation.InputFields;
+using TalteVan.Framework.UI.InputFields;
 using TalteVan.UI.Views.LabAdv;
 using TalteVan.UI.Views.LabAdv.BeamCheck;
 using TalteVan.UI.Views.LabAdv.Data;

@@ -8,11 +8,12 @@ using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
-using TalteVan.UI.Validation.InputFields;
-using TalteVan.UI.Validation.InputFields.Selection;
-using TalteVan.UI.Validation.InputFields.Text;
+using TalteVan.Framework.UI.InputFields;
+using TalteVan.Framework.UI.InputFields.Selection;
+using TalteVan.Framework.UI.InputFields.Text;
 using TalteVan.UI.Views.LabAdv.Data;
 using TalteVan.Units;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
 {
@@ -67,7 +68,7 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
 
             // This check is evaluated against the port captured at construction, not the live port
             // list.
-            SerialPortNumber.AdditionalExternalValidation = field =>
+            SerialPortNumber.AdditionalValidation = (field, value) =>
             {
                 if (!initialPortPresent && SerialPortNumber.SelectedNativeValue == initialPort)
                     return Lang.HH_Validation_InvalidValue;
@@ -110,7 +111,7 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
             // value. The text is parsed with the current culture, like the displayed value.
             MountingCorrection = new MeasurementValueTextField(Lang.HH_Configuration_DataCollection_MountingCorrection, Measurements.FractionDecimal, true, -1.1, 1.1)
                                  {
-                                     AdditionalExternalValidation = inputField =>
+                                     AdditionalValidation = (inputField, value) =>
                                      {
                                         if (double.TryParse(inputField.Text, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out double f) && f == 0)
                                             return Lang.HH_Validation_InvalidValue;
@@ -121,7 +122,7 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
             // The directory must exist when the dialog is validated; it is not created here.
             FileLoggingLocation = new StringTextField(Lang.PC_LabAdv_Configuration_FileLoggingLocation, 1, false)
                              {
-                                 AdditionalExternalValidation = inputField =>
+                                 AdditionalValidation = (inputField, value) =>
                                  {
                                      if (!System.IO.Directory.Exists(inputField.Text))
                                          return Lang.HH_Validation_InvalidValue;
@@ -137,10 +138,10 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
             // The Yes label comes first here, while the other bool fields list No first.
             FileLoggingIntervalSnapping = new BoolSelectionField(Lang.PC_LabAdv_Configuration_LoggingIntervalSnapping, Lang.SS_Common_Yes, Lang.SS_Common_No);
 
-            FieldSeparator = new SelectionField<string>(Lang.PC_LabAdv_Configuration_FieldSeparator,
+            FieldSeparator = new SelectionField<string>(Lang.PC_LabAdv_Configuration_FieldSeparator, new[] {
                                                         new SelectionFieldItem<string>(",", Lang.PC_LabAdv_Configuration_FieldSeparator_Comma),
                                                         new SelectionFieldItem<string>(";", Lang.PC_LabAdv_Configuration_FieldSeparator_Semicolon),
-                                                        new SelectionFieldItem<string>("\t", Lang.PC_LabAdv_Configuration_FieldSeparator_Tab));
+                                                        new SelectionFieldItem<string>("\t", Lang.PC_LabAdv_Configuration_FieldSeparator_Tab) });
 
             // Stored values are applied only after all fields exist, so the range-visibility
             // handler can reference both range fields.

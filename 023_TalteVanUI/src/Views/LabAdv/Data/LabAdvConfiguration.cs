@@ -3,6 +3,7 @@ using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
 using TalteVan.Localization;
 using TalteVan.Units;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.UI.Views.LabAdv.Data
 {

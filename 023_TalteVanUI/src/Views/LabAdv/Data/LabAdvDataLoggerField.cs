@@ -17,6 +17,19 @@ namespace TalteVan.UI.Views.LabAdv.Data
             _getValueFunc = getValueFunc;
         }
 
+        /// <summary>
+        /// A value field: the header names the display unit, and the value is written in it (empty
+        /// when not available).
+        /// </summary>
+        public LabAdvDataLoggerField(string header, Measurement measurement, Func<LabAdvExtendedSample, double> getNativeValueFunc)
+            : this(header + " (" + measurement.DisplayUnit.Abbreviation + ")", s =>
+            {
+                double value = measurement.ConvertToDisplayUnit(getNativeValueFunc(s));
+                return double.IsNaN(value) ? "" : value.ToString("R", GlobalConstants.CurrentCulture);
+            })
+        {
+        }
+
         public string Header { get; private set; }
 
         public string GetValue(LabAdvExtendedSample sample)

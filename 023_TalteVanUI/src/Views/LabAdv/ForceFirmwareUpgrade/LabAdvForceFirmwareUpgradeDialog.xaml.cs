@@ -81,7 +81,7 @@ namespace TalteVan.UI.Views.LabAdv.ForceFirmwareUpgrade
                     {
                         System.Threading.Thread.Sleep(100);
 
-                        if (ProbeCommunicator.Driver.Mode == ProbeOperationMode.None)
+                        if (ProbeCommunicator.Driver.Mode == ProbeOperationMode.Off)
                         {
                             // This runs off the UI thread, so IsDone is set through the
                             // dispatcher. That lets the PropertyChanged handler close the window.
@@ -92,7 +92,7 @@ namespace TalteVan.UI.Views.LabAdv.ForceFirmwareUpgrade
                 }
                 finally
                 {
-                    ProbeCommunicator.Driver.Mode = ProbeOperationMode.None;
+                    ProbeCommunicator.Driver.Mode = ProbeOperationMode.Off;
                 }
 
             }) { IsBackground = true }.Start();

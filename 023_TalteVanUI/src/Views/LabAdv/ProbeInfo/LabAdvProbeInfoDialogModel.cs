@@ -36,7 +36,7 @@ namespace TalteVan.UI.Views.LabAdv.ProbeInfo
                     {
                         while (!_isDisposed)
                         {
-                            ProbeCommunicator.Driver.Mode = ProbeOperationMode.CommandMode;
+                            ProbeCommunicator.Driver.Mode = ProbeOperationMode.Diagnostics;
                             Thread.Sleep(250);
 
                             AppContext.Dispatcher.InvokeAsync(() =>
@@ -54,7 +54,7 @@ namespace TalteVan.UI.Views.LabAdv.ProbeInfo
                     }
                     finally
                     {
-                        ProbeCommunicator.Driver.Mode = ProbeOperationMode.TerminalMode;
+                        ProbeCommunicator.Driver.Mode = ProbeOperationMode.Off;
                     }
                 })
             { IsBackground = true }.Start();

@@ -1,9 +1,5 @@
 using System.Windows;
-using TalteVan.Framework.Communication.Data;
 using TalteVan.Framework.Communication.Probe;
-using TalteVan.Framework.Communication.Probe.Adv;
-using TalteVan.Framework.Communication.Probe.Adv.PrimeData;
-using TalteVan.Framework.Communication.Probe.Lab;
 
 using TalteVan.Globals;
 using TalteVan.Localization;

@@ -1,4 +1,3 @@
-using Microsoft.Research.DynamicDataDisplay.Axes;
 using Microsoft.Research.DynamicDataDisplay.Charts.Axes;
 using TalteVan.Globals;
 using TalteVan.Globals.Tools;
@@ -21,15 +20,14 @@ namespace TalteVan.UI.Views.LabAdv.DocumentView.Charting
             InitializeComponent();
 
             // Remove the copy image and print option on the menu because it doesn't work
-            _chart.DefaultContextMenu.Loaded += (s, e) =>
+            _chart.Loaded += (s, e) =>
             {
-                // Runs on every menu load and trims from the end, so only the first static item
+                // Runs when the chart loads and trims from the end, so only the first static item
                 // remains; with one item or none, nothing is removed.
                 while (_chart.DefaultContextMenu.StaticMenuItems.Count > 1)
                     _chart.DefaultContextMenu.StaticMenuItems.RemoveAt(_chart.DefaultContextMenu.StaticMenuItems.Count - 1);
             };
 
-            CalibrationLimits.AutoScaleCalibrationLimits = false;
 
             DataContextChanged += OnViewModelChanged;
         }
