@@ -6,7 +6,7 @@ namespace TalteVan.AppLogic
     /// Shared constants for the app logic layer; IsInDesignMode starts true and is overwritten only
     /// by GlobalLibraryInitializer.
     /// </summary>
-    public static class AppLogicConstants
+    public static partial class AppLogicConstants
     {
         #region Public Field Definitions
 

@@ -14,7 +14,7 @@ namespace TalteVan.AppLogic
     /// use and written by Save, which also raises SettingsChanged. LocalSettings holds per-screen
     /// values (dialog choices) in the same file.
     /// </summary>
-    public static class AppLogicSettings
+    public static partial class AppLogicSettings
     {
         private const string SettingsName = nameof(AppLogicSettings);
 

@@ -39,7 +39,7 @@ namespace csmatio.types
     /// <summary>
     /// A real double matrix, kept column by column as MATLAB stores it.
     /// </summary>
-    public class MLDouble : MLArray
+    public partial class MLDouble : MLArray
     {
         private readonly double[] _real;
 
@@ -92,7 +92,7 @@ namespace csmatio.types
     /// <summary>
     /// A structure whose fields are set by name, kept in the order first set.
     /// </summary>
-    public class MLStructure : MLArray
+    public partial class MLStructure : MLArray
     {
         private readonly List<KeyValuePair<string, MLArray>> _fields = new List<KeyValuePair<string, MLArray>>();
 
@@ -124,8 +124,8 @@ namespace csmatio.types
             for (var i = 0; i < _fields.Count; i++)
                 Encoding.ASCII.GetBytes(_fields[i].Key, 0, _fields[i].Key.Length, names, i * nameLength);
             MatFile.WriteElement(writer, MatFile.MiInt8, names);
-            foreach (var field in _fields)
-                MatFile.WriteMatrix(writer, field.Value, "");
+            foreach (var value in ElementValues())
+                MatFile.WriteMatrix(writer, value, "");
         }
     }
 

@@ -131,6 +131,18 @@ namespace TalteVan.Clients.Wpf.Controls
 
         public TextBlock Label { get; }
 
+        /// <summary>
+        /// Validates the field; when it fails, its error is shown in a message box.
+        /// </summary>
+        public async System.Threading.Tasks.Task<bool> ValidateOrShowErrorMessageBox()
+        {
+            if (InputField.Validate())
+                return true;
+
+            await MessageBoxEx.ShowAsync(Window.GetWindow(this), InputField.ErrorMessage ?? Lang.Common_Error, Lang.Common_Error, icon: MessageBoxIcon.Error);
+            return false;
+        }
+
         public Button ErrorButton { get; }
 
         public Border EditControlBorder { get; }

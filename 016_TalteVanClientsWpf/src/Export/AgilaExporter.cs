@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.Shared.DataSession;
-using TalteVan.AppLogic.Screens.Shared.Exports;
 using TalteVan.Clients.Wpf;
 using TalteVan.Clients.Wpf.Export;
 using TalteVan.Clients.Wpf.Screens.Settings;
@@ -15,9 +14,9 @@ using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Globals;
-using TalteVan.Globals.Extensions;
 using TalteVan.Localization;
 using TalteVan.Units;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.Clients.Wpf.Export
 {
@@ -66,9 +65,9 @@ namespace TalteVan.Clients.Wpf.Export
 
             double cumulativeDistanceTransect = 0.0d;
             double cumulativeDistanceGga = 0.0d;
-            // This starts as Ensemble, so an Invalid first sample resets totals that are already
+            // This starts as TransectSection, so an Idle first sample resets totals that are already
             // zero. It is the previous sample's type and is updated on 141 for every sample.
-            MovingBoatSampleType lastGoodSampleType = MovingBoatSampleType.Ensemble;
+            MovingBoatSampleType lastGoodSampleType = MovingBoatSampleType.TransectSection;
             // The file opens with the site comments line, then a blank line, then a fixed header
             // line. The per-sample blocks follow.
             string output = selectedAdcpMeasurement.TransectSetup.SiteInformation.Comments;
@@ -109,10 +108,10 @@ namespace TalteVan.Clients.Wpf.Export
                 // into the file's fixed unit, here degrees. This keeps the exported numbers
                 // independent of the user's display units. Only the number of decimals follows the
                 // display settings.
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Pitch.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Roll.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Heading.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.TemperatureMeasurementType.CelsiusUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Temperature, selectedAdcpMeasurement.DisplayData.Parameters.Temperature.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Temperature.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Pitch.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Roll.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.AngleMeasurementType.DegreeUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Angle, selectedAdcpMeasurement.DisplayData.Parameters.Heading.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Angle.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.TemperatureMeasurementType.CelsiusUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Temperature, selectedAdcpMeasurement.DisplayData.Parameters.Temperature.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Temperature.DisplayDecimals, numberFormat)}";
                 returnedLines.Add(output);
 
                 // Bottom-track components are negated before export. The GGA components on 133 and
@@ -142,25 +141,25 @@ namespace TalteVan.Clients.Wpf.Export
                 double velNorth = sample.RiverData.RiverMoving.BottomVelocity[2, 1] * -1 / sample.RiverData.RiverMoving.Duration.TotalSeconds;
                 double distanceEnsemble = Math.Sqrt((velEast * velEast) + (velNorth * velNorth)) * sample.RiverData.RiverMoving.Duration.TotalSeconds;
                 double distanceEnsembleValue = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(distanceEnsemble);
-                // The running distance restarts when a sample of type Ensemble is followed by an
-                // Invalid one. Because the check runs before the add, the Invalid sample's own
+                // The running distance restarts when a sample of type TransectSection is followed by
+                // an Idle one. Because the check runs before the add, the Idle sample's own
                 // distance becomes the first term of the new total. The same rule, with the same
                 // order, is repeated for the GGA total on 139.
-                if (lastGoodSampleType == MovingBoatSampleType.Ensemble && sample.SampleType == MovingBoatSampleType.Invalid)
+                if (lastGoodSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
                     cumulativeDistanceTransect = 0.0d;
                 cumulativeDistanceTransect += distanceEnsembleValue;
 
                 output = $"{cumulativeDistanceTransect.ToString("F" + Units.Measurements.Distance.DisplayDecimals, numberFormat)}";
                 // This value uses general formatting, so it has no fixed number of decimals,
                 // unlike the other fields.
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.TimeSpanMeasurementType.SecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.TimeSpan, selectedAdcpMeasurement.DisplayData.Parameters.TotalDuration.GetTimeSeriesData(sample))).ToString(numberFormat)}"; // Integration Time
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.TimeSpanMeasurementType.SecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.TimeSpan, selectedAdcpMeasurement.DisplayData.Parameters.TotalDuration.GetTimeSeriesData(sample, 0))).ToString(numberFormat)}"; // Integration Time
                 output += $" {numberFormat.NaNSymbol}"; // Satellites
                 output += $" {numberFormat.NaNSymbol}"; // GPS Quality
                 output += $" {numberFormat.NaNSymbol}"; // HDOP
                 returnedLines.Add(output);
 
-                output = $"{((IUnitOfMeasurement)MeasurementTypeImplementations.GpsPositionMeasurementType.DecimalDegrees).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.GpsPosition, selectedAdcpMeasurement.DisplayData.Parameters.Latitude.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.GpsPosition.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.GpsPositionMeasurementType.DecimalDegrees).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.GpsPosition, selectedAdcpMeasurement.DisplayData.Parameters.Longitude.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.GpsPosition.DisplayDecimals, numberFormat)}";
+                output = $"{((IUnitOfMeasurement)MeasurementTypeImplementations.GpsPositionMeasurementType.DecimalDegrees).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.GpsPosition, selectedAdcpMeasurement.DisplayData.Parameters.Latitude.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.GpsPosition.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.GpsPositionMeasurementType.DecimalDegrees).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.GpsPosition, selectedAdcpMeasurement.DisplayData.Parameters.Longitude.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.GpsPosition.DisplayDecimals, numberFormat)}";
                 output += $" {MeasurementTypeImplementations.SpeedMeasurementType.CentimetersPerSecondUnit.ConvertFromBaseUnit(sample.RiverData.RiverMoving.GpsGgaVelocity[0] * -1).ToString("F" + Units.Measurements.WaterSpeed.DisplayDecimals, numberFormat)}";
                 output += $" {MeasurementTypeImplementations.SpeedMeasurementType.CentimetersPerSecondUnit.ConvertFromBaseUnit(sample.RiverData.RiverMoving.GpsGgaVelocity[1] * -1).ToString("F" + Units.Measurements.WaterSpeed.DisplayDecimals, numberFormat)}";
                 // The GGA distance is built the same way from unnegated components, which gives
@@ -172,7 +171,7 @@ namespace TalteVan.Clients.Wpf.Export
                 // Each sample's GGA distance is converted to centimetres, while the bottom-track
                 // total on 119 is converted to metres.
                 double distanceEnsembleValueGga = MeasurementTypeImplementations.LengthMeasurementType.CentimeterUnit.ConvertFromBaseUnit(distanceEnsembleGga);
-                if (lastGoodSampleType == MovingBoatSampleType.Ensemble && sample.SampleType == MovingBoatSampleType.Invalid)
+                if (lastGoodSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
                     cumulativeDistanceGga = 0.0d;
                 // This must stay after both reset checks, because the GGA check on 139 has to
                 // compare against the previous sample's type, not the current one. Despite its
@@ -185,27 +184,27 @@ namespace TalteVan.Clients.Wpf.Export
 
                 // Middle, top and bottom discharge come first, followed by the two edges in
                 // traverse order.
-                output = $"{((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.MiddleDischarge.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.TopDischarge.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
-                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.BottomDischarge.GetTimeSeriesData(sample))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
+                output = $"{((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.MiddleDischarge.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.TopDischarge.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
+                output += $" {((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.BottomDischarge.GetTimeSeriesData(sample, 0))).ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";
                 double firstEdgeDischarge = 0;
                 double firstEdgeDistance = 0;
                 double secondEdgeDischarge = 0;
                 double secondEdgeDistance = 0;
                 // Edges are written in traverse order. A Left start puts the left bank first, and
                 // any other start edge puts the right bank first.
-                if (selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Left)
+                if (selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.LeftBank)
                 {
-                    firstEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.LeftDischarge.GetTimeSeriesData(sample)));
+                    firstEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.LeftDischarge.GetTimeSeriesData(sample, 0)));
                     firstEdgeDistance = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.LeftBank.DistanceToBank);
-                    secondEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.RightDischarge.GetTimeSeriesData(sample)));
+                    secondEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.RightDischarge.GetTimeSeriesData(sample, 0)));
                     secondEdgeDistance = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.RightBank.DistanceToBank);
                 }
                 else
                 {
-                    firstEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.RightDischarge.GetTimeSeriesData(sample)));
+                    firstEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.RightDischarge.GetTimeSeriesData(sample, 0)));
                     firstEdgeDistance = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.RightBank.DistanceToBank);
-                    secondEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.LeftDischarge.GetTimeSeriesData(sample)));
+                    secondEdgeDischarge = ((IUnitOfMeasurement)MeasurementTypeImplementations.FlowMeasurementType.CubicMetersPerSecondUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Discharge, selectedAdcpMeasurement.DisplayData.Parameters.LeftDischarge.GetTimeSeriesData(sample, 0)));
                     secondEdgeDistance = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(selectedAdcpMeasurement.TransectSetup.EdgeConfiguration.LeftBank.DistanceToBank);
                 }
                 output += $" {firstEdgeDischarge.ToString("F" + Units.Measurements.Discharge.DisplayDecimals, numberFormat)}";     // Exterior Top Discharge
@@ -219,7 +218,7 @@ namespace TalteVan.Clients.Wpf.Export
                 // The cell count is a double, so the loop on 199 writes ceil(noCells) rows. It
                 // writes none when the count is zero, negative or NaN. Every profile read below
                 // must therefore have at least that many cells, or indexing throws.
-                double noCells = selectedAdcpMeasurement.DisplayData.Parameters.Cells.GetTimeSeriesData(sample);
+                double noCells = selectedAdcpMeasurement.DisplayData.Parameters.Cells.GetTimeSeriesData(sample, 0);
 
                 output = $"{noCells.ToString(numberFormat)}";
                 output += $" {MeasurementTypeImplementations.LengthMeasurementType.CentimeterUnit.Abbreviation}";
@@ -231,25 +230,25 @@ namespace TalteVan.Clients.Wpf.Export
                 output += $" {numberFormat.NaNSymbol}";
                 returnedLines.Add(output);
 
-                var speed = selectedAdcpMeasurement.DisplayData.Parameters.Speed.GetProfileData(selectedAdcpMeasurement, sample);
-                var direction = selectedAdcpMeasurement.DisplayData.Parameters.Direction.GetProfileData(selectedAdcpMeasurement, sample);
-                var profile0 = selectedAdcpMeasurement.DisplayData.Parameters.ProfileVelocity.GetProfileData(selectedAdcpMeasurement, sample);
+                var speed = selectedAdcpMeasurement.DisplayData.Parameters.Speed.GetProfileData(selectedAdcpMeasurement, sample, 0);
+                var direction = selectedAdcpMeasurement.DisplayData.Parameters.Direction.GetProfileData(selectedAdcpMeasurement, sample, 0);
+                var profile0 = selectedAdcpMeasurement.DisplayData.Parameters.ProfileVelocity.GetProfileData(selectedAdcpMeasurement, sample, 0);
                 var profile1 = selectedAdcpMeasurement.DisplayData.Parameters.ProfileVelocity.GetProfileData(selectedAdcpMeasurement, sample, 1);
                 var profile2 = selectedAdcpMeasurement.DisplayData.Parameters.ProfileVelocity.GetProfileData(selectedAdcpMeasurement, sample, 2);
                 var profile3 = selectedAdcpMeasurement.DisplayData.Parameters.ProfileVelocity.GetProfileData(selectedAdcpMeasurement, sample, 3);
-                var snr0 = selectedAdcpMeasurement.DisplayData.Parameters.Snr.GetProfileData(selectedAdcpMeasurement, sample);
+                var snr0 = selectedAdcpMeasurement.DisplayData.Parameters.Snr.GetProfileData(selectedAdcpMeasurement, sample, 0);
                 var snr1 = selectedAdcpMeasurement.DisplayData.Parameters.Snr.GetProfileData(selectedAdcpMeasurement, sample, 1);
                 var snr2 = selectedAdcpMeasurement.DisplayData.Parameters.Snr.GetProfileData(selectedAdcpMeasurement, sample, 2);
                 var snr3 = selectedAdcpMeasurement.DisplayData.Parameters.Snr.GetProfileData(selectedAdcpMeasurement, sample, 3);
-                var corr0 = selectedAdcpMeasurement.DisplayData.Parameters.Correlation.GetProfileData(selectedAdcpMeasurement, sample);
-                var dischargePerCell = selectedAdcpMeasurement.DisplayData.Parameters.DischargePerCell.GetProfileData(selectedAdcpMeasurement, sample);
+                var corr0 = selectedAdcpMeasurement.DisplayData.Parameters.Correlation.GetProfileData(selectedAdcpMeasurement, sample, 0);
+                var dischargePerCell = selectedAdcpMeasurement.DisplayData.Parameters.DischargePerCell.GetProfileData(selectedAdcpMeasurement, sample, 0);
 
                 // Each cell gets one row, so the number of lines per sample varies with the cell
                 // count.
                 for (int cell = 0; cell < noCells; cell++)
                 {
-                    double cellSize = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Distance, selectedAdcpMeasurement.DisplayData.Parameters.CellSize.GetTimeSeriesData(sample)));
-                    double cellStart = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Distance, selectedAdcpMeasurement.DisplayData.Parameters.CellStart.GetTimeSeriesData(sample)));
+                    double cellSize = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Distance, selectedAdcpMeasurement.DisplayData.Parameters.CellSize.GetTimeSeriesData(sample, 0)));
+                    double cellStart = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(MeasurementExtensions.ConvertFromDisplayUnit(Units.Measurements.Distance, selectedAdcpMeasurement.DisplayData.Parameters.CellStart.GetTimeSeriesData(sample, 0)));
                     // The depth is the cell's centre offset from the first cell. For example,
                     // start 0.5 m, size 0.25 m and cell 2 give 1.0 m.
                     double cellDepth = cell * cellSize + cellStart;
@@ -326,9 +325,9 @@ namespace TalteVan.Clients.Wpf.Export
                             // Export Transects
                             foreach (MovingBoatAdcpMeasurementModel adcpMeasurement in adcpMeasurementsToExport)
                             {
-                                // Download measurements get no prefix, and other types are
+                                // Transect measurements get no prefix, and other types are
                                 // prefixed with their type name and an underscore.
-                                string downloadType = adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.Download ? "" : adcpMeasurement.AdcpMeasurementType + "_";
+                                string downloadType = adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.Transect ? "" : adcpMeasurement.AdcpMeasurementType + "_";
                                 // ChangeExtension replaces whatever follows the last dot in the
                                 // name. For example, "Run 1.2" becomes "Run 1.txt".
                                 string safeFilePath = Path.ChangeExtension(Path.GetFullPath(PortableIO.PathCombine(exportPath, downloadType + adcpMeasurement.AdcpMeasurementDisplayName)), ".txt");

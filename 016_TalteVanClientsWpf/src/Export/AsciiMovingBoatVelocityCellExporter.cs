@@ -5,6 +5,7 @@ using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.Framework.Data;
 using TalteVan.Localization;
 using TalteVan.Units;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.Clients.Wpf.Export
 {
@@ -69,14 +70,14 @@ namespace TalteVan.Clients.Wpf.Export
                 if (_dataSession.AdcpMeasurements[i] != null)
                 {
                     var coordinateSystem = _dataSession.AdcpMeasurements[i].DisplayData.Measurement.TransectSetup.SystemConfiguration.CoordinateSystem;
-                    // Beam and Instrument are matched explicitly. Every other coordinate system is
+                    // Beam and XYZ are matched explicitly. Every other coordinate system is
                     // written with the ENU suffix and flag 2.
                     if (coordinateSystem == CoordinateSystem.Beam)
                     {
                         extra = ".BEAM.vel";
                         coordinateFlag = 0;
                     }
-                    else if (coordinateSystem == CoordinateSystem.Instrument)
+                    else if (coordinateSystem == CoordinateSystem.Xyz)
                     {
                         extra = ".XYZ.vel";
                         coordinateFlag = 1;
@@ -121,7 +122,7 @@ namespace TalteVan.Clients.Wpf.Export
                         if (samples[j] != null)
                         {
                             double sampleDepth = samples[j].RiverData.RiverMoving.PResult.BtDepthInM;
-                            double sampleDuration = samples[j].RiverData.RiverMoving.Duration;
+                            double sampleDuration = samples[j].RiverData.RiverMoving.Duration.TotalSeconds;
                             var sampleTime = samples[j].RiverData.RiverMoving.SampleTime;
                             // Every row gets the same frequency. It comes from a fixed value, not
                             // from the sample.
@@ -248,16 +249,9 @@ namespace TalteVan.Clients.Wpf.Export
                                             direction = 0;
                                         }
 
-                                        // Normal speed is taken from direction before the Ship
-                                        // offset and wrap below are applied.
+                                        // Normal speed is taken from direction before the wrap
+                                        // below is applied.
                                         var normalSpeed = Math.Cos(direction) * speed;
-                                        // Only Ship directions are shifted. One subtraction is
-                                        // enough because the result is at most 180 + 270 = 450.
-                                        // Other systems keep atan2's negative values.
-                                        if (coordinateSystem == CoordinateSystem.Ship)
-                                        {
-                                            direction += 270;
-                                        }
                                         if (direction >= 360)
                                         {
                                             direction -= 360;

@@ -6,6 +6,7 @@ using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Localization;
 using TalteVan.Units;
+using MeasurementTypeImplementations = TalteVan.Units.MeasurementTypeImplementations;
 
 namespace TalteVan.Clients.Wpf.Export
 {
@@ -97,12 +98,12 @@ namespace TalteVan.Clients.Wpf.Export
                                                        ToString();
 
                     bool missing = false;
-                    // Manual, Average and BadStation rows carry no measured cells. They get
+                    // Bank and island edge rows carry no measured cells. They get
                     // localized invalid markers for frequency and profile type, then zeros and
                     // padding.
-                    if (stationType == StationType.Manual ||
-                        stationType == StationType.Average ||
-                        stationType == StationType.BadStation)
+                    if (stationType == StationType.LeftBank ||
+                        stationType == StationType.RightBank ||
+                        stationType == StationType.IslandEdge)
                     {
                         missing = true;
                         frequency = Lang.Exports_InvalidFrequencyValue;

@@ -348,9 +348,9 @@ namespace TalteVan.Clients.Wpf.Export
       if (_dataSession.SessionSummary.SessionSummaryItems.Count == 0)
         return;
 
-      // Only the weighted mean item feeds these totals. If there is none, the five rows are still
+      // Only the mean item feeds these totals. If there is none, the five rows are still
       // written, with empty values after the separator.
-      var item = _dataSession.SessionSummary.SessionSummaryItems.FirstOrDefault(ss => ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.WeightedMean);
+      var item = _dataSession.SessionSummary.SessionSummaryItems.FirstOrDefault(ss => ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Mean);
       var width = "";
       var area = "";
       var avgSpeed = "";
@@ -395,7 +395,7 @@ namespace TalteVan.Clients.Wpf.Export
 
         foreach (var sample in measurement.Samples)
         {
-          avgDepth.Add(measurement.DisplayData.Parameters.Depth.GetTimeSeriesData(sample));
+          avgDepth.Add(measurement.DisplayData.Parameters.Depth.GetTimeSeriesData(sample, 0));
           NumberOfCellsList.Add(sample.RiverData.RiverMoving.PResult.NumberOfCells);
         }
 

@@ -11,7 +11,6 @@ using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.SessionSummary;
 using TalteVan.Framework.Calculations;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.SessionStorage;
-using TalteVan.Framework.Shared;
 using TalteVan.Framework.Tools;
 using TalteVan.Framework.UI.Charting.Tools;
 using TalteVan.Localization;
@@ -19,14 +18,12 @@ using TalteVan.Units;
 using SharpKml.Base;
 using SharpKml.Dom;
 using Vector = SharpKml.Base.Vector;
-using TalteVan.AppLogic.RiverInfo;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
 using TalteVan.Framework.Data.MovingBoat;
-using TalteVan.Framework.Data.Sites;
 using TalteVan.Framework.UI.Charting;
 using TalteVan.Framework.UI.Charting.Layers;
-using TalteVan.Framework.UI.Charting.Layers.Base;
-using Pen = TalteVan.Framework.UI.Charting.Tools.Pen;
+using TrackReference = TalteVan.Framework.Data.TrackReference;
+using CoordinateSystem = TalteVan.Framework.Data.CoordinateSystem;
 
 namespace TalteVan.Clients.Wpf.Export
 {
@@ -51,7 +48,7 @@ namespace TalteVan.Clients.Wpf.Export
             // colour, and both arrays need at least three entries for the loops below.
             TrackReference[] trackReferences = new TrackReference[]
             {
-                TrackReference.BT, TrackReference.GGA, TrackReference.VTG
+                TrackReference.BottomTrack, TrackReference.Gga, TrackReference.Vtg
             };
 
             for (int i = 0; i < 3; i++)
@@ -139,9 +136,9 @@ namespace TalteVan.Clients.Wpf.Export
 
         private LineString GetTrackAndVelocityVectorLine(MovingBoatAdcpMeasurementModel adcpMeasurement, TrackReference trackReference, bool useCompositeTracks)
         {
-            // Transect measurements use only processed samples; other measurement types are not
+            // Transect measurements use only their transect-section samples; other types are not
             // filtered by sample type.
-            MovingBoatSampleType? sampleTypeFilter = adcpMeasurement.AdcpMeasurementType != AdcpMeasurementType.Transect ? null : (MovingBoatSampleType?)MovingBoatSampleType.Processed;
+            MovingBoatSampleType? sampleTypeFilter = adcpMeasurement.AdcpMeasurementType != AdcpMeasurementType.Transect ? null : (MovingBoatSampleType?)MovingBoatSampleType.TransectSection;
             MovingBoatShipTrackLayer.GlobalExtractRangeAndData(
                 adcpMeasurement,
                 trackReference,

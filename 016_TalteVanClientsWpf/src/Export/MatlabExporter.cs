@@ -67,7 +67,7 @@ namespace TalteVan.Clients.Wpf.Export
         public List<MLArray> Export()
         {
             var ql = _exportParameters;
-            var measurementSamples = _exportSamples;
+            var measurementSamples = _exportSamples.ToList();
 
             var matlabOutputData = new List<MLArray>();
             var latitudes = new List<double>();
@@ -173,8 +173,8 @@ namespace TalteVan.Clients.Wpf.Export
                                     // These text types are written as numbers, and all other text
                                     // types are written as strings.
                                     case MovingBoatTextParameterType.SampleNumber:
-                                    case MovingBoatTextParameterType.BottomTrackEnabled:
-                                    case MovingBoatTextParameterType.DisabledBeamIndex:
+                                    case MovingBoatTextParameterType.UseBottomTrack:
+                                    case MovingBoatTextParameterType.DisabledBeams:
                                         //Number array
                                         matlabParameterGroup[parameterInvariantName, 0] = GetTextDoubleArray(measurementSamples, parameter);
                                         break;
@@ -620,7 +620,7 @@ namespace TalteVan.Clients.Wpf.Export
             for (var row = 0; row < numberSamples; row++)
             {
                 var sample = samples[row];
-                textDataArray["", row] = new MLChar("", parameter.GetTextData(sample));
+                textDataArray["", row] = new MLChar("", parameter.GetTextData(sample, true));
             }
 
             return textDataArray;
@@ -648,15 +648,13 @@ namespace TalteVan.Clients.Wpf.Export
                             break;
                         case MovingBoatTextParameterType.SampleTime:
                             break;
-                        case MovingBoatTextParameterType.ShipSpeed:
-                            break;
                         case MovingBoatTextParameterType.SampleNumber:
                             textDataArray[row][column] = sample.SampleNumber;
                             break;
-                        case MovingBoatTextParameterType.BottomTrackEnabled:
+                        case MovingBoatTextParameterType.UseBottomTrack:
                             textDataArray[row][column] = Convert.ToInt16(sample.UseBottomTrack);
                             break;
-                        case MovingBoatTextParameterType.DisabledBeamIndex:
+                        case MovingBoatTextParameterType.DisabledBeams:
                             textDataArray[row][column] = sample.DisabledBeamIndex;
                             break;
                         default:
@@ -949,7 +947,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                 var qrevOutputDirectory = fileDialogParentFolder;
                 // During data collection with at least one measurement, output goes to the
-                // recorded-files folder for moving-boat streaming, in a subfolder named from the
+                // recorded-files folder for moving-boat data, in a subfolder named from the
                 // last measurement's site information.
                 if (isDataCollection && dataSession.AdcpMeasurements.Count > 0)
                 {
@@ -957,7 +955,7 @@ namespace TalteVan.Clients.Wpf.Export
                         Path.GetFullPath(
                             AppLogicUtilities.GetRecordedFilesStorageFolderForProcess(
                                 DataCollectionProcess
-                                    .MovingBoatStreaming)),
+                                    .MovingBoat)),
                         AppLogicSettings.DataFoldersOrganization.GetFolderName(dataSession
                             .AdcpMeasurements.Last()
                             .TransectSetup.SiteInformation));
@@ -1018,15 +1016,15 @@ namespace TalteVan.Clients.Wpf.Export
                             //Check for no measurements
                             if (adcpMeasurements.Count == 0)
                             {
-                                adcpPrefixForGroup = AdcpMeasurementType.Temporary + "_";
+                                adcpPrefixForGroup = "Temporary_";
                                 matlabOutputFilenameIncludingPrefix = Path.ChangeExtension(Path.GetFullPath(PortableIO.PathCombine(combinedPathWithQRev,
                                     adcpPrefixForGroup + dataSession.Title)), ".mat");
                             }
                             else
                             {
-                                // Main measurements get no prefix, and other types are prefixed
+                                // Transect measurements get no prefix, and other types are prefixed
                                 // with their type name and an underscore.
-                                adcpPrefixForGroup = adcpMeasurements[i].AdcpMeasurementType == AdcpMeasurementType.Main
+                                adcpPrefixForGroup = adcpMeasurements[i].AdcpMeasurementType == AdcpMeasurementType.Transect
                                     ? ""
                                     : adcpMeasurements[i].AdcpMeasurementType + "_";
                                 matlabOutputFilenameIncludingPrefix = Path.ChangeExtension(Path.GetFullPath(PortableIO.PathCombine(combinedPathWithQRev,
@@ -1154,31 +1152,31 @@ namespace TalteVan.Clients.Wpf.Export
                 // always a point.
                 string systemTestResults = "Serial Number: " + adcpMeasurement.AdcpSessionInfo.SystemInfo.SerialNumber + "\r\n\r\n" +
                                            "System Test: " + (systemTest.AllPerformedChecksPassed ? "PASS" : "FAIL") + "\r\n\r\n" +
-                                           (systemTest.Battery == SystemTestItemResult.NotEvaluated ? "" : "Battery voltage is " + systemTest.BatteryVoltage.ToString("F1", System.Globalization.NumberFormatInfo.InvariantInfo) + " volts\r\n");
+                                           (systemTest.Battery == SystemTestItemResult.NotPerformed ? "" : "Battery voltage is " + systemTest.BatteryVoltage.ToString("F1", System.Globalization.NumberFormatInfo.InvariantInfo) + " volts\r\n");
                 // On a pass, only items that passed are listed. On a failure, only the first
                 // failing item among compass, SD card and temperature sensor is named.
                 if (systemTest.AllPerformedChecksPassed)
                 {
-                    systemTestResults += (systemTest.Compass != SystemTestItemResult.Pass ? "" : "Compass is in working condition\r\n") +
-                                        (systemTest.DataStorageDevice != SystemTestItemResult.Pass ? "" : "SD card is in working condition\r\n") +
-                                        (systemTest.TemperatureSensor != SystemTestItemResult.Pass ? "" : "Temperature sensor is in working condition\r\n");
+                    systemTestResults += (systemTest.Compass != SystemTestItemResult.Passed ? "" : "Compass is in working condition\r\n") +
+                                        (systemTest.DataStorageDevice != SystemTestItemResult.Passed ? "" : "SD card is in working condition\r\n") +
+                                        (systemTest.TemperatureSensor != SystemTestItemResult.Passed ? "" : "Temperature sensor is in working condition\r\n");
                 }
                 else
                 {
                     // A failed battery adds no line beyond the voltage already written.
-                    if(systemTest.Battery == SystemTestItemResult.Fail)
+                    if(systemTest.Battery == SystemTestItemResult.Failed)
                     {
 
                     }
-                    else if (systemTest.Compass == SystemTestItemResult.Fail)
+                    else if (systemTest.Compass == SystemTestItemResult.Failed)
                     {
                         systemTestResults += "Compass is not in working condition\r\n";
                     }
-                    else if (systemTest.DataStorageDevice == SystemTestItemResult.Fail)
+                    else if (systemTest.DataStorageDevice == SystemTestItemResult.Failed)
                     {
                         systemTestResults += "SD card is not in working condition\r\n";
                     }
-                    else if (systemTest.TemperatureSensor == SystemTestItemResult.Fail)
+                    else if (systemTest.TemperatureSensor == SystemTestItemResult.Failed)
                     {
                         systemTestResults += "Temperature sensor is not in working condition\r\n";
                     }
@@ -1189,7 +1187,7 @@ namespace TalteVan.Clients.Wpf.Export
                 // An existing report is kept only when skipFilesThatArePresent is set.
                 if (skipFilesThatArePresent && PortableIO.FileExists(sysTestFilename))
                     return;
-                PortableIO.CreateDirectoryForFileIfNeeded(sysTestFilename);
+                GlobalUtilities.CreateFolderForFileIfNeeded(sysTestFilename);
                 File.WriteAllText(sysTestFilename, systemTestResults);
             }
         }
@@ -1207,7 +1205,7 @@ namespace TalteVan.Clients.Wpf.Export
                 var saveKmlFile = Path.Combine(qrevFolder, "CompassCal", Path.GetFileName(calibration));
                 if (skipFilesThatArePresent && PortableIO.FileExists(saveKmlFile))
                     continue;
-                PortableIO.CreateDirectoryForFileIfNeeded(saveKmlFile);
+                GlobalUtilities.CreateFolderForFileIfNeeded(saveKmlFile);
                 // The calibration bytes are written exactly as stored in the session.
                 File.WriteAllBytes(saveKmlFile, calibrationKmlFile);
             }

@@ -6,7 +6,6 @@ namespace TalteVan.Clients.Wpf.Export
     using System.Globalization;
     using System.Linq;
     using Framework;
-    using Framework.Extensions;
     using Framework.Data;
     using Framework.Data.MovingBoat;
     using AppLogic.Screens.Shared.DataSession;
@@ -341,13 +340,12 @@ namespace TalteVan.Clients.Wpf.Export
         }
 
         /// <summary>
-        /// Besides rows whose measurement is enabled, this keeps the AverageResults, Summary and
-        /// StandardDeviation rows. Those rows are kept whatever their measurement is, including
+        /// Besides rows whose measurement is enabled, this keeps the Mean and StdDev rows. Those rows are kept whatever their measurement is, including
         /// none.
         /// </summary>
         public List<MovingBoatSessionSummaryItemModel> EnabledSessionSummaryItems =>
             _dataSession.SessionSummary.SessionSummaryItems
-            .Where(ss => (ss.Measurement?.IsEnabledInSessionSummary == true) || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.AverageResults || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Summary || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.StandardDeviation).ToList();
+            .Where(ss => (ss.Measurement?.IsEnabledInSessionSummary == true) || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Mean || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Mean || ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.StdDev).ToList();
         #endregion Properties
 
         #region Methods
@@ -658,10 +656,10 @@ namespace TalteVan.Clients.Wpf.Export
                 return;
             }
 
-            // Width, area, mean depth, mean speed and total discharge come only from the Summary
+            // Width, area, mean depth, mean speed and total discharge come only from the Mean
             // row. Without one they stay unset, but maximum depth and speed are still worked out
             // below.
-            MovingBoatSessionSummaryItemModel temp = _dataSession.SessionSummary.SessionSummaryItems.FirstOrDefault(ss => ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Summary);
+            MovingBoatSessionSummaryItemModel temp = _dataSession.SessionSummary.SessionSummaryItems.FirstOrDefault(ss => ss.MovingBoatSessionSummaryStatisticsType == MovingBoatSessionSummaryStatisticsType.Mean);
             if (temp != null)
             {
                 Width = Measurements.Distance.ConvertToDisplayUnitAndFormat(temp.AdcpMeasurementSummary.Width).ToString(CultureInfo.CurrentCulture);

@@ -9,6 +9,7 @@ using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Framework.HardwareDriver.Data;
 using TalteVan.Globals;
 using TalteVan.Localization;
+using ConnectionState = TalteVan.Framework.HardwareDriver.Connection.ConnectionState;
 
 namespace TalteVan.Clients.Wpf.Tools
 {
@@ -200,7 +201,7 @@ namespace TalteVan.Clients.Wpf.Tools
                         }
 
                         AddConnectionMessage(Lang.Enum_ConnectionStatus_Connected);
-                        Status = new ConnectionStatus(ConnectionState.Connected, double.NaN, ConnectionHealth.Normal);
+                        Status = new ConnectionStatus(ConnectionState.Connected, double.NaN, ConnectionHealth.Good);
                     }
                     catch (Exception ex) when (C4Helper.IsCommonOrC4Exception(ex))
                     {
@@ -224,11 +225,11 @@ namespace TalteVan.Clients.Wpf.Tools
                     // driver is disposed.
                     if (!_gattCommunicator.IsConnected || !_gattCommunicator.IsGattDeviceServiceAvailable)
                     {
-                        Status = new ConnectionStatus(ConnectionState.Connecting, double.NaN, ConnectionHealth.Normal);
+                        Status = new ConnectionStatus(ConnectionState.Connecting, double.NaN, ConnectionHealth.Good);
                         EstablishInitialConnection(true);
                     }
                     else
-                        Status = new ConnectionStatus(ConnectionState.Connected, double.NaN, ConnectionHealth.Normal);
+                        Status = new ConnectionStatus(ConnectionState.Connected, double.NaN, ConnectionHealth.Good);
                     Thread.Sleep(1000);
                 }
             }

@@ -159,11 +159,11 @@ namespace TalteVan.Clients.Wpf.Tools
                     TaltevanBleModem.BleModemStats modemStats = _bleModem.ModemStats;
 
                     // Stats older than 2.5 seconds or an RSSI of 0 count as no reading. The link
-                    // is reported as a transport failure and is never reconnected from here.
+                    // is reported as disconnected and is never reconnected from here.
                     if (_bleModem.State.ModemState != TaltevanBleModem.ModemState.Connected ||
                         modemStats.updateTime.AddSeconds(2.5) < DateTime.Now || modemStats.rssiDbm == 0)
                     {
-                        Status = new ConnectionStatus(ConnectionState.TransportFailure, double.NaN, ConnectionHealth.Unknown);
+                        Status = new ConnectionStatus(ConnectionState.Disconnected, double.NaN, ConnectionHealth.NotAvailable);
                     }
                     else
                     {
@@ -199,7 +199,7 @@ namespace TalteVan.Clients.Wpf.Tools
             {
                 // There is no windows API to use to enumerate the potential matching ports. This method is intended for
                 // use in Windows 7 until Win7 support is git rid of, so basic forced Windows 7 friendly prop seems adequate
-                scanner.ModemAddress = new ConnectionAddress(ConnectionType.UartModem, _optionalWindows7DongleSerialPort, 0, 0, "", false);
+                scanner.ModemAddress = new ConnectionAddress(ConnectionType.Serial, _optionalWindows7DongleSerialPort, 0, 0, "", false);
             }
 
             ConnectionInfo foundConnectionInfo = null;
@@ -210,9 +210,9 @@ namespace TalteVan.Clients.Wpf.Tools
                     return;
 
                 // If the instrument just disconnected, it's bluetooth stack might still report it as available, even
-                // if open is attempted, it will fail, so we need to state State == ConnectionState.Available (not just
+                // if open is attempted, it will fail, so we need to state State == ConnectionState.SensorFound (not just
                 // having been discovered)
-                if (connectionInfo.State != CALDAREX.Connect.ConnectionState.Available)
+                if (connectionInfo.State != CALDAREX.Connect.ConnectionState.SensorFound)
                     return;
 
                 // Filter row by model name and serial number
@@ -320,7 +320,7 @@ namespace TalteVan.Clients.Wpf.Tools
         private ConnectionHealth GetConnectionHealthFromRssi(int rssi)
         {
             if (rssi == 0)
-                return ConnectionHealth.Unknown;
+                return ConnectionHealth.NotAvailable;
             if (rssi >= -70)
                 return ConnectionHealth.Excellent;
             if (rssi >= -85)

@@ -146,9 +146,9 @@ namespace TalteVan.Clients.Wpf.Controls.Charting {
 				// Bitmaps are drawn in array order, so the later one ends up on top. By default
 				// the left axis is drawn over the right one, and when the left axis has polygon
 				// layers the right axis goes on top.
-				var bitmaps = GetVerticalAxesBuffers().Reverse().ToArray();
+				var bitmaps = Enumerable.Reverse( GetVerticalAxesBuffers() ).ToArray();
 				if ( ViewModel.LeftAxisConfiguration.Layers.Any( l => l.ContainsPolygons ) ) {
-					bitmaps = bitmaps.Reverse().ToArray();
+					bitmaps = Enumerable.Reverse( bitmaps ).ToArray();
 				}
 				// Clipping keeps bitmaps rendered for an older, wider range from spilling over the
 				// axes.

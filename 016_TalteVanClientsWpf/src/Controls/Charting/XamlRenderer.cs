@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using TalteVan.Framework.UI.Charting.Drawing;
-using TalteVan.Globals.Extensions;
 using Brush = System.Windows.Media.Brush;
 using Color = System.Windows.Media.Color;
 using FlowDirection = System.Windows.FlowDirection;
@@ -183,6 +182,32 @@ namespace TalteVan.Clients.Wpf.Controls.Charting
             {
             }
         }
+
+        /// <summary>
+        /// Draws the bottom line and, unless the fill colour is 0, fills the area below it down to
+        /// the canvas bottom. Sections split as for polylines are filled one by one.
+        /// </summary>
+        public void DrawBottom(uint outlineColor, float outlineWidth, uint fillColor, IList<FloatPoint> points)
+        {
+            if (fillColor != 0)
+            {
+                var brush = new SolidColorBrush(GetXamlColor(fillColor));
+                foreach (var section in GraphicRendererUtilities.PolylineSplitIntoSectionsAndOptimize(points, Width, Height, false))
+                {
+                    if (section.Length < 2)
+                        continue;
+                    var geometry = new StreamGeometry();
+                    using (var context = geometry.Open())
+                    {
+                        context.BeginFigure(new Point(section[0].X, Height), true, true);
+                        context.PolyLineTo(section.Select(p => new Point(p.X, p.Y)).Concat(new[] { new Point(section[section.Length - 1].X, Height) }).ToList(), false, false);
+                    }
+                    geometry.Freeze();
+                    _drawingContext.DrawGeometry(brush, null, geometry);
+                }
+            }
+            DrawPolyline(outlineColor, outlineWidth, false, points);
+        }
         #endregion
 
         #region Texts
@@ -206,7 +231,7 @@ namespace TalteVan.Clients.Wpf.Controls.Charting
             else if (horizontalAlignment == HorizontalAlignment.Right) dx = -formattedText.WidthIncludingTrailingWhitespace;
 
             var dy = 0.0;
-            if (verticalAlignment == VerticalAlignment.Middle) dy = -(formattedText.Height / 2);
+            if (verticalAlignment == VerticalAlignment.Center) dy = -(formattedText.Height / 2);
             else if (verticalAlignment == VerticalAlignment.Bottom) dy = -(formattedText.Height);
 
             // After a -90 degree turn, the text's own x axis points up the screen and its y axis

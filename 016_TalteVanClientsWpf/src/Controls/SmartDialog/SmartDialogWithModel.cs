@@ -1,5 +1,6 @@
 using TalteVan.Framework.UI.Mvvm;
 using System;
+using System.Threading.Tasks;
 
 namespace TalteVan.Clients.Wpf.Controls.SmartDialog
 {
@@ -25,6 +26,22 @@ namespace TalteVan.Clients.Wpf.Controls.SmartDialog
 
                 DataContext = value;
             }
+        }
+
+        /// <summary>
+        /// Closes the dialog once its screen model validates (its result is then set); otherwise the
+        /// dialog stays open and the screen's own error, if any, is shown. Fields show their own.
+        /// </summary>
+        protected async Task CloseAsync()
+        {
+            if (ViewModel is ScreenModelBase screenModel && !screenModel.Validate())
+            {
+                if (screenModel.LastContextValidationErrorMessage != null)
+                    await this.ShowErrorMessageBox(screenModel.LastContextValidationErrorMessage);
+                return;
+            }
+
+            Close();
         }
     }
 }

@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
-using TalteVan.Types;
 using Windows.Devices.Radios;
 
 namespace TalteVan.Clients.Wpf.Screens.Connect
@@ -24,7 +23,6 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
     /// <summary>Interaction logic for ConnectDialog.xaml</summary>
     public partial class ConnectDialog : SmartDialogWithModelAndResult<ConnectDialogModel, Boolean>, IComponentConnector
     {
-        private ComboBox _bluetoothSerialNumber;
 
         public ConnectDialog(bool clientCanWorkWithSimulatedConnections)
         {
@@ -106,8 +104,8 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
                         }
 
                         // Polls every 250 ms until the dialog is closed, the initial BLE
-                        // connection fails or the state leaves Connecting. Log messages are
-                        // marshalled to the UI thread one at a time.
+                        // connection fails or the connection is made (a driver keeps trying while
+                        // disconnected). Log messages are marshalled to the UI thread one at a time.
                         while (!IsClosed)
                         {
                             foreach (var message in connection.GetPendingConnectionMessages())
@@ -121,8 +119,8 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
                             }
 
                             // An initial BLE failure ends polling even while the state still reads
-                            // Connecting.
-                            if ((connection as BleConnectionDriver)?.IsInitialBleConnectionFailed == true || connection.Status.State != ConnectionState.Connecting)
+                            // Disconnected.
+                            if ((connection as BleConnectionDriver)?.IsInitialBleConnectionFailed == true || connection.Status.State == ConnectionState.Connected)
                             {
                                 break;
                             }
@@ -223,7 +221,7 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
             // aborted either way.
             if (!ViewModel.IsValidBluetoothAddress(ViewModel.BluetoothAddress))
             {
-                await MessageBoxEx.ShowAsync(this, Lang.Connect_ValidBluetoothAddressNotAvailable, Lang.Common_Information, 0, -1, null, null, MessageBoxIcon.Information, null, false, null);
+                await MessageBoxEx.ShowAsync(this, Lang.Connect_ValidBluetoothAddressNotAvailable, Lang.Common_Information, 0, -1, null, null, MessageBoxIcon.Information);
                 await ScanForDevicesAsync();
                 return false;
             }
@@ -234,6 +232,27 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
         private async void ScanForDevices(object sender, RoutedEventArgs e)
         {
             await ScanForDevicesAsync();
+        }
+
+        /// <summary>
+        /// Lets the user pick an instrument found by a scan over the chosen connection; its serial
+        /// number (and, over internal BLE, its address, kept in the history) replaces the entry.
+        /// </summary>
+        private async Task ScanForDevicesAsync()
+        {
+            var dialog = new ScanForDevicesDialog(ViewModel.Windows7SerialPort.IsVisible ? ViewModel.Windows7SerialPort.SelectedNativeValue : null,
+                ViewModel.ConnectionType.SelectedNativeValue);
+            var serialNumber = await dialog.ShowAsync(this);
+            if (serialNumber == null)
+                return;
+
+            ViewModel.SerialNumber = serialNumber;
+            if (dialog.ViewModel.DetectedBluetoothAddresses.TryGetValue(serialNumber, out var bluetoothAddress))
+            {
+                ViewModel.BluetoothAddress = bluetoothAddress;
+                ViewModel.BluetoothAddressHistory[serialNumber] = bluetoothAddress;
+                ViewModel.SaveSettings();
+            }
         }
 
         private async Task<bool> CheckBleAdapterAsync()

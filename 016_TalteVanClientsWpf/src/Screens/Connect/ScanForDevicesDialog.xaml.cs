@@ -63,8 +63,8 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
                     scanner.ScanConnectionHandler = connectionInfo =>
                     {
                         // A null report also returns here, because its State compares as null.
-                        // Only unowned instruments are listed.
-                        if (connectionInfo?.State != ConnectionState.Unowned)
+                        // Only instruments found available are listed.
+                        if (connectionInfo?.State != ConnectionState.SensorFound)
                         {
                             return;
                         }
@@ -176,6 +176,15 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
             {
             }
             StopBleDeviceWatcher();
+        }
+
+        void StopBleDeviceWatcher()
+        {
+            if (_bleDeviceWatcher == null)
+                return;
+            _bleDeviceWatcher.Received -= Watcher_OnAdvertisementReceived;
+            _bleDeviceWatcher.Stop();
+            _bleDeviceWatcher = null;
         }
 
         void StartBleDeviceWatcher()

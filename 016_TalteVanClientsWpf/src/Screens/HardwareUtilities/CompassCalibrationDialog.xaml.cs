@@ -140,7 +140,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
                                                     if (isError)
                                                         await WpfUtilities.ShowErrorMessageBox(this, message);
                                                     else
-                                                        await MessageBoxEx.ShowAsync(this, message, Lang.Common_CompassCalibration, 0, -1, null, null, MessageBoxIcon.Information, null, false, null);
+                                                        await MessageBoxEx.ShowAsync(this, message, Lang.Common_CompassCalibration, 0, -1, null, null, MessageBoxIcon.Information);
                                                 },
                                                 async isCalibrationGood =>
                                                       Lang.Common_Yes ==
@@ -157,9 +157,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
                                                                                    0, -1, null, MessageBoxEx.YesNoButtons,
                                                                                    isCalibrationGood
                                                                                        ? MessageBoxIcon.Information
-                                                                                       : MessageBoxIcon.Warning, null,
-                                                                                   false,
-                                                                                   null).ConfigureAwait(true)).ButtonText);
+                                                                                       : MessageBoxIcon.Warning).ConfigureAwait(true)).ButtonText);
         }
 
         private void Finish(object sender, RoutedEventArgs e)
@@ -177,8 +175,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
                 await MessageBoxEx.ShowAsync(this, ViewModel.BusyStatus.IsBusy
                                                        ? Lang.Common_PleaseWaitForTheCurrentOperationToFinish
                                                        : Lang.Common_PleaseFinishTheCurrentOperation,
-                                             Lang.Common_Error, 0, -1, null, null, MessageBoxIcon.Error, null, false,
-                                             null);
+                                             Lang.Common_Error, 0, -1, null, null, MessageBoxIcon.Error);
             }
 
             base.OnClosing(e);
@@ -217,7 +214,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
             // calibration in place.
             if ((await MessageBoxEx.ShowAsync(this, Lang.Common_ConfirmDeletionOfSelectedItem, Lang.Common_Warning, 0,
                                               -1, null, MessageBoxEx.OkCancelButtons,
-                                              MessageBoxIcon.CustomOrNone, null, false, null))?.ButtonText !=
+                                              MessageBoxIcon.CustomOrNone))?.ButtonText !=
                 Lang.Common_Ok)
                 return;
 

@@ -45,7 +45,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
             {
                 await MessageBoxEx.ShowAsync(this, Lang.Common_OperationNotAllowedOutsideOfMeasurementSession,
                                              Lang.HardwareUtilities_LoadConfiguration, 0, -1, null, null,
-                                             MessageBoxIcon.Error, null, false, null);
+                                             MessageBoxIcon.Error);
                 return;
             }
 
@@ -83,7 +83,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
 
                 await MessageBoxEx.ShowAsync(this, Lang.Common_OperationCompletedSuccessfully,
                                              Lang.HardwareUtilities_FirmwareUpgrade, 0, -1, null, null,
-                                             MessageBoxIcon.Information, null, false, null);
+                                             MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
@@ -112,7 +112,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
 
                 await MessageBoxEx.ShowAsync(this, Lang.Common_OperationCompletedSuccessfully,
                                              Lang.HardwareUtilities_LoadConfiguration, 0, -1, null, null,
-                                             MessageBoxIcon.Information, null, false, null);
+                                             MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
 
                 await MessageBoxEx.ShowAsync(this, Lang.Common_OperationCompletedSuccessfully,
                                              Lang.HardwareUtilities_SaveConfiguration, 0, -1, null, null,
-                                             MessageBoxIcon.Information, null, false, null);
+                                             MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {

@@ -59,10 +59,10 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
         {
             try
             {
-                // Only internal USB asks for confirmation first. Any answer other than Continue,
+                // Only the dongle (a USB connection) asks for confirmation first. Any answer other than Continue,
                 // including dismissing the box, returns without repairing. The check compares
                 // button texts, so it depends on the localized Continue label.
-                if (_connectionType == ConnectionType.InternalUsb)
+                if (_connectionType == ConnectionType.TalteVanBle)
                 {
                     var continueButton = Lang.Common_Continue;
                     var result = await MessageBoxEx.ShowAsync(
@@ -70,7 +70,7 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
                         Lang.RepairDeviceWithoutFirmware_Instructions,
                         Lang.Common_Warning,
                         icon: MessageBoxIcon.Warning,
-                        buttonTexts: MessageBoxEx.ContinueCancelButtons);
+                        buttons: MessageBoxEx.ContinueCancelButtons);
 
                     if (continueButton != result.ButtonText)
                         return;
@@ -94,8 +94,8 @@ namespace TalteVan.Clients.Wpf.Screens.HardwareUtilities
         }
 
         /// <summary>
-        /// Only internal BLE uses the Bluetooth address. Every other connection type, internal USB
-        /// included, gets the dongle driver with the serial port.
+        /// Only internal BLE uses the Bluetooth address. Every other connection type gets the dongle
+        /// driver with the serial port.
         /// </summary>
         private static ConnectionDriver GetConnectionDriver(string optionalWindows7DongleSerialPort, ConnectionType connectionType, long bluetoothAddress, string serialNumber)
         {

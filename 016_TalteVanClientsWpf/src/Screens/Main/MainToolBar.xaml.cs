@@ -87,7 +87,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             try
             {
                 // This creates the custom languages folder on the first import.
-                PortableIO.CreateDirectoryForFileIfNeeded(outputFile);
+                GlobalUtilities.CreateFolderForFileIfNeeded(outputFile);
                 using (var stream = File.OpenRead(fileName))
                 {
                     // The input is parsed before the output is created, so a file that fails to
@@ -245,7 +245,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
         private async Task<bool> NewDataCollection(DataCollectionProcess dataCollectionProcess)
         {
             // The reset runs even when the checks below fail.
-            MeasurementDisplayData.ChartsDisplayData.ResetZoomAndColorMapRanges();
+            AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayData.ChartsDisplayData.ResetZoomAndColorMapRanges();
 
             if (!PlatformUtilities.IsDataStorageLocationConfigured)
             {

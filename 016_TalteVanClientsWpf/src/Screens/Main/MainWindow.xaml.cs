@@ -230,7 +230,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                         Lang.Common_AllChangesWillBeLost,
                         title: Lang.Common_Warning,
                         icon: MessageBoxIcon.Warning,
-                        buttonLabels: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
+                        buttons: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
                         cancelButton: 1);
                 }
                 else if (ViewModel.DataSession != null
@@ -248,7 +248,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                         Lang.Common_ClosingWithDataCollectionSessionInProgressWarning,
                         title: Lang.Common_Warning,
                         icon: MessageBoxIcon.Warning,
-                        buttonLabels: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
+                        buttons: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
                         cancelButton: 1);
                 }
                 else
@@ -259,7 +259,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                         title: Lang.Common_Confirmation,
                         icon: MessageBoxIcon.Question,
                         defaultButton: 0, cancelButton: 1,
-                        buttonLabels: MessageBoxEx.OkCancelButtons);
+                        buttons: MessageBoxEx.OkCancelButtons);
                 }
 
 
@@ -337,7 +337,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             // presses advance through its steps.
             if (measurementToProcess == null)
             {
-                AddRealTimeAdcpMeasurement(AdcpMeasurementType.SingleBoatAdcpMeasurement,
+                AddRealTimeAdcpMeasurement(AdcpMeasurementType.Transect,
                     startSamplingAutomatically: false);
                 return;
             }
@@ -346,13 +346,13 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             // which dialog, if any, to show.
             switch (MovingBoatAdcpMeasurementCommandProcessor.ProcessGoToNextRealtimeStepCommand(dataSession))
             {
-                case GoToNextStepPostCommandOperation.MinimumSamplesNotReached:
+                case GoToNextStepPostCommandOperation.ShowNoSamplesCollectedError:
                     await MessageBoxEx.ShowAsync(this, Lang.Common_NotEnoughSamplesCollected,
-                        okButtonLabel: Lang.Common_Close, icon: MessageBoxIcon.CustomOrNone);
+                        button: Lang.Common_Close, icon: MessageBoxIcon.CustomOrNone);
 
                     break;
 
-                case GoToNextStepPostCommandOperation.EdgesConfigurationConfirmation:
+                case GoToNextStepPostCommandOperation.ShowEndEdgeDialog:
                     // Normally SWR-MVP-EP-DataCollection uses IsEdgeProcessingAuto to allow Diamond processing
                     // but Diamond is never used for RealTime, so we can ignore it by temporarily negating it i can reuse the existing mechanism
 
@@ -364,7 +364,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                     {
                         var edgeConfigDialog = new MovingBoatEdgeConfigurationDialog(
                                 measurementToProcess.TransectSetup.EdgeConfiguration,
-                                EdgeConfigurationMode.EditConfirmationFine,
+                                EdgeConfigurationMode.EndEdge,
                                 measurementToProcess.TransectSetup.SoftwareInformation.DataCollectionLocalTimeUtcOffset,
                                 false,
                                 true);
@@ -391,7 +391,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 
                     break;
 
-                case GoToNextStepPostCommandOperation.EdgesConfigurationSelectionAndEdit:
+                case GoToNextStepPostCommandOperation.ShowStartEdgeDialog:
                     // Same disable and restore pattern as the confirmation case; only the dialog
                     // mode differs.
                     measurementToProcess.IsRealTimeAutoEdgeProcessingEnabled = false;
@@ -400,7 +400,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                     {
                         var edgeConfigDialog = new MovingBoatEdgeConfigurationDialog(
                                 measurementToProcess.TransectSetup.EdgeConfiguration,
-                                EdgeConfigurationMode.SelectAndEditFine,
+                                EdgeConfigurationMode.StartEdge,
                                 measurementToProcess.TransectSetup.SoftwareInformation.DataCollectionLocalTimeUtcOffset,
                                 false,
                                 true);
@@ -420,17 +420,17 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 
                     break;
 
-                case GoToNextStepPostCommandOperation.LoopMethodResults:
-                    await new MovingBoatLoopMethodResultsDialog(dataSession, showLoopResults: true).ShowAsync(this);
+                case GoToNextStepPostCommandOperation.ShowApplyLoopDialog:
+                    await new MovingBoatLoopMethodResultsDialog(dataSession, realTimeSession: true).ShowAsync(this);
+                    break;
+
+                case GoToNextStepPostCommandOperation.ShowApplySmbaDialog:
+                    await new MovingBoatSmbaMethodResultsDialog(dataSession, realTimeSession: true).ShowAsync(this);
                     break;
 
                 case GoToNextStepPostCommandOperation.None:
-                case GoToNextStepPostCommandOperation.ChangedState:
-                    break;
-
-                case GoToNextStepPostCommandOperation.ExitTours:
-                    // ProcessGoToNextRealtimeStepCommand has already requested the client to exit or to continue with collecting tours
-
+                case GoToNextStepPostCommandOperation.ShowPleaseWaitForInstrumentToStartSampling:
+                    // The status window shows the instrument starting to sample.
                     break;
             }
         }
@@ -625,7 +625,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             {
                 // The measurement has been cancelled before finishing it
                 // SWR-CLD-DataQuality-MovingBoat-DataCollection-Messages
-                if (movingBoatDataSession.RealTimeAdcpMeasurement.Samples.Any(s => s.SampleType != MovingBoatSampleType.Edge))
+                if (movingBoatDataSession.RealTimeAdcpMeasurement.Samples.Any(s => s.SampleType != MovingBoatSampleType.StartEdge && s.SampleType != MovingBoatSampleType.EndEdge))
                 {
                     // Matched on the button text: any answer other than Continue, including
                     // closing the box, keeps the measurement.
@@ -633,7 +633,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                         Lang.Common_AllDataWillBeLost,
                         title: Lang.Common_Warning,
                         icon: MessageBoxIcon.Warning,
-                        buttonLabels: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
+                        buttons: MessageBoxEx.ContinueCancelButtons, defaultButton: 1,
                         cancelButton: 1)).ButtonText != Lang.Common_Continue)
                         return;
                 }
@@ -644,7 +644,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 // least one remains.
                 if (WpfSettings.MovingBoatAutomaticMatlabExport && movingBoatDataSession.AdcpMeasurements.Count > 0)
                 {
-                    await MatlabExporter.ExportToMatlab(Window.GetWindow(this), movingBoatDataSession, exportCurrentMeasurementAdcpData: true, exportCurrentMeasurementAncillaryData: true, exportAllMeasurements: true);
+                    await MatlabExporter.ExportToMatlab(Window.GetWindow(this), movingBoatDataSession, exportAll: true, skipFilesThatArePresent: true, intermediateMatlabExport: false);
                 }
             }
         }
@@ -665,9 +665,9 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 if (ViewModel.DataSession is MovingBoatDataSessionModel movingBoatDataSession)
                 {
                     // During real-time collection, the toolbox is enabled only between steps
-                    // (current step None). Otherwise a selected measurement is required.
+                    // (current step Idle). Otherwise a selected measurement is required.
                     if (movingBoatDataSession.RealTimeAdcpMeasurement != null)
-                        return movingBoatDataSession.RealTimeAdcpMeasurement.RealTimeCurrentStep == MovingBoatSampleType.None;
+                        return movingBoatDataSession.RealTimeAdcpMeasurement.RealTimeCurrentStep == MovingBoatSampleType.Idle;
                     else
                         return movingBoatDataSession.SelectedAdcpMeasurement != null;
                 }
@@ -711,7 +711,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             {
                 // SWR-MVP-ST-DataEditing-CheckForStationSelected etc.
                 // handled by the CanExecute of the command
-                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "SiteInformation");
+                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "SiteInformation", Lang.Common_Edit);
             }
             else if (ViewModel.DataSession != null)
             {
@@ -732,7 +732,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             {
                 // SWR-MVP-ST-DataEditing-CheckForStationSelected etc.
                 // handled by the CanExecute of the command
-                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "SystemConfiguration");
+                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "SystemConfiguration", Lang.Common_Edit);
             }
             else if (ViewModel.DataSession != null)
             {
@@ -756,7 +756,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 // SWR-MVP-ST-DataEditing-CheckForStationSelected etc.
                 // handled by the CanExecute of the command
                 // SWR-MVP-ST-QualityConfiguration
-                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "QualityConfiguration");
+                await StationarySessionView.HandleGlobalReportViewOnChangeSection(this, (ViewModel.DataSession as StationaryDataSessionModel), "QualityConfiguration", Lang.Common_Edit);
             }
             else if (ViewModel.DataSession != null)
             {
@@ -869,27 +869,27 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                     {
                         // "*.rsqmb;*.rsqst;x"
                         true
-                            ? Lang.Common_All + " " + Lang.Common_Files + $"|*{DataCollectionProcess.MovingBoatProcedure.GetPackedFileExtension()};*{DataCollectionProcess.StationaryProcedure.GetPackedFileExtension()};{oldRiverSurveyorFileExtensions}"
+                            ? Lang.Common_All + " " + Lang.Common_Files + $"|*{DataCollectionProcess.MovingBoat.GetPackedFileExtension()};*{DataCollectionProcess.Stationary.GetPackedFileExtension()};{oldRiverSurveyorFileExtensions}"
                             : null,
 
                         // "*.rsqmb;*.rsqst;"
                         true && true
                             // SWR-MVP-MB-DataEdit-FileChooser
                             // SWR-MVP-ST-DataEditing-ShortcutsMenu-betaonly
-                            ? DataCollectionProcess.MovingBoatProcedure.Translate() + " & " + DataCollectionProcess.StationaryProcedure.Translate() + "  " + Lang.Common_Files
-                                + $"|*{DataCollectionProcess.MovingBoatProcedure.GetPackedFileExtension()};*{DataCollectionProcess.StationaryProcedure.GetPackedFileExtension()}"
+                            ? DataCollectionProcess.MovingBoat.Translate() + " & " + DataCollectionProcess.Stationary.Translate() + "  " + Lang.Common_Files
+                                + $"|*{DataCollectionProcess.MovingBoat.GetPackedFileExtension()};*{DataCollectionProcess.Stationary.GetPackedFileExtension()}"
                             : null,
 
                         // "*.rsqmb;"
                         true
-                            ? DataCollectionProcess.MovingBoatProcedure.Translate() + "  " + Lang.Common_Files
-                                + $"|*{DataCollectionProcess.MovingBoatProcedure.GetPackedFileExtension()}"
+                            ? DataCollectionProcess.MovingBoat.Translate() + "  " + Lang.Common_Files
+                                + $"|*{DataCollectionProcess.MovingBoat.GetPackedFileExtension()}"
                             : null,
 
                         // "*.rsqst;"
                         true
-                            ? DataCollectionProcess.StationaryProcedure.Translate() + "  " + Lang.Common_Files
-                                + $"|*{DataCollectionProcess.StationaryProcedure.GetPackedFileExtension()}"
+                            ? DataCollectionProcess.Stationary.Translate() + "  " + Lang.Common_Files
+                                + $"|*{DataCollectionProcess.Stationary.GetPackedFileExtension()}"
                             : null,
 
                         // "x"
@@ -944,7 +944,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                         {
                             // Only the first selected file is used here, which is the only file
                             // once the multi-file check has passed.
-                            if (dialog.FileName.EndsWith(DataCollectionProcess.StationaryProcedure.GetPackedFileExtension(), StringComparison.OrdinalIgnoreCase))
+                            if (dialog.FileName.EndsWith(DataCollectionProcess.Stationary.GetPackedFileExtension(), StringComparison.OrdinalIgnoreCase))
                                 session = Framework.Data.Stationary.StationaryDataSession.OpenPostProcessingSession(dialog.FileName);
                             else
                                 session = Framework.Data.MovingBoat.MovingBoatDataSession.OpenPostProcessingSession(dialog.FileName);
@@ -973,20 +973,20 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 return;
             // Loop results take precedence: a file with loop measurements never reaches the
             // matching bottom track dialog.
-            if (mbDataSessionModel.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.LoopMethodMeasurement).ToArray().Any())
+            if (mbDataSessionModel.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.Loop).ToArray().Any())
             {
                 // this is a classic River Surveyor Loop file
                 // SWR-MVP-MB-DataEdit-FileChooser
-                await new MovingBoatLoopMethodResultsDialog(mbDataSessionModel, showLoopResults: false).ShowAsync(Window.GetWindow(this));
+                await new MovingBoatLoopMethodResultsDialog(mbDataSessionModel, realTimeSession: false).ShowAsync(Window.GetWindow(this));
                 return;
             }
-            if (!mbDataSessionModel.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.MatchingBottomTrackMeasurement).ToArray().Any())
+            if (!mbDataSessionModel.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.Smba).ToArray().Any())
                 // this is not a classic River Surveyor Match BT file
                 return;
 
 
             // SWR-MVP-MB-DataEdit-FileChooser
-            await new MovingBoatSmbaMethodResultsDialog(mbDataSessionModel, showMatchingBottomTrack: false).ShowAsync(Window.GetWindow(this));
+            await new MovingBoatSmbaMethodResultsDialog(mbDataSessionModel, realTimeSession: false).ShowAsync(Window.GetWindow(this));
         }
 
 
@@ -1017,7 +1017,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                     Lang.Common_AllChangesWillBeLost,
                     title: Lang.Common_Warning,
                     icon: MessageBoxIcon.Warning,
-                    buttonLabels: MessageBoxEx.ContinueCancelButtons, defaultButton: 1, cancelButton: 1)).ButtonText != Lang.Common_Continue)
+                    buttons: MessageBoxEx.ContinueCancelButtons, defaultButton: 1, cancelButton: 1)).ButtonText != Lang.Common_Continue)
                     return;
             }
 
@@ -1050,8 +1050,8 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 // SWR-MVP-ST-DataEditing-StationConfiguration-MinMaxDistanceWarning
                 stationaryDataSession.StationarySetup.SystemConfiguration.GpsProjectionLine,
                 // SWR-MVP-ST-DataEditing-StationConfiguration-AdvancedQuality-Forbidden1
-                hideProperty: false,
-                dischargeMode: stationaryDataSession.StationarySetup.SystemConfiguration.DischargeMethod);
+                isStationaryTemplate: false,
+                dischargeMethod: stationaryDataSession.StationarySetup.SystemConfiguration.DischargeMethod);
 
             // SWR-MVP-ST-DataEditing-StationConfiguration-IncludedWindow
             // SWR-MVP-ST-DataEditing-StationConfiguration-EditedWindow
@@ -1068,7 +1068,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 userWaterDepthApplyToAll: stationConfigurationDialog.ViewModel.UserWaterDepthApplyToAll,
                 screeningDistanceApplyToAll: stationConfigurationDialog.ViewModel.ScreeningDistanceApplyToAll,
                 velocityMethodApplyToAll: stationConfigurationDialog.ViewModel.VelocityMethodApplyToAll,
-                extrapolationConfigurationApplyToAll: stationConfigurationDialog.ViewModel.ExtrapolationConfigurationApplyToAll);
+                extrapolationApplyToAll: stationConfigurationDialog.ViewModel.ExtrapolationConfigurationApplyToAll);
            
             // SWR-MVP-ST-DataEditing-ConvertMidToLeftOrRightBankIfFirstStation
             if (newStation.StationNumber == 1
@@ -1090,7 +1090,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                     // StationNumber is 1-based and UpdateStation takes an index, e.g. station 12
                     // is index 11.
                     stationaryDataSession.UpdateStation(lastStation.StationNumber - 1, lastStation.CloneWithChanges(
-                            stationType: newStation.StationType.GetOtherBank()));
+                            stationType: newStation.StationType.GetOtherBank()), false, false, false, false, false);
 
                     // load the previously-first station
                     stationaryDataSession.DisplayHelperAdcpMeasurement.SelectedSampleIndex = 0;
@@ -1122,7 +1122,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
                 MessageBoxEx.ShowAsync(this, Lang.Common_AreYouSure, Lang.Stationary_DeleteStation,
                     defaultButton: 0,
                     cancelButton: -1,
-                    buttonLabels: MessageBoxEx.OkCancelButtons);
+                    buttons: MessageBoxEx.OkCancelButtons);
 
             // Only the OK button deletes; any other result keeps the station.
             if (result.ButtonText != Lang.Common_Ok)

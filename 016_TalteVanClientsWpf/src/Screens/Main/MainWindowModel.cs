@@ -124,6 +124,11 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 			private set => SetProperty(ref _stationaryVisibleTimeSeriesChartCount, value);
 		}
 
+		/// <summary>
+		/// The packed file written when data collection is finished; it is opened for post-processing afterwards.
+		/// </summary>
+		public string SessionPathToOpenAfterDataCollection { get; set; }
+
 		public IDataSessionModel DataSession
 		{
 			get => _dataSession;
@@ -141,7 +146,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 				}
 				// The setter takes ownership: the replaced session is disposed here, so it must
 				// not be used after being swapped out.
-				_dataSession.As<IDisposable>()?.Dispose();
+				(_dataSession as IDisposable)?.Dispose();
 				SetProperty(ref _dataSession, value);
 				if (_dataSession != null)
 				{
@@ -177,7 +182,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 			// True only when exactly one process is enabled; zero or two give false.
 			IsOnlyOneDataCollectionProcessEnabled = AppLogicSettings.EnabledDataCollectionProcesses.Count == 1;
 			IsMovingBoatEnabled = AppLogicSettings.EnabledDataCollectionProcesses.Contains(DataCollectionProcess.MovingBoat);
-			IsStationaryEnabled = AppLogicSettings.EnabledDataCollectionProcesses.Contains(DataCollectionProcess.DischargeMeasurement);
+			IsStationaryEnabled = AppLogicSettings.EnabledDataCollectionProcesses.Contains(DataCollectionProcess.Stationary);
 			MovingBoatShowMeasurementTabs = WpfSettings.MovingBoatShowMeasurementTabsWhenSummaryIsVisible;
 			MovingBoatVisibleTimeSeriesChartCount = WpfSettings.MovingBoatVisibleTimeSeriesChartCount;
 			MovingBoatShowSummaryPanel = AppLogicSettings.MovingBoatShowSummaryPanel;
@@ -194,7 +199,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
 			}
 			_isDisposed = true;
 			AppLogicSettings.SettingsChanged -= AppSettingsChanged;
-			_dataSession.As<IDisposable>()?.Dispose();
+			(_dataSession as IDisposable)?.Dispose();
 			// The shared connection's driver is cleared when the main window model is torn down.
 			Connection.ConnectionDriver = null;
 		}

@@ -21,7 +21,7 @@ public class SetScaleDialogModel : ScreenModelWithResultBase<Range>
 
     public DoubleTextField Maximum { get; } = new(Lang.Common_Max, "N2");
 
-    public BoolSelectionField MirrorAxis { get; } = new(Lang.Wpf_SetScale_MirrorAxis);
+    public BoolSelectionField MirrorAxis { get; } = new(Lang.Wpf_SetScale_MirrorAxis, Lang.Common_Yes, Lang.Common_No);
 
     public SetScaleDialogModel(bool isAutomaticScaleSelected, double defaultMin, double defaultMax, bool isVerticalAxis) : base("")
     {
@@ -75,7 +75,7 @@ public class SetScaleDialogModel : ScreenModelWithResultBase<Range>
         // Equal bounds fail too: min 5, max 5 is rejected, while min 0, max 10 gives Range(0, 10).
         if (Minimum.LastValidation!.Value >= Maximum.LastValidation!.Value)
         {
-            return new ValidationResult(ValidationType.Unknown, false, Lang.Common_ValidationError_InvalidValue, this);
+            return new ValidationResult(ValidationType.Context, false, Lang.Common_ValidationError_InvalidValue, this);
         }
         // Automatic scale yields a null result even after a successful validation.
         SetResult(IsAutomaticScaleSelected ? null : new Range(Minimum.LastValidation!.Value, Maximum.LastValidation!.Value));

@@ -51,7 +51,7 @@ namespace TalteVan.Clients.Wpf.Screens.Settings
         {
             // Cancel is the default button here, so pressing Enter does not reset.
             if ((await MessageBoxEx.ShowAsync(this, Lang.Settings_ResetToDefault_Warning, Lang.Settings_ResetToDefault,
-                MessageBoxDefaultButton.Button2, -1, null, MessageBoxEx.OkCancelButtons, MessageBoxIcon.Warning)).ButtonText != Lang.Common_Ok)
+                1, -1, null, MessageBoxEx.OkCancelButtons, MessageBoxIcon.Warning)).ButtonText != Lang.Common_Ok)
                 return; 
 
             await MessageBoxEx.ShowAsync(this, Lang.Settings_ResetToDefault_Confirmation, Lang.Settings_ResetToDefault);

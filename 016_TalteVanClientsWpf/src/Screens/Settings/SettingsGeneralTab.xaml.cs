@@ -1,7 +1,6 @@
 using System.Windows;
 using TalteVan.AppLogic;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
-using TalteVan.Clients.Wpf.Domain;
 using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.Globals;
 using TalteVan.Localization;
@@ -22,21 +21,19 @@ namespace TalteVan.Clients.Wpf.Screens.Settings
         /// </summary>
         private async void SelectDataStorageLocation(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult querySaveResult = await ClientApp.Instance.Prompt.PromptDataChangeBeforeAction(Lang.Settings_DataStorageChangingMessage, Lang.Settings_DataStorageChangingSuccessMessage, true, true);
-            if (!querySaveResult.Success)
+            MessageBoxResult querySaveResult = await MessageBoxEx.ShowAsync(Window.GetWindow(this), Lang.Settings_DataStorageChangingMessage, Lang.Common_Warning,
+                buttons: MessageBoxEx.OkCancelButtons, icon: MessageBoxIcon.Warning);
+            if (querySaveResult.ButtonText != Lang.Common_Ok)
                 return;
 
-            DlgSelectDirectory selectDataLocation = new DlgSelectDirectory(AppLogicSettings.DataStorageLocation);
+            var selectDataLocation = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = WpfSettings.DataStorageLocation ?? "" };
 
-            if (selectDataLocation.ShowDialog().GetValueOrDefault(false))
+            if (selectDataLocation.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // Settings are moved before the location is switched, because the source path is
-                // the parent of the current location.
-                ApplicationSettingsProvider.MoveWpfSettings(PortableIO.GetParentDirectory(AppLogicSettings.DataStorageLocation), selectDataLocation.SelectedDirectory);
-                AppLogicSettings.DataStorageLocation = selectDataLocation.SelectedDirectory;
-                (DataContext as SettingsScreenModelEx).DataStorageLocation.SetNativeValue(WpfSettings.DataStorageLocation);
+                // The settings screen stores the folder when its changes are saved.
+                (DataContext as SettingsScreenModelEx).DataStorageLocation.SetNativeValue(selectDataLocation.SelectedPath);
                 // Runs only when a folder was actually chosen.
-                querySaveResult.SaveCompletionAction();
+                await MessageBoxEx.ShowAsync(Window.GetWindow(this), Lang.Settings_DataStorageChangingSuccessMessage, Lang.Common_Information, icon: MessageBoxIcon.Information);
             }
         }
     }

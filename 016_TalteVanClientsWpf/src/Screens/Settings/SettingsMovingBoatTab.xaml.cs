@@ -1,4 +1,3 @@
-using TalteVan.Clients.Wpf.Domain;
 using TalteVan.Clients.Wpf.Mvvm;
 
 namespace TalteVan.Clients.Wpf.Screens.Settings

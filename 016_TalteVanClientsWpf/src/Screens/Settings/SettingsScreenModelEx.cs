@@ -9,7 +9,7 @@ using TalteVan.Framework.UI.InputFields.Selection;
 using TalteVan.Framework.UI.InputFields.Text;
 using TalteVan.Globals;
 using TalteVan.Globals.Persistence;
-using TalteVan.Units.Measurements;
+using static TalteVan.Units.Measurements;
 using TalteVan.Localization;
 
 namespace TalteVan.Clients.Wpf.Screens.Settings
@@ -112,7 +112,7 @@ namespace TalteVan.Clients.Wpf.Screens.Settings
             ExportOverrideDecimalSeparatorCharacter.SelectedNativeValue = WpfSettings.ExportOverrideDecimalSeparatorCharacter;
 
             // On a hard validation error, switches to the tab that holds the failing field.
-            // Successes and warnings leave the tab alone, and errors on fields not listed here
+            // Successes leave the tab alone, and errors on fields not listed here
             // keep the current tab.
             PropertyChanged += (object sender, PropertyChangedEventArgs args) =>
             {
@@ -121,7 +121,7 @@ namespace TalteVan.Clients.Wpf.Screens.Settings
                 if (!args.PropertyName.IsNullOrValue("LastValidation"))
                     return;
 
-                if (LastValidation.IsSuccessful || LastValidation.ValidationType == ValidationType.Warning)
+                if (LastValidation.IsSuccessful)
                     return;
 
                 if (LastValidation.ErrorModel == UIScale)
@@ -151,7 +151,7 @@ namespace TalteVan.Clients.Wpf.Screens.Settings
             // Checked again at save time because the folder may have been removed since the field
             // was validated.
             if (!PortableIO.DirectoryExists(DataStorageLocation.LastValidation.Value))
-                return new ValidationResult(ValidationType.Hard, false, Lang.Common_ValidationError_InvalidValue, DataStorageLocation);
+                return new ValidationResult(ValidationType.Field, false, Lang.Common_ValidationError_InvalidValue, DataStorageLocation);
 
             // Compare before overwriting. Because of |=, a restart flag set by an earlier save in
             // this session stays set.

@@ -14,12 +14,12 @@ public partial class NewSessionTemplateDialog : SmartDialogWithModelAndResult<Te
         InitializeComponent();
         // Only these two processes have toolbar icons; other processes keep the dialog's default
         // icon.
-        if (process == DataCollectionProcess.MovingBoat || process == DataCollectionProcess.DischargeMeasurement)
+        if (process == DataCollectionProcess.MovingBoat || process == DataCollectionProcess.Stationary)
         {
             // The file name is the enum name, e.g. ".../Assets/ToolBar/MovingBoat.png".
             Icon = new BitmapImage(new Uri("pack://application:,,,/TalteVan.RSQ;component/Assets/ToolBar/" + process + ".png"));
         }
-        ViewModel = new TemplatesScreenModelEx(process, TemplatesScreensOperationMode.InUseSelection);
+        ViewModel = new TemplatesScreenModelEx(process, TemplatesScreensOperationMode.NewDataCollectionTemplateSelection);
     }
 
     private void Close(object sender, RoutedEventArgs e)

@@ -17,8 +17,8 @@ public partial class NewTemplateDialog : SmartDialogWithModel<NewTemplateScreenM
         var validated = await _nameValidatedTextBox.ValidateOrShowErrorMessageBox();
         if (validated)
         {
-            // Creation is awaited before closing; if it throws, Close is not reached.
-            await ViewModel.OkAsync();
+            // If creation throws, Close is not reached.
+            ViewModel.ValidateAndSave();
             Close();
         }
     }

@@ -21,7 +21,7 @@ public partial class NewTemplateFromSiteTemplateDialog : SmartDialogWithModel<Ne
         var validated = await _nameValidatedTextBox.ValidateOrShowErrorMessageBox();
         if (validated)
         {
-            ViewModel.Ok();
+            ViewModel.ValidateAndSave();
             Close();
         }
     }

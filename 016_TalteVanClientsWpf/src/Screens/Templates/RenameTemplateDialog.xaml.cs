@@ -20,7 +20,7 @@ public partial class RenameTemplateDialog : SmartDialogWithModel<RenameTemplateS
         var validated = await _nameValidatedTextBox.ValidateOrShowErrorMessageBox();
         if (validated)
         {
-            ViewModel.Ok();
+            ViewModel.ValidateAndSave();
             Close();
         }
     }

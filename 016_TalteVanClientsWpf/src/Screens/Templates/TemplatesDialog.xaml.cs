@@ -6,13 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using TalteVan.AppLogic;
-using TalteVan.AppLogic.ReportingView;
 using TalteVan.AppLogic.Screens;
 using TalteVan.AppLogic.Screens.Shared.Templates;
 using TalteVan.Localization;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
-using TalteVan.Clients.Wpf.Controls.VirtualListView;
 using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing;
 using TalteVan.Clients.Wpf.Screens.Stationary.DataEditing;
@@ -40,7 +38,7 @@ namespace TalteVan.Clients.Wpf.Screens.Templates
            + "TalteVan.RSQ;component/Assets/ToolBar/" + process + ".png"));
       }
 
-      ViewModel = new TemplatesScreenModelEx(process, TemplatesScreensOperationMode.ManageSettings);
+      ViewModel = new TemplatesScreenModelEx(process, TemplatesScreensOperationMode.TemplateEditing);
     }
 
     private async void Import(object sender, RoutedEventArgs e)
@@ -104,13 +102,13 @@ namespace TalteVan.Clients.Wpf.Screens.Templates
       {
         try
         {
-          var pb = PortableIO.LoadPropertyBag(templateImport.Path);
+          var pb = new PropertyBag(templateImport.Path);
           var sessionTemplate = SiteTemplatesManager.LoadSiteTemplate(ViewModel.Process, pb);
           
           // Keep Both derives a name that differs from the existing template names. Overwrite
           // reuses the file name and replaces the template of that name.
           string name = overwriteExisting ? templateImport.Name
-                                          : GlobalUtilities.GetUniqueFileName(templateImport.Name, ViewModel.Templates);
+                                          : GlobalUtilities.GetUniqueFileName(templateImport.Name, ViewModel.Templates, false);
 
           ViewModel.SaveTemplateChanges(name, sessionTemplate);
         }

@@ -66,10 +66,10 @@ namespace TalteVan.Clients.Wpf.Tools.ConverterImplementations
                 return null;
             }
 
-            // StartEdge for EdgeStart, and the other edge for every other type.
-            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.EdgeStart ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
+            // The start edge for StartEdge, and the other edge for every other type.
+            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.StartEdge ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
 
-            if (!isEdge || sampleType != MovingBoatSampleType.EdgeStart && sampleType != MovingBoatSampleType.EdgeEnd ||
+            if (!isEdge || sampleType != MovingBoatSampleType.StartEdge && sampleType != MovingBoatSampleType.EndEdge ||
                 edge.NumberOfEdgeProfiles <= 0)
             {
                 return "";

@@ -66,11 +66,11 @@ namespace TalteVan.Clients.Wpf.Tools.ConverterImplementations
                 return null;
             }
 
-            // EdgeStart uses the configured start edge and every other type uses the opposite
+            // StartEdge uses the configured start edge and every other type uses the opposite
             // edge. Whether the type is an edge type at all is checked afterwards.
-            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.EdgeStart ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
+            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.StartEdge ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
 
-            if (!isEdge || sampleType != MovingBoatSampleType.EdgeStart && sampleType != MovingBoatSampleType.EdgeEnd ||
+            if (!isEdge || sampleType != MovingBoatSampleType.StartEdge && sampleType != MovingBoatSampleType.EndEdge ||
                 edge.NumberOfEdgeProfiles <= 0)
             {
                 // Non-edge states return an empty string, which differs from the null returned for

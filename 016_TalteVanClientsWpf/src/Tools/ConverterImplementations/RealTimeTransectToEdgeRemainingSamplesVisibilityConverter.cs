@@ -46,13 +46,13 @@ namespace TalteVan.Clients.Wpf.Tools.ConverterImplementations
                 return null;
             }
 
-            // EdgeStart uses the start edge, while EdgeEnd and every other type use the other
+            // StartEdge uses the start edge, while EndEdge and every other type use the other
             // edge.
-            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.EdgeStart ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
+            MovingBoatEdge edge = transectSetup.EdgeConfiguration[sampleType == MovingBoatSampleType.StartEdge ? transectSetup.EdgeConfiguration.StartEdge : transectSetup.EdgeConfiguration.StartEdge.GetOtherEdge()];
 
             // Visible only for an edge sample of start or end type whose edge requires at least
             // one profile. Otherwise Collapsed, so it takes no layout space.
-            return isEdge && (sampleType == MovingBoatSampleType.EdgeStart || sampleType == MovingBoatSampleType.EdgeEnd) &&
+            return isEdge && (sampleType == MovingBoatSampleType.StartEdge || sampleType == MovingBoatSampleType.EndEdge) &&
                 edge.NumberOfEdgeProfiles > 0
                 ? Visibility.Visible
                 : Visibility.Collapsed;

@@ -149,7 +149,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing
         public static async void DeleteSelectedMeasurement(MovingBoatDataSessionModel viewModel, Window window)
         {
             var result = await MessageBoxEx.ShowAsync(window, Lang.Common_ConfirmDeleteMeasurement, Lang.Common_Confirmation,
-                                                      questionIcon: MessageBoxIcon.Warning, buttonNames: OkCancelButtons);
+                                                      icon: MessageBoxIcon.Warning, buttons: OkCancelButtons);
 
             // Any answer other than OK leaves the measurement untouched.
             if (result.ButtonText != Lang.Common_Ok)

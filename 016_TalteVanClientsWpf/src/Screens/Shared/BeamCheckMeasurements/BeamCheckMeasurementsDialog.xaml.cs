@@ -43,7 +43,7 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.BeamCheckMeasurements
             // null?.ButtonText never equals the OK text.
             if ((await MessageBoxEx.ShowAsync(this, (selectedItems.Length == 1) ?
                 Lang.Common_ConfirmDeletionOfSelectedItem : Lang.Common_ConfirmDeletionOfSelectedItems,
-                Lang.Common_Warning, MessageBoxDefaultButton.Button1, -1, null,
+                Lang.Common_Warning, 0, -1, null,
                 MessageBoxEx.OkCancelButtons))?.ButtonText != Lang.Common_Ok)
                 return;
 

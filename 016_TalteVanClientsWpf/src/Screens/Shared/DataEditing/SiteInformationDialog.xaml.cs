@@ -20,12 +20,8 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.DataEditing
 
         private async void Ok(object sender, RoutedEventArgs e)
         {
-            // When the model rejects the values, the dialog's Apply is skipped and the dialog
-            // stays open.
-            if (!await ViewModel.Apply())
-                return;
-
-            Apply();
+            // When the model rejects the values, the dialog stays open.
+            await CloseAsync();
         }
     }
 }

@@ -1,4 +1,5 @@
 using TalteVan.AppLogic.Screens.Shared.DataSession;
+using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
 using TalteVan.Localization;
 using System;
@@ -39,16 +40,14 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.DataSessionProperties
             // Handle lock by writing to the session
             try
             {
-                DataSessionModelFactory.SetSessionLockState(ViewModel.DataSession, isLocked);
+                ViewModel.DataSession.Save(isLocked);
 
-                await DataSessionModelFactory.WriteSessionFileAsync(ViewModel.DataSession);
-
-                MessageDialog.Show(this, Lang.DataSessionProperties_ChangingLockSuccess);
+                await MessageBoxEx.ShowAsync(this, Lang.DataSessionProperties_ChangingLockSuccess);
             }
             catch (Exception ex)
             {
                 // Inform the user that this session could not be saved
-                MessageDialog.Show(this, Lang.DataSession_SaveChangesError + ex.Message);
+                await MessageBoxEx.ShowAsync(this, Lang.DataSession_SaveChangesError + ex.Message);
             }
         }
     }

@@ -1,4 +1,5 @@
 using TalteVan.AppLogic.Screens.Shared.DataSession;
+using TalteVan.Framework;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Framework.UI.Mvvm;
@@ -18,7 +19,7 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.DataSessionProperties
 
         public IDataSessionModel DataSession { get; }
 
-        public DataSessionProperties Properties { get; }
+        public TalteVan.Framework.Data.SessionStorage.DataSessionProperties Properties { get; }
 
         public string ApplicationCreatedWithShort => GetShortApplicationInfo(Properties.ApplicationCreatedWith);
 

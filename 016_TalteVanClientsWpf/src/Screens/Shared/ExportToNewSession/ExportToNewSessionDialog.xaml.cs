@@ -6,7 +6,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using TalteVan.AppLogic;
 using TalteVan.AppLogic.Screens.Shared.ExportToNewSession;
+using TalteVan.AppLogic.Tools;
+using TalteVan.Framework.Data;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
 using TalteVan.Clients.Wpf.Tools;
 using TalteVan.Framework.Data.MovingBoat;
@@ -37,8 +40,8 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.ExportToNewSession
             var dataSessionCached = ViewModel.DataSession;
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog
             {
-                Filter = $"{Lang.Wpf_SaveAsDialog_SupportedFilesFormat}|*.vmd",
-                FileName = PathUtilities.GetSiteDataFolderName(ViewModel.DataSession.SiteInformation)
+                Filter = $"{Lang.Wpf_SaveAsDialog_SupportedFilesFormat}|*{DataCollectionProcess.MovingBoat.GetPackedFileExtension()}",
+                FileName = AppLogicSettings.FileNamingConvention.GetFileName(ViewModel.DataSession.GetTransectSetupTemplate().SiteInformation)
             };
 
             if (saveFileDialog.ShowDialog(this) != true) return;
@@ -62,7 +65,7 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.ExportToNewSession
             }
 
             var result = System.Windows.MessageBox.Show(this,
-                string.Format(Lang.Exporter_ExportSuccess, ViewModel.SelectedMeasurements.Count, $"{Path.GetFileName(saveFileDialog.FileName)}{DataSession.DataFileExtension}"),
+                string.Format(Lang.Exporter_ExportSuccess, ViewModel.SelectedMeasurements.Count, Path.GetFileName(saveFileDialog.FileName)),
                 string.Empty, MessageBoxButton.YesNo);
 
             if (result != MessageBoxResult.Yes) return;

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Forms;
 using TalteVan.Clients.Wpf.Mvvm;
-using TalteVan.Clients.Wpf.Resources.Utilities;
 using TalteVan.Framework.Reports;
 using Section = TalteVan.Framework.Reports.Section;
 

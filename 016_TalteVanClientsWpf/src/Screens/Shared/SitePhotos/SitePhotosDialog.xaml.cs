@@ -31,7 +31,7 @@ namespace TalteVan.Clients.Wpf.Screens.Shared.SitePhotos
             // OK, so it counts as cancel.
             if (((await MessageBoxEx.ShowAsync(this,
                     selectedItems.Length == 1 ? Lang.Common_ConfirmDeletionOfSelectedItem : Lang.Common_ConfirmDeletionOfSelectedItems,
-                    Lang.Common_Warning, 0, -1, icon: MessageBoxIcon.CustomOrNone, buttonTexts: MessageBoxEx.OkCancelButtons))?.ButtonText != Lang.Common_Ok))
+                    Lang.Common_Warning, 0, -1, icon: MessageBoxIcon.CustomOrNone, buttons: MessageBoxEx.OkCancelButtons))?.ButtonText != Lang.Common_Ok))
             {
                 return;
             }

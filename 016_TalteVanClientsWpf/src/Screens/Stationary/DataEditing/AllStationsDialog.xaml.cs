@@ -24,18 +24,9 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
         {
             try
             {
-                // Placeholder rows are dropped so that only real stations are validated.
-                var stations = ViewModel.StationsWithoutDummies.Select(x => x.CollectedData.Station).ToArray();
-                if (!Stations.IsValid(stations))
-                {
-                    await WpfUtilities.ShowErrorMessageBox(this, WpfStrings.MeasurementIsInvalidConfiguration(WpfStrings.StationaryStationsPromptVerbose));
-                    return;
-                }
-
-                // The left-to-right setting is stored only after validation passes, and an unset
-                // choice counts as false.
-                WpfUtilities.Settings.StationsLeftToRight = ViewModel.StationsLeftToRight.SelectedNativeValue == true;
-                Close(true);
+                // The stations are checked by the screen model; an invalid list keeps the dialog
+                // open with its message.
+                await CloseAsync();
             }
             catch (Exception ex)
             {
@@ -51,7 +42,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
         {
             var blankStation = Station.Blank;
             // A new station starts from a blank one with the default averaging interval.
-            var dummyStation = blankStation.CloneWithChanges(averagingInterval: AppLogic.AppLogicSettings.StationaryDefaultAveragingInterval);
+            var dummyStation = blankStation.CloneWithChanges(stationAveragingInterval: AppLogic.AppLogicSettings.StationaryDefaultAveragingInterval);
             var newStation = await new StationaryStationConfigurationDialog(dummyStation, true, false, ViewModel.Stations, null, true, ViewModel.DischargeMethod).ShowAsync(Window.GetWindow(this));
             // A null result means the user cancelled.
             if (newStation == null)

@@ -1,18 +1,5 @@
 using TalteVan.AppLogic.Screens;
 using TalteVan.AppLogic.Screens.Shared.DataSession;
-using TalteVan.AppLogic.Screens.Shared.DataSessionToWord;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataCollection;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataCollection.DataDirection;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataCollection.DataVertical;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataCollection.Geneva;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataEditing.BatteryHistory;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataEditing.EditMeasurementSummary;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataEditing.NotesLog;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataEditing.RemoveMeasurements;
-using TalteVan.Clients.Wpf.Screens.Mobile.DataEditing.SetupHistory;
-using TalteVan.Clients.Wpf.Screens.Mobile.DeviceHealth;
-using TalteVan.Clients.Wpf.Screens.Mobile.ExportData;
-using TalteVan.Clients.Wpf.Screens.Shared.DataSessionToKml;
 using TalteVan.Clients.Wpf.Screens.Templates;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Stationary;
@@ -56,7 +43,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
                 // the report buttons show.
                 if (actionLabel == Lang.Common_LoadTemplate)
                 {
-                    NewSessionTemplateDialog newSessionTemplateDialog = new NewSessionTemplateDialog(DataCollectionProcess.StationaryMeasurement);
+                    NewSessionTemplateDialog newSessionTemplateDialog = new NewSessionTemplateDialog(DataCollectionProcess.Stationary);
                     TemplatesScreenModelEx templateResult = await newSessionTemplateDialog.ShowAsync(parentWindow);
                     if (templateResult != null)
                     {
@@ -76,8 +63,8 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
                     // The copy handed to the template dialog gets empty arrays for its last two
                     // arguments; it is never returned, because the dialog stores the template
                     // itself.
-                    Station[] stations = new Station[]{};
-                    NewTemplateFromSiteTemplateDialog newTemplateFromSiteTemplateDialog = new NewTemplateFromSiteTemplateDialog(DataCollectionProcess.StationaryMeasurement, stationarySetup.CloneWithChanges(
+                    Framework.Data.Stationary.Station[] stations = new Framework.Data.Stationary.Station[]{};
+                    NewTemplateFromSiteTemplateDialog newTemplateFromSiteTemplateDialog = new NewTemplateFromSiteTemplateDialog(DataCollectionProcess.Stationary, stationarySetup.CloneWithChanges(
                         null,
                         null,
                         null,
@@ -86,7 +73,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
                         null,
                         null,
                         null,
-                        new Station[]{},
+                        new Framework.Data.Stationary.Station[]{},
                         stations
                         ));
 

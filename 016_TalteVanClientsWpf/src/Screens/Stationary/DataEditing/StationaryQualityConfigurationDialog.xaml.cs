@@ -21,13 +21,13 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
             {
                 // Rated discharge must be strictly positive, and zero keeps the dialog open with
                 // an error.
-                if (_ratedDischargeValidatedTextBox.SelectedValue <= 0)
+                if (!ViewModel.Validate() || ViewModel.RatedDischarge.LastValidation.Value <= 0)
                 {
                     await WpfUtilities.ShowErrorMessageBox(this, Localization.Lang.Stationary_RatedDischargeMustBeGreaterThanZero);
                     return;
                 }
 
-                Close(true);
+                Close();
             }
             catch (Exception ex)
             {

@@ -10,14 +10,16 @@ using TalteVan.Clients.Wpf.Screens.Shared.DataEditing;
 using TalteVan.Clients.Wpf.Screens.Main;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Stationary;
+using TalteVan.AppLogic;
 using TalteVan.Globals;
 using TalteVan.Localization;
+using Station = TalteVan.Framework.Data.Stationary.Station;
 
 namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
 {
     public partial class StationaryStationConfigurationDialog : SmartDialogWithModelAndResult<StationConfigurationScreenModel, Station>
     {
-        public StationaryStationConfigurationDialog(Station station, bool allowAddEdgeWithOtherStation, bool showAddEndEdgeButton, System.Collections.Generic.IList<Station> allStations, GpsProjectionLine gpsProjectionLine, bool isStationaryTemplate, DischargeMethod dischargeMethod)
+        public StationaryStationConfigurationDialog(Station station, bool allowAddEdgeWithOtherStation, bool showAddEndEdgeButton, System.Collections.Generic.IList<Station> allStations, TalteVan.Framework.Data.Stationary.GpsProjectionLine gpsProjectionLine, bool isStationaryTemplate, DischargeMethod dischargeMethod)
         {
             InitializeComponent();
             ViewModel = new StationConfigurationScreenModel(station, allowAddEdgeWithOtherStation, allStations, gpsProjectionLine, isStationaryTemplate, dischargeMethod);
@@ -33,28 +35,16 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
         {
             try
             {
-                if (!ViewModel.IsAddingNewStation)
+                // A failed field shows its own error and keeps the dialog open; a failed station
+                // check shows the screen's message.
+                if (!ViewModel.Validate())
                 {
-                    // location field is disabled, so manually validate
-                    var location = _locationEdit.SelectedValue.NumberIfPossible();
-                    // A null result means the text is not a number, so the field's own error
-                    // message is shown and the dialog stays open.
-                    if (location == null)
-                    {
-                        await WpfUtilities.ShowErrorMessageBox(this, _locationEdit.ErrorStatement);
-                        return;
-                    }
-                }
-
-                var station = ViewModel.GetStation();
-                // An undefined station is rejected with the location-number message.
-                if (station.IsUndefined)
-                {
-                    await this.ShowErrorMessageBox(Lang.Stationary_Location_NumberMustBeGreaterThanZero);
+                    if (ViewModel.LastContextValidationErrorMessage != null)
+                        await this.ShowErrorMessageBox(ViewModel.LastContextValidationErrorMessage);
                     return;
                 }
 
-                Close(station);
+                Close(ViewModel.GetResult());
             }
             catch (Exception ex)
             {
@@ -85,10 +75,10 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
                     var mainWindow = WpfContext.MainWindow;
                     var dataSession = (StationaryDataSessionModel)WpfContext.MainWindow.ViewModel.DataSession;
                     var firstStation = dataSession.Stations.FirstOrDefault();
-                    // With no stations yet the end edge is a left edge, otherwise it is the
+                    // With no stations yet the end edge is a left bank, otherwise it is the
                     // opposite bank of the first station.
-                    var stationType = firstStation == null ? Framework.Data.Stationary.StationType.LeftEdge : firstStation.Station.StationType.GetOtherBank();
-                    mainWindow.StationaryAddStation(stationType, null);
+                    var stationType = firstStation == null ? Framework.Data.Stationary.StationType.LeftBank : firstStation.Station.StationType.GetOtherBank();
+                    mainWindow.StationaryAddStation(stationType);
                 });
             });
         }

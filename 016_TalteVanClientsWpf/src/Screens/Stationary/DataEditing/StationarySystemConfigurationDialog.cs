@@ -6,6 +6,10 @@ using System;
 using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Localization;
 using System.Windows.Controls;
+using TalteVan.AppLogic;
+using TalteVan.Clients.Wpf.Controls.MessageBox;
+using TalteVan.Clients.Wpf.Screens.Stationary.GpsProjectionLine;
+using TalteVan.Clients.Wpf.Screens.Stationary.TaglineAzimuth;
 
 namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
 {
@@ -24,7 +28,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
 
         private async void Ok(object sender, RoutedEventArgs e)
         {
-            Close(ViewModel);
+            await CloseAsync();
         }
 
         private async void GetTaglineAzimuth(object sender, RoutedEventArgs routedEventArgs)
@@ -36,22 +40,15 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
             {
                 _taglineAzimuthValidatedTextBox.IsEnabled = false;
 
-                const string CANCEL_OPERATION_TEXT = "Cancel Operation...";
-                const string SELECT_GPS_PORT_TEXT = "Select GPS Port to Determine Tagline Azimuth...";
+                // The heading is read from the connected instrument; without a connection the
+                // acquisition throws and the error is shown.
+                connectionHolder = AppLogicContext.Connection.ConnectionDriver.AcquireC4ConnectionHolder();
 
-                bool isScanning = await SelectC4Dialog.Show(Window.GetWindow(this), (di, b) => SetAsyncTaskMessages(di, CANCEL_OPERATION_TEXT, SELECT_GPS_PORT_TEXT));
-                // False means no port was picked, so nothing is read; the finally block still
-                // runs.
-                if (!isScanning)
-                    return;
-
-                connectionHolder = SelectC4Dialog.SelectedC4Connection;
-
-                await ViewModel.GetTaglineAzimuth(connectionHolder);
+                await new TaglineAzimuthDialog(connectionHolder, ViewModel).ShowAsync(Window.GetWindow(this));
             }
             catch
             {
-                MessageDialog.Show(this, "ERROR DETERMINING TAGLINE AZIMUTH");
+                await MessageBoxEx.ShowAsync(this, "ERROR DETERMINING TAGLINE AZIMUTH");
             }
             finally
             {
@@ -67,38 +64,21 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.DataEditing
             C4ConnectionHolder? connectionHolder = null;
             try
             {
-                const string CANCEL_OPERATION_TEXT = "Cancel Operation...";
-                const string SELECT_GPS_PORT_TEXT = "Select GPS Port to Determine Projection Line...";
+                connectionHolder = AppLogicContext.Connection.ConnectionDriver.AcquireC4ConnectionHolder();
 
-                bool isScanning = await SelectC4Dialog.Show(Window.GetWindow(this), (di, b) => SetAsyncTaskMessages(di, CANCEL_OPERATION_TEXT, SELECT_GPS_PORT_TEXT));
-                if (!isScanning)
-                    return;
-
-                connectionHolder = SelectC4Dialog.SelectedC4Connection;
-
-                await ViewModel.GetGpsProjectionLine(connectionHolder);
+                // Cancelling the dialog gives null and keeps the line the configuration has.
+                var gpsProjectionLine = await new GpsProjectionLineDialog(connectionHolder).ShowAsync(Window.GetWindow(this));
+                if (gpsProjectionLine != null)
+                    ViewModel.GpsProjectionLine = gpsProjectionLine;
             }
             catch
             {
-                MessageDialog.Show(this, Lang.DetermineTaglineAzimuth_ErrorDetermining);
+                await MessageBoxEx.ShowAsync(this, Lang.DetermineTaglineAzimuth_ErrorDetermining);
             }
             finally
             {
                 connectionHolder?.Dispose();
             }
-        }
-
-        /// <summary>
-        /// Callback handed to the port selection dialog to replace its prompt texts; a null model
-        /// is ignored.
-        /// </summary>
-        private void SetAsyncTaskMessages(SelectC4DialogModel selectC4DialogModel, string cancelOperationText, string selectGpsPortText)
-        {
-            if (selectC4DialogModel == null)
-                return;
-
-            selectC4DialogModel.CancelOperationText = cancelOperationText;
-            selectC4DialogModel.SelectYourDeviceText = selectGpsPortText;
         }
     }
 }

@@ -4,15 +4,11 @@ using System.IO;
 using System.Windows;
 using Microsoft.Win32;
 using TalteVan.AppLogic;
-using TalteVan.AppLogic.Settings;
-using TalteVan.AppLogic.UserPreferences;
-using TalteVan.AppLogic.WaterQuality;
 using TalteVan.Clients.Wpf.Controls;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
 using TalteVan.Clients.Wpf.Tools.PrintableReports;
 using TalteVan.Clients.Wpf.Tools.PrintableReports.ReportGeneration;
-using TalteVan.Framework.EntityIO;
 using TalteVan.Globals;
 using TalteVan.Localization;
 
@@ -74,7 +70,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
         private async void SavePdf(object sender, RoutedEventArgs e)
         {
             var saveFileDialog = SaveFileDialogHelper.GetDialog(DataSessionEio.StationaryDischargeSummaryReportFileExtension, _sessionDisplayName, AppLogicSettings.ReportFilePdfString, AppLogicSettings.ReportFileString, AppLogicSettings.StationaryDischargeSummaryReportFilterString, PathSettings.StationaryDataPath);
-            if (saveFileDialog.ShowDialog(Options) != true)
+            if (saveFileDialog.ShowDialog(this) != true)
             {
                 return;
             }
@@ -93,7 +89,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
                 switch (Path.GetExtension(filename).ToLower())
                 {
                     case PrintUtilities.FileExtensionPdf:
-                        await PrintUtilities.SaveReportAsync(filename, reportAsHtml);
+                        await PrintUtilities.SaveReportAsync(filename, _report);
                         break;
                     case PrintUtilities.FileExtensionHtml:
                     case PrintUtilities.FileExtensionHtm:
@@ -108,7 +104,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
             {
                 // This handler is async void, so any failure must be shown here or it escapes the
                 // handler.
-                await WpfUtilities.ShowErrorMessageBox(Options, ex);
+                await WpfUtilities.ShowErrorMessageBox(this, ex);
             }
         }
     }

@@ -30,9 +30,9 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
             string formatValueWithUnits(Measurement measurement, double value)
             {
                 if (!showUnitsInSeparateTable)
-                    return value.ConvertToDisplayUnitAndFormatWithUnitName(measurement);
+                    return measurement.ConvertToDisplayUnitAndFormatWithUnitName(value);
 
-                return value.ConvertToDisplayUnitAndFormat(measurement);
+                return measurement.ConvertToDisplayUnitAndFormat(value);
             }
 
             var report = new BasicReport();
@@ -239,9 +239,9 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
                         table.AddRow(new[]
                         {
                             recordNumber.ToString(),
-                            gh_ts.ConvertUtcTimeToDisplayTime(rawSession.Properties.DataCollectionLocalTimeUtcOffset).ToString("HH:mm:ss"),
-                            gh.ConvertToDisplayUnitAndFormat(Measurements.Distance),
-                            gh_aux.ConvertToDisplayUnitAndFormat(Measurements.Distance)
+                            UnitsUtilities.ConvertUtcTimeToDisplayTime(gh_ts, rawSession.Properties.DataCollectionLocalTimeUtcOffset).ToString("HH:mm:ss"),
+                            Measurements.Distance.ConvertToDisplayUnitAndFormat(gh),
+                            Measurements.Distance.ConvertToDisplayUnitAndFormat(gh_aux)
                         },
                             BasicTableRowType.Values);
                         recordNumber += 1;
@@ -270,7 +270,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
                     if (m == Measurements.TimeSpan)
                         continue;
                     if (m == Measurements.Time)
-                        table.AddNameValueRow(m.Name, (rawSession).Properties.DataCollectionLocalTimeUtcOffset.GetDisplayTimeZoneName(true));
+                        table.AddNameValueRow(m.Name, UnitsUtilities.GetDisplayTimeZoneName((rawSession).Properties.DataCollectionLocalTimeUtcOffset, true));
                     else
                         table.AddNameValueRow(m.Name, m.DisplayUnit.Abbreviation);
                 }
@@ -281,7 +281,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
             var headers = new[]
             {
                 "#",
-                Lang.Common_Time + (showUnitsInSeparateTable ? "" : " (" + rawSession.Properties.DataCollectionLocalTimeUtcOffset.GetDisplayTimeZoneName(true) + ")"),
+                Lang.Common_Time + (showUnitsInSeparateTable ? "" : " (" + UnitsUtilities.GetDisplayTimeZoneName(rawSession.Properties.DataCollectionLocalTimeUtcOffset, true) + ")"),
                 Lang.Common_Stationary_Location + (showUnitsInSeparateTable ? "" : " (" + Measurements.Distance.DisplayUnit.Abbreviation + ")"),
                 Lang.Common_Stationary_StationType,
                 Lang.Parameters_System_Temperature + (showUnitsInSeparateTable ? "" : " (" + Measurements.Temperature.DisplayUnit.Abbreviation + ")"),
@@ -311,17 +311,17 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
                 table.AddRow(new[]
                 {
                     station.Station.StationNumber.ToString(CultureInfo.InvariantCulture),
-                    stationTime.ConvertUtcTimeToDisplayTime(rawSession.Properties.DataCollectionLocalTimeUtcOffset)?.ToString("HH:mm:ss"),
-                    station.Station.Location.ConvertToDisplayUnitAndFormat(Measurements.Distance),
+                    (stationTime == null ? (DateTime?)null : UnitsUtilities.ConvertUtcTimeToDisplayTime(stationTime.Value, rawSession.Properties.DataCollectionLocalTimeUtcOffset))?.ToString("HH:mm:ss"),
+                    Measurements.Distance.ConvertToDisplayUnitAndFormat(station.Station.Location),
                     station.Station.StationType.Translate(),
-                    GetAverage(data.Select(s => s.Sensors.Temperature)).ConvertToDisplayUnitAndFormat(Measurements.Temperature),
-                    station.CalculationsResultsData.StationMeasurementResults.StationDepth.ConvertToDisplayUnitAndFormat(Measurements.Depth),
-                    (station.CalculationsResultsData.StationRiverMoving != null ? station.CalculationsResultsData.StationRiverMoving.PResult.AccumulatedDischarge.MeanFlowAngleInDeg :
-                    double.NaN).ConvertToDisplayUnitAndFormat(Measurements.Angle),
-                    station.CalculationsResultsData.StationMeasurementResults.StationMeanSpeed.ConvertToDisplayUnitAndFormat(Measurements.WaterSpeed),
-                    station.CalculationsResultsData.StationRiverMoving.PResult.Discharge.AreaInM3.ConvertToDisplayUnitAndFormat(Measurements.Area),
-                    station.CalculationsResultsData.StationMeasurementResults.StationDischarge.ConvertToDisplayUnitAndFormat(Measurements.Discharge),
-                    (station.CalculationsResultsData.StationMeasurementResults.StationDischarge / totalDischarge).ConvertToDisplayUnitAndFormat(Measurements.FractionPercent),
+                    Measurements.Temperature.ConvertToDisplayUnitAndFormat(GetAverage(data.Select(s => s.Sensors.Temperature))),
+                    Measurements.Depth.ConvertToDisplayUnitAndFormat(station.CalculationsResultsData.StationMeasurementResults.StationDepth),
+                    Measurements.Angle.ConvertToDisplayUnitAndFormat((station.CalculationsResultsData.StationRiverMoving != null ? station.CalculationsResultsData.StationRiverMoving.PResult.AccumulatedDischarge.MeanFlowAngleInDeg :
+                    double.NaN)),
+                    Measurements.WaterSpeed.ConvertToDisplayUnitAndFormat(station.CalculationsResultsData.StationMeasurementResults.StationMeanSpeed),
+                    Measurements.Area.ConvertToDisplayUnitAndFormat(station.CalculationsResultsData.StationRiverMoving.PResult.Discharge.AreaInM3),
+                    Measurements.Discharge.ConvertToDisplayUnitAndFormat(station.CalculationsResultsData.StationMeasurementResults.StationDischarge),
+                    Measurements.FractionPercent.ConvertToDisplayUnitAndFormat((station.CalculationsResultsData.StationMeasurementResults.StationDischarge / totalDischarge)),
                 },
                 BasicTableRowType.Values
                 );
@@ -336,13 +336,13 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
 
             // Passing the session's UTC offset makes the system test timestamps match the other
             // times in the report.
-            var systemTestSection = session.StationarySetup.SystemTest.GetReportSection(ReportFormat.Visible, (rawSession).Properties.DataCollectionLocalTimeUtcOffset, false);
+            var systemTestSection = session.StationarySetup.SystemTest.GetReportSection(ReportFormat.SingleColumn, (rawSession).Properties.DataCollectionLocalTimeUtcOffset, false);
             table = section.AddTable(new BasicTable(false), 1.0);
             table.AddTitle(Lang.Common_SystemTest);
             foreach (var item in systemTestSection)
                 table.AddNameValueRow(item.Name, item.Value);
 
-            var compassSection = session.StationarySetup.CompassCalibration.GetReportSection(ReportFormat.Visible, rawSession.Properties.DataCollectionLocalTimeUtcOffset, "None", false);
+            var compassSection = session.StationarySetup.CompassCalibration.GetReportSection(ReportFormat.SingleColumn, rawSession.Properties.DataCollectionLocalTimeUtcOffset, "None", false);
             table = section.AddTable(new BasicTable(false), 1.0);
             table.AddTitle(Lang.Common_CompassCalibration);
             foreach (var item in compassSection)

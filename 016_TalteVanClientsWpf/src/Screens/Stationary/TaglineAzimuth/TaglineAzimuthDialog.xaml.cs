@@ -1,12 +1,10 @@
 using TalteVan.AppLogic.Screens.Stationary.DataEditing;
 using TalteVan.AppLogic.Screens.Stationary.TaglineAzimuth;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
-using TalteVan.Clients.Wpf.Controls.VirtualListView;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Framework.UI.InputFields.Selection;
 using TalteVan.Framework.UI.InputFields.Text;
-using TalteVan.Globals.UI;
 
 namespace TalteVan.Clients.Wpf.Screens.Stationary.TaglineAzimuth
 {
@@ -25,9 +23,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.TaglineAzimuth
 
       InitializeComponent();
 
-      // The flag is true when the configured heading source is Tagline.
-      ViewModel = new TaglineAzimuthScreenModel(c4ConnectionHolder,
-        systemConfigurationScreenModel.HeadingSource.SelectedNativeValue == HeadingSource.Tagline);
+      ViewModel = new TaglineAzimuthScreenModel(c4ConnectionHolder);
     }
 
     private void Start(object sender, System.Windows.RoutedEventArgs e)

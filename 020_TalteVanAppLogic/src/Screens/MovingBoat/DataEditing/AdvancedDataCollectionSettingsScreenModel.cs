@@ -15,7 +15,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 	/// Edits manual profiling and bottom-track settings; a successful validation always produces a
 	/// new settings result.
 	/// </summary>
-	public class AdvancedDataCollectionSettingsScreenModel : ScreenModelWithResultBase<AdvancedDataCollectionSettings>
+	public partial class AdvancedDataCollectionSettingsScreenModel : ScreenModelWithResultBase<AdvancedDataCollectionSettings>
 	{
 		public BoolSelectionField ManualModeEnabled { get; }
 		public EnumSelectionField<ProfileType> ManualModeProfileMethod { get; }

@@ -14,7 +14,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 	/// Edits the start and end edge settings for both banks and combines them into one edge
 	/// configuration.
 	/// </summary>
-	public class EdgeConfigurationScreenModel : ScreenModelWithResultBase<EdgeConfiguration>
+	public partial class EdgeConfigurationScreenModel : ScreenModelWithResultBase<EdgeConfiguration>
 	{
 		public EdgeConfigurationMode Mode { get; }
 		public EnumSelectionField<EdgeType> StartEdge { get; }

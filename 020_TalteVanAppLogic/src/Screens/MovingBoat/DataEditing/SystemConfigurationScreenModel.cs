@@ -11,7 +11,7 @@ using System.ComponentModel;
 
 namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 {
-	public class SystemConfigurationScreenModel : ScreenModelWithResultBase<SystemConfiguration>
+	public partial class SystemConfigurationScreenModel : ScreenModelWithResultBase<SystemConfiguration>
 	{
 		public MeasurementValueTextField TransducerDepth { get; }
 		public MeasurementValueTextField ScreeningDistance { get; }

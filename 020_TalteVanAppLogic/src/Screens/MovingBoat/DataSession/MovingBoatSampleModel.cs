@@ -15,7 +15,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
     /// type and the per-sample settings (bottom track use, disabled beam). In a stationary summary
     /// each sample stands for one station.
     /// </summary>
-    public class MovingBoatSampleModel : ModelBase
+    public partial class MovingBoatSampleModel : ModelBase
     {
         private RiverData _riverData;
         private MovingBoatQCWarningsLevel _qcWarningsLevel;

@@ -3,7 +3,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession
     /// <summary>
     /// One sidebar row: a group header (no parameter index) or a parameter with its label.
     /// </summary>
-    public class MovingBoatSidebarItemModel
+    public partial class MovingBoatSidebarItemModel
     {
         public MovingBoatSidebarItemModel(string name, int parameterIndex = -1)
         {

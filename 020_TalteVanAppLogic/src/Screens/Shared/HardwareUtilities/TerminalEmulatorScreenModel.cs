@@ -11,7 +11,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
     /// Text terminal to the instrument: BackgroundWorker reads lines until disposed and SendCommand
     /// writes one line.
     /// </summary>
-    public sealed class TerminalEmulatorScreenModel : ScreenModelBase, IDisposable
+    public sealed partial class TerminalEmulatorScreenModel : ScreenModelBase, IDisposable
     {
         private readonly YcpMaster _ycpMaster;
 

@@ -23,7 +23,7 @@ using static TalteVan.Framework.Data.MovingBoat.TransectSetup;
 namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 {
     using GpsProjectionLine = TalteVan.Framework.Data.Stationary.GpsProjectionLine;
-    public sealed class StationConfigurationScreenModel : ScreenModelWithResultBase<Station>, IDisposable
+    public sealed partial class StationConfigurationScreenModel : ScreenModelWithResultBase<Station>, IDisposable
     {
         private readonly Station _originalStation;
         private readonly IList<Station> _allStations;

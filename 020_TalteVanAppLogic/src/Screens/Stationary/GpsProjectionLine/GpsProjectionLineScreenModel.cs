@@ -11,7 +11,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.GpsProjectionLine
   /// <summary>
   /// View model for the GPS Projection Line screen.
   /// </summary>
-  public class GpsProjectionLineScreenModel : ScreenModelBase, IDisposable
+  public partial class GpsProjectionLineScreenModel : ScreenModelBase, IDisposable
   {
     // Start/end coordinates
     private double _startLatitude;

@@ -15,7 +15,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.TaglineAzimuth
     /// <summary>
     /// TaglineAzimuthScreenModel.
     /// </summary>
-    public class TaglineAzimuthScreenModel : ScreenModelBase, IDisposable
+    public partial class TaglineAzimuthScreenModel : ScreenModelBase, IDisposable
     {        
 
         #region Private Fields & Properties

@@ -4,18 +4,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TalteVan.AppLogic.Framework;
-using TalteVan.AppLogic.Framework.Session;
-using TalteVan.AppLogic.Modes;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart;
 using TalteVan.Clients.Wpf.Controls;
-using TalteVan.Clients.Wpf.Controls.Chart;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
-using TalteVan.Clients.Wpf.Screens.Common.DataSessions;
-using TalteVan.Clients.Wpf.Screens.Common.DataSessions.Management;
-using TalteVan.Clients.Wpf.Screens.Common.DataSessions.ProcessingMethods;
-using TalteVan.Clients.Wpf.Screens.Common.FastOptions;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching.AddDisabledBeam;
 using TalteVan.Framework;
 using TalteVan.Framework.Data;
@@ -249,7 +241,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
         private async void Add(object sender, RoutedEventArgs e)
         {
             AddDisabledBeamDialog addDialog = new AddDisabledBeamDialog(this);
-            await addDialog.ShowDialogAsync(App.ActiveWindow);
+            await addDialog.ShowAsync(App.ActiveWindow);
 
             // A last row with sample number 0 or beam -1 has the default-constructed shape and is
             // dropped.
@@ -308,7 +300,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
                 var originalDisabledBeamInfo = ViewModel.DisabledBeams[_dataGrid.SelectedIndex];
                 ViewModel.DisabledBeams.RemoveAt(_dataGrid.SelectedIndex);
                 AddDisabledBeamDialog addDialog = new AddDisabledBeamDialog(this, originalDisabledBeamInfo);
-                await addDialog.ShowDialogAsync(App.ActiveWindow);
+                await addDialog.ShowAsync(App.ActiveWindow);
                 if (ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].DisableFromSampleNumber == 0 || ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].DisableToSampleNumber == 0 || ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].BeamNumber == -1)
                 {
                     ViewModel.DisabledBeams.Insert(_dataGrid.SelectedIndex, originalDisabledBeamInfo);

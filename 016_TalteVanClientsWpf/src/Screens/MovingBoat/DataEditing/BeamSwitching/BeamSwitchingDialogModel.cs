@@ -2,13 +2,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using TalteVan.AppLogic.Framework;
-using TalteVan.AppLogic.Framework.Session;
-using TalteVan.AppLogic.Modes;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart;
 using TalteVan.Clients.Wpf.Controls;
-using TalteVan.Clients.Wpf.Controls.Chart;
 using TalteVan.Framework;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
@@ -62,7 +58,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
                     TalteVan.Framework.UI.Charting.Visibility.Visible,
                     TalteVan.Framework.UI.Charting.Visibility.Visible,
                     null,
-                    measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Right,
+                    measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.RightBank,
                     1
                 ),
                 new AxisConfiguration(

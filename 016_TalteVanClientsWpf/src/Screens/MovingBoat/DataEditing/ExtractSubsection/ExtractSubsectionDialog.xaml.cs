@@ -31,13 +31,17 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
         }
 
         /// <summary>
-        /// Runs the extraction before closing; if Extract throws, DialogResult stays unset and the
-        /// dialog remains open.
+        /// Runs the extraction before closing; if the entries are invalid, the dialog remains open
+        /// and shows why.
         /// </summary>
         private async void Ok(object sender, RoutedEventArgs e)
         {
-            await ViewModel.Extract();
-            this.DialogResult = true;
+            if (!await ViewModel.Extract())
+            {
+                if (ViewModel.LastContextValidationErrorMessage != null)
+                    await this.ShowErrorMessageBox(ViewModel.LastContextValidationErrorMessage);
+                return;
+            }
             Close();
         }
         private void Cancel(object sender, RoutedEventArgs e)

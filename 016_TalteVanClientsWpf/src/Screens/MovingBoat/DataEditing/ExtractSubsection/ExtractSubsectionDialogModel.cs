@@ -25,7 +25,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
     /// four sample-number fields and two bank distances, and marks the chosen edge samples on a
     /// speed chart and a beam depth chart.
     /// </summary>
-    public class ExtractSubsectionDialogModel : ScreenModelBase
+    public partial class ExtractSubsectionDialogModel : ScreenModelBase
     {
         public ExtractSubsectionDialogModel(MovingBoatAdcpMeasurementModel measurement) : base(Lang.MovingBoat_PostProcessing_ExtractSubsection)
         {
@@ -66,30 +66,30 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
             #region Charts
 
             ChartConfiguration movingBoatChartConfiguration = new ChartConfiguration(
-                new AxisConfiguration(Lang.Common_SampleNumber, true, TalteVan.Framework.UI.Charting.Visibility.Default, TalteVan.Framework.UI.Charting.Visibility.Default, null,
-                    Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Right, 1d),
-                new AxisConfiguration(Lang.Measurements_Depth, true, TalteVan.Framework.UI.Charting.Visibility.Default, TalteVan.Framework.UI.Charting.Visibility.Default,
+                new AxisConfiguration(Lang.Common_SampleNumber, true, TalteVan.Framework.UI.Charting.Visibility.Visible, TalteVan.Framework.UI.Charting.Visibility.Visible, null,
+                    Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.RightBank, 1d),
+                new AxisConfiguration(Lang.Measurements_Depth, true, TalteVan.Framework.UI.Charting.Visibility.Visible, TalteVan.Framework.UI.Charting.Visibility.Visible,
                     Measurements.Distance, true, double.NaN), false, true);
 
             SpeedSummaryChart = new ChartModel(movingBoatChartConfiguration, IntSize.Zero, new Range(0, 100),
                 new Range(0, 10), new Range(0, 100));
 
             SpeedSummaryChart.AddLayer(new MovingBoatColorMapChartLayer(SpeedSummaryChart, Measurement.DisplayData, null,
-                Measurement.DisplayData.Parameters.Speed, 0, VerticalAxisSide.Primary, false));
+                Measurement.DisplayData.Parameters.Speed, 0, VerticalAxisSide.Left, false));
 
             BeamDepthChart = new ChartModel(movingBoatChartConfiguration, IntSize.Zero, new Range(0, 100), new Range(0, 10), new Range(0, 100));
 
             BeamDepthChart.AddLayer(new MovingBoatLineChartLayer(BeamDepthChart, Measurement.DisplayData, null,
                 Measurement.DisplayData.Parameters
-                    .BottomTrackBeamRange, VerticalAxisSide.Primary));
+                    .BottomTrackBeamRange, VerticalAxisSide.Left, null, false));
             BeamDepthChart.AddLayer(new MovingBoatLineChartLayer(BeamDepthChart, Measurement.DisplayData, null,
                 Measurement.DisplayData.Parameters
-                    .VerticalBeamRange, VerticalAxisSide.Primary,
-                0xFF000000));
+                    .VerticalBeamRange, VerticalAxisSide.Left,
+                0xFF000000, false));
 
-            // Edge fields are prefilled and marked only for standard measurements. Otherwise the
+            // Edge fields are prefilled and marked only for transect measurements. Otherwise the
             // fields start blank and no markers appear until the user enters the numbers.
-            if (Measurement.AdcpMeasurementType == AdcpMeasurementType.Standard)
+            if (Measurement.AdcpMeasurementType == AdcpMeasurementType.Transect)
             {
                 // This must run before the layer updates, because those read the sample-number
                 // fields it fills.
@@ -206,7 +206,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
             // Starting at the left, the whole left range must lie below the right range: left
             // 10–15 with right 80–90 draws, but left 10–80 with right 80–90 returns. Starting at
             // the right, the comparison is reversed.
-            if (Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Left)
+            if (Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.LeftBank)
             {
                 if (Math.Max(leftBankFirstSampleNumber, leftBankLastSampleNumber) >=
                     Math.Min(rightBankFirstSampleNumber, rightBankLastSampleNumber))
@@ -223,7 +223,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                 }
             }
 
-            if (Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Left)
+            if (Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.LeftBank)
             {
                 // Starting at the left, each bank is passed as ascending bounds (min, max).
                 EdgeSamplesLayer = new MovingBoatEdgeSamplesLayer(
@@ -268,17 +268,17 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
         /// Walks the samples once to fill the edge fields from runs of edge-data samples. A null
         /// Text marks a field as not yet filled. The first edge sample of a type sets the First
         /// field. A following sample of the same type skips to the end of its run and sets the Last
-        /// field. For example, left edge data at indices 0–4 gives a first index of 0 and a last
+        /// field. For example, start edge data at indices 0–4 gives a first index of 0 and a last
         /// index of 4. A single-sample run sets only First.
         /// </summary>
         private void GetEdgeDataSampleNumbers()
         {
-            bool startLeft = Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Left;
+            bool startLeft = Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.LeftBank;
             for (int i = 0; i < Measurement.Samples.Count; i++)
             {
                 switch (Measurement.Samples[i].SampleType)
                 {
-                    case MovingBoatSampleType.LeftEdgeData:
+                    case MovingBoatSampleType.StartEdge:
                         if (startLeft && LeftBankFirstSampleNumber.Text == null)
                         {
                             LeftBankFirstSampleIndex = i;
@@ -288,7 +288,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                         {
                             // Advances i to the last sample of the contiguous run. The for loop
                             // then continues after the run.
-                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.LeftEdgeData)
+                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.StartEdge)
                             {
                                 i++;
                             }
@@ -303,7 +303,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                         }
                         else if (!startLeft && RightBankFirstSampleNumber.Text != null)
                         {
-                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.LeftEdgeData)
+                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.StartEdge)
                             {
                                 i++;
                             }
@@ -312,7 +312,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                         }
                         break;
 
-                    case MovingBoatSampleType.RightEdgeData:
+                    case MovingBoatSampleType.EndEdge:
                         if (startLeft && RightBankFirstSampleNumber.Text == null)
                         {
                             RightBankFirstSampleIndex = i;
@@ -320,7 +320,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                         }
                         else if (startLeft && RightBankFirstSampleNumber.Text != null)
                         {
-                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.RightEdgeData)
+                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.EndEdge)
                             {
                                 i++;
                             }
@@ -335,7 +335,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                         }
                         else if (!startLeft && RightBankFirstSampleNumber.Text != null)
                         {
-                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.RightEdgeData)
+                            while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.EndEdge)
                             {
                                 i++;
                             }
@@ -416,7 +416,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                 || LeftBankLastSampleNumber.LastValidation.Value == RightBankFirstSampleNumber.LastValidation.Value - 1
                 || LeftBankLastSampleNumber.LastValidation.Value == RightBankLastSampleNumber.LastValidation.Value - 1)
             {
-                return new ValidationResult(ValidationType.Error, false,
+                return new ValidationResult(ValidationType.Context, false,
                     Lang.MovingBoat_PostProcessing_ExtractSubsectionToNewTransect_NoSamplesIncludedInTransectError, this);
             }
 
@@ -424,18 +424,18 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
             // below every number of the other bank, so at least one sample lies between them.
             // Starting at the left, left 10 with right 12 passes (sample 11 remains), while right
             // 11 fails. Starting at the right, the roles of the banks are swapped.
-            if ((Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.Left
+            if ((Measurement.TransectSetup.EdgeConfiguration.StartEdge == EdgeType.LeftBank
                 && (LeftBankFirstSampleNumber.LastValidation.Value > RightBankFirstSampleNumber.LastValidation.Value - 2
                     || LeftBankFirstSampleNumber.LastValidation.Value > RightBankLastSampleNumber.LastValidation.Value - 2
                     || LeftBankLastSampleNumber.LastValidation.Value > RightBankFirstSampleNumber.LastValidation.Value - 2
                     || LeftBankLastSampleNumber.LastValidation.Value > RightBankLastSampleNumber.LastValidation.Value - 2))
-                || (Measurement.TransectSetup.EdgeConfiguration.StartEdge != EdgeType.Left
+                || (Measurement.TransectSetup.EdgeConfiguration.StartEdge != EdgeType.LeftBank
                     && (RightBankFirstSampleNumber.LastValidation.Value > LeftBankFirstSampleNumber.LastValidation.Value - 2
                         || RightBankFirstSampleNumber.LastValidation.Value > LeftBankLastSampleNumber.LastValidation.Value - 2
                         || RightBankLastSampleNumber.LastValidation.Value > LeftBankFirstSampleNumber.LastValidation.Value - 2
                         || RightBankLastSampleNumber.LastValidation.Value > LeftBankLastSampleNumber.LastValidation.Value - 2)))
             {
-                return new ValidationResult(ValidationType.Error, false,
+                return new ValidationResult(ValidationType.Context, false,
                     Lang.MovingBoat_PostProcessing_ExtractSubsectionToNewTransect_InvalidSections, this);
             }
 

@@ -37,7 +37,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                         // Only chart-enabled colour parameters are listed, with diagnostic ones
                         // subject to the setting.
                         if (!parameterCached.UseParameterInCharts ||
-                            parameterCached.ParameterType != MovingBoatParameterType.Color ||
+                            parameterCached.ParameterType != MovingBoatParameterType.Profile ||
                             parameterCached.IsDiagnosticParameter && !AppLogic.AppLogicSettings.ShowDiagnosticParameters) continue;
 
                         var item = new MenuItem { Header = p.Name };
@@ -48,7 +48,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                         {
                             item.IsCheckable = false;
                             item.IsChecked = parameterCached == chart.ViewModel.LeftAxisParameter;
-                            item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(Framework.UI.Charting.Frame.VerticalAxisSide.Left, parameterCached);
+                            item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(Framework.UI.Charting.Frame.VerticalAxisSide.Left, parameterCached, 0);
                         }
                         else
                         {

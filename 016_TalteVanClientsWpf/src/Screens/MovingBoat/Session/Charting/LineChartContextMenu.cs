@@ -37,7 +37,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                         // IsChecked only shows the current choice. Passing null clears the right
                         // axis.
                         var item = new MenuItem { Header = Lang.Parameters_None, IsCheckable = false, IsChecked = chart.ViewModel.RightAxisParameter == null };
-                        item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(axis, null);
+                        item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(axis, null, 0);
                         axisItem.Items.Add(item);
 
                         // Add space.
@@ -56,7 +56,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                             // Only chart-enabled line parameters are listed. Diagnostic parameters
                             // appear only while the diagnostic setting is on.
                             if (!parameterCached.UseParameterInCharts ||
-                                parameterCached.ParameterType != TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters.MovingBoatParameterType.Line ||
+                                parameterCached.ParameterType != TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters.MovingBoatParameterType.TimeSeries ||
                                 parameterCached.IsDiagnosticParameter && !AppLogic.AppLogicSettings.ShowDiagnosticParameters) continue;
 
                             var item = new MenuItem
@@ -65,7 +65,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                                 IsCheckable = false,
                                 IsChecked = parameterCached == (axis == VerticalAxisSide.Left ? chart.ViewModel.LeftAxisParameter : chart.ViewModel.RightAxisParameter),
                             };
-                            item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(axis, parameterCached);
+                            item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(axis, parameterCached, 0);
                             groupItem.Items.Add(item);
                         }
 

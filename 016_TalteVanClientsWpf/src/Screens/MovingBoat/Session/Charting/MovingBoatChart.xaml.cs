@@ -64,7 +64,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                     case MovingBoatChartType.Line:
                         _chartControl.ContextMenu = new LineChartContextMenu(this);
                         break;
-                    case MovingBoatChartType.Color:
+                    case MovingBoatChartType.ColorMap:
                         _chartControl.ContextMenu = new ColorMapChartContextMenu(this);
                         break;
                     case MovingBoatChartType.Profile:
@@ -150,7 +150,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
             if (ViewModel.ChartType == MovingBoatChartType.Profile) return;
 
             // Samples.
-            var allSamples = measurement.Samples;
+            System.Collections.Generic.IList<AppLogic.Screens.MovingBoat.DataSession.MovingBoatSampleModel> allSamples = measurement.Samples?.ToList();
             if (allSamples == null) return;
 
             // We need to filter by the sample type since the hitpoint might come from a different layer (like navigation or absolute speed).
@@ -198,7 +198,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                     measurement.SelectedSampleIndex = allSamples.IndexOf(samples[i]);
                     // In a stationary summary, a colour chart double-click also opens station
                     // editing.
-                    if (measurement.IsStationarySummary && ViewModel.ChartType == MovingBoatChartType.Color)
+                    if (measurement.IsStationarySummary && ViewModel.ChartType == MovingBoatChartType.ColorMap)
                     {
                         WpfContext.MainWindow.StationaryEditStation();
                     }

@@ -31,7 +31,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                     // Uses the same filter as the colour-map menu, but no element submenu is
                     // built. Choosing an item passes no element index.
                     if (!parameterCached.UseParameterInCharts ||
-                        parameterCached.ParameterType != AppLogic.Screens.MovingBoat.DataSession.Parameters.MovingBoatParameterType.Color ||
+                        parameterCached.ParameterType != AppLogic.Screens.MovingBoat.DataSession.Parameters.MovingBoatParameterType.Profile ||
                         parameterCached.IsDiagnosticParameter && !AppLogic.AppLogicSettings.ShowDiagnosticParameters) continue;
 
                     var item = new MenuItem
@@ -40,7 +40,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
                         IsCheckable = false,
                         IsChecked = parameterCached == chart.ViewModel.LeftAxisParameter,
                     };
-                    item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(Framework.UI.Charting.Frame.VerticalAxisSide.Left, parameterCached);
+                    item.Click += (sender, e) => chart.ViewModel.ChangeAxisParameter(Framework.UI.Charting.Frame.VerticalAxisSide.Left, parameterCached, 0);
                     groupItem.Items.Add(item);
                 }
 

@@ -10,7 +10,6 @@ using TalteVan.Clients.Wpf.Controls.SmartDialog;
 using TalteVan.Clients.Wpf.Screens.Settings;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
-using TalteVan.Framework.UI.InputFields.Number;
 using TalteVan.Globals;
 using TalteVan.Localization;
 using System.Windows.Controls;
@@ -100,18 +99,16 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ExtrapMethod
             // Apply value for top extrapolation method
 
             var topEstrapolationMethod = ViewModel.TopExtrapolationMethodType.SelectedNativeValue;
-            // The top profile uses Power only for PowerLaw and No otherwise.
-            var topProfilePart = new ProfilePart((topEstrapolationMethod == ExtrapolationMethod.PowerLaw)
-                    ? ProfilePartType.Power
-                    : ProfilePartType.No, 0.2, 1);
+            // The top fit always uses the full profile.
+            var topProfilePart = new ProfilePart(ProfilePartType.Full, 0.2, 1);
             var topExtrapolationFit = new ExtrapolationFit(topEstrapolationMethod, topProfilePart, exponentValue);
 
             // Apply value for bottom extrapolation method
             var bottomExtrapolationMethod = ViewModel.BottomExtrapolationMethodType.SelectedNativeValue;
-            // The bottom profile uses No3FitLaw only for No3Fit and No otherwise.
-            var bottomProfilePart = new ProfilePart((bottomExtrapolationMethod == ExtrapolationMethod.No3Fit)
-                ? ProfilePartType.No3FitLaw
-                : ProfilePartType.No, 0.2, 1);
+            // The no-slip fit uses the bottom fraction of the profile; any other method the full profile.
+            var bottomProfilePart = new ProfilePart((bottomExtrapolationMethod == ExtrapolationMethod.NoSlip)
+                ? ProfilePartType.Fraction
+                : ProfilePartType.Full, 0.2, 1);
             // The top and bottom fits share the same exponent.
             var bottomExtrapolationFit = new ExtrapolationFit(bottomExtrapolationMethod, bottomProfilePart, exponentValue);
 

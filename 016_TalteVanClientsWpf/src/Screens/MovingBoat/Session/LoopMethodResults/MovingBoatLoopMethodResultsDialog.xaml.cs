@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Globals;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
-using TalteVan.Clients.Wpf.Controls.Charts.LineChart2DView;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ProcessingPage;
 
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor;
@@ -62,9 +60,9 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.LoopMethodResults
 
         private void ContinueToStartEdge(object sender, RoutedEventArgs e)
         {
-            // Adds a left-edge measurement and advances the real-time step, then closes through
+            // Adds a transect measurement and advances the real-time step, then closes through
             // the handler above so the subscription is removed.
-            this.ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Left);
+            this.ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Transect);
             MovingBoatAdcpMeasurementCommandProcessor.ProcessGoToNextRealtimeStepCommand(this.ViewModel.DataSession);
             Close(sender, e);
         }

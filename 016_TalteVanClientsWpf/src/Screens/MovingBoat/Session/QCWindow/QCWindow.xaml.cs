@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 
 using TalteVan.Globals;
+using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Clients.Wpf.Mvvm;
 
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.QCWarnings;

@@ -38,7 +38,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.SessionSummary
         private async void MeasurementResetToFieldSettings(object sender, RoutedEventArgs e)
         {
             var parentWindow = Window.GetWindow(this);
-            var messageBoxResult = await MessageBoxEx.ShowAsync(parentWindow, Lang.SharedEditing_ConfirmResetToFieldSettings, Lang.Common_Confirmation, MessageBoxEx.OkCancelButtons, MessageBoxIcon.Warning);
+            var messageBoxResult = await MessageBoxEx.ShowAsync(parentWindow, Lang.SharedEditing_ConfirmResetToFieldSettings, Lang.Common_Confirmation, buttons: MessageBoxEx.OkCancelButtons, icon: MessageBoxIcon.Warning);
             // Any result other than the OK button text, including closing the box, leaves the
             // measurement untouched.
             if (messageBoxResult.ButtonText != Lang.Common_Ok)

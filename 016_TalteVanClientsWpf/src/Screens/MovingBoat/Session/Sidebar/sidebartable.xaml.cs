@@ -95,9 +95,9 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Sidebar
                                   select p)
                 {
                     var parameterCached = p;
-                    // Depth-averaged, non-sidebar and multi-element parameters are left out. The
+                    // Profile, non-sidebar and multi-element parameters are left out. The
                     // sidebar shows one value per parameter, which is element 0 in AdjustFields.
-                    if (parameterCached.ParameterType == MovingBoatParameterType.AveragedByDepth
+                    if (parameterCached.ParameterType == MovingBoatParameterType.Profile
                         || !parameterCached.UseParameterInSideBar
                         || parameterCached.ElementCount > 1)
                     {
@@ -159,8 +159,8 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Sidebar
             var fields = ViewModel.DisplayData.SidebarFields.ToList();
             var parameter = ViewModel.DisplayData.Parameters.FirstOrDefault(
                 p => parameterMenuItemHeader == p.Name
-                && (p.ParameterType == MovingBoatParameterType.Measured
-                    || p.ParameterType == MovingBoatParameterType.Computed)
+                && (p.ParameterType == MovingBoatParameterType.TimeSeries
+                    || p.ParameterType == MovingBoatParameterType.Text)
                 && p.UseParameterInSideBar);
             if (parameter == null)
             {

@@ -50,19 +50,19 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.SmbaMethodResults
         }
 
         /// <summary>
-        /// The forward and reverse buttons differ only in the measurement type added before the
-        /// session moves to the next real-time step. Both close the dialog afterwards.
+        /// The two buttons differ only in the measurement type added (another SMBA station or the
+        /// transect) before the session moves to the next real-time step. Both close the dialog afterwards.
         /// </summary>
         private void GoToNextStation(object sender, RoutedEventArgs e)
         {
-            ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.ForwardMeasurement);
+            ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Smba);
             MovingBoatAdcpMeasurementCommandProcessor.ProcessGoToNextRealtimeStepCommand(ViewModel.DataSession);
             Close();
         }
 
         private void ContinueToStartEdge(object sender, RoutedEventArgs e)
         {
-            ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.ReverseMeasurement);
+            ViewModel.DataSession.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Transect);
             MovingBoatAdcpMeasurementCommandProcessor.ProcessGoToNextRealtimeStepCommand(ViewModel.DataSession);
             Close();
         }

@@ -11,10 +11,8 @@ using System.Windows.Input;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayData;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
-using TalteVan.AppLogic.Screens.MovingBoat.DataSession.RawSession.Settings;
 using TalteVan.AppLogic.Screens.Shared.DataSession;
 using TalteVan.Clients.Wpf.Mvvm;
-using TalteVan.Framework.Data.SessionStorage.Properties;
 using TalteVan.Globals;
 using TalteVan.Units;
 
@@ -124,7 +122,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Table
                 var parameter = ViewModel.DisplayData.Parameters[dataDisplayParameterInfo.ParameterIndex];
 
                 // handle checkbox columns
-                if (parameter.TextParameterType == MovingBoatTextParameterType.CheckBox)
+                if (parameter.TextParameterType == MovingBoatTextParameterType.UseBottomTrack)
                 {
                     var checkBox = new FrameworkElementFactory(typeof(CheckBox));
                     checkBox.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Center);

@@ -1,6 +1,5 @@
 using System.Windows;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.MeasurementDisplayData;
-using TalteVan.AppLogic.Screens.Shared.Session;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
 
 namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Table

@@ -8,11 +8,12 @@ using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Export;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ExtrapMethod;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.LoopMethodResults;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Wizards.AddNotes;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Wizards.BeamChecks;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Wizards.BeamSwitching;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Wizards.CompassCalibrations;
-using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Wizards.SitePhotos;
+using TalteVan.Clients.Wpf.Screens.Settings;
+using TalteVan.Clients.Wpf.Screens.HardwareUtilities;
+using TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching;
+using TalteVan.Clients.Wpf.Screens.Shared.BeamCheckMeasurements;
+using TalteVan.Clients.Wpf.Screens.Shared.ExportToNewSession;
+using TalteVan.Clients.Wpf.Screens.Shared.SitePhotos;
 using TalteVan.Clients.Wpf.Screens.MovingBoat.Session.SmbaMethodResults;
 using TalteVan.Framework.Data.MovingBoat;
 using TalteVan.Framework.Data.SessionStorage;
@@ -39,7 +40,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
 
         private async void BeamSwitching(object? sender, RoutedEventArgs e)
         {
-            await new MovingBoatBeamSwitchingDialog(ViewModel).ShowAsync(Window.GetWindow(this));
+            await new BeamSwitchingDialog(ViewModel.SelectedAdcpMeasurement).ShowAsync(Window.GetWindow(this));
         }
 
         private async void ExtrapMethod(object? sender, RoutedEventArgs e)
@@ -49,10 +50,10 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
                 return;
 
             List<MovingBoatAdcpMeasurementModel> adcpMeasurements;
-            // A composite fit works on every enabled measurement. Other fit types use only the
+            // A measurement fit works on every enabled transect. Other fit types use only the
             // selected one. Only the composite branch can produce an empty list, because the other
             // branch always holds exactly one entry.
-            if (WpfSettings.MovingBoatExtrapMethodFitType == MovingBoatExtrapMethodSettings.FitType.Composite)
+            if (WpfSettings.MovingBoatExtrapMethodFitType == ExtrapMethodFitType.Measurement)
             {
                 adcpMeasurements = dataSession.AdcpMeasurements.Where(measurement => measurement.IsEnabledInSessionSummary).ToList();
             }
@@ -109,7 +110,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
                     Window.GetWindow(this),
                     Lang.Wpf_Main_ToolBar_NoLoopMeasurements,
                     Lang.Common_Warning,
-                    MessageBoxButton.OK,
+                    0,
                     -1,
                     null,
                     null,
@@ -117,7 +118,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
                 return;
             }
 
-            await new MovingBoatLoopMethodResultsDialog(dataSession).ShowAsync(Window.GetWindow(this));
+            await new MovingBoatLoopMethodResultsDialog(dataSession, dataSession.IsDataCollection).ShowAsync(Window.GetWindow(this));
         }
 
         private async void SmbaMethod(object? sender, RoutedEventArgs e)
@@ -127,13 +128,13 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
                 return;
 
             // The same rule applies for SMBA-type measurements.
-            if (!dataSession.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.SMBA).ToArray().Any())
+            if (!dataSession.AdcpMeasurements.Where(m => m.AdcpMeasurementType == AdcpMeasurementType.Smba).ToArray().Any())
             {
                 await MessageBoxEx.ShowAsync(
                     Window.GetWindow(this),
                     Lang.Wpf_Main_ToolBar_NoSmbaMeasurements,
                     Lang.Common_Warning,
-                    MessageBoxButton.OK,
+                    0,
                     -1,
                     null,
                     null,
@@ -141,7 +142,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
                 return;
             }
 
-            await new MovingBoatSmbaMethodResultsDialog(dataSession).ShowAsync(Window.GetWindow(this));
+            await new MovingBoatSmbaMethodResultsDialog(dataSession, dataSession.IsDataCollection).ShowAsync(Window.GetWindow(this));
         }
 
         private void MatlabExport(object? sender, RoutedEventArgs e)
@@ -162,7 +163,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
         {
             _exportDropDownButton.IsChecked = false;
 
-            var exportedPath = await MatlabExporter.ExportToMatlab(Window.GetWindow(this), ViewModel, exportAll);
+            var exportedPath = await MatlabExporter.ExportToMatlab(Window.GetWindow(this), ViewModel, exportAll, skipFilesThatArePresent: false, intermediateMatlabExport: false);
 
             // A null path ends the export silently, with no success message.
             if (exportedPath == null)
@@ -276,7 +277,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
             // transect references it.
             foreach (var adcpMeasurement in ViewModel.AdcpMeasurements)
             {
-                if (adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.Loop || adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.SMBA)
+                if (adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.Loop || adcpMeasurement.AdcpMeasurementType == AdcpMeasurementType.Smba)
                 {
                     foreach (var uId in correctionMovingBedIdList)
                     {
@@ -466,8 +467,8 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
 
         private async void ExportToNewSession(object? sender, RoutedEventArgs e)
         {
-            // The wizard receives the whole session rather than a filtered set of measurements.
-            await new SaveAsNewSessionWizard(ViewModel!).ShowAsync(Window.GetWindow(this));
+            // The dialog receives the whole session rather than a filtered set of measurements.
+            await new ExportToNewSessionDialog(ViewModel!.RawSession).ShowAsync(Window.GetWindow(this));
         }
 
         private async void SiteLocation(object? sender, RoutedEventArgs e)
@@ -477,17 +478,17 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
 
         private async void SitePhotos(object? sender, RoutedEventArgs e)
         {
-            await new SitePhotosDialog(ViewModel!).ShowAsync(Window.GetWindow(this));
+            await new SitePhotosDialog(ViewModel!.RawSession).ShowAsync(Window.GetWindow(this));
         }
 
         private async void BeamChecks(object? sender, RoutedEventArgs e)
         {
-            await new MovingBoatBeamChecksDialog(ViewModel).ShowAsync(Window.GetWindow(this));
+            await new BeamCheckMeasurementsDialog(ViewModel.RawSession).ShowAsync(Window.GetWindow(this));
         }
 
         private async void CompassCalibrations(object? sender, RoutedEventArgs e)
         {
-            await new MovingBoatCompassCalibrationsDialog(ViewModel!, false).ShowAsync(Window.GetWindow(this));
+            await new CompassCalibrationDialog(ViewModel!).ShowAsync(Window.GetWindow(this));
         }
 
         private async void AsciiExportAll(object? sender, RoutedEventArgs e)
@@ -586,7 +587,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars
             _exportDropDownButton.IsChecked = false;
 
             // As with MATLAB, a null path means nothing is reported.
-            var exportedPath = await AgilaExporter.ExportToAgila(Window.GetWindow(this), ViewModel, exportAll);
+            var exportedPath = await AgilaExporter.ExportToAgila(Window.GetWindow(this), ViewModel, exportAll, skipFilesThatArePresent: false);
 
             if (exportedPath == null)
                 return;

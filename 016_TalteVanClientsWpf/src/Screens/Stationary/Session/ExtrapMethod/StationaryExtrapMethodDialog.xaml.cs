@@ -67,13 +67,13 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ExtrapMethod
             var exponent = ViewModel.Exponent.LastValidation.Value; 
  
             var selectedTopExtrapMethodTypeValue = ViewModel.TopExtrapolationMethodType.SelectedNativeValue; 
-            // The top part is PowerCurve only for the Power method and Default for anything else.
-            ProfilePart topProfilePart = new ProfilePart(selectedTopExtrapMethodTypeValue == ExtrapolationMethod.Power ? ProfilePartType.PowerCurve : ProfilePartType.Default, 0.2, 1); 
+            // The top fit always uses the full profile.
+            ProfilePart topProfilePart = new ProfilePart(ProfilePartType.Full, 0.2, 1); 
             ExtrapolationFit topFit = new ExtrapolationFit(selectedTopExtrapMethodTypeValue, topProfilePart, exponent); 
  
             var selectedBottomExtrapMethodTypeValue = ViewModel.BottomExtrapolationMethodType.SelectedNativeValue; 
-            // The bottom part is NoSlip only for the NoSlip method and Default for anything else.
-            ProfilePart bottomProfilePart = new ProfilePart(selectedBottomExtrapMethodTypeValue == ExtrapolationMethod.NoSlip ? ProfilePartType.NoSlip : ProfilePartType.Default, 0.2, 1); 
+            // The no-slip fit uses the bottom fraction of the profile; any other method the full profile.
+            ProfilePart bottomProfilePart = new ProfilePart(selectedBottomExtrapMethodTypeValue == ExtrapolationMethod.NoSlip ? ProfilePartType.Fraction : ProfilePartType.Full, 0.2, 1); 
             ExtrapolationFit bottomFit = new ExtrapolationFit(selectedBottomExtrapMethodTypeValue, bottomProfilePart, exponent); 
  
             ViewModel.UpdateStationBasedOnModifiedExtrapolation(topFit, bottomFit); 

@@ -2,10 +2,6 @@ using System.Windows;
 using TalteVan.AppLogic.Screens.Stationary.DataSession; 
 using TalteVan.AppLogic.Screens.Stationary.DataSession.StationResult; 
 using TalteVan.Clients.Wpf.Controls.SmartDialog; 
-using TalteVan.Framework.Data.Distance;
-using TalteVan.Framework.Data.SiScaled; 
-using TalteVan.Framework.Data.Time;
-using TalteVan.Framework.Data.Velocity;
 using TalteVan.Localization; 
 using TalteVan.Units; 
 

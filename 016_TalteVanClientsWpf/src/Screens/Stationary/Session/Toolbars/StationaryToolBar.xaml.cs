@@ -3,8 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
-using TalteVan.AppLogic.Screens.Shared.ModelConstructionHelpers;
-using TalteVan.AppLogic.Screens.Shared.RealTime;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Export;
@@ -46,14 +44,14 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars
             if (!viewModel.Stations[sampleIndex].UseStation)
             {
                 await MessageBoxEx.ShowAsync(Window.GetWindow(this), Lang.Exports_SelectedStationIsDisbled,
-                    iconType: MessageBoxIcon.CustomOrNone);
+                    icon: MessageBoxIcon.CustomOrNone);
                 return;
             }
 
             if (viewModel.Stations[sampleIndex].Station.StationType.IsBankOrIsland())
             {
                 await MessageBoxEx.ShowAsync(Window.GetWindow(this), Lang.Exports_SelectedStationIsBankOrIsland,
-                    iconType: MessageBoxIcon.CustomOrNone);
+                    icon: MessageBoxIcon.CustomOrNone);
                 return;
             }
 
@@ -83,7 +81,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars
                        global::System.IO.Path.GetDirectoryName(ViewModel.RawSession.SessionPath);
 
             var errorsAndWarnings = await MatlabExporter.ExportStationaryDataToMatlab(
-                Window.GetWindow(this), movingBoatMeasurement, ViewModel.Title, path);
+                Window.GetWindow(this), movingBoatMeasurement, ViewModel.Title, path, exportAll: true, skipFilesThatArePresent: false);
 
             // A non-null result, even an empty one, is shown after the success text.
             if (errorsAndWarnings == null) return; // export was cancelled by user

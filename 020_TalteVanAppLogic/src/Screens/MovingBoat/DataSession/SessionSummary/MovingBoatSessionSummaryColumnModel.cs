@@ -149,7 +149,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SessionSummary
         /// Any name not listed gives an empty string, so a new column property needs a case here as
         /// well. FractionMeasured shows under the percent-measured heading.
         /// </summary>
-        public static string Translate(string propertyName)
+        public static string Translate(this string propertyName)
         {
             switch (propertyName)
             {

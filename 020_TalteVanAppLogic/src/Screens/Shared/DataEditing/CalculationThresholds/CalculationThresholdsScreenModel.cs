@@ -10,7 +10,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.CalculationThresholds
     /// <summary>
     /// Edits the quality thresholds used in calculations and turns them into one thresholds value.
     /// </summary>
-    public class CalculationThresholdsScreenModel : ScreenModelWithResultBase<TalteVan.Framework.Data.CalculationThresholds>
+    public partial class CalculationThresholdsScreenModel : ScreenModelWithResultBase<TalteVan.Framework.Data.CalculationThresholds>
     {
         public MeasurementValueTextField MinBeamSnr { get; }
         public MeasurementValueTextField MaxErrorVelocity { get; }

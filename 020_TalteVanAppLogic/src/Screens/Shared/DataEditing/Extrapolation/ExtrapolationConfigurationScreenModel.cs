@@ -9,7 +9,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
     /// Edits a whole extrapolation configuration as three child screens; the result is built only
     /// when all three validate.
     /// </summary>
-    public class ExtrapolationConfigurationScreenModel : ScreenModelWithResultBase<ExtrapolationConfiguration>
+    public partial class ExtrapolationConfigurationScreenModel : ScreenModelWithResultBase<ExtrapolationConfiguration>
     {
         public ProfilePartScreenModel BottomDiscard { get; }
 

@@ -10,7 +10,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.SiteInformation
     /// <summary>
     /// Edits site details. The result is null unless every field validates.
     /// </summary>
-    public class SiteInformationScreenModel : ScreenModelWithResultBase<Framework.Data.SiteInformation>
+    public partial class SiteInformationScreenModel : ScreenModelWithResultBase<Framework.Data.SiteInformation>
     {
         public StringTextField SiteName { get; } = new StringTextField(Lang.Common_SiteName, 0, 256);
         public StringTextField StationNumber { get; } = new StringTextField(Lang.Common_StationNumber, 0, 256);

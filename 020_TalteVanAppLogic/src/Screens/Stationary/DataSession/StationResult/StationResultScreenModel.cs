@@ -7,7 +7,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.StationResult
     /// Result fields shown for one station, alongside the session total and this station's share of
     /// it.
     /// </summary>
-    public class StationResultScreenModel : ScreenModelBase
+    public partial class StationResultScreenModel : ScreenModelBase
     {
         public MeasurementValueTextField StationMeanVelocity { get; }
 

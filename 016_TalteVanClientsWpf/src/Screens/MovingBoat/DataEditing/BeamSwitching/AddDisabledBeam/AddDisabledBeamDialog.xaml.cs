@@ -24,20 +24,24 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching.AddD
             ViewModel = new AddDisabledBeamDialogModel(parent.ViewModel.Measurement.Samples, disabledBeamInfo);
         }
         /// <summary>
-        /// Appends only when both boxes hold a final value and a beam is chosen. The append
-        /// triggers the parent's reapply. The dropdown value is 0-based, hence + 1.
+        /// Appends only when the beam and both sample numbers are valid; otherwise the fields
+        /// show why and the dialog stays open. The append triggers the parent's reapply.
         /// </summary>
         private async void Ok(object sender, RoutedEventArgs e)
         {
-            if(ViewModel.DisableFromSampleNumberBox.FinalObject != null && ViewModel.DisableToSampleNumberBox.FinalObject != null && ViewModel.SelectedBeam != null)
+            if (!ViewModel.Validate())
             {
-                _parent.ViewModel.DisabledBeams.Add(new BeamSwitchingDialogModel.DisabledBeamInfo(ViewModel.SelectedBeam.Value + 1, (int)ViewModel.DisableFromSampleNumberBox.FinalObject, (int)ViewModel.DisableToSampleNumberBox.FinalObject));
+                if (ViewModel.LastContextValidationErrorMessage != null)
+                    await this.ShowErrorMessageBox(ViewModel.LastContextValidationErrorMessage);
+                return;
             }
+            _parent.ViewModel.DisabledBeams.Add(new BeamSwitchingDialogModel.DisabledBeamInfo(ViewModel.DisableBeamNumber.SelectedNativeValue, ViewModel.StartSample.LastValidation.Value, ViewModel.EndSample.LastValidation.Value));
             Close();
         }
 
         private void Close(object sender, RoutedEventArgs e)
         {
+            Close();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching.AddD
     /// Dialog model for adding a disabled-beam range, or editing one when the second constructor is
     /// used. Both sample fields are bounded by the first and last sample numbers in the session.
     /// </summary>
-    public class AddDisabledBeamDialogModel : ScreenModelBase
+    public partial class AddDisabledBeamDialogModel : ScreenModelBase
     {
         /// <summary>
         /// Beams 1 to 4 are offered. Labels use the invariant culture so they read the same in

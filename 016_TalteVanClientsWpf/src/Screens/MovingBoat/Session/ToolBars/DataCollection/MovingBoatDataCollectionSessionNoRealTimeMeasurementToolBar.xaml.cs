@@ -86,7 +86,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars.DataCollectio
 
             try
             {
-                DataCollectionSessionFilesManager.FinishDataCollectionSession();
+                sessionPath = DataCollectionSessionFilesManager.FinishDataCollectionSession();
             }
             catch (Exception ex)
             {
@@ -116,7 +116,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars.DataCollectio
 
                     try
                     {
-                        DataCollectionSessionFilesManager.FinishDataCollectionSession();
+                        sessionPath = DataCollectionSessionFilesManager.FinishDataCollectionSession();
                         lastException = null;
                         break;
                     }
@@ -168,7 +168,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.ToolBars.DataCollectio
 
             // After saving, the session is reopened for post-processing. False means the data were
             // saved but could not be opened.
-            if (!MovingBoatDataSession.OpenPostProcessingSession(WpfContext.MainWindow.ViewModel, sessionPath))
+            if (!OpenPostProcessingSession(WpfContext.MainWindow.ViewModel, sessionPath))
             {
                 await MessageBoxEx.ShowAsync(
                     Window.GetWindow(this),

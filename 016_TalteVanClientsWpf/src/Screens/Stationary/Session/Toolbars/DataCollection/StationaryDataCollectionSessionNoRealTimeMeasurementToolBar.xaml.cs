@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using TalteVan.AppLogic.DataCollection;
-using TalteVan.AppLogic.Screens.Main;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Mvvm;
@@ -55,16 +54,17 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.DataCollectio
         
         private async void FinishDataCollection(object sender, RoutedEventArgs e)
         { 
-            var result = await WpfContext.MainWindow.ShowMessageBox(
-                MainWindow.AttentionCaption, 
+            var result = await MessageBoxEx.ShowAsync(
+                WpfContext.MainWindow,
                 Lang.Session_ConfirmMessage_AllDataMeasured, 
-                WpfMessageBoxType.YesNo
+                Lang.Common_Warning,
+                buttons: MessageBoxEx.YesNoButtons
             ); 
 
             // Only a Yes answer finishes the session. The session is cleared only if the finish
             // call returns without throwing. On failure it stays open and the error box shows the
             // exception message.
-            if (result == MessageBoxResult.Yes) 
+            if (result.ButtonText == Lang.Common_Yes) 
 
                 try
                     { 
@@ -75,9 +75,11 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.DataCollectio
             catch (Exception ex)
                 { 
 
-            await WpfContext.MainWindow.ShowErrorMessageBox(
+            await MessageBoxEx.ShowAsync(
+                WpfContext.MainWindow,
+                Lang.DataSession_FinishError + $"{ex.Message}",
                 Lang.Error_DataSessionFileAction, 
-                Lang.DataSession_FinishError + $"{ex.Message}"
+                icon: MessageBoxIcon.Error
             );
                 } 
         }

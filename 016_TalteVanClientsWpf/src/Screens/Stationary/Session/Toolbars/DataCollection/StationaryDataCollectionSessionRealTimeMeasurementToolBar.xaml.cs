@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
-using TalteVan.AppLogic.Screens.Stationary.Specializations;
 using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.Clients.Wpf.Screens.Stationary.Session.StationResult;
 using TalteVan.Framework.Data.Stationary;
@@ -38,7 +37,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.DataCollectio
             if (e.PropertyName.IsNullOrValue(nameof(StationaryDataSessionModel.RealTimeNumberOfSamplesLeft))
                     && ViewModel.IsDataCollection
                     && ViewModel.IsRealTimeDataCollectionActive
-                    && ViewModel.DataCollectionMode == StationaryDataCollectionMode.RealTimeMeasurement
+                    && ViewModel.DataCollectionMode == StationaryDataCollectionMode.DataCollectionSampling
                     && ViewModel.RealTimeNumberOfSamplesLeft == 0)
             {
                 FinishStationDataCollection(this, null);
@@ -47,7 +46,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.DataCollectio
 
         private void CancelStationDataCollection(object sender, RoutedEventArgs e)
         {
-            ViewModel.FinishStationDataCollection(saveStation: false);
+            ViewModel.FinishStationDataCollection(saveData: false);
         }
 
         private async void FinishStationDataCollection(object sender, RoutedEventArgs e)
@@ -57,7 +56,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.DataCollectio
             var stationIndex = ViewModel.RealTimeStationIndex;
             var stationModel = ViewModel.Stations[stationIndex];
 
-            ViewModel.FinishStationDataCollection(saveStation: true);
+            ViewModel.FinishStationDataCollection(saveData: true);
 
             // If the result is accepted, the next station is offered only while fewer than two
             // bank stations exist. If it is rejected, the station is removed and a new one built

@@ -6,23 +6,14 @@ using TalteVan.Clients.Wpf.Controls;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.AppLogic;
-using TalteVan.AppLogic.CoreProcess;
 using TalteVan.AppLogic.DataCollection;
-using TalteVan.AppLogic.HardwareManagement;
-using TalteVan.AppLogic.ReportingView;
 using TalteVan.AppLogic.Screens;
-using TalteVan.AppLogic.Screens.Shared.Navigation;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
-using TalteVan.AppLogic.Screens.Stationary.Services;
 using TalteVan.AppLogic.Screens.Stationary.TaglineAzimuth;
 using TalteVan.Localization;
-using TalteVan.Clients.Wpf.Controls.CenteredForm;
-using TalteVan.Clients.Wpf.Controls.InputForm;
 using TalteVan.Clients.Wpf.Screens.Stationary.TaglineAzimuth;
-using TalteVan.Framework.Data.QualityControl;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.HardwareDriver.Connection;
-using TalteVan.Framework.HardwareDriver.StationarySetup;
 
 namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.Toolbars.DataCollection
 {

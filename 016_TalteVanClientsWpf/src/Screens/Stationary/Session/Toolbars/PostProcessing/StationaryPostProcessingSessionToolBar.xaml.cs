@@ -1,7 +1,5 @@
 using System.Windows;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
-using TalteVan.AppLogic.Screens.Stationary.Specializations;
-using TalteVan.AppLogic.Utilities;
 using TalteVan.Clients.Wpf.Controls.MessageBox;
 using TalteVan.Clients.Wpf.Mvvm;
 using TalteVan.Clients.Wpf.Screens.Shared.DataSessionProperties;
@@ -43,12 +41,12 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.ToolBars.PostProcessin
             // Any answer other than Yes, including closing the box, leaves the post-processing
             // settings unchanged.
             var response = await MessageBoxEx.ShowAsync(Window.GetWindow(this), Lang.SettingsPage_Confirmation_ApplyFieldSettings,
-                    Lang.ResetValues_Are_You_Sure, buttons: MessageBoxButtons.YesNo);
+                    Lang.ResetValues_Are_You_Sure, buttons: MessageBoxEx.YesNoButtons);
 
-            if (response != MessageBoxResult.Yes)
+            if (response.ButtonText != Lang.Common_Yes)
                 return;
 
-            await dataSession.ResetPostProcessingSettingsToFieldValues();
+            ViewModel.StationarySetup = dataSession.GetOriginalFieldStationarySetup();
         }
     }
 }

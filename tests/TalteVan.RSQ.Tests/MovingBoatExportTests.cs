@@ -1,0 +1,128 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using csmatio.io;
+using csmatio.types;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
+using TalteVan.AppLogic.Tests;
+using TalteVan.Framework.Tests.Rsq;
+using TalteVan.Clients.Wpf.Export;
+using TalteVan.Framework.Data.MovingBoat;
+using Xunit;
+
+namespace TalteVan.RSQ.Tests
+{
+    /// <summary>
+    /// The exports of a post-processed moving-boat session of two simulated 26-sample transects
+    /// (flow from the 1/6 power law, the boat crossing at 1 m/s).
+    /// </summary>
+    [Collection(TestPlatform.Collection)]
+    public class MovingBoatExportTests
+    {
+        private static void WithSession(Action<TestPlatform, MovingBoatDataSessionModel> test)
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var file = Crossings.SavedSession(platform.InternalDataFolder, Crossings.Samples(26), Crossings.Samples(26));
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    foreach (var measurement in session.AdcpMeasurements)
+                        measurement.LoadSamples();
+                    test(platform, session);
+                }
+            }
+        }
+
+        // The per-transect ASCII files are named with a backslash before the file name, so without
+        // path mapping they land beside the data folder, named after it: found either way.
+        private static string[] TransectFile(TestPlatform platform, string name) =>
+            File.ReadAllLines(Directory.GetFiles(Directory.GetParent(platform.InternalDataFolder).FullName, "*" + name, SearchOption.AllDirectories)
+                .Single(f => f.Contains(Path.GetFileName(platform.InternalDataFolder))));
+
+        [Fact]
+        public void MatlabExportWritesOneStructurePerParameterGroup()
+        {
+            WithSession((platform, session) =>
+            {
+                var arrays = new MatlabExporter(session.AdcpMeasurements[0]).Export();
+                Assert.Contains("Summary", arrays.Select(a => a.Name));
+                Assert.Contains("Setup", arrays.Select(a => a.Name));
+                Assert.All(arrays, a => Assert.IsType<MLStructure>(a));
+
+                var path = Path.Combine(platform.InternalDataFolder, "transect.mat");
+                new MatFileWriter(path, arrays, false);
+                var bytes = File.ReadAllBytes(path);
+                Assert.StartsWith("MATLAB 5.0 MAT-file", System.Text.Encoding.ASCII.GetString(bytes, 0, 19));
+                Assert.Equal(0x4d49, BitConverter.ToUInt16(bytes, 126)); // "IM": little-endian
+            });
+        }
+
+        [Fact]
+        public void AsciiExportsWriteTheSummaryAndOneFilePerTransect()
+        {
+            WithSession((platform, session) =>
+            {
+                var discharge = session.AdcpMeasurements[0].Summary.TotalDischarge;
+                var summary = new AsciiSummaryExporter(session).Export();
+                Assert.Contains(summary, l => l.StartsWith("1\t01-Transect\t"));
+                Assert.Contains(summary, l => l.StartsWith("2\t02-Transect\t"));
+                Assert.Contains("Total Q (m³/s);" + Math.Round(discharge, 4).ToString(CultureInfo.CurrentCulture), summary);
+
+                // As "ASCII export all" writes them beside the summary (Site.dis): Site_T01.XYZ.vel,
+                // Site_T01.snr and Site_T01.sum for the first transect.
+                var dis = Path.Combine(platform.InternalDataFolder, "Site.dis");
+                new AsciiMovingBoatSnrCellExporter(session).ExportFile(Path.ChangeExtension(dis, ".snr"));
+                new AsciiMovingBoatVelocityCellExporter(session).ExportFile(dis);
+                new AsciiMovingBoatTransectSummaryExporter(session).ExportFile(Path.ChangeExtension(dis, ".sum"));
+
+                var velocities = TransectFile(platform, "Site_T01.XYZ.vel");
+                Assert.Equal(27, velocities.Length);
+                Assert.StartsWith("Station number,Date/Time,Frequency (MHz),Profile type,Depth (m)", velocities[0]);
+                // Cell 1 east velocity over ground: the simulated flow's mean over the cell.
+                var cell1 = double.Parse(velocities[1].Split(',')[8], CultureInfo.CurrentCulture);
+                Assert.Equal(SimulatedAdcp.CellMean(SimulatedAdcp.PowerLaw(0.9), Crossings.Depth, 0), cell1, 6);
+                Assert.Equal(27, TransectFile(platform, "Site_T02.XYZ.vel").Length);
+
+                var snr = TransectFile(platform, "Site_T01.snr");
+                Assert.Contains("Cell1 SNR1 (dB)", snr[0]);
+                Assert.Equal("30", snr[1].Split(',')[7]);
+
+                var transect = TransectFile(platform, "Site_T01.sum");
+                Assert.Equal(27, transect.Length);
+                Assert.Equal(Crossings.Depth.ToString(CultureInfo.CurrentCulture), transect[1].Split(',')[4]);
+            });
+        }
+
+        [Fact]
+        public void FlowPackAndAgilaExportsListTheTransectsAndTheirSamples()
+        {
+            WithSession((platform, session) =>
+            {
+                var flowPack = new FlowPackCsvExporter(session).Export();
+                Assert.Equal("Year,Month,Day,Hour,Minute,Seconds,Duration (s),Discharge (m3/s)", flowPack[0]);
+                Assert.Equal(3, flowPack.Count);
+                Assert.Equal(session.AdcpMeasurements[1].Summary.TotalDischarge, double.Parse(flowPack[2].Split(',').Last(), CultureInfo.InvariantCulture), 3);
+
+                var agila = new AgilaExporter(session).Export(session.AdcpMeasurements[0]);
+                // Per sample a time line (yy MM dd HH mm ss ff, sample, error flag, ...) among its lines.
+                Assert.Equal(26, agila.Count(l => l != null && l.StartsWith("20 06 01 10 00 ")));
+                Assert.Contains(agila, l => l != null && l.StartsWith("20 06 01 10 00 26 00 26 1 "));
+            });
+        }
+
+        [Fact]
+        public void SummaryReportShowsTheSessionResults()
+        {
+            WithSession((platform, session) =>
+            {
+                var report = new SummaryReportModel(session);
+                Assert.Equal("SIM-1", report.SerialNumber);
+                Assert.Contains("01-Transect", report.TransectNames);
+                Assert.Contains("02-Transect", report.TransectNames);
+                Assert.Equal(2, report.EnabledSessionSummaryItems.Count(i => i.Measurement != null));
+                Assert.StartsWith(Math.Round(session.AdcpMeasurements[0].Summary.TotalDischarge, 2).ToString(CultureInfo.CurrentCulture).Substring(0, 4), report.TotalQ);
+            });
+        }
+    }
+}
