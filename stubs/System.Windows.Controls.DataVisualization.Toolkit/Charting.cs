@@ -50,7 +50,13 @@ namespace System.Windows.Controls.DataVisualization.Charting
             {
                 if (args.NewItems != null)
                     foreach (ISeries series in args.NewItems)
+                    {
                         series.SeriesHost = this;
+                        // As logical children the series take the chart's data context, so their
+                        // items can be bound.
+                        if (series is FrameworkElement element && element.Parent == null)
+                            AddLogicalChild(element);
+                    }
                 InvalidateVisual();
             };
         }
@@ -67,7 +73,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
             set { SetValue(LegendProperty, value); }
         }
 
-        public ObservableCollection<ISeries> Series { get; private set; }
+        public ObservableCollection<ISeries> Series { get; }
 
         public Collection<IAxis> Axes { get; set; }
 
@@ -135,7 +141,17 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     public abstract class DataPointSeries : Series
     {
-        public IEnumerable ItemsSource { get; set; }
+        // A dependency property, so a series can take its items from a binding; a new source
+        // redraws the chart holding the series.
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(DataPointSeries),
+                new PropertyMetadata(null, (d, e) => ((d as Series)?.SeriesHost as UIElement)?.InvalidateVisual()));
+
+        public IEnumerable ItemsSource
+        {
+            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
+            set { SetValue(ItemsSourceProperty, value); }
+        }
 
         public string DependentValuePath { get; set; }
 
@@ -215,7 +231,14 @@ namespace System.Windows.Controls.DataVisualization.Charting
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register("Title", typeof(object), typeof(Axis));
 
-        public AxisOrientation Orientation { get; set; }
+        public static readonly DependencyProperty OrientationProperty =
+            DependencyProperty.Register("Orientation", typeof(AxisOrientation), typeof(Axis), new PropertyMetadata(AxisOrientation.None));
+
+        public AxisOrientation Orientation
+        {
+            get { return (AxisOrientation)GetValue(OrientationProperty); }
+            set { SetValue(OrientationProperty, value); }
+        }
 
         public object Title
         {
@@ -235,6 +258,13 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     public class LinearAxis : RangeAxis
     {
+        // The range in use: the fixed limits where they are set, none while the axis follows the
+        // data.
+        public double? ActualMinimum => Minimum;
+
+        public double? ActualMaximum => Maximum;
+
+        public double? ActualInterval => Interval;
     }
 
     public class DateTimeAxis : RangeAxis

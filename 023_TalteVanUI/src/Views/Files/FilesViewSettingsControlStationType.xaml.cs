@@ -19,15 +19,15 @@ namespace TalteVan.UI.Views.Files
 
             var selected = (StationType)Editor_StationTypeComboBox.SelectedItem;
             
-            // Area and Velocity2D stations get back the original method from the raw data; every
+            // Open-water and ice stations get back the original method from the raw data; every
             // other type is set to None.
-            if(selected == StationType.Area || selected == StationType.Velocity2D)
+            if(selected == StationType.OpenWater || selected == StationType.Ice)
             {
                 ViewModel.CurrentPointData.VelocityMethod = ViewModel.CurrentPointRawData.VelocityMethod;
             }
             else
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031None;
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.None;
             }
 
             ViewModel.CurrentPointData.StationType = (StationType)selected;

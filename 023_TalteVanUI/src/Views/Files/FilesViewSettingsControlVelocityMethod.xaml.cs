@@ -45,14 +45,14 @@ namespace TalteVan.UI.Views.Files
             var vm = ViewModel.CurrentPointRawData.VelocityMethod;
 
             // Keep in mind that the current point is the station that is being edited
-            if (vm == VelocityMethod.e031TwoEight ||
-                vm == VelocityMethod.e031SixTenths ||
-                vm == VelocityMethod.e031DepthOnly ||
-                vm == VelocityMethod.e031SingleDepthTenFifths ||
-                vm == VelocityMethod.e031SurfaceTenFifths ||
-                vm == VelocityMethod.e031Manual ||
-                vm == VelocityMethod.e031None ||
-                vm == VelocityMethod.e031CurveFit)
+            if (vm == VelocityMethod.TwoTenthsEightTenths ||
+                vm == VelocityMethod.SixTenths ||
+                vm == VelocityMethod.DepthOnly ||
+                vm == VelocityMethod.FiveTenths ||
+                vm == VelocityMethod.Kreps ||
+                vm == VelocityMethod.ManualEntry ||
+                vm == VelocityMethod.None ||
+                vm == VelocityMethod.VerticalVelocityCurve)
             {
                 Editor_FivePointButton.Visibility = Visibility.Collapsed;
                 Editor_268Button.Visibility = Visibility.Collapsed;
@@ -61,12 +61,12 @@ namespace TalteVan.UI.Views.Files
                 Editor_VelocityCurveButton.Visibility = Visibility.Collapsed;
             }
 
-            if (vm == VelocityMethod.e031None) // 0
+            if (vm == VelocityMethod.None) // 0
             {
                 Editor_NoneButton.Visibility = Visibility.Collapsed;
             }
 
-            if (vm == VelocityMethod.e031TwoEightSix)
+            if (vm == VelocityMethod.TwoTenthsSixTenthsEightTenths)
             {
                 Editor_FivePointButton.Visibility = Visibility.Collapsed;
                 Editor_268Button.Visibility = Visibility.Collapsed;
@@ -89,20 +89,20 @@ namespace TalteVan.UI.Views.Files
                 }
             }
 
-            if (vm == VelocityMethod.e031FivePoint)
+            if (vm == VelocityMethod.FivePoint)
             {
                 Editor_FivePointButton.Visibility = Visibility.Collapsed;
                 Editor_VelocityCurveButton.Visibility = Visibility.Collapsed;
             }
 
-            if (vm == VelocityMethod.e031TenthsDepth)
+            if (vm == VelocityMethod.SixPoint)
             {
                 Editor_VelocityCurveButton.Visibility = Visibility.Collapsed;
             }
 
-            // Depth Only is offered only when the edited configuration uses the depth-only
-            // discharge equation; otherwise it is always hidden.
-            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.Discharge.DischargeEquation == TalteVan.Framework.Configuration.DischargeEquation.CitationType_DepthOnly)
+            // Depth Only is offered only when the edited configuration uses the Shen Northwestern
+            // discharge equation (as on the handheld); otherwise it is always hidden.
+            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.Discharge.DischargeEquation == TalteVan.Framework.Configuration.DischargeEquation.ShenNorthwestern)
                 Editor_DepthOnlyButton.Visibility = Visibility.Visible;
             else
                 Editor_DepthOnlyButton.Visibility = Visibility.Collapsed;
@@ -117,27 +117,27 @@ namespace TalteVan.UI.Views.Files
             // just closes.
             if (Editor_FivePointButton.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031FivePoint;    // 8
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.FivePoint;    // 8
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_268Button.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031TwoEightSix; // 5
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.TwoTenthsSixTenthsEightTenths; // 5
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_28Button.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031TwoEight;  // 4
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.TwoTenthsEightTenths;  // 4
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_6Button.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031SixTenths;  // 3
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.SixTenths;  // 3
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_NoneButton.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031None;         // 0
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.None;         // 0
                 // Methods without a measured depth clear the depth fraction to NaN; the
                 // depth-based methods keep the existing fraction.
                 ViewModel.CurrentPointData.DepthFractional = double.NaN;
@@ -145,19 +145,19 @@ namespace TalteVan.UI.Views.Files
             }
             if (Editor_ManualButton.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031Manual;       // 2
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.ManualEntry;       // 2
                 ViewModel.CurrentPointData.DepthFractional = double.NaN;
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_VelocityCurveButton.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031CurveFit;    // 10
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.VerticalVelocityCurve;    // 10
                 ViewModel.CurrentPointData.DepthFractional = double.NaN;
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }
             if (Editor_DepthOnlyButton.IsChecked == true)
             {
-                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.e031DepthOnly;  // 1
+                ViewModel.CurrentPointData.VelocityMethod = VelocityMethod.DepthOnly;  // 1
                 ViewModel.CurrentPointData.DepthFractional = double.NaN;
                 ViewModel.CurrentPointData.StationHasChanged = true;
             }

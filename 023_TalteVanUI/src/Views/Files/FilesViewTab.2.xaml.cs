@@ -407,22 +407,22 @@ namespace TalteVan.UI.Views.Files
                         {
                             foreach (var t in check.AutoQualityControlWarnings.ToList())
                             {
-                                if (t == QualityControlWarnings.BeamSnrBelowOptimum || t == QualityControlWarnings.BeamSnrNotAllSimilar || t == QualityControlWarnings.BeamSnrOutOfRange)
+                                if (t == QualityControlWarnings.ApproachingLowSnr || t == QualityControlWarnings.SnrDiffersBetweenBeams || t == QualityControlWarnings.LowSnr)
                                 {
                                     snrWarning = true;
                                 }
 
-                                if (t == QualityControlWarnings.BeamNoiseLevelOutOfRange)
+                                if (t == QualityControlWarnings.NoiseLevel)
                                 {
                                     noiseWarning = true;
                                 }
 
-                                if (t == QualityControlWarnings.BeamPeakPositionNotAllSimilar)
+                                if (t == QualityControlWarnings.PeakPosition)
                                 {
                                     peakPosWarning = true;
                                 }
 
-                                if (t == QualityControlWarnings.BeamPeakSnrOutOfRange)
+                                if (t == QualityControlWarnings.PeakShape)
                                 {
                                     peakSnrWarning = true;
                                 }
@@ -992,7 +992,7 @@ namespace TalteVan.UI.Views.Files
             }
 
             // Render the PDF document and write it to a file
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true, PdfSharpCore.Pdf.PdfFontEmbedding.Default)
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true)
             {
                 Document = document
             };

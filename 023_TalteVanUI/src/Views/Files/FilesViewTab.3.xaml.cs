@@ -131,8 +131,8 @@ namespace TalteVan.UI.Views.Files
                     }
                     PdfMakeCellBoundaries(row, 1, 1.0, true, true, false, false, false, ParagraphAlignment.Left);
 
-                    row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
-                    row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                    row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
 
                 // The value spans columns 1 to 3, which is 5.7 + 4.4 + 2.9 = 13 cm next to the 3
@@ -175,8 +175,8 @@ namespace TalteVan.UI.Views.Files
                     }
                     PdfMakeCellBoundaries(row, 1, 1.0, !printedData, true, false, false, false, ParagraphAlignment.Left);
 
-                    row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
-                    row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                    row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
 
                 row.Cells[1].MergeRight = 2;
@@ -211,8 +211,8 @@ namespace TalteVan.UI.Views.Files
                     }
                     PdfMakeCellBoundaries(row, 1, 1.0, !printedData, true, false, false, false, ParagraphAlignment.Left);
 
-                    row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
-                    row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                    row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
 
                 row.Cells[1].MergeRight = 2;
@@ -247,8 +247,8 @@ namespace TalteVan.UI.Views.Files
                     }
                     PdfMakeCellBoundaries(row, 1, 1.0, !printedData, true, false, false, false, ParagraphAlignment.Left);
 
-                    row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
-                    row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                    row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
 
                 row.Cells[1].MergeRight = 2;
@@ -292,8 +292,8 @@ namespace TalteVan.UI.Views.Files
                     }
                     PdfMakeCellBoundaries(row, 1, 1.0, !printedData, true, true, false, false, ParagraphAlignment.Left);
 
-                    row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
-                    row.Cells[1].VerticalAlignment = VerticalAlignment.Bottom;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                    row.Cells[1].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
 
                 row.Cells[1].MergeRight = 2;
@@ -374,7 +374,7 @@ namespace TalteVan.UI.Views.Files
 
             // Add in the title and icon at the top of the PDF.
             Row row = table.AddRow();
-            row.VerticalAlignment = VerticalAlignment.Center;
+            row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
             // Only Height is set explicitly. LockAspectRatio keeps the width in proportion so it
             // matches the computed outputIconWidth.
             Image image = row.Cells[0].AddImage(iconLocation);

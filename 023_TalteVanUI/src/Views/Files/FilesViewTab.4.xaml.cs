@@ -53,16 +53,16 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_MeasurementStartTime, 8.5));
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.MeasurementStartTime))
                     Row.Cells[1].AddParagraph(ViewModel.MeasurementStartTime);
 
                 Row.Cells[3].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_SystemInformation_SensorType, 8.5));
-                Row.Cells[3].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.SensorType))
                 { 
                     Row.Cells[4].AddImage(PdfMakeImageOfString(ViewModel.SensorType, 8.5));
-                    Row.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
+                    Row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 }
             }
 
@@ -91,12 +91,12 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_MeasurementStopTime, 8.5));
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.MeasurementStopTime))
                     Row.Cells[1].AddParagraph(ViewModel.MeasurementStopTime);
 
                 Row.Cells[3].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_SystemInformation_SerialNumber, 8.5));
-                Row.Cells[3].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.SerialNumber))
                     Row.Cells[4].AddParagraph(ViewModel.SerialNumber);
             }
@@ -120,18 +120,18 @@ namespace TalteVan.UI.Views.Files
                 if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DecimalDegrees)
                     latString = Measurements.GpsPosition.ConvertToDisplayDecimalsOnly(ViewModel.StartLocationLatitude);
                 else if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DegreesDecimalMinutes)
-                    latString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLatitude, true, useDecimalPlace: false, latLonFormat: LatitudeLongitudeFormat.DegreesDecimalMinutes, digits: Measurements.GpsPosition.DisplayDecimals);
+                    latString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLatitude, true, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection, Measurements.GpsPosition.DisplayDecimals);
                 else if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DegreesMinutesDecimalSeconds)
-                    latString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLatitude, true, useDecimalPlace: false, latLonFormat: LatitudeLongitudeFormat.DegreesMinutesDecimalSeconds, digits: Measurements.GpsPosition.DisplayDecimals);
+                    latString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLatitude, true, false, LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection, Measurements.GpsPosition.DisplayDecimals);
             }
             if (!double.IsNaN(ViewModel.StartLocationLongitude))
             {
                 if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DecimalDegrees)
                     lonString = Measurements.GpsPosition.ConvertToDisplayDecimalsOnly(ViewModel.StartLocationLongitude);
                 else if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DegreesDecimalMinutes)
-                    lonString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLongitude, false, useDecimalPlace: false, latLonFormat: LatitudeLongitudeFormat.DegreesDecimalMinutes, digits: Measurements.GpsPosition.DisplayDecimals);
+                    lonString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLongitude, false, false, LatitudeLongitudeFormat.DegreesDecimalMinutesDirection, Measurements.GpsPosition.DisplayDecimals);
                 else if (Measurements.GpsPosition.DisplayUnit == GpsPositionMeasurementType.DegreesMinutesDecimalSeconds)
-                    lonString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLongitude, false, useDecimalPlace: false, latLonFormat: LatitudeLongitudeFormat.DegreesMinutesDecimalSeconds, digits: Measurements.GpsPosition.DisplayDecimals);
+                    lonString = LatitudeLongitudeConverter.NumberToStringDigits(ViewModel.StartLocationLongitude, false, false, LatitudeLongitudeFormat.DegreesMinutesDecimalSecondsDirection, Measurements.GpsPosition.DisplayDecimals);
             }
 
             Row = t.AddRow();
@@ -149,11 +149,11 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_FileInformation_StartLocationLatitude, 8.5));
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 Row.Cells[1].AddParagraph(latString);
 
                 Row.Cells[3].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_SystemInformation_ProbeSerialNumber, 8.5));
-                Row.Cells[3].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.ProbeSerialNumber))
                     Row.Cells[4].AddParagraph(ViewModel.ProbeSerialNumber);
             }
@@ -177,11 +177,11 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_FileInformation_StartLocationLongitude, 8.5));
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 Row.Cells[1].AddParagraph(lonString);
 
                 Row.Cells[3].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_SystemInformation_FirmwareVersion, 8.5));
-                Row.Cells[3].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.FirmwareVersion))
                     Row.Cells[4].AddParagraph(ViewModel.FirmwareVersion);
             }
@@ -208,12 +208,12 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_FileInformation_CalculationsEngine, 8.5));
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.FlowTrackerDataFile.Properties.CalculationsEngine.ToString()))
                     Row.Cells[1].AddParagraph(ViewModel.FlowTrackerDataFile.Properties.CalculationsEngine.ToString());
 
                 Row.Cells[3].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_SystemInformation_SoftwareVersion, 8.5));
-                Row.Cells[3].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[3].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
                 if (!string.IsNullOrEmpty(ViewModel.SoftwareVersion))
                     Row.Cells[4].AddParagraph(ViewModel.SoftwareVersion);
             }
@@ -275,17 +275,17 @@ namespace TalteVan.UI.Views.Files
                 Row.Cells[0].MergeRight = 1;
                 Row.Cells[0].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_Summary_NumberOfStations, 8.5, 5.334));
                 Row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
-                Row.Cells[0].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
                 Row.Cells[2].MergeRight = 1;
                 Row.Cells[2].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_Summary_AveragingInterval + " (" + ViewModel.AveragingTimeUnits + ")", 8.5, 5.334));
                 Row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
-                Row.Cells[2].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[2].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
 
                 Row.Cells[4].MergeRight = 1;
                 Row.Cells[4].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_Summary_TotalDischarge + " (" + ViewModel.DischargeUnits + ")", 8.5, 5.334));
                 Row.Cells[4].Format.Alignment = ParagraphAlignment.Center;
-                Row.Cells[4].VerticalAlignment = VerticalAlignment.Bottom;
+                Row.Cells[4].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             }
 
             PdfMakeCellBoundaries(Row, 0, 1, true, false, false, true, true, ParagraphAlignment.Center);

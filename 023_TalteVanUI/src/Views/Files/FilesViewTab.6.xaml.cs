@@ -62,18 +62,18 @@ namespace TalteVan.UI.Views.Files
                 row.Cells[1].AddImage(PdfMakeImageOfString(
                     Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_DischargeUncertainty_Title,
                     fontSize: 8.5,
-                    width: 5.4334));
+                    boxWidthInCm: 5.4334));
                 row.Cells[1].Format.Alignment = ParagraphAlignment.Center;
 
                 // These widths follow the column widths: 4.7 for column 5 and 3.3 for column 6.
                 row.Cells[5].AddImage(PdfMakeImageOfString(
                     Lang.PC_OpenFile_FileTab_Settings_DischargeSettings_DischargeEquationType,
                     fontSize: 8.5,
-                    width: 4.7));
+                    boxWidthInCm: 4.7));
                 row.Cells[6].AddImage(PdfMakeImageOfString(
                     ViewModel.EditedConfiguration.Discharge.DischargeEquation.Translate(),
                     fontSize: 8.5, 
-                    width: 3.3));
+                    boxWidthInCm: 3.3));
             }
             // Borders and alignment are set for every cell of the row, including the empty columns
             // 0 and 4, so the two tables draw as separate framed blocks. The same seven calls
@@ -107,12 +107,12 @@ namespace TalteVan.UI.Views.Files
                 row.Cells[2].AddImage(PdfMakeImageOfString(
                     Lang.PC_OpenFile_TileTab_DischargeMeasurementSummary_DischargeUncertainty_Iso,
                     fontSize: 8.5,
-                    width: 1.5667));
+                    boxWidthInCm: 1.5667));
 
                 row.Cells[3].AddImage(PdfMakeImageOfString(
                     Lang.PC_OpenFile_FileTab_DischargeMeasurementSummary_DischargeUncertainty_Ive,
                     fontSize: 8.5,
-                    width: 1.5667));
+                    boxWidthInCm: 1.5667));
 
                 // Labels drawn without an explicit width use the default size chosen by
                 // PdfMakeImageOfString.
@@ -122,7 +122,7 @@ namespace TalteVan.UI.Views.Files
                 row.Cells[6].AddImage(PdfMakeImageOfString(
                     ViewModel.EditedConfiguration.Discharge.DischargeUncertainty.Translate(),
                     fontSize: 8.5,
-                    width: 3.3));
+                    boxWidthInCm: 3.3));
             }
             PdfMakeCellBoundaries(row, 0, 1, false, true, false, false, true, ParagraphAlignment.Center);
             PdfMakeCellBoundaries(row, 1, 1, false, false, false, true, true, ParagraphAlignment.Left);
@@ -178,7 +178,7 @@ namespace TalteVan.UI.Views.Files
                 row.Cells[6].AddImage(PdfMakeImageOfString(
                     ViewModel.EditedConfiguration.Discharge.DischargeReference.Translate(),
                     fontSize: 8.5,
-                    width: 3.3));
+                    boxWidthInCm: 3.3));
             }
             PdfMakeCellBoundaries(row, 0, 1, false, true, false, false, true, ParagraphAlignment.Center);
             PdfMakeCellBoundaries(row, 1, 1, false, false, false, true, true, ParagraphAlignment.Left);
@@ -253,7 +253,7 @@ namespace TalteVan.UI.Views.Files
                 row.Cells[5].AddImage(PdfMakeImageOfString(
                     Lang.PC_OpenFile_FileTab_Settings_DataCollectionSettings_Title,
                     fontSize: 8.5, 
-                    width: 8.0));
+                    boxWidthInCm: 8.0));
             }
             // The title is centred, which overrides the left alignment that the boundary call sets
             // for column 5.

@@ -518,25 +518,25 @@ namespace TalteVan.UI.Views.Files
                                     foreach (var warnings in beam_check.AutoQualityControlWarnings.ToList())
                                     {
                                         // Beam Noise
-                                        if (warnings == QualityControlWarnings.BeamCheckBeam1NoiseTestStatistics || warnings == QualityControlWarnings.BeamCheckBeam2NoiseTestStatistics || warnings == QualityControlWarnings.BeamCheckBeam3NoiseTestStatistics)
+                                        if (warnings == QualityControlWarnings.NoiseLevel)
                                         {
                                             snr_test = true;
                                         }
 
                                         //SNR Test
-                                        if (warnings == QualityControlWarnings.BeamCheckSnrTestStatistics)
+                                        if (warnings == QualityControlWarnings.LowSnr)
                                         {
                                             noise_test = true;
                                         }
 
                                         //Peak Position
-                                        if (warnings == QualityControlWarnings.BeamCheckPeakPositionTestStatistics)
+                                        if (warnings == QualityControlWarnings.PeakPosition)
                                         {
                                             position_test = true;
                                         }
 
                                         //Peak SNR
-                                        if (warnings == QualityControlWarnings.BeamCheckPeakLevelTestStatistics)
+                                        if (warnings == QualityControlWarnings.PeakShape)
                                         {
                                             peak_test = true;
                                         }
@@ -712,7 +712,7 @@ namespace TalteVan.UI.Views.Files
                                 column.Format.Alignment = ParagraphAlignment.Center;
 
                                 row = header_table.AddRow();
-                                row.VerticalAlignment = VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                                 if (!_isUnwritableCharacters)
                                 {
@@ -845,7 +845,7 @@ namespace TalteVan.UI.Views.Files
                                 column.Format.Alignment = ParagraphAlignment.Center;
 
                                 row = header_table.AddRow();
-                                row.VerticalAlignment = VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                                 if (!_isUnwritableCharacters)
                                 {
@@ -1094,7 +1094,7 @@ namespace TalteVan.UI.Views.Files
                                 column.Format.Alignment = ParagraphAlignment.Center;
 
                                 row = header_table.AddRow();
-                                row.VerticalAlignment = VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                                 if (!_isUnwritableCharacters)
                                 {
@@ -1210,7 +1210,7 @@ namespace TalteVan.UI.Views.Files
                                 column.Format.Alignment = ParagraphAlignment.Center;
 
                                 row = header_table.AddRow();
-                                row.VerticalAlignment = VerticalAlignment.Center;
+                                row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                                 if (!_isUnwritableCharacters)
                                 {
@@ -1408,7 +1408,7 @@ namespace TalteVan.UI.Views.Files
                         column.Format.Alignment = ParagraphAlignment.Center;
 
                         var row = header_table.AddRow();
-                        row.VerticalAlignment = VerticalAlignment.Center;
+                        row.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
 
                         var series = chart.SeriesCollection.AddSeries();
                         series.Add(airpressureArray);
@@ -1452,7 +1452,7 @@ namespace TalteVan.UI.Views.Files
 			{
 				// The argument true makes the renderer write Unicode text. Fonts are embedded as
 				// PDFsharp's default setting decides.
-				var renderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default) { Document = document };
+				var renderer = new PdfDocumentRenderer(true) { Document = document };
 				{
 					// The report is saved beside the data file under the full data file name plus
 					// ".pdf". Example: "run.ft" becomes "run.ft.pdf".

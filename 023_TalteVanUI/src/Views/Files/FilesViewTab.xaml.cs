@@ -15,9 +15,17 @@ using ColorConverter = System.Windows.Media.ColorConverter;
 
 namespace TalteVan.UI.Views.Files
 {
-    public partial class FilesViewTab : UserControlBase<FilesViewTabModel>
+    public partial class FilesViewTab : UserControlBase<FilesViewTabModel>, IFilesViewInterface
     {
         private readonly bool _isUnwritableCharacters;
+
+        /// <summary>
+        /// Made by the main window's content template, which hands it the files view model as its
+        /// data context.
+        /// </summary>
+        public FilesViewTab() : this(null)
+        {
+        }
 
         public FilesViewTab(FilesViewTabModel filesViewTabModel)
         {
@@ -47,6 +55,22 @@ namespace TalteVan.UI.Views.Files
                 }
             }
 
+        }
+
+        public void OpenFileFromToolBar()
+        {
+            ViewModel.OpenFileFromMainToolBar();
+        }
+
+        /// <summary>
+        /// A files view opened on an empty content area asks for its file at once.
+        /// </summary>
+        private void FilesViewTab_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null && !ViewModel.AreFilesOpen)
+            {
+                OpenFileFromToolBar();
+            }
         }
 
         #region button clicks functions

@@ -159,10 +159,10 @@ namespace TalteVan.UI.Views.Files
                 ViewModel.EditedStationDataGridList.Any(p => p.StationType == StationType.Ice)) { ColumnIceThickness.Visibility = System.Windows.Visibility.Visible; ColumnWaterSurfaceToBottomOfIce.Visibility = System.Windows.Visibility.Visible; ColumnWaterSurfaceToBottomOfSlush.Visibility = System.Windows.Visibility.Visible; }
             else { ColumnIceThickness.Visibility = System.Windows.Visibility.Collapsed; ColumnWaterSurfaceToBottomOfIce.Visibility = System.Windows.Visibility.Collapsed; ColumnWaterSurfaceToBottomOfSlush.Visibility = System.Windows.Visibility.Collapsed; }
 
-            // Moving-boat mode shows X/Y locations and Vx/Vy velocities and hides the per-station
+            // General mode shows X/Y locations and Vx/Vy velocities and hides the per-station
             // columns (location, type, method, area, width, discharge and others). Every other
             // mode, and a null configuration, does the reverse.
-            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.MovingBoat)
+            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.General)
             {
                 ColumnLocationX.Visibility = System.Windows.Visibility.Visible;
                 ColumnLocationY.Visibility = System.Windows.Visibility.Visible;
@@ -203,11 +203,11 @@ namespace TalteVan.UI.Views.Files
                 ColumnDischarge.Visibility = System.Windows.Visibility.Visible;
             }
 
-            // Only the Medium mode with AbsoluteDischarge splits depth and velocity into the
+            // Only the Discharge mode with the Japanese equation splits depth and velocity into the
             // paired 1/2 columns. The single Depth and Velocity columns are then hidden, so the
             // two sets are never shown together.
-            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.Medium &&
-                ViewModel.EditedConfiguration.Discharge.DischargeEquation == DischargeEquation.AbsoluteDischarge)
+            if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.Discharge &&
+                ViewModel.EditedConfiguration.Discharge.DischargeEquation == DischargeEquation.Japanese)
             {
                 ColumnDepth.Visibility = System.Windows.Visibility.Collapsed;
                 ColumnVelocity.Visibility = System.Windows.Visibility.Collapsed;
@@ -219,9 +219,9 @@ namespace TalteVan.UI.Views.Files
             else
             {
                 ColumnDepth.Visibility = System.Windows.Visibility.Visible;
-                // Outside the paired case, Depth is always shown but Velocity only in Medium mode.
+                // Outside the paired case, Depth is always shown but Velocity only in Discharge mode.
                 // Any other mode, or a null configuration, hides both velocity forms.
-                if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.Medium) { ColumnVelocity.Visibility = System.Windows.Visibility.Visible; }
+                if (ViewModel.EditedConfiguration != null && ViewModel.EditedConfiguration.DataCollectionMode == DataCollectionMode.Discharge) { ColumnVelocity.Visibility = System.Windows.Visibility.Visible; }
                 else { ColumnVelocity.Visibility = System.Windows.Visibility.Collapsed; }
                 ColumnDepth1.Visibility = System.Windows.Visibility.Collapsed;
                 ColumnDepth2.Visibility = System.Windows.Visibility.Collapsed;
@@ -232,7 +232,7 @@ namespace TalteVan.UI.Views.Files
             // Manual velocity appears only if at least one station uses the Manual method. A null
             // or empty station list hides it.
             ColumnManualVelocity.Visibility = ViewModel.EditedStationDataGridList != null &&
-                                              ViewModel.EditedStationDataGridList.Any(p => p.VelocityMethod == VelocityMethod.Manual)
+                                              ViewModel.EditedStationDataGridList.Any(p => p.VelocityMethod == VelocityMethod.ManualEntry)
                 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
 

@@ -24,7 +24,7 @@ namespace TalteVan.UI.Views.Files
         public bool IsFinishedLoadingFile
         {
             get { return _isFinishedLoadingFile; }
-            private set { SetProperty(ref _isFinishedLoadingFile, value); }
+            set { SetProperty(ref _isFinishedLoadingFile, value); }
         }
 
         public bool AreFilesOpen
@@ -65,6 +65,7 @@ namespace TalteVan.UI.Views.Files
             FlowTrackerDataFileComplete = dataFileComplete;
             FileNameAndPath = path;
             NotifyPropertyChanged(nameof(AreFilesOpen));
+            LoadOpenedFile();
             IsFinishedLoadingFile = true;
         }
     }
