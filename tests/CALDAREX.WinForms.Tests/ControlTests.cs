@@ -24,7 +24,8 @@ namespace CALDAREX.WinForms.Tests
                 new YdfFieldInfo("Temperature", PeldetroDataType.ShortReal, "C"),
                 new YdfFieldInfo("Velocity", PeldetroDataType.Short, "mm/s", 1, 3),
             });
-            var cfgType = new PeldetroStructureType("cfg", "", new PeldetroMemberDef("range", new PeldetroType(PeldetroDataType.ShortReal, "m"), 0));
+            // The configuration structure is named Info, as an instrument's own is.
+            var cfgType = new PeldetroStructureType("Info", "", new PeldetroMemberDef("range", new PeldetroType(PeldetroDataType.ShortReal, "m"), 0));
             var cfg = new PeldetroValue(cfgType);
             cfg["range"].Set(12.5f);
             var types = new PeldetroTypeSet();
@@ -124,11 +125,11 @@ namespace CALDAREX.WinForms.Tests
 
             control.SelectedObject = session;
             var rows = Rows(grid.SelectedGridItem.Parent);
-            Assert.Equal(new[] { "Info", "cfg" }, rows.Keys.OrderBy(k => k, StringComparer.Ordinal));
-            GridItem serial = Rows(rows["Info"])["SerialNumber"];
+            Assert.Equal(new[] { "Info", "InstrumentInfo" }, rows.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            GridItem serial = Rows(rows["InstrumentInfo"])["SerialNumber"];
             Assert.Equal("SN42", serial.Value);
             Assert.True(serial.PropertyDescriptor.IsReadOnly);
-            Assert.False(Rows(rows["cfg"])["range(m)"].PropertyDescriptor.IsReadOnly);
+            Assert.False(Rows(rows["Info"])["range(m)"].PropertyDescriptor.IsReadOnly);
         }
     }
 }

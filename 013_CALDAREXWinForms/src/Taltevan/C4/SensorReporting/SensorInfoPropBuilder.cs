@@ -62,8 +62,9 @@ namespace Taltevan.C4.SensorReporting
         }
 
         /// <summary>
-        /// The info collection stays read-only; the structures are edited in place through their
-        /// own PeldetroValue nodes.
+        /// The info collection stays read-only, under a name no configuration structure takes (a
+        /// recording's own "Info" structure shows beside it); the structures are edited in place
+        /// through their own PeldetroValue nodes.
         /// </summary>
         class StructureTable : IBrowsable
         {
@@ -73,7 +74,7 @@ namespace Taltevan.C4.SensorReporting
             void IBrowsable.EnumChildren(BrowsableItem parent)
             {
                 if (info != null)
-                    parent.Node("Info", info, "", true);
+                    parent.Node("InstrumentInfo", info, "", true);
                 if (structures != null)
                     foreach (PeldetroValue structure in structures)
                         parent.Node(structure.StructTypeName, structure, "", false);
