@@ -840,6 +840,37 @@ namespace Talrarel.UI.Views.SystemConfiguration
         }
 
 
+        private void RealTimeDisplay(object sender, RoutedEventArgs e)
+        {
+            var mainWindow = ViewModel.Resolver.Resolve<MainWindow>();
+            if (!mainWindow.CheckConnection()) return;
+
+            mainWindow.OpenRealTimeDisplay();
+        }
+
+
+        private void VelocityIndexing(object sender, RoutedEventArgs e)
+        {
+            var mainWindow = ViewModel.Resolver.Resolve<MainWindow>();
+            if (!mainWindow.CheckConnection()) return;
+
+            // A new indexing session: the display stays open until closed, and sampling restarts
+            // with the original settings afterwards (as when resuming one).
+            mainWindow.OpenVelocityIndexingMode(true, false);
+        }
+
+
+        private void DataDownload(object sender, RoutedEventArgs e)
+        {
+            var mainWindow = ViewModel.Resolver.Resolve<MainWindow>();
+            if (!mainWindow.CheckConnection()) return;
+
+            // The view lists the snapshot's new files, so the snapshot is read again first.
+            this.RefreshDeviceInfoSnapshot();
+            mainWindow.OpenDataDownload();
+        }
+
+
         private void ExtendedDiagnosticsRecording(object sender, RoutedEventArgs e)
         {
             var appContext = ViewModel.Resolver.Resolve<AppContextModel>();
