@@ -1,5 +1,6 @@
 using TalteVan.AppLogic;
 using TalteVan.Clients.Wpf.Controls.SmartDialog;
+using TalteVan.Clients.Wpf.Screens.HardwareUtilities;
 using TalteVan.Clients.Wpf.Tools;
 using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Framework.UI.InputFields.Selection;
@@ -227,6 +228,12 @@ namespace TalteVan.Clients.Wpf.Screens.Connect
             }
 
             return true;
+        }
+
+        private async void RepairInstrument(object sender, RoutedEventArgs e)
+        {
+            await new RepairInstrumentWithoutFirmwareDialog(ViewModel.Windows7SerialPort.IsVisible ? ViewModel.Windows7SerialPort.SelectedNativeValue : null,
+                ViewModel.ConnectionType.SelectedNativeValue, ViewModel.BluetoothAddress).ShowAsync(this);
         }
 
         private async void ScanForDevices(object sender, RoutedEventArgs e)

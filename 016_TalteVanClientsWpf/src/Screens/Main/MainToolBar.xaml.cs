@@ -23,6 +23,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
     using Localization;
     using Mvvm;
     using Settings;
+    using HardwareUtilities;
     using Templates;
     using About;
 
@@ -38,6 +39,25 @@ namespace TalteVan.Clients.Wpf.Screens.Main
         private async void Settings(object sender, RoutedEventArgs e)
         {
             await new SettingsDialog().ShowAsync(Window.GetWindow(this));
+        }
+
+        // Hardware utilities
+        private async void HardwareUtilities(object sender, RoutedEventArgs e)
+        {
+            HardwareUtilitiesDialog dialog;
+            try
+            {
+                // The screen model refuses, with its own message, when no instrument it can work
+                // with is connected.
+                dialog = new HardwareUtilitiesDialog();
+            }
+            catch (IOException exception)
+            {
+                await WpfUtilities.ShowErrorMessageBox(Window.GetWindow(this), exception);
+                return;
+            }
+
+            await dialog.ShowAsync(Window.GetWindow(this));
         }
 
         // About
