@@ -25,7 +25,7 @@ namespace DRAROVIO
             // while keeping the seabed file itself.
             foreach(string file in Directory.GetFiles(projectPath + "\\DRAROVIO\\", sfname + ".*"))  // any cleanup?
             {
-                if (!file.Equals(filename))
+                if (!Path.GetFileName(file).Equals(sfname))
                 {
                     try
                     {

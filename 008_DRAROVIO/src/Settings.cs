@@ -211,7 +211,7 @@ namespace DRAROVIO
                             {
                                 string fn = reader.Value;
                                 if (!Path.IsPathRooted(fn))
-                                    fn = projectPath + "\\" + fn;
+                                    fn = Path.Combine(projectPath, fn);
                                 // SEGY_files, use_nav_from and raw_nav_device are parallel lists,
                                 // and each add must be made to all three together.
                                 SEGY_files.Add(fn);
@@ -269,7 +269,7 @@ namespace DRAROVIO
                     {
                         fn = reader.Value;
                         if (!Path.IsPathRooted(fn))
-                            fn = projectPath + "\\" + fn;
+                            fn = Path.Combine(projectPath, fn);
                     }
                 }
                 if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("UseNavigationFrom"))

@@ -392,7 +392,7 @@ namespace DRAROVIO
             settings.use_nav_from.Clear();
             settings.raw_nav_device.Clear();
             string dir;
-            dir = SEGYfilenames[0].Substring(0, SEGYfilenames[0].LastIndexOf('\\')) + "\\";
+            dir = Path.GetDirectoryName(SEGYfilenames[0]) + Path.DirectorySeparatorChar;
             if (Path.GetExtension(SEGYfilenames[0]).Equals(".LOG", StringComparison.OrdinalIgnoreCase))
             {
                 foreach (string line in File.ReadLines(SEGYfilenames[0]))
@@ -470,7 +470,8 @@ namespace DRAROVIO
             //housekeeping and update internal variables for new file
             segy = null;
             segy = new SEGY(settings.projectPath, filename, settings.use_nav_from[i], settings.raw_nav_device[i]);
-            segy.setCTable(frmSet.cmbCTable.SelectedIndex);
+            // No image exists yet: the table is applied by the first generateImage.
+            segy.setCTable(frmSet.cmbCTable.SelectedIndex, false);
             int offset = 0;
             // An offset that does not parse leaves the data offset as set by the constructor.
             if (int.TryParse(frmSet.txtDataOffset.Text, out offset))
