@@ -165,10 +165,20 @@ EXPORT GEODESY *CreateGeodesy(const GEOPARAMS *params)
     return g;
 }
 
-/* Reads key=value lines of one section, as GetPrivateProfileString would. */
+/* Reads key=value lines of one section, as GetPrivateProfileString would. The name is the
+   program's Windows path: backslashes are folder separators. */
 EXPORT GEODESY *CreateFileGeodesy(const char *filename, const char *section)
 {
-    FILE *f = filename ? fopen(filename, "r") : NULL;
+    char path[4096];
+    FILE *f = NULL;
+    if (filename) {
+        strncpy(path, filename, sizeof path - 1);
+        path[sizeof path - 1] = 0;
+        for (char *c = path; *c; c++)
+            if (*c == '\\')
+                *c = '/';
+        f = fopen(path, "r");
+    }
     if (!f)
         return fail(GEOERR_PARM), NULL;
     if (!section)
