@@ -75,5 +75,45 @@ namespace DRAROVIO.Tests
                     new object[] { t.name, t.date, t.segy_file, t.depth, t.isopach, t.x_pos });
             }
         }
+
+        [Fact]
+        public void SavedSeabedSurvivesReloadingTheLine()
+        {
+            using (var s = new Started())
+            {
+                s.New();
+                s.Main.frmSet.chkFilterSeabed.Checked = true;
+                s.Seabed();
+                int[] picks = s.Main.seabed.depth;
+                s.Main.ReloadSEGY();
+                s.Idle();
+
+                Assert.Equal(picks, s.Main.seabed.depth);
+            }
+        }
+
+        [Fact]
+        public void BorderLimitsTracesAndXyzExport()
+        {
+            using (var s = new Started())
+            {
+                // Around the first half of line 1 (eastings 500000 to 500240).
+                string bdr = Path.Combine(s.Dir, "half.bdr");
+                File.WriteAllLines(bdr, new[] { "499995 5999000", "500245 5999000", "500245 6001000", "499995 6001000" });
+                s.New();
+                s.Main.border = new Border();
+                Assert.True(s.Main.border.init(bdr, s.Main));
+                s.Main.ReloadSEGY();
+                s.Idle();
+                s.Seabed();
+                s.Main.frmSet.chkBorderXYZ.Checked = true;
+                s.Click("depthToolStripMenuItem_Click", s.Get<System.Windows.Forms.ToolStripMenuItem[]>("exportMenuItems")[0]);
+
+                Assert.Equal(new[] { 0, 24 }, s.Main.border.limits);
+                var east = File.ReadAllLines(Path.Combine(s.Dir, "Sort", "L1.seabed.xyz")).Select(r => double.Parse(r.Split(',')[0])).ToArray();
+                Assert.Equal(500000.0, east.First());
+                Assert.InRange(east.Last(), 500230.0, 500240.0);
+            }
+        }
     }
 }

@@ -38,6 +38,15 @@ namespace DRAROVIO.Tests
         public string WriteSegy(string name, int traces, int samples, Func<int, int, float> sample)
         {
             string path = Path.Combine(Dir, "Raw", name);
+            WriteFile(path, traces, samples, sample);
+            Main.settings.SEGY_files.Add(path);
+            Main.settings.use_nav_from.Add(0);
+            Main.settings.raw_nav_device.Add(-1);
+            return path;
+        }
+
+        public static void WriteFile(string path, int traces, int samples, Func<int, int, float> sample)
+        {
             using (var w = new BinaryWriter(File.Create(path)))
             {
                 w.Write(new byte[3200]);
@@ -65,10 +74,6 @@ namespace DRAROVIO.Tests
                         w.Write(BitConverter.GetBytes(sample(t, s)).Reverse().ToArray());
                 }
             }
-            Main.settings.SEGY_files.Add(path);
-            Main.settings.use_nav_from.Add(0);
-            Main.settings.raw_nav_device.Add(-1);
-            return path;
         }
 
         /// <summary>
