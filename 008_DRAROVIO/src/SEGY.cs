@@ -1547,7 +1547,7 @@ namespace DRAROVIO
                     }
                     else //unknown situation, treat data as shorts
                     {
-                        for (int k = 240, l = 0; l < num_samps && k + 2 < tss.m_MsgSize; k += 2, l++)
+                        for (int k = 240, l = 0; l < num_samps && k + 2 <= tss.m_MsgSize; k += 2, l++)
                         {
                             Int16 real = BitConverter.ToInt16(rbuf, k);
                             seis_head.sdata_orig[l] = real;
