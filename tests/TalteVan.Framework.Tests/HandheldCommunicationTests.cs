@@ -12,6 +12,7 @@ using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Utilities;
 using TalteVan.Globals;
+using TalteVan.Localization;
 using Xunit;
 using static TalteVan.Framework.Tests.HandheldData;
 
@@ -95,7 +96,9 @@ namespace TalteVan.Framework.Tests
         }
 
         private readonly HandheldCommunicator _pc;
-        private readonly string _dataFiles = GlobalPaths.RootDataFolder + "/DataFiles";
+        // Read only once Initialize has rooted the handheld's folders: Mono sets up GlobalPaths
+        // when it compiles a method that reads its fields.
+        private static string DataFiles => GlobalPaths.RootDataFolder + "/DataFiles";
 
         public HandheldCommunicationTests()
         {
@@ -122,11 +125,11 @@ namespace TalteVan.Framework.Tests
         public void DataFileIsListedAndDownloadedFromTheHandheld()
         {
             var name = "Creek-" + Guid.NewGuid().ToString("N") + ".ft";
-            DataFileComplete.Create(_dataFiles + "/" + name, ComputedSection(), DetailsOf, bc => null);
+            DataFileComplete.Create(DataFiles + "/" + name, ComputedSection(), DetailsOf, bc => null);
 
             var dir = Run(new DirCommand("FT_Data/DataFiles"));
             var entry = dir.ResultFiles.Single(f => f.Name == name);
-            var size = new FileInfo(_dataFiles + "/" + name).Length;
+            var size = new FileInfo(DataFiles + "/" + name).Length;
             Assert.Equal(size, entry.Size);
             Assert.False(entry.IsDirectory);
 
@@ -166,6 +169,19 @@ namespace TalteVan.Framework.Tests
             Assert.Contains(name, ConfigurationTemplatesManager.GetExistingTemplates(DataCollectionMode.Discharge, false));
             Assert.Equal("Ford", ConfigurationTemplatesManager.Load(DataCollectionMode.Discharge, name).Properties.SiteName);
             ConfigurationTemplatesManager.DeleteTemplate(DataCollectionMode.Discharge, name);
+        }
+
+        [Fact]
+        public void UploadedLanguageFileIsStoredAsACustomLanguage()
+        {
+            // A fresh handheld has no custom languages folder yet.
+            if (Directory.Exists(LangOperations.CustomLanguagesFolder))
+                Directory.Delete(LangOperations.CustomLanguagesFolder, true);
+            var data = Encoding.UTF8.GetBytes("CultureName,fr\r\nUnits_Length_Foot,Pied\r\n");
+
+            Assert.True(Run(new PutCommand("Francais.lang", 0, data.Length, data)).ResultDone);
+
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(LangOperations.CustomLanguagesFolder, "Francais.lang")));
         }
 
         [Fact]

@@ -323,7 +323,9 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
                         Lang.ParseTranslationData(GlobalUtilities.FileReadAllText(tempPath));
                         // The language data is parsed first, so an invalid file is never copied.
                         // An existing custom language file with the same name is overwritten.
-                        File.Copy(tempPath, Path.Combine(LangOperations.CustomLanguagesFolder, Path.GetFileName(path)), true);
+                        var languageFile = Path.Combine(LangOperations.CustomLanguagesFolder, Path.GetFileName(path));
+                        GlobalUtilities.CreateFolderForFileIfNeeded(languageFile);
+                        File.Copy(tempPath, languageFile, true);
                         GlobalHardwareControl.SendSystemNotification(Lang.HH_UploadedLanguageFileProcessed, 3 * 1000);
                     }
                     else
