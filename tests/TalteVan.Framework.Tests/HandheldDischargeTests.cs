@@ -37,39 +37,33 @@ namespace TalteVan.Framework.Tests
             var file = Section(DischargeEquation.MidSection);
             CalculationsHelper.DataFileRecalculateAll(file, true);
 
-            // Mid-section: each vertical stands for half the distance to its neighbours; a bank
-            // takes its neighbour's velocity times its correction factor.
-            var width = X.Select((x, i) => ((i == X.Length - 1 ? x : X[i + 1]) - (i == 0 ? x : X[i - 1])) / 2).ToArray();
-            var panelVelocity = V.Select((v, i) => i == 0 ? LeftBankFactor * V[1] : i == X.Length - 1 ? V[i - 1] : v).ToArray();
-            var q = width.Select((w, i) => w * D[i] * panelVelocity[i]).ToArray();
-            var area = width.Select((w, i) => w * D[i]).Sum();
-            Assert.Equal(q.Sum(), file.Calculations.Discharge, 9);
-            Assert.Equal(area, file.Calculations.Area, 9);
+            // Mid-section, worked for these stations: each vertical stands for half the distance
+            // to its neighbours (0.5 m at the banks, 1 m between); the left bank takes 0.7 times
+            // its neighbour's 0.3 m/s, the right bank its neighbour's 0.7 m/s. Panel discharges
+            // 0.021, 0.15, 0.32, 0.5, 0.42, 0.28, 0.07 m3/s; area 3.6 m2.
+            Assert.Equal(1.761, file.Calculations.Discharge, 9);
+            Assert.Equal(3.6, file.Calculations.Area, 9);
             Assert.Equal(6, file.Calculations.Width, 9);
-            Assert.Equal(q.Sum() / area, file.Calculations.Velocity.X, 9);
-            Assert.Equal(q[3] / q.Sum(), file.Stations[3].Calculations.FractionOfTotalDischarge, 9);
+            Assert.Equal(1.761 / 3.6, file.Calculations.Velocity.X, 9);
+            Assert.Equal(0.5 / 1.761, file.Stations[3].Calculations.FractionOfTotalDischarge, 9);
             Assert.False(file.Calculations.Warnings.ValidationFailed());
 
-            // ISO 748: the five measured verticals, one point each (7.5 % method error), standard
-            // error of the samples relative to the velocity, 0.5 % width and depth (deeper than
-            // 0.3 m), 1 % systematic and 0.32 * n^-0.88 for the number of verticals.
-            double sum = 0, sum2 = 0;
-            for (var i = 1; i <= 5; i++)
-            {
-                var ue = StandardError(Spread[i], 20) / V[i];
-                sum += q[i];
-                sum2 += q[i] * q[i] * (0.005 * 0.005 + 0.005 * 0.005 + 0.075 * 0.075 + ue * ue);
-            }
-            var iso = Math.Sqrt(Math.Pow(0.32 * Math.Pow(5, -0.88), 2) + 0.01 * 0.01 + sum2 / (sum * sum));
-            Assert.Equal(iso, file.Calculations.UncertaintyIso.Overall, 9);
+            // ISO 748, from its tables: 5 verticals with velocities 7.76 %, systematic 1 %; per
+            // vertical 0.5 % width, 0.5 % depth (deeper than 0.3 m), 7.5 % for one point, and the
+            // standard error of 20 samples +-s (s / sqrt(19)) over the velocity. Over the five
+            // measured verticals (1.67 m3/s) that gives 8.617 %.
+            var iso = file.Calculations.UncertaintyIso;
+            Assert.Equal(0.08617, iso.Overall, 5);
+            Assert.Equal(0.07763, iso.NumberOfStations, 5);
+            Assert.Equal(0.01, iso.Accuracy, 9);
+            // Each part is what its term alone gives, so together they make up the whole.
+            Assert.Equal(iso.Overall * iso.Overall, new[] { iso.NumberOfStations, iso.Accuracy, iso.Width, iso.Depth, iso.Method, iso.Velocity }.Sum(u => u * u), 12);
 
-            // IVE (interpolated variance estimator): depth scatter from the verticals away from
-            // the banks, where the depth deviates from the line through its neighbours; the
-            // velocities lie on a line, so their scatter is the floor of 1 % of the mean velocity.
-            var ud = Math.Sqrt((Math.Pow(0.8 - (0.5 + 1.0) / 2, 2) + Math.Pow(1.0 - (0.8 + 0.7) / 2, 2) + Math.Pow(0.7 - (1.0 + 0.4) / 2, 2)) / 1.5 / 2);
-            var uv = 0.01 * q.Sum() / area;
-            var ive2 = q.Select((qi, i) => qi * qi * (0.005 * 0.005 + Math.Pow(ud / D[i], 2) + Math.Pow(uv / panelVelocity[i], 2))).Sum();
-            Assert.Equal(Math.Sqrt(0.01 * 0.01 + ive2 / Math.Pow(q.Sum(), 2)), file.Calculations.UncertaintyIve.Overall, 9);
+            // IVE (interpolated variance estimator): the depths of the three verticals away from
+            // the banks lie 0.05, 0.25 and 0 m off the line through their neighbours, a scatter
+            // of 0.147 m; their velocities lie on a line, so the velocity scatter is the floor,
+            // 1 % of the mean velocity. With 0.5 % width and 1 % systematic that gives 10.24 %.
+            Assert.Equal(0.10242, file.Calculations.UncertaintyIve.Overall, 5);
         }
 
         [Fact]
