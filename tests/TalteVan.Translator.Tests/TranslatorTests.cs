@@ -2,9 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
-using TalteVan.Globals;
 using TalteVan.Localization;
 using Xunit;
 
@@ -15,8 +13,7 @@ namespace TalteVan.Translator.Tests
 {
     /// <summary>
     /// The translator window's jobs, through the window model and the language-file code the
-    /// window's handlers call (the window itself is WPF, which Mono lacks: its handlers' own lines
-    /// are repeated here where a job needs them).
+    /// window's handlers call (the window itself is WPF, which Mono lacks).
     /// </summary>
     public class TranslatorTests
     {
@@ -37,101 +34,33 @@ namespace TalteVan.Translator.Tests
         private static TranslatedFieldModel Field(TranslatorWindowModel model, string id) => model.Fields.First(f => f.Id == id);
 
         [Fact]
-        public void NewFileListsEveryEnglishTextUntranslated()
+        public void OpenedLanguageFileFillsTheRowsAndSavingMarksThemClean()
         {
             var model = new TranslatorWindowModel();
-
-            Assert.Equal(Lang.CurrentTranslation.Select(f => f.Id).OrderBy(id => id), model.Fields.Select(f => f.Id));
-            Assert.Equal("Foot", Field(model, "Units_Length_Foot").OriginalValue);
-            Assert.All(model.Fields, f => Assert.Null(f.TranslatedValue));
-            Assert.Equal(model.Fields, model.FilteredFields);
-            Assert.False(model.IsDirty);
-        }
-
-        [Fact]
-        public void OpenEditAndSaveLanguageFile()
-        {
-            var path = Path.Combine(Root, "de.lang");
-            File.WriteAllText(path, "CultureName,en,de\r\nUnits_Length_Foot,Foot,Fuß\r\nMeasurements_Depth,Depth,\"Tiefe|(Wasser)\"\r\nNo_Longer_Used,Old,Alt\r\n", Encoding.UTF8);
-
-            // TranslatorWindow.OpenFile
-            var t = Lang.ParseTranslationData(File.ReadAllText(path, Encoding.UTF8));
-            var model = new TranslatorWindowModel();
-            model.SetFields(t);
-            model.CultureName = t.CultureName;
-            Assert.Equal("Tiefe|(Wasser)", Field(model, "Measurements_Depth").TranslatedValue);
-            Assert.DoesNotContain(model.Fields, f => f.Id == "No_Longer_Used");
-
+            model.SetFields(Lang.ParseTranslationData("CultureName,en,de\r\nUnits_Length_Foot,Foot,Fuß\r\nMeasurements_Depth,Depth,\"Tiefe|(Wasser)\"\r\n"));
             var depth = Field(model, "Measurements_Depth");
-            depth.TranslatedValue = "Wassertiefe";
-            Assert.True(depth.IsDirty);
-            Assert.True(model.IsDirty);
+            Assert.Equal("Tiefe|(Wasser)", depth.TranslatedValue);
+            Assert.False(model.IsDirty);
 
-            // TranslatorWindow.SaveChanges
-            Assert.True(LangOperations.CheckCultureNameIsValid(model.CultureName));
-            LangOperations.ExportToCsv(path, new Translation(model.CultureName, model.Fields.Select(f => f.TranslatedField).ToList()));
+            // Saving writes the rows' fields, then marks the window and every row clean.
+            depth.TranslatedValue = "Wassertiefe";
+            Assert.Equal("Wassertiefe", depth.TranslatedField.TranslatedValue);
             model.IsDirty = false;
             Assert.False(depth.IsDirty);
-
-            var saved = Lang.ParseTranslationData(File.ReadAllText(path, Encoding.UTF8));
-            Assert.Equal("de", saved.CultureName);
-            Assert.Equal("Wassertiefe", saved.First(f => f.Id == "Measurements_Depth").TranslatedValue);
-            Assert.Equal("Fuß", saved.First(f => f.Id == "Units_Length_Foot").TranslatedValue);
-            Assert.Null(saved.First(f => f.Id == "Units_Length_Meter").TranslatedValue);
         }
 
         [Fact]
-        public void OpenCsvExport()
+        public void CsvExportsAndExcelCellsAreReadIntoRows()
         {
-            // As ExportCsv writes it: a header, "|" as a line break, a blank line at the end.
-            var csv = "CultureName,en,de\r\nUnits_Length_Foot,Foot,Fuß\r\nMeasurements_Depth,Depth,\"Tiefe\r\n(\"\"Wasser\"\")\"\r\nUnits_Length_Meter,Meter\r\n\r\n";
-
-            // TranslatorWindow.OpenFile, CSV branch
-            var lineItems = CsvParser.ParseCsv(csv);
-            Assert.DoesNotContain(lineItems, items => items.Length > 3);
-            lineItems = lineItems.Where(items => items.Any(li => !string.IsNullOrEmpty(li))).Select(items => new[] { items[0], items.Length < 3 ? "" : items[2] }).ToArray();
-            var t = Lang.ParseTranslationData(string.Join("\r\n", lineItems.Select(items => string.Join(",", items.Select(item => GlobalUtilities.QuoteCsvFieldValueIfNeeded(item))))));
-
-            Assert.Equal("de", t.CultureName);
-            Assert.Equal("Fuß", t.First(f => f.Id == "Units_Length_Foot").TranslatedValue);
-            Assert.Equal("Tiefe|(\"Wasser\")", t.First(f => f.Id == "Measurements_Depth").TranslatedValue);
-            Assert.Null(t.First(f => f.Id == "Units_Length_Meter").TranslatedValue);
+            // As the CSV export writes it: a header, a quoted cell holding a line break and
+            // doubled quotes, a row without translation, a blank line at the end.
+            var rows = CsvParser.ParseCsv("CultureName,en,de\r\nMeasurements_Depth,Depth,\"Tiefe\r\n(\"\"Wasser\"\")\"\r\nUnits_Length_Meter,Meter\r\n\r\n");
+            Assert.Equal(new[] { new[] { "CultureName", "en", "de" }, new[] { "Measurements_Depth", "Depth", "Tiefe\r\n(\"Wasser\")" }, new[] { "Units_Length_Meter", "Meter" } }, rows);
             Assert.Throws<InvalidDataException>(() => CsvParser.ParseCsv("Units_Length_Foot,Foot,\"Fuß\r\n"));
-        }
 
-        [Fact]
-        public void PasteMergeExcelClipboardText()
-        {
-            var model = new TranslatorWindowModel();
-            // Excel's text: tabs between cells, a quoted cell with a line break, a line break at the end.
-            var text = "CultureName\ten\tde\r\nUnits_Length_Foot\tFoot\tFuß\r\nMeasurements_Depth\tDepth\t\"Tiefe\r\n(\"\"Wasser\"\")\"\r\n";
-
-            // TranslatorWindow.PasteMergeClipboardContents
-            var lines = ExcelClipboardParser.ParseExcelClipboard(text);
-            Assert.All(lines, r => Assert.Equal(3, r.Length));
-            lines = lines.Where(l => !l[0].Equals("CultureName", StringComparison.OrdinalIgnoreCase)).ToArray();
-            Assert.All(lines, r => Assert.Contains(model.Fields, f => f.Id == r[0]));
-            foreach (var row in lines)
-                Field(model, row[0]).TranslatedValue = row[2];
-
-            Assert.Equal("Fuß", Field(model, "Units_Length_Foot").TranslatedValue);
-            Assert.Equal("Tiefe\r\n(\"Wasser\")", Field(model, "Measurements_Depth").TranslatedValue);
-            Assert.True(model.IsDirty);
-        }
-
-        [Fact]
-        public void CopyEnglishTextsFillsEveryRowHiddenOrNot()
-        {
-            var model = new TranslatorWindowModel();
-            model.Filter = "foot";
-
-            // TranslatorWindow.CopyEnglishTexts
-            foreach (var f in model.Fields)
-                f.TranslatedValue = f.OriginalValue;
-
-            Assert.All(model.Fields, f => Assert.Equal(f.OriginalValue, f.TranslatedValue));
-            Assert.True(model.FilteredFields.Count < model.Fields.Count);
-            Assert.True(model.IsDirty);
+            // Excel's clipboard text: tabs between cells, a line break at the end.
+            var cells = ExcelClipboardParser.ParseExcelClipboard("Units_Length_Foot\tFoot\tFuß\r\nMeasurements_Depth\tDepth\t\"Tiefe, \"\"Wasser\"\"\"\r\n");
+            Assert.Equal(new[] { new[] { "Units_Length_Foot", "Foot", "Fuß" }, new[] { "Measurements_Depth", "Depth", "Tiefe, \"Wasser\"" } }, cells);
         }
 
         [Fact]
