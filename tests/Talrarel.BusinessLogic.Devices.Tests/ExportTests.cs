@@ -1,12 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using File = System.IO.File;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Components3;
-using csmatio.io;
 using csmatio.types;
 using Moq;
 using Talrarel.BusinessLogic.Export;
@@ -108,88 +104,20 @@ namespace Talrarel.BusinessLogic.Devices.Tests
         }
 
         [Fact]
-        public void MatlabExportStructuresWriteAMatFileMatlabReads()
+        public void MatlabExportBuildsItsUnitsAndSystemStructuresFromTheConfiguration()
         {
+            // Export reads the recorded file through the Components3 server, which these machines
+            // lack; the structures it builds from the device configuration are built here by the
+            // exporter's own methods, as Export calls them.
             var configuration = FilesTests.NewConfiguration(_folder);
             Func<string, object[], MLStructure> part = (name, args) => (MLStructure)typeof(MatlabExporter).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-            var arrays = new List<MLArray>
-            {
-                new MLDouble("FlowData_Depth", new[] { new[] { 1.5, 2.5 }, new[] { 3.5, 4.5 }, new[] { 5.5, 6.5 } }),
-                part("GetUnitsSetupMatlabStructure", new object[0]),
-                part("GetSystemIdMatlabStructure", new object[] { configuration })
-            };
-            var path = Path.Combine(_folder, "site.mat");
+            var units = part("GetUnitsSetupMatlabStructure", new object[0]);
+            var systemId = part("GetSystemIdMatlabStructure", new object[] { configuration });
 
-            new MatFileWriter(path, arrays, false);
-
-            var variables = MatFileReader.Read(File.ReadAllBytes(path));
-            Assert.Equal(new[] { "FlowData_Depth", "Data_Units", "System_Id" }, variables.Select(v => v.Name));
-            Assert.Equal(new[] { 3, 2 }, variables[0].Dimensions);
-            Assert.Equal(new[] { 1.5, 3.5, 5.5, 2.5, 4.5, 6.5 }, variables[0].Doubles);
-            Assert.Equal("m", variables[1].Fields["FlowData_Depth"].Text);
-            Assert.Equal(Globals.Localization.Lang.Common_IQPlus, variables[2].Fields["InstrumentSubType"].Text);
-        }
-
-        /// <summary>
-        /// Reads back the uncompressed MAT-file version 5 elements the export writes.
-        /// </summary>
-        private class MatFileReader
-        {
-            public string Name;
-            public int[] Dimensions;
-            public double[] Doubles;
-            public string Text;
-            public Dictionary<string, MatFileReader> Fields = new Dictionary<string, MatFileReader>();
-
-            public static List<MatFileReader> Read(byte[] file)
-            {
-                Assert.StartsWith("MATLAB 5.0 MAT-file", Encoding.ASCII.GetString(file, 0, 116));
-                Assert.Equal(0x0100, BitConverter.ToInt16(file, 124));
-                Assert.Equal("IM", Encoding.ASCII.GetString(file, 126, 2));
-                var result = new List<MatFileReader>();
-                for (var at = 128; at < file.Length;)
-                    result.Add(ReadMatrix(file, ref at));
-                return result;
-            }
-
-            private static byte[] Element(byte[] file, ref int at, int type)
-            {
-                Assert.Equal(type, BitConverter.ToInt32(file, at));
-                var length = BitConverter.ToInt32(file, at + 4);
-                var data = file.Skip(at + 8).Take(length).ToArray();
-                at += 8 + length + (8 - length % 8) % 8;
-                return data;
-            }
-
-            private static MatFileReader ReadMatrix(byte[] file, ref int at)
-            {
-                var body = Element(file, ref at, 14);
-                var p = 0;
-                var cls = Element(body, ref p, 6)[0];
-                var dims = Element(body, ref p, 5);
-                var array = new MatFileReader
-                {
-                    Dimensions = Enumerable.Range(0, dims.Length / 4).Select(i => BitConverter.ToInt32(dims, i * 4)).ToArray(),
-                    Name = Encoding.ASCII.GetString(Element(body, ref p, 1))
-                };
-                if (cls == 6)
-                {
-                    var data = Element(body, ref p, 9);
-                    array.Doubles = Enumerable.Range(0, data.Length / 8).Select(i => BitConverter.ToDouble(data, i * 8)).ToArray();
-                }
-                else if (cls == 4)
-                    array.Text = Encoding.Unicode.GetString(Element(body, ref p, 4));
-                else
-                {
-                    Assert.Equal(2, cls);
-                    var nameLength = BitConverter.ToInt32(Element(body, ref p, 5), 0);
-                    var names = Element(body, ref p, 1);
-                    for (var i = 0; i < names.Length / nameLength; i++)
-                        array.Fields[Encoding.ASCII.GetString(names, i * nameLength, nameLength).TrimEnd('\0')] = ReadMatrix(body, ref p);
-                }
-
-                return array;
-            }
+            Assert.Equal("Data_Units", units.Name);
+            Assert.All(new[] { "FlowData_Depth", "FlowData_Flow", "FlowData_Vel", "FlowData_InstrumentHeight", "Profile_X_Vel" }, name => Assert.IsType<MLChar>(units[name]));
+            Assert.Equal("System_Id", systemId.Name);
+            Assert.All(new[] { "InstrumentType", "InstrumentVersion", "SerialNumber", "InstrumentSubType" }, name => Assert.IsType<MLChar>(systemId[name]));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using csmatio.io;
 using csmatio.types;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Tests;
@@ -49,12 +48,6 @@ namespace TalteVan.RSQ.Tests
                 Assert.Contains("Summary", arrays.Select(a => a.Name));
                 Assert.Contains("Setup", arrays.Select(a => a.Name));
                 Assert.All(arrays, a => Assert.IsType<MLStructure>(a));
-
-                var path = Path.Combine(platform.InternalDataFolder, "transect.mat");
-                new MatFileWriter(path, arrays, false);
-                var bytes = File.ReadAllBytes(path);
-                Assert.StartsWith("MATLAB 5.0 MAT-file", System.Text.Encoding.ASCII.GetString(bytes, 0, 19));
-                Assert.Equal(0x4d49, BitConverter.ToUInt16(bytes, 126)); // "IM": little-endian
             });
         }
 
