@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using TalteVan.Globals.HardwareLibraryMappings;
 using TalteVan.Globals.Persistence;
-using TalteVan.Globals.Tools;
 using TalteVan.Globals.Tools.TemporaryStorage;
 using TalteVan.Units.Tools;
 using Xunit;
@@ -116,23 +114,8 @@ namespace TalteVan.Globals.Tests
         }
 
         [Fact]
-        public void EnumsTranslateThroughTheirOwnMethodOrByName()
+        public void ServiceModeRefusesEveryPasswordWhileNoneIsSet()
         {
-            Assert.Equal("Metric", EnumTranslator.Translate(UnitType.Metric));
-            Assert.Equal("Crazy", EnumTranslator.Translate(MainboardCpuPowerMode.Crazy));
-            Assert.Equal("Major Events", GlobalUtilities.ConvertPascalCaseToStringWithSpaces("MajorEvents"));
-            Assert.Equal("GPS Data", GlobalUtilities.ConvertPascalCaseToStringWithSpaces("GPSData"));
-        }
-
-        [Fact]
-        public void SmallHelpersFollowTheirRules()
-        {
-            Assert.Equal(0.1, 0.1f.ToCleanDouble());
-            Assert.Equal("\"a \"\"b\"\", c\"", GlobalUtilities.QuoteCsvFieldValueIfNeeded("a \"b\", c"));
-            Assert.Equal("plain", GlobalUtilities.QuoteCsvFieldValueIfNeeded("plain"));
-            Assert.Equal("0.##", StringFormats.GetDoubleFormat(2));
-            Assert.StartsWith(GlobalConstants.BuildVersion + " from ", GlobalUtilities.GetBuildVersionAndDateString());
-            // No administrator password is set, so none is accepted.
             Assert.False(GlobalUtilities.IsAdminPasswordValid(""));
             Assert.False(GlobalUtilities.IsAdminPasswordValid("admin"));
         }

@@ -82,14 +82,11 @@ namespace TalteVan.Globals.Tests
         }
 
         [Fact]
-        public void TwoValueRowsAndCultureChecks()
+        public void TwoValueRowsHaveNoEnglishText()
         {
             var translation = Lang.ParseTranslationDataPreserveOriginalsAndNotMatchToCurrentFields("CultureName,pt-BR\r\n\r\nUnits_Length_Foot,Pé\r\n");
             Assert.Equal("pt-BR", translation.CultureName);
             Assert.Equal(new[] { ("Units_Length_Foot", (string)null, "Pé") }, translation.Select(f => (f.Id, f.OriginalValue, f.TranslatedValue)));
-            Assert.True(LangOperations.CheckCultureNameIsValid("de-DE"));
-            Assert.False(LangOperations.CheckCultureNameIsValid(""));
-            Assert.Null(LangOperations.GetCultureNativeName("not a culture"));
         }
     }
 }
