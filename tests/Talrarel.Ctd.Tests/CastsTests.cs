@@ -26,7 +26,10 @@ namespace Talrarel.Ctd.Tests
         {
             using (var context = new CtdTestContext())
             {
-                var info = new CtdDiskFileInfo(context.WriteRawCast("CC1001", Time1));
+                // Sample 41 lost its conductivity; the filter fills it from its neighbour.
+                var path = context.WriteRawCast("CC1001", Time1);
+                File.WriteAllLines(path, File.ReadAllLines(path).Select(l => l.StartsWith("41,") ? string.Join(",", l.Split(',').Select((v, i) => i == 4 ? "NaN" : v)) : l));
+                var info = new CtdDiskFileInfo(path);
 
                 Assert.Equal(CtdFileHeaderCastType.Cast, info.CastType);
                 Assert.Equal(161, info.RawSamples.Length);
@@ -38,6 +41,12 @@ namespace Talrarel.Ctd.Tests
                 var middle = info.ProcessedSamples[info.ProcessedSamples.Length / 2];
                 Assert.Equal(20 - middle.Pressure / 2, CtdTemperatureMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 1);
                 Assert.InRange(CtdSalinityMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 20, 40);
+                Assert.DoesNotContain(info.ProcessedSamples, s => double.IsNaN(s.Conductivity));
+
+                // Fewer than 5 samples left (surface, bottom twice, surface) are not processed.
+                info.SetSamplesDiscarded(info.RawSamples.Select(s => s.SampleNumber).Except(new[] { 1, 81, 82, 161 }), true);
+                Assert.Equal(CtdFileHeaderCastType.Header, info.CastType);
+                Assert.Empty(info.ProcessedSamples);
             }
         }
 

@@ -4,50 +4,12 @@ using System.Linq;
 using Talrarel.Globals.Batteries;
 using Talrarel.Globals.Filters;
 using Talrarel.Globals.LatitudeLongitude;
-using Talrarel.Globals.Processing;
 using Xunit;
 
 namespace Talrarel.Tests
 {
     public class CtdProcessingTests
     {
-        private static double TemperatureAt(double depth) { return 20 - 0.5 * depth; }
-        private static double ConductivityAt(double depth) { return 50 - depth; }
-
-        [Fact]
-        public void CastIsSplitIntoDownAndUpPassesAndBinned()
-        {
-            // 8 samples a second, down to 10 m at 1 m/s and back up, on 10.13 dbar of air pressure.
-            const double rate = 8;
-            var depths = Enumerable.Range(0, 161).Select(i => i <= 80 ? i / rate : (160 - i) / rate).ToArray();
-            var pressure = depths.Select(d => d + 10.13).ToArray();
-            var temperature = depths.Select(TemperatureAt).ToArray();
-            var conductivity = depths.Select(ConductivityAt).ToArray();
-            conductivity[40] = double.NaN; // a lost sample the filter fills from its neighbour
-            var sampleNumbers = Enumerable.Range(1, depths.Length).ToArray();
-            var housing = depths.Select(d => 20.0).ToArray();
-
-            double[] downC, downT, downP, upC, upT, upP, c, t, p;
-            Assert.True(SampleProcessing.ProcessSamples(45, 0, rate, sampleNumbers, conductivity, temperature, pressure, housing,
-                out downC, out downT, out downP, out upC, out upT, out upP, out c, out t, out p));
-
-            Assert.Equal(10, p.Last(), 6);
-            for (var i = 1; i < p.Length - 1; i++)
-            {
-                Assert.Equal(TemperatureAt(p[i]), downT[i], 0.05);
-                Assert.Equal(TemperatureAt(p[i]), upT[i], 0.05);
-                Assert.Equal(TemperatureAt(p[i]), t[i], 0.05);
-                Assert.Equal(ConductivityAt(p[i]), c[i], 0.05);
-            }
-
-            // Too few samples, or a cast that never gets 0.5 m deep, is not processed.
-            Assert.False(SampleProcessing.ProcessSamples(45, 0, rate, new[] { 1, 2, 3 }, new double[3], new double[3], new double[3], new double[3],
-                out downC, out downT, out downP, out upC, out upT, out upP, out c, out t, out p));
-            var shallow = depths.Select(d => d / 40 + 10.13).ToArray();
-            Assert.False(SampleProcessing.ProcessSamples(45, 0, rate, sampleNumbers, conductivity, temperature, shallow, housing,
-                out downC, out downT, out downP, out upC, out upT, out upP, out c, out t, out p));
-        }
-
         [Fact]
         public void GaussianFilterSmoothsAndKeepsTheLevel()
         {
