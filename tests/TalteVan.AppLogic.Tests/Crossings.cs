@@ -56,29 +56,14 @@ namespace TalteVan.AppLogic.Tests
                 return sample.CloneWithNewNumberAndTime(n, SimulatedAdcp.Start.AddMilliseconds(n * spacingMs));
             }).ToArray();
 
-        /// <summary>
-        /// What the simulated instrument reports on connecting, including the compass calibration a
-        /// real instrument carries.
-        /// </summary>
-        public static PropertyBag InstrumentInfo()
+        /// <summary>The recording the program's simulated connection replays, shipped beside it.</summary>
+        public static readonly string ShippedRecording = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SupportFiles", "SimulatedData.jsonlog");
+
+        /// <summary>What the simulated instrument reports on connecting, as the shipped recording holds it.</summary>
+        public static AdcpSessionInfo Instrument()
         {
-            var info = SimulatedAdcp.SessionInfo();
-            var calibration = new PropertyBag();
-            calibration.SetDateTime("calibrationTime", SimulatedAdcp.Start.AddDays(-1));
-            calibration.SetDateTime("calibrationDuration", new DateTime(2000, 1, 1, 0, 2, 0, DateTimeKind.Utc));
-            calibration.SetInt("meanMagneticField", 480);
-            calibration.SetInt("sampleCount", 600);
-            calibration.SetValueWithUnits("calibrationError", MeasurementTypes.Angle, 0.3);
-            var chart = new PropertyBag();
-            for (var i = 0; i < 36; i++)
-                chart.SetValueWithUnits(i.ToString(CultureInfo.InvariantCulture), MeasurementTypes.Angle, 0.2);
-            calibration.SetPropertyBag("errorDistributionChart", chart);
-            foreach (var limit in new[] { "pitchMin", "rollMin" })
-                calibration.SetValueWithUnits(limit, MeasurementTypes.Angle, -10);
-            foreach (var limit in new[] { "pitchMax", "rollMax" })
-                calibration.SetValueWithUnits(limit, MeasurementTypes.Angle, 10);
-            info.GetPropertyBag("SensorConfiguration").SetPropertyBag("CompassCalInfo", calibration);
-            return info;
+            using (var stream = File.OpenRead(ShippedRecording))
+                return AdcpDataReader.LoadFromJsonLog(stream, false).AdcpSessionInfo;
         }
 
         /// <summary>
@@ -102,7 +87,7 @@ namespace TalteVan.AppLogic.Tests
         public static string SavedSession(string folder, params (AdcpMeasurementType Type, RiverSample[] Samples)[] measurements)
         {
             var file = Path.Combine(folder, "Transects.rsqmb");
-            var instrument = new AdcpSessionInfo(InstrumentInfo());
+            var instrument = Instrument();
             using (var session = MovingBoatDataSession.CreateRealTimeSession(Path.Combine(folder, "Recording")))
             {
                 session.SetTransectSetupTemplate(Setup());
@@ -129,7 +114,7 @@ namespace TalteVan.AppLogic.Tests
         public static string Recording(string folder, RiverSample[] samples)
         {
             var path = Path.Combine(folder, "Instrument.jsonlog");
-            var instrument = new AdcpSessionInfo(InstrumentInfo());
+            var instrument = Instrument();
             using (var writer = new AdcpJsonLogDataWriter(path))
                 writer.WriteSamples(samples.Select(s => new SampleDetails(instrument, s)));
             return path;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using TalteVan.AppLogic.DataCollection;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod;
@@ -13,6 +14,7 @@ using TalteVan.Framework.Calculations.ExtrapMethod;
 using TalteVan.Framework.HardwareDriver.Connection;
 using TalteVan.Globals.Persistence;
 using TalteVan.Globals.Tools;
+using TalteVan.Framework.Tests.Rsq;
 using Xunit;
 
 namespace TalteVan.AppLogic.Tests
@@ -21,25 +23,28 @@ namespace TalteVan.AppLogic.Tests
     public class MovingBoatSessionTests
     {
         /// <summary>
-        /// A transect is collected from the (simulated) instrument with the go-to-next-step command:
-        /// start sampling, start edge (ended after its three profiles), crossing, end edge (which
-        /// commits the transect after its three profiles). The session is saved, reopened for post
-        /// processing and shows the same transect.
+        /// A transect is collected from the program's simulated connection, which replays the
+        /// recording shipped with it (a 30-sample crossing from the right bank at 0.5 m/s), as the
+        /// program starts it: a new moving-boat collection with its transect, then the go-to-next-step
+        /// command: start sampling, start edge (ended after its three profiles), crossing, end edge
+        /// (which commits the transect after its three profiles). Finishing saves the session, and
+        /// reopened for post processing it shows the same transect.
         /// </summary>
         [Fact]
         public void TransectIsCollectedStepByStepSavedAndReopened()
         {
             using (var platform = TestPlatform.Use())
             {
-                var recording = Crossings.Recording(platform.InternalDataFolder, Crossings.Samples(400, 25));
-                var file = Path.Combine(platform.InternalDataFolder, "Transect.rsqmb");
                 MovingBoatAdcpMeasurementModel measurement = null;
                 AdcpMeasurementSummary summary = null;
+                string file = null;
                 using (var session = platform.Invoke(() =>
                        {
-                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
-                           var s = new MovingBoatDataSessionModel(MovingBoatDataSession.CreateRealTimeSession(Path.Combine(platform.InternalDataFolder, "Collecting")));
-                           s.RawSession.SetTransectSetupTemplate(Crossings.Setup());
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(Crossings.ShippedRecording));
+                           DataCollectionSessionFilesManager.NewDataCollectionSession(DataCollectionProcess.MovingBoat);
+                           var s = new MovingBoatDataSessionModel((MovingBoatDataSession)DataCollectionSessionFilesManager.DataSession);
+                           var setup = Crossings.Setup();
+                           s.RawSession.SetTransectSetupTemplate(setup.CloneWithChanges(edgeConfiguration: setup.EdgeConfiguration.CloneWithChanges(startEdge: EdgeType.RightBank)));
                            measurement = s.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Transect);
                            return s;
                        }))
@@ -63,9 +68,14 @@ namespace TalteVan.AppLogic.Tests
                         // Sample numbers keep rising from the start edge on.
                         Assert.Equal(measurement.Samples.Select(s => s.SampleNumber).OrderBy(n => n).ToArray(), measurement.Samples.Select(s => s.SampleNumber).ToArray());
                         summary = measurement.Summary;
-                        Assert.True(summary.TotalDischarge > 0);
+                        // The measured and extrapolated parts: per crossing sample, the flow of the
+                        // 1/6 power law over the depth times the 0.5 m the boat moves.
+                        var crossing = measurement.Samples.Where(s => s.SampleType == MovingBoatSampleType.TransectSection)
+                            .Sum(s => 0.5 * SimulatedAdcp.PowerLaw(0.9)(s.GetRiverSample().Bt.Range.Average() + SimulatedAdcp.TransducerDepth));
+                        Assert.Equal(crossing, summary.TopDischarge + summary.MiddleDischarge + summary.BottomDischarge, 3);
+                        Assert.True(summary.LeftDischarge > 0 && summary.RightDischarge > 0);
                         Assert.Equal(1, session.SessionSummary.SessionSummaryItems.Count(i => i.Measurement == measurement));
-                        session.SaveAs(file);
+                        file = DataCollectionSessionFilesManager.FinishDataCollectionSession();
                     });
                 }
 
@@ -219,10 +229,9 @@ namespace TalteVan.AppLogic.Tests
                 settings.SetInt("NumberOfMeasurements", 2);
                 settings.SetInt("NumberOfSamplesPerMeasurement", 5);
                 SettingsManager.SaveSettings("SmbaDataCollectionSettings", settings);
-                var recording = Crossings.Recording(platform.InternalDataFolder, Crossings.Samples(400, 25));
                 using (var session = platform.Invoke(() =>
                        {
-                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(Crossings.ShippedRecording));
                            var s = new MovingBoatDataSessionModel(MovingBoatDataSession.CreateRealTimeSession(Path.Combine(platform.InternalDataFolder, "Collecting")));
                            s.RawSession.SetTransectSetupTemplate(Crossings.Setup());
                            s.AddRealTimeAdcpMeasurement(AdcpMeasurementType.Smba);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using TalteVan.AppLogic;
+using TalteVan.AppLogic.DataCollection;
 using TalteVan.Globals;
 using TalteVan.Globals.Tools;
 
@@ -29,6 +30,8 @@ namespace TalteVan.AppLogic.Tests
 
         public void Dispose()
         {
+            // A collection a failed test left open would block the next test's.
+            DataCollectionSessionFilesManager.DiscardDataCollectionSession();
             AppLogicContext.Connection.ConnectionDriver = null;
             typeof(PlatformUtilities).GetField("_platformUtilities", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             try { Directory.Delete(InternalDataFolder, true); } catch (IOException) { }

@@ -38,7 +38,7 @@ namespace TalteVan.RSQ.Tests
                     platform.Invoke(() => driver.StopSampling(false)).DiscardFiles();
 
                     Assert.Equal(new[] { 1, 2, 3 }, received.Take(3).Select(s => s.RiverSample.SampleNumber));
-                    // The crossing starts near the left bank, shallower than mid-river.
+                    // The crossing starts near the right bank, shallower than mid-river.
                     Assert.True(received[0].RiverSample.Bt.Range.Average() < 2);
                 }
             }
