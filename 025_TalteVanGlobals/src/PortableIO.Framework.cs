@@ -101,16 +101,19 @@ namespace TalteVan.Globals
         }
 
         /// <summary>
-        /// Deletes the folder if it exists; without recursive only an empty folder is deleted, a
-        /// folder with contents gives an IOException.
+        /// Deletes the folder with its contents if it exists (the platform's delete is
+        /// recursive); with ignoreErrors a folder that cannot be deleted is left, as for files.
         /// </summary>
-        public static void DeleteDirectoryIfPresent(string path, bool recursive)
+        public static void DeleteDirectoryIfPresent(string path, bool ignoreErrors)
         {
-            if (!PlatformUtilities.DirectoryExists(path))
-                return;
-            if (!recursive && (PlatformUtilities.DirectoryGetFiles(path, "*").Length > 0 || PlatformUtilities.DirectoryGetDirectories(path, "*").Length > 0))
-                throw new IOException("Directory not empty: " + path);
-            PlatformUtilities.DirectoryDelete(path);
+            try
+            {
+                if (PlatformUtilities.DirectoryExists(path))
+                    PlatformUtilities.DirectoryDelete(path);
+            }
+            catch (System.Exception ex) when (ignoreErrors && PlatformUtilities.IsCommonException(ex))
+            {
+            }
         }
 
         public static IList<string> DirectoryGetFiles(string path, string searchPattern)

@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
+using TalteVan.AppLogic.DataCollection;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
+using TalteVan.AppLogic.Tools;
+using DataCollectionProcess = TalteVan.Framework.Data.DataCollectionProcess;
 using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.HardwareDriver.Connection;
@@ -12,63 +15,79 @@ namespace TalteVan.AppLogic.Tests
     public class StationarySessionTests
     {
         /// <summary>
-        /// A stationary section: left bank, one station measured from the (simulated) instrument
-        /// after its ready check, right bank. The station gets its samples and a discharge, the
-        /// display helper one sample per station, and the saved session gives the same back.
+        /// A stationary section is collected from the program's simulated connection, which
+        /// replays the recording shipped with it, station by station as the program's add-station
+        /// handler does it: the instrument's preview starts, the ready check waits for its samples,
+        /// and the station is added; a station with data ends after its averaging interval, as
+        /// the real-time toolbar ends it. Two edges and three stations get their discharge.
+        /// Deleting the selected station, as the toolbar's delete does, removes it and its data;
+        /// finishing saves the section, which reopens the same.
         /// </summary>
         [Fact]
-        public void StationIsMeasuredAfterReadyCheckAndSessionSaved()
+        public void SectionIsCollectedStationByStationAndAStationDeleted()
         {
             using (var platform = TestPlatform.Use())
             {
-                var recording = Crossings.Recording(platform.InternalDataFolder,
-                    Crossings.Samples(200, 25));
-                var file = Path.Combine(platform.InternalDataFolder, "Section.rsqst");
                 Station Station(StationType type, double location) => Framework.Data.Stationary.Station.Blank.CloneWithChanges(
                     stationType: type, location: location, transducerDepth: 0.2, enableCompass: false,
-                    velocityMethod: VelocityMethod.FixedOrXyz, stationAveragingInterval: 10);
+                    velocityMethod: VelocityMethod.FixedOrXyz, stationAveragingInterval: 3);
 
                 double discharge = 0;
                 using (var session = platform.Invoke(() =>
                        {
-                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
-                           return new StationaryDataSessionModel(StationaryDataSession.CreateRealTimeSession(
-                               Path.Combine(platform.InternalDataFolder, "Collecting"), AppLogicContext.Connection.ConnectionDriver.AdcpSessionInfo));
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(Crossings.ShippedRecording));
+                           DataCollectionSessionFilesManager.NewDataCollectionSession(DataCollectionProcess.Stationary);
+                           return new StationaryDataSessionModel((StationaryDataSession)DataCollectionSessionFilesManager.DataSession);
                        }))
                 {
-                    platform.Invoke(() => session.AddStation(Station(StationType.LeftBank, 0), double.NaN, ProfileType.Invalid));
+                    void Add(Station station)
+                    {
+                        // As a user would, after the instrument has finished the previous station.
+                        platform.WaitUntil(() => !AppLogicContext.Connection.ConnectionDriver.IsSamplingOrUtilitiesOperationInProgress);
+                        platform.Invoke(() => session.DataCollectionMode = StationaryDataCollectionMode.PreviewSampling);
+                        // The ready check waits for the preview's samples.
+                        Assert.False(platform.Invoke(() => session.CheckConditionsAcceptableToStartDataCollection(station, out _, out _, out _)));
+                        var depthLock = double.NaN;
+                        var profileLock = ProfileType.Invalid;
+                        platform.WaitUntil(() => session.CheckConditionsAcceptableToStartDataCollection(station, out _, out depthLock, out profileLock));
+                        platform.Invoke(() => session.AddStation(station, depthLock, profileLock));
+                        if (station.StationType.IsBankOrIsland())
+                            return;
+                        platform.WaitUntil(() => session.RealTimeNumberOfSamplesLeft == 0);
+                        platform.Invoke(() => session.FinishStationDataCollection(true));
+                    }
 
-                    platform.Invoke(() => session.DataCollectionMode = StationaryDataCollectionMode.PreviewSampling);
-                    // The ready check waits for samples and then locks the depth seen by the bottom track.
-                    Assert.False(platform.Invoke(() => session.CheckConditionsAcceptableToStartDataCollection(Station(StationType.OpenWater, 5), out _, out _, out _)));
-                    platform.WaitUntil(() => session.DataCollectionHelperAdcpMeasurement.Samples.Count >= 4);
+                    Add(Station(StationType.LeftBank, 0));
+                    foreach (var location in new[] { 5.0, 10, 15 })
+                        Add(Station(StationType.OpenWater, location));
+                    Add(Station(StationType.RightBank, 20));
+
                     platform.Invoke(() =>
                     {
-                        Assert.True(session.CheckConditionsAcceptableToStartDataCollection(Station(StationType.OpenWater, 5), out var message, out var depthLock, out var profileLock));
-                        Assert.Null(message);
-                        Assert.Equal(Crossings.Depth - 0.2, depthLock, 6);
-                        session.AddStation(Station(StationType.OpenWater, 5), depthLock, profileLock);
-                    });
-                    platform.WaitUntil(() => session.RealTimeNumberOfSamplesLeft == 0);
-                    platform.Invoke(() => session.FinishStationDataCollection(true));
-                    platform.Invoke(() => session.AddStation(Station(StationType.RightBank, 10), double.NaN, ProfileType.Invalid));
-
-                    platform.Invoke(() =>
-                    {
-                        Assert.Equal(new[] { StationType.LeftBank, StationType.OpenWater, StationType.RightBank }, session.Stations.Select(s => s.Station.StationType).ToArray());
-                        Assert.Equal(new[] { 1, 2, 3 }, session.Stations.Select(s => s.Station.StationNumber).ToArray());
+                        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, session.Stations.Select(s => s.Station.StationNumber).ToArray());
                         Assert.Equal(2, session.NumberOfEdges);
-                        Assert.True(session.Stations[1].CalculationsHelperData.Samples.Count >= 10);
+                        Assert.All(session.Stations.Skip(1).Take(3), s => Assert.True(s.CalculationsHelperData.Samples.Count >= 3));
+                        // The discharge adds up from bank to bank, each station adding its part.
+                        var totals = session.Stations.Select(s => s.CalculationsResultsData.StationMeasurementResults.TotalDischarge).ToArray();
+                        Assert.Equal(0, totals[0]);
+                        Assert.All(Enumerable.Range(1, 3), i => Assert.True(totals[i] > totals[i - 1]));
+                        Assert.Equal(totals[3], totals[4]);
+
+                        session.DisplayHelperAdcpMeasurement.SelectedSampleIndex = 2;
+                        var deleted = session.Stations[2].Station.AdcpDataId;
+                        session.RemoveStation(session.DisplayHelperAdcpMeasurement.SelectedSampleIndex);
+                        Assert.Equal(new[] { 0.0, 5, 15, 20 }, session.Stations.Select(s => s.Station.Location).ToArray());
+                        Assert.Equal(new[] { 1, 2, 3, 4 }, session.Stations.Select(s => s.Station.StationNumber).ToArray());
+                        Assert.ThrowsAny<IOException>(() => session.RawSession.LoadStationData(deleted));
                         discharge = session.Stations.Last().CalculationsResultsData.StationMeasurementResults.TotalDischarge;
-                        Assert.True(discharge > 0);
-                        Assert.Equal(3, session.DisplayHelperAdcpMeasurement.Samples.Count);
-                        session.SaveAs(file);
+                        DataCollectionSessionFilesManager.FinishNoRealtimeSessionDataCollection();
                     });
                 }
 
+                var file = Directory.GetFiles(AppLogicUtilities.GetRecordedFilesStorageFolderForProcess(DataCollectionProcess.Stationary), "*.rsqst", SearchOption.AllDirectories).Single();
                 using (var reopened = new StationaryDataSessionModel(StationaryDataSession.OpenPostProcessingSession(file)))
                 {
-                    Assert.Equal(3, reopened.Stations.Count);
+                    Assert.Equal(4, reopened.Stations.Count);
                     Assert.Equal(discharge, reopened.Stations.Last().CalculationsResultsData.StationMeasurementResults.TotalDischarge, 6);
                 }
             }

@@ -107,16 +107,23 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             if (!(ViewModel?.DataSession is StationaryDataSessionModel dataSession) || !dataSession.IsDataCollection)
                 return;
 
+            // The instrument samples in preview while the station is set up: the ready check
+            // below reads those samples, and the station's data collection carries on from them.
+            dataSession.DataCollectionMode = StationaryDataCollectionMode.PreviewSampling;
             var newStation = template ?? dataSession.GetNewStationDefaults(stationType ?? StationType.OpenWater);
             var allStations = dataSession.Stations.Select(st => st.Station).ToList();
             var station = await new StationaryStationConfigurationDialog(newStation, true, true, allStations,
                 dataSession.StationarySetup.SystemConfiguration.GpsProjectionLine, false,
                 dataSession.StationarySetup.SystemConfiguration.DischargeMethod).ShowAsync(this);
             if (station == null)
+            {
+                dataSession.DataCollectionMode = StationaryDataCollectionMode.NotSampling;
                 return;
+            }
 
             if (!dataSession.CheckConditionsAcceptableToStartDataCollection(station, out var statusMessage, out var depthLock, out var profileTypeLock))
             {
+                dataSession.DataCollectionMode = StationaryDataCollectionMode.NotSampling;
                 await this.ShowErrorMessageBox(statusMessage);
                 return;
             }

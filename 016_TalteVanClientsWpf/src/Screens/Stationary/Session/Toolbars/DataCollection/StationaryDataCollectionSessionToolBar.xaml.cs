@@ -51,6 +51,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Session.Toolbars.DataCollectio
 
     private void DeleteSelectedMeasurement(object sender, RoutedEventArgs e)
     {
+      WpfContext.MainWindow.StationaryDeleteStation();
     }
   }
 }
