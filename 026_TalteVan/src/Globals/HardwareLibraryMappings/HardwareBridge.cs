@@ -39,8 +39,9 @@ namespace TalteVan.Globals.HardwareLibraryMappings
                     // The Vybrid CPU libraries are installed in a 
                     // sub-directory of \windows instead of in \windows 
                     // directly. So we can detect them by the dll file 
-                    // in the folder.
-                    _isOldCpu = !(new DirectoryInfo(@"\windows")).GetFiles("vybrid*.*").Any();
+                    // in the folder. A PC has no \windows folder: it answers as
+                    // the Colibri board, whose layer has its stand-ins.
+                    _isOldCpu = GlobalConstants.IsRunningOnDesktop || !(new DirectoryInfo(@"\windows")).GetFiles("vybrid*.*").Any();
                 }
 
                 // Every member below branches on this value, so the first hardware call of any
