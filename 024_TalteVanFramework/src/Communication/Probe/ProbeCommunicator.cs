@@ -212,7 +212,9 @@ namespace TalteVan.Framework.Communication.Probe
 
             try //finally to turn off
             {
-                var ycpMaster = new YcpMaster();
+                // Read on this thread only: the port is closed and reopened on every pass, which a
+                // background reader would go on reading.
+                var ycpMaster = new YcpMaster(null, false);
                 var yssMaster = new YssMaster(ycpMaster);
 
                 // Shared by the loop and the shutdown path; on desktop it first tries to stop
