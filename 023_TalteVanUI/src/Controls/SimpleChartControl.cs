@@ -106,9 +106,9 @@ namespace TalteVan.UI.Controls
             // draw data
             if (_info.DataLines != null)
             {
-                // With one line selected every sample is kept; with all shown, the step is the
-                // count of non-NaN values in the first line.
-                var ssm = (double)(_info.LineVisibility.VisibleElement != -1 ? 1 : _info.DataLines[0].Values.Count(x => !double.IsNaN(x)));
+                // Every sample is kept while the samples fit the frame's columns; with more, they
+                // are averaged in steps.
+                var ssm = Math.Max(1.0, Math.Ceiling(_info.DataLines[0].Values.Length / (double)(Frame.Width - 30)));
 
                 for (int liIndex = 0; liIndex < _info.DataLines.Length; liIndex++)
                 {
@@ -138,7 +138,7 @@ namespace TalteVan.UI.Controls
 
                     // NaN points split the line into separate runs so no segment bridges a gap.
                     var sections = ExtractValidSections(allPoints);
-                    foreach (var section in sections)
+                    foreach (var section in sections.Where(section => section.Length > 1))
                     {
                         context.DrawLines(section, _info.DataLines[liIndex].Color);
                     }
