@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using TalteVan.Framework;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.UI.Mvvm;
 using TalteVan.Framework.Utilities;
@@ -68,6 +69,9 @@ namespace TalteVan.UI.Core
 
         public void DataFileSave()
         {
+            // The results so far (discharge, each station's share, quality control) follow every
+            // change; the section is ended only when the measurement is completed.
+            CalculationsHelper.DataFileRecalculateAll(_dataFile, false);
             _dataFileVersions.SaveNewVersion(_dataFile);
             NotifyPropertyChanged("DataFile");
         }
@@ -164,12 +168,12 @@ namespace TalteVan.UI.Core
                 {
                     progressUpdate(100 * done++ / total);
                     var file = Path.Combine(PointMeasurementsFolder, pointMeasurement.GetFileName());
-                    return File.Exists(file) ? new PointMeasurementDetails(PropertyBag.CreateWithData(File.ReadAllText(file))) : null;
+                    return File.Exists(file) ? new PointMeasurementDetails(new PropertyBag(file)) : null;
                 },
                 beamCheck =>
                 {
                     var file = Path.Combine(BeamChecksFolder, beamCheck.GetFileName());
-                    return File.Exists(file) ? new BeamCheck(PropertyBag.CreateWithData(File.ReadAllText(file))) : null;
+                    return File.Exists(file) ? new BeamCheck(new PropertyBag(file)) : null;
                 });
             InProgressStation = null;
             SelectedStation = null;
