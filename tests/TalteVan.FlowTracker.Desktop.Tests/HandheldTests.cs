@@ -1,8 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using TalteVan.Framework;
+using TalteVan.Framework.Communication.Probe;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
+using TalteVan.Framework.Data.Probe;
+using TalteVan.Framework.Data.Probe.Diagnostics;
+using TalteVan.Framework.Device;
+using TalteVan.Framework.Handheld;
 using TalteVan.UI.Core;
 using TalteVan.UI.Views.DataCollectionConfiguration.DataCollectionSettings;
 using Xunit;
@@ -40,6 +49,60 @@ namespace TalteVan.FlowTracker.Desktop.Tests
             Assert.Equal(new[] { StationType.LeftBank, StationType.RightBank }, written.Stations.Select(s => s.StationType).ToArray());
             Assert.Null(model.DataFile);
             Assert.Null(new DataCollectionModel().DataFile);
+        }
+
+        [Fact]
+        public void APointMeasurementFromTheProbeGivesTheVelocityInTheWater()
+        {
+            // The probe stand-in at 0.5 m/s on one end of a pty pair, the handheld's probe port on
+            // the other (the test host preloads the serial-cable stand-in, see the project file).
+            var lines = Path.Combine(Path.GetTempPath(), "ProbeLine-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lines);
+            var socat = Process.Start("socat", "pty,raw,echo=0,link=" + lines + "/probe pty,raw,echo=0,link=" + lines + "/handheld");
+            Process emulator = null;
+            ProbeCommunicator probe = null;
+            try
+            {
+                while (!File.Exists(lines + "/probe") || !File.Exists(lines + "/handheld")) Thread.Sleep(50);
+                var start = new ProcessStartInfo("mono", "ProbeEmulator.exe " + lines + "/probe --velocity 0.5") { UseShellExecute = false, RedirectStandardOutput = true };
+                start.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libserialcable.so");
+                emulator = Process.Start(start);
+                Environment.SetEnvironmentVariable("TALTEVAN_PROBE_PORT", lines + "/handheld");
+
+                // As the point measurement screen does: diagnostics until the probe is known, then
+                // samples for the point.
+                var dataFile = new DataFile(new DataFileProperties(), new DataCollectionConfiguration(DataCollectionMode.Discharge));
+                probe = new ProbeCommunicator(new ProbeCommunicatorPlatformDependencies(new CpuSpeedDriver()));
+                probe.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(dataFile);
+                probe.Mode = ProbeOperationMode.Diagnostics;
+                var deadline = DateTime.UtcNow.AddSeconds(60);
+                DiagnosticsSample diagnostics = null;
+                while ((diagnostics = probe.GetQueuedDiagnosticsData().LastOrDefault()) == null && DateTime.UtcNow < deadline) Thread.Sleep(250);
+                probe.Mode = ProbeOperationMode.DataCollection;
+                var samples = new List<Sample>();
+                while (samples.Count < 10 && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(250);
+                    samples.AddRange(probe.GetQueuedDataCollectionData());
+                }
+                Assert.True(samples.Count >= 10, "samples from the probe: " + samples.Count);
+
+                var details = new PointMeasurementDetails(Guid.NewGuid(), probe.SamplingRate, samples, diagnostics, null, probe.GetProbeInfo(),
+                    dataFile.Configuration, double.NaN, null);
+                var point = new PointMeasurement(0.6, 0.2, samples.First().Time, samples.Last().Time, details, new HandheldInfoSummary("2.0", WadingRod.Handheld, UnitType.Metric));
+                CalculationsHelper.PointMeasurementCalculate(dataFile, point);
+
+                Assert.Equal("EMU0019", point.ProbeInfo.SerialNumber);
+                // The probe's turbulence is +-1 cm/s.
+                Assert.InRange(point.Calculations.Velocity.X, 0.49, 0.51);
+            }
+            finally
+            {
+                probe?.Dispose();
+                if (emulator != null && !emulator.HasExited) emulator.Kill();
+                if (!socat.HasExited) socat.Kill();
+                Directory.Delete(lines, true);
+            }
         }
 
         [Fact]
