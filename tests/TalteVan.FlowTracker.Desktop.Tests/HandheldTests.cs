@@ -52,7 +52,7 @@ namespace TalteVan.FlowTracker.Desktop.Tests
         }
 
         [Fact]
-        public void APointMeasurementFromTheProbeGivesTheVelocityInTheWater()
+        public void TwoPointMeasurementsFromTheProbeGiveTheVelocitiesInTheWater()
         {
             // The probe stand-in at 0.5 m/s on one end of a pty pair, the handheld's probe port on
             // the other (the test host preloads the serial-cable stand-in, see the project file).
@@ -64,37 +64,47 @@ namespace TalteVan.FlowTracker.Desktop.Tests
             try
             {
                 while (!File.Exists(lines + "/probe") || !File.Exists(lines + "/handheld")) Thread.Sleep(50);
-                var start = new ProcessStartInfo("mono", "ProbeEmulator.exe " + lines + "/probe --velocity 0.5") { UseShellExecute = false, RedirectStandardOutput = true };
+                var start = new ProcessStartInfo("mono", "ProbeEmulator.exe " + lines + "/probe --velocity 0.5") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
                 start.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libserialcable.so");
                 emulator = Process.Start(start);
                 Environment.SetEnvironmentVariable("TALTEVAN_PROBE_PORT", lines + "/handheld");
 
-                // As the point measurement screen does: diagnostics until the probe is known, then
-                // samples for the point.
                 var dataFile = new DataFile(new DataFileProperties(), new DataCollectionConfiguration(DataCollectionMode.Discharge));
                 probe = new ProbeCommunicator(new ProbeCommunicatorPlatformDependencies(new CpuSpeedDriver()));
-                probe.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(dataFile);
-                probe.Mode = ProbeOperationMode.Diagnostics;
-                var deadline = DateTime.UtcNow.AddSeconds(60);
-                DiagnosticsSample diagnostics = null;
-                while ((diagnostics = probe.GetQueuedDiagnosticsData().LastOrDefault()) == null && DateTime.UtcNow < deadline) Thread.Sleep(250);
-                probe.Mode = ProbeOperationMode.DataCollection;
-                var samples = new List<Sample>();
-                while (samples.Count < 10 && DateTime.UtcNow < deadline)
+                var deadline = DateTime.UtcNow.AddSeconds(90);
+                // As the point measurement screen does: diagnostics until the probe is known, then
+                // samples for the point, then the probe off.
+                Func<double, PointMeasurement> measure = fractionalDepth =>
                 {
-                    Thread.Sleep(250);
-                    samples.AddRange(probe.GetQueuedDataCollectionData());
-                }
-                Assert.True(samples.Count >= 10, "samples from the probe: " + samples.Count);
+                    probe.SetSettingsToDataCollectionConfigurationOrDefaultsIfNull(dataFile);
+                    probe.Mode = ProbeOperationMode.Diagnostics;
+                    DiagnosticsSample diagnostics = null;
+                    while ((diagnostics = probe.GetQueuedDiagnosticsData().LastOrDefault()) == null && DateTime.UtcNow < deadline) Thread.Sleep(250);
+                    probe.Mode = ProbeOperationMode.DataCollection;
+                    var samples = new List<Sample>();
+                    while (samples.Count < 10 && DateTime.UtcNow < deadline)
+                    {
+                        Thread.Sleep(250);
+                        samples.AddRange(probe.GetQueuedDataCollectionData());
+                    }
+                    probe.Mode = ProbeOperationMode.Off;
+                    Assert.True(samples.Count >= 10, "samples from the probe: " + samples.Count);
 
-                var details = new PointMeasurementDetails(Guid.NewGuid(), probe.SamplingRate, samples, diagnostics, null, probe.GetProbeInfo(),
-                    dataFile.Configuration, double.NaN, null);
-                var point = new PointMeasurement(0.6, 0.2, samples.First().Time, samples.Last().Time, details, new HandheldInfoSummary("2.0", WadingRod.Handheld, UnitType.Metric));
-                CalculationsHelper.PointMeasurementCalculate(dataFile, point);
+                    var details = new PointMeasurementDetails(Guid.NewGuid(), probe.SamplingRate, samples, diagnostics, null, probe.GetProbeInfo(),
+                        dataFile.Configuration, double.NaN, null);
+                    var point = new PointMeasurement(fractionalDepth, 0.2, samples.First().Time, samples.Last().Time, details, new HandheldInfoSummary("2.0", WadingRod.Handheld, UnitType.Metric));
+                    CalculationsHelper.PointMeasurementCalculate(dataFile, point);
+                    return point;
+                };
 
-                Assert.Equal("EMU0019", point.ProbeInfo.SerialNumber);
+                var first = measure(0.2);
+                emulator.StandardInput.WriteLine("velocity 0.8");
+                var second = measure(0.8);
+
+                Assert.Equal("EMU0019", first.ProbeInfo.SerialNumber);
                 // The probe's turbulence is +-1 cm/s.
-                Assert.InRange(point.Calculations.Velocity.X, 0.49, 0.51);
+                Assert.InRange(first.Calculations.Velocity.X, 0.49, 0.51);
+                Assert.InRange(second.Calculations.Velocity.X, 0.79, 0.81);
             }
             finally
             {
