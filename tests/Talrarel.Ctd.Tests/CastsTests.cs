@@ -42,6 +42,11 @@ namespace Talrarel.Ctd.Tests
                 Assert.Equal(20 - middle.Pressure / 2, CtdTemperatureMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 1);
                 Assert.InRange(CtdSalinityMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 20, 40);
                 Assert.DoesNotContain(info.ProcessedSamples, s => double.IsNaN(s.Conductivity));
+                // The charts select raw samples by depth: sample 55 (16.88 dbar) is 6.75 dbar below the surface reading,
+                // where the down cast has a bin; its water (16.6 C, 49325 uS/cm: S 39.3, 1029 kg/m3) gives 67500 / (1029 * 9.806) = 6.69 m.
+                var bin = info.DownSamples.Single(s => Math.Abs(s.Pressure - 6.75) < 1e-9);
+                Assert.Equal(6.69, info.RawSamples[54].Depth, 2);
+                Assert.InRange(info.RawSamples[54].Depth, bin.Depth - 0.02, bin.Depth + 0.02);
 
                 // Fewer than 5 samples left (surface, bottom twice, surface) are not processed.
                 info.SetSamplesDiscarded(info.RawSamples.Select(s => s.SampleNumber).Except(new[] { 1, 81, 82, 161 }), true);

@@ -260,6 +260,10 @@ namespace Talrarel.Ctd.CtdFiles
 
             RawSamples = _rows.Select(r => new CtdSample(int.Parse(r[0], Invariant), Number(r[1]), Number(r[2]), Number(r[3]), Number(r[4]), double.NaN,
                                                          _discardedSamples.Contains(int.Parse(r[0], Invariant)))).ToArray();
+            // Raw depths are on the down and up casts' reference: below the first kept (surface) sample's pressure.
+            double surface = RawSamples.Where(s => !s.IsDiscardedByUser).Select(s => s.Pressure).FirstOrDefault();
+            RawSamples = RawSamples.Select(s => new CtdSample(s.SampleNumber, s.Time, s.Pressure, s.Temperature, s.Conductivity, Wgs84PressureToDepthWithDensity.PerformCalculation(
+                new[] { s.Conductivity }, new[] { s.Temperature }, new[] { s.Pressure - surface }, latitude, altitude)[0], s.IsDiscardedByUser)).ToArray();
             DownSamples = UpSamples = ProcessedSamples = new CtdSample[0];
             SpotSample = null;
 
