@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using Microsoft.Research.DynamicDataDisplay.Charts.Maps;
 using Talrarel.Ctd.Devices;
@@ -10,6 +12,7 @@ using Talrarel.Ctd.Messaging;
 using Talrarel.Ctd.Ribbon.Devices;
 using Talrarel.Ctd.Settings;
 using Talrarel.Globals.Localization;
+using Unity;
 using Xunit;
 
 namespace Talrarel.Ctd.Tests
@@ -111,6 +114,62 @@ namespace Talrarel.Ctd.Tests
                 // connected takes none.
                 deviceManager.FormatMemory(device);
                 Assert.False(device.IsBusy);
+            }
+        }
+
+        [Fact]
+        public void DeviceFolderIsRepairedDownloadedConfiguredAndFormatted()
+        {
+            using (var context = new CtdTestContext())
+            {
+                // The device stand-in's memory: two casts and a serial number, no firmware.
+                string memory = Directory.CreateDirectory(Path.Combine(context.Folder, "Device")).FullName;
+                File.WriteAllText(Path.Combine(memory, "serial.txt"), "CC3003\n");
+                foreach (string cast in new[] { 7, 8 }.Select(day => context.WriteRawCast("CC3003", new DateTime(2024, 3, day, 10, 0, 0, DateTimeKind.Utc))))
+                    File.Move(cast, Path.Combine(memory, Path.GetFileName(cast)));
+                string firmware = Path.Combine(context.Folder, "new.ctdfw");
+                File.WriteAllText(firmware, "CTD firmware 1.25");
+                Environment.SetEnvironmentVariable("TALRAREL_CTD_DEVICE", memory);
+                var logger = context.Container.Resolve<Logger>();
+                int downloaded = 0;
+                logger.MessageLogged += (s, e) => downloaded++;
+                try
+                {
+                    // As Program.Main makes it.
+                    using (var deviceManager = new DeviceManager(context.DatabaseConnector, logger, context.CtdFileManager, Path.Combine(context.Folder, "Downloaded Files Backup")))
+                    {
+                        Func<Func<bool>, bool> wait = done => { for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100); return done(); };
+                        Assert.True(wait(() => deviceManager.DevicesWithoutFirmware.Count == 1));
+                        Assert.Empty(deviceManager.Devices);
+                        deviceManager.UpgradeFirmware(deviceManager.DevicesWithoutFirmware[0].Id, firmware);
+                        Assert.True(wait(() => deviceManager.DevicesWithoutFirmware.Count == 0 && deviceManager.Devices.Any(d => d.IsActive)));
+                        var device = deviceManager.Devices.Single();
+                        Assert.Equal("CC3003", device.SerialNumber);
+                        Assert.True(device.IsListed);
+                        Assert.Equal(125, device.DeviceStatus.FirmwareVersion);
+                        Assert.Equal(2, device.DeviceStatus.NewFilesCount);
+
+                        deviceManager.DownloadNewFiles(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        deviceManager.DownloadNewFiles(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        using (var db = context.DatabaseConnector.GetCtdDatabaseModel())
+                            Assert.Equal(new[] { "cc3003_20240307100000", "cc3003_20240308100000" }, db.CtdFiles.Select(f => f.FileName).OrderBy(n => n));
+                        Assert.Equal(2, downloaded);
+                        Assert.Equal(0, device.DeviceStatus.NewFilesCount);
+
+                        deviceManager.WriteConfiguration(device, new Dictionary<string, string> { { "SamplesPerSecond", "5" } });
+                        Assert.True(wait(() => !device.IsBusy));
+                        Assert.Equal("5", device.DeviceStatus.Configuration["SamplesPerSecond"]);
+                        deviceManager.FormatMemory(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        Assert.Equal(0, device.DeviceStatus.FilesCount);
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TALRAREL_CTD_DEVICE", null);
+                }
             }
         }
     }

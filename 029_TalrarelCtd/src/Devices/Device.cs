@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Talrarel.Globals;
 
 namespace Talrarel.Ctd.Devices
@@ -26,7 +27,8 @@ namespace Talrarel.Ctd.Devices
     /// <summary>The device's state as last read, never changed afterwards.</summary>
     public sealed class DeviceStatusImmutable
     {
-        public DeviceStatusImmutable(int firmwareVersion, int filesCount, int newFilesCount, int percentFree, DeviceOperation operation, int operationCompletionPercentage)
+        public DeviceStatusImmutable(int firmwareVersion, int filesCount, int newFilesCount, int percentFree, DeviceOperation operation, int operationCompletionPercentage,
+                                      IDictionary<string, string> configuration)
         {
             FirmwareVersion = firmwareVersion;
             FilesCount = filesCount;
@@ -34,6 +36,7 @@ namespace Talrarel.Ctd.Devices
             PercentFree = percentFree;
             Operation = operation;
             OperationCompletionPercentage = operationCompletionPercentage;
+            Configuration = configuration;
         }
 
         /// <summary>Firmware version times 100; 0 for a device without firmware.</summary>
@@ -44,10 +47,12 @@ namespace Talrarel.Ctd.Devices
         public int PercentFree { get; private set; }
         public DeviceOperation Operation { get; private set; }
         public int OperationCompletionPercentage { get; private set; }
+        /// <summary>The configuration values the device holds, by name.</summary>
+        public IDictionary<string, string> Configuration { get; private set; }
 
         public DeviceStatusImmutable WithOperation(DeviceOperation operation, int operationCompletionPercentage)
         {
-            return new DeviceStatusImmutable(FirmwareVersion, FilesCount, NewFilesCount, PercentFree, operation, operationCompletionPercentage);
+            return new DeviceStatusImmutable(FirmwareVersion, FilesCount, NewFilesCount, PercentFree, operation, operationCompletionPercentage, Configuration);
         }
     }
 

@@ -168,6 +168,8 @@ namespace Talrarel.Ctd.Devices
                         }
                         continue;
                     }
+                    // A repaired device leaves the list of devices without firmware.
+                    withoutFirmwareChanged |= _devicesWithoutFirmware.RemoveAll(d => d.SerialNumber == connection.SerialNumber && !d.IsBusy) > 0;
                     var device = _devices.FirstOrDefault(d => d.SerialNumber == connection.SerialNumber);
                     if (device == null)
                     {
