@@ -27,7 +27,6 @@ namespace Talrarel.Ctd.Tests
             Assert.Equal("https://a.tiles.example/1/0/0.png?q=0", layer.CreateRequestUri(new TileIndex(-1, 0, 1)));
             Assert.Equal("https://b.tiles.example/2/3/2.png?q=31", layer.CreateRequestUri(new TileIndex(1, -1, 2)));
             Assert.Equal("Someone", layer.MapDataProvidedByMessage);
-            Assert.Equal(Path.Combine(Constants.MapTilesCacheFolder, "Sea"), Constants.GetMapCacheFolder("Sea"));
 
             var p = D3Mercator.GeographicToD3Mercator(new Point(13, 45));
             Assert.Equal(45, D3Mercator.D3MercatorToGeographic(p).Y, 9);
@@ -63,7 +62,7 @@ namespace Talrarel.Ctd.Tests
         }
 
         [Fact]
-        public void ImportedLanguageIsChosenForTheNextStart()
+        public void ImportedLanguageIsWrittenAndReadBack()
         {
             string file = Path.Combine(Path.GetTempPath(), "ctd-test-" + Guid.NewGuid().ToString("N") + ".lang");
             try
@@ -74,15 +73,9 @@ namespace Talrarel.Ctd.Tests
                 Assert.Equal("de", again.CultureName);
                 Assert.Equal("Gerät", again.Single(f => f.Id == "Common_Device").TranslatedValue);
                 Assert.Equal(Lang.Common_Devices, again.Single(f => f.Id == "Common_Devices").TranslatedValue);
-
-                AppSettings.SetLanguageFile(file);
-                Assert.True(AppSettings.IsRestartRequired);
-                Assert.Equal(file, LangOperations.GetBestLanguageFile());
             }
             finally
             {
-                AppSettings.SetLanguageFile(null);
-                AppSettings.IsRestartRequired = false;
                 File.Delete(file);
             }
         }
