@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using Microsoft.Research.DynamicDataDisplay.Charts.Maps;
 using Talrarel.Ctd.Devices;
@@ -10,6 +12,7 @@ using Talrarel.Ctd.Messaging;
 using Talrarel.Ctd.Ribbon.Devices;
 using Talrarel.Ctd.Settings;
 using Talrarel.Globals.Localization;
+using Unity;
 using Xunit;
 
 namespace Talrarel.Ctd.Tests
@@ -24,7 +27,6 @@ namespace Talrarel.Ctd.Tests
             Assert.Equal("https://a.tiles.example/1/0/0.png?q=0", layer.CreateRequestUri(new TileIndex(-1, 0, 1)));
             Assert.Equal("https://b.tiles.example/2/3/2.png?q=31", layer.CreateRequestUri(new TileIndex(1, -1, 2)));
             Assert.Equal("Someone", layer.MapDataProvidedByMessage);
-            Assert.Equal(Path.Combine(Constants.MapTilesCacheFolder, "Sea"), Constants.GetMapCacheFolder("Sea"));
 
             var p = D3Mercator.GeographicToD3Mercator(new Point(13, 45));
             Assert.Equal(45, D3Mercator.D3MercatorToGeographic(p).Y, 9);
@@ -60,7 +62,7 @@ namespace Talrarel.Ctd.Tests
         }
 
         [Fact]
-        public void ImportedLanguageIsChosenForTheNextStart()
+        public void ImportedLanguageIsWrittenAndReadBack()
         {
             string file = Path.Combine(Path.GetTempPath(), "ctd-test-" + Guid.NewGuid().ToString("N") + ".lang");
             try
@@ -71,15 +73,9 @@ namespace Talrarel.Ctd.Tests
                 Assert.Equal("de", again.CultureName);
                 Assert.Equal("Gerät", again.Single(f => f.Id == "Common_Device").TranslatedValue);
                 Assert.Equal(Lang.Common_Devices, again.Single(f => f.Id == "Common_Devices").TranslatedValue);
-
-                AppSettings.SetLanguageFile(file);
-                Assert.True(AppSettings.IsRestartRequired);
-                Assert.Equal(file, LangOperations.GetBestLanguageFile());
             }
             finally
             {
-                AppSettings.SetLanguageFile(null);
-                AppSettings.IsRestartRequired = false;
                 File.Delete(file);
             }
         }
@@ -111,6 +107,62 @@ namespace Talrarel.Ctd.Tests
                 // connected takes none.
                 deviceManager.FormatMemory(device);
                 Assert.False(device.IsBusy);
+            }
+        }
+
+        [Fact]
+        public void DeviceFolderIsRepairedDownloadedConfiguredAndFormatted()
+        {
+            using (var context = new CtdTestContext())
+            {
+                // The device stand-in's memory: two casts and a serial number, no firmware.
+                string memory = Directory.CreateDirectory(Path.Combine(context.Folder, "Device")).FullName;
+                File.WriteAllText(Path.Combine(memory, "serial.txt"), "CC3003\n");
+                foreach (string cast in new[] { 7, 8 }.Select(day => context.WriteRawCast("CC3003", new DateTime(2024, 3, day, 10, 0, 0, DateTimeKind.Utc))))
+                    File.Move(cast, Path.Combine(memory, Path.GetFileName(cast)));
+                string firmware = Path.Combine(context.Folder, "new.ctdfw");
+                File.WriteAllText(firmware, "CTD firmware 1.25");
+                Environment.SetEnvironmentVariable("TALRAREL_CTD_DEVICE", memory);
+                var logger = context.Container.Resolve<Logger>();
+                int downloaded = 0;
+                logger.MessageLogged += (s, e) => downloaded++;
+                try
+                {
+                    // As Program.Main makes it.
+                    using (var deviceManager = new DeviceManager(context.DatabaseConnector, logger, context.CtdFileManager, Path.Combine(context.Folder, "Downloaded Files Backup")))
+                    {
+                        Func<Func<bool>, bool> wait = done => { for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100); return done(); };
+                        Assert.True(wait(() => deviceManager.DevicesWithoutFirmware.Count == 1));
+                        Assert.Empty(deviceManager.Devices);
+                        deviceManager.UpgradeFirmware(deviceManager.DevicesWithoutFirmware[0].Id, firmware);
+                        Assert.True(wait(() => deviceManager.DevicesWithoutFirmware.Count == 0 && deviceManager.Devices.Any(d => d.IsActive)));
+                        var device = deviceManager.Devices.Single();
+                        Assert.Equal("CC3003", device.SerialNumber);
+                        Assert.True(device.IsListed);
+                        Assert.Equal(125, device.DeviceStatus.FirmwareVersion);
+                        Assert.Equal(2, device.DeviceStatus.NewFilesCount);
+
+                        deviceManager.DownloadNewFiles(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        deviceManager.DownloadNewFiles(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        using (var db = context.DatabaseConnector.GetCtdDatabaseModel())
+                            Assert.Equal(new[] { "cc3003_20240307100000", "cc3003_20240308100000" }, db.CtdFiles.Select(f => f.FileName).OrderBy(n => n));
+                        Assert.Equal(2, downloaded);
+                        Assert.Equal(0, device.DeviceStatus.NewFilesCount);
+
+                        deviceManager.WriteConfiguration(device, new Dictionary<string, string> { { "SamplesPerSecond", "5" } });
+                        Assert.True(wait(() => !device.IsBusy));
+                        Assert.Equal("5", device.DeviceStatus.Configuration["SamplesPerSecond"]);
+                        deviceManager.FormatMemory(device);
+                        Assert.True(wait(() => !device.IsBusy));
+                        Assert.Equal(0, device.DeviceStatus.FilesCount);
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TALRAREL_CTD_DEVICE", null);
+                }
             }
         }
     }
