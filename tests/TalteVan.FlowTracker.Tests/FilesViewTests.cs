@@ -111,6 +111,34 @@ namespace TalteVan.FlowTracker.Tests
         }
 
         [Fact]
+        public void GeneralModeFileOpensWithItsStationsAtTheirXyLocations()
+        {
+            var file = new DataFile(new DataFileProperties { StartTime = T0, EndTime = T0.AddHours(1), SiteName = "Creek" },
+                new DataCollectionConfiguration(DataCollectionMode.General));
+            file.Stations.Add(new Station { Location = 1, LocationY = 2, Depth = 0.5 });
+            file.Stations.Add(new Station { Location = 3, LocationY = -1, Depth = 0.8 });
+            file.Stations[0].PointMeasurements.Add(Point(0.4, Details(0.2)));
+            file.Stations[1].PointMeasurements.Add(Point(0.5, Details(0.4, start: T0.AddMinutes(5))));
+            CalculationsHelper.DataFileRecalculateAll(file, true);
+
+            var model = Open(WriteFt(file));
+            Assert.Equal(2, model.StationsCount);
+            Assert.Equal(new[] { 1.0, 3.0 }, model.EditedStationDataGridList.Select(r => r.LocationX));
+            Assert.Equal(new[] { 2.0, -1.0 }, model.EditedStationDataGridList.Select(r => r.LocationY));
+            Assert.Equal(0.3, model.AverageVelocity, 9);
+        }
+
+        [Fact]
+        public void TwoBeamStationSnrIsTheMeanOfItsTwoBeams()
+        {
+            // The points' samples have 30 and 31 dB on beams 0 and 1 and none on beam 2; the
+            // banks have no points and so no SNR.
+            var model = Open(WriteFt(ComputedSection()));
+            Assert.Equal(new[] { 2, 3, 3, 4 }, model.SnrChartData.Select(p => p.Key));
+            Assert.All(model.SnrChartData, p => Assert.Equal(30.5, p.Value, 9));
+        }
+
+        [Fact]
         public void SettingsAreSavedAsTemplateAndAsTheTemplateMakersCsvRow()
         {
             var model = Open(WriteFt(ComputedSection()));

@@ -310,7 +310,7 @@ namespace TalteVan.UI.Views.Files
             row.Width = stationCalculations.Width;
             row.Discharge = stationCalculations.Discharge;
             var snr = pointCalculations == null ? stationCalculations.Snr : pointCalculations.Snr;
-            row.Snr = snr.IsUndefined ? double.NaN : (snr.Beam0 + snr.Beam1 + snr.Beam2) / snr.GetBeamCount();
+            row.Snr = snr.IsUndefined ? double.NaN : Enumerable.Range(0, snr.GetBeamCount()).Average(b => snr.GetItem(b));
             row.Temperature = point == null || point.SampleStatistics.Temperature == null ? stationCalculations.Temperature : point.SampleStatistics.Temperature.Average;
             row.DepthMeasured = point == null || point.SampleStatistics.ProbeDepth == null ? double.NaN : point.SampleStatistics.ProbeDepth.Average;
             row.AveragePressureDepth = row.DepthMeasured;
@@ -435,7 +435,7 @@ namespace TalteVan.UI.Views.Files
                 var station = raw.Clone();
                 station.Location = general ? row.LocationX : row.Location;
                 station.LocationY = row.LocationY;
-                station.Depth = dataFile.Configuration.Discharge.DischargeEquation == DischargeEquation.Japanese ? row.Depth1 : row.Depth;
+                station.Depth = !general && dataFile.Configuration.Discharge.DischargeEquation == DischargeEquation.Japanese ? row.Depth1 : row.Depth;
                 station.Depth2 = row.Depth2;
                 station.StationType = row.StationType;
                 station.VelocityMethod = row.VelocityMethod;
@@ -480,13 +480,16 @@ namespace TalteVan.UI.Views.Files
             add(Lang.PC_OpenFile_FileTab_Settings_QualityControlSettings_SpikeThreshold, Measurements.FractionPercent, r.QualityControl.SpikeThreshold, e.QualityControl.SpikeThreshold);
             add(Lang.PC_OpenFile_FileTab_Settings_QualityControlSettings_VelocityAngle, Measurements.Angle, r.QualityControl.VelocityAngleForWarning, e.QualityControl.VelocityAngleForWarning);
             add(Lang.PC_OpenFile_FileTab_Settings_QualityControlSettings_TiltAngle, Measurements.Angle, r.QualityControl.TiltAngleForWarning, e.QualityControl.TiltAngleForWarning);
-            add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeCaution, Measurements.FractionPercent, r.Discharge.MaxStationDischargeForCaution, e.Discharge.MaxStationDischargeForCaution);
-            add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeWarning, Measurements.FractionPercent, r.Discharge.MaxStationDischargeForWarning, e.Discharge.MaxStationDischargeForWarning);
-            add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDepthChangeWarning, Measurements.FractionPercent, r.Discharge.MaxDepthChangeForWarning, e.Discharge.MaxDepthChangeForWarning);
-            add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxSpacingChangeWarning, Measurements.FractionPercent, r.Discharge.MaxSpacingChangeForWarning, e.Discharge.MaxSpacingChangeForWarning);
+            if (r.Discharge != null)
+            {
+                add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeCaution, Measurements.FractionPercent, r.Discharge.MaxStationDischargeForCaution, e.Discharge.MaxStationDischargeForCaution);
+                add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeWarning, Measurements.FractionPercent, r.Discharge.MaxStationDischargeForWarning, e.Discharge.MaxStationDischargeForWarning);
+                add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDepthChangeWarning, Measurements.FractionPercent, r.Discharge.MaxDepthChangeForWarning, e.Discharge.MaxDepthChangeForWarning);
+                add(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxSpacingChangeWarning, Measurements.FractionPercent, r.Discharge.MaxSpacingChangeForWarning, e.Discharge.MaxSpacingChangeForWarning);
+            }
             if (r.AveragingTime != e.AveragingTime)
                 changes.AppendLine(Lang.PC_OpenFile_FileTab_Settings_DataCollectionSettings_AveragingTime + ": " + r.AveragingTime.TotalSeconds + " -> " + e.AveragingTime.TotalSeconds);
-            if (r.Discharge.DischargeEquation != e.Discharge.DischargeEquation)
+            if (r.Discharge != null && r.Discharge.DischargeEquation != e.Discharge.DischargeEquation)
                 changes.AppendLine(Lang.PC_OpenFile_FileTab_Settings_DischargeSettings_DischargeEquationType + ": " + r.Discharge.DischargeEquation.Translate() + " -> " + e.Discharge.DischargeEquation.Translate());
             return changes.ToString().TrimEnd();
         }
