@@ -8,6 +8,7 @@ using TalteVan.Framework;
 using TalteVan.Framework.Communication.Probe;
 using TalteVan.Framework.Configuration;
 using TalteVan.Framework.Data;
+using TalteVan.Framework.Data.Calculations;
 using TalteVan.Framework.Data.Probe;
 using TalteVan.Framework.Data.Probe.Diagnostics;
 using TalteVan.Framework.Device;
@@ -35,11 +36,20 @@ namespace TalteVan.FlowTracker.Desktop.Tests
         {
             var model = new DataCollectionModel();
             model.DataFile = new DataFile(new DataFileProperties { SiteName = "Creek", SiteNumber = "7" }, new DataCollectionConfiguration(DataCollectionMode.Discharge));
+            // A beam check at the start of the file, stored and listed as the beam check screen does.
+            var sample = new DiagnosticsSample(DateTime.UtcNow, new AdvData(new XyzData(0, 0, 0), new BeamData(30, 31, double.NaN), BeamData.UndefinedValue),
+                new SensorData(15, 1466, 1, 12, new XyzData(0, 0, -1)), new BoundaryData(1, 1, 0.005), new double[0], new DiagnosticsBeamData[0]);
+            var beamCheck = new BeamCheck(Guid.NewGuid(), FrameworkSettings.GetHandheldInfo(),
+                new ProbeInfo("ADV", "P1", "2.1", 2, new BeamStatistics[0], false, new XyzData(0, 0, 0), 0, 0, null), new[] { sample }, QualityControlWarnings.None);
+            model.BeamChecksSaveData(beamCheck);
+            model.DataFile.BeamChecks.Add(new BeamCheckSummary(beamCheck));
+            model.DataFileSave();
             model.DataFileAddOrUpdateStation(new Station { StationType = StationType.RightBank, Location = 4 });
             model.DataFileAddOrUpdateStation(new Station { StationType = StationType.LeftBank, Location = 0 });
 
             // A program started again continues the measurement in progress.
             Assert.Equal(new[] { 0.0, 4.0 }, new DataCollectionModel().DataFile.Stations.Select(s => s.Location).ToArray());
+            Assert.Equal(beamCheck.Id, new DataCollectionModel().DataFile.BeamChecks.Single().Id);
 
             model.DataFileMoveToCompleted(percent => { });
 
@@ -47,6 +57,7 @@ namespace TalteVan.FlowTracker.Desktop.Tests
             var written = new DataFileComplete(DataFileManager.GetFullPath(folder, DataFileManager.GetFiles(folder).Single())).GetDataFile();
             Assert.Equal("Creek", written.Properties.SiteName);
             Assert.Equal(new[] { StationType.LeftBank, StationType.RightBank }, written.Stations.Select(s => s.StationType).ToArray());
+            Assert.Equal(beamCheck.Id, written.BeamChecks.Single().Id);
             Assert.Null(model.DataFile);
             Assert.Null(new DataCollectionModel().DataFile);
         }

@@ -113,14 +113,13 @@ namespace TalteVan.UI.Core
         }
 
         /// <summary>
-        /// Stores the beam check beside the data file and lists it in the data file; the caller
+        /// Stores the beam check beside the data file; the caller lists it in the data file and
         /// saves the data file.
         /// </summary>
         public void BeamChecksSaveData(BeamCheck beamCheck)
         {
             GlobalUtilities.CreateFolderIfMissing(BeamChecksFolder);
             beamCheck.Serialize().Save(Path.Combine(BeamChecksFolder, beamCheck.GetFileName()));
-            _dataFile.BeamChecks.Add(new BeamCheckSummary(beamCheck));
         }
 
         public void InProgressStationSave()
