@@ -136,14 +136,14 @@ namespace G4CompassMath.Tests
         }
 
         [Theory]
-        [InlineData(25.0, 0.0)]        // mean field 12300: each stdev gains (12300 - 10000) / 5000
-        [InlineData(40.0, 500.0)]      // mean field 19700: every stdev is set to 500 first
-        public void StrongFieldsAddToThePassScore(double fieldScale, double floor)
+        // |Field| = sqrt(200² + 450²) = 492.443, so the mean field is 492.443 * fieldScale.
+        [InlineData(25.0, 0.462)]      // mean 12311.07: each stdev gains (12311.07 - 10000) / 5000 = 0.462
+        [InlineData(40.0, 501.940)]    // mean 19697.72: every stdev is set to 500, then gains 1.940
+        public void StrongFieldsAddToThePassScore(double fieldScale, double expectedScore)
         {
             var calibration = Calibrate(Samples(600, 20, 20, Identity, HardIron, fieldScale), CalType.kCompassCal_3D);
-            var stats = calibration.MasterPass.Statistics;
 
-            Assert.InRange(stats.PassScore - floor - (stats.MeanMagnitude - 10000) / 5000, 0, 0.01);
+            Assert.InRange(calibration.MasterPass.Statistics.PassScore - expectedScore, -0.001, 0.01);
         }
 
         [Fact]
