@@ -73,17 +73,13 @@ namespace TalteVan.Framework.Tests
             file.Configuration.Discharge.DischargeUncertainty = DischargeUncertainty.Iso;
             CalculationsHelper.DataFileRecalculateAll(file, true);
 
-            // Each panel lies between two verticals: trapezoid area times the mean velocity (the
-            // banks have none of their own).
-            double q = 0, area = 0;
-            for (var i = 0; i < X.Length - 1; i++)
-            {
-                var a = (X[i + 1] - X[i]) * (D[i] + D[i + 1]) / 2;
-                area += a;
-                q += a * (V[i] + V[i + 1]) / 2;
-            }
-            Assert.Equal(q, file.Calculations.Discharge, 9);
-            Assert.Equal(area, file.Calculations.Area, 9);
+            // Mean-section, worked for these stations: each 1 m panel lies between two verticals,
+            // its trapezoid area times the mean of their velocities (the banks have none of their
+            // own). Areas 0.35, 0.65, 0.9, 0.85, 0.55, 0.3 m2 (3.6 m2); velocities 0.15, 0.35,
+            // 0.45, 0.55, 0.65, 0.35 m/s; panel discharges 0.0525, 0.2275, 0.405, 0.4675, 0.3575,
+            // 0.105 m3/s.
+            Assert.Equal(1.615, file.Calculations.Discharge, 9);
+            Assert.Equal(3.6, file.Calculations.Area, 9);
             Assert.False(double.IsNaN(file.Calculations.UncertaintyIso.Overall));
             Assert.True(double.IsNaN(file.Calculations.UncertaintyIve.Overall)); // IVE is defined for mid-section only
         }
