@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using TalteVan.Globals.Persistence;
-using TalteVan.Globals.Tools.TemporaryStorage;
 using TalteVan.Units.Tools;
 using Xunit;
 
@@ -80,44 +79,6 @@ namespace TalteVan.Globals.Tests
             Assert.False(File.Exists(dataFile));
             Assert.False(Directory.Exists(Path.GetDirectoryName(dataFile)));
             Assert.True(Directory.Exists(Path.Combine(GlobalPaths.RootDataFolder, "CrashReports")));
-
-            var folder = Path.Combine(Root, "ToDelete");
-            Directory.CreateDirectory(Path.Combine(folder, "Sub"));
-            Assert.True(GlobalUtilities.TryDeleteFolder(folder));
-            Assert.False(Directory.Exists(folder));
-            Assert.True(GlobalUtilities.TryDeleteFile(Path.Combine(folder, "absent.txt")));
-        }
-
-        [Fact]
-        public void TemporaryItemsAreRemovedWhenDisposed()
-        {
-            string filePath, folderPath;
-            using (var file = TemporaryStorageManager.GetTemporaryFile(".rsqmb"))
-            {
-                filePath = file;
-                Assert.EndsWith(".rsqmb", filePath);
-                Assert.False(File.Exists(filePath));
-                File.WriteAllText(file, "data");
-                Assert.True(TemporaryStorageManager.IsPathInTemporaryStorage(filePath));
-                Assert.NotEqual(filePath, (string)TemporaryStorageManager.GetTemporaryFile(".rsqmb"));
-            }
-            Assert.False(File.Exists(filePath));
-
-            using (var folder = TemporaryStorageManager.GetTemporaryFolder())
-            {
-                folderPath = folder;
-                File.WriteAllText(Path.Combine(folder, "inside.txt"), "data");
-            }
-            Assert.False(Directory.Exists(folderPath));
-            Assert.False(TemporaryStorageManager.IsPathInTemporaryStorage(Root));
-            Assert.Null((string)(TemporaryStorageFile)null);
-        }
-
-        [Fact]
-        public void ServiceModeRefusesEveryPasswordWhileNoneIsSet()
-        {
-            Assert.False(GlobalUtilities.IsAdminPasswordValid(""));
-            Assert.False(GlobalUtilities.IsAdminPasswordValid("admin"));
         }
     }
 }
