@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using TalteVan.Framework.Device;
 using TalteVan.Globals.HardwareLibraryMappings;
 using Xunit;
 
@@ -44,9 +43,9 @@ namespace TalteVan.BoardTest.Tests
 
                 // Skipping the colours runs the brightness checks, each on accepting the last.
                 Assert.Contains("ScreenBrightness: Maximum", press('p'));
-                press('a');
+                Assert.Contains("ScreenBrightness: Medium", press('a'));
+                Assert.Equal(30u, HardwareBridge.MainboardLcdBrightness); // duty cycle 20000 of 65536 is 30 %
                 Assert.Contains("ScreenBrightness: Minimum", press('a'));
-                Assert.Equal((uint)ScreenBrightness.Minimum.GetDutyCycle() / 655, HardwareBridge.MainboardLcdBrightness);
                 press('a');
                 Assert.Contains("Verify that the white frame is visible", press('a'));
                 Assert.Equal(4, view.Controls.OfType<Panel>().Count());
