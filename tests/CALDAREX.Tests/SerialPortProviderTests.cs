@@ -26,7 +26,9 @@ namespace CALDAREX.Tests
             provider.ClosePort(port);
             Assert.False(port.IsOpen);
 
+            // Rate 0, as the port scanner opens, leaves the port at the serial default of 9600.
             port = (ComPort)provider.OpenSerialPort(portName, 0);
+            Assert.Equal(9600, port.BaudRate);
             provider.ClosePort(port);
         }
 
