@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Components3;
+using csmatio.io;
 using csmatio.types;
 using Moq;
 using Talrarel.BusinessLogic.Export;
@@ -118,6 +120,11 @@ namespace Talrarel.BusinessLogic.Devices.Tests
             Assert.All(new[] { "FlowData_Depth", "FlowData_Flow", "FlowData_Vel", "FlowData_InstrumentHeight", "Profile_X_Vel" }, name => Assert.IsType<MLChar>(units[name]));
             Assert.Equal("System_Id", systemId.Name);
             Assert.All(new[] { "InstrumentType", "InstrumentVersion", "SerialNumber", "InstrumentSubType" }, name => Assert.IsType<MLChar>(systemId[name]));
+            // The configuration has the elite option, so the sub-type written is IQ Plus (IQ Std
+            // without it).
+            var path = Path.Combine(_folder, "export.mat");
+            new MatFileWriter(path, new[] { systemId["InstrumentSubType"] }, false);
+            Assert.Contains("IQ Plus", Encoding.Unicode.GetString(System.IO.File.ReadAllBytes(path)));
         }
     }
 }
