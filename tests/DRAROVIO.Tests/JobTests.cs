@@ -94,30 +94,6 @@ namespace DRAROVIO.Tests
         }
 
         [Fact]
-        public void ExportsFenceFileOfTheLine()
-        {
-            using (var s = new Survey())
-            {
-                var segy = s.Read(s.WriteSegy("line1.sgy", 5, 300, (t, i) => i == 100 ? 1000 : 1));
-                segy.generateImage(new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true });
-                s.LoadTracks();
-                s.Main.seabed.calcSeabed(ref segy, 1.0, 0, false);
-                new Fence(s.Main).exportToFile();
-
-                using (var r = new BinaryReader(File.OpenRead(Path.Combine(s.Dir, "DRAROVIO", "line1.sgy.fence"))))
-                {
-                    Assert.Equal(300, r.ReadInt32());
-                    Assert.Equal(5, r.ReadInt32());
-                    r.ReadInt32();
-                    var x = Enumerable.Range(0, 5).Select(i => r.ReadDouble()).OrderBy(v => v);
-                    Assert.Equal(new[] { 500000.0, 500010, 500020, 500030, 500040 }, x);
-                }
-                s.Main.frmSet.UpdateFenceFiles(s.Dir + "\\DRAROVIO\\");
-                Assert.Equal(new object[] { "line1.sgy" }, s.Main.frmSet.lstFenceFiles.Items.Cast<object>());
-            }
-        }
-
-        [Fact]
         public void SavesAndLoadsConfiguration()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");

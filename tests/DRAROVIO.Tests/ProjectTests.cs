@@ -55,7 +55,13 @@ namespace DRAROVIO.Tests
                 Assert.Equal(40, rows.Length);
                 Assert.StartsWith("500390.00,6000000.00,4.", rows[39]);
                 using (var r = new BinaryReader(File.OpenRead(Path.Combine(s.Dir, "DRAROVIO", "L2.sgy.fence"))))
+                {
                     Assert.Equal(new[] { 300, 40 }, new[] { r.ReadInt32(), r.ReadInt32() });
+                    r.ReadInt32();
+                    // the 40 traces of L2 lie 10 m apart eastwards from 500000 m
+                    var x = Enumerable.Range(0, 40).Select(i => r.ReadDouble()).OrderBy(v => v).ToArray();
+                    Assert.Equal(Enumerable.Range(0, 40).Select(i => 500000.0 + 10 * i), x);
+                }
                 Assert.Equal(new object[] { "L2.sgy" }, s.Main.frmSet.lstFenceFiles.SelectedItems.Cast<object>());
             }
         }
