@@ -1,6 +1,8 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TalteVan.AppLogic.DataCollection;
+using TalteVan.AppLogic.Screens.Stationary.DataEditing;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.AppLogic.Tools;
 using DataCollectionProcess = TalteVan.Framework.Data.DataCollectionProcess;
@@ -19,7 +21,9 @@ namespace TalteVan.AppLogic.Tests
         /// replays the recording shipped with it, station by station as the program's add-station
         /// handler does it: the instrument's preview starts, the ready check waits for its samples,
         /// and the station is added; a station with data ends after its averaging interval, as
-        /// the real-time toolbar ends it. Two edges and three stations get their discharge.
+        /// the real-time toolbar ends it. Each station is set in the station dialog's screen model,
+        /// built as the add-station handler builds it, which shows its distance from the station
+        /// before it. Two edges and three stations get their discharge; one is edited in the dialog.
         /// Deleting the selected station, as the toolbar's delete does, removes it and its data;
         /// finishing saves the section, which reopens the same.
         /// </summary>
@@ -40,11 +44,25 @@ namespace TalteVan.AppLogic.Tests
                            return new StationaryDataSessionModel((StationaryDataSession)DataCollectionSessionFilesManager.DataSession);
                        }))
                 {
-                    void Add(Station station)
+                    StationConfigurationScreenModel Dialog(Station station, bool allowAddEdge) => new StationConfigurationScreenModel(station, allowAddEdge,
+                        session.Stations.Select(s => s.Station).ToList(), session.StationarySetup.SystemConfiguration.GpsProjectionLine, false,
+                        session.StationarySetup.SystemConfiguration.DischargeMethod);
+                    double Distance(StationConfigurationScreenModel dialog) => double.Parse(dialog.Distance.Text, CultureInfo.CurrentCulture);
+
+                    void Add(Station template, double distance)
                     {
                         // As a user would, after the instrument has finished the previous station.
                         platform.WaitUntil(() => !AppLogicContext.Connection.ConnectionDriver.IsSamplingOrUtilitiesOperationInProgress);
                         platform.Invoke(() => session.DataCollectionMode = StationaryDataCollectionMode.PreviewSampling);
+                        var station = platform.Invoke(() =>
+                        {
+                            using (var dialog = Dialog(template, true))
+                            {
+                                Assert.Equal(distance, Distance(dialog));
+                                Assert.True(dialog.Validate());
+                                return dialog.GetResult();
+                            }
+                        });
                         // The ready check waits for the preview's samples.
                         Assert.False(platform.Invoke(() => session.CheckConditionsAcceptableToStartDataCollection(station, out _, out _, out _)));
                         var depthLock = double.NaN;
@@ -57,10 +75,11 @@ namespace TalteVan.AppLogic.Tests
                         platform.Invoke(() => session.FinishStationDataCollection(true));
                     }
 
-                    Add(Station(StationType.LeftBank, 0));
-                    foreach (var location in new[] { 5.0, 10, 15 })
-                        Add(Station(StationType.OpenWater, location));
-                    Add(Station(StationType.RightBank, 20));
+                    Add(Station(StationType.LeftBank, 0), 0);
+                    Add(Station(StationType.OpenWater, 4), 4);
+                    Add(Station(StationType.OpenWater, 10), 6);
+                    Add(Station(StationType.OpenWater, 17), 7);
+                    Add(Station(StationType.RightBank, 20), 3);
 
                     platform.Invoke(() =>
                     {
@@ -73,10 +92,20 @@ namespace TalteVan.AppLogic.Tests
                         Assert.All(Enumerable.Range(1, 3), i => Assert.True(totals[i] > totals[i - 1]));
                         Assert.Equal(totals[3], totals[4]);
 
+                        // Edit station: the fourth station, 7 m past the third, is moved to 16 m.
+                        using (var dialog = Dialog(session.Stations[3].Station, false))
+                        {
+                            Assert.Equal(7, Distance(dialog));
+                            dialog.Location.Text = "16";
+                            Assert.Equal(6, Distance(dialog));
+                            Assert.True(dialog.Validate());
+                            session.UpdateStation(3, dialog.GetResult(), false, false, false, false, false);
+                        }
+
                         session.DisplayHelperAdcpMeasurement.SelectedSampleIndex = 2;
                         var deleted = session.Stations[2].Station.AdcpDataId;
                         session.RemoveStation(session.DisplayHelperAdcpMeasurement.SelectedSampleIndex);
-                        Assert.Equal(new[] { 0.0, 5, 15, 20 }, session.Stations.Select(s => s.Station.Location).ToArray());
+                        Assert.Equal(new[] { 0.0, 4, 16, 20 }, session.Stations.Select(s => s.Station.Location).ToArray());
                         Assert.Equal(new[] { 1, 2, 3, 4 }, session.Stations.Select(s => s.Station.StationNumber).ToArray());
                         Assert.ThrowsAny<IOException>(() => session.RawSession.LoadStationData(deleted));
                         discharge = session.Stations.Last().CalculationsResultsData.StationMeasurementResults.TotalDischarge;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Microsoft.Win32;
+using TalteVan.AppLogic;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.Clients.Wpf.Screens.Stationary.DataEditing;
@@ -104,6 +105,12 @@ namespace TalteVan.Clients.Wpf.Screens.Main
         /// </summary>
         private async void StationaryAddStation(StationType? stationType, Station template)
         {
+            // As the station dialog's Add end edge does: a station or preview just ended may hold
+            // the instrument a little longer, so wait up to 3 seconds for it to be released.
+            var endTime = DateTime.UtcNow.AddSeconds(3);
+            while (DateTime.UtcNow < endTime && (AppLogicContext.Connection.ConnectionDriver?.IsSamplingOrUtilitiesOperationInProgress ?? false))
+                await Task.Delay(20);
+
             if (!(ViewModel?.DataSession is StationaryDataSessionModel dataSession) || !dataSession.IsDataCollection)
                 return;
 

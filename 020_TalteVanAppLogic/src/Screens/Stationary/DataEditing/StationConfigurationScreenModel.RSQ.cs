@@ -72,7 +72,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
 
             _useGpsForLocation = IsUseGpsVisible && station.UseGpsForLocation;
             IsSlushPresent.SelectedNativeValue = !double.IsNaN(station.WaterSurfaceToBottomOfSlush);
-            UpdateStationData(station, station.Location, !IsAddingNewStation, true);
+            UpdateStationData(station, station.Location, true, true);
             IsEdgeOrIsland = IsBankOrIsland(StationType.SelectedNativeValue);
             EnableFlowAngleCorrectionControls = VelocityMethod.SelectedNativeValue == Framework.Data.Stationary.VelocityMethod.Magnitude && !IsEdgeOrIsland;
             EnableDistance = (!_useGpsForLocation || !CanComputeGpsDistance) && (IsAddingNewStation ? _allStations.Count > 0 : station.StationNumber > 1);
