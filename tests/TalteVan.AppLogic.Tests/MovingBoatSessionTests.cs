@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
 using TalteVan.AppLogic.DataCollection;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
+using TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults;
@@ -86,6 +88,31 @@ namespace TalteVan.AppLogic.Tests
                     Assert.True(transect.SamplesLoaded);
                     Assert.Equal(measurement.Samples.Select(s => s.SampleNumber), transect.Samples.Select(s => s.SampleNumber));
                     Assert.Equal(summary.TotalDischarge, transect.Summary.TotalDischarge, 6);
+
+                    // The extrapolation dialog's screen model, as the dialog builds it: OK unchanged
+                    // gives back the same fits and discharge; a constant top and no-slip bottom give
+                    // the discharge the Framework computes for them (top cell, bottom 20 %, 0.1667).
+                    var setup = transect.TransectSetup;
+                    ExtrapolationConfiguration Ok(Action<ExtrapolationConfigurationScreenModel> edit)
+                    {
+                        var dialog = new ExtrapolationConfigurationScreenModel(setup.ExtrapolationConfiguration);
+                        edit(dialog);
+                        Assert.True(dialog.Validate());
+                        return dialog.GetResult();
+                    }
+                    var unchanged = Ok(d => { });
+                    Assert.Equal(setup.ExtrapolationConfiguration.TopExtrapolation.Serialize().ToCompactString(), unchanged.TopExtrapolation.Serialize().ToCompactString());
+                    Assert.Equal(setup.ExtrapolationConfiguration.BottomExtrapolation.Serialize().ToCompactString(), unchanged.BottomExtrapolation.Serialize().ToCompactString());
+                    transect.TransectSetup = setup.CloneWithChanges(extrapolationConfiguration: unchanged);
+                    Assert.Equal(summary.TotalDischarge, transect.Summary.TotalDischarge, 6);
+                    transect.TransectSetup = setup.CloneWithChanges(extrapolationConfiguration: Ok(d =>
+                    {
+                        d.TopExtrapolation.Method.SelectedNativeValue = ExtrapolationMethod.Constant;
+                        d.BottomExtrapolation.Method.SelectedNativeValue = ExtrapolationMethod.NoSlip;
+                    }));
+                    Assert.Equal(new MovingBoatExtrapMethod().CalculateExtrapQ(transect.Samples.Select(s => s.RiverData), setup, transect.GetRiverSystem(),
+                        ExtrapolationMethod.Constant, ExtrapolationMethod.NoSlip, ProfilePartType.NumberOfCells, ProfilePartType.Fraction, 0.1667), transect.Summary.TotalDischarge, 6);
+                    Assert.NotEqual(summary.TotalDischarge, transect.Summary.TotalDischarge, 3);
                 }
             }
         }

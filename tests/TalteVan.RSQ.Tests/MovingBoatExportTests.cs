@@ -2,11 +2,13 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using csmatio.types;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Tests;
 using TalteVan.Framework.Tests.Rsq;
 using TalteVan.Clients.Wpf.Export;
+using TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection;
 using TalteVan.Framework.Data.MovingBoat;
 using Xunit;
 
@@ -101,6 +103,29 @@ namespace TalteVan.RSQ.Tests
                 // Per sample a time line (yy MM dd HH mm ss ff, sample, error flag, ...) among its lines.
                 Assert.Equal(26, agila.Count(l => l != null && l.StartsWith("20 06 01 10 00 ")));
                 Assert.Contains(agila, l => l != null && l.StartsWith("20 06 01 10 00 26 00 26 1 "));
+            });
+        }
+
+        /// <summary>
+        /// Extract subsection, through the dialog's screen model: edits not yet saved (site name,
+        /// minimum SNR) reach the new measurement together with the dialog's edge distance.
+        /// </summary>
+        [Fact]
+        public void ExtractedSubsectionCarriesTheUnsavedEdits()
+        {
+            WithSession((platform, session) =>
+            {
+                var transect = session.AdcpMeasurements[0];
+                var setup = transect.TransectSetup;
+                transect.TransectSetup = setup.CloneWithChanges(siteInformation: setup.SiteInformation.CloneWithChanges(siteName: "Weir 3"),
+                    calculationThresholds: setup.CalculationThresholds.CloneWithChanges(minBeamSnr: 60));
+                var dialog = new ExtractSubsectionDialogModel(transect);
+                dialog.LeftBankDistance.Text = "5";
+                Assert.True(Task.Run(dialog.Extract).Result);
+                var extracted = session.AdcpMeasurements[2].TransectSetup;
+                Assert.Equal("Weir 3", extracted.SiteInformation.SiteName);
+                Assert.Equal(60, extracted.CalculationThresholds.MinBeamSnr);
+                Assert.Equal(5, extracted.EdgeConfiguration.LeftBank.DistanceToBank);
             });
         }
 

@@ -1,5 +1,6 @@
+using System.Globalization;
 using System.IO;
-using System.Linq;
+using System.Text.RegularExpressions;
 using TalteVan.AppLogic;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.AppLogic.Tests;
@@ -8,6 +9,10 @@ using TalteVan.Clients.Wpf.Tools.PrintableReports.ReportGeneration;
 using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.HardwareDriver.Connection;
+using TalteVan.Framework.Tests.Rsq;
+using TalteVan.Localization;
+using TalteVan.Units;
+using TalteVan.Units.Tools;
 using Xunit;
 
 namespace TalteVan.RSQ.Tests
@@ -17,7 +22,9 @@ namespace TalteVan.RSQ.Tests
     {
         /// <summary>
         /// A section of two banks and one measured station, collected from the simulated
-        /// instrument: its discharge summary report is saved as HTML and as PDF.
+        /// instrument: its discharge summary report prints the station's discharge and its
+        /// difference from the rated discharge (the same in English units), and is saved as HTML
+        /// and as PDF.
         /// </summary>
         [Fact]
         public void DischargeSummaryReportIsSavedAsHtmlAndPdf()
@@ -47,12 +54,22 @@ namespace TalteVan.RSQ.Tests
                     platform.Invoke(() => session.FinishStationDataCollection(true));
                     platform.Invoke(() => session.AddStation(Station(StationType.RightBank, 10), double.NaN, ProfileType.Invalid));
 
+                    platform.Invoke(() => session.StationarySetup = session.StationarySetup.CloneWithChanges(
+                        qualityConfiguration: session.StationarySetup.QualityConfiguration.CloneWithChanges(ratedDischarge: 20)));
                     var report = platform.Invoke(() => session.GenerateReport(false));
                     var html = BasicHtmlReportGenerator.ToHtml(report, "Section");
                     Assert.Contains("<title>Section</title>", html);
-                    Assert.Contains(Localization.Lang.Common_Stations, html);
-                    var discharge = platform.Invoke(() => session.Stations.Last().CalculationsResultsData.StationMeasurementResults.TotalDischarge);
-                    Assert.True(discharge > 0);
+                    Assert.Contains(Lang.Common_Stations, html);
+                    // The station stands for 5 m between the banks, each metre carrying the flow of
+                    // the 1/6 power law over the 4.2 m depth; the rated discharge is 20 m3/s.
+                    var discharge = 5 * SimulatedAdcp.PowerLaw(0.9)(Crossings.Depth);
+                    Assert.Equal(discharge, double.Parse(Row(html, Lang.Parameters_Summary_TotalDischarge), CultureInfo.CurrentCulture), 3);
+                    var differenceQ = (100 * (discharge - 20) / 20).ToString("F2", CultureInfo.CurrentCulture);
+                    Assert.Equal(differenceQ, Row(html, Lang.Parameters_Stationary_PercentDifferenceQ));
+                    // The same percentage in English units, as the settings switch them.
+                    Measurements.SaveDisplayUnits(MeasurementDisplayDefaults.GetDefaultUnits(UnitType.English));
+                    GlobalLibraryInitializer.ReinitializeAllLibraries();
+                    Assert.Equal(differenceQ, Row(BasicHtmlReportGenerator.ToHtml(platform.Invoke(() => session.GenerateReport(false)), "Section"), Lang.Parameters_Stationary_PercentDifferenceQ));
 
                     var pdf = Path.Combine(platform.InternalDataFolder, "Section.pdf");
                     PrintUtilities.SaveReportAsync(pdf, report).Wait();
@@ -60,5 +77,7 @@ namespace TalteVan.RSQ.Tests
                 }
             }
         }
+
+        private static string Row(string html, string name) => Regex.Match(html, "<td>" + Regex.Escape(name) + "</td><td>([^<]*)</td>").Groups[1].Value;
     }
 }

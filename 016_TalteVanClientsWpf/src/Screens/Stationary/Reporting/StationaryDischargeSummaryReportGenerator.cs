@@ -180,7 +180,7 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
                 // rated 100 give 100 * 10 / 100 = 10. A rated discharge of zero yields an infinite
                 // or NaN result.
                 double dispDifferenceQ = 100.0 * (results.TotalDischarge - stationarySetup.QualityConfiguration.RatedDischarge) / stationarySetup.QualityConfiguration.RatedDischarge;
-                table.AddNameValueRow(Lang.Parameters_Stationary_PercentDifferenceQ, Measurements.WaterSpeed, dispDifferenceQ, false);
+                table.AddNameValueRow(Lang.Parameters_Stationary_PercentDifferenceQ, Measurements.FractionPercent, dispDifferenceQ / 100, false);
 
                 table.AddNameValueRow(Lang.Common_WaterIndependentTemperature, Measurements.Temperature,
                 qualityConfiguration.WaterIndependentTemperature, false);

@@ -37,8 +37,10 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                 : MovingBoatSampleType.Finish;
 
             // The measurement is exported alone to a temporary session file, changed there, and
-            // copied back into this session as a new measurement.
+            // copied back into this session as a new measurement. Its setup is the measurement's
+            // current one, with edits not yet saved to the file.
             var rawSession = Measurement.DataSession.RawSession;
+            var transectSetup = Measurement.TransectSetup;
             var temporaryPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + DataCollectionProcess.MovingBoat.GetPackedFileExtension());
             var subsectionSession = await Task.Run(() =>
             {
@@ -46,8 +48,8 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                 var session = MovingBoatDataSession.OpenPostProcessingSession(temporaryPath);
                 var id = session.ListAdcpMeasurements().Single().MeasurementId;
                 var configuration = session.GetAdcpMeasurementConfiguration(id);
-                var edges = configuration.Setup.EdgeConfiguration;
-                var setup = configuration.Setup.CloneWithChanges(
+                var edges = transectSetup.EdgeConfiguration;
+                var setup = transectSetup.CloneWithChanges(
                     edgeConfiguration: edges.CloneWithChanges(
                         leftBank: edges.LeftBank.CloneWithChanges(distanceToBank: leftBankDistance),
                         rightBank: edges.RightBank.CloneWithChanges(distanceToBank: rightBankDistance)),

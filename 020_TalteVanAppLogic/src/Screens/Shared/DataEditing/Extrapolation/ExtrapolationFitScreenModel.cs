@@ -49,18 +49,18 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
         public ProfilePartScreenModel ProfilePart { get; }
 
         /// <summary>
-        /// Maps the method to its profile part type: Power uses cells, ThreeTwo and Linear use a
-        /// blank part, NoSlip uses a percentage.
+        /// Maps the method to its profile part type as the Framework computes with it: Constant
+        /// uses cells, PowerFit and ThreePointSlope the full profile, NoSlip a fraction.
         /// </summary>
         private void UpdateFieldVisibility()
         {
             switch (Method.SelectedNativeValue)
             {
-                case ExtrapolationMethod.PowerFit:
+                case ExtrapolationMethod.Constant:
                     ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.NumberOfCells;
                     break;
                 case ExtrapolationMethod.ThreePointSlope:
-                case ExtrapolationMethod.Constant:
+                case ExtrapolationMethod.PowerFit:
                     ProfilePart.ProfilePartType.SelectedNativeValue = ProfilePartType.Full;
                     break;
                 case ExtrapolationMethod.NoSlip:
@@ -68,9 +68,9 @@ namespace TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation
                     break;
             }
 
-            // Only ThreeTwo and NoSlip take a coefficient; for other methods the field is hidden
-            // and skipped.
-            Coefficient.IsVisible = Method.SelectedNativeValue == ExtrapolationMethod.ThreePointSlope || Method.SelectedNativeValue == ExtrapolationMethod.NoSlip;
+            // Only PowerFit and NoSlip (computed as a power fit) take a coefficient, the exponent;
+            // for other methods the field is hidden and skipped.
+            Coefficient.IsVisible = Method.SelectedNativeValue == ExtrapolationMethod.PowerFit || Method.SelectedNativeValue == ExtrapolationMethod.NoSlip;
             // An empty field gets the default 0.1667 when it becomes visible, so switching methods
             // never leaves it blank; a typed value is kept.
             if (Coefficient.IsVisible && string.IsNullOrEmpty(Coefficient.Text))
