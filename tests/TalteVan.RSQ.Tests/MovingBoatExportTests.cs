@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using csmatio.types;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
@@ -47,9 +48,13 @@ namespace TalteVan.RSQ.Tests
             WithSession((platform, session) =>
             {
                 var arrays = new MatlabExporter(session.AdcpMeasurements[0]).Export();
-                Assert.Contains("Summary", arrays.Select(a => a.Name));
-                Assert.Contains("Setup", arrays.Select(a => a.Name));
                 Assert.All(arrays, a => Assert.IsType<MLStructure>(a));
+                // The stand-in keeps a double array's values in its private field.
+                double[] Values(string structure, string field) => (double[])typeof(MLDouble).GetField("_real", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(((MLStructure)arrays.Single(a => a.Name == structure))[field]);
+                // Every sample of the flat channel is 4.2 m deep; the instrument sits 0.2 m deep.
+                Assert.Equal(Enumerable.Repeat(Crossings.Depth, 26), Values("Summary", "Depth"));
+                Assert.Equal(new[] { SimulatedAdcp.TransducerDepth }, Values("Setup", "sensorDepth"));
             });
         }
 
