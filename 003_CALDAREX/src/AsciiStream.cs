@@ -151,7 +151,10 @@ namespace CALDAREX
                     // Any partial line longer than 4096 characters is thrown away, which caps
                     // memory use when no CR arrives.
                     if (sb.Length > 4096)
+                    {
                         sb = new StringBuilder();
+                        this.sb = sb;
+                    }
                 }
             }
         }
