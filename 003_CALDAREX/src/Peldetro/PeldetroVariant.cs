@@ -447,7 +447,7 @@ namespace CALDAREX.Peldetro {
     /// </summary>
     public string ToString(string format) {
       if (this.dataType == PeldetroDataType.String)
-        return ((string)this.stringVal).ToString();
+        return this.stringVal;
       if (this.dataType == PeldetroDataType.Byte)
         return this.byteVal.ToString(format);
       if (this.dataType == PeldetroDataType.NumericTypes_Start)
