@@ -56,11 +56,13 @@ namespace CALDAREX.SessionModel
         {
             PreStart(abortHandler);
             yss.StartSampleEx(samplesToCollect, timings, abortHandler);
+            running = true;
         }
         public void Start(System.Threading.WaitHandle abortHandler = null)
         {
             PreStart(abortHandler);
             yss.StartSampling(abortHandler);
+            running = true;
         }
         public void PreStart(System.Threading.WaitHandle abortHandler = null)
         {
@@ -126,6 +128,7 @@ namespace CALDAREX.SessionModel
         {
             // Clearing the parser first marks the sampler stopped even if StopSampling throws.
             ydfParser = null;
+            running = false;
             yss.StopSampling(abortHandler);
         }
 
