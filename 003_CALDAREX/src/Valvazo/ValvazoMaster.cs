@@ -281,6 +281,16 @@ namespace CALDAREX.Valvazo
                     waitTime,
                     statusHandler))
                 {
+                    // Every request lies below totalSize, so an end of file reply means the remote
+                    // file is shorter than the local one.
+                    if (this.IsReadEof())
+                    {
+                        InternalCloseReadTransfer(statusHandler);
+                        throw new C4Exception(
+                            ErrorCode.Valvazo_VerifyFailed,
+                            $"Remote file ends before local size (pos {localPosition})");
+                    }
+
                     // Only the reply for the next expected offset is checked; the local stream is
                     // read strictly in order.
                     if (offset == localPosition)
@@ -386,6 +396,8 @@ namespace CALDAREX.Valvazo
                 throw new C4Exception(ErrorCode.InvalidParameter);
             }
 
+            long streamStartPosition = stream.Position;
+
             uint remotePosition = 0;
             uint localPosition = 0;
 
@@ -413,7 +425,7 @@ namespace CALDAREX.Valvazo
                     (remotePosition - localPosition) < maxPendingBytes)
                 {
                     int bytesRead = stream.ReadIntoByteArray(buf,
-                        adjustedChunkSize);
+                        (int)System.Math.Min((uint)adjustedChunkSize, bytesToSend - remotePosition));
 
                     if (bytesRead != 0)
                     {
@@ -489,9 +501,9 @@ namespace CALDAREX.Valvazo
                         // ack.
                         maxPendingBytes = 1;
 
-                        // This assignment assumes the stream started at position 0, since
-                        // remotePosition is relative to the transfer start.
-                        stream.Position = remotePosition;
+                        // remotePosition is relative to the transfer start, so the stream's
+                        // starting position is added back.
+                        stream.Position = streamStartPosition + remotePosition;
                     }
                 }
 
@@ -518,8 +530,8 @@ namespace CALDAREX.Valvazo
 
                         if (statusHandler.CheckAbort(0))
                         {
-                            throw new CALDAREX.C4Exception(ErrorCode.Aborted,
-                                "User abort");
+                            bCloseOk = false;
+                            break;
                         }
                     }
 
@@ -556,6 +568,11 @@ namespace CALDAREX.Valvazo
                 if (!WaitForOk(5000, statusHandler))
                 {
                     throw new C4Exception(ErrorCode.Valvazo_AbortFailed);
+                }
+
+                if (!bCloseOk)
+                {
+                    throw new CALDAREX.C4Exception(ErrorCode.Aborted, "User abort");
                 }
             }
             else
