@@ -430,7 +430,7 @@ namespace CALDAREX.Ydf
             }
 
 
-            if (ctr.sampleCount != lastCtr.sampleCount && lastCtr.sampleCount != 0 && ctr.sampleCount != state.currentBurst.SampleCount)
+            if (lastCtr.sampleCount != 0 && ctr.sampleCount != state.currentBurst.SampleCount)
             {
                 // mismatch in sample count 
                 Error(ErrorCode.Ydf_OutOfSequenceFrame);

@@ -463,10 +463,9 @@ namespace CALDAREX.Ydf {
 				return;
 			}
 
-			// Rejects a mismatch only when all three differ: the end count disagrees with the
-			// start count, the start count was nonzero, and the end count also disagrees with the
-			// samples actually received.
-			if( ctr.sampleCount != startCtr.sampleCount && startCtr.sampleCount != 0 && ctr.sampleCount != state.currentBurst.SampleCount ) {
+			// Rejects an end count that disagrees with the samples actually received, unless the
+			// start count was zero.
+			if( startCtr.sampleCount != 0 && ctr.sampleCount != state.currentBurst.SampleCount ) {
 				Error(ErrorCode.Ydf_OutOfSequenceFrame);
 				return;
 			}

@@ -431,10 +431,9 @@ namespace CALDAREX.Ydf {
                 Error(filePosition, ErrorCode.Ydf_OutOfSequenceFrame);
                 return;
             }
-            // A count mismatch with the start record is tolerated when the start record gave 0 or
-            // the end count equals the rows received.
-            if (ctr.sampleCount != preCtr.sampleCount
-                && preCtr.sampleCount != 0
+            // An end count that disagrees with the rows received is refused, unless the start
+            // record gave 0.
+            if (preCtr.sampleCount != 0
                 && ctr.sampleCount != state.currentBurst.SampleCount) {
                 Error(filePosition, ErrorCode.Ydf_OutOfSequenceFrame);
                 return;
