@@ -244,7 +244,8 @@ namespace CALDAREX.Collections
                 // Room is reserved up front for the 2-byte prefix, the text and the terminator;
                 // for "abc" that is 6 bytes, with a prefix value of 4.
                 this.EnsureExtraCapacity(strLength + 2 + 1);
-                this.Write<ushort>((ushort)(strLength + 1));
+                ushort prefix = (ushort)(strLength + 1);
+                this.Write(&prefix, 2);
                 if (strLength != 0)
                 {
                     fixed (byte* pBytes = &bytes[0])
@@ -252,7 +253,8 @@ namespace CALDAREX.Collections
                         this.Write(pBytes, (int)strLength);
                     }
                 }
-                this.Write<byte>((byte)0);
+                byte terminator = 0;
+                this.Write(&terminator, 1);
             }
             else
             {
@@ -342,7 +344,8 @@ namespace CALDAREX.Collections
                     throw new C4Exception(ErrorCode.Buffer_StringTooLong);
                 }
                 this.EnsureExtraCapacity(strLength + 2 + 1);
-                this.Write<ushort>((ushort)(strLength + 1));
+                ushort prefix = (ushort)(strLength + 1);
+                this.Write(&prefix, 2);
                 if (strLength != 0)
                 {
                     fixed (byte* pBytes = &bytes[0])
@@ -350,7 +353,8 @@ namespace CALDAREX.Collections
                         this.Write(pBytes, (int)strLength);
                     }
                 }
-                this.Write<byte>((byte)0);
+                byte terminator = 0;
+                this.Write(&terminator, 1);
             }
             else
             {

@@ -488,7 +488,8 @@ namespace CALDAREX.Collections
                 int total = strLength + 2 + 1; // +1 for terminating char
                 EnsureExtraCapacity(total);
 
-                Write<ushort>((ushort)(strLength + 1)); // length includes terminating char
+                ushort prefix = (ushort)(strLength + 1); // length includes terminating char
+                Write(&prefix, 2);
                 if (strLength != 0)
                 {
                     fixed (byte* pSrc = &bytes[0])
@@ -496,14 +497,15 @@ namespace CALDAREX.Collections
                         Write(pSrc, strLength);
                     }
                 }
-                Write<byte>(0);
+                byte terminator = 0;
+                Write(&terminator, 1);
             }
             else
                 throw new C4Exception(ErrorCode.Buffer_DataTypeNotSupported);
 
             PeldetroDataType newDataType = PeldetroDataType_Help.FromClrType(type);
-            // Compared against the current field, which the nested string and view writes above
-            // may already have changed.
+            // Compared against the current field, which the nested view write above may already
+            // have changed.
             if (newDataType != peldetroDataType)
             {
                 if(peldetroDataType == PeldetroDataType.NoData)
