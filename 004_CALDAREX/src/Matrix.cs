@@ -234,7 +234,7 @@ namespace CALDAREX
         public override bool Equals(object o)
         {
             Matrix right = o as Matrix;
-            if (right == null)
+            if ((object)right == null)
             {
                 return false;
             }
