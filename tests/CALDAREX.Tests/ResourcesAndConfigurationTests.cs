@@ -67,5 +67,26 @@ namespace CALDAREX.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void ConfigurationIniKeepsAnAfternoonTime()
+        {
+            var clockType = new PeldetroStructureType("Clock", "", new PeldetroMemberDef("start", new PeldetroType(PeldetroDataType.Time64), 0));
+            var clock = new PeldetroValue(clockType);
+            var start = new DateTime(2021, 6, 1, 15, 30, 0);
+            clock["start"].Set(start);
+            var structs = new PeldetroStructureList { clock };
+            string path = Path.GetTempFileName();
+            try
+            {
+                ConfigurationLoader.SaveConfigurationStructsToIniFile(path, structs);
+                PeldetroStructureList loaded = ConfigurationLoader.LoadConfigurationStructsFromIniFile(path, structs, e => Assert.Fail(e.ToString()));
+                Assert.Equal(start, loaded.FindStructByName("Clock")["start"].Get<DateTime>());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

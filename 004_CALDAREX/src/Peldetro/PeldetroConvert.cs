@@ -37,9 +37,8 @@ namespace CALDAREX.Peldetro
 		{
 			try
 			{
-				// The format uses "hh" (12-hour), so an hour of 13 or more does not parse and the
-				// default is returned; ToString below writes afternoon hours in 12-hour form.
-				return DateTime.ParseExact(val, @"yyyy/MM/dd hh:mm:ss.fff", null);
+				// The format uses "HH" (24-hour), matching the form written by ToString below.
+				return DateTime.ParseExact(val, @"yyyy/MM/dd HH:mm:ss.fff", null);
 			}
 			catch
 			{
@@ -51,7 +50,7 @@ namespace CALDAREX.Peldetro
 		{
 			try
 			{
-				return val.ToString(@"yyyy/MM/dd hh:mm:ss.fff");
+				return val.ToString(@"yyyy/MM/dd HH:mm:ss.fff");
 			}
 			catch
 			{
