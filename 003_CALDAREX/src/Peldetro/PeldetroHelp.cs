@@ -96,14 +96,14 @@ public static class PeldetroHelp
 		ushort yds = DataSize (dataType);
 		string unitName = "";
 		float unitMultiplier = 1;
-		if (dataType == PeldetroDataType.FixedString) {
+		if (PeldetroDataType_Help.IsFixedString (dataType)) {
 			// A fixed string stores its own byte length in place of the table size of 0.
 			yds = buffer.Read<ushort> ();
 		}
-		if (PeldetroDataType_Help.HasUnit (dataType)) {
+		if (!PeldetroDataType_Help.IsFixedString (dataType) && PeldetroDataType_Help.HasUnit (dataType)) {
 			unitName = buffer.ReadName ();
 		}
-		if (PeldetroDataType_Help.HasUnitMultiplier (dataType)) {
+		if (!PeldetroDataType_Help.IsFixedString (dataType) && PeldetroDataType_Help.HasUnitMultiplier (dataType)) {
 			unitMultiplier = buffer.Read<float> ();
 		}
 		return new PeldetroType (dataType, yds, unitName, unitMultiplier);

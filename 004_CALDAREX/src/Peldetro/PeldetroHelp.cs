@@ -93,13 +93,13 @@ namespace CALDAREX.Peldetro
 			float multiplier = 1.0f;
 
 			// Fixed strings carry their own length, replacing the table size of zero.
-			if( dataType == PeldetroDataType.FixedString )
+			if( dataType.IsFixedString() )
 				size = buffer.Read<UInt16>();
 
-			if( dataType.HasUnit() )
+			if( !dataType.IsFixedString() && dataType.HasUnit() )
 				unit = buffer.ReadName();
 
-			if( dataType.HasUnitMultiplier() )
+			if( !dataType.IsFixedString() && dataType.HasUnitMultiplier() )
 				multiplier = buffer.Read<float>();
 
 			return new PeldetroType( dataType, unit, multiplier, size );
