@@ -82,12 +82,12 @@ namespace CALDAREX.Peldetro
 			if( dstUnitIndex != dstRow.baseIndex )
 			{
 				resultConversion.mul = resultConversion.mul * dstRow.unitMultiplier;
-				resultConversion.off = resultConversion.off + dstRow.unitOffset;
+				resultConversion.off = resultConversion.off * dstRow.unitMultiplier + dstRow.unitOffset;
 			}
 
 			resultConversion.mul = resultConversion.mul * ( srcMultiplier / dstMultiplier );
 			// The offset is scaled too, so the result is in units of the destination multiplier.
-			resultConversion.off = resultConversion.off * ( srcMultiplier / dstMultiplier );
+			resultConversion.off = resultConversion.off / dstMultiplier;
 
 			resultConversion.reciprocalMul = 1.0f / resultConversion.mul;
 
@@ -145,9 +145,9 @@ namespace CALDAREX.Peldetro
 
 			if( conversion.intMul != 0 && srcVal.IsInteger32Enough )
 			{
-				Int32 resInt = srcVal.ToInt();
+				Int64 resInt = srcVal.ToInt();
 
-				// Int32 arithmetic; a result outside the Int32 range wraps without an error.
+				// Int64 arithmetic; a result outside the Int32 range goes on to the double path.
 				resInt *= conversion.intMul;
 
 				if( conversion.intDiv != 0 )
@@ -155,7 +155,8 @@ namespace CALDAREX.Peldetro
 
 				resInt += conversion.intOff;
 
-				return resInt;
+				if( resInt >= Int32.MinValue && resInt <= Int32.MaxValue )
+					return (Int32) resInt;
 			}
 
 			double res = srcVal.ToDouble();
