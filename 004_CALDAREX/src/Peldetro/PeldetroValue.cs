@@ -309,10 +309,8 @@ namespace CALDAREX.Peldetro
                   throw new C4Exception(ErrorCode.Peldetro_DataNotFound);
 
                PeldetroType eleT = arType.ElementType;
-               // Element offsets are DataSize*index, relative to this view; the cast to ushort
-               // wraps any offset above 65535, e.g. 4-byte elements at index 20000 give 80000,
-               // which becomes 14464.
-               return new PeldetroValue(dataBuffer, (ushort)(eleT.DataSize*index), eleT);
+               // Element offsets are DataSize*index, relative to this view.
+               return new PeldetroValue(dataBuffer, (int)(eleT.DataSize*index), eleT);
             }
             else
                throw new C4Exception(ErrorCode.Peldetro_DataNotFound);
@@ -349,9 +347,8 @@ namespace CALDAREX.Peldetro
             // and tests for null.
             PeldetroType memT =	typeDef.FindChild(path, false, out offset);
 
-            // The offset found for the path is relative to this value's view and is cast to
-            // ushort, so it wraps above 65535.
-            return new PeldetroValue(dataBuffer, (ushort)offset, memT);
+            // The offset found for the path is relative to this value's view.
+            return new PeldetroValue(dataBuffer, offset, memT);
          }
       }
 
