@@ -370,7 +370,7 @@ namespace CALDAREX.Peldetro{
 		public string ToString( string format ){
 			// The format is ignored for strings. FixedString is not matched here, so it falls
 			// through to the empty result.
-			if( this.dataType == PeldetroDataType.String ) return stringVal.ToString();
+			if( this.dataType == PeldetroDataType.String ) return stringVal;
 			if( this.dataType == PeldetroDataType.Byte ) return byteVal.ToString( format );
 			else if( this.dataType == PeldetroDataType.NumericTypes_Start ) return sbyteVal.ToString( format );
 			else if( this.dataType == PeldetroDataType.Short ) return shortVal.ToString( format );
