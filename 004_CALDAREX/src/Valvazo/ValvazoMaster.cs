@@ -219,6 +219,11 @@ namespace CALDAREX.Valvazo
 				uint crcChecksum;
 				if (WaitForDataSum(out crcChecksum, out nBytesRead, out nOffset, maxWaitTimeMs, statusHandler))
 				{
+					if (IsReadEof())
+					{
+						InternalCloseReadTransfer(statusHandler);
+						throw new C4Exception(ErrorCode.Valvazo_VerifyFailed, String.Format("Inconsistency found at (pos {0}-{1}", targetWritePosition, totalSize));
+					}
 					// Only the reply for the next expected offset is consumed; out-of-order
 					// replies are never buffered.
 					if (nOffset == targetWritePosition)
@@ -283,6 +288,7 @@ namespace CALDAREX.Valvazo
 				options = new ValvazoTransferOptions();
 
 			long fileSize = stream.Size - stream.Position;
+			long streamStartPosition = stream.Position;
 			if (fileSize < bytesToSend)
 				throw new C4Exception(ErrorCode.InvalidParameter);
 
@@ -308,7 +314,7 @@ namespace CALDAREX.Valvazo
 				{
 					if ((nextOffsetToRead - lastReceivedOffset) < nMaxPending)
 					{	// Send new chunk
-						int length = stream.ReadIntoByteArray(buffer, chunkSize);
+						int length = stream.ReadIntoByteArray(buffer, (int)Math.Min((uint)chunkSize, bytesToSend - nextOffsetToRead));
 						if (length != 0)
 						{
 							WriteData(nextOffsetToRead, buffer.Range(0, length));
@@ -369,7 +375,7 @@ namespace CALDAREX.Valvazo
 							}
 						}
 						nMaxPending = 1;
-						stream.Position = nextOffsetToRead;
+						stream.Position = streamStartPosition + nextOffsetToRead;
 					}
 				}
 
@@ -387,7 +393,10 @@ namespace CALDAREX.Valvazo
 						statusHandler.Progress((int)lastReceivedOffset, (int)bytesToSend);
 
 						if (statusHandler.CheckAbort(0))
+						{
+							WriteAbort();
 							throw new C4Exception(ErrorCode.Aborted, "User abort");
+						}
 					}
 					timeLastFrameUpdate.Reset();
 				}
