@@ -52,7 +52,7 @@ namespace CALDAREX.Ydff
 					item.marker == YdffMarker.OtherItemEx)
 				{
 					ERROR(0, ErrorCode.Ydff_DataSectionNotFound, "DataSectionStart not found.");
-					dataSectionOffset = item.fileOffset;
+					dataSectionOffset = item != null ? item.fileOffset : fileStream.Position;
 					break;
 				}
 
@@ -329,7 +329,7 @@ namespace CALDAREX.Ydff
 				ushort type = rawHeader.Read<ushort>(0);
 				// This item kind has no time, so a zero time is used.
 				DateTime time = PlatformSharp.ConvertTime64ToDateTime(0);
-				ushort size = (ushort)rawData.Length;
+				ushort size = (ushort)tmpDataSize;
 				item = new YdffOtherItemEx(itemOffset, type, time, size, rawHeader, rawData);
 			}
 			else if (marker == YdffMarker.OtherItemEx)
@@ -342,7 +342,7 @@ namespace CALDAREX.Ydff
 			else if (marker == YdffMarker.LogMessage)
 			{
 				DateTime time = rawHeader.Read<DateTime>(0);
-				string strmsg = rawData.ReadFixedStringAt(0, rawData.Length);
+				string strmsg = rawData == null ? string.Empty : rawData.ReadFixedStringAt(0, rawData.Length);
 				item = new YdffLogMessage(itemOffset, time, strmsg, rawHeader, rawData);
 			}
 			else if (marker == YdffMarker.PeldetroStructureDef)
