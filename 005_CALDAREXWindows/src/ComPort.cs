@@ -300,6 +300,7 @@ int toread = totalBytes;
 if ( toread > buf16.Length ) toread = buf16.Length;
 // ReadNow caps each read at what is buffered, so every pass reads only data already queued.
 int ntoread = ReadNow(buf16, 0, toread);
+if ( ntoread == 0 ) break;
 totalBytes -= ntoread;
 } while ( totalBytes > 0 );
 }
@@ -350,9 +351,9 @@ public void WriteBuffer(byte[] buffer, Int32 offset, Int32 count)
 {
 if (buffer == null) throw new ArgumentNullException();
 if (!IsOpen) throw new InvalidOperationException();
-if (offset < 0 || count < 0)
+if (offset < 0 || count < 0 || count > buffer.Length - offset)
 {
-if (offset + count >= buffer.Length) throw new ArgumentOutOfRangeException();
+throw new ArgumentOutOfRangeException();
 }
 lock(sec) 
 {
