@@ -104,8 +104,8 @@ namespace Colibri
 			for (int i = 0; i < keypadColumnPins.Length; i++)
 			{
 				GpioPin col = keypadColumnPins[i];
-				// The first column that reads low is driven high, and the rows are read to find
-				// which key it joins; only one key is reported at a time.
+				// Each column that reads low is driven high in turn, and the rows are read to find
+				// which key it joins; the scan stops at the first key, so one key is reported at a time.
 				if (col.Value == false)
 				{
 					col.Direction = PinDirection.Output;
@@ -125,7 +125,7 @@ namespace Colibri
 					// The column goes back to input so the matrix can raise the wakeup interrupt
 					// again.
 					col.Direction = PinDirection.Input;
-					break;
+					if (keyDown >= 0) break;
 				}
 			}
 

@@ -97,8 +97,9 @@ namespace Colibri.Vybrid
           }
           colPin.Value = false;        // back to low
           colPin.Direction = PinDirection.Input;
-          // Only the first low column is scanned, so with several keys held one code is returned.
-          break;
+          // Scanning stops at the first column with a key, so with several keys held one code is returned.
+          if (keyCode >= 0)
+            break;
         }
       }
       return keyCode;
