@@ -65,7 +65,9 @@ namespace Colibri
 			{
 				pressed = isPressed;
 				pressTimeMs = tck;
-				Mainboard.PendButtonEvent(ButtonCode.Power, 0);
+				// Only a press pends the down event; a release within 50 ms of the press is
+				// bounce and pends none.
+				if (isPressed) Mainboard.PendButtonEvent(ButtonCode.Power, 0);
 			}
 		}
 

@@ -63,13 +63,17 @@ namespace Colibri.Vybrid
         // Tick arithmetic stays correct across Environment.TickCount wraparound because the
         // subtraction is done in int.
         int pressTimeMs = tickCount - state.pressTimeMs;
-        // A release 50 ms or less after the press is treated as bounce; state is kept pressed, so
-        // the next edge pends another down event.
+        // A release 50 ms or less after the press is treated as bounce: no event is pended.
         if (pressTimeMs > minPressTimeMs)
         {
           Mainboard.PendButtonEvent(ButtonCode.Power, pressTimeMs);
           state.pressed = false;
           state.pressTimeMs = tickCount;
+        }
+        else
+        {
+          state.pressed = false;
+          return;
         }
       }
       // Runs after a valid release too; then state already matches and no second down event is
