@@ -195,10 +195,10 @@ namespace Colibri
 
 			if ((keyDown < 0) && (currentKey.key >= 0))
 			{
-				currentKey.releaseTimeMs = tck;
-				int pressDuration = tck - currentKey.pressTimeMs;
-				// A release after a press of 40 ms or less is dropped; the key stays current until
-				// the next change.
+				// A release already seen keeps its time, so a press of 40 ms or less stays that
+				// short on later scans and is dropped without a keypress event.
+				if (!currentKey.IsReleased()) currentKey.releaseTimeMs = tck;
+				int pressDuration = currentKey.releaseTimeMs - currentKey.pressTimeMs;
 				if (pressDuration > minPressTimeMs)
 				{
 					if (currentKey.keydownEventRaised == false)
@@ -210,6 +210,9 @@ namespace Colibri
 				}
 				else
 				{   // keypresses which are too short shouldn't count at all
+					// The key is cleared once it has stayed released past the bounce time, so a
+					// bounce within that time is still folded back into the press above.
+					if (tck - currentKey.releaseTimeMs >= maxBounceTimeMs) currentKey.key = -1;
 					return;
 				}
 				currentKey.key = -1;

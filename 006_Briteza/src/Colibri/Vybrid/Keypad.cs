@@ -206,10 +206,11 @@ namespace Colibri.Vybrid
 
       if (newKeyCode < 0 && currentKey.key >= 0) // key released
       {
-        currentKey.releaseTimeMs = tickCountMs;
-        // A press of 40 ms or less is dropped without any event; key is left set, so the next new
-        // key replaces it.
-        if (tickCountMs - currentKey.pressTimeMs > minPressTimeMs)
+        // A release already seen keeps its time, so a press of 40 ms or less stays that short on
+        // later scans and is dropped without any event.
+        if (!currentKey.IsReleased())
+          currentKey.releaseTimeMs = tickCountMs;
+        if (currentKey.releaseTimeMs - currentKey.pressTimeMs > minPressTimeMs)
         {
           // was real key press of long enough time 
 
@@ -225,6 +226,9 @@ namespace Colibri.Vybrid
         }
         else
         {
+          // the key is dropped once it has stayed released past the bounce time
+          if (tickCountMs - currentKey.releaseTimeMs >= maxBounceTimeMs)
+            currentKey.key = -1;
           return;   // we had some fluttering, we can just ignore this previous key at all and wait for the new key to be debounced
         }
 
