@@ -55,7 +55,7 @@ namespace DRAROVIO
         [PreserveSig]
         bool LoadChartW(System.Text.StringBuilder filename, out IntPtr obj);
         [PreserveSig]
-        IntPtr GetFileMasksW([MarshalAs(UnmanagedType.LPWStr)]String buffer, int sz);
+        IntPtr GetFileMasksW([MarshalAs(UnmanagedType.LPWStr)]System.Text.StringBuilder buffer, int sz);
     }
 
     //ichart
