@@ -1192,7 +1192,9 @@ namespace DRAROVIO
             txtScaleMax = frmSet.txtScaleMax.Text;
 
             chkBlankWaterColumn = frmSet.chkBlankWaterColumn.Checked;
-            txtDataOffset = int.Parse(frmSet.txtDataOffset.Text);
+            int offset;
+            if (int.TryParse(frmSet.txtDataOffset.Text, out offset) == true)
+                txtDataOffset = offset;
             cmbCTable = frmSet.cmbCTable.SelectedIndex;
             chkTVG = frmSet.chkTVG.Checked;
             // This is stored as "not user", matching Load: true means exponential.
@@ -1532,11 +1534,12 @@ namespace DRAROVIO
                 chkBlankWaterColumn = frmSet.chkBlankWaterColumn.Checked;
                 changed = true;
             }
-            if (txtDataOffset != int.Parse(frmSet.txtDataOffset.Text))
-            {
-                txtDataOffset = int.Parse(frmSet.txtDataOffset.Text);
-                changed = true;
-            }
+            if (int.TryParse(frmSet.txtDataOffset.Text, out value) == true)
+                if (txtDataOffset != value)
+                {
+                    txtDataOffset = value;
+                    changed = true;
+                }
             if (cmbCTable != frmSet.cmbCTable.SelectedIndex)
             {
                 cmbCTable = frmSet.cmbCTable.SelectedIndex;
