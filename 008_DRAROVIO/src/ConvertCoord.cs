@@ -108,9 +108,9 @@ namespace DRAROVIO
             y_out = (int)Math.Round((y_in - main_form.offsetY) * main_form.zoomY);
             if (main_form.segy.ignore_delay)
             {
-                // The delay is subtracted unscaled, after zooming, so at any zoomY other than 1 it
-                // is not scaled the way the swell term is.
-                y_out -= main_form.segy.getDelaySamples(x_in);
+                // The delay is subtracted after zooming, so it is scaled by zoomY to match the
+                // screen units of y_out.
+                y_out -= (int)Math.Round(main_form.segy.getDelaySamples(x_in) * main_form.zoomY);
             }
         }
 
@@ -133,7 +133,7 @@ namespace DRAROVIO
 
             if (main_form.segy.ignore_delay)
             {
-                y_in += main_form.segy.getDelaySamples(x_out);
+                y_in += (int)Math.Round(main_form.segy.getDelaySamples(x_out) * main_form.zoomY);
             }
             // The swell term is multiplied by zoomY because y is still in screen units at this
             // point, before the divide below.
