@@ -731,7 +731,7 @@ namespace DRAROVIO
 			List<double> xs = new List<double>();
 			List<double> ys = new List<double>();
 			for (int i = 0; i < lines.Length; i++) {
-				string[] vals = lines[i].Split();
+				string[] vals = lines[i].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				double xi, yi;
 				if (vals.Length >= 2 && double.TryParse(vals[0], out xi) && double.TryParse(vals[1], out yi)) {
 					xs.Add(xi);
