@@ -142,11 +142,13 @@ namespace DRAROVIO
         /// <summary>
         /// Converts a latitude floating point value to a string.
         /// </summary>
+        [PreserveSig()]
         IntPtr LatStr([In, MarshalAs(UnmanagedType.LPStr)]
         string b, double lat);
         /// <summary>
         /// Converts a longitude floating point value to a string.
         /// </summary>
+        [PreserveSig()]
         IntPtr LonStr([In, MarshalAs(UnmanagedType.LPStr)]
         string b, double lon);
 
@@ -225,8 +227,10 @@ namespace DRAROVIO
         /// The result is a native pointer, not a managed string, and has to be read with a Marshal
         /// string method.
         /// </summary>
+        [PreserveSig()]
         IntPtr LatStrW([In, MarshalAs(UnmanagedType.LPWStr)]
         string b, double lat);
+        [PreserveSig()]
         IntPtr LonStrW([In, MarshalAs(UnmanagedType.LPWStr)]
         string b, double lon);
 
