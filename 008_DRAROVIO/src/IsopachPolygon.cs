@@ -210,9 +210,9 @@ namespace DRAROVIO
                 {
                     int X = main_form.segy.offScreenBMP.Width - 1 - main_form.line[ref0].nodes[i].X;
                     int Y = main_form.line[ref0].nodes[i].Y;
-                    // In this branch the seabed itself is not null-checked before swellCorrection
-                    // is read, so a loaded seabed object is assumed here.
-                    if (main_form.seabed.swellCorrection != null
+                    // In this branch the seabed may not be loaded, so it is null-checked before
+                    // swellCorrection is read.
+                    if (main_form.seabed != null && main_form.seabed.swellCorrection != null
                             && main_form.frmSet.chkSwellCorrect.Checked)
                         Y += main_form.seabed.swellCorrection[main_form.line[ref0].nodes[i].X];
 
@@ -235,7 +235,7 @@ namespace DRAROVIO
                 {
                     int X = main_form.segy.offScreenBMP.Width - 1 - main_form.line[ref1].nodes[i].X;
                     int Y = main_form.line[ref1].nodes[i].Y;
-                    if (main_form.seabed.swellCorrection != null
+                    if (main_form.seabed != null && main_form.seabed.swellCorrection != null
                             && main_form.frmSet.chkSwellCorrect.Checked)
                         Y += main_form.seabed.swellCorrection[main_form.line[ref1].nodes[i].X];
 
@@ -361,7 +361,7 @@ namespace DRAROVIO
                 {
                     int X = line1.nodes[i].X;
                     int Y = line1.nodes[i].Y;
-                    if (seabed.swellCorrection != null
+                    if (seabed != null && seabed.swellCorrection != null
                             && frmSet.chkSwellCorrect.Checked)
                         Y += seabed.swellCorrection[line1.nodes[i].X];
 
@@ -413,7 +413,7 @@ namespace DRAROVIO
                 {
                     int X = line1.nodes[i].X;
                     int Y = line1.nodes[i].Y;
-                    if (seabed.swellCorrection != null
+                    if (seabed != null && seabed.swellCorrection != null
                             && frmSet.chkSwellCorrect.Checked)
                         Y += seabed.swellCorrection[line1.nodes[i].X];
 
@@ -443,7 +443,7 @@ namespace DRAROVIO
                 {
                     int X = line2.nodes[i].X;
                     int Y = line2.nodes[i].Y;
-                    if (seabed.swellCorrection != null
+                    if (seabed != null && seabed.swellCorrection != null
                             && frmSet.chkSwellCorrect.Checked)
                         Y += seabed.swellCorrection[line2.nodes[i].X];
 
