@@ -309,8 +309,7 @@ namespace DRAROVIO
 
         /// <summary>
         /// This matches the method above but can be cancelled. A cancel leaves a file truncated by
-        /// FileMode.Create with the header count of the full line. On reading, that throws and the
-        /// load gives an empty line.
+        /// FileMode.Create, with the header count set to the number of points already written.
         /// </summary>
         public void write2file(System.ComponentModel.BackgroundWorker worker = null)
         {
@@ -349,6 +348,8 @@ namespace DRAROVIO
 
                     if (worker != null && worker.CancellationPending)
                     {
+                        bw.Seek(0, SeekOrigin.Begin);
+                        bw.Write(i + 1);
                         // program29.2(2019.09.04)
                         // Visual Studio2019でビルドしたときに
                         // 閉じた途端に「BinaryWriter でオブジェクトが廃棄されました。」と言われるのを回避するためにCloseします。
@@ -604,6 +605,8 @@ namespace DRAROVIO
                 // axes must stay paired the same way.
                 X[0] = lat;
                 Y[0] = lon;
+                Plx = lat;
+                Ply = lon;
                 int tnr = main_form.segy.traces.Length - 1;
                 main_form.geo.getLatLonInterp(main_form.vt.tracks, main_form.settings.active_channel_index, tnr, Path.GetFileName(main_form.segy.fname), ref main_form.segy.traces[tnr], out lon, out lat, out lath, out lonh);
                 tmp = string.Format("PTS {0} {1} 0.00", lonh, lath);
