@@ -69,7 +69,7 @@ namespace DRAROVIO
                 {
                     // Edited track times wrap at midnight the same way. Every record after a
                     // backward step is moved forward by 86400 s for each wrap seen so far.
-                    if (time[i] < time[i - 1])
+                    if (time[i] + crossings * 86400 < time[i - 1])
                         crossings++;
                     time[i] += crossings * 86400;
                 }
@@ -102,7 +102,7 @@ namespace DRAROVIO
             // as 86390, 5 becomes 86390, 86405 and the interpolation stays monotonic.
             for (int i = 1; i < time.Length; i++)
             {
-                if (time[i] < time[i - 1])
+                if (time[i] + crossings * 86400 < time[i - 1])
                     crossings++;
                 time[i] += crossings * 86400;
             }
@@ -136,6 +136,8 @@ namespace DRAROVIO
                     Ypos = new double[rt];
 
             interpolateTracks(x, y, out Xpos, out Ypos);
+            if (Xpos == null)
+                return;
 
             int[] easting = new int[rt],
                   northing = new int[rt];
@@ -210,7 +212,7 @@ namespace DRAROVIO
             interpolateTracks(x, y, out Xpos, out Ypos);
                         
             // latency
-            if (latency != 0)
+            if (latency != 0 && Xpos != null)
             {
                 // With more than one channel interleaved, latency is corrected separately for each
                 // channel. Each channel is a separate time series, and mixing them would produce
@@ -497,7 +499,7 @@ namespace DRAROVIO
                 // both time axes line up across a day change.
                 if (j>0)
                 {
-                    if (stime < prevT)
+                    if (stime + crossings * 86400 < prevT)
                         crossings++;
                     stime += crossings * 86400;
                 }
@@ -560,7 +562,7 @@ namespace DRAROVIO
                     // Raw logger trace times may step back by up to 2 s without being taken as a
                     // midnight rollover. Only a larger drop adds another day (86400 s) to this
                     // trace and to every later one.
-                    if (stimes[j] + 2 < stimes[j-1])
+                    if (stimes[j] + crossings * 86400 + 2 < stimes[j-1])
                         crossings++;
                     stimes[j] += crossings * 86400;
                 }

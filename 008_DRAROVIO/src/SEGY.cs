@@ -488,11 +488,13 @@ namespace DRAROVIO
             // back on later loads.
             if (nav.use_nav_from != 0)
             {
-                int start;
-                int end;
+                int start = 0;
+                int end = 0;
                 if (!nav.cachedFileExists(main_form.settings.projectPath, active_channel_index))
                     nav.cacheNavigation(main_form, this, main_form.settings.projectPath, active_channel_index, main_form.settings.latency);
-                nav.readCachedNavigation(traces, main_form.settings.projectPath, active_channel_index, out start, out end);
+                // Without track positions nothing is cached, and the traces keep their own.
+                if (nav.cachedFileExists(main_form.settings.projectPath, active_channel_index))
+                    nav.readCachedNavigation(traces, main_form.settings.projectPath, active_channel_index, out start, out end);
                 // Only traces in start..end have valid coordinates. traces and the trace count are
                 // trimmed to that window, so trace indices then start from start.
                 int diff = end - start;

@@ -62,6 +62,34 @@ namespace DRAROVIO.Tests
         }
 
         [Fact]
+        public void NavigationFromRawLoggerAcrossMidnight()
+        {
+            using (var s = new Survey())
+            {
+                string segy = s.WriteSegy("line1.sgy", 5, 100, (t, i) => 1f);
+                // The traces are timed 23:59:58 to 00:00:02, one a second (hour, minute and
+                // second at header bytes 160 to 165).
+                using (var f = File.OpenWrite(segy))
+                    for (int t = 0; t < 5; t++)
+                    {
+                        int sec = (86398 + t) % 86400;
+                        f.Seek(3600 + t * 640 + 160, SeekOrigin.Begin);
+                        foreach (int v in new[] { sec / 3600, sec / 60 % 60, sec % 60 })
+                            f.Write(new[] { (byte)(v >> 8), (byte)v }, 0, 2);
+                    }
+                // Fixes every 2 s from 23:59:56, moving 20 m a fix; the logger's clock restarts at
+                // midnight.
+                File.WriteAllLines(Path.Combine(s.Dir, "Raw", "line1.raw"), new[] { "FTP NEW 2", "DEV 2 4 \"Navigation\"", "EOH" }
+                    .Concat(Enumerable.Range(0, 5).Select(k => string.Format("POS 2 {0} {1} 7000000", (86396 + 2 * k) % 86400, 700000 + 20 * k))));
+                s.Main.settings.use_nav_from[0] = (int)Navigation.USE_NAV_FROM.RAW;
+                s.Read(segy);
+                s.LoadTracks();
+
+                Assert.Equal(new[] { 700020.0, 700030, 700040, 700050, 700060 }, s.Main.vt.tracks.positions[0].X[0]);
+            }
+        }
+
+        [Fact]
         public void TargetsPersistInTheTargetDatabase()
         {
             using (var s = new Survey())
