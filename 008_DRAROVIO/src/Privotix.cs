@@ -247,10 +247,10 @@ class Geodesy
 
     public bool LoadSurveyINIFile(string projectPath)
     {
-        // Trailing and leading backslashes are stripped so that GetFileName returns the project
+        // Trailing backslashes are stripped so that GetFileName returns the project
         // folder name. For example, C:\Proj\Area1\ looks for C:\Proj\Area1\Area1.ini, and
         // survey32.ini in the same folder is used if that file is absent.
-        projectPath = projectPath.Trim('\\');
+        projectPath = projectPath.TrimEnd('\\');
 
         string iniFile = Path.GetFileName(projectPath) + ".ini";
         iniFilename = projectPath + @"\" + iniFile;
@@ -995,6 +995,8 @@ public class coRTL
                 // Each chart is added to the project before it is stored, so the project can fill
                 // in its index data.
                 pIProject.InitChart(chart); //Must do this to get DProg indexes into recnbr field of gsf_chart_struct
+                if (NDrawObjects == hMaps.Length)
+                    Array.Resize(ref hMaps, hMaps.Length * 2);
                 hMaps[NDrawObjects] = chart;
                 NDrawObjects++;
             }
