@@ -291,7 +291,8 @@ namespace DRAROVIO
                 // The sample format code is read as big-endian first. If that gives a value
                 // outside 0..255, the field is taken to be little-endian and is read as stored.
                 short tmp = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(rbytes, 24));
-                if (tmp < 0 || tmp > 255)
+                bool headerBigEndian = tmp >= 0 && tmp <= 255;
+                if (!headerBigEndian)
                     tmp = BitConverter.ToInt16(rbytes, 24);
                 short dsf = tmp;
                 if (dsf != 1 && dsf != 2 && dsf != 3 && dsf != 5 && dsf != 8)
@@ -302,7 +303,7 @@ namespace DRAROVIO
                 }
                 int nBlocks = 1, i = 0;
                 // check if extended header is present
-                tmp = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(rbytes, 304));
+                tmp = headerBigEndian ? IPAddress.NetworkToHostOrder(BitConverter.ToInt16(rbytes, 304)) : BitConverter.ToInt16(rbytes, 304);
                 if (tmp != 0)
                 {
                     // extended header may be numeric or required to be terminated with ((SEG: EndText))

@@ -115,6 +115,7 @@ namespace DRAROVIO
         public double[] delay_max;
         public int[] maxsamps_delay;
         private Navigation nav;
+        private int nav_start;
         public string fname { get; private set; }
         public int[] swell { get; private set; }
         public int[] bottom { get; private set; }
@@ -231,10 +232,9 @@ namespace DRAROVIO
                 if (data_type == 8)
                     val = Convert.ToDouble((sbyte)(traces[tracenum].bdata[samplenum] + dataOffset));
             }
-            // Here TVG1 is a direct multiplier. generateImage instead uses (1 + TVG1), so the two
-            // can differ for the same table.
+            // TVG1 is applied as (1 + TVG1), the same gain that generateImage uses.
             if (TVG1 != null && !noTVG)
-                return val * TVG1[samplenum];
+                return val * (1 + TVG1[samplenum]);
             else
                 return val;
         }
@@ -441,6 +441,7 @@ namespace DRAROVIO
         {
             worker.ReportProgress(0);
             this.ignore_delay = main_form.frmSet.chkNoDelay.Checked;
+            nav_start = 0;
             string ext = Path.GetExtension(fname).ToLower();
             if (ext.CompareTo(".jsf") == 0)
             {
@@ -502,6 +503,7 @@ namespace DRAROVIO
                 {
                     //update # of traces
                     ntraces[active_channel_index] = diff;
+                    nav_start = start;
 
                     //get subset of traces with valid nav coordinates
                     SEGY_header[] temp = new SEGY_header[diff];
@@ -542,8 +544,10 @@ namespace DRAROVIO
             // falls outside 0..255 means the header is little-endian, and the revision is then
             // read the same way.
             Int16 temp = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(ebuf, 24));
+            bool headerBigEndian = true;
             if (temp < 0 || temp > 255)
             {
+                headerBigEndian = false;
                 temp = BitConverter.ToInt16(ebuf, 24);
                 SEGY_revision = BitConverter.ToInt16(ebuf, 300); 
             }
@@ -562,7 +566,7 @@ namespace DRAROVIO
             int extended_blocks = 0;
             // Byte 304 gives the number of extended textual headers. A positive value means that
             // exact count, and -1 means read until the ((SEG:EndText)) stanza.
-            temp = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(ebuf, 304));
+            temp = headerBigEndian ? IPAddress.NetworkToHostOrder(BitConverter.ToInt16(ebuf, 304)) : BitConverter.ToInt16(ebuf, 304);
             if (temp != 0)
             {
                 j = 0;
@@ -588,9 +592,8 @@ namespace DRAROVIO
                     // however it is spaced.
                     string strAll = System.Text.Encoding.ASCII.GetString(rh);
                     string str = new string(strAll.Where(c => !Char.IsWhiteSpace(c)).ToArray());
-                    // In the open-ended case the counter is incremented twice per block, so the
-                    // seek below depends on this count.
-                    extended_blocks++;
+                    // The counter above is incremented once per block, and the seek below depends
+                    // on this count.
                     if (str.IndexOf("((SEG:EndText))", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         break;
@@ -1035,7 +1038,7 @@ namespace DRAROVIO
                         seis_head.bdata_seabed = new SByte[seis_head.nsamps];
                         for (i = 0; i < seis_head.nsamps; i++)
                         {
-                            seis_head.bdata_orig[i] = Convert.ToSByte(ebuf[i]);
+                            seis_head.bdata_orig[i] = unchecked((SByte)ebuf[i]);
                             if (seis_head.bdata_orig[i] < minval[posnum])
                                 minval[posnum] = seis_head.bdata_orig[i];
                             if (seis_head.bdata_orig[i] > maxval[posnum])
@@ -1117,10 +1120,9 @@ namespace DRAROVIO
                                 else
                                     seis_head.fdata_seabed[o] = Convert.ToSingle(fft_dat1[o]);
                             }
-                            // The second block written to the cache is the original samples again,
-                            // not the fdata_seabed values just computed. The same holds for every
-                            // data type below.
-                            Buffer.BlockCopy(seis_head.fdata_orig, 0, ebuf, 0, seis_head.nsamps * 4);
+                            // The second block written to the cache is the fdata_seabed values just
+                            // computed. The same holds for every data type below.
+                            Buffer.BlockCopy(seis_head.fdata_seabed, 0, ebuf, 0, seis_head.nsamps * 4);
                             mychan_bw[posnum].Write(ebuf, 0, seis_head.nsamps * 4);
                         }
                         else if (data_type == 2)
@@ -1134,7 +1136,7 @@ namespace DRAROVIO
                                 else
                                     seis_head.idata_seabed[o] = Convert.ToInt32(fft_dat1[o]);
                             }
-                            Buffer.BlockCopy(seis_head.idata_orig, 0, ebuf, 0, seis_head.nsamps * 4);
+                            Buffer.BlockCopy(seis_head.idata_seabed, 0, ebuf, 0, seis_head.nsamps * 4);
                             mychan_bw[posnum].Write(ebuf, 0, seis_head.nsamps * 4);
                         }
                         else if (data_type == 3)
@@ -1148,7 +1150,7 @@ namespace DRAROVIO
                                 else
                                     seis_head.sdata_seabed[o] = Convert.ToInt16(fft_dat1[o]);
                             }
-                            Buffer.BlockCopy(seis_head.sdata_orig, 0, ebuf, 0, seis_head.nsamps * 2);
+                            Buffer.BlockCopy(seis_head.sdata_seabed, 0, ebuf, 0, seis_head.nsamps * 2);
                             mychan_bw[posnum].Write(ebuf, 0, seis_head.nsamps * 2);
                         }
                         else if (data_type == 8)
@@ -1162,7 +1164,7 @@ namespace DRAROVIO
                                 else
                                     seis_head.bdata_seabed[o] = Convert.ToSByte(fft_dat1[o]);
                             }
-                            Buffer.BlockCopy(seis_head.bdata_orig, 0, ebuf, 0, seis_head.nsamps);
+                            Buffer.BlockCopy(seis_head.bdata_seabed, 0, ebuf, 0, seis_head.nsamps);
                             mychan_bw[posnum].Write(ebuf, 0, seis_head.nsamps);
                         }
                     }
@@ -1752,11 +1754,11 @@ namespace DRAROVIO
             BinaryReader mychan_fft_br = null;
             int FFTBUFLEN = FFTLEN * 8 * 2;
             byte[] fft_bytes = new byte[FFTBUFLEN];
-            // The spectrum cache is chosen by channel index while processSEGY names it by channel
-            // number. The two agree only when these are equal, and JSF files have no cache.
-            if (File.Exists(fname_processed + String.Format(".{0}.fft", active_channel_index)))
+            // The spectrum cache is named by channel number, as processSEGY names it, and JSF files
+            // have no cache. It is not used when the navigation subset removed leading traces.
+            if (nav_start == 0 && File.Exists(fname_processed + String.Format(".{0}.fft", channel[active_channel_index])))
             {
-                mychan_fft = new FileStream(fname_processed + String.Format(".{0}.fft", active_channel_index), FileMode.Open, FileAccess.Read);
+                mychan_fft = new FileStream(fname_processed + String.Format(".{0}.fft", channel[active_channel_index]), FileMode.Open, FileAccess.Read);
                 mychan_fft_br = new BinaryReader(mychan_fft);
             }
             for (int t = 0; t < ntraces[active_channel_index]; t++)
@@ -1794,8 +1796,8 @@ namespace DRAROVIO
                         }
                     }
                     // Cached spectra are read in sequence, one per valid trace. Skipping or
-                    // reordering traces here would misalign the file. The navigation subset also
-                    // removes leading traces that the cache still holds.
+                    // reordering traces here would misalign the file, so the cache is not opened
+                    // when the navigation subset removed leading traces.
                     if (mychan_fft_br != null)
                     {
                         fft_bytes = mychan_fft_br.ReadBytes(FFTBUFLEN);

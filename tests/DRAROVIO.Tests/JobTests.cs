@@ -25,6 +25,38 @@ namespace DRAROVIO.Tests
         }
     
         [Fact]
+        public void ReadsSegyWithExtendedTextHeader()
+        {
+            using (var s = new Survey())
+            {
+                string path = s.WriteSegy("line1.sgy", 5, 400, (t, i) => 100 * t + i);
+                // One extended textual header ended by its stanza; byte 304 of the binary header
+                // is -1, read up to the stanza.
+                byte[] b = File.ReadAllBytes(path);
+                b[3504] = b[3505] = 0xFF;
+                byte[] ext = System.Text.Encoding.ASCII.GetBytes("((SEG: EndText))".PadRight(3200));
+                File.WriteAllBytes(path, b.Take(3600).Concat(ext).Concat(b.Skip(3600)).ToArray());
+                var segy = s.Read(path);
+
+                Assert.Equal(new[] { 5 }, segy.ntraces.ToArray());
+                Assert.Equal(237.0, segy.getValue(2, 37, true, 0));
+            }
+        }
+
+        [Fact]
+        public void ReadsSegyOfSignedBytes()
+        {
+            using (var s = new Survey())
+            {
+                var segy = s.Read(s.WriteSegy("line1.sgy", 3, 100, (t, i) => i - 50, 8));
+
+                Assert.Equal(8, segy.data_type);
+                Assert.Equal(-13.0, segy.getValue(1, 37, true, 0));
+                Assert.Equal(-50.0, segy.minval[0]);
+            }
+        }
+    
+        [Fact]
         public void PicksReflectorAndExportsXyz()
         {
             using (var s = new Survey())
@@ -70,9 +102,10 @@ namespace DRAROVIO.Tests
                 new TVG().generate(s.Main, segy.maxsamps, out gain);
                 segy.setTVG1(gain);
 
-                // Gain rises from 0 to the set 4 as (e^(2x) - 1) / (e^2 - 1) over the trace.
-                Assert.Equal(40.0, segy.getValue(1, 200), 6);
-                Assert.Equal(40 * (Math.E - 1) / (Math.E * Math.E - 1), segy.getValue(1, 100), 6);
+                // The added gain rises from 0 to the set 4 as (e^(2x) - 1) / (e^2 - 1) over the
+                // trace; samples are multiplied by 1 + gain, as in the image.
+                Assert.Equal(50.0, segy.getValue(1, 200), 6);
+                Assert.Equal(10 + 40 * (Math.E - 1) / (Math.E * Math.E - 1), segy.getValue(1, 100), 6);
                 Assert.Equal(10.0, segy.getValue(1, 100, true));
             }
         }

@@ -32,26 +32,27 @@ namespace DRAROVIO.Tests
         }
 
         /// <summary>
-        /// Writes a big-endian SEG-Y line of IEEE floats (format 5), 50 µs samples, one trace a
-        /// second, traces 10 m apart eastwards; sample(trace, index) gives the amplitudes.
+        /// Writes a big-endian SEG-Y line of IEEE floats (format 5, or signed bytes with format 8),
+        /// 50 µs samples, one trace a second, traces 10 m apart eastwards; sample(trace, index)
+        /// gives the amplitudes.
         /// </summary>
-        public string WriteSegy(string name, int traces, int samples, Func<int, int, float> sample)
+        public string WriteSegy(string name, int traces, int samples, Func<int, int, float> sample, short format = 5)
         {
             string path = Path.Combine(Dir, "Raw", name);
-            WriteFile(path, traces, samples, sample);
+            WriteFile(path, traces, samples, sample, format);
             Main.settings.SEGY_files.Add(path);
             Main.settings.use_nav_from.Add(0);
             Main.settings.raw_nav_device.Add(-1);
             return path;
         }
 
-        public static void WriteFile(string path, int traces, int samples, Func<int, int, float> sample)
+        public static void WriteFile(string path, int traces, int samples, Func<int, int, float> sample, short format = 5)
         {
             using (var w = new BinaryWriter(File.Create(path)))
             {
                 w.Write(new byte[3200]);
                 var bin = new byte[400];
-                Put16(bin, 24, 5);
+                Put16(bin, 24, format);
                 w.Write(bin);
                 for (int t = 0; t < traces; t++)
                 {
@@ -71,7 +72,10 @@ namespace DRAROVIO.Tests
                     Put16(h, 164, (short)t);
                     w.Write(h);
                     for (int s = 0; s < samples; s++)
-                        w.Write(BitConverter.GetBytes(sample(t, s)).Reverse().ToArray());
+                        if (format == 8)
+                            w.Write((sbyte)sample(t, s));
+                        else
+                            w.Write(BitConverter.GetBytes(sample(t, s)).Reverse().ToArray());
                 }
             }
         }
