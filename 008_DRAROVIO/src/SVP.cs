@@ -65,6 +65,10 @@ namespace DRAROVIO
             for (int i = 0; i < nc; i++)
             {
                 String[] parts = lines[i+1].Split(split_chars,StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length < 2)
+                {
+                    return false;
+                }
                 
                 if (!Double.TryParse(parts[0], out svmeters[i]))
                 {
