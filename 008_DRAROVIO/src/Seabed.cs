@@ -151,17 +151,17 @@ namespace DRAROVIO
             int k;
             for (i = ignoreLines; i < segy.ntraces[segy.active_channel_index]; i++)
             {
-                // Unloaded traces repeat the previous pick, but only once an earlier trace has
-                // given a real pick.
-                if (segy.traces[i].nsamps == 0) // possible not all traces have been loaded
+                // Unloaded traces, and traces with no samples past ignoreBeyond, repeat the
+                // previous pick, but only once an earlier trace has given a real pick.
+                if (segy.traces[i].nsamps <= ignoreBeyond) // possible not all traces have been loaded
                 {
                     if (i > 0 && j >= 0)
                         depth[i] = depth[i - 1];
                 }
                 else
                 {
-                    // A trace with no more samples than ignoreBeyond gives an empty or
-                    // negative-length array here.
+                    // Only traces with samples past ignoreBeyond reach here, so the array is
+                    // never empty.
                     double[] vals = new double[segy.traces[i].nsamps - ignoreBeyond];
 
                     for (k = ignoreBeyond; k < segy.traces[i].nsamps; k++)
@@ -703,6 +703,8 @@ namespace DRAROVIO
 
                         tracklon[0] = BAlon;
                         tracklat[0] = BAlat;
+                        lastx = BAlon;
+                        lasty = BAlat;
                         
 
                         int lasti = main_form.segy.traces.Length - 1;
