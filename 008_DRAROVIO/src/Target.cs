@@ -248,7 +248,9 @@ namespace DRAROVIO
                 coTargets.TGTDB_FieldSetInt(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_EVENT, targets[i].@event);
                 coTargets.TGTDB_FieldSetDouble(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_QUALITY, targets[i].quality);
                 coTargets.TGTDB_FieldSetText(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_NOTES, targets[i].notes);
-                coTargets.TGTDB_FieldSetText(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_SYMBOL, targets[i].extra);
+                int vis = (targets[i].visibleDisplay ? 0x1 : 0) | (targets[i].visibleVT ? 0x2 : 0);
+                string extraVis = (string.IsNullOrEmpty(targets[i].extra) ? "" : targets[i].extra + ";") + "visible:" + vis.ToString();
+                coTargets.TGTDB_FieldSetText(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_SYMBOL, extraVis);
                 coTargets.TGTDB_FieldSetDouble(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_ANGLE, targets[i].angle);
                 coTargets.TGTDB_FieldSetDouble(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_DEPTH_BURIAL, targets[i].isopach);
                 coTargets.TGTDB_FieldSetText(db, targets[i].dbase_id, coTargets.TargetField.TGTFLD_SRC_PROGRAM, "DRAROVIO");
@@ -286,8 +288,8 @@ namespace DRAROVIO
                 // The IDs are gathered into one array so that all targets are deleted in a single
                 // native call.
                 coTargets.TGTDB_DeleteTargetList(db, targets.Count, IDs);
-                targets.Clear();
             }
+            targets.Clear();
             // The lookup file is rewritten even without a database. An empty list deletes the
             // file.
             writeLUfile(null);
@@ -364,6 +366,7 @@ namespace DRAROVIO
                         targets[i].visibleVT = visibleVT;
                 }
             }
+            UpdateDatabase(geo, n, setAll);
         }
 
         /// <summary>
