@@ -189,14 +189,19 @@ namespace DRAROVIO
                             }
                         }
                     }
-                    // EndList is only reached when a track matched. A list opened for an unmatched
-                    // profile is never closed, and the NewList of the next file would follow it.
+                    // EndList closes the list for a matched profile. The list opened for an
+                    // unmatched profile is closed and deleted below.
                     gl.EndList();
                     frmFence.call_lists list = new frmFence.call_lists();
                     list.list_number = refl_num;
                     list.num_lists = 1;
                     list.file_number = n;
                     reflector_list.Add(list);
+                }
+                else
+                {
+                    gl.EndList();
+                    gl.DeleteLists(refl_num, 1);
                 }
             }
 
@@ -506,7 +511,7 @@ namespace DRAROVIO
                             break;
                         }
                     }
-                    if (trk_index != tracks.positions.Count)
+                    if (trk_index != tracks.positions.Count && border_end[n] > 0)
                     {  //can be no match, that's OK
                         gl.LineWidth(1f);
                         gl.Begin(OpenGL.GL_LINES);
