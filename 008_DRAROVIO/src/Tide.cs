@@ -167,6 +167,7 @@ namespace DRAROVIO
                     c = 0;
                     continue;
                 }
+                if (c >= 1440) continue;
                 l_dates.Add(new DateTime(d.Year, d.Month, d.Day, c / 60, c % 60, 0));
                 c++;
                 Double r;
