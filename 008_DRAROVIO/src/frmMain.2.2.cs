@@ -180,9 +180,11 @@ namespace DRAROVIO
                     Defines.MessageBox_Top(String.Format(Defines.msg["IDS_SEGYFILEMISSING"], s), Defines.msg["IDS_FILENOTFOUND"], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     anyDeleted = true;
                     // The index steps back after RemoveAt so that the entry moved into slot i is
-                    // also checked. The parallel lists use_nav_from and raw_nav_device are not
-                    // trimmed here.
+                    // also checked. The parallel lists use_nav_from and raw_nav_device are
+                    // trimmed with it.
                     settings.SEGY_files.RemoveAt(i);
+                    settings.use_nav_from.RemoveAt(i);
+                    settings.raw_nav_device.RemoveAt(i);
                     i--;
                 }
             }
@@ -397,9 +399,9 @@ namespace DRAROVIO
             {
                 foreach (string line in File.ReadLines(SEGYfilenames[0]))
                 {
-                    // Every log line must contain a '.'. If it does not, LastIndexOf returns -1
-                    // and Substring throws.
-                    string root = line.Substring(0, line.LastIndexOf('.'));
+                    // A log line without a '.' is taken whole as the line name.
+                    int dot = line.LastIndexOf('.');
+                    string root = dot < 0 ? line : line.Substring(0, dot);
                     string[] ext = new string[] { ".sgy", ".segy", ".seg", ".jsf" };
                     for (int x = 0; x < ext.Length; x++)
                     {
