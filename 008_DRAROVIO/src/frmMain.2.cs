@@ -322,15 +322,16 @@ namespace DRAROVIO
             frmSet.lblMaxVal.Text = string.Format(Defines.msg["IDS_DATAMAX"], Math.Round(segy.maxval[segy.active_channel_index], 4).ToString());
             // A scale box reading "0" is treated as unset and filled with the data range of this
             // file; any other value is parsed and applied.
+            float scaleVal;
             if (frmSet.txtScaleMin.Text == "0")
                 frmSet.txtScaleMin.Text = Math.Round(segy.minval[segy.active_channel_index], 4).ToString();
-            else
-                segy.setScaleMin(float.Parse(frmSet.txtScaleMin.Text));
+            else if (float.TryParse(frmSet.txtScaleMin.Text, out scaleVal))
+                segy.setScaleMin(scaleVal);
 
             if (frmSet.txtScaleMax.Text == "0")
                 frmSet.txtScaleMax.Text = Math.Round(segy.maxval[segy.active_channel_index], 4).ToString();
-            else
-                segy.setScaleMax(float.Parse(frmSet.txtScaleMax.Text));
+            else if (float.TryParse(frmSet.txtScaleMax.Text, out scaleVal))
+                segy.setScaleMax(scaleVal);
             if (!frmSet.chkTVG.Checked)
                 segy.setTVG1(null);
             else
@@ -476,8 +477,11 @@ namespace DRAROVIO
 
             if (frmSet.cmbShowReflector.SelectedIndex == -1)
                 frmSet.cmbShowReflector.SelectedIndex = 0;
-            if (vtRedrawRequired)
+            if (vtRedrawRequired && !bgworker_viewtracks.IsBusy)
+            {
                 bgworker_viewtracks.RunWorkerAsync();
+                vtRedrawRequired = false;
+            }
 
             frmSet.pnlSettings.Enabled = true;
             this.Enabled = true;
