@@ -349,10 +349,14 @@ namespace DRAROVIO
                                       svp.WaterColumn,
                                       (double)segy.delay_min[segy.active_channel_index]);
 
-            // Only the depth limits in slots 0 and 1 are shown, in the units returned and with no
-            // work-unit conversion.
-            frmSet.txtVTScaleMin.Text = String.Format("{0:0.0}", d[0]);
-            frmSet.txtVTScaleMax.Text = String.Format("{0:0.0}", d[1]);
+            // Slots 2 and 3 hold the isopach limits and slots 0 and 1 the depth limits; they are
+            // shown in work units, or as defaults of 0.0 and 1.0 when unset.
+            int i = frmSet.rdoIsopach.Checked ? 2 : 0;
+            double lo = d[i], hi = d[i + 1];
+            geo.Depth2WorkUnits(ref lo);
+            geo.Depth2WorkUnits(ref hi);
+            frmSet.txtVTScaleMin.Text = d[i] > 1e90 ? "0.0" : String.Format("{0:0.0}", lo);
+            frmSet.txtVTScaleMax.Text = d[i + 1] < -1e90 ? "1.0" : String.Format("{0:0.0}", hi);
         }
     }
 }
