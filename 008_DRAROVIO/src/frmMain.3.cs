@@ -226,6 +226,10 @@ namespace DRAROVIO
                     return;
                 }
 
+                // Annotations are not dragged.
+                if (frmSet.chkAnnotate.Checked)
+                    return;
+
                 // From here the node is dragged; moving.min and moving.max are one trace inside
                 // the neighbours, so X stays strictly increasing.
                 moving.point = loc;
@@ -304,11 +308,13 @@ namespace DRAROVIO
                 // The node count is compared before and after AddPoint to find out whether a new
                 // node was made; AddPoint may return an existing index without adding.
                 int curr_np;
+                bool newline = false;
                 if (manualSeaBed == null)
                 {
                     manualSeaBed = new Line(x, y);
                     seabed_history.Add(new pickHistory(0, 0));
-                    curr_np = 0;
+                    curr_np = manualSeaBed.nodes.Count;
+                    newline = true;
                 }
                 else
                     curr_np = manualSeaBed.nodes.Count;
@@ -347,7 +353,7 @@ namespace DRAROVIO
                 else
                     moving.max = manualSeaBed.nodes[loc + 1].X - 1;
 
-                if (curr_np != new_np)
+                if (curr_np != new_np || newline)
                     addDrawManualSeabed(loc);
 
                 UpdateTableLastPick(x, y);
