@@ -192,7 +192,7 @@ namespace DRAROVIO
             {
                 // Writing only when something was removed keeps an unchanged project file
                 // untouched.
-                settings.SEGY_files.Sort();
+                sortSEGYFiles();
                 settings.WriteSettings();
             }
 

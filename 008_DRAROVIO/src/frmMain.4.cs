@@ -523,7 +523,7 @@ namespace DRAROVIO
                     settings.raw_nav_device.Add(-1);
                 }
             }
-            settings.SEGY_files.Sort();
+            sortSEGYFiles();
             settings.WriteSettings();
 
             //Now remove the existing file names and then add the sorted list back in
@@ -570,6 +570,23 @@ namespace DRAROVIO
         }
 
         /// <summary>
+        /// Sorts the SEGY file list and keeps the parallel navigation lists in the same order
+        /// </summary>
+        private void sortSEGYFiles()
+        {
+            List<int> order = Enumerable.Range(0, settings.SEGY_files.Count).OrderBy(k => settings.SEGY_files[k]).ToList();
+            var sortedFiles = order.Select(k => settings.SEGY_files[k]).ToList();
+            var sortedNav = order.Select(k => settings.use_nav_from[k]).ToList();
+            var sortedDevice = order.Select(k => settings.raw_nav_device[k]).ToList();
+            settings.SEGY_files.Clear();
+            settings.SEGY_files.AddRange(sortedFiles);
+            settings.use_nav_from.Clear();
+            settings.use_nav_from.AddRange(sortedNav);
+            settings.raw_nav_device.Clear();
+            settings.raw_nav_device.AddRange(sortedDevice);
+        }
+
+        /// <summary>
         /// Event handler for removing SEGY files from the project from mainWindow
         /// @param sender Pointer for object sending the event
         /// @param e Event structure
@@ -592,9 +609,15 @@ namespace DRAROVIO
                 files = ffs.getFiles();
                 for (int i = 0; i < files.Length; i++)
                 {
-                    settings.SEGY_files.Remove(files[i]);
+                    int idx = settings.SEGY_files.IndexOf(files[i]);
+                    if (idx != -1)
+                    {
+                        settings.SEGY_files.RemoveAt(idx);
+                        settings.use_nav_from.RemoveAt(idx);
+                        settings.raw_nav_device.RemoveAt(idx);
+                    }
                 }
-                settings.SEGY_files.Sort();
+                sortSEGYFiles();
                 settings.WriteSettings();
                 FileRemoved();
             }

@@ -302,6 +302,8 @@ namespace DRAROVIO
                 return;
 
             settings.SEGY_files.RemoveAt(selected);
+            settings.use_nav_from.RemoveAt(selected);
+            settings.raw_nav_device.RemoveAt(selected);
             settings.WriteSettings();
 
             FileRemoved();
