@@ -89,7 +89,7 @@ namespace DRAROVIO
                 }
                 else
                 {
-                    ConvertCoord.convert(this, i, seabed.depth[i] + seabed.swellCorrection[i], out x, out y, true, true, false);
+                    ConvertCoord.convert(this, i, seabed.depth[i] + (seabed.swellCorrection != null ? seabed.swellCorrection[i] : 0), out x, out y, true, true, false);
                 }
 
                 drawSeabed[2].Add(new Point(x, y));
@@ -245,7 +245,7 @@ namespace DRAROVIO
             bool foundPos = false;
             int manSeabedBegin;
             int manSeabedEnd;
-            if (frmSet.chkPickBottom.Checked && manualSeaBed != null)
+            if (frmSet.chkPickBottom.Checked && manualSeaBed != null && manualSeaBed.nodes.Count > 0)
             {
                 manSeabedBegin = manualSeaBed.nodes[0].X;
                 manSeabedEnd = manualSeaBed.nodes[manualSeaBed.nodes.Count - 1].X;
@@ -325,7 +325,7 @@ namespace DRAROVIO
                     g.DrawLines(pen, drawSeabed[1].ToArray());
                 }
 
-                for (int i = 0; i < drawSeabed[1].Count; i++)
+                for (int i = 0; drawSeabed[1] != null && i < drawSeabed[1].Count; i++)
                 {
                     g.FillRectangle(brush, new Rectangle(drawSeabed[1][i].X - (int)frmSet.nudReflectorSize.Value / 2, drawSeabed[1][i].Y - (int)frmSet.nudReflectorSize.Value / 2, (int)frmSet.nudReflectorSize.Value, (int)frmSet.nudReflectorSize.Value));
                 }
@@ -516,7 +516,7 @@ namespace DRAROVIO
                     {
                         ConvertCoord.convert(this, annotation.pos_current, pos[0], out x, out y, false, true, full_image);
                         prev_depth = segy.getDepthms(x, y);
-                        if (seabed.depth == null)
+                        if (seabed == null || seabed.depth == null)
                         {
                             // With no seabed pick, a seabed time of 1E+10 is passed to ms2depth.
                             prev_depth = svp.ms2depth(prev_depth, 1E+10, tide, segy.getDate(x), geo);
@@ -536,7 +536,7 @@ namespace DRAROVIO
 
                     ConvertCoord.convert(this, annotation.pos_current, pos[i], out x, out y, false, true, full_image);
                     double depth = segy.getDepthms(x, y);
-                    if (seabed.depth == null)
+                    if (seabed == null || seabed.depth == null)
                     {
                         depth = svp.ms2depth(depth, 1E+10, tide, segy.getDate(x), geo);
                     }
@@ -736,8 +736,15 @@ namespace DRAROVIO
             double maxVal = segy.maxval[segy.active_channel_index];
             if (frmSet.rdoTraceScaled.Checked)
             {
-                minVal = double.Parse(frmSet.txtScaleMin.Text);
-                maxVal = double.Parse(frmSet.txtScaleMax.Text);
+                if (!double.TryParse(frmSet.txtScaleMin.Text, out minVal))
+                {
+                    minVal = segy.minval[segy.active_channel_index];
+                }
+
+                if (!double.TryParse(frmSet.txtScaleMax.Text, out maxVal))
+                {
+                    maxVal = segy.maxval[segy.active_channel_index];
+                }
             }
 
             // An aligned trace spans every bitmap row. Otherwise it spans only its own samples,
@@ -961,7 +968,7 @@ namespace DRAROVIO
                         return;
                     }
 
-                    TVGmoving.max = tvg.line.nodes[point + 1].X - 1;
+                    TVGmoving.max = (point == 0) ? 0 : tvg.line.nodes[point + 1].X - 1;
                     return;
                 }
 
@@ -982,7 +989,7 @@ namespace DRAROVIO
                 }
                 else
                 {
-                    TVGmoving.max = tvg.line.nodes[point + 1].X - 1;
+                    TVGmoving.max = (point == 0) ? 0 : tvg.line.nodes[point + 1].X - 1;
                 }
 
                 UpdateTrace();
