@@ -298,7 +298,7 @@ namespace DRAROVIO
             int selected = cmbSEGYFile.SelectedIndex;
             // Does nothing when the selection is past the end of the list, or when only one file
             // remains, so the list is never emptied from here.
-            if (settings == null || settings.SEGY_files == null || selected >= settings.SEGY_files.Count || settings.SEGY_files.Count <= 1)
+            if (settings == null || settings.SEGY_files == null || selected < 0 || selected >= settings.SEGY_files.Count || settings.SEGY_files.Count <= 1)
                 return;
 
             settings.SEGY_files.RemoveAt(selected);
