@@ -227,8 +227,14 @@ namespace DRAROVIO
                     drawColourBar(dc, background.Width, background.Height, ref colour_bar);
                 }
 
+                Image oldBack = picTracks.BackgroundImage;
+                Image oldFore = picTracks.Image;
                 picTracks.BackgroundImage = background;
                 picTracks.Image = foreground;
+                if (oldBack != null)
+                    oldBack.Dispose();
+                if (oldFore != null)
+                    oldFore.Dispose();
                 
                 return;
             }
@@ -257,7 +263,6 @@ namespace DRAROVIO
                     // The track pixels are written into the foreground bitmap. The background
                     // carries the charts and colour bar, and the picture box layers the two.
                     drawTracks(foreground, flag_subsample, NPOINTS, worker);
-                    drawColourBar(dc, background.Width, background.Height, ref colour_bar);
 
                     // Draw borders onto the foreground
                     if (parent.border != null)
@@ -283,8 +288,14 @@ namespace DRAROVIO
             }
             else
             {
+                Image oldBack = picTracks.BackgroundImage;
+                Image oldFore = picTracks.Image;
                 picTracks.BackgroundImage = background;
                 picTracks.Image = foreground;
+                if (oldBack != null)
+                    oldBack.Dispose();
+                if (oldFore != null)
+                    oldFore.Dispose();
             }
         }
 
@@ -299,7 +310,7 @@ namespace DRAROVIO
             uint* imgBack = (uint*)dataBack.Scan0;
 
             // Draw track nodes if they fall within
-            int incr = NPOINTS / tracks.positions.Count;
+            int incr = Math.Max(NPOINTS / Math.Max(tracks.positions.Count, 1), 1);
 
             for (int k = 0; k < tracks.positions.Count; k++)
             {
@@ -878,7 +889,7 @@ namespace DRAROVIO
         // not depend on the seabed (except for the isopach).
         public void updateSeabedReflector(string filename, Seabed seabed, Line line, int channel)
         {
-            bool seabed_available = (seabed.depth != null);
+            bool seabed_available = (seabed != null && seabed.depth != null);
             if (depths == null)
                 return;
 
@@ -910,7 +921,7 @@ namespace DRAROVIO
             }
 
             int snip_left, snip_right;
-            if ((line == null) || (line.nodes == null))
+            if ((line == null) || (line.nodes == null) || (line.nodes.Count == 0))
             {
                 snip_left = seabed.depth.Length + 1;
                 snip_right = -1;
@@ -1120,7 +1131,9 @@ namespace DRAROVIO
             dc.FillEllipse(b, pt.X - depth_size / 2, pt.Y - depth_size / 2,
                 depth_size, depth_size);
 
+            Image oldBack = picTracks.BackgroundImage;
             picTracks.BackgroundImage = foreground;
+            oldBack.Dispose();
 
             b.Dispose();
         }
