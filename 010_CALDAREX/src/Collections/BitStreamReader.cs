@@ -108,7 +108,7 @@ namespace CALDAREX.Collections
 
             if (bitPos == 0)
             {
-                buf = data.ReadUintUnchecked(curBitPos >> 3);
+                buf = LoadWord(curBitPos >> 3);
                 res = buf;
             }
             else
@@ -121,7 +121,7 @@ namespace CALDAREX.Collections
                 {
                     // Need more bits from next dword
                     int nextPos = 32 + (curBitPos & ~31) >> 3;
-                    buf = data.ReadUintUnchecked(nextPos);
+                    buf = LoadWord(nextPos);
 
                     res |= buf << (32 - bitPos);
                 }
@@ -195,6 +195,16 @@ namespace CALDAREX.Collections
             }
             else
                 buf = data.ReadUintUnchecked(byteOffset);
+        }
+
+        private uint LoadWord(int byteOffset)
+        {
+            if (data.Length >= byteOffset + 4)
+                return data.ReadUintUnchecked(byteOffset);
+            uint val = 0;
+            for (int i = 0; byteOffset + i < data.Length; i++)
+                val |= (uint)data.ReadByteUnchecked(byteOffset + i) << (8 * i);
+            return val;
         }
 
         public override string ToString()
