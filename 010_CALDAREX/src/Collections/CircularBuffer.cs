@@ -55,7 +55,6 @@ namespace CALDAREX.Collections
                 }
 
                 //force the size to a power of two.
-                requestedSize = requestedSize / 2;
                 for (; newSize < requestedSize; newSize *= 2)
                 {
                 }
