@@ -375,7 +375,10 @@ namespace CALDAREX.Collections
                 int pn = IndexOf("");
                 if (pn >= 0)
                     return items[pn];
-                return null;
+                if (!create)
+                    return null;
+                Add("", PeldetroVariant.Invalid);
+                return items[items.Count - 1];
             }
 
             Collection col = this;
@@ -561,7 +564,7 @@ namespace CALDAREX.Collections
             }
         }
 
-        static readonly char[] denseInvalidChars = new char[] { '\r', '\n', '\t', ' ', ',' };
+        static readonly char[] denseInvalidChars = new char[] { '\r', '\n', '\t', ' ', ',', '=' };
         /// <summary>
         /// Returns whether this section and its value items are written as a single line (denSe = dense line)
         /// </summary>
@@ -600,6 +603,9 @@ namespace CALDAREX.Collections
                 // Spaces, commas, tabs or breaks in a value would split it on reading, so such a
                 // node is written as a section.
                 if (val.IndexOfAny(denseInvalidChars) >= 0)
+                    return null;
+
+                if (val.Length == 0 && !(it.name.Length > 0 && pairs))
                     return null;
 
                 if (first)
@@ -689,7 +695,7 @@ namespace CALDAREX.Collections
                     else
                     {
                         var den = it.value.MakeDenseIniLine();
-                        if (den == null)
+                        if (den == null || it.name == "")
                         {
                             complexNodes.Add(it);
                         }
@@ -927,7 +933,7 @@ namespace CALDAREX.Collections
             // not see its own growth.
             var original = Copy(); // some call magic requires this. Nodes can be the same object (one cannot insert a node in its own children).
 
-            foreach (var en in col.items)
+            foreach (var en in col.items.ToArray())
             {
                 // Unnamed items are always appended, never overwritten.
                 if (original.Has(en.name) && en.name != "")
