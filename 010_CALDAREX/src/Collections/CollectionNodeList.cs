@@ -224,7 +224,8 @@ namespace CALDAREX.Collections
                 item = col.items[en];
                 col = null;
                 // The next element is looked up among the child nodes of the node just found.
-                col = item.value.Nodes;
+                if (n < pathLen - 1)
+                    col = item.value.Nodes;
             }
 
             return item;
