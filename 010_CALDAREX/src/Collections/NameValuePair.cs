@@ -39,8 +39,8 @@ namespace CALDAREX.Collections
         {
             // A null name prints as an empty name before the '='.
             if (name == null)
-                return "=" + value.ToString();
-            return name + "=" + value.ToString();
+                return "=" + value?.ToString();
+            return name + "=" + value?.ToString();
         }
 
         /// <summary>
