@@ -158,12 +158,13 @@ namespace CALDAREX.Connect
         }
 
         /// <summary>
-        /// Unhooks the stream from the YcpMaster without closing it. It cannot be called twice,
-        /// because ycp is null after the first call.
+        /// Unhooks the stream from the YcpMaster without closing it. It may be called more than
+        /// once; ycp is null after the first call.
         /// </summary>
         public void Detach()
         {
-            this.ycp.Stream = null;
+            if (this.ycp != null)
+                this.ycp.Stream = null;
             this.ycp = null;
             this.stream = null;
             this.modem = null;
