@@ -108,9 +108,11 @@ namespace CALDAREX.Connect
 
         public override int GetHashCode()
         {
-            // Returns the reference hash, which does not follow Equals. Equal addresses can hash
-            // differently, so keyed collections may not find a match.
-            return base.GetHashCode();
+            // Combines the type with the address, ignoring case, so that it follows Equals.
+            int hash = this.type.GetHashCode();
+            if (this.address != null)
+                hash = hash * 31 + StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.address);
+            return hash;
         }
 
         public static bool operator ==(ConnectionAddress a, ConnectionAddress b)
