@@ -195,7 +195,7 @@ static extern void OutputDebugStringWin32(string message);
             var target_name = deviceName;
             scanner.ScanConnectionHandler = (connection_info) =>
             {
-                if (connection_info.State == ConnectionState.SensorFound)
+                if (connection_info != null && connection_info.State == ConnectionState.SensorFound)
                 {
                     if (target_name.Length == 0 || connection_info.SerialNumber == target_name)
                     {

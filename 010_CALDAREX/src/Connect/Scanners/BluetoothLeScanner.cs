@@ -434,7 +434,8 @@ namespace CALDAREX.Connect.Scanners
 			BluetoothLeScanner ble = new BluetoothLeScanner();
 			ble.ScanConnectionHandler = (ConnectionInfo connectionInfo) =>                      // We will call this function once we decoded each complete packet.
 				{
-					if (connectionInfo.State == ConnectionState.SensorFound
+					if (connectionInfo != null
+					 && connectionInfo.State == ConnectionState.SensorFound
 					 && connectionInfo.InstrumentType.Match(instrumentTypeMatch)
 					 && connectionInfo.SerialNumber.Match(serialNumberMatchString))
 						systemAddress = connectionInfo.ConnectionAddress;                       // Use all found parameters to contact with our system.

@@ -253,6 +253,9 @@ namespace CALDAREX.Connect.Scanners
 			// Results that arrive after a stop request are dropped.
 			if (stopEvent.WaitOne(0)) return;													// Do not report any more events, because all resources may be disposed.
 
+			// The BLE scanner reports peers without the Taltevan prefix as null.
+			if (connectionInfo == null) return;
+
 			if (connectionInfo.State == ConnectionState.Error)
 			{
 				// An error on an address already known as a modem is replaced by the earlier modem
