@@ -179,7 +179,7 @@ namespace CALDAREX.Connect.Scanners
 			if (type == ConnectionType.Bluetooth) return bluetoothScanner;
 			if (type == ConnectionType.BluetoothLE) return bluetoothLeScanner;
 			if (type == ConnectionType.Tcp) return socketScanner;
-			if (type == ConnectionType.Taltevan24) return socketScanner;
+			if (type == ConnectionType.Taltevan24) return taltevan24Scanner;
 			if (type == ConnectionType.Usb) return usbScanner;
 
 			return null;
