@@ -48,8 +48,8 @@ namespace CALDAREX.Connect.Scanners
 
 				Error = null;
 
-				// Counts every address. Threads are started only for Tcp entries.
-				threadsRunning = scanAddresses.Length;												// Number of threads running.
+				// Counts Tcp entries only, as threads are started only for those.
+				threadsRunning = 0;																	// Number of threads running.
 
 				threads.Clear();
 				connections.Clear();
@@ -70,8 +70,14 @@ namespace CALDAREX.Connect.Scanners
 						// Detecting is reported before the thread starts, so the final result
 						// always follows it.
 						ScanConnectionHandler?.Invoke(ci);
+						threadsRunning++;
 						thread.Start(ci);
 					}
+				}
+
+				if (threadsRunning == 0)
+				{
+					State = ScannerState.Stopped;
 				}
 			}
 
