@@ -170,12 +170,12 @@ namespace CALDAREX
 
                 // The loop below reads rowCount by colCount elements from value, so value must be
                 // at least that large; a larger value is cut down to the region's size.
-                if (rowCount < value.Rows)
+                if (rowCount > value.Rows)
                 {
                     throw new ArgumentException();
                 }
 
-                if (colCount < value.Columns)
+                if (colCount > value.Columns)
                 {
                     throw new ArgumentException();
                 }
