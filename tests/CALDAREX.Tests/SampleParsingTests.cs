@@ -113,5 +113,12 @@ namespace CALDAREX.Tests
             Assert.Equal(new[] { -1f, 0.5f, 2f }, sample.velCms);
             Assert.Equal(new[] { 20f, 20.25f, 20.5f }, sample.snrDb);
         }
+
+        [Fact]
+        public void UnitConversionsKeepOffsetsAndLargeIntegers()
+        {
+            Assert.Equal(80.33, PeldetroUnit.Convert(300.0, "K", 1, "F", 1).ToDouble(), 2);
+            Assert.Equal(3600000000.0, PeldetroUnit.Convert(3600, "s", 1, "us", 1).ToDouble());
+        }
     }
 }

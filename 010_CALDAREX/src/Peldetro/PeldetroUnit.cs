@@ -96,13 +96,13 @@ namespace CALDAREX.Peldetro
                 conversion.mul = 1 / rowSrc.unitMultiplier;
                 conversion.off = 0 - rowSrc.unitOffset / rowSrc.unitMultiplier;
             }
-            // Step 2 goes from the base unit to the destination unit. The existing offset is not
+            // Step 2 goes from the base unit to the destination unit. The existing offset is
             // scaled by the destination multiplier.
             if (indexDst != rowDst.baseIndex)
             {
                 // Y = (X - off) * mul
                 conversion.mul *= rowDst.unitMultiplier;
-                conversion.off += rowDst.unitOffset;
+                conversion.off = conversion.off * rowDst.unitMultiplier + rowDst.unitOffset;
             }
 
             // The type multipliers are folded in last. The offset is scaled only by the
@@ -172,18 +172,19 @@ namespace CALDAREX.Peldetro
         {
             if (conversion.passThru)
                 return srcVal;
-            // The integer path uses 32-bit arithmetic without overflow checks, so large values
-            // times intMul can wrap.
+            // The integer path uses 64-bit arithmetic and falls back to double math when the
+            // result does not fit in 32 bits.
             if (conversion.intMul != 0)
             {
                 if (srcVal.IsInteger32Enough)
                 {
-                    int valNew = srcVal.ToInt();
+                    long valNew = srcVal.ToInt();
                     valNew *= conversion.intMul;
                     if (conversion.intDiv != 0)
                         valNew /= conversion.intDiv;
                     valNew += conversion.intOff;
-                    return valNew;
+                    if (valNew >= int.MinValue && valNew <= int.MaxValue)
+                        return (int)valNew;
                 }
             }
             double dval = srcVal.ToDouble();
