@@ -193,7 +193,7 @@ namespace CALDAREX.Peldetro
             ushort size = PeldetroHelp.DataSize(type);
             string unit = "";
             float mul = 1;
-            if (type == PeldetroDataType.FixedString)
+            if (type.IsFixedString())
                 size = infoHeap.Read<ushort>();
             if (type.HasUnit() || type.HasUnitMultiplier())
             {
@@ -295,6 +295,8 @@ namespace CALDAREX.Peldetro
             if (enc.IsFixedString())
             {
                 localHeap.Write<ushort>(type.DataSize);
+                if (enc.HasUnit() || enc.HasUnitMultiplier())
+                    localHeap.Write<byte>(WriteUnit(unit, mul));
                 return ;
             }
             if (enc.HasUnit() || enc.HasUnitMultiplier())
