@@ -11,9 +11,17 @@ namespace CALDAREX.Peldetro
 
     public override int GetHashCode()
     {
-      // Hashing is by reference while Equals compares buffer contents, so two equal values can
-      // hash differently.
-      return base.GetHashCode();
+      // Hashing follows the buffer contents, as Equals does, so equal values hash alike.
+      if (dataBuffer == null)
+      {
+        return 0;
+      }
+      int hash = 17;
+      for (int i = 0; i < dataBuffer.Length; i++)
+      {
+        hash = unchecked(hash * 31 + dataBuffer.Read<byte>(i));
+      }
+      return hash;
     }
 
     /// <summary>
@@ -417,9 +425,8 @@ namespace CALDAREX.Peldetro
 					}
 					PeldetroType e = array.ElementType;
 
-          // The element offset is element size times index, cut to 16 bits, so an array whose byte
-          // span passes 65535 wraps to a lower offset.
-          return new PeldetroValue(this.dataBuffer, (ushort)(e.DataSize * index), e);
+          // The element offset is element size times index.
+          return new PeldetroValue(this.dataBuffer, e.DataSize * index, e);
         }
 				else
 				{
@@ -456,9 +463,8 @@ namespace CALDAREX.Peldetro
 			{
         Int32 off;
         PeldetroType childType = typeDef.FindChild(path, false, out off);
-        // FindChild returns the byte offset of the path within this type; it is cut to 16 bits
-        // like array offsets.
-        return new PeldetroValue(dataBuffer, (ushort)off, childType);
+        // FindChild returns the byte offset of the path within this type.
+        return new PeldetroValue(dataBuffer, off, childType);
 			}
 		}
 
