@@ -628,11 +628,11 @@ namespace CALDAREX.Peldetro
         /// </summary>
         public string ToString(string format)
         {
-            // String ignores the format and requires a non-null stringVal. FixedString is not
+            // String ignores the format. FixedString is not
             // listed and gives an empty string. NoData gives "NULL". Numeric kinds format with the
             // current culture.
             if (dataType == PeldetroDataType.String)
-                return stringVal.ToString();
+                return stringVal;
             else if (dataType == PeldetroDataType.Byte)
                 return byteVal.ToString(format);
             else if (dataType == PeldetroDataType.NumericTypes_Start)
@@ -971,7 +971,7 @@ namespace CALDAREX.Peldetro
             }
             set
             {
-                ChangeType(value);
+                this = ChangeType(value);
             }
         }
 
