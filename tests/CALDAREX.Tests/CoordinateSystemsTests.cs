@@ -46,6 +46,15 @@ namespace CALDAREX.Tests
         }
 
         [Fact]
+        public void TiltedHeadingMatrixKeepsTheSpeed()
+        {
+            Matrix m = CoordinateSystems.SetupXyzToEnuMatrixFromHpr(0.5f, 0.2f, 0.3f);
+            float[] enu = CoordinateSystems.TransformVelocity(new[] { 1f, 2f, 3f, 0f }, m);
+
+            Assert.Equal(Math.Sqrt(14), Math.Sqrt(enu[0] * enu[0] + enu[1] * enu[1] + enu[2] * enu[2]), 4);
+        }
+
+        [Fact]
         public void ProfileRowsTransformLikeSingleVelocities()
         {
             Matrix beamToXyz = CoordinateSystems.SetupBeamToXyzMatrix(4, Elevation, Azimuth, SystemOrientation.Up);

@@ -163,23 +163,23 @@ namespace CALDAREX.Processing
 
             x = cos_th * cos_pt;
             y = -sin_th * sin_pt * sin_tr;
-            m[0, 0] = (float)(x + y / 2);
+            m[0, 0] = (float)(x + y);
 
             x = -sin_th * cos_tr;
             m[0, 1] = (float)x;
 
             x = cos_th * sin_pt;
             y = sin_th * cos_pt * sin_tr;
-            m[0, 2] = (float)(x + y / 2);
+            m[0, 2] = (float)(x + y);
 
             x = sin_th * cos_pt;
             y = cos_th * sin_pt * sin_tr;
-            m[1, 0] = (float)(x + y / 2);
+            m[1, 0] = (float)(x + y);
             x = cos_th * cos_tr;
             m[1, 1] = (float)(x);
             x = sin_th * sin_pt;
             y = -cos_th * cos_pt * sin_tr;
-            m[1, 2] = (float)(x + y / 2);
+            m[1, 2] = (float)(x + y);
 
             x = -sin_pt * cos_tr;
             m[2, 0] = (float)(x);
