@@ -96,7 +96,7 @@ namespace CALDAREX.SessionModel.Readers {
                     // Adds an empty placeholder for each skipped id so the queue stays contiguous.
                     // lastTrackedSampleId 0 means nothing has been seen yet, so no placeholders
                     // are added.
-                    if (this.lastTrackedSampleId != 0 && !frameGapTooLarge) {
+                    if (this.lastTrackedSampleId != 0 && !frameGapTooLarge && trackMissingSamples) {
                         for (uint i = this.lastTrackedSampleId + 1; i != sframe.SampleFrameId; ++i) {
                             sampleFrame = new Yss2RealtimeFrameParser.SampleFrame(i);
                             this.openSamples.Add(sampleFrame);
