@@ -76,8 +76,8 @@ namespace CALDAREX.SessionModel
 
             this.startSection = ydffHeader.StartSection;
 
-			// ReadData depends on this: it uses dataSession.tables, so ReadHeader must run first
-			// or dataSession is still null.
+			// ReadData depends on this: it uses dataSession.tables, and reads the header itself
+			// when dataSession is still null.
 			ParseYdffHeaderAndCreateDataSession(ydffHeader);
 
             var t2 = PTimer.Ticks;
@@ -95,10 +95,13 @@ namespace CALDAREX.SessionModel
 		/// </summary>
 		public void ReadData()
 		{
+            if (dataSession == null)
+                ReadHeader();
+
             var t0 = PTimer.Ticks;
 
             YdfFrameParser.ComplexSampleHandling csHandling = YdfFrameParser.ComplexSampleHandling.Strict;
-			// A null startSection means the header was not read; that case also gets relaxed
+			// A null startSection also gets relaxed
 			// complex-sample handling.
 			if (startSection == null || startSection.YdffVersion < 3) {
 					// v1 ydff files can get tables with duplicate members in the group
