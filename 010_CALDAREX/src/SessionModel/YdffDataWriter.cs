@@ -96,6 +96,7 @@ namespace CALDAREX.SessionModel
             }
 
             //2b.) Gib alle Sampleinfos im Header aus
+            this.ydffFormatVersion = ydffFormatVersion;
             WriteSampleInfo(rootTables);
 
             // 5.) Starte Datensektion im YDFF
