@@ -391,7 +391,7 @@ namespace CALDAREX.SessionModel
             }
 
             // Assigning always closes the current file; an empty value only stops recording.
-            // Before any sensor info exists, the path is only stored and then opened by Attach.
+            // Before any data session exists, the path is only stored and then opened by Attach.
             set
             {
                 if (this.dataWriter != null)
@@ -402,7 +402,7 @@ namespace CALDAREX.SessionModel
                 recordingPath = value;
                 if (!String.IsNullOrEmpty(value))
                 {
-                    if (this.sensorInfo == null) return;
+                    if (this.sensorInfo == null || this.dataSession == null) return;
 
                     var writer = new YdffDataWriter();
                     writer.StartFile(value, this.dataSession, Ydff.YdffFormatVersion.Default);
