@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using CALDAREX.IO;
 using CALDAREX.Peldetro;
+using CALDAREX.Valvazo;
 using CALDAREX.Ycp;
 using Xunit;
 
@@ -153,6 +155,28 @@ namespace CALDAREX.Tests
                 line.Send(Frame(ResultPacket, ResultFirstAndLast | 0x03, Str("Gain")));
                 failed = Assert.Throws<C4Exception>(() => { try { set.Wait(); } catch (AggregateException x) { throw x.InnerException; } });
                 Assert.Equal(ErrorCode.Ycp_UnknownCommand, failed.Code);
+            }
+        }
+
+        [Fact]
+        public void VerifyFailsWhenTheRemoteFileEndsBeforeTheLocalOne()
+        {
+            const byte Valvazo = 119;
+            var line = new Line();
+            using (var ycp = new YcpMaster(line))
+            using (var local = new StreamWrapper(new MemoryStream(new byte[100])))
+            {
+                var options = new ValvazoTransferOptions { maxChunkSize = 64, maxPendingChunks = 1 };
+                Task verify = Task.Run(() => new ValvazoMaster(ycp).VerifyStream("fw", local, 0, 100, null, options));
+                Assert.Equal(new byte[] { Valvazo, (byte)ValvazoPacketType.ReadDataSum }, line.NextFrame(out _).Take(2));
+                uint sum = TalrarelCheckSum.ComputeAdlerSum(new Collections.ByteArrayView(64), 0, 64);
+                line.Send(Frame(Valvazo, (byte)ValvazoPacketType.DataSum, BitConverter.GetBytes(0u).Concat(BitConverter.GetBytes((ushort)64)).Concat(BitConverter.GetBytes(sum)).ToArray()));
+                Assert.Equal(new byte[] { Valvazo, (byte)ValvazoPacketType.ReadDataSum }, line.NextFrame(out _).Take(2));
+                line.Send(Frame(Valvazo, (byte)ValvazoPacketType.ReadEof, new byte[0]));
+                Assert.Equal(new byte[] { Valvazo, (byte)ValvazoPacketType.ReadDone }, line.NextFrame(out _).Take(2));
+                line.Send(Frame(Valvazo, (byte)ValvazoPacketType.Ok, new byte[0]));
+                var failed = Assert.Throws<C4Exception>(() => { try { verify.Wait(); } catch (AggregateException x) { throw x.InnerException; } });
+                Assert.Equal(ErrorCode.Valvazo_VerifyFailed, failed.Code);
             }
         }
 

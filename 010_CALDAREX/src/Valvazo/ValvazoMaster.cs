@@ -201,6 +201,13 @@ namespace CALDAREX.Valvazo
                 uint recvAdlerSum;
                 if (WaitForDataSum(out recvAdlerSum, out nBytesRead, out recvOffset, timeout, statusHandler != null ? statusHandler.AbortEvent : null))
                 {
+                    // Every request lies below totalSize, so an end of file reply means the remote
+                    // file is shorter than the local one.
+                    if (IsReadEof())
+                    {
+                        InternalCloseReadTransfer(statusHandler);
+                        throw new CALDAREX.C4Exception(ErrorCode.Valvazo_VerifyFailed, string.Format("Inconsistency found at (pos {0}-{1}", qwOffset, totalSize));
+                    }
                     // Only the reply at the current offset is checked, so the local stream must be
                     // positioned at startOffset and advance in step with qwOffset.
                     if (recvOffset == qwOffset)
@@ -269,6 +276,7 @@ namespace CALDAREX.Valvazo
             var abortEvent = statusHandler != null ? statusHandler.AbortEvent : null;
             if (options == null)
                 options = new ValvazoTransferOptions();
+            long startPosition = stream.Position;
             long bytesAvailable = stream.Size - stream.Position;
             if (bytesAvailable < bytesToSend)
                 throw new CALDAREX.C4Exception(ErrorCode.InvalidParameter);
@@ -296,7 +304,7 @@ namespace CALDAREX.Valvazo
                     // difference would wrap to a large value and sending would stall.
                     if ((ulong)(newOffset - lastOffsetSend) < (ulong)sendAhead)
                     {
-                        int readLen = stream.ReadIntoByteArray(data, chunkSize);
+                        int readLen = stream.ReadIntoByteArray(data, (int)Math.Min((uint)chunkSize, bytesToSend - newOffset));
                         if (readLen != 0)
                         {
                             WriteData(newOffset, data.Range(0, readLen));
@@ -351,7 +359,7 @@ namespace CALDAREX.Valvazo
                         // A window of one byte lets only a single chunk be outstanding until an
                         // acknowledgement widens it again.
                         sendAhead = 1;  // after lost at least one
-                        stream.Position = newOffset;    // back to last successful position
+                        stream.Position = startPosition + newOffset;    // back to last successful position
                     }
                 }
 
@@ -369,7 +377,8 @@ namespace CALDAREX.Valvazo
                         statusHandler.Progress((int)lastOffsetSend, (int)bytesToSend);
                         if (abortEvent != null && abortEvent.WaitOne(0))
                         {
-                            throw new CALDAREX.C4Exception(ErrorCode.Aborted, "User abort");
+                            bWriteCancelled = true;
+                            break;
                         }
                     }
                     timer.Reset();
@@ -400,6 +409,8 @@ namespace CALDAREX.Valvazo
                     statusHandler.StatusMessage("Aborting...");
                 if (!WaitForOk(5000, null))
                     throw new CALDAREX.C4Exception(ErrorCode.Valvazo_AbortFailed);
+                if (bWriteCancelled)
+                    throw new CALDAREX.C4Exception(ErrorCode.Aborted, "User abort");
             }
             else 
             {
