@@ -143,6 +143,9 @@ namespace CALDAREX.Ydf
 
 		internal void AddStructure(YdfSampleStructure structure)
 		{
+			if (structure.Fields.Length > 255)
+				throw new C4Exception(ErrorCode.Buffer_OutOfBounds,
+					"Too many fields");
 			infoHeap.Write<byte>((byte)structure.sin);
 			infoHeap.Write<byte>((byte)structure.ParentSin);
 			infoHeap.Write(AddName(structure.Type));
@@ -155,8 +158,7 @@ namespace CALDAREX.Ydf
 			if (role == YdfStructureRole.ExternalSubSampleBeforeMaster)
 				role = YdfStructureRole.BurstBeforeMaster;
 			infoHeap.Write<byte>((byte)role);
-			// The field count is one byte, so more than 255 fields would be truncated in the
-			// count.
+			// The field count is one byte, so more than 255 fields are refused above.
 			infoHeap.Write<byte>((byte)structure.Fields.Length);
 			foreach (YdfFieldInfo fld in structure.Fields)
 			{
