@@ -28,9 +28,8 @@ namespace CALDAREX.Ydf
         /// <returns>An integer hash code that reflects the contents of this bust.</returns>
         public override int GetHashCode()
         {
-            // Uses the base hash while Equals compares content, so two equal bursts can still hash
-            // differently.
-            return base.GetHashCode();
+            // Uses the buffer length, which equal bursts always share, so equal bursts hash alike.
+            return rawData.Length;
         }
 
         /// <summary>Overloaded version of IEquatable.Equals.</summary>
@@ -56,7 +55,15 @@ namespace CALDAREX.Ydf
         /// <summary>Returns the raw data buffer of this data burst.</summary>
         public ByteArrayView RawData
         {
-            get { return rawData; } set { rawData = value; }
+            get { return rawData; }
+            set
+            {
+                rawData = value;
+                if (table != null)
+                {
+                    table.bursts[burstIndex] = rawData;
+                }
+            }
         }
 
         /// <summary>Returns the index of this part in a burst listing, or -1 if not available.</summary>
