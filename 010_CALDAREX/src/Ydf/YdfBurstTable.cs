@@ -24,8 +24,8 @@ namespace CALDAREX.Ydf
         /// <returns>An integer hash code for this table.</returns>
         public override int GetHashCode()
         {
-            // Uses the base hash while Equals compares content.
-            return base.GetHashCode();
+            // Uses the burst count, which Equals also compares, so equal tables hash alike.
+            return bursts.Count;
         }
 
         /// <summary>Overloaded version of IEquatable.Equals.</summary>
