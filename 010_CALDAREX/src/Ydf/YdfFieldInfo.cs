@@ -204,13 +204,13 @@ namespace CALDAREX.Ydf
         { get { return badDataByte != 0; } }
         public byte ElementSize
         { get { return fieldLengthInBytes; } }
-        public byte BitCount
+        public ushort BitCount
         {
             get {
-                byte bits = this.bitCount;
+                ushort bits = this.bitCount;
                 // With no bit count the width is the byte length times 8, e.g. 4 bytes gives 32
-                // bits; a byte result caps this at 255.
-                if (bits <= 0) { return (byte)(fieldLengthInBytes * 8); }    // data size in bytes -> bits
+                // bits and 32 bytes gives 256.
+                if (bits <= 0) { return (ushort)(fieldLengthInBytes * 8); }    // data size in bytes -> bits
                 return bits;
             }
         }
