@@ -671,7 +671,7 @@ namespace CALDAREX.Ydf
             return false;
          }
          for (int i = 0; i < sslen; ++i) {
-            if (!subStructures[i].Equals(other.subStructures[i])) {
+            if (!subStructures[i].EqualsStructureLayout(other.subStructures[i])) {
                return false;
             }
          }
@@ -681,7 +681,7 @@ namespace CALDAREX.Ydf
             return false;
          }
          for (int i = 0; i < bslen; ++i) {
-            if (!burstStructures[i].Equals(other.burstStructures[i])) {
+            if (!burstStructures[i].EqualsStructureLayout(other.burstStructures[i])) {
                return false;
             }
          }
