@@ -473,7 +473,7 @@ namespace CALDAREX.Ydff
 				// Get item type
 				ushort type = rawHeader.Read<ushort>(0);
 				DateTime time = PlatformSharp.ConvertTime64ToDateTime(0);
-				ushort itemSize = (ushort)rawData.Length;
+				ushort itemSize = (ushort)(rawData != null ? rawData.Length : 0);
 
 				item = new YdffOtherItemEx(itemOffset, type, time, itemSize, rawHeader, rawData);
 			}
@@ -489,7 +489,7 @@ namespace CALDAREX.Ydff
 			else if (marker == YdffMarker.LogMessage)
 			{
 				DateTime time = rawHeader.Read<DateTime>(0);
-				string message = rawData.ReadFixedStringAt(0, rawData.Length);
+				string message = rawData != null ? rawData.ReadFixedStringAt(0, rawData.Length) : string.Empty;
 				item = new YdffLogMessage(itemOffset, time, message, rawHeader, rawData);
 			}
 			else if (marker == YdffMarker.PeldetroStructureDef)
