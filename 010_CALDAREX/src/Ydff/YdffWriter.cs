@@ -366,7 +366,7 @@ namespace CALDAREX.Ydff
 			// Precalculate checksum
 			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.Data);
+			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
 
 			// Write checksum
 			streamBuffer.Write(checksum);
