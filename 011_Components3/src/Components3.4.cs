@@ -40,6 +40,15 @@ namespace Components3
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         void Done([In()] bool bSuccess);
         
+        [DispId(106)]
+        Components3.IErrorHandler ErrorHandler
+        {
+            [DispId(106)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            get;
+        }
+        
         /// <summary>
         /// These DispIds lie outside the 101-106 range used by IStatusHandler, so binding by DispId
         /// cannot collide with the inherited members.
