@@ -114,8 +114,9 @@ namespace PingDSPConverter
                 return false;
             if (!CheckDLLExists()) // check that privotix is installed and registered on computer
                 return false;
-            // Unlike LoadSurveyINIFile, this path does not set iniFilename, so getZoneNumber still
-            // uses the file from any earlier load.
+            // Like LoadSurveyINIFile, this path sets iniFilename, so getZoneNumber reads the file
+            // loaded here.
+            iniFilename = privotixIniFile;
             ptr = geo32dll.CreateFileGeodesy(privotixIniFile, null);
             geo32dll.geoerr myErr = geo32dll.GetGeodesyError();
             if (myErr != geo32dll.geoerr.GEOERR_OK)
