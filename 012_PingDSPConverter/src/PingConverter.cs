@@ -369,6 +369,12 @@ namespace PingDSPConverter
         private void worker_readfile_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             PingDSPBackgroundWorker self = sender as PingDSPBackgroundWorker;
+            if (e.Error != null)
+            {
+                // A failed file is left out of the result file and its label shows the error.
+                self._finfo._zone = -1;
+                SetCurrentFile(e.Error.Message, self._label);
+            }
             self._bDone = true;
         }
 
@@ -400,7 +406,7 @@ namespace PingDSPConverter
             {
                 // Where is deferred, so each call to Count() and each enumeration re-tests _bDone
                 // against the current worker state.
-                completedThreads = _threadList.Where(convertFile => convertFile._bDone);
+                completedThreads = _threadList.Where(convertFile => convertFile._bDone && !convertFile.IsBusy);
                 if (completedThreads.Count() == 0)
                 {
                     System.Threading.Thread.Sleep(1000);
@@ -783,6 +789,7 @@ namespace PingDSPConverter
             double headingXWaveValue = 0;
             double altitudeValue = 0;
             bool bFirstTime = true;
+            string hsxHeader = "";
             List<Dx.ThreeDssDxData> dxDataArray = new List<Dx.ThreeDssDxData>();
 
             int estimated_length = 0;
@@ -799,9 +806,11 @@ namespace PingDSPConverter
                 dxDataArray.Clear();
 
                 // lock the read from the file system
-                System.Threading.Monitor.Enter(_fileManager);
-                estimated_length = 0;
                 int readSizeCount = 0;
+                System.Threading.Monitor.Enter(_fileManager);
+                try
+                {
+                estimated_length = 0;
                 for (; readSizeCount < num_chunks; readSizeCount++)
                 {
                     Dx.ThreeDssDxData dxData = reader.Read();
@@ -829,9 +838,13 @@ namespace PingDSPConverter
                 {
                     bFirstTime = false;
                     WriteHsxHeader(dxDataArray[0], sw);
+                    hsxHeader = _hsxHeader;
                 }
-
+                }
+                finally
+                {
                 System.Threading.Monitor.Exit(_fileManager);
+                }
 
                 // End of input. The loop ends when a read returns no record.
                 if (dxDataArray.Count == 0)
@@ -1009,6 +1022,7 @@ namespace PingDSPConverter
                                     tempstring.CopyTo(0, buffer, buffer_curr_length, tempstring.Length);
                                     buffer_curr_length += tempstring.Length;
                                     bw._finfo._zone = curZoneNumber;
+                                    bw._finfo._north = trueLatitude >= 0;
                                 }
 
                                 tempstring = "GYR " + DEVICE_NUM_MRU.ToString() + " " + strTimeOfDay + " " + otpos[5] + Environment.NewLine;
@@ -1116,6 +1130,7 @@ namespace PingDSPConverter
                                 strOutputFilename = path + "_" + iNumberOfFiles.ToString() + ".HSX";
                                 sw = new StreamWriter(strOutputFilename);
                                 SetCurrentFile(strOutputFilename, bw._label);
+                                _hsxHeader = hsxHeader;
                                 WriteHsxHeader(sw);
                                 sw.Flush();
                                 // A new part starts at the size of its header, so the limit
@@ -1148,7 +1163,7 @@ namespace PingDSPConverter
                 // Resizes the next chunk so that its text roughly fills the buffer. For example 5
                 // records that produced 4 M characters with a 6 M estimate give (10485760 * 5) /
                 // 10 M = 5 records. Integer division rounds down.
-                num_chunks = (num_bytes_per_chunk * num_chunks) / (buffer_curr_length + estimated_length);
+                num_chunks = (int)sysMath.Max(1L, ((long)num_bytes_per_chunk * num_chunks) / (buffer_curr_length + estimated_length));
                 buffer_curr_length = 0;
 
                 // update the progress bar
@@ -1377,7 +1392,7 @@ namespace PingDSPConverter
         /// <summary>
         /// Writes one RMB record: a header line, then lines of slant ranges, beam angles and flags,
         /// one value per beam, port before starboard. The beam count in the header comes from
-        /// m_iTotalBins, which the first two modes reset for each ping.
+        /// m_iTotalBins, or from this ping's own count in the first two modes.
         /// </summary>
         private bool ProcessBathy(Dx.ThreeDssDxData dxData, char[] strbuf, ref int strIndex, int pingNumber,
             IEnumerable<Common.Sidescan3DPoint> goodValuesPort, IEnumerable<Common.Sidescan3DPoint> goodValuesStbd)
@@ -1390,6 +1405,7 @@ namespace PingDSPConverter
 
             string outputLine;
             int j;
+            int iTotalBins = m_iTotalBins;
             string line = "";
             string widthLineRangePart = "";
             string widthLineAnglePart = "";
@@ -1400,7 +1416,7 @@ namespace PingDSPConverter
             {
                 // No binning: every filtered sample becomes a beam. Port is written in reverse
                 // sample order so that the port beams run toward starboard.
-                m_iTotalBins = goodValuesPort.Count() + goodValuesStbd.Count();
+                iTotalBins = goodValuesPort.Count() + goodValuesStbd.Count();
                 for (j = goodValuesPort.Count() - 1; j > -1; j--)
                 {
                     var point = goodValuesPort.ElementAt<Common.Sidescan3DPoint>(j);
@@ -1467,7 +1483,7 @@ namespace PingDSPConverter
             {
                 // Sonar binning: its bathymetry points are used in their own order. The angle is
                 // offset by the tilt, converted to degrees and shifted by 90.
-                m_iTotalBins = dxData.PortBathymetry.Points.Count() + dxData.StarboardBathymetry.Points.Count();
+                iTotalBins = dxData.PortBathymetry.Points.Count() + dxData.StarboardBathymetry.Points.Count();
 
                 for (j = 0; j < dxData.PortBathymetry.Points.Count(); j++)
                 {
@@ -1718,7 +1734,7 @@ namespace PingDSPConverter
 
             line = "RMB " + DEVICE_NUM.ToString() + " " + GetTimeOfDay(dxData.Timestamp).ToString("#.000") +
                 " 2 204 1081 " +          // 2 means the two values written are MBI and MBA.  204, 1081 is the synchronization bit.
-                m_iTotalBins.ToString() + " " + soundSpeed.ToString() + " " + pingNumber.ToString() + Environment.NewLine;
+                iTotalBins.ToString() + " " + soundSpeed.ToString() + " " + pingNumber.ToString() + Environment.NewLine;
             {
                 line.CopyTo(0, strbuf, strIndex, line.Length);
                 strIndex += line.Length;

@@ -125,6 +125,16 @@ namespace PingDSPConverter.Tests
         }
 
         [Fact]
+        public void LongFileOfSmallPingsIsConvertedToTheEnd()
+        {
+            // the first chunk of this file sizes the next at over 2000 pings, whose text would size the third past int range
+            DxFile.Write(Dir("long.3dss-dx"), 2500, samples3D: 50);
+            Run("FILE=long.3dss-dx", "BINNINGINFO=1=0=0=0=0=0=0");
+
+            Assert.Equal(2500, File.ReadLines(Dir("long.HSX")).Count(l => l.StartsWith("RMB ")));
+        }
+
+        [Fact]
         public void MissingAndEmptyInputsGiveNoResult()
         {
             File.WriteAllBytes(Dir("empty.3dss-dx"), new byte[0]);
@@ -133,6 +143,21 @@ namespace PingDSPConverter.Tests
 
             Assert.False(File.Exists(Dir("missing.HSX")));
             Assert.Equal(0, new System.IO.FileInfo(Dir("empty.HSX")).Length);
+            Assert.EndsWith("good.3dss-dx  Pings: 3  Zone: 20 N", File.ReadAllLines(Dir("~pingDspResult.txt")).Single());
+        }
+
+        [Fact]
+        public void InputThatIsNotSonarDataLeavesTheOtherFilesConverting()
+        {
+            File.WriteAllText(Dir("bad.3dss-dx"), "not sonar data");
+            DxFile.Write(Dir("good.3dss-dx"), 2);
+            using (Timer hang = new Timer { Interval = 60000 })
+            {
+                hang.Tick += (s, e) => Application.ExitThread();
+                hang.Start();
+                Run("FILE=bad.3dss-dx", "FILE=good.3dss-dx");
+            }
+
             Assert.EndsWith("good.3dss-dx  Pings: 3  Zone: 20 N", File.ReadAllLines(Dir("~pingDspResult.txt")).Single());
         }
 
