@@ -688,9 +688,9 @@ namespace CALDAREX.WinForms
                 newHeight += GridWidth;
             }
 
-            // This division uses the previous row height, not newHeight; with a header the header
+            // This division uses the new row height; with a header the header
             // row is not counted as a data row.
-            int newWholeRows = (ClientSize.Height - borderWidth * 2) / drawRuntime.rowHeight - ((internalHeaderStyle != GridHeaderStyle.None) ? 1 : 0);
+            int newWholeRows = (ClientSize.Height - borderWidth * 2) / newHeight - ((internalHeaderStyle != GridHeaderStyle.None) ? 1 : 0);
 
             // performance optimization : no need to update all calculations and then invalidate if nothing has been changed.
             if (newHeight == drawRuntime.rowHeight & newWholeRows == drawRuntime.wholeRowsPerPage)
@@ -884,6 +884,7 @@ namespace CALDAREX.WinForms
         private void DetailView_Resize(object sender, EventArgs e)
         {
             OnColumnsWidthChanged();
+            Invalidate();
             drawRuntime.wholeRowsPerPage = (ClientSize.Height - borderWidth * 2) / drawRuntime.rowHeight;
             if (internalHeaderStyle != GridHeaderStyle.None) drawRuntime.wholeRowsPerPage -= 1;
             if (drawRuntime.wholeRowsPerPage < 0)
@@ -1057,7 +1058,7 @@ namespace CALDAREX.WinForms
         {
             base.OnMouseClick(e);
             var hti = HitTest(e.Location);
-            if (hti.location == HitTestLocation.OnHeaderCell)
+            if (hti.location == HitTestLocation.OnHeaderCell && hti.column >= 0)
             {
                 var col = this.columns[hti.column];
                 ColumnHeaderClicked?.Invoke(hti.column, col, e);
@@ -1070,8 +1071,9 @@ namespace CALDAREX.WinForms
 
         protected override void OnMouseDoubleClick(System.Windows.Forms.MouseEventArgs e)
         {
+            base.OnMouseDoubleClick(e);
             var hti = HitTest(e.Location);
-            if (hti.location == HitTestLocation.OnHeaderCell)
+            if (hti.location == HitTestLocation.OnHeaderCell && hti.column >= 0)
             {
                 var col = this.columns[hti.column];
                 ColumnHeaderClicked?.Invoke(hti.column, col, e);
@@ -1174,7 +1176,8 @@ namespace CALDAREX.WinForms
         /// </summary>
         protected override bool IsInputKey(Keys keyData)
         {
-            if (keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right || keyData == Keys.Prior || keyData == Keys.Next)
+            Keys key = keyData & ~Keys.Shift;
+            if (key == Keys.Up || key == Keys.Down || key == Keys.Left || key == Keys.Right || key == Keys.Prior || key == Keys.Next)
                 return true; // to make sure keydown event is handled
 
             return base.IsInputKey(keyData);
@@ -1284,9 +1287,26 @@ namespace CALDAREX.WinForms
 
             private SimpleDataGrid dataGrid;
 
+            /// <summary>
+            /// Set when RowDataNeeded gave no rows; InternalGetRows then drops the cache and returns
+            /// null, so the grid paints placeholder rows.
+            /// </summary>
+            private bool fetchFailed;
+
             internal Cache(SimpleDataGrid dataGrid)
             {
                 this.dataGrid = dataGrid;
+            }
+
+            private Row[] FetchRows(int start, int count)
+            {
+                Row[] rows = dataGrid.RowDataNeeded(start, count);
+                if (rows == null)
+                {
+                    fetchFailed = true;
+                    return new Row[0];
+                }
+                return rows;
             }
 
             /// <summary>
@@ -1367,7 +1387,7 @@ namespace CALDAREX.WinForms
                         int wantEnd = cacheStartIndex;
 
                         int wantCount = wantEnd - wantStart;
-                        listCache.InsertRange(0, dataGrid.RowDataNeeded(wantStart, wantCount));
+                        listCache.InsertRange(0, FetchRows(wantStart, wantCount));
                         this.cacheStartIndex = wantStart;
                         // After a backward insert the surplus is cut from the tail, the rows
                         // farthest from the new request.
@@ -1388,7 +1408,7 @@ namespace CALDAREX.WinForms
                     if (prevmax > cacheStartIndex + listCache.Count)
                     {
                         flags |= 32;
-                        SetWindow(startRow, this.extendStep);
+                        SetWindow(startRow, Math.Max(this.extendStep, count));
                     }
                     else
                     {
@@ -1411,7 +1431,7 @@ namespace CALDAREX.WinForms
                         if (wantCount > 0)
                         {
                             flags |= 256;
-                            listCache.AddRange(this.dataGrid.RowDataNeeded(cacheStartIndex + listCache.Count, wantCount));
+                            listCache.AddRange(FetchRows(cacheStartIndex + listCache.Count, wantCount));
                             // After appending, the surplus is removed from the front and
                             // cacheStartIndex moves forward by the same amount, so list index +
                             // cacheStartIndex stays the row number.
@@ -1449,7 +1469,7 @@ namespace CALDAREX.WinForms
                         if (wantCount > 0)
                         {
                             flags |= 8192;
-                            listCache.AddRange(this.dataGrid.RowDataNeeded(cacheStartIndex + listCache.Count, wantCount));
+                            listCache.AddRange(FetchRows(cacheStartIndex + listCache.Count, wantCount));
                             int extra = listCache.Count - maxCacheWindow;
                             if (extra > 0)
                             {
@@ -1464,6 +1484,12 @@ namespace CALDAREX.WinForms
                             SetWindow(startRow, count);
                         }
                     }
+                }
+                if (fetchFailed)
+                {
+                    fetchFailed = false;
+                    Clear();
+                    return null;
                 }
                 // Assumes the branches above left rows startRow..startRow+count-1 in the list;
                 // GetRange throws if the request reaches beyond RowCount.
@@ -1493,7 +1519,7 @@ namespace CALDAREX.WinForms
 
                 if (cacheStartIndex < total)
                 {
-                    listCache.AddRange(this.dataGrid.RowDataNeeded(cacheStartIndex, count));
+                    listCache.AddRange(FetchRows(cacheStartIndex, count));
                 }
             }
         }

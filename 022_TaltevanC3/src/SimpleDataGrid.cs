@@ -944,9 +944,9 @@ namespace Taltevan.C3
 		//this function gets called before getting to OnKeyDown, so it is our chance to claim some keys
 		protected override bool IsInputKey(Keys keyData)
 		{
-			// Unless claimed here, the arrow and page keys go to dialog navigation instead of
-			// KeyDown.
-			switch (keyData)
+			// Unless claimed here, the arrow and page keys, with or without Shift, go to dialog
+			// navigation instead of KeyDown.
+			switch (keyData & ~Keys.Shift)
 			{
 				case Keys.Up:
 				case Keys.Down:
@@ -1197,7 +1197,7 @@ namespace Taltevan.C3
 					if( windowStart > cacheStartIndex + this.listCache.Count)
 					{
 						debugger |= 32;
-						this.SetWindow(startRow, this.extendStep);
+						this.SetWindow(startRow, Math.Max(this.extendStep, count));
 					}
 					else
 					{
