@@ -18,7 +18,7 @@ namespace TalteVan.Translator
                 translatorWindow = new TranslatorWindow();
                 app.Run(translatorWindow);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 //if TranslatorWindow was already created, we will most likely be able to message to console, otherwise...
                 Window errorWindow = translatorWindow;
@@ -35,6 +35,7 @@ namespace TalteVan.Translator
                     };
                     errorWindow.Show();
                 }
+                MessageBox.Show(errorWindow, ex.ToString(), "Translator", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
