@@ -115,6 +115,14 @@ namespace CALDAREX.PRIVOTIX.Tests
         }
 
         [Fact]
+        public void RawSampleSizeWithoutSamplesIsZero()
+        {
+            int h = HelperExports.CreateHelper();
+
+            Assert.Equal(0, HelperExports.GetRawSampleDataSize(h));
+        }
+
+        [Fact]
         public void CallsFailWithoutAPortAFileOrAValidHandle()
         {
             int h = HelperExports.CreateHelper();

@@ -349,12 +349,17 @@ namespace CALDAREX.PRIVOTIX {
                 return 0;
             }
 
-            TaltevanConnectionHelper h = m_helpers[helper - 1];
-            // This call is not wrapped in try, so an exception from the helper reaches the native
-            // caller.
-            int sz = h.GetRawSampleDataSize();
-            m_helpers[helper - 1] = h;
-            return sz;
+            try {
+                TaltevanConnectionHelper h = m_helpers[helper - 1];
+                // An exception from the helper is caught below and returns 0.
+                int sz = h.GetRawSampleDataSize();
+                m_helpers[helper - 1] = h;
+                return sz;
+            }
+            catch (Exception e) {
+                Console.WriteLine($"C4Exception :{e}");
+                return 0;
+            }
         }
 
         /*************************************************************************/
@@ -477,11 +482,17 @@ namespace CALDAREX.PRIVOTIX {
                 return false;
             }
 
-            TaltevanConnectionHelper h = m_helpers[helper - 1];
-            // Not wrapped in try either. rawData arrives as a marshalled array of rawSize bytes.
-            bool r = h.initalizeStruture(ref rawData, rawSize);
-            m_helpers[helper - 1] = h;
-            return r;
+            try {
+                TaltevanConnectionHelper h = m_helpers[helper - 1];
+                // rawData arrives as a marshalled array of rawSize bytes.
+                bool r = h.initalizeStruture(ref rawData, rawSize);
+                m_helpers[helper - 1] = h;
+                return r;
+            }
+            catch (Exception e) {
+                Console.WriteLine($"C4Exception :{e}");
+                return false;
+            }
         }
 
         /*************************************************************************/
@@ -521,7 +532,7 @@ namespace CALDAREX.PRIVOTIX {
         }
 
         /*************************************************************************/
-        public static int ListenForPackets(int helper, UInt16 responseTimeoutMs, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] char[] responseBuffer, int respBufferLen) {
+        public static int ListenForPackets(int helper, UInt16 responseTimeoutMs, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] char[] responseBuffer, int respBufferLen) {
             if (m_helpers == null || helper < 1 || helper > m_helpers.Count()) {
                 return 0;
             }
