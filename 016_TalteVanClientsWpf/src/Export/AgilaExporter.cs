@@ -168,9 +168,9 @@ namespace TalteVan.Clients.Wpf.Export
                 double velEastGga = sample.RiverData.RiverMoving.GpsGgaVelocity[0] / sample.RiverData.RiverMoving.GpsGgaDuration.TotalSeconds;
                 double velNorthGga = sample.RiverData.RiverMoving.GpsGgaVelocity[1] / sample.RiverData.RiverMoving.GpsGgaDuration.TotalSeconds;
                 double distanceEnsembleGga = Math.Sqrt((velEastGga * velEastGga) + (velNorthGga * velNorthGga)) * sample.RiverData.RiverMoving.GpsGgaDuration.TotalSeconds;
-                // Each sample's GGA distance is converted to centimetres, while the bottom-track
-                // total on 119 is converted to metres.
-                double distanceEnsembleValueGga = MeasurementTypeImplementations.LengthMeasurementType.CentimeterUnit.ConvertFromBaseUnit(distanceEnsembleGga);
+                // Each sample's GGA distance is converted to metres, like the bottom-track
+                // total on 119.
+                double distanceEnsembleValueGga = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(distanceEnsembleGga);
                 if (lastGoodSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
                     cumulativeDistanceGga = 0.0d;
                 // This must stay after both reset checks, because the GGA check on 139 has to
