@@ -80,7 +80,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                 StringBuilder sb = new StringBuilder();
                 // The header needs the column count, so it must follow the scan above.
-                sb.Append(AddHeaderString(maxCellCount));
+                sb.Append(AddHeaderString(Math.Max(maxCellCount, 1)));
 
                 //Go thru the samples and add results
                 for (int dd = 0; dd < numberOfSamples; dd++)
@@ -166,12 +166,12 @@ namespace TalteVan.Clients.Wpf.Export
                         cellBuffer.Append(Measurements.Snr.ConvertToDisplayUnit(profileBeams[3].CellSnr[cc]).ToString() + ",");
                     }
 
-                    //Check whether any beam reaches the last cell
-                    if (profileBeams[0].CellCount >= maxCellCount || profileBeams[1].CellCount >= maxCellCount || profileBeams[2].CellCount >= maxCellCount || profileBeams[3].CellCount >= maxCellCount)
+                    //Check whether every beam reaches the last cell
+                    if (maxCellCount > 0 && profileBeams[0].CellCount >= maxCellCount && profileBeams[1].CellCount >= maxCellCount && profileBeams[2].CellCount >= maxCellCount && profileBeams[3].CellCount >= maxCellCount)
                     {
                         //Convert and format the snr value of the last cell - it's only in Db in the sample
                         cellBuffer.Append(Measurements.Snr.ConvertToDisplayUnitAndFormat(profileBeams[0].CellSnr[maxCellCount - 1]) + ",");
-                        // Reached when any single beam reaches maxCellCount. All four beams are
+                        // Reached when every beam reaches maxCellCount. All four beams are
                         // then read at index maxCellCount - 1. This cell goes through
                         // ConvertToDisplayUnitAndFormat, while earlier cells use
                         // ConvertToDisplayUnit and ToString, so its text can be formatted
@@ -182,7 +182,7 @@ namespace TalteVan.Clients.Wpf.Export
                     }
                     else
                     {
-                        // No beam reaches the last cell, so four placeholders close the row, the
+                        // Some beam does not reach the last cell, so four placeholders close the row, the
                         // last with the line feed.
                         cellBuffer.Append(Lang.Exports_NanCellSymbol + ",");
                         cellBuffer.Append(Lang.Exports_NanCellSymbol + ",");

@@ -58,8 +58,9 @@ namespace TalteVan.Clients.Wpf.Export
                 return;
             }
             // maxCell is not reset between transects. Each file's column count is the largest cell
-            // count seen in this transect and all earlier ones.
-            int maxCell = 0;
+            // count seen in this transect and all earlier ones, and at least one, so the header and
+            // every row end their line even when no sample has cells.
+            int maxCell = 1;
             for (int i = 0; i < numTransects; i++)
             {
                 string ext;

@@ -56,9 +56,9 @@ namespace TalteVan.Clients.Wpf.Export
             {
                 return;
             }
-            // All rows share one width, taken from the largest station ValidCellCount. It must be
-            // known before the header is written.
-            int maxCell = 0;
+            // All rows share one width, taken from the largest station ValidCellCount and at least
+            // one cell, so the header ends its line. It must be known before the header is written.
+            int maxCell = 1;
             for (int i = 0; i < numStations; i++)
             {
                 // Grabbing the maximum cell value for all stations to properly create the header
