@@ -94,6 +94,28 @@ namespace TalteVan.RSQ.Tests
             });
         }
 
+        /// <summary>
+        /// With the instrument turned 45° to the flow, the velocity file's direction is -45° and the
+        /// normal velocity, speed times the cosine of that direction, equals the first component.
+        /// </summary>
+        [Fact]
+        public void VelocityExportTakesTheNormalVelocityFromTheDirectionInDegrees()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var samples = Enumerable.Range(1, 26).Select(n => SimulatedAdcp.Sample(n, Crossings.Depth, SimulatedAdcp.PowerLaw(0.9), 0, -1, heading: 45)).ToArray();
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(Crossings.SavedSession(platform.InternalDataFolder, samples))))
+                {
+                    session.AdcpMeasurements[0].LoadSamples();
+                    new AsciiMovingBoatVelocityCellExporter(session).ExportFile(Path.Combine(platform.InternalDataFolder, "Site.dis"));
+                    // Cell 1: Vel1 is column 8, Dir column 13 and NVel column 14.
+                    var cell1 = TransectFile(platform, "Site_T01.XYZ.vel")[1].Split(',').Select(v => double.TryParse(v, NumberStyles.Float, CultureInfo.CurrentCulture, out var d) ? d : double.NaN).ToArray();
+                    Assert.Equal(-45, cell1[13], 3);
+                    Assert.Equal(cell1[8], cell1[14], 6);
+                }
+            }
+        }
+
         [Fact]
         public void FlowPackAndAgilaExportsListTheTransectsAndTheirSamples()
         {

@@ -107,7 +107,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                     for (int j = 0; j < count; j++)
                     {
-                        if (samples[j].RiverData.RiverMoving.NumberOfCells > maxCell)
+                        if (samples[j] != null && samples[j].RiverData.RiverMoving.NumberOfCells > maxCell)
                         {
                             maxCell = samples[j].RiverData.RiverMoving.NumberOfCells;
                         }
@@ -252,7 +252,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                                         // Normal speed is taken from direction before the wrap
                                         // below is applied.
-                                        var normalSpeed = Math.Cos(direction) * speed;
+                                        var normalSpeed = Math.Cos(direction * Math.PI / 180.0) * speed;
                                         if (direction >= 360)
                                         {
                                             direction -= 360;
