@@ -117,7 +117,7 @@ namespace TalteVan.Clients.Wpf.Export
                             // previous one for the last station.
                             sampleTime = _dataSession.Stations[i + 1].CalculationsResultsData.StationRiverMoving.SampleTime;
                         }
-                        else
+                        else if (i > 0)
                         {
                             sampleTime = _dataSession.Stations[i - 1].CalculationsResultsData.StationRiverMoving.SampleTime;
                         }
