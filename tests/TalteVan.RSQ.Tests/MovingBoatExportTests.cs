@@ -116,6 +116,27 @@ namespace TalteVan.RSQ.Tests
             }
         }
 
+        /// <summary>With a decimal comma, every FlowPack row keeps its eight comma-separated columns.</summary>
+        [Fact]
+        public void FlowPackExportKeepsItsColumnsUnderADecimalComma()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                WithSession((platform, session) =>
+                {
+                    var flowPack = new FlowPackCsvExporter(session).Export();
+                    Assert.All(flowPack, row => Assert.Equal(8, row.Split(',').Length));
+                    Assert.Equal(session.AdcpMeasurements[0].Summary.TotalDischarge, double.Parse(flowPack[1].Split(',').Last(), CultureInfo.InvariantCulture), 3);
+                });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void FlowPackAndAgilaExportsListTheTransectsAndTheirSamples()
         {

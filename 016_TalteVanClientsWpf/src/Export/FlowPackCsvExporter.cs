@@ -51,10 +51,11 @@ namespace TalteVan.Clients.Wpf.Export
                 csvHeaders += delimiter;
                 TimeSpan duration = sessionSummaryItem.AdcpMeasurementSummary.Duration;
                 // Total seconds can be fractional.
-                csvHeaders += duration.TotalSeconds.ToString();
+                csvHeaders += duration.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 csvHeaders += delimiter;
-                // Converts to the same display unit named in the header.
-                string unitConversion = Discharge.ConvertToDisplayUnitAndFormat(sessionSummaryItem.AdcpMeasurementSummary.TotalDischarge); 
+                // Converts to the same display unit named in the header, written like the duration.
+                double discharge = Discharge.ConvertToDisplayUnit(sessionSummaryItem.AdcpMeasurementSummary.TotalDischarge);
+                string unitConversion = double.IsNaN(discharge) ? "" : discharge.ToString(Discharge.GetDisplayFormat(), System.Globalization.CultureInfo.InvariantCulture);
                 csvHeaders += unitConversion;
                 csvRows.Add(csvHeaders);
             }
