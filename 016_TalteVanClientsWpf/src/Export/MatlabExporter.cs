@@ -295,7 +295,7 @@ namespace TalteVan.Clients.Wpf.Export
             {
                 displaySoundSpeedOverriden = 0;
                 displayTemperatureOverride = 0;
-                measurementTemperature = Measurements.Temperature.ConvertFromDisplayUnit(systemConfiguration.TemperatureOverride);
+                measurementTemperature = Measurements.Temperature.ConvertToDisplayUnit(systemConfiguration.TemperatureOverride);
             }
 
             setupMatLabStructure["sensorDepth"] = new MLDouble("", new double[]
@@ -1041,20 +1041,21 @@ namespace TalteVan.Clients.Wpf.Export
                                     adcpMeasurements[i].LoadSamples();
                                 }
 
-                                matlabExporter = new MatlabExporter(adcpMeasurements[i]);
+                                matlabExporter = adcpMeasurements.Count > 0 ? new MatlabExporter(adcpMeasurements[i]) : null;
                             });
 
                             // An existing .mat file is overwritten unless skipFilesThatArePresent
                             // is set.
                             if (!PortableIO.FileExists(matlabOutputFilenameIncludingPrefix) || !skipFilesThatArePresent)
                             {
-                                var matlabOutputData = matlabExporter?.Export();
+                                var matlabOutputData = matlabExporter?.Export() ?? new List<MLArray>();
                                 new MatFileWriter(matlabOutputFilenameIncludingPrefix, matlabOutputData, false);
                             }
 
                             // The system test file and the compass calibrations follow the same
                             // skip rule, independently of whether the .mat file was written.
-                            ExportSystemTestFile(combinedPathWithQRev, adcpMeasurements[i], skipFilesThatArePresent);
+                            if (adcpMeasurements.Count > 0)
+                                ExportSystemTestFile(combinedPathWithQRev, adcpMeasurements[i], skipFilesThatArePresent);
                         }
 
                         // Calibrations are copied once per session, after all measurements.
