@@ -237,7 +237,7 @@ namespace TalteVan.Clients.Wpf.Screens.Main
         // Send Feedback
         private void SendFeedback(object sender, RoutedEventArgs e)
         {
-            Process.Start("mailto://support@vendor.example?subject=" + System.Web.HttpUtility.HtmlAttributeEncode("RSQ Feedback (v3.2 for Windows)"));
+            Process.Start("mailto:support@vendor.example?subject=" + Uri.EscapeDataString("RSQ Feedback (v3.2 for Windows)"));
         }
 
         // Templates
