@@ -300,9 +300,9 @@ namespace TalteVan.Clients.Wpf.Screens.Main
             // Set before disposal, so code holding this window can tell it has closed.
             IsClosed = true;
 
-            // When the view model came from WpfContext.MainWindow, this disposes that shared
-            // instance as well.
-            ViewModel?.Dispose();
+            // A view model shared with WpfContext.MainWindow is left for that window to dispose.
+            if (this == WpfContext.MainWindow || !ReferenceEquals(ViewModel, WpfContext.MainWindow?.ViewModel))
+                ViewModel?.Dispose();
 
             // If the main window was closed, also close any opened dialogs and the application will shut down.
             if (this == WpfContext.MainWindow)
