@@ -44,7 +44,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
                 int disableToSample = 0;
                 if (ViewModel.Measurement.Samples[p].DisabledBeamIndex != -1)
                 {
-                    if (p + 1 < ViewModel.Measurement.Samples.Count)
+                    if (p < ViewModel.Measurement.Samples.Count)
                     {
                         beamNumber = ViewModel.Measurement.Samples[p].DisabledBeamIndex + 1;
                         disableFromSample = ViewModel.Measurement.Samples[p].SampleNumber;
@@ -242,6 +242,9 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
         {
             AddDisabledBeamDialog addDialog = new AddDisabledBeamDialog(this);
             await addDialog.ShowAsync(App.ActiveWindow);
+            // Cancel appends no row, and the table may be empty.
+            if (ViewModel.DisabledBeams.Count == 0)
+                return;
 
             // A last row with sample number 0 or beam -1 has the default-constructed shape and is
             // dropped.
@@ -298,12 +301,15 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
                 // The row is removed first so the edit dialog can append its replacement at the
                 // end. Removing it already reprocesses the samples without that range.
                 var originalDisabledBeamInfo = ViewModel.DisabledBeams[_dataGrid.SelectedIndex];
+                int originalIndex = _dataGrid.SelectedIndex;
                 ViewModel.DisabledBeams.RemoveAt(_dataGrid.SelectedIndex);
+                int rowCount = ViewModel.DisabledBeams.Count;
                 AddDisabledBeamDialog addDialog = new AddDisabledBeamDialog(this, originalDisabledBeamInfo);
                 await addDialog.ShowAsync(App.ActiveWindow);
-                if (ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].DisableFromSampleNumber == 0 || ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].DisableToSampleNumber == 0 || ViewModel.DisabledBeams[ViewModel.DisabledBeams.Count - 1].BeamNumber == -1)
+                // Cancel appends no row, so the original row goes back in its place.
+                if (ViewModel.DisabledBeams.Count == rowCount)
                 {
-                    ViewModel.DisabledBeams.Insert(_dataGrid.SelectedIndex, originalDisabledBeamInfo);
+                    ViewModel.DisabledBeams.Insert(originalIndex, originalDisabledBeamInfo);
                 }
                 else
                 {

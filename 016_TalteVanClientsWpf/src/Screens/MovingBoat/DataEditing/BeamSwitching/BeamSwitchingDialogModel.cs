@@ -144,7 +144,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.BeamSwitching
             }
             /// <summary>
             /// Beam -1 with sample numbers 0 is the incomplete shape the parent dialog discards
-            /// after Add or Edit.
+            /// after Add.
             /// </summary>
             public DisabledBeamInfo()
             {
