@@ -333,7 +333,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.DataEditing.ExtractSubsection
                             LeftBankFirstSampleIndex = i;
                             LeftBankFirstSampleNumber.SetNativeValue(Measurement.Samples[LeftBankFirstSampleIndex].SampleNumber);
                         }
-                        else if (!startLeft && RightBankFirstSampleNumber.Text != null)
+                        else if (!startLeft && LeftBankFirstSampleNumber.Text != null)
                         {
                             while (i + 1 < Measurement.Samples.Count && Measurement.Samples[i + 1].SampleType == MovingBoatSampleType.EndEdge)
                             {
