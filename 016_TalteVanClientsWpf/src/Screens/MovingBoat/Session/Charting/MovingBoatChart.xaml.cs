@@ -40,7 +40,7 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
         }
 
         /// <summary>
-        /// Rebuilds the context menu when an axis parameter or element index changes, or when the
+        /// Rebuilds the context menu when an axis parameter, element index or the horizontal axis changes, or when the
         /// name is null (all properties). Menus are snapshots, so skipping this leaves stale check
         /// marks. Chart types not listed get no menu.
         /// </summary>
@@ -57,7 +57,8 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Charting
             if (args.PropertyName.IsNullOrValue(nameof(ViewModel.LeftAxisParameter)) ||
                 args.PropertyName.IsNullOrValue(nameof(ViewModel.LeftAxisParameterElementIndex)) ||
                 args.PropertyName.IsNullOrValue(nameof(ViewModel.RightAxisParameter)) ||
-                args.PropertyName.IsNullOrValue(nameof(ViewModel.RightAxisParameterElementIndex)))
+                args.PropertyName.IsNullOrValue(nameof(ViewModel.RightAxisParameterElementIndex)) ||
+                args.PropertyName.IsNullOrValue(nameof(ViewModel.IsHorizontalAxisTrackDistance)))
             {
                 switch (ViewModel.ChartType)
                 {
