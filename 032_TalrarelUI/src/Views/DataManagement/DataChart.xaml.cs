@@ -342,10 +342,12 @@ namespace Talrarel.UI.Views.DataManagement
                         AddLegendsToChart(g, sizeOfPanel);
                     }
                     // The GDI bitmap is turned into a WPF BitmapSource for the WPF clipboard.
+                    var hBitmap = b.GetHbitmap();
                     var bb =
-                        System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(b.GetHbitmap(), IntPtr.Zero,
+                        System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                             Int32Rect.Empty,
                             BitmapSizeOptions.FromWidthAndHeight(b.Width, b.Height));
+                    DeleteObject(hBitmap);
                     Clipboard.SetImage(bb);
                 }
 
@@ -443,6 +445,9 @@ namespace Talrarel.UI.Views.DataManagement
             // Added after the three replaced items.
             _chart.DefaultContextMenu.StaticMenuItems.Add(fitToViewAlignLeftAxisContextMenu);
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Legends are drawn at fixed pixel positions in rows 15 px apart, starting at y = 5. The

@@ -361,7 +361,9 @@ namespace Talrarel.UI.Views.DataManagement
                                                     // the graphics object is disposed.
                                                     AddLegendToProfileChart(graphics, size);
                                                 }
-                                                var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+                                                var hBitmap = bitmap.GetHbitmap();
+                                                var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+                                                DeleteObject(hBitmap);
                                                 Clipboard.SetImage(bitmapSource);
                                             }
                                         };
@@ -386,8 +388,6 @@ namespace Talrarel.UI.Views.DataManagement
                         graphics.CopyFromScreen((int)point.X, (int)point.Y, 0, 0, bitmap.Size);
                         AddLegendToProfileChart(graphics, size);
                     }
-                    var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
-
                     var saveFileDialog = new Microsoft.Win32.SaveFileDialog()
                     {
                         Filter = " |*.png| |*.jpeg| |*.bmp| |*.*"
@@ -407,6 +407,9 @@ namespace Talrarel.UI.Views.DataManagement
             _profileChart.DefaultContextMenu.StaticMenuItems.RemoveAt(2);
             _profileChart.DefaultContextMenu.StaticMenuItems.Insert(2, saveScreenShot);
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Draws up to five labels in a column at x 40, starting at y 60 and 15 px apart (60, 75,

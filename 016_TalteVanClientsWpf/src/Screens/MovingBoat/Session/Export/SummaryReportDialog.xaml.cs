@@ -26,6 +26,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows;
 using System.Printing;
+using System.Runtime.InteropServices;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
 using PdfSharp.Xps;
@@ -348,6 +349,10 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Export
 
         #region Private methods
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Lays out each printable grid at the printable width, renders it to a 300 DPI PNG, and
         /// cuts the image into page-height slices, each of which becomes one fixed page.
@@ -465,9 +470,18 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Export
                 Bitmap  croppedBmp = bmp.Clone(new Rectangle(0, top, bmp.Width, height), PixelFormat.Format32bppArgb);
                 var image = new System.Windows.Controls.Image();
                 BitmapSource bmpSource;
-                bmpSource = Imaging.CreateBitmapSourceFromHBitmap(croppedBmp.GetHbitmap(), IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromWidthAndHeight(bmp.Width, height));
+                IntPtr hBitmap = croppedBmp.GetHbitmap();
+                try
+                {
+                    bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
+                        Int32Rect.Empty,
+                        BitmapSizeOptions.FromWidthAndHeight(bmp.Width, height));
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                    croppedBmp.Dispose();
+                }
 
                 image.Source = bmpSource;
                 image.VerticalAlignment = VerticalAlignment.Top;
