@@ -55,13 +55,17 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.Sidebar
                 model.PropertyChanged -= ViewModelPropertyChanged;
                 return;
             }
+            if (GlobalUtilities.IsNullOrValue(e.PropertyName, "DisplayData"))
+            {
+                CreatePopupMenu();
+            }
             if (GlobalUtilities.IsNullOrValue(e.PropertyName, "DisplayData")
                 || GlobalUtilities.IsNullOrValue(e.PropertyName, "Summary")
                 || GlobalUtilities.IsNullOrValue(e.PropertyName, "SelectedSampleIndex"))
             {
                 // AdjustFields indexes Samples with SelectedSampleIndex, so out-of-range values
-                // skip the refresh.
-                if (ViewModel.SelectedSampleIndex >= 0
+                // skip the refresh. -1 is passed through, since it gives empty text.
+                if (ViewModel.SelectedSampleIndex >= -1
                     && ViewModel.SelectedSampleIndex < ViewModel.Samples.Count)
                 {
                     AdjustFields();
