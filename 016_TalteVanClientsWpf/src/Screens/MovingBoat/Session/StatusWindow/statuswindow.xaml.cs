@@ -85,9 +85,10 @@ namespace TalteVan.Clients.Wpf.Screens.MovingBoat.Session.StatusWindow
             {
                 return;
             }
-            // A SelectedSampleIndex of -1 means no sample is selected. Indexing Samples with it
-            // would throw.
-            if (ViewModel?.SelectedSampleIndex == -1)
+            // A SelectedSampleIndex of -1 means no sample is selected. Indexing Samples with it,
+            // or with an index past the end of Samples, would throw.
+            if (ViewModel.SelectedSampleIndex < 0
+                || ViewModel.SelectedSampleIndex >= ViewModel.Samples.Count)
             {
                 return;
             }
