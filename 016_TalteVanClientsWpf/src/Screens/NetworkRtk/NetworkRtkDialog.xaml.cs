@@ -100,7 +100,7 @@ namespace TalteVan.Clients.Wpf.Screens.NetworkRtk
                     i++;
                 }
 
-                if (ipAddresses.Length >= i && ipV6AddressExists)
+                if (ipAddresses.Length <= i && ipV6AddressExists)
                 {
                     AddToLog(Lang.NetworkRtk_IpV6ProtocolNotSupported + ". " + Lang.NetworkRtk_UseIpV4Address + ".");
                     ViewModel.IsGetStreamsButtonEnabled = true;
