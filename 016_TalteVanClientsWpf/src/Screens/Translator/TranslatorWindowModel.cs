@@ -258,9 +258,10 @@ namespace TalteVan.Translator
                             }
                             catch
                             {
-                                // A failure for one field writes "", which the row stores as null,
-                                // and the loop moves on.
-                                UpdateField(field, "");
+                                // A failure for one field keeps any existing translation, and the
+                                // loop moves on.
+                                if (string.IsNullOrEmpty(field.TranslatedValue))
+                                    UpdateField(field, "");
                             }
                         }
                     }
