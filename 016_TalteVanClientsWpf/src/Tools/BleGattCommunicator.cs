@@ -214,6 +214,7 @@ namespace TalteVan.Clients.Wpf.Tools
       }
       catch (IOException)
       {
+        ForceDisposeGattServices();
       }
       catch (ObjectDisposedException)
       {
@@ -304,9 +305,12 @@ namespace TalteVan.Clients.Wpf.Tools
         return;
       }
 
+      // The new connection starts with the current free receive space to report.
+      lock (_syncLock)
+      {
+        _receiveBufferCreditsCounter = _receiveBuffer.FreeSpace;
+      }
       new Thread(GattBackgroundRunner) { IsBackground = true }.Start();
-      // The new connection starts with a full receive window to report, as in the constructor.
-      _receiveBufferCreditsCounter = SendReceiveBufferSize;
     }
 
     private void _receiveCreditsFromDeviceCharacteristic_ValueChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
