@@ -427,8 +427,9 @@ namespace CALDAREX.Windows.IO
 					delta = buf16.Length;
 				}
 				int nread = ReadNow(buf16, 0, delta);
-				// ReadNow returns what the driver delivered; if it is zero the loop keeps trying
-				// until the counted bytes are taken.
+				// ReadNow returns what the driver delivered; if it is zero nothing more can be
+				// taken now, so the loop ends.
+				if (nread == 0) break;
 				bytesInBuffer -= nread;
 			}
 			while (bytesInBuffer > 0);
@@ -514,9 +515,9 @@ namespace CALDAREX.Windows.IO
 			//ensure valid port exists
 			if (buffer == null) throw new ArgumentNullException();
 			if (IsOpen == false) throw new InvalidOperationException();
-			if (offset < 0 || count < 0)
+			if (offset < 0 || count < 0 || count > buffer.Length - offset)
 			{
-				if (offset + count >= buffer.Length) throw new ArgumentOutOfRangeException();
+				throw new ArgumentOutOfRangeException();
 			}
 
 			lock (sec)
