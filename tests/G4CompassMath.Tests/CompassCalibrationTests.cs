@@ -135,6 +135,20 @@ namespace G4CompassMath.Tests
             Assert.InRange(score.PitchBandMinInDegrees + score.PitchBandMaxInDegrees, -10, 10);
         }
 
+        [Fact]
+        public void RealignedCoverageUsesOnlyTheRealignedTilts()
+        {
+            var calibration = Calibrate(Samples(400, 5, 30, Identity, HardIron), CalType.kCompassCal_Hard);
+            calibration.CompSetup.AlignmentMatrix = (double[,])Identity.Clone(); // realigning writes into it
+            double t = 20 * Math.PI / 180;
+            calibration.ChangeAlignmentAndRecomputeResults(new[,] { { Math.Cos(t), 0, Math.Sin(t) }, { 0, 1, 0 }, { -Math.Sin(t), 0, Math.Cos(t) } });
+            var score = calibration.TiltScore;
+
+            // tilted 20° about y, the pitch now swings -25..-13: its band is centred there, not
+            // between the old and the new tilts
+            Assert.InRange((score.PitchBandMinInDegrees + score.PitchBandMaxInDegrees) * 0.5, -22, -16);
+        }
+
         [Theory]
         // |Field| = sqrt(200² + 450²) = 492.443, so the mean field is 492.443 * fieldScale.
         [InlineData(25.0, 0.462)]      // mean 12311.07: each stdev gains (12311.07 - 10000) / 5000 = 0.462

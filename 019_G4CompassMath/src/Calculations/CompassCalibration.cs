@@ -581,9 +581,11 @@ namespace G4CompassMath.Calculations
         {
             try
             {
-                System.IO.StreamReader objReader = System.IO.File.OpenText(filePath);
-
-                string alignmentLine = objReader.ReadLine();
+                string alignmentLine;
+                using (System.IO.StreamReader objReader = System.IO.File.OpenText(filePath))
+                {
+                    alignmentLine = objReader.ReadLine();
+                }
 
                 if (alignmentLine == null)
                 {
@@ -660,12 +662,17 @@ namespace G4CompassMath.Calculations
         {
             try
             {
-                System.IO.StreamReader objReader = System.IO.File.OpenText(filePath);
-
-                string line = objReader.ReadLine();
-                string rsline = objReader.ReadLine();
-                string hard = objReader.ReadLine();
-                string soft = objReader.ReadLine();
+                string line;
+                string rsline;
+                string hard;
+                string soft;
+                using (System.IO.StreamReader objReader = System.IO.File.OpenText(filePath))
+                {
+                    line = objReader.ReadLine();
+                    rsline = objReader.ReadLine();
+                    hard = objReader.ReadLine();
+                    soft = objReader.ReadLine();
+                }
 
                 if (string.IsNullOrEmpty(line) || string.IsNullOrEmpty(rsline) || string.IsNullOrEmpty(hard) || string.IsNullOrEmpty(soft))
                 {
@@ -725,6 +732,8 @@ namespace G4CompassMath.Calculations
                     MaxUndefinedHorizontalStripInDegrees = 80
                 };
 
+            CoverageAnalyzerPitch = new CoverageAnalyzer();
+            CoverageAnalyzerRoll = new CoverageAnalyzer();
             int n = CorrectedHpr.Count;
             for (int m = 0; m < n; m++)
             {
@@ -732,7 +741,7 @@ namespace G4CompassMath.Calculations
                                   CorrectedHpr[m].PitchDeg,
                                   CorrectedHpr[m].RollDeg,
                                   CorrectedHpr[m].TiltDeg);
-                // The analyzers are not cleared here, so points add to any already held.
+                // The analyzers are renewed above, so they hold only the current points.
                 CoverageAnalyzerPitch.AddPoint(hpr.HeadingDeg, hpr.PitchDeg);
                 CoverageAnalyzerRoll.AddPoint(hpr.HeadingDeg, hpr.RollDeg);
             }
