@@ -94,7 +94,7 @@ namespace G4CompassMath.Calculations
         /// <returns>Column vector, row count equal to row count of A, typed double.</returns>
         public static double[] MatVec(double[,] A, double[] x, int N, int M)
         {
-            double[] y = x;
+            double[] y = new double[N + 1];
             // Indexing is 1-based: rows 1..N and columns 1..M are read, and index 0 is never
             // touched, so arrays must be sized at least N+1 and M+1.
             for (int i = 1; i <= N; i++)
