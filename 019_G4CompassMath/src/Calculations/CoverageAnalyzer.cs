@@ -581,9 +581,9 @@ namespace G4CompassMath.Calculations
 			double tiltMin = 1;
 			int start = -1, end = -1;
 			int oldStart = -1, oldEnd = -1;
-			// maxSkip equals the band count, so both gap values are negative and their signs
-			// always match.
-			int maxSkip = map.Bands.Count;
+			// maxSkip is the middle band, so an area spanning it gets a distance of zero and
+			// otherwise the area nearest to it is kept.
+			int maxSkip = map.Bands.Count / 2;
 			for (int r = 0; r < map.Bands.Count; r++)
 			{
 				CoverageBand band = map.Bands[r];
