@@ -79,9 +79,9 @@ namespace G4CompassMath.Data
                 indx = Bands.Count - 1;
 
             var band = Bands[indx];
-            // This uses Round, not truncation. Azimuths within half a step below 360° give the
+            // This uses truncation, not Round. An azimuth of exactly 360° gives the
             // column count itself, which the clamp moves to the last column.
-            var indy = (int)(Math.Round(azimuth / band.AzimuthStep));
+            var indy = (int)(azimuth / band.AzimuthStep);
             if (indy >= band.Cells.Capacity)
                 indy = band.Cells.Capacity - 1;
 
