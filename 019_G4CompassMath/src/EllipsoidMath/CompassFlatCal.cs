@@ -108,9 +108,9 @@ namespace G4CompassMath.EllipsoidMath
             {
                 // The data is rebuilt from the raw samples, re-centred on the fitted plane's
                 // center, so the ellipse fit below works in plane-local coordinates.
-                xyzMagData[i, 0] = mx[i] - planeCoeffs.Center[0];
-                xyzMagData[i, 1] = my[i] - planeCoeffs.Center[1];
-                xyzMagData[i, 2] = mz[i] - planeCoeffs.Center[2];
+                xyzMagData[i, 0] = mx[i] - centerXYZ[0] - planeCoeffs.Center[0];
+                xyzMagData[i, 1] = my[i] - centerXYZ[1] - planeCoeffs.Center[1];
+                xyzMagData[i, 2] = mz[i] - centerXYZ[2] - planeCoeffs.Center[2];
             }
 
             Matrix rot = new Matrix(3, 3);
