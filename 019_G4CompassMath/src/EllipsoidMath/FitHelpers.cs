@@ -474,14 +474,23 @@ public static class FitHelpers
 		var rot = new ComplexMatrix(3, 3);
 		var eVals = eSys.GetEigenvalues(offSetPoints.Transpose() * offSetPoints, out rot);
 
+		int n = 0;
+		for (int j = 1; j < 3; j++)
+		{
+			if (eVals[j, 0].Real < eVals[n, 0].Real)
+			{
+				n = j;
+			}
+		}
+
 		for (int i = 0; i < 3; i++)
 		{
-			// Eigenvector column 2 is taken as the normal and the three columns as Rot, so this
-			// depends on the order the eigen solver returns.
-			planeParas.Normal[i] = rot[i, 2].Real;
-			planeParas.Rot[i, 0] = rot[i, 0].Real;
-			planeParas.Rot[i, 1] = rot[i, 1].Real;
-			planeParas.Rot[i, 2] = rot[i, 2].Real;
+			// The eigenvector of the smallest eigenvalue is taken as the normal and placed in the
+			// last column of Rot, with the other two columns in cyclic order.
+			planeParas.Normal[i] = rot[i, n].Real;
+			planeParas.Rot[i, 0] = rot[i, (n + 1) % 3].Real;
+			planeParas.Rot[i, 1] = rot[i, (n + 2) % 3].Real;
+			planeParas.Rot[i, 2] = rot[i, n].Real;
 		}
 
 		return planeParas;
@@ -504,16 +513,19 @@ public static class FitHelpers
 			offSetPoints[i, 2] = points[i, 2] - planeParas.Center[2];
 		}
 
-		var w = new Vector(3);
 		var svd = new SingularValueDecomposition();
-		svd.ComputeSVD(offSetPoints, out w);
+		Matrix s;
+		Matrix u;
+		Matrix vt;
+		svd.ComputeSVD(offSetPoints, out s, out u, out vt);
+		var v = vt.Transpose();
 
 		for (int i = 0; i < 3; i++)
 		{
-			planeParas.Normal[i] = w[2];
-			planeParas.Rot[i, 0] = -1 * w[0];
-			planeParas.Rot[i, 1] = w[1];
-			planeParas.Rot[i, 2] = w[2];
+			planeParas.Normal[i] = v[i, 2];
+			planeParas.Rot[i, 0] = -1 * v[i, 0];
+			planeParas.Rot[i, 1] = v[i, 1];
+			planeParas.Rot[i, 2] = v[i, 2];
 		}
 
 		return planeParas;
