@@ -67,12 +67,11 @@ namespace TalteVan.AppLogic.Ntrip
             // An empty mount point requests the caster's source table instead of a stream.
             stringBuilderHttpMessage.Append("GET /" + mountPoint + " HTTP/1.1\r\n");
 
-            // The Host, User-Agent and Basic authorization headers are only sent when a user name
-            // is set.
+            // The Basic authorization header is only sent when a user name is set.
+            stringBuilderHttpMessage.Append("Host: " + CasterHost + "\r\n");
+            stringBuilderHttpMessage.Append("User-Agent: NTRIP TalteVan-RSQ/1.0 TalteVan.com\r\n");
             if (!string.IsNullOrEmpty(CasterUserName))
             {
-                stringBuilderHttpMessage.Append("Host: " + CasterHost + "\r\n");
-                stringBuilderHttpMessage.Append("User-Agent: NTRIP TalteVan-RSQ/1.0 TalteVan.com\r\n");
                 string encodedPassword = EncodeStringToBase64(CasterUserName + ":" + CasterPassword);
                 stringBuilderHttpMessage.Append("Authorization: Basic " + encodedPassword + "\r\n");
             }
@@ -90,9 +89,11 @@ namespace TalteVan.AppLogic.Ntrip
         /// </summary>
         public async Task<SourceTable> GetSourceTableAsync()
         {
-            // Parsing uses the static _response, so if nothing is received the text from an
-            // earlier session is parsed again.
+            // Parsing uses the static _response, which is cleared here so only text from this
+            // request is parsed.
             ByteCount = 0;
+            StopNtrip = false;
+            _response = string.Empty;
 
             var sourceTableResult = new SourceTable();
 
