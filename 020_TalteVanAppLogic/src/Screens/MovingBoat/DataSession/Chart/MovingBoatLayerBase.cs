@@ -154,9 +154,9 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
         /// <param name="isDisposing"></param>
         protected override void Dispose(bool isDisposing)
         {
-            // The handlers are detached only when isDisposing is false; the base is then always
+            // The handlers are detached only when isDisposing is true; the base is then always
             // called with true.
-            if (!isDisposing)
+            if (isDisposing)
             {
                 DisplayData.Measurement.ConfigurationDataChanged -= MeasurementConfigurationDataChanged;
                 DisplayData.Measurement.PropertyChanged -= MeasurementPropertyChanged;
