@@ -243,6 +243,31 @@ namespace TalteVan.AppLogic.Tests
         }
 
         /// <summary>
+        /// Loop method: choosing a loop over a still bed after one over a moving bed no longer
+        /// recommends the correction.
+        /// </summary>
+        [Fact]
+        public void LoopCorrectionIsRecommendedForTheChosenLoopOnly()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var file = Crossings.SavedSession(platform.InternalDataFolder,
+                    (AdcpMeasurementType.Loop, Crossings.Loop(1, 0.2)), (AdcpMeasurementType.Loop, Crossings.Loop(1, 0)));
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var loop = new MovingBoatLoopMethodResultsModel(session);
+                    loop.SelectedLoopFileIndex = 0;
+                    loop.CreateLoopMethodStatisticalParametersAndWarnings();
+                    Assert.True(loop.LoopCorrectionRecommended);
+                    loop.SelectedLoopFileIndex = 1;
+                    loop.CreateLoopMethodStatisticalParametersAndWarnings();
+                    Assert.Equal(0, loop.MovingBedVelocity, 3);
+                    Assert.False(loop.LoopCorrectionRecommended);
+                }
+            }
+        }
+
+        /// <summary>
         /// SMBA: a stationary moving-bed test is recorded station by station with the saved SMBA
         /// settings; a station ends by itself after its samples, and the results move on to the
         /// next station.

@@ -67,10 +67,13 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults
                 }
             }
 
-            // Defaults to the last loop file. With no loop files this is -1, and the evaluation
-            // that follows indexes _loopMeasurements with it and throws.
+            // Defaults to the last loop file. With no loop files this is -1, and no evaluation
+            // is run.
             SelectedLoopFileIndex = LoopMethodFiles.Count - 1;
-            CreateLoopMethodStatisticalParametersAndWarnings();
+            if (SelectedLoopFileIndex >= 0)
+            {
+                CreateLoopMethodStatisticalParametersAndWarnings();
+            }
         }
 
         #endregion Constructor
@@ -378,8 +381,9 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.LoopMethodResults
             var sb = new StringBuilder();
             const double  cutoff = .012;
 
-            // LoopCorrectionRecommended is only ever set to true here and never reset. Once it is
-            // true, a later evaluation of another loop leaves it true.
+            // LoopCorrectionRecommended is reset for each evaluation, so it reflects only the
+            // loop currently evaluated.
+            LoopCorrectionRecommended = false;
             if (loopErrors)
             {
                 sb.Append(Lang.LoopMethodResults_Results_LoopNotValid);
