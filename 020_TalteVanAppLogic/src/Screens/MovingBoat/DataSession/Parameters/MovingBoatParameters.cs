@@ -1483,9 +1483,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
         internal double GetDoubleProfileType(MovingBoatSampleModel sample, int element)
         {
             var profileType = sample.RiverData?.RawDataSample.Adp.ProfileType;
-            // Value throws when there is no river data, unlike ProfileTypeToString, which returns
-            // null.
-            return (int)profileType.Value;
+            // With no river data this returns NaN, while ProfileTypeToString returns null.
+            return profileType == null ? double.NaN : (int)profileType.Value;
         }
         #endregion
 
