@@ -11,6 +11,7 @@ using TalteVan.AppLogic.Screens.MovingBoat.DataSession.QCWarnings;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.MovingBoat;
+using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Framework.Data.SessionStorage;
 using TalteVan.Framework.Calculations.ExtrapMethod;
 using TalteVan.Framework.HardwareDriver.Connection;
@@ -263,6 +264,34 @@ namespace TalteVan.AppLogic.Tests
                     loop.CreateLoopMethodStatisticalParametersAndWarnings();
                     Assert.Equal(0, loop.MovingBedVelocity, 3);
                     Assert.False(loop.LoopCorrectionRecommended);
+                }
+            }
+        }
+
+        /// <summary>
+        /// SMBA: the correction applied to the transects is the mean moving-bed velocity of the
+        /// included tests only; with one of two tests left out it is that one test's velocity.
+        /// </summary>
+        [Fact]
+        public void SmbaCorrectionAveragesTheIncludedTestsOnly()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                RiverSample[] Test(int first, double bed) => Enumerable.Range(first, 26)
+                    .Select(n => SimulatedAdcp.Sample(n, Crossings.Depth, SimulatedAdcp.PowerLaw(0.9), n % 2 == 0 ? 0.01 : -0.01, 0, bed)).ToArray();
+                var file = Crossings.SavedSession(platform.InternalDataFolder,
+                    (AdcpMeasurementType.Transect, Crossings.Samples(26)), (AdcpMeasurementType.Smba, Test(1, 0.1)), (AdcpMeasurementType.Smba, Test(1, 0.3)));
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(file)))
+                {
+                    var smba = new MovingBoatSmbaMethodResultsModel(session);
+                    Assert.Equal(2, smba.SmbaMethodFiles.Count);
+                    Assert.Equal(0.1, smba.SmbaMethodFiles[0].MeanMovingBedVelocity, 2);
+                    smba.SmbaMethodFiles[1].IsIncluded = false;
+                    smba.UpdateMovingBedCorrectionParameters();
+                    var transect = session.AdcpMeasurements.Single(m => m.AdcpMeasurementType == AdcpMeasurementType.Transect);
+                    var correction = transect.TransectSetup.SystemConfiguration.MovingBedCorrection;
+                    Assert.Equal(MovingBedCorrectionType.Smba, correction.CorrectionType);
+                    Assert.Equal(smba.SmbaMethodFiles[0].MeanMovingBedVelocity, correction.MovingBedVelocity, 6);
                 }
             }
         }

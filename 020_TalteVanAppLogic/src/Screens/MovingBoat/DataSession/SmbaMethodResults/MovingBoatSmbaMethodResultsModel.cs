@@ -245,11 +245,11 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.SmbaMethodResults
                             }
                         }
 
-                        // Divides by the total row count, not the included count. For example,
-                        // with included rows 0.10 and 0.20 out of 3 rows, the average is 0.10, not
-                        // 0.15. If there are no rows, 0/0 gives NaN.
-                        double averageMbVelocity = mbVelocitySum / SmbaMethodFiles.Count;
-                        double averageNearBedVelocity = nearBedVelocitySum / SmbaMethodFiles.Count;
+                        // Divides by the included row count. For example, with included rows 0.10
+                        // and 0.20 out of 3 rows, the average is 0.15. With no included rows, the
+                        // average is 0.
+                        double averageMbVelocity = mbVelocitySum / Math.Max(selectedMeasurements.Count, 1);
+                        double averageNearBedVelocity = nearBedVelocitySum / Math.Max(selectedMeasurements.Count, 1);
 
                         // Samples are loaded before TransectSetup is replaced.
                         if (!measurement.SamplesLoaded)
