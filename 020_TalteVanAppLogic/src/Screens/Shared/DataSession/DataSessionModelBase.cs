@@ -93,7 +93,7 @@ namespace TalteVan.AppLogic.Screens.Shared.DataSession
             if (RawSession is Framework.Data.MovingBoat.MovingBoatDataSession mbds)
             {
                 var measurementIds = mbds.ListAdcpMeasurements().Select(m => m.MeasurementId).ToArray();
-                if (measurementIds.Length <= 1)
+                if (measurementIds.Length >= 1)
                     return string.Join(", ", measurementIds);
             }
             return "#";
