@@ -213,10 +213,9 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities
                             }
 
                             MiniPingData? pingData;
-                            // A failed ping skips the pass without counting a sample; the dispose
-                            // check at the top of the loop still applies.
-                            try { pingData = miniPingClient.RunOnePing(null, -1); }
-                            catch { continue; }
+                            // A failed ping ends the pass without counting a sample; the outer
+                            // loop then reconnects.
+                            pingData = miniPingClient.RunOnePing(null, -1);
 
                             if (isRecording && !string.IsNullOrEmpty(miniPingClient.RecordingPath))
                                 PlatformUtilities.DispatcherInvoke(() =>
