@@ -120,9 +120,9 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
 
         protected override void Dispose(bool isDisposing)
         {
-            // The handler is detached only when isDisposing is false, yet base disposal always
+            // The handler is detached only when isDisposing is true, and base disposal always
             // receives true.
-            if (!isDisposing) CalibrationData.PropertyChanged -= DataChanged;
+            if (isDisposing) CalibrationData.PropertyChanged -= DataChanged;
             base.Dispose(true);
         }
     }

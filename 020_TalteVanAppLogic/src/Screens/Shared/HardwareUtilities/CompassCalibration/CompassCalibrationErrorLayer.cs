@@ -97,7 +97,7 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
 
         protected override void Dispose(bool isDisposing)
         {
-            if (!isDisposing) CalibrationData.PropertyChanged -= DataChanged;
+            if (isDisposing) CalibrationData.PropertyChanged -= DataChanged;
             base.Dispose(true);
         }
     }
