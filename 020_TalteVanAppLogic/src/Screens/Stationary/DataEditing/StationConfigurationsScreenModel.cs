@@ -46,15 +46,16 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
             else if (allStations.Count == 0 || station.StationType.IsBank())
             {
                 // A bank already exists, so the choice narrows to the passed station's own type,
-                // or, when that is null, the opposite of the existing bank.
+                // or, when adding a new station, the opposite of the existing bank.
                 if (allStations.Any(s => s.StationType.IsBank()))
                 {
                     // We have another station already as bank, so we can only add a station opposite of that
                     allowedStationTypesForStation = new[]
                                                     {
-                                                        station?.StationType ??
-                                                        allStations.First(s => s.StationType.IsBank()).StationType
-                                                                   .GetOtherBank()
+                                                        IsAddingNewStation
+                                                            ? allStations.First(s => s.StationType.IsBank()).StationType
+                                                                         .GetOtherBank()
+                                                            : station.StationType
                                                     };
 
                     // While sampling or utilities work is running, the non-bank types are offered
