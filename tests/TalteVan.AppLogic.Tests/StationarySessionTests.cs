@@ -121,5 +121,33 @@ namespace TalteVan.AppLogic.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A section without banks still keeps its stations numbered in the order of their
+        /// locations: an island edge added between two others becomes the second station.
+        /// </summary>
+        [Fact]
+        public void StationsWithoutBanksAreNumberedByLocation()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                using (var session = platform.Invoke(() =>
+                       {
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(Crossings.ShippedRecording));
+                           DataCollectionSessionFilesManager.NewDataCollectionSession(DataCollectionProcess.Stationary);
+                           return new StationaryDataSessionModel((StationaryDataSession)DataCollectionSessionFilesManager.DataSession);
+                       }))
+                {
+                    platform.Invoke(() =>
+                    {
+                        foreach (var (number, location) in new[] { (1, 0.0), (2, 10.0), (3, 4.0) })
+                            session.AddStation(Station.Blank.CloneWithChanges(stationType: StationType.IslandEdge, stationNumber: number, location: location),
+                                double.NaN, ProfileType.Invalid);
+                        Assert.Equal(new[] { 0.0, 4, 10 }, session.Stations.Select(s => s.Station.Location).ToArray());
+                        Assert.Equal(new[] { 1, 2, 3 }, session.Stations.Select(s => s.Station.StationNumber).ToArray());
+                    });
+                }
+            }
+        }
     }
 }

@@ -611,8 +611,8 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                     loggingData = null;
                 }
                
-                // A temporary path is created only for non-empty data. An empty array still
-                // triggers a write, to a null path.
+                // A temporary path is created only for non-empty data. Data without a path is
+                // not written.
                 var newAdcpData = new AdcpDataPaths(
                     ydffData != null && ydffData.Any() ? TemporaryStorageManager.GetTemporaryFile() : null,
                     loggingData != null && loggingData.Any() ? TemporaryStorageManager.GetTemporaryFile() : null);
@@ -622,10 +622,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
 
                 try
                 {
-                    if (ydffData != null)
+                    if (ydffData != null && newAdcpData.YdffDataPath != null)
                         PortableIO.WriteAllBytes(newAdcpData.YdffDataPath, ydffData);
 
-                    if (loggingData != null)
+                    if (loggingData != null && newAdcpData.JsonLogDataPath != null)
                         PortableIO.WriteAllBytes(newAdcpData.JsonLogDataPath, loggingData);
 
                     // The saved data gets a fresh data collection ID, separate from the preview
@@ -647,10 +647,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                 finally
                 {
                     //Cleanup
-                    if (ydffData != null)
+                    if (ydffData != null && newAdcpData.YdffDataPath != null)
                         PortableIO.DeleteFileIfPresent(newAdcpData.YdffDataPath, true);
 
-                    if (loggingData != null)
+                    if (loggingData != null && newAdcpData.JsonLogDataPath != null)
                         PortableIO.DeleteFileIfPresent(newAdcpData.JsonLogDataPath, true);
                 }
             }
@@ -920,7 +920,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession
                 sortedStations = _stations.OrderBy(s => s.Station.Location).ToArray();
 
                 //Left bank must be first and right bank must be last, unless there are no banks.
-                if (sortedStations.First() != firstBankModel)
+                if (firstBankModel != null && sortedStations.First() != firstBankModel)
                 {
                     // When the first bank has the largest location, the list is reversed so that
                     // it comes first.
