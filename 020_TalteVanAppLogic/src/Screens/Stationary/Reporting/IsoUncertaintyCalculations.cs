@@ -62,11 +62,11 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
 
             double averageVelocity = 0;
 
-            if(xVelocity.Count > 0)
+            if(xVelocity.Count > 0 && count > 0)
             {
                 // This is the standard error as a percentage of the mean magnitude; a mean of zero
                 // makes it infinite or NaN.
-                averageVelocity = StandardError(xVelocity, count) / Math.Abs(xVelocity.Average()) * 100;
+                averageVelocity = StandardError(xVelocity, count) / Math.Abs(xVelocity.Take(count).Average()) * 100;
             }
             // Stations with no data or manual input override the measured value with a fixed 20
             // percent.
@@ -146,7 +146,8 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                     // For each vertical
                     for (int v = 0; v < validCells; v++)
                     {
-                        for (int j = 0; j < tempSamplesLength; j++)
+                        tempSamplesLength = 0;
+                        for (int j = 0; j < tempSamples.Count; j++)
                         {
                             var tempSample = tempSamples[j];
                             // Index 2 selects compass-referenced velocities and index 1 selects
@@ -155,18 +156,21 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                             int compassOrLiquid = station.Station.EnableCompass ? 2 : 1;
                             if (double.IsNaN(tempSample.Value.ProfileVelocity[compassOrLiquid, 0, v]))
                             {
-                                // The first NaN truncates the sample count for this cell and for
-                                // every later cell, since tempSamplesLength is never reset.
-                                tempSamplesLength = j;
-                                break;
+                                // Samples with a NaN x component are skipped for this cell only.
+                                continue;
                             }
-                            vtfArr[j] = tempSample.Value.ProfileVelocity[compassOrLiquid, 0, v];
-                            vvArr[j] = tempSample.Value.ProfileVelocity[compassOrLiquid, 1, v];
+                            vtfArr[tempSamplesLength] = tempSample.Value.ProfileVelocity[compassOrLiquid, 0, v];
+                            vvArr[tempSamplesLength] = tempSample.Value.ProfileVelocity[compassOrLiquid, 1, v];
+                            tempSamplesLength++;
                         }
 
-                        // The y components are passed, and the x values gathered above are not
-                        // used after this point.
-                        verticalUvj = Uvj(vvArr, tempSamplesLength, false);
+                        if (tempSamplesLength == 0)
+                        {
+                            continue;
+                        }
+
+                        // The x components gathered above are passed to the velocity term.
+                        verticalUvj = Uvj(vtfArr, tempSamplesLength, false);
 
                         // Uqk
                         validCellsInAveragedVerticalUQUvSum += qk2 * (TalteVan.Globals.GlobalUtilities.Pow2(u29) + TalteVan.Globals.GlobalUtilities.Pow2(u36Or37) + TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj));
@@ -175,7 +179,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                         vvSum += qkSum;
                     }
 
-                    // Uses the final truncated sample count, clamped in the same way as in Uvj.
+                    // Uses the last cell's sample count, clamped in the same way as in Uvj.
                     int qkUvIndex = tempSamplesLength - 1;
                     if (qkUvIndex >= MethodUncertaintyTable.Length)
                     {
@@ -252,10 +256,10 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                 StationModel station = stations[i];
 
                 double u30 = 0.005;
-                // Written as a negation so that a NaN depth also takes the 0.15 branch.
+                // Written as a negation so that a NaN depth also takes the 0.015 branch.
                 if (!(station.CalculationsResultsData.StationMeasurementResults.StationDepth > 0.3))
                 {
-                    u30 = 0.15;
+                    u30 = 0.015;
                 }
 
                 int validCells = station.CalculationsResultsData.StationRiverMoving.PResult.Extrapolation.ValidCellCount;
