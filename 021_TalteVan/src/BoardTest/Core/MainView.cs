@@ -265,9 +265,9 @@ namespace TalteVan.BoardTest.Core
 				// repeating the same text.
 				for (int i = 15; i >= 0; i--)
 				{
-					// This pumps messages so the screen keeps updating while the loop holds the UI
-					// thread.
-					Application.DoEvents();
+					// This repaints the form so the screen keeps updating while the loop holds the
+					// UI thread.
+					Refresh();
 					Thread.Sleep(1000);
 					var nmea = _powerModuleAndGpsDriver.DiagnosticsGpsMessage;
 					ShowText((prevUpdate == nmea ? "" : nmea) + " (time left: " + i + " sec)");
