@@ -89,6 +89,10 @@ namespace TalteVan.Globals
 
         public static void Initialize(bool minimal)
         {
+            if (GlobalConstants.IsRunningOnDesktop)
+            {
+                return;
+            }
             ConfigureMemoryAllocation();
         }
 
