@@ -474,10 +474,8 @@ namespace Taltevan.C3.ComputedFields
                   perfData.AddItem(grp.name + "Std.load(us)", (int)((timeTimeTicks - hprTimeTicks) * 1000000 / Stopwatch.Frequency));
                   hprTimeTicks = watch.ElapsedTicks;
                }
-                // The standard deviation buffer is negated as well, because it passes through the
-                // same sign reversal as the velocity buffer.
-                if (grp is BtGroup)
-                   tmpData.MulAddF(-1f, 0);
+                // The standard deviation buffer keeps its sign, since a spread is not reversed
+                // along with the velocity.
                sonProcessor.TransformVel(sourceCoordSys.val,
                                  grp.beam2xyzMatrix, HPR, tmpData,
                                  grp.dataBeamStd, grp.dataXyzStd, grp.dataEnuStd, grp.dataXyzTiltStd,
