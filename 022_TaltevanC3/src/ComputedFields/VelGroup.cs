@@ -144,13 +144,16 @@ namespace Taltevan.C3.ComputedFields
 		{
 			base.Init(count, compassAvail);
 
+			dataDmgXyz = new Components3.FastArray();
 			dataDmgXyz.Init(count, 4, 0, faFloc4, null);
 			// The state arrays are created empty here and are never sized by Init.
 			dmgStateXyz = new Components3.FastArray();
 
 			if (compassAvail)
 			{
+				dataDmgEnu = new Components3.FastArray();
 				dataDmgEnu.Init(count, 4, 0, faFloc4, null);
+				dataDmgXyzTilt = new Components3.FastArray();
 				dataDmgXyzTilt.Init(count, 4, 0, faFloc4, null);
 				dmgStateEnu = new Components3.FastArray();
 				dmgStateXyzTilt = new Components3.FastArray();
