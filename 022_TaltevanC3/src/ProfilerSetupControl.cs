@@ -179,13 +179,17 @@ namespace Taltevan.C3
 		{
 			((PeldetroFixedValue)structAdpSetup.get_At("BatchesPerSequence")).SimpleValue = (UInt16)pingsPerBatchControl.Value;
 
-			double value = double.Parse(editBD.Text);
+			double value;
+			if (!double.TryParse(editBD.Text, out value))
+				return false;
 			((PeldetroFixedValue)structAdpSetup.get_At("blankingDistance")).set_Value("m", value);
 
-			value = double.Parse(editCells.Text);
+			if (!double.TryParse(editCells.Text, out value))
+				return false;
 			((PeldetroFixedValue)structAdpSetup.get_At("cellCount")).set_Value("", value);
 
-			value = double.Parse(editCellSize.Text);
+			if (!double.TryParse(editCellSize.Text, out value))
+				return false;
 			((PeldetroFixedValue)structAdpSetup.get_At("cellSize")).set_Value("m", value);
 
 			return true;
