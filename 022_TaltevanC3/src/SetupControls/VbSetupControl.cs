@@ -135,7 +135,7 @@ namespace Taltevan.C3.SetupControls
             {
                 uint soundSpeed = 0;
                 uint.TryParse(editSoundSpeed.Text, out soundSpeed);
-                vbSetup.At("FixedSoundSpeed").set_Value("m/s", soundSpeed);
+                vbSetup.At("fixedSoundSpeed").set_Value("m/s", soundSpeed);
             }
 
             // Always reports success; nothing here calls the error handler.
