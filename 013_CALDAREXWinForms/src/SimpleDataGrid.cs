@@ -60,6 +60,7 @@ namespace CALDAREX.WinForms
                 ControlStyles.AllPaintingInWmPaint |
                 ControlStyles.DoubleBuffer
                 , true);
+            OnRowSizeChanged();
         }                                   // initializing all components, data structures and controls.
 
         #endregion --- initials ---
@@ -1288,8 +1289,8 @@ namespace CALDAREX.WinForms
             private SimpleDataGrid dataGrid;
 
             /// <summary>
-            /// Set when RowDataNeeded gave no rows; InternalGetRows then drops the cache and returns
-            /// null, so the grid paints placeholder rows.
+            /// Set when RowDataNeeded gave no rows or another count; InternalGetRows then drops the
+            /// cache and returns null, so the grid paints placeholder rows.
             /// </summary>
             private bool fetchFailed;
 
@@ -1301,7 +1302,7 @@ namespace CALDAREX.WinForms
             private Row[] FetchRows(int start, int count)
             {
                 Row[] rows = dataGrid.RowDataNeeded(start, count);
-                if (rows == null)
+                if (rows == null || rows.Length != count)
                 {
                     fetchFailed = true;
                     return new Row[0];
@@ -1384,6 +1385,12 @@ namespace CALDAREX.WinForms
                             flags |= 8;
                             wantStart = wantStart - extendStep;
                         }
+                        // The tail trim below keeps maxCacheWindow rows from wantStart, so it must
+                        // still reach the end of the request.
+                        if (wantStart < startRow + count - maxCacheWindow)
+                        {
+                            wantStart = startRow + count - maxCacheWindow;
+                        }
                         int wantEnd = cacheStartIndex;
 
                         int wantCount = wantEnd - wantStart;
@@ -1459,6 +1466,9 @@ namespace CALDAREX.WinForms
                     {
                         flags |= 2048;
                         int wantState = cacheStartIndex + listCache.Count + this.extendStep;
+                        // The front trim below keeps maxCacheWindow rows up to wantState, so it must
+                        // still keep startRow.
+                        if (wantState > startRow + maxCacheWindow) wantState = startRow + maxCacheWindow;
                         if (wantState < wantMax) wantState = wantMax;
                         int wantCount = wantState - (cacheStartIndex + listCache.Count);
                         if (wantCount + cacheStartIndex + listCache.Count > this.dataGrid.RowCount)

@@ -37,6 +37,7 @@ namespace Taltevan.C3
 				ControlStyles.Selectable |
 				ControlStyles.AllPaintingInWmPaint |
 				ControlStyles.DoubleBuffer, true);
+			this.OnRowSizeChanged();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -285,9 +286,9 @@ namespace Taltevan.C3
 				{
 					sa = StringAlignment.Far;
 				}
-				format.LineAlignment = sa;
+				format.Alignment = sa;
 
-				g.DrawString(title, this.Font, txtBrush, colBoundsF);
+				g.DrawString(title, this.Font, txtBrush, colBoundsF, format);
 
 				imageSpaceWidth += column.Width;
 			}
@@ -419,9 +420,9 @@ namespace Taltevan.C3
 				{
 					sa = StringAlignment.Far;
 				}
-				format.LineAlignment = sa;
+				format.Alignment = sa;
 
-				g.DrawString(txt, this.Font, txtBrush, colBoundsF);
+				g.DrawString(txt, this.Font, txtBrush, colBoundsF, format);
 
 				imageSpaceWidth += column.Width;
 			}
@@ -511,7 +512,7 @@ namespace Taltevan.C3
 				rowHeight += this.GridWidth;
 			}
 
-			int rowsPerPage = this.ClientSize.Height/this.drawRuntime.rowHeight;
+			int rowsPerPage = this.ClientSize.Height/rowHeight;
 			// The header takes one row, so it is not counted as a whole data row.
 			int wholeRowsPerPage = this.internalHeaderStyle == GridHeaderStyle.None ? 0 : 1;
 			wholeRowsPerPage = rowsPerPage - wholeRowsPerPage;
@@ -719,7 +720,7 @@ namespace Taltevan.C3
 		}
 
 		private void DetailView_Resize(object sender, EventArgs e) {
-			this.drawRuntime.wholeRowsPerPage = this.ClientSize.Height/this.drawRuntime.rowHeight;
+			this.drawRuntime.wholeRowsPerPage = this.ClientSize.Height/this.drawRuntime.rowHeight - (this.internalHeaderStyle == GridHeaderStyle.None ? 0 : 1);
 			if (this.drawRuntime.wholeRowsPerPage < 0)
 			{
 				this.drawRuntime.wholeRowsPerPage = 0;
@@ -1089,6 +1090,8 @@ namespace Taltevan.C3
 
 			private int extendStep = 200;
 
+			private bool fetchFailed;
+
 			internal Cache(SimpleDataGrid dataGrid)
 			{
 				this.dataGrid = dataGrid;
@@ -1113,6 +1116,17 @@ namespace Taltevan.C3
 			{
 				this.listCache.Clear();
 				this.cacheStartIndex = 0;
+			}
+
+			private Row[] FetchRows(int start, int length)
+			{
+				Row[] rows = this.dataGrid.RowDataNeeded(start, length);
+				if( rows == null || rows.Length != length )
+				{
+					this.fetchFailed = true;
+					return new Row[0];
+				}
+				return rows;
 			}
 
 			internal void Remove(int index)
@@ -1173,9 +1187,13 @@ namespace Taltevan.C3
 							start -= this.extendStep;
 						}
 						
+						if( start < startRow + count - this.maxCacheWindow )
+						{
+							start = startRow + count - this.maxCacheWindow;
+						}
 						int length = this.cacheStartIndex-start;
 						
-						this.listCache.InsertRange(0, this.dataGrid.RowDataNeeded(start, length));
+						this.listCache.InsertRange(0, this.FetchRows(start, length));
 						this.cacheStartIndex = start;
 						// Trimming from the tail keeps the newly fetched front rows, which include
 						// the requested ones.
@@ -1223,7 +1241,7 @@ namespace Taltevan.C3
 						{
 							debugger |= 256;
 							this.listCache.AddRange(
-								this.dataGrid.RowDataNeeded(this.cacheStartIndex + this.listCache.Count, length ));
+								this.FetchRows(this.cacheStartIndex + this.listCache.Count, length ));
 
 							// Rows are dropped from the front to hold the window at
 							// maxCacheWindow. cacheStartIndex advances by the same amount so the
@@ -1255,6 +1273,12 @@ namespace Taltevan.C3
 					{
 						debugger |= 2048;
 						int end2 = this.cacheStartIndex + this.listCache.Count + this.extendStep;
+						// The front trim below keeps maxCacheWindow rows up to end2, so it must still
+						// keep startRow.
+						if( end2 > startRow + this.maxCacheWindow )
+						{
+							end2 = startRow + this.maxCacheWindow;
+						}
 						if( end2 < end )
 						{
 							end2 = end;
@@ -1270,7 +1294,7 @@ namespace Taltevan.C3
 						{
 							debugger |= 8192;
 							this.listCache.AddRange(
-								this.dataGrid.RowDataNeeded(this.cacheStartIndex + this.listCache.Count, length ));
+								this.FetchRows(this.cacheStartIndex + this.listCache.Count, length ));
 
 							int toRemove = this.listCache.Count - maxCacheWindow;
 							if( toRemove > 0)
@@ -1285,6 +1309,13 @@ namespace Taltevan.C3
 							this.SetWindow( startRow, count );
 						}
 					}
+				}
+
+				if( this.fetchFailed )
+				{
+					this.fetchFailed = false;
+					this.Clear();
+					return null;
 				}
 
 				return this.listCache.GetRange(startRow-this.cacheStartIndex, count).ToArray();
@@ -1308,7 +1339,7 @@ namespace Taltevan.C3
 				}
 				this.listCache.Clear();
 				if(this.cacheStartIndex < rows)
-					this.listCache.AddRange( this.dataGrid.RowDataNeeded(this.cacheStartIndex, count) );
+					this.listCache.AddRange( this.FetchRows(this.cacheStartIndex, count) );
 			}
 		}
 

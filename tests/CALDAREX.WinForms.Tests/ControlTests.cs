@@ -103,6 +103,32 @@ namespace CALDAREX.WinForms.Tests
             }
         }
 
+        [Fact]
+        public void GridWithASmallCacheScrollsAcrossTheCachedRows()
+        {
+            var requests = new List<int[]>();
+            var grid = new SimpleDataGrid { Dock = DockStyle.Fill, CacheSize = 100 };
+            grid.Columns.Add(new SimpleDataGrid.Column { Title = "Row", Width = 80 });
+            grid.RowDataNeeded += (start, count) =>
+            {
+                requests.Add(new[] { start, count });
+                return Enumerable.Range(start, count).Select(i => new SimpleDataGrid.Row(new[] { "row" + i })).ToArray();
+            };
+            using (var form = new Form { Width = 300, Height = 200 })
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.RowCount = 1000;
+                // a row that fails to paint stops the grid painting, and so asking for rows
+                foreach (int top in new[] { 0, 95, 300, 250, 600 })
+                {
+                    grid.TopRow = top;
+                    grid.Refresh();
+                }
+                Assert.InRange(600, requests.Last()[0], requests.Last()[0] + requests.Last()[1] - 1);
+            }
+        }
+
         static Dictionary<string, GridItem> Rows(GridItem item)
         {
             return item.GridItems.Cast<GridItem>().ToDictionary(i => i.Label);
