@@ -376,8 +376,8 @@ namespace TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation
 
         protected virtual void StopZooming()
         {
-            // Capture and adorner are only released here when a rect exists; a click with no move
-            // leaves them to OnLostFocus.
+            // Capture and adorner are released here whether or not a rect exists, so a click with
+            // no move also cleans up.
             if (_zoomAndSelectionRect != null)
             {
                 var dataPoint1 = _zoomAndSelectionRect.Value.TopLeft.ScreenToViewport(Viewport.Transform);
@@ -399,9 +399,9 @@ namespace TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation
                 }
 
                 _zoomAndSelectionRect = null;
-                ReleaseMouseCapture();
-                RemoveSelectionAdorner();
             }
+            ReleaseMouseCapture();
+            RemoveSelectionAdorner();
             this.ClearValue(CursorProperty);
         }
 
@@ -430,7 +430,7 @@ namespace TalteVan.UI.Controls.D3Charting.ChartPlotterNavigation
             // One notch is 120 units, so one notch forward gives 1.2 with the default speed and
             // one notch back gives 1 / 1.2, about 0.83.
             var zoomFactor = Math.Abs(wheelRotationDelta / 120.0);
-            zoomFactor *= WheelZoomSpeed;
+            zoomFactor = Math.Pow(WheelZoomSpeed, zoomFactor);
             if (wheelRotationDelta < 0)
             {
                 zoomFactor = 1 / zoomFactor;
