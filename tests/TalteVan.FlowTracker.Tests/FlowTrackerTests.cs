@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Threading;
+using Microsoft.Research.DynamicDataDisplay.Charts;
+using TalteVan.UI.Controls.D3Charting.Ticks;
 using AppContext = TalteVan.UI.AppContext;
 using TalteVan.UI.Views.FlowTracker1Import;
 using TalteVan.UI.Views.LabAdv.Tools;
@@ -42,6 +44,14 @@ namespace TalteVan.FlowTracker.Tests
             Assert.Equal(2, model.Log.Count);
             Assert.StartsWith("CREEK.WAD: ", model.Log[0]);
             Assert.StartsWith("CREEK_FT1.ft: ", model.Log[1]);
+        }
+
+        [Fact]
+        public void AxisOfAFlatSeriesGetsOneTickAtItsValue()
+        {
+            var ticks = new SensibleMajorTicksProvider().GetTicks(new Range<double>(2.5, 2.5), 10);
+
+            Assert.Equal(new[] { 2.5 }, ticks.Ticks);
         }
 
         [Fact]

@@ -32,6 +32,10 @@ namespace TalteVan.UI.Controls.D3Charting.Ticks
 
             double rangeWidthInSI = range.Max - range.Min;
 
+            // A range with no width has no decade to start from, so a single tick at its value is drawn.
+            if (rangeWidthInSI <= 0)
+                return new TicksInfo(new[] { range.Min }, 1, 1, 1, 0);
+
             // The step is reused while the range width stays within 1e-7 of the last one and the
             // requested count is unchanged, so panning keeps the same spacing.
             if (Math.Abs(rangeWidthInSI - _lastRangeWidth) <= 0.0000001 &&

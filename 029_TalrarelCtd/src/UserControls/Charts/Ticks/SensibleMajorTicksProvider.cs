@@ -57,6 +57,10 @@ namespace Talrarel.Ctd.UserControls.Charts.Ticks
 
             double rangeWidth = range.Max - range.Min;
 
+            // A range with no width has no decade to start from, so a single tick at its value is drawn.
+            if (rangeWidth <= 0)
+                return new CtdTicksInfo(new[] { range.Min }, 1, 1, 1, 0);
+
             // Если мы тот же график рисуем, то не пересчитываем параметры
             if (Math.Abs(rangeWidth - _lastRangeWidth) <= 1e-7 &&
                 _lastTicksCount == ticksCount)
