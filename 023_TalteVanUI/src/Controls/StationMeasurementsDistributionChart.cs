@@ -110,7 +110,7 @@ namespace TalteVan.UI.Controls
 			int xZero = di.X + (2 * FontSize + 2);
 			int yZero = di.Y + Frame.Height - (FontSize + 10);
 
-			int width = Frame.Width - xZero - (2 * FontSize + 10);
+			int width = Frame.Width - (xZero - di.X) - (2 * FontSize + 10);
 			int height = yZero - y0 - (2 * FontSize + 1);
 			int y0Percent = yZero - height;
 
