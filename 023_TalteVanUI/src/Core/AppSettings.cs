@@ -72,6 +72,7 @@ namespace TalteVan.UI.Core
                 DataFoldersOrganization = settings.GetEnum("DataFoldersOrganization", DataFoldersOrganization);
                 FrameworkSettings.GpsMode = settings.GetEnum("GpsMode", FrameworkSettings.GpsMode);
                 ThemeKind = settings.GetEnum("ThemeKind", ThemeKind);
+                EnableClearType = settings.GetBool("EnableClearType", EnableClearType);
                 FontSize = settings.GetInt("FontSize", FontSize);
                 // Only sizes 10 to 12 are accepted. Anything else, including a corrupt value,
                 // falls back to 10.
