@@ -63,7 +63,7 @@ namespace TalteVan.UI.Tools
         private static ExtendedFontType GetFontTypeForCulture(string cultureName)
         {
             cultureName = GlobalUtilities.ToUpperInvariant(cultureName);
-            if (cultureName.StartsWith("ZH-CHT") || cultureName.StartsWith("ZH-HANT") || cultureName.StartsWith("ZH-HK") || cultureName.StartsWith("ZH-MO"))
+            if (cultureName.StartsWith("ZH-CHT") || cultureName.StartsWith("ZH-HANT") || cultureName.StartsWith("ZH-HK") || cultureName.StartsWith("ZH-MO") || cultureName.StartsWith("ZH-TW"))
             {
                 return ExtendedFontType.ChineseTraditional;
             }
