@@ -16,7 +16,6 @@ namespace TalteVan.UI.Tools
 			var b = color.B / 255.0;
 			var min = Math.Min(r, Math.Min(g, b));
 			var max = Math.Max(r, Math.Max(g, b));
-			var l = (max + min) / 2;
 			var v = max;
 			double s = 0;
 			double h = 0;
@@ -24,16 +23,9 @@ namespace TalteVan.UI.Tools
 			// below.
 			if (max != min)
 			{
-				// Saturation uses the HSL formula based on lightness, while the stored value is
+				// Saturation uses the HSV formula (max - min) / max, and the stored value is
 				// the HSV max; e.g. pure red gives s = 1, v = 1.
-				if (l < 0.5)
-				{
-					s = (max - min) / (max + min);
-				}
-				else
-				{
-					s = (max - min)/(2 - max - min);
-				}
+				s = (max - min) / max;
 
 				if (max == r)
 				{
