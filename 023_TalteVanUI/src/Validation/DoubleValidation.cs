@@ -98,7 +98,7 @@ namespace TalteVan.UI.Validation
                 return new ValidationResult<double>(this, false, false, InvalidValue, Lang.HH_Validation_NumberOutOfRange + " [" + FormatInDisplayUnit(MinValue) + " " + Lang.HH_Validation_RangeTo + " " + FormatInDisplayUnit(MaxValue) + "]");
             }
 
-            return new ValidationResult<double>(this, true, false, Measurement.ConvertFromDisplayUnit(number), null);
+            return new ValidationResult<double>(this, true, false, Measurement == null ? number : Measurement.ConvertFromDisplayUnit(number), null);
         }
 
         private string FormatInDisplayUnit(double? number)
