@@ -77,7 +77,7 @@ namespace TalteVan.UI.Validation.InputFields.Text
                     // The parsed value is rounded to what StringFormat displays, so the stored
                     // number matches the text shown. For example, format "F1" turns 2.46 into 2.5
                     // before the range check runs.
-                    value = double.Parse(FormatValue(value), NumberStyles.Float, NumberFormatInfo.CurrentInfo);
+                    value = double.Parse(FormatValue(value), NumberStyles.Float | NumberStyles.AllowThousands, NumberFormatInfo.CurrentInfo);
                 }
 
                 if (MinValue != null)
