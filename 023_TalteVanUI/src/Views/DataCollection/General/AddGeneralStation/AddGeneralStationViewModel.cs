@@ -21,11 +21,11 @@ namespace TalteVan.UI.Views.DataCollection.General.AddGeneralStation
                 : AppContext.DataCollectionModel.DataFile.Stations.LastOrDefault();
             if (lastStation != null)
             {
-                // All three values are formatted through the LocationX validation's conversion,
-                // including Y and the depth.
+                // X and Y are formatted through the LocationX validation's conversion,
+                // and the depth through the water depth validation's conversion.
                 _locationX = AddGeneralStationValidation.LocationXValidation.ConvertToDisplayUnitAndFormat(lastStation.Location);
                 _locationY = AddGeneralStationValidation.LocationXValidation.ConvertToDisplayUnitAndFormat(lastStation.LocationY);
-                _waterDepth = AddGeneralStationValidation.LocationXValidation.ConvertToDisplayUnitAndFormat(lastStation.Depth);
+                _waterDepth = AddGeneralStationValidation.WaterDepthValidation.ConvertToDisplayUnitAndFormat(lastStation.Depth);
             }
 
             // Called after the fields are set; it starts GPS averaging only in Auto mode and while
