@@ -643,7 +643,7 @@ namespace TalteVan.UI.Views.Device
             task = ViewModel.TaskManager.StartTask(Lang.SS_Common_Download, ViewModel.HandheldCommunicator.RequestTaskCancellation);
             try
             {
-                // Download all crash reports and remove them from the device
+                // Download all crash reports
                 for (var i = 0; i < files.Length; i++)
                 {
                     var remotePath = "FT_Data/CrashReports/" + files[i].Name;
@@ -658,13 +658,6 @@ namespace TalteVan.UI.Views.Device
                             ViewModel.HandheldCommunicator.RequestTaskCancellation();
                     });
                     fileContents[i] = buffer;
-
-                    // Each report is deleted right after it is downloaded. If a later file fails,
-                    // the reports already deleted exist only in memory and are never emailed,
-                    // because of the return in the catch.
-                    var success = await ViewModel.HandheldCommunicator.ProcessCommandAsync(new DelCommand(remotePath));
-                    if (!success)
-                        throw new IOException("Could not delete file from device");
                 }
             }
             catch (Exception ex)
@@ -677,7 +670,7 @@ namespace TalteVan.UI.Views.Device
                 task.EndTask();
             }
 
-            // Email all crash reports
+            // Email all crash reports, then remove them from the device
             try
             {
                 var info = ViewModel.HandheldCommunicator.GetConnectionTimeDeviceInfo();
@@ -686,6 +679,13 @@ namespace TalteVan.UI.Views.Device
                 var subject = "Handheld_" + (info == null ? "UnknownDevice" : ("v" + info.DeviceFirmwareVersion + "_" + info.DeviceSerialNumber));
 
                 await UIUtilities.EmailCrashReports(Window.GetWindow(this), subject, files.Select(cr => cr.Name).ToArray(), fileContents);
+
+                foreach (var crashReport in files)
+                {
+                    var success = await ViewModel.HandheldCommunicator.ProcessCommandAsync(new DelCommand("FT_Data/CrashReports/" + crashReport.Name));
+                    if (!success)
+                        throw new IOException("Could not delete file from device");
+                }
             }
             catch (Exception ex)
             {
