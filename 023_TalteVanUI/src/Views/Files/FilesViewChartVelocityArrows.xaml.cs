@@ -353,6 +353,9 @@ namespace TalteVan.UI.Views.Files
 
 
             LinearAxis ax = VelocitySummaryChartYAxis;
+            ax.Minimum = null;
+            ax.Maximum = null;
+            ax.Interval = null;
             double? axMin = ax.ActualMinimum;
             double? axMax = ax.ActualMaximum;
             double? axInt = ax.ActualInterval;
