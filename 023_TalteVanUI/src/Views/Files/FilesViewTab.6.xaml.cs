@@ -474,8 +474,7 @@ namespace TalteVan.UI.Views.Files
             if (!double.IsNaN(ViewModel.EditedConfiguration.MountingCorrection))
             {
                 row.Cells[6].AddParagraph(
-                    Measurements.SoundSpeed.ConvertToDisplayUnitFixedAndFormat(
-                        ViewModel.EditedConfiguration.MountingCorrection) + 
+                    Measurements.FractionPercent.ConvertToDisplayUnitFixedAndFormat(ViewModel.EditedConfiguration.MountingCorrection) + 
                         " " + 
                         ViewModel.PercentUnits);
             }
