@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.DocumentObjectModel.Shapes;
 using MigraDocCore.DocumentObjectModel.Tables;
@@ -75,9 +76,7 @@ namespace TalteVan.UI.Views.Files
             Paragraph paragraph = doc.LastSection.AddParagraph();
             // Spacing depends on the icon height, and 2 cm is treated as the baseline. Icons
             // shorter than 2 cm give a negative SpaceBefore, for example 1.5 cm gives "-0.50cm".
-            // "F" uses the current culture, so the decimal separator can be a comma on some
-            // systems.
-            paragraph.Format.SpaceBefore = (outputImageHeight - 2).ToString("F") + "cm";
+            paragraph.Format.SpaceBefore = (outputImageHeight - 2).ToString("F", CultureInfo.InvariantCulture) + "cm";
             paragraph.AddText(" ");
 
             // If every setting that is in the FileInfo table is set to false, don't print it. 
@@ -378,7 +377,7 @@ namespace TalteVan.UI.Views.Files
             // Only Height is set explicitly. LockAspectRatio keeps the width in proportion so it
             // matches the computed outputIconWidth.
             Image image = row.Cells[0].AddImage(iconLocation);
-            image.Height = outputIconHeight.ToString("F") + "cm";
+            image.Height = outputIconHeight.ToString("F", CultureInfo.InvariantCulture) + "cm";
             image.LockAspectRatio = true;
 
             // Stored titles override the localized defaults. A stored empty string suppresses the

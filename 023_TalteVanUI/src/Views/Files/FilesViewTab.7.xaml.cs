@@ -6,6 +6,7 @@ using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
 using TalteVan.Units;
 using System.Data;
+using System.Globalization;
 using System.Windows;
 
 namespace TalteVan.UI.Views.Files
@@ -277,12 +278,12 @@ namespace TalteVan.UI.Views.Files
 				r.Cells[1].AddParagraph(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeCaution);
 				// The caution band reuses both limits, so its text stays consistent with the rows
 				// above and below it.
-				r.Cells[2].AddParagraph(MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForCaution) + ViewModel.PercentUnits + @" >= " + Lang.PC_OpenFile_FileTab_StationTable_Discharge + @" < " + MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForWarning) + ViewModel.PercentUnits);
+				r.Cells[2].AddParagraph(MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForCaution) + ViewModel.PercentUnits + @" <= " + Lang.PC_OpenFile_FileTab_StationTable_Discharge + @" < " + MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForWarning) + ViewModel.PercentUnits);
 			}
 			else
 			{
 				r.Cells[1].AddImage(PdfMakeImageOfString(Lang.PC_OpenFile_FileTab_Settings_WarningSettings_MaxDischargeCaution, 8.5, 5));
-				r.Cells[2].AddImage(PdfMakeImageOfString(MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForCaution) + ViewModel.PercentUnits + @" >= " + Lang.PC_OpenFile_FileTab_StationTable_Discharge + @" < " + MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForWarning) + ViewModel.PercentUnits, 8.5, 7));
+				r.Cells[2].AddImage(PdfMakeImageOfString(MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForCaution) + ViewModel.PercentUnits + @" <= " + Lang.PC_OpenFile_FileTab_StationTable_Discharge + @" < " + MeasurementExtensions.ConvertToDisplayUnitFixedAndFormat(Measurements.FractionPercent, ViewModel.EditedConfiguration.Discharge.MaxStationDischargeForWarning) + ViewModel.PercentUnits, 8.5, 7));
 			}
 			r.Cells[2].Format.Alignment = ParagraphAlignment.Center;
 			r.Cells[3].Shading.Color = Colors.Yellow;
@@ -396,7 +397,7 @@ namespace TalteVan.UI.Views.Files
 						s.Left = "0.9cm";
 						s.ScaleHeight = rs / MeasurementSummaryDataGrid.ActualHeight;
 
-						s.Left = ((1.0 * MeasurementSummaryDataGrid.ActualHeight / rs).ToString("F") + "cm");
+						s.Left = ((1.0 * MeasurementSummaryDataGrid.ActualHeight / rs).ToString("F", CultureInfo.InvariantCulture) + "cm");
 					}
 					else
 					{
@@ -427,7 +428,7 @@ namespace TalteVan.UI.Views.Files
 						s.Left = "0.9cm";
 						s.ScaleHeight = rs / MeasurementSummaryGeneralDataGrid.ActualHeight;
 
-						s.Left = ((1.0 * MeasurementSummaryGeneralDataGrid.ActualHeight / rs).ToString("F") + "cm");
+						s.Left = ((1.0 * MeasurementSummaryGeneralDataGrid.ActualHeight / rs).ToString("F", CultureInfo.InvariantCulture) + "cm");
 					}
 					else
 					{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Media;
@@ -229,7 +230,7 @@ namespace TalteVan.UI.Views.Files
                     // control to fit the page height
                     image.ScaleHeight = (pageHeight / MeasurementSummaryWarnings.ActualHeight);
                     // moving it to the right slightly makes it print nicer
-                    image.Left = ((1.3 * MeasurementSummaryDataGrid.ActualHeight / pageHeight).ToString("F") + "cm");
+                    image.Left = ((1.3 * MeasurementSummaryDataGrid.ActualHeight / pageHeight).ToString("F", CultureInfo.InvariantCulture) + "cm");
                 }
                 else
                 {
