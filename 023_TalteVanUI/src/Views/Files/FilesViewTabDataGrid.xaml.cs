@@ -264,6 +264,7 @@ namespace TalteVan.UI.Views.Files
             // Both the edit column and the edit action depend on UseFlowTracker2Calculations, so a
             // click with that flag off does nothing.
             if (!ViewModel.UseFlowTracker2Calculations) { return; }
+            if (ViewModel.SelectedDataGridRow < 0) { return; }
 
             // The editor works on a clone whose lengths, depths and manual velocity are converted
             // to display units. Each value is read from the unconverted grid row, never from the
