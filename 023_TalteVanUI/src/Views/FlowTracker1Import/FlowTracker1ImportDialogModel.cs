@@ -111,6 +111,7 @@ namespace TalteVan.UI.Views.FlowTracker1Import
                     // Make sure exception is indeed an exception that we should be worried about
                     if (!GlobalUtilities.IsCommonException(ex))
                         throw;
+                    AddLogEntry(folder + ": " + ex.Message);
                 }
                 finally
                 {
@@ -132,7 +133,16 @@ namespace TalteVan.UI.Views.FlowTracker1Import
                 {
                     break;
                 }
-                ProcessFile(path);
+                try
+                {
+                    ProcessFile(path);
+                }
+                catch (Exception ex)
+                {
+                    if (!GlobalUtilities.IsCommonException(ex))
+                        throw;
+                    AddLogEntry(path + ": " + ex.Message);
+                }
             }
 
             foreach (string subFolder1 in Directory.GetDirectories(folder))
@@ -141,9 +151,23 @@ namespace TalteVan.UI.Views.FlowTracker1Import
                 {
                     break;
                 }
-                ProcessFolderWorker(subFolder1);
+                try
+                {
+                    ProcessFolderWorker(subFolder1);
+                }
+                catch (Exception ex)
+                {
+                    if (!GlobalUtilities.IsCommonException(ex))
+                        throw;
+                    AddLogEntry(subFolder1 + ": " + ex.Message);
+                }
             }
             return;
+        }
+
+        private void AddLogEntry(string message)
+        {
+            AppContext.Dispatcher.Invoke(() => this.Log.Insert(0, message));
         }
 
         public ObservableCollection<string> Log
