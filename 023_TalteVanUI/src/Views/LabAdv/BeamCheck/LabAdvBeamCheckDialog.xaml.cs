@@ -86,7 +86,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
         private void AutomatedBeamCheckContinueWithDataCollection(object sender, RoutedEventArgs e)
         {
             // Closes this dialog and its owner window, then opens the LabAdv content view. A
-            // failure is shown against the owner.
+            // failure is shown against the main window.
             Close();
             Window.GetWindow(this).Owner.Close();
 
@@ -96,7 +96,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
             }
             catch (Exception ex)
             {
-                TalteVan.UI.Controls.MessageBox.MessageBoxEx.Show(Window.GetWindow(this).Owner, ex.Message, Lang.SS_Common_Error, TalteVan.UI.Controls.MessageBox.MessageBoxIcon.Error);
+                TalteVan.UI.Controls.MessageBox.MessageBoxEx.Show(AppContext.MainWindow, ex.Message, Lang.SS_Common_Error, TalteVan.UI.Controls.MessageBox.MessageBoxIcon.Error);
             }
         }
     }
