@@ -3,9 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Windows.Threading;
 using Microsoft.Research.DynamicDataDisplay.Charts;
+using TalteVan.Framework.Tests;
+using TalteVan.Localization;
 using TalteVan.UI.Controls.D3Charting.Ticks;
 using AppContext = TalteVan.UI.AppContext;
 using TalteVan.UI.Views.FlowTracker1Import;
+using TalteVan.UI.Views.LabAdv.ConfigurationDialog;
 using TalteVan.UI.Views.LabAdv.Tools;
 using Xunit;
 
@@ -52,6 +55,19 @@ namespace TalteVan.FlowTracker.Tests
             var ticks = new SensibleMajorTicksProvider().GetTicks(new Range<double>(2.5, 2.5), 10);
 
             Assert.Equal(new[] { 2.5 }, ticks.Ticks);
+        }
+
+        [Fact]
+        public void LabSettingsAnsweredYesAreSavedOn()
+        {
+            HandheldData.Initialize();
+            var model = new LabAdvConfigurationDialogModel();
+
+            foreach (var field in new[] { model.RunAutomatedBeamCheckOnStart, model.UsePressureSensor, model.FileLoggingIntervalSnapping })
+            {
+                field.Text = Lang.SS_Common_Yes;
+                Assert.True(field.SelectedNativeValue);
+            }
         }
 
         [Fact]

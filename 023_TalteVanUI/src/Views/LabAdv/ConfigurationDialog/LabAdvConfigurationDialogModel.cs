@@ -92,9 +92,9 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
             SamplingRate.PropertyChanged += SamplingRateOnPropertyChanged;
             SamplingRateOnPropertyChanged(null, new PropertyChangedEventArgs(null));
             
-            RunAutomatedBeamCheckOnStart = new BoolSelectionField(Lang.PC_LabAdv_Configuration_RunAutomatedBeamCheckOnStart, Lang.SS_Common_No, Lang.SS_Common_Yes);
+            RunAutomatedBeamCheckOnStart = new BoolSelectionField(Lang.PC_LabAdv_Configuration_RunAutomatedBeamCheckOnStart, Lang.SS_Common_Yes, Lang.SS_Common_No);
             
-            UsePressureSensor = new BoolSelectionField(Lang.HH_ApplicationSettings_UsePressureSensor, Lang.SS_Common_No, Lang.SS_Common_Yes);
+            UsePressureSensor = new BoolSelectionField(Lang.HH_ApplicationSettings_UsePressureSensor, Lang.SS_Common_Yes, Lang.SS_Common_No);
             UsePressureSensor.PropertyChanged += UsePressureSensorChanged;
             
             PressureSensorCalibrationIntervalMinutes = new SelectionField<int>(
@@ -135,7 +135,6 @@ namespace TalteVan.UI.Views.LabAdv.ConfigurationDialog
                                        from flmpf in new[] { 1, 2, 5, 10, 15, 20, 30, 45, 60 }
                                        select new SelectionFieldItem<int>(flmpf, flmpf.ToString(NumberFormatInfo.InvariantInfo)));
 
-            // The Yes label comes first here, while the other bool fields list No first.
             FileLoggingIntervalSnapping = new BoolSelectionField(Lang.PC_LabAdv_Configuration_LoggingIntervalSnapping, Lang.SS_Common_Yes, Lang.SS_Common_No);
 
             FieldSeparator = new SelectionField<string>(Lang.PC_LabAdv_Configuration_FieldSeparator, new[] {
