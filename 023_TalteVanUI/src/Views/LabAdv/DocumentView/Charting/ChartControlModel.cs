@@ -64,14 +64,16 @@ namespace TalteVan.UI.Views.LabAdv.DocumentView.Charting
         public void AddData(double[] dataInNativeUnits)
         {
             // Values are converted before storage, so the graph and legend use display units only.
-            double[] dataInDisplayUnit = dataInNativeUnits.Select(v => Measurement.ConvertToDisplayUnit(v)).ToArray();
+            double[] dataInDisplayUnit = dataInNativeUnits.Select(v => Measurement != null ? Measurement.ConvertToDisplayUnit(v) : v).ToArray();
 
             _data.Append(dataInDisplayUnit);
 
             // Bounded by both lengths, so extra values or extra legend entries are ignored.
             for (int i = 0; i < dataInNativeUnits.Length && i < CurrentValues.Count; i++)
             {
-                var errorIndicator = Measurement.FormatFixedLength(dataInDisplayUnit[i]);
+                var errorIndicator = Measurement != null
+                                         ? Measurement.FormatFixedLength(dataInDisplayUnit[i])
+                                         : dataInDisplayUnit[i].ToString();
 
                 // An empty formatted result is shown as the localized "not available" text.
                 if (string.IsNullOrWhiteSpace(errorIndicator))
