@@ -62,10 +62,16 @@ namespace TalteVan.UI.Views.LabAdv
                             // skipped.
                             if (!entry.IsFile || string.IsNullOrEmpty(entry.Name) || !entry.Name.Replace("\\", "/").StartsWith("Firmware/ProbeFirmware/", StringComparison.OrdinalIgnoreCase)) continue;
 
-                            var data = new byte[entry.Size];
-                            // A single Read call is assumed to fill the whole entry, and the size
-                            // cast to int limits entries to 2 GB.
-                            archive.Read(data, 0, (int)entry.Size);
+                            byte[] data;
+                            // The entry is read until its end, so an unknown stored size or a
+                            // short Read call still yields the whole entry.
+                            using (var entryData = new MemoryStream())
+                            {
+                                var buffer = new byte[4096];
+                                int read;
+                                while ((read = archive.Read(buffer, 0, buffer.Length)) > 0) entryData.Write(buffer, 0, read);
+                                data = entryData.ToArray();
+                            }
 
                             string newPath = GlobalUtilities.PathCombine(GlobalConstants.ApplicationDataFolder, "ProbeFirmware", Path.GetFileName(entry.Name));
                             GlobalUtilities.CreateFolderForFileIfNeeded(newPath);

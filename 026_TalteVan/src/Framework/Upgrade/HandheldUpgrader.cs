@@ -86,8 +86,7 @@ namespace TalteVan.Framework.Upgrade
 
                             if (string.Equals(entry.Name, "Upgrade.cfg", StringComparison.OrdinalIgnoreCase))
                             {
-                                var configFileData = new byte[entry.Size];
-                                zip.Read(configFileData, 0, (int)entry.Size);
+                                var configFileData = PortableIO.ReadAllBytes(zip);
 
                                 var configText = Encoding.ASCII.GetString(configFileData, 0, configFileData.Length);
 
@@ -129,8 +128,7 @@ namespace TalteVan.Framework.Upgrade
                         {
                             if (entry.IsFile && !string.IsNullOrEmpty(entry.Name))
                             {
-                                var data = new byte[entry.Size];
-                                zip.Read(data, 0, (int)entry.Size);
+                                var data = PortableIO.ReadAllBytes(zip);
 
                                 var filePath = Path.Combine(temporaryInstallationFolder, entry.Name);
                                 GlobalUtilities.CreateFolderForFileIfNeeded(filePath);
