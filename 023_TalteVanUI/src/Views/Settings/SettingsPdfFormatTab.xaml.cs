@@ -99,16 +99,16 @@ namespace TalteVan.UI.Views.Settings
         {
             try
             {
-                // The typed title is compared with the last saved value rather than a default, so
-                // "Change" saves only when the first title differs from what is stored.
-                // PdfHeaderTitleGeneral is not compared here, so an edit to that box alone reports
-                // no change.
+                // The typed titles are compared with the last saved values rather than a default, so
+                // "Change" saves only when either title differs from what is stored.
                 var pdfSettings = AppSettings.PdfSettings;
                 var prevPdfHeaderTitle = pdfSettings.GetString("PdfHeaderTitle");
+                var prevPdfHeaderTitleGeneral = pdfSettings.GetString("PdfHeaderTitleGeneral");
                 // PdfHeaderTitle is bound two-way to a text box, so by this point the view model
                 // already holds the edited text; the save below persists it rather than setting
                 // it.
-                if (ViewModel.PdfHeaderTitle.Equals(prevPdfHeaderTitle))
+                if (ViewModel.PdfHeaderTitle.Equals(prevPdfHeaderTitle) &&
+                    ViewModel.PdfHeaderTitleGeneral.Equals(prevPdfHeaderTitleGeneral))
                 {
                     MessageBoxEx.Show(
                         Window.GetWindow(this),
