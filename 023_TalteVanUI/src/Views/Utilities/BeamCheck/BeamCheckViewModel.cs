@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using TalteVan.Framework;
 using TalteVan.Framework.Communication.Probe;
@@ -47,6 +48,7 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
                     var maximumRangeCached = float.MinValue;
                     var minimumValueCached = float.MaxValue;
                     var maximumValueCached = float.MinValue;
+                    var publishedBeamIndices = new ConditionalWeakTable<ChartDisplayData, List<int>>();
                     
                     while (!_isDisposed)
                     {
@@ -71,6 +73,7 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
                             if (record.ProfileRange.Any())
                             {
                                 var channels = new List<ChartDisplayVariable>();
+                                var channelBeamIndices = new List<int>();
                                 var range = record.ProfileRange.Select(r => (float) Measurements.ProfileRange.ConvertToDisplayUnit(r)).ToArray();
                                 // The fields are copied once per pass so the UI thread can toggle
                                 // averaging mid-pass without mixing two modes in one chart.
@@ -99,9 +102,9 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
                                             // averaged, an old Y of 10 and a new Y of 14 give (14
                                             // + 10*3)/4 = 11. It is applied only when the point
                                             // count matches the chart already shown.
-                                            if (averagedNumberOfSamplesCached > 0 && (existingChartCached != null) && Data.Variables[beamIndex].Points.Length == points.Length)
+                                            if (averagedNumberOfSamplesCached > 0 && (existingChartCached != null) && publishedBeamIndices.TryGetValue(existingChartCached, out var existingBeamIndices) && existingBeamIndices.Contains(beamIndex) && existingChartCached.Variables[existingBeamIndices.IndexOf(beamIndex)].Points.Length == points.Length)
                                             {
-                                                var existingPoints = existingChartCached.Variables[beamIndex].Points;
+                                                var existingPoints = existingChartCached.Variables[existingBeamIndices.IndexOf(beamIndex)].Points;
                                                 points = existingPoints
                                                     .Select((p, ix) => new ChartDisplayPoint(p.X,
                                                         (points[ix].Y + (p.Y * averagedNumberOfSamplesCached)) / (averagedNumberOfSamplesCached + 1))).ToArray();
@@ -124,18 +127,20 @@ namespace TalteVan.UI.Views.Utilities.BeamCheck
                                             minimumValueCached = Math.Min(minimumValueCached, points.Min(p => p.Y));
                                             maximumValueCached = Math.Max(maximumValueCached, points.Max(p => p.Y));
                                             channels.Add(new ChartDisplayVariable(Theme.ChartVariableColors[beamIndex % Theme.ChartVariableColors.Length], points));
+                                            channelBeamIndices.Add(beamIndex);
                                         }
                                     }
                                 }
                                 
                                 // This is skipped until at least one beam has produced points, so
                                 // an empty chart is never published.
-                                if ((minimumRangeCached != float.MaxValue) && (minimumValueCached != float.MaxValue))
+                                if ((minimumRangeCached != float.MaxValue) && (minimumValueCached != float.MaxValue) && (!isAveragingCached || channels.Any()))
                                 {
                                     var data = new ChartDisplayData(Lang.SS_Common_Range + " (" + Measurements.ProfileRange.DisplayUnit.Abbreviation + ")",
                                                             Lang.SS_Measurements_Snr + " (" + Measurements.Snr.DisplayUnit.Abbreviation + ")",
                                                             minimumRangeCached, isAveragingCached ? channels.First().Points.Last().X : maximumRangeCached,
                                                             minimumValueCached, maximumValueCached, channels.ToArray(), 8, 6);
+                                    publishedBeamIndices.Add(data, channelBeamIndices);
 
                                     // Data, the sample count and RecordedData are changed only on
                                     // the UI thread, which keeps them consistent with the view
