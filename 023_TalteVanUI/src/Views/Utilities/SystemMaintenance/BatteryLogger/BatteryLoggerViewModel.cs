@@ -89,6 +89,8 @@ namespace TalteVan.UI.Views.Utilities.SystemMaintenance.BatteryLogger
 	                // battery polling.
 	                AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                     AppContext.HardwareManager.PowerModuleAndGpsDriver.BatteryLevelFastUpdate = false;
+                    if (logText.Length > 0)
+                        GlobalUtilities.FileAppendAllText(logFileName, logText);
                 }
 	        })
 	        {IsBackground = true}.Start();
