@@ -265,7 +265,7 @@ namespace TalteVan.Framework.Calculations
         public static char GetVtgFaaModeFromTalteVanGpsQuality(AdpSample c4Sample, AdpSample.GpsRecord gpsRecord)
         {
             // Missing north or east velocity gives mode 'N' before the device quality is checked.
-            if (double.IsNaN(gpsRecord.velocityNed_mps[0]) || double.IsNaN(gpsRecord.velocityNed_mps[1]))
+            if (gpsRecord.velocityNed_mps == null || double.IsNaN(gpsRecord.velocityNed_mps[0]) || double.IsNaN(gpsRecord.velocityNed_mps[1]))
             {
                 return 'N'; // Too much error or no data
             }
