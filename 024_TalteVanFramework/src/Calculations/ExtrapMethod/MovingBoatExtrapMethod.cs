@@ -605,8 +605,8 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
         /// <summary>
         /// Runs a full discharge computation on a copy of the transect setup that has the given
-        /// extrapolation swapped in. The bottom fit is always built as PowerFit, whatever
-        /// bottomExtrapolationMethod is passed.
+        /// extrapolation swapped in. The bottom fit is built with the given
+        /// bottomExtrapolationMethod.
         /// </summary>
         public double CalculateExtrapQ(IEnumerable<RiverData> riverDataItems, TransectSetup transectSetup,
             RiverSystem riverSystem, ExtrapolationMethod topExtrapolationMethod,
@@ -621,7 +621,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
             var bottomProfilePart = new ProfilePart(bottomProfilePartType, 0.2, 1);
             var bottomExtrapolationFit =
-                new ExtrapolationFit(ExtrapolationMethod.PowerFit, bottomProfilePart, exponent);
+                new ExtrapolationFit(bottomExtrapolationMethod, bottomProfilePart, exponent);
 
             var extrapConfig = new ExtrapolationConfiguration(ts.ExtrapolationConfiguration.BottomDiscard,
                 topExtrapolationFit, bottomExtrapolationFit);
