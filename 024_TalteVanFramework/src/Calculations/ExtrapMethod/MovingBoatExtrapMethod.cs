@@ -1203,8 +1203,9 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
             var zySum = Enumerable.Sum(zy);
             var se = Math.Pow((yxSum - exponent * zySum) / (n - 2.0), 0.5);
 
-            // This is the one-sided 0.95 quantile of Student's t with n − 2 degrees of freedom.
-            var t = StudentT.InvCDF(0.0, 1.0, n - 2.0, 0.95);
+            // This is the 0.975 quantile of Student's t with n − 2 degrees of freedom, for a
+            // two-sided 95 percent interval.
+            var t = StudentT.InvCDF(0.0, 1.0, n - 2.0, 0.975);
             // The standard error is rounded to two decimals, so an error below 0.005 gives a
             // zero-width interval.
             var exponentErr = Math.Round(se / Math.Pow(zxSum, 0.5), 2);

@@ -280,7 +280,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
                 var avgMeasV = stationaryExtrapData.AveragedMeasuredNormalVelocity;
                 var c1 = Math.Abs(selectFit.TopMaxDiff) > 0.1 * avgMeasV && (selectFit.TopMaxDiff > 0 ||
-                         Math.Abs(u3[stationaryExtrapData.ValidDataIndex[0]]-fitData.U[fitData.U.Count-1]) > 0.05*avgMeasV);
+                         Math.Abs(validAveragedNormalVelocity[0]-fitData.U[fitData.U.Count-1]) > 0.05*avgMeasV);
                 // The bottom difference counts only if the no-slip fit itself explains the data
                 // (R² > 0.6).
                 var c2 = Math.Abs(selectFit.BottomDiff) > 0.1 * avgMeasV && selectFit.BottomRSquared > 0.6;
@@ -539,6 +539,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
             var cellStart = riverMoving.PResult.CellStartInM;
             var cellSize = riverMoving.PResult.CellSizeInM;
             var lastGoodCellIndex = riverMoving.PResult.Extrapolation.LastGoodCellIndex;
+            var firstGoodCellIndex = riverMoving.PResult.Extrapolation.FirstGoodCellIndex;
             var validCellCount = riverMoving.PResult.Extrapolation.ValidCellCount;
 
             double zTopLower = zTop;
@@ -583,8 +584,8 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
                             lowerVelocity += stationaryExtrapData.AveragedNormalVelocity[i];
 
                         lowerVelocity /= (validCellCount - startNoSlipIndex);
-                        zTopLower = averagedDepth - (cellStart + startNoSlipIndex * cellSize);
-                        zBotLower = averagedDepth - (cellStart + (lastNoSlipIndex + 1) * cellSize);
+                        zTopLower = averagedDepth - (cellStart + (firstGoodCellIndex + startNoSlipIndex) * cellSize);
+                        zBotLower = averagedDepth - (cellStart + (firstGoodCellIndex + lastNoSlipIndex + 1) * cellSize);
                     }
 
                     break;
@@ -1039,7 +1040,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
 
             var residualStd = Math.Pow((denomUUBar - exponent * numGSum) / (n - 2), 0.5);
-            var t = MathNet.Numerics.Distributions.StudentT.InvCDF(0, 1, n - 2, 0.95);
+            var t = MathNet.Numerics.Distributions.StudentT.InvCDF(0, 1, n - 2, 0.975);
 
             // The standard error is rounded to two decimals before it is scaled by t.
             var marginOfError = Math.Round(residualStd / Math.Pow(denomZZBar, 0.5), 2);
