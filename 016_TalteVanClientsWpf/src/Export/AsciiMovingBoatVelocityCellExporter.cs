@@ -58,8 +58,9 @@ namespace TalteVan.Clients.Wpf.Export
                 return;
             }
             // maxCell is not reset between transects. Each file's column count is the largest cell
-            // count seen in this transect and all earlier ones.
-            int maxCell = 0;
+            // count seen in this transect and all earlier ones, and at least one, so the header and
+            // every row end their line even when no sample has cells.
+            int maxCell = 1;
             for (int i = 0; i < numTransects; i++)
             {
                 string ext;
@@ -106,7 +107,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                     for (int j = 0; j < count; j++)
                     {
-                        if (samples[j].RiverData.RiverMoving.NumberOfCells > maxCell)
+                        if (samples[j] != null && samples[j].RiverData.RiverMoving.NumberOfCells > maxCell)
                         {
                             maxCell = samples[j].RiverData.RiverMoving.NumberOfCells;
                         }
@@ -251,7 +252,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                                         // Normal speed is taken from direction before the wrap
                                         // below is applied.
-                                        var normalSpeed = Math.Cos(direction) * speed;
+                                        var normalSpeed = Math.Cos(direction * Math.PI / 180.0) * speed;
                                         if (direction >= 360)
                                         {
                                             direction -= 360;

@@ -179,7 +179,7 @@ namespace CALDAREX.Connect.Scanners
 			if (type == ConnectionType.Bluetooth) return bluetoothScanner;
 			if (type == ConnectionType.BluetoothLE) return bluetoothLeScanner;
 			if (type == ConnectionType.Tcp) return socketScanner;
-			if (type == ConnectionType.Taltevan24) return socketScanner;
+			if (type == ConnectionType.Taltevan24) return taltevan24Scanner;
 			if (type == ConnectionType.Usb) return usbScanner;
 
 			return null;
@@ -252,6 +252,9 @@ namespace CALDAREX.Connect.Scanners
 		{
 			// Results that arrive after a stop request are dropped.
 			if (stopEvent.WaitOne(0)) return;													// Do not report any more events, because all resources may be disposed.
+
+			// The BLE scanner reports peers without the Taltevan prefix as null.
+			if (connectionInfo == null) return;
 
 			if (connectionInfo.State == ConnectionState.Error)
 			{

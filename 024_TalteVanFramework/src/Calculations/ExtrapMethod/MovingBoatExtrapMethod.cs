@@ -605,8 +605,8 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
         /// <summary>
         /// Runs a full discharge computation on a copy of the transect setup that has the given
-        /// extrapolation swapped in. The bottom fit is always built as PowerFit, whatever
-        /// bottomExtrapolationMethod is passed.
+        /// extrapolation swapped in. The bottom fit is built with the given
+        /// bottomExtrapolationMethod.
         /// </summary>
         public double CalculateExtrapQ(IEnumerable<RiverData> riverDataItems, TransectSetup transectSetup,
             RiverSystem riverSystem, ExtrapolationMethod topExtrapolationMethod,
@@ -621,7 +621,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
             var bottomProfilePart = new ProfilePart(bottomProfilePartType, 0.2, 1);
             var bottomExtrapolationFit =
-                new ExtrapolationFit(ExtrapolationMethod.PowerFit, bottomProfilePart, exponent);
+                new ExtrapolationFit(bottomExtrapolationMethod, bottomProfilePart, exponent);
 
             var extrapConfig = new ExtrapolationConfiguration(ts.ExtrapolationConfiguration.BottomDiscard,
                 topExtrapolationFit, bottomExtrapolationFit);
@@ -1203,8 +1203,9 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
             var zySum = Enumerable.Sum(zy);
             var se = Math.Pow((yxSum - exponent * zySum) / (n - 2.0), 0.5);
 
-            // This is the one-sided 0.95 quantile of Student's t with n − 2 degrees of freedom.
-            var t = StudentT.InvCDF(0.0, 1.0, n - 2.0, 0.95);
+            // This is the 0.975 quantile of Student's t with n − 2 degrees of freedom, for a
+            // two-sided 95 percent interval.
+            var t = StudentT.InvCDF(0.0, 1.0, n - 2.0, 0.975);
             // The standard error is rounded to two decimals, so an error below 0.005 gives a
             // zero-width interval.
             var exponentErr = Math.Round(se / Math.Pow(zxSum, 0.5), 2);
