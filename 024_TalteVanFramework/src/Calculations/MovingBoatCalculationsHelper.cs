@@ -25,6 +25,7 @@ namespace TalteVan.Framework.Calculations
 		private readonly RiverMovingDischarge _sampleEndEdge = new RiverMovingDischarge();
 		private readonly RiverAccumulator _accumulatorStartEdge = new RiverAccumulator();
 		private readonly RiverAccumulator _accumulatorEndEdge = new RiverAccumulator();
+		private readonly RiverAccumulator _accumulatorShared = new RiverAccumulator();
 
 		private ProcessRiverSample _prSample = new ProcessRiverSample();
 		private ProcessRiverState _prState = new ProcessRiverState();
@@ -55,8 +56,9 @@ namespace TalteVan.Framework.Calculations
 			}
 
 			// The summary is built once after the whole batch, from the last sample only, since
-			// the discharge figures it reads are already accumulated up to that sample.
-			UpdateSummary(_data.Count - 1, false);
+			// the discharge figures it reads are already accumulated up to that sample. The maximum
+			// depth is taken over all samples so every sample of the batch is included.
+			UpdateSummary(_data.Count - 1, true);
 		}
 
 		public RiverData AddSample(RiverData riverData) {
@@ -197,6 +199,7 @@ namespace TalteVan.Framework.Calculations
 			} else if (_prState.Step == (int)ProcessRiverState.MovingBoatStepType.MovingBoatEndEdge) {
 				_prSample.Accumulator = _accumulatorEndEdge;
 			} else {
+				_prSample.Accumulator = _accumulatorShared;
 				_prSample.Accumulator.Reset();
 			}
 
