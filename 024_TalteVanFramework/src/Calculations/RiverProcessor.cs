@@ -403,7 +403,7 @@ namespace TalteVan.Framework.Calculations
             }
 
             thisResult.ElapsedTimeInSec = prSample.ThisMoving.Duration.TotalSeconds;
-            prSample.ThisMoving.PResult.VelocityMask = riverProfileScreen.VelocityMask;
+            prSample.ThisMoving.PResult.VelocityMask = (byte[])riverProfileScreen.VelocityMask.Clone();
         }
 
         private void ProcessBottomTrackVelocity(ref ProcessRiverSample prSample, RiverUserSetup userSetup, CoordinateSystem coordinateSystem,
@@ -2494,8 +2494,8 @@ namespace TalteVan.Framework.Calculations
                 thisStationMeasurementResults.StationMeanSpeed = wVelocityPara * correctionFactor;
             }
 
-            // The first station totals to zero here; RecomputeMidSectionDischarge seeds the total
-            // with its own discharge instead.
+            // The first station seeds the discharge and area totals with its own, as
+            // RecomputeMidSectionDischarge does.
             if (lastStationMeasurementResults != null)
             {
                 thisStationMeasurementResults.TotalDischarge = lastStationMeasurementResults.TotalDischarge + thisStationMeasurementResults.StationDischarge;
@@ -2503,8 +2503,8 @@ namespace TalteVan.Framework.Calculations
             }
             else
             {
-                thisStationMeasurementResults.TotalDischarge = (double)0;
-                thisStationMeasurementResults.TotalArea = (float)0;
+                thisStationMeasurementResults.TotalDischarge = thisStationMeasurementResults.StationDischarge;
+                thisStationMeasurementResults.TotalArea = (float)(width * wDepth);
             }
 
             thisMoving.PResult.AccumulatedDischarge.TotalInCms = thisStationMeasurementResults.TotalDischarge;
