@@ -483,9 +483,10 @@ namespace TalteVan.Framework.Calculations
         {
             ComputeNearBedVelocity(ref sample, out double vEb, out double vNb);
             vbMean = Math.Sqrt(vEb * vEb + vNb * vNb);
-            // A zero near-bed speed gives NaN unit components.
-            vEbUnit = vEb / vbMean;
-            vNbUnit = vNb / vbMean;
+            // A zero near-bed speed gives zero unit components, so the sample adds no moving-bed
+            // correction.
+            vEbUnit = vbMean > 0 ? vEb / vbMean : 0.0;
+            vNbUnit = vbMean > 0 ? vNb / vbMean : 0.0;
         }
         private static double ComputeMeanNearBedVelocity(RiverData[] samples)
         {

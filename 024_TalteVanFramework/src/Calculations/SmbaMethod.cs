@@ -423,8 +423,8 @@ namespace TalteVan.Framework.Calculations
             vbMean = Math.Sqrt(vEb * vEb + vNb * vNb);
 
             // Convert to unity vector
-            vEbUnit = vEb / vbMean;
-            vNbUnit = vNb / vbMean;
+            vEbUnit = vbMean > 0 ? vEb / vbMean : 0.0;
+            vNbUnit = vbMean > 0 ? vNb / vbMean : 0.0;
         }
         #endregion
     }
