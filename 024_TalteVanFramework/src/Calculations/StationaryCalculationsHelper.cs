@@ -73,8 +73,8 @@ namespace TalteVan.Framework.Calculations
 			_stationsInfo = stationsInfo;
 
 			_riverUserSetup = StationarySingleStationCalculationsHelper.GetUserSetupFromStationarySetup(_stationarySetup);
-			// This list is captured once here. UpdateStationSamples swaps in a new station data
-			// object whose StationTable is new, and this list still refers to the old table.
+			// This list is captured once here. UpdateStationSamples keeps each station's data
+			// object, so this list stays on the tables of _stationsInfo.
 			_stationSamplesStationTable = _stationsInfo.Select(si => si.StationTableItem).ToList();
 
 			// Process all samples
@@ -90,10 +90,9 @@ namespace TalteVan.Framework.Calculations
 		public void UpdateStationSamples(int stationIndex, IList<RiverSample> stationSamples)
 		{
 			// Update samples of current station
-			var currentStationInfo = _stationsInfo[stationIndex];
-			// A new StationaryCalculationsHelperStationData builds a fresh StationTable, so the
-			// old table entry still sits in _stationSamplesStationTable.
-			_stationsInfo[stationIndex] = new StationaryCalculationsHelperStationData(currentStationInfo.Station, currentStationInfo.AdcpSessionInfo, stationSamples.ToList());
+			// The station's own data object is kept, so the processor, the invalid-sample counts
+			// and the caller all use the one StationTable that the caller shows.
+			_stationsInfo[stationIndex].UpdateSamples(stationSamples.ToList());
 
 			ProcessSamples(stationIndex);
 		}
@@ -130,6 +129,7 @@ namespace TalteVan.Framework.Calculations
 				else
 				{
 					var samples = stationInfo.Samples;
+					var firstSample = true;
 
 					foreach (var sample in samples)
 					{
@@ -144,10 +144,10 @@ namespace TalteVan.Framework.Calculations
 
 						_prSample.ThisRiverAll = sample;
 						_prSample.ThisMoving = new RiverMovingDischarge();
-						// The first-sample flag uses reference equality with samples.First(). If
-						// that first sample has a NaN cell size and is skipped, no reset happens
-						// for this station.
-						ProcessIndividualSamples(sample, _prSample.ThisMoving, stationIndex, sample == samples.First());
+						// The first-sample flag marks the first sample that is actually processed
+						// for this station, so skipped samples do not prevent the reset.
+						ProcessIndividualSamples(sample, _prSample.ThisMoving, stationIndex, firstSample);
+						firstSample = false;
 					}
 				}
 			}
