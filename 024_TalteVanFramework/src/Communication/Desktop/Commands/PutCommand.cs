@@ -117,10 +117,9 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
                     }
                     catch (Exception ex)
                     {
-                        // Only the final path is removed here. The partial ".temp" file is removed
-                        // by the cancel in the outer catch, which deletes only under the uploads
-                        // folder.
-                        GlobalUtilities.TryDeleteFile(path);
+                        // The partial ".temp" file is removed here, because the cancel in the
+                        // outer catch deletes only under the uploads folder.
+                        GlobalUtilities.TryDeleteFile(path + ".temp");
                         throw new ArgumentException("Could not write file - " + GlobalUtilities.GetCompactFrameworkDisplayInfo(ex), ex);
                     }
 
@@ -280,8 +279,8 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
             // Move file out of uploads dir (if not there, do nothing)
             if (!path.StartsWith(UploadsFolderPath + "/"))
             {
-                // Move fails if the target already exists. The single-part path does not delete an
-                // existing target first.
+                // Move fails if the target already exists, so an existing target is deleted first.
+                GlobalUtilities.TryDeleteFile(path);
                 File.Move(tempPath, path);
                 return;
             }
