@@ -108,7 +108,7 @@ namespace TalteVan.Framework.Data
 
         public static bool operator ==(BeamData a, BeamData b)
         {
-            return a._beam0 == b._beam0 && a._beam1 == b._beam1 && a._beam2 == b._beam2;
+            return a._beam0.Equals(b._beam0) && a._beam1.Equals(b._beam1) && a._beam2.Equals(b._beam2);
         }
 
         public static bool operator !=(BeamData a, BeamData b)
