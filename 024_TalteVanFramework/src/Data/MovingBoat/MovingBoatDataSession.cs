@@ -160,15 +160,17 @@ namespace TalteVan.Framework.Data.MovingBoat
 			using (TemporaryStorageFile temporaryStorageFile = TemporaryStorageManager.GetTemporaryFile(null))
 			{
 				SaveToInternal(temporaryStorageFile, true);
-				MovingBoatDataSession movingBoatDataSession = OpenPostProcessingSession(temporaryStorageFile);
-				foreach (AdcpMeasurementStorageInfo current in movingBoatDataSession.ListAdcpMeasurements())
+				using (MovingBoatDataSession movingBoatDataSession = OpenPostProcessingSession(temporaryStorageFile))
 				{
-					if (measurementIds != null && !measurementIds.Contains(current.MeasurementId))
+					foreach (AdcpMeasurementStorageInfo current in movingBoatDataSession.ListAdcpMeasurements())
 					{
-						movingBoatDataSession.DeleteAdcpMeasurement(current.MeasurementId);
+						if (measurementIds != null && !measurementIds.Contains(current.MeasurementId))
+						{
+							movingBoatDataSession.DeleteAdcpMeasurement(current.MeasurementId);
+						}
 					}
+					movingBoatDataSession.SaveAs(destinationPath);
 				}
-				movingBoatDataSession.SaveAs(destinationPath);
 			}
 		}
 		/// <summary>
