@@ -369,7 +369,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat {
             public float startTrackDistInM;
             public float endTrackDistInM;
             public float trackDMGInM;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
             public float[] startPosition;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2)]
             public float[] endPosition;
