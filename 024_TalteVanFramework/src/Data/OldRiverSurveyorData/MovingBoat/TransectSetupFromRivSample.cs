@@ -107,9 +107,8 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
             var partTop = new ProfilePart(ProfilePartTypeExtensions.FromDisFile(rivSample.extrapolationSetup.entireProfileTop), rivSample.extrapolationSetup.percentageTop / 100.0, rivSample.extrapolationSetup.cellsTop);
             var exponentTop = rivSample.extrapolationSetup.exponentTop;
             var fittingTop = new ExtrapolationFit(fitTop, partTop, exponentTop);
-            // The bottom fit type is decoded with the DIS mapping, whereas the top fit type uses
-            // the River Surveyor mapping.
-            var fitBottom = ExtrapolationMethodExtensions.FromDisFile(rivSample.extrapolationSetup.fitTypeBottom);
+            // The bottom fit type is decoded with the River Surveyor mapping, as is the top fit type.
+            var fitBottom = ExtrapolationMethodExtensions.FromRivFile(rivSample.extrapolationSetup.fitTypeBottom);
             var partBottom = new ProfilePart(ProfilePartTypeExtensions.FromDisFile(rivSample.extrapolationSetup.entireProfileBottom), rivSample.extrapolationSetup.percentageBottom / 100.0, rivSample.extrapolationSetup.cellsBottom);
             var exponentBottom = rivSample.extrapolationSetup.exponentBottom;
             var fittingBottom = new ExtrapolationFit(fitBottom, partBottom, exponentBottom);
