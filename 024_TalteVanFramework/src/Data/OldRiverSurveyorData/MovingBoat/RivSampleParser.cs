@@ -1842,11 +1842,9 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
                         // call, because the nested rows write straight into them by index.
                         ParseTabledProcessedItem(burstData);
 
-                        // The sample index advances only once the burst whose Sin matches the last
-                        // burst's Sin has been parsed. Until then, every nested burst writes into
-                        // the same RivSample. If more than one burst carries that Sin, the index
-                        // advances once for each of them.
-                        if (burstData.Sin == sample.Bursts[sample.Bursts.Length - 1].Sin)
+                        // The sample index advances only once the last burst has been parsed.
+                        // Until then, every nested burst writes into the same RivSample.
+                        if (ReferenceEquals(burstData, sample.Bursts[sample.Bursts.Length - 1]))
                         {
                             _sampleCount += 1;
                         }

@@ -1748,7 +1748,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                         ParseTabledProcessedItem(burst);
 
                         //increment count only on last burst item
-                        if (burst.Sin == ydfSample.Bursts[ydfSample.Bursts.Length - 1].Sin)
+                        if (ReferenceEquals(burst, ydfSample.Bursts[ydfSample.Bursts.Length - 1]))
                         {
                             _sampleCount++;
                         }
