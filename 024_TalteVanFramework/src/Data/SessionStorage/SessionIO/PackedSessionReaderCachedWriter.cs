@@ -27,8 +27,10 @@ namespace TalteVan.Framework.Data.SessionStorage.SessionIO
         public static PackedSessionReaderCachedWriter OpenAndForceDirtyTrue(string path)
         {
             var retval = new PackedSessionReaderCachedWriter(path);
+            retval._forceDirty = true;
             return retval;
         }
+        private bool _forceDirty;
         private readonly HashSet<string> _addedFiles = new HashSet<string>();
         private readonly HashSet<string> _deletedFiles = new HashSet<string>();
 
@@ -46,6 +48,7 @@ namespace TalteVan.Framework.Data.SessionStorage.SessionIO
             {
                 _addedFiles.Clear();
                 _deletedFiles.Clear();
+                _forceDirty = false;
                 _zipReader?.Dispose();
                 _zipReader = null;
                 _cachedData?.Dispose();
@@ -60,7 +63,7 @@ namespace TalteVan.Framework.Data.SessionStorage.SessionIO
             }
         }
 
-        public bool HasUnsavedChanges => _addedFiles.Any() || _deletedFiles.Any();
+        public bool HasUnsavedChanges => _forceDirty || _addedFiles.Any() || _deletedFiles.Any();
 
         /// <summary>
         /// Determine if a file exists.
@@ -222,6 +225,7 @@ namespace TalteVan.Framework.Data.SessionStorage.SessionIO
                     PortableIO.FileMove(backupZipPath, _path, false, false);
                 // Reopens whichever zip now lies at the path, so reads keep working after the
                 // throw; the cached edits are kept.
+                _zipReader?.Dispose();
                 _zipReader = new SimpleZipReader(_path);
                 throw;
             }
