@@ -43,20 +43,26 @@ namespace TalteVan.Framework.Device
         /// </summary>
         public void ClientOn(CpuSpeedDriverClient client)
         {
-            if (_clientsCurrentlyOn[(int)client])
-                return;
+            lock (_syncRoot)
+            {
+                if (_clientsCurrentlyOn[(int)client])
+                    return;
 
-            _clientsCurrentlyOn[(int)client] = true;
-            UpdateCpu();
+                _clientsCurrentlyOn[(int)client] = true;
+                UpdateCpu();
+            }
         }
 
         public void ClientOff(CpuSpeedDriverClient client)
         {
-            if (!_clientsCurrentlyOn[(int)client])
-                return;
+            lock (_syncRoot)
+            {
+                if (!_clientsCurrentlyOn[(int)client])
+                    return;
 
-            _clientsCurrentlyOn[(int)client] = false;
-            UpdateCpu();
+                _clientsCurrentlyOn[(int)client] = false;
+                UpdateCpu();
+            }
         }
 
         public bool IsClientOn(CpuSpeedDriverClient client)

@@ -36,16 +36,22 @@ namespace TalteVan.Framework.Device
 		
 		public void ClientOn(CpuSpeedDriverClient client)
 		{
-			if(_clientsCurrentlyOn[(Int32)client]) return;
-			_clientsCurrentlyOn[(Int32)client] = true;
-			UpdateCpu();
+			lock(_syncRoot)
+			{
+				if(_clientsCurrentlyOn[(Int32)client]) return;
+				_clientsCurrentlyOn[(Int32)client] = true;
+				UpdateCpu();
+			}
 		}
 		
 		public void ClientOff(CpuSpeedDriverClient client)
 		{
-			if(_clientsCurrentlyOn[(Int32)client] == false) return;
-			_clientsCurrentlyOn[(Int32)client] = false;
-			UpdateCpu();
+			lock(_syncRoot)
+			{
+				if(_clientsCurrentlyOn[(Int32)client] == false) return;
+				_clientsCurrentlyOn[(Int32)client] = false;
+				UpdateCpu();
+			}
 		}
 		
 		public Boolean IsClientOn(CpuSpeedDriverClient client)
@@ -65,8 +71,7 @@ namespace TalteVan.Framework.Device
 
 			if(GlobalConstants.IsRunningOnDesktop) return;
 
-			// Checked again inside the lock so concurrent callers write the mode only once. The
-			// client flags themselves are not updated under this lock.
+			// Checked again inside the lock so concurrent callers write the mode only once.
 			if(HardwareBridge.MainboardCpuMode != modeNeeded)
 			{
 				lock(_syncRoot)
