@@ -119,12 +119,13 @@ namespace TalteVan.FlowTracker.Tests
             file.Stations.Add(new Station { Location = 3, LocationY = -1, Depth = 0.8 });
             file.Stations[0].PointMeasurements.Add(Point(0.4, Details(0.2)));
             file.Stations[1].PointMeasurements.Add(Point(0.5, Details(0.4, start: T0.AddMinutes(5))));
+            file.Stations.Add(new Station { Location = 5, LocationY = 0, Depth = 0.6 }); // no point taken there
             CalculationsHelper.DataFileRecalculateAll(file, true);
 
             var model = Open(WriteFt(file));
-            Assert.Equal(2, model.StationsCount);
-            Assert.Equal(new[] { 1.0, 3.0 }, model.EditedStationDataGridList.Select(r => r.LocationX));
-            Assert.Equal(new[] { 2.0, -1.0 }, model.EditedStationDataGridList.Select(r => r.LocationY));
+            Assert.Equal(3, model.StationsCount);
+            Assert.Equal(new[] { 1.0, 3.0, 5.0 }, model.EditedStationDataGridList.Select(r => r.LocationX));
+            Assert.Equal(new[] { 2.0, -1.0, 0.0 }, model.EditedStationDataGridList.Select(r => r.LocationY));
             Assert.Equal(0.3, model.AverageVelocity, 9);
         }
 

@@ -123,10 +123,9 @@ namespace TalteVan.Framework.FlowCalculations
                     {
                         // Velocity : Only one point measurement per station, so there is no need averaging of point measurements here.
                         var avgVel = XyzData.UndefinedValue;
-                        // Only the first point measurement of each station is read, so every
-                        // station must have at least one; a station with none throws here even
-                        // when the total count is positive.
-                        var velocities = dataFile.Stations.Select(s => s.PointMeasurements[0].Calculations.Velocity).Where(xyz => !xyz.IsUndefined).ToArray();
+                        // Only the first point measurement of each station is read; stations
+                        // with no point measurements are skipped.
+                        var velocities = dataFile.Stations.Where(s => s.PointMeasurements.Count > 0).Select(s => s.PointMeasurements[0].Calculations.Velocity).Where(xyz => !xyz.IsUndefined).ToArray();
                         if (velocities.Any())
                         {
                             // Each axis is averaged separately over stations with defined
@@ -136,7 +135,7 @@ namespace TalteVan.Framework.FlowCalculations
 
                         // VelocityStandardError
                         var avgST = XyzData.UndefinedValue;
-                        var sterrs = dataFile.Stations.Select(s => s.PointMeasurements[0].Calculations.VelocityStandardError).Where(xyz => !xyz.IsUndefined).ToArray();
+                        var sterrs = dataFile.Stations.Where(s => s.PointMeasurements.Count > 0).Select(s => s.PointMeasurements[0].Calculations.VelocityStandardError).Where(xyz => !xyz.IsUndefined).ToArray();
                         if (sterrs.Any())
                         {
                             avgST = new XyzData(sterrs.Average(v => v.X), sterrs.Average(v => v.Y), sterrs.Average(v => v.Z));
@@ -145,13 +144,13 @@ namespace TalteVan.Framework.FlowCalculations
                         dataFile.Calculations.Velocity = avgVel;
                         dataFile.Calculations.VelocityStandardError = avgST;
 
-                        // Depth and temperature include every station, unlike velocity, which
-                        // skips undefined values.
+                        // Depth includes every station and temperature every station with point
+                        // measurements, unlike velocity, which skips undefined values.
                         dataFile.Calculations.Depth = dataFile.Stations.Average(s => s.GetFinalDepth());
 
                         dataFile.Calculations.Snr = SmartQCSnr.MeanSnrOfSection(dataFile);
 
-                        dataFile.Calculations.Temperature = dataFile.Stations.Average(s => s.PointMeasurements[0].SampleStatistics.Temperature.Average);
+                        dataFile.Calculations.Temperature = dataFile.Stations.Where(s => s.PointMeasurements.Count > 0).Average(s => s.PointMeasurements[0].SampleStatistics.Temperature.Average);
                     }
                     else
                     {
