@@ -96,6 +96,7 @@ namespace TalteVan.Framework.FlowCalculations
 
     private void ToEndEdge()
     {
+      CanComputeDischarge = true;
       State = States.EndEdge;
     }
 
@@ -111,9 +112,9 @@ namespace TalteVan.Framework.FlowCalculations
 
     private void ToStartEdge()
     {
-      // The flag is set when a start edge is reached; an empty or null list leaves it false, and a
-      // layout that stops before its end edge still reports true.
-      CanComputeDischarge = true;
+      // The flag is set only when the end edge is reached; an empty or null list leaves it false, and a
+      // layout that stops before its end edge reports false.
+      CanComputeDischarge = false;
       State = States.StartEdge;
     }
 
