@@ -213,8 +213,9 @@ namespace TalteVan.Framework.FlowCalculations
         {
             var newSoundSpeed = DetermineNewSoundSpeed(configuration, sample.Sensors.Temperature);
 
-            // This ratio is not checked for NaN here, unlike in CorrectPointMeasurementDetails.
+            // A NaN ratio falls back to 1, as in CorrectPointMeasurementDetails.
             var soundSpeedCorrection = newSoundSpeed / sample.Sensors.SoundSpeed;
+            if (double.IsNaN(soundSpeedCorrection)) soundSpeedCorrection = 1d;
             var beams = new List<DiagnosticsBeamData>();
             foreach (var beam in sample.Beams)
             {
