@@ -126,6 +126,14 @@ namespace TalteVan.Framework.Tests
             Assert.Equal(1 * (1.1 - 0.3), file.Stations[4].Calculations.Area, 9);
             Assert.Equal(file.Stations.Sum(s => s.Calculations.Discharge), file.Calculations.Discharge, 9);
 
+            // A multi-point vertical first averages readings taken at the same depth (0.5 and 0.7
+            // at 0.6), then weights the depth bands: 0.2 x 0.6, 0.4 x (0.6 + 0.6) / 2,
+            // 0.2 x (0.6 + 0.2) / 2, and 6/7 of the last 0.2 x 0.2.
+            file.Stations[3].VelocityMethod = VelocityMethod.VerticalVelocityCurve;
+            file.Stations[3].PointMeasurements.Add(Point(0.6, Details(0.7)));
+            CalculationsHelper.DataFileRecalculateAll(file, true);
+            Assert.Equal(0.12 + 0.24 + 0.08 + 0.04 * 6 / 7, Velocity(3), 9);
+
             // A point taken at a depth the method does not use leaves the vertical undefined.
             file.Stations[1].VelocityMethod = VelocityMethod.SixTenths;
             CalculationsHelper.DataFileRecalculateAll(file, true);

@@ -284,21 +284,23 @@ namespace TalteVan.Framework.FlowCalculations {
             var xVelocities = new double[numMeasurements];
             var yVelocities = new double[numMeasurements];
             var zVelocities = new double[numMeasurements];
+            var depths = new double[numMeasurements];
             // Merge points at the same depth
             var iAdd = 0;
             var i = 0;
             xVelocities[iAdd] = measurements[i].X;
             yVelocities[iAdd] = measurements[i].Y;
             zVelocities[iAdd] = measurements[i].Z;
+            depths[iAdd] = probeDepthFraction[i];
 
             double weightCount = 1;
             iAdd = 1;
-            while (iAdd < numMeasurements) {
+            while (i + 1 < probeDepthFraction.Count) {
                 i++;
                 if (GlobalUtilities.DoublesAreEqual(probeDepthFraction[i], probeDepthFraction[i - 1])) {
-                    xVelocities[iAdd] += measurements[i].X;
-                    yVelocities[iAdd] += measurements[i].Y;
-                    zVelocities[iAdd] += measurements[i].Z;
+                    xVelocities[iAdd - 1] += measurements[i].X;
+                    yVelocities[iAdd - 1] += measurements[i].Y;
+                    zVelocities[iAdd - 1] += measurements[i].Z;
                     weightCount++;
                 }
                 else {
@@ -312,9 +314,10 @@ namespace TalteVan.Framework.FlowCalculations {
                     xVelocities[iAdd] = measurements[i].X;
                     yVelocities[iAdd] = measurements[i].Y;
                     zVelocities[iAdd] = measurements[i].Z;
+                    depths[iAdd] = probeDepthFraction[i];
                     weightCount = 1;
+                    iAdd++;
                 }
-                iAdd++;
             }
             // The last group is closed after the loop.
             if (weightCount > 1d) {
@@ -335,7 +338,7 @@ namespace TalteVan.Framework.FlowCalculations {
             i = 1;
             while (i < numMeasurements) {
                 // Between neighbouring depths the band uses the mean of the two velocities.
-                depthNext = probeDepthFraction[i] - probeDepthFraction[i - 1];
+                depthNext = depths[i] - depths[i - 1];
                 depthSum += depthNext;
                 vXWeighted += depthNext * (xVelocities[i] + xVelocities[i - 1]) / 2.0;
                 vYWeighted += depthNext * (yVelocities[i] + yVelocities[i - 1]) / 2.0;
@@ -353,8 +356,8 @@ namespace TalteVan.Framework.FlowCalculations {
                 // to depthSum.
                 depthNext = 0.8571428571428571;
             }
-            depthNext *= (1 - probeDepthFraction[numMeasurements - 1]);
-            depthSum += (1 - probeDepthFraction[numMeasurements - 1]);
+            depthNext *= (1 - depths[numMeasurements - 1]);
+            depthSum += (1 - depths[numMeasurements - 1]);
             vXWeighted += (xVelocities[numMeasurements - 1] * depthNext);
             vYWeighted += (yVelocities[numMeasurements - 1] * depthNext);
             vZWeighted += (zVelocities[numMeasurements - 1] * depthNext);
