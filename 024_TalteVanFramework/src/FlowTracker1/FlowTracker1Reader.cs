@@ -70,9 +70,12 @@ namespace TalteVan.Framework.FlowTracker1
                         break;
                     case "StartTime":
                         // StartTime is still DateTime.MinValue here, so this only shifts MinValue
-                        // by the offset. A negative offset would move it below MinValue and throw
-                        // ArgumentOutOfRangeException.
-                        dataFileProperties.StartTime = dataFileProperties.StartTime.AddHours(timeOffset);
+                        // by the offset. A negative offset leaves it at MinValue, since it cannot
+                        // move below MinValue.
+                        if (timeOffset > 0)
+                        {
+                            dataFileProperties.StartTime = dataFileProperties.StartTime.AddHours(timeOffset);
+                        }
                         //There is not an equivalent field this has been left as DateTime.MinValue
                         break;
                     case "EndTime":
