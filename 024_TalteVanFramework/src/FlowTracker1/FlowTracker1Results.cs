@@ -30,6 +30,7 @@ namespace TalteVan.Framework.FlowTracker1
             string resultFilePath = Path.ChangeExtension( flowTracker1FilePath, ".dis" );
 
             int numberOfStations = 0;
+            bool imperialStationUnits = false;
             InputSection parsingInput = InputSection.General;
             foreach ( string _line in File.ReadLines( resultFilePath ) )
             {
@@ -101,6 +102,7 @@ namespace TalteVan.Framework.FlowTracker1
 
                     // From here on, every line that is not a two- or three-token field is treated
                     // as a station row.
+                    imperialStationUnits = unit == "(FT/S)(FT^2)(CFS)(%)";
                     parsingInput = InputSection.Stations;
                     continue;
                 }
@@ -298,17 +300,23 @@ namespace TalteVan.Framework.FlowTracker1
                                     // Only the first velocity component is known. The other two
                                     // are set to NaN so they cannot be mistaken for zero.
                                     station.MeanVelocityInVertical =
-                                        new XyzData( SpeedMeasurementType.MetersPerSecondUnit.ConvertToBaseUnit( value ),
+                                        new XyzData( imperialStationUnits
+                                                ? SpeedMeasurementType.FeetPerSecondUnit.ConvertToBaseUnit( value )
+                                                : SpeedMeasurementType.MetersPerSecondUnit.ConvertToBaseUnit( value ),
                                             double.NaN,
                                             double.NaN );
                                     // This continue leaves the switch and moves to the next
                                     // column, not to the next line.
                                     continue;
                                 case 1:
-                                    station.Area = AreaMeasurementType.SquareMeterUnit.ConvertToBaseUnit( value );
+                                    station.Area = imperialStationUnits
+                                        ? AreaMeasurementType.SquareFootUnit.ConvertToBaseUnit( value )
+                                        : AreaMeasurementType.SquareMeterUnit.ConvertToBaseUnit( value );
                                     continue;
                                 case 2:
-                                    station.Discharge = FlowMeasurementType.CubicMetersPerSecondUnit.ConvertToBaseUnit( value );
+                                    station.Discharge = imperialStationUnits
+                                        ? FlowMeasurementType.CubicFeetPerSecondUnit.ConvertToBaseUnit( value )
+                                        : FlowMeasurementType.CubicMetersPerSecondUnit.ConvertToBaseUnit( value );
                                     continue;
                                 default:
                                     continue;
