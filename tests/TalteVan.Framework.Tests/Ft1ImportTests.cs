@@ -139,5 +139,16 @@ namespace TalteVan.Framework.Tests
             if (fault == "missing")
                 Assert.Equal("SUM", error.InnerException.Message);
         }
+
+        [Theory]
+        [InlineData("spaces")]
+        public void ExportsWithExtraLinesAreReadPast(string extra)
+        {
+            var wad = Write();
+            // A trailing line of spaces in each table.
+            foreach (var ext in new[] { ".dis", ".sum", ".dat" })
+                File.AppendAllText(Path.ChangeExtension(wad, ext), "    " + Environment.NewLine);
+            Assert.Equal(StationFlow.Sum() * Cfs, new Ft1ImportAsIs(wad, 0).DataFile.Calculations.Discharge, 6);
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace TalteVan.Framework.FlowTracker1
             InputSection parsingInput = InputSection.General;
             foreach ( string _line in File.ReadLines( resultFilePath ) )
             {
-                if ( string.IsNullOrEmpty( _line ) )
+                if ( string.IsNullOrWhiteSpace( _line ) )
                 {
                     //This should not happen.
                     continue;

@@ -49,11 +49,11 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             // Parse .DAT file.
             string trimmedLine;
             string[] tokens;
-            // Every non-empty line must be a header, the units line, or a sample once in
+            // Every non-blank line must be a header, the units line, or a sample once in
             // PointMeasurement; anything else throws.
             foreach (var ln in File.ReadLines(fileName))
             {
-                if (string.IsNullOrEmpty(ln)) continue;
+                if (string.IsNullOrWhiteSpace(ln)) continue;
 
                 trimmedLine = ln.Trim();
 

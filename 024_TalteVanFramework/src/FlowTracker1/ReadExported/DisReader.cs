@@ -38,7 +38,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             foreach (string lineRaw in File.ReadLines(disFile))
             {
-                if (string.IsNullOrEmpty(lineRaw))
+                if (string.IsNullOrWhiteSpace(lineRaw))
                 {
                     continue;
                 }

@@ -29,7 +29,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             foreach (string strIn in File.ReadLines(sumFilePath))
             {
-                if (string.IsNullOrEmpty(strIn)) continue;
+                if (string.IsNullOrWhiteSpace(strIn)) continue;
 
                 string line;
                 string[] tokens;
@@ -68,7 +68,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             SumSection temp = section;
 
             // A line starting "#  St" opens the header; a following line starting "() " is the
-            // units line, after which every non-empty line is a data row.
+            // units line, after which every non-blank line is a data row.
             if (line.StartsWith("#  St"))
                 section = SumSection.PrePointMeasurement;
             else if (line.StartsWith("() ") && section == SumSection.PrePointMeasurement)
