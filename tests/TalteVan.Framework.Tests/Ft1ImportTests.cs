@@ -150,5 +150,23 @@ namespace TalteVan.Framework.Tests
                 File.AppendAllText(Path.ChangeExtension(wad, ext), "    " + Environment.NewLine);
             Assert.Equal(StationFlow.Sum() * Cfs, new Ft1ImportAsIs(wad, 0).DataFile.Calculations.Discharge, 6);
         }
+
+        [Fact]
+        public void BeamCheckRecordedInTheExportIsImported()
+        {
+            var wad = Write();
+            var dis = Path.ChangeExtension(wad, ".dis");
+            var lines = File.ReadAllLines(dis).ToList();
+            lines.InsertRange(lines.FindIndex(l => l.StartsWith("St ")), new[]
+            {
+                "Automatic_Quality_Control_Test_(BeamCheck)", "7/15/2008 9:55:00 AM",
+                "Noise_level_check Fail", "SNR_check Pass", "Peak_location_check Pass", "Peak_shape_check Pass",
+            });
+            File.WriteAllLines(dis, lines);
+            var file = new Ft1ImportAsIs(wad, 0).DataFile;
+            var noise = Data.Calculations.QualityControlWarnings.NoiseLevel;
+            Assert.Equal(noise, file.BeamChecks.Single().AutoQualityControlWarnings);
+            Assert.True(file.Calculations.Warnings.HasFlag(noise));
+        }
     }
 }

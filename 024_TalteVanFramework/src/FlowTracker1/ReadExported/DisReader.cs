@@ -107,7 +107,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
         private void ParseLineBeamCheckSection(string[] tokens)
         {
             // Rows before the first timestamp line have no result to attach to and are dropped.
-            if (!BeamCheckResults.Any())
+            if (!BeamCheckResults.Any() && tokens.Length != 3)
             {
                 return;
             }
