@@ -99,9 +99,9 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             if (File.Exists(outputFileName))
             {
-                // If an existing output file cannot be deleted, the method returns without writing
-                // and without reporting it.
-                if (!GlobalUtilities.TryDeleteFile(outputFileName)) return;
+                // If an existing output file cannot be deleted, the method throws without writing.
+                if (!GlobalUtilities.TryDeleteFile(outputFileName))
+                    throw new IOException("Cannot replace existing file " + outputFileName);
             }
 
             DataFileComplete.Create(outputFileName, DataFile, PointMeasurementDetailsProvider, null);
