@@ -142,12 +142,17 @@ namespace TalteVan.Framework.Tests
 
         [Theory]
         [InlineData("spaces")]
+        [InlineData("note")]
         public void ExportsWithExtraLinesAreReadPast(string extra)
         {
             var wad = Write();
-            // A trailing line of spaces in each table.
-            foreach (var ext in new[] { ".dis", ".sum", ".dat" })
-                File.AppendAllText(Path.ChangeExtension(wad, ext), "    " + Environment.NewLine);
+            var sum = Path.ChangeExtension(wad, ".sum");
+            // A trailing line of spaces in each table, or a note above the summary table.
+            if (extra == "note")
+                File.WriteAllLines(sum, new[] { "FlowTracker summary of CREEK.WAD" }.Concat(File.ReadAllLines(sum)));
+            else
+                foreach (var ext in new[] { ".dis", ".sum", ".dat" })
+                    File.AppendAllText(Path.ChangeExtension(wad, ext), "    " + Environment.NewLine);
             Assert.Equal(StationFlow.Sum() * Cfs, new Ft1ImportAsIs(wad, 0).DataFile.Calculations.Discharge, 6);
         }
 

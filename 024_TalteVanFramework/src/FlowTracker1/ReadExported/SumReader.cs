@@ -52,9 +52,11 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                         case SumSection.PointMeasurement:
                             this.PointMeasurements.Add(new SumPointMeasurement(tokens, unitSystem, this.sumColumnIndex));
                             break;
+                        case SumSection.Unknown:
+                            // Descriptive lines before the table header are skipped.
+                            break;
                         default:
-                            // Any data line before a header and units line is rejected, so the
-                            // file must start with the table header.
+                            // Any data line between the header and units line is rejected.
                             throw new System.IO.IOException("Unexpected sum section type");
                     }
                 }
