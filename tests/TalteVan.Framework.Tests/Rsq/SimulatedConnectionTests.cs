@@ -58,6 +58,12 @@ namespace TalteVan.Framework.Tests.Rsq
                         Assert.Equal(recorded[2].Bt.Velocity, data.Samples[2].Bt.Velocity);
                         recording.DiscardFiles();
                     }
+
+                    // Closing a driver that is still sampling frees the instrument for the next one.
+                    var sampling = connection.CreateSamplingDriver();
+                    sampling.StartSampling(new AdcpSamplingConfiguration(false, 0, double.NaN, double.NaN, AdvancedDataCollectionSettings.Blank));
+                    sampling.Dispose();
+                    connection.CreateSamplingDriver().Dispose();
                 }
 
                 // A file without a session configuration leaves the connection unconnected.

@@ -96,8 +96,9 @@ namespace TalteVan.Framework.HardwareDriver.Connection
 
             // Clearing the configuration first makes the worker's reference check fail, so its
             // sampling loop exits.
+            var stopSamplingFunc = GlobalStopSamplingFunc;
             SamplingConfiguration = null;
-            var recordedPaths = GlobalStopSamplingFunc?.Invoke();
+            var recordedPaths = stopSamplingFunc?.Invoke();
             if (discardRecordedData && recordedPaths != null)
             {
                 recordedPaths.DiscardFiles();
@@ -674,10 +675,10 @@ namespace TalteVan.Framework.HardwareDriver.Connection
         {
             // Safe to call more than once. Setting IsDisposed makes the worker loop exit.
             if(IsDisposed){ return; }
-            IsDisposed = true;
 
             // Any open recording is discarded.
             if(IsSampling) { StopSampling(true); }
+            IsDisposed = true;
             if(_c4ConnectionHolder != null) {_connectionDriver.ReleaseC4ConnectionHolder(_c4ConnectionHolder);}
             _connectionDriver.ReleaseSamplingDriver(this);
         }
