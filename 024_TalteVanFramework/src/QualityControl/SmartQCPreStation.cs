@@ -88,7 +88,7 @@ namespace TalteVan.Framework.QualityControl
                     proposedStationSpacing = proposedLocationX - location.Last(); // spacing between the new station and last station with data
                     var previousIndex = location.Count() - 2; // last station with data
                     // The second to last station can be a NaN so instead we will calc the spacing if it is available otherwise we will use the currrent location spacing
-                    if (previousIndex > 0)
+                    if (previousIndex >= 0)
                     {
                         currentLocationSpacing = location.Last() - location[previousIndex];
                     } 
