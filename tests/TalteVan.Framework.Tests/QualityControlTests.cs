@@ -48,7 +48,7 @@ namespace TalteVan.Framework.Tests
             var details = fault == "snr" ? Details(0.5, snr: 3)
                 : fault == "fading snr" ? Details(0.5, snr: 5.5)
                 : fault == "angle" ? Details(0.5, vy: 0.3)          // 31 degrees off the section normal
-                : fault == "rough" ? Details(0.5, spread: 0.1)      // standard error 0.023 m/s
+                : fault == "rough" ? Details(0.5, spread: 0.2, count: 4) // standard error 0.115 m/s, over the 0.094 m/s the section allows
                 : fault == "spikes" ? Details(0.5, spikes: 3)       // 3 of 20 samples, limit 10 %
                 : fault == "boundary" ? Details(0.5, ambiguity: 0.6)
                 : Details(0.5);

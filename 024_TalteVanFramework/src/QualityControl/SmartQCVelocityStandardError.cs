@@ -26,9 +26,8 @@ namespace TalteVan.Framework.QualityControl
       // A zero standard error means no variation at all, which is also treated as bad data.
       if (despikedVelocityStandardError == 0 || despikedVelocityStandardError > threshold)
         qualityControlWarning |= Data.Calculations.QualityControlWarnings.BadVelocityStandardError;
-      // This second test uses the unadjusted user threshold and the series' own StandardError, so
-      // it can warn even when the adjusted test passes.
-      if (despikedVelocityX.StandardError > smartQCUserSettings.VelocityStandardErrorThreshold)
+      // This second test uses the adjusted threshold and the series' own StandardError.
+      if (despikedVelocityX.StandardError > threshold)
         qualityControlWarning |= Data.Calculations.QualityControlWarnings.BadVelocityStandardError;
       return qualityControlWarning;
     }
