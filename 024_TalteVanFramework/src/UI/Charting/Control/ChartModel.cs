@@ -431,6 +431,13 @@ namespace TalteVan.Framework.UI.Charting.Control
                 if (dataRange.IsUndefined)
                     return;
 
+                // A flat data range is widened by 1 on each side, as SetRanges does, so the spans
+                // used below are nonzero.
+                if (dataRange.HorizontalRange.Span == 0)
+                    dataRange = new XyRange(dataRange.MinX - 1, dataRange.MinY, dataRange.MaxX + 1, dataRange.MaxY);
+                if (dataRange.VerticalRange.Span == 0)
+                    dataRange = new XyRange(dataRange.MinX, dataRange.MinY - 1, dataRange.MaxX, dataRange.MaxY + 1);
+
                 // Despite the name this is height divided by width in pixels, e.g. a 400x200 data
                 // area gives 0.5 data units of height per unit of width.
                 var targetWidthToHeightRatio = (double) _frameConfiguration.Layout.DataHeight / _frameConfiguration.Layout.DataWidth;
