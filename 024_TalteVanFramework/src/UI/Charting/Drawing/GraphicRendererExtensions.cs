@@ -228,11 +228,13 @@ namespace TalteVan.Framework.UI.Charting.Drawing
                 {
                     if (double.IsNaN(previousX))
                     {
-                        lowX = currentX - (highX - currentX) / 2;
+                        highX = (currentX + nextX) / 2;
+                        lowX = currentX - (highX - currentX);
                     }
                     else if (double.IsNaN(nextX))
                     {
-                        highX = currentX + (currentX - lowX) / 2;
+                        lowX = (previousX + currentX) / 2;
+                        highX = currentX + (currentX - lowX);
                     }
                     else
                     {
@@ -310,11 +312,13 @@ namespace TalteVan.Framework.UI.Charting.Drawing
                 {
                     if (double.IsNaN(previousX))
                     {
-                        lowX = currentX - (highX - currentX) / 2;
+                        highX = (currentX + nextX) / 2;
+                        lowX = currentX - (highX - currentX);
                     }
                     else if (double.IsNaN(nextX))
                     {
-                        highX = currentX + (currentX - lowX) / 2;
+                        lowX = (previousX + currentX) / 2;
+                        highX = currentX + (currentX - lowX);
                     }
                     else
                     {
