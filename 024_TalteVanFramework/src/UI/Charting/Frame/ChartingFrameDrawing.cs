@@ -232,7 +232,7 @@ namespace TalteVan.Framework.UI.Charting.Frame
             while (maxNumberOfGridLines > 0)
             {
                 var gridLineValues = GetGridLineLocations(min, max, minGridLineSpacing, maxNumberOfGridLines);
-                if (gridLineValues.Length < 0)
+                if (gridLineValues.Length == 0)
                 {
                     break;
                 }
