@@ -167,7 +167,7 @@ namespace TalteVan.Framework.Utilities
                 case LatitudeLongitudeFormat.SignDegreesDecimalMinutes:
                     {
                         int degString = (int)Math.Floor(distFromZero);
-                        double minString = Math.Round((distFromZero - degString) * 60.0, numberOfDecimalPlaces);
+                        double minString = Math.Round((distFromZero - degString) * 60.0, Math.Max(0, numberOfDecimalPlaces));
 
                         if (minString >= 60.0)
                         {
@@ -187,7 +187,7 @@ namespace TalteVan.Framework.Utilities
                         int degString = (int)Math.Floor(distFromZero);
                         var minutes = (distFromZero - degString) * 60.0;
                         int minString = (int)Math.Floor(minutes);
-                        double secondsString = Math.Round((minutes - minString) * 60.0, numberOfDecimalPlaces);
+                        double secondsString = Math.Round((minutes - minString) * 60.0, Math.Max(0, numberOfDecimalPlaces));
 
                         if (secondsString >= 60.0)
                         {
