@@ -80,7 +80,7 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
                     }
                     catch (Exception exception)
                     {
-                        GlobalUtilities.TryDeleteFile(path);
+                        GlobalUtilities.TryDeleteFile(path + ".temp");
                         throw new ArgumentException("Could not write file - " + GlobalUtilities.GetCompactFrameworkDisplayInfo(exception), exception);
                     }
                     communicator.SendResponse("DONE");
@@ -207,6 +207,7 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
             string tempPath = path + ".temp";
             if (!path.StartsWith(UploadsFolderPath + "/"))
             {
+                GlobalUtilities.TryDeleteFile(path);
                 File.Move(tempPath, path);
                 return;
             }
