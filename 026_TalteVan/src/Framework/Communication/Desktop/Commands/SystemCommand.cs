@@ -112,6 +112,7 @@ namespace TalteVan.Framework.Communication.Desktop.Commands
                     if (_adminModeChallengeValidity < DateTime.UtcNow)
                         throw new ArgumentException("Challenge response not valid");
                     AdminModeValidateChallengeResponse(_adminModeChallenge, parameters[0]);
+                    _adminModeChallengeValidity = DateTime.MinValue;
                     communicator.IsAdminModeOn = true;
                 }
             }
