@@ -645,11 +645,16 @@ namespace TalteVan.Framework.Communication.Desktop
                 {
                     GlobalHardwareControl.ClosePort(probePort);
                 }
-                // The Bluetooth port is closed but the caller's reference is not cleared, so the
-                // main loop still holds the closed port afterwards.
+                // The Bluetooth port is closed and the caller's reference is cleared, so the
+                // main loop opens a fresh port afterwards.
                 if (bluetoothPort != null)
                 {
                     GlobalHardwareControl.ClosePort(bluetoothPort);
+                    if (_currentSerialPort == bluetoothPort)
+                    {
+                        _currentSerialPort = null;
+                    }
+                    bluetoothPort = null;
                 }
                 HardwareLibraryMappings.HardwareBridge.MainboardPowerBluetooth = false;
                 GlobalHardwareControl.ProbePowerOff();
