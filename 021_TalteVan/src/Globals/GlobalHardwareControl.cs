@@ -396,14 +396,14 @@ namespace TalteVan.Globals
             // Received text always starts with NewLine and never matches, so this waits the full
             // 3000 ms and then passes on the final "" call.
             BluetoothSendCommandAndWaitForResponse(serialPort, ("\"\"\""), String.IsNullOrEmpty);
-            // The name is matched between commas, so the reported name must equal BluetoothGetName
-            // exactly, ignoring case; ",MODE3," must also appear.
+            // The name is matched in quotes between commas, so the reported name must equal
+            // BluetoothGetName exactly, ignoring case; ",MODE3," must also appear.
             BluetoothSendCommandAndWaitForResponse(serialPort, "AT+BTINFO?", delegate(string response)
                 {
                     if(String.IsNullOrEmpty(response))
                         return false;
                     response = GlobalUtilities.ToUpperInvariant(response);
-                    if(!response.Contains(","+GlobalUtilities.ToUpperInvariant(BluetoothGetName(deviceSrialNumber))+","))
+                    if(!response.Contains(",\""+GlobalUtilities.ToUpperInvariant(BluetoothGetName(deviceSrialNumber))+"\","))
                         return false;
                     if(!response.Contains(",MODE3,"))
                         return false;

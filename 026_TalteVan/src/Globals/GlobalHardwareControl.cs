@@ -389,7 +389,7 @@ namespace TalteVan.Globals
 			{	// respone example: "OK,JT,MODE3,\"TalteVan:15481590001\",FFFFFF:FFFFFFFFF"
 			    if(String.IsNullOrEmpty(response)) return false;
 				response = GlobalUtilities.ToUpperInvariant(response);
-				if(response.Contains("," + GlobalUtilities.ToUpperInvariant(BluetoothGetName(deviceSrialNumber)) + ",")==false) return false;
+				if(response.Contains(",\"" + GlobalUtilities.ToUpperInvariant(BluetoothGetName(deviceSrialNumber)) + "\",")==false) return false;
 				if(response.Contains(",MODE3,")==false) return false;
 				return true;
 			});
