@@ -380,7 +380,7 @@ namespace TalteVan.Globals.Persistence
 
 		public void SetByteArray2(string name, byte[][] value)
 		{
-			_json[name] = new JArray(value.Select(subArray => new JArray(subArray)));
+			_json[name] = new JArray(value.Select(subArray => new JArray(subArray.Select(b => (int)b))));
 		}
 		public byte[][] GetByteArray2(string name)
 		{
