@@ -244,7 +244,7 @@ namespace SP5Resolver
                 return SP5Profile.emptyProfile;
             }
 
-            for (int i = 0; i < profileResolved.NumberOfBeams; ++i)
+            for (int i = 0; i < profileToResolve.NumberOfBeams; ++i)
             {
                 beams.Add(ResolveBeamProfile(resolverSettings, profileResolved, profileToResolve, i));
             }

@@ -10,9 +10,9 @@ namespace SP5Resolver.Tests
         private const int Beams = 4;
 
         private static SP5Profile Profile(ProfileType type, double cellStart, double cellSize, double ambiguity,
-            double[] velocity, double snr = 20, double correlation = 80)
+            double[] velocity, double snr = 20, double correlation = 80, int beamCount = Beams)
         {
-            var beams = Enumerable.Range(0, Beams).Select(b => new SP5Profile.BeamProfile(
+            var beams = Enumerable.Range(0, beamCount).Select(b => new SP5Profile.BeamProfile(
                 velocity.Select(v => snr).ToArray(), velocity.ToArray(), velocity.Select(v => 0.01).ToArray(),
                 velocity.Select(v => correlation).ToArray(), velocity.Select(v => 0.02).ToArray(),
                 velocity.Select(v => 0.005).ToArray())).ToArray();
@@ -42,6 +42,10 @@ namespace SP5Resolver.Tests
             Assert.Equal(5.0, result.VelocityAmbiguity);
             Assert.All(result.BeamProfiles.SelectMany(b => b.Velocity), v => Assert.Equal(1.4, v, 6));
             Assert.Equal(0.4, dynamic.BeamProfiles[0].Velocity[0]); // the caller's profile is not touched
+
+            // A fixed profile with a beam more than the dynamic one unfolds it just the same.
+            var fiveBeams = Profile(ProfileType.Fixed, 0.5, 0.5, 5.0, Cells(20, 1.4), beamCount: Beams + 1);
+            Assert.Equal(Beams, Resolve(new SP5ResolverSettings(), fiveBeams, dynamic, null, null).BeamProfiles.Length);
         }
 
         [Fact]
