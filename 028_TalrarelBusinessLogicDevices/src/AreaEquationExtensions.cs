@@ -21,11 +21,12 @@ namespace Talrarel.BusinessLogic.Devices
         }
 
         /// <summary>
-        /// Compares range and constants only; the equation type is not compared.
+        /// Compares equation type, range and constants.
         /// </summary>
         public static bool HasSamePropertiesAs(this AreaEquation areaEquation, AreaEquation anotherEquation)
         {
             return
+                areaEquation.EquationType == anotherEquation.EquationType &&
                 areaEquation.MinStage == anotherEquation.MinStage &&
                 areaEquation.MaxStage == anotherEquation.MaxStage &&
                 areaEquation.ConstantA == anotherEquation.ConstantA &&
