@@ -259,7 +259,7 @@ namespace Talrarel.BusinessLogic.Devices
                 iqSetup.Set("advancedSetup.cellSize", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(CellSize));
                 iqSetup.Set("advancedSetup.cellCountSkew", "", NumberOfCellsSkew);
                 iqSetup.Set("advancedSetup.blankingDistanceSkew", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(BlankingDistanceSkew));
-                iqSetup.Set("advancedSetup.cellSizeSKew", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(CellSizeSkew));
+                iqSetup.Set("advancedSetup.cellSizeSkew", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(CellSizeSkew));
                 iqSetup.Set("flowSetup.useSmartPulse", "", (int)IqVelocityCells);
             }
         }
