@@ -940,8 +940,8 @@ namespace Talrarel.BusinessLogic.Devices
             this.IsIndexing = serializationInfo.GetBoolean("IsIndexing", false);
             this.OriginalRealTimeOutputType = serializationInfo.GetEnum<RealTimeOutputType>("OriginalRealTimeOutputType", RealTimeOutputType.Ycp);
             OriginalAlignSampleToHour = serializationInfo.GetEnum<AlignSampleToHour>("OriginalAlignSampleToHour", AlignSampleToHour.DoNotAlign);
-            // Dates are stored with ToLongDateString, so only the date part survives a file round
-            // trip; times of day, including the deploy start time, come back as midnight. Parsing
+            // Dates are stored in the round-trip format, so the time of day survives a file round
+            // trip; files holding only a long date string come back as midnight. Parsing
             // uses the current culture, so a file written under another culture may fail to parse.
             this.IndexStartTime = DateTime.Parse(serializationInfo.GetString("IndexStartTime", new DateTime(2010, 1, 1, 0, 0, 0).ToLongDateString()));
             this.OriginalSampleDuration = serializationInfo.GetInt32("OriginalSampleDuration", 60);
@@ -1131,7 +1131,7 @@ namespace Talrarel.BusinessLogic.Devices
             }
 
             //In-water indexing is enabled
-            if (realTimeSession.sensorInfo.SystemInfo.InstrumentVersion >= 2151)
+            if (realTimeSession.sensorInfo.SystemInfo.InstrumentVersion >= 2201)
             {
                 if (this.IsIndexing)
                 {
@@ -1190,7 +1190,7 @@ namespace Talrarel.BusinessLogic.Devices
                 iqSetup.Set("advancedSetup.userTemperature", "", WaterTemperature);
 
                 //watersound
-                if (WaterSoundSpeed <= 0)
+                if (WaterSoundSpeedMode == IqSoundSpeedMode.Computed || WaterSoundSpeed <= 0)
                 {
                     iqSetup.Set("advancedSetup.fixedSoundSpeed", "", 0);
                 }
@@ -1307,8 +1307,7 @@ namespace Talrarel.BusinessLogic.Devices
         /// <remarks>Current implementation is slow.</remarks>
         public DeviceConfiguration Clone()
         {
-            // Deep copy by going through text serialization, so the copy also loses dates' time of
-            // day.
+            // Deep copy by going through text serialization.
             return new DeviceConfiguration(PropertyBag.DeserializeFromString(Serialize().SerializeToString()));
         }
 
@@ -1345,19 +1344,20 @@ namespace Talrarel.BusinessLogic.Devices
             serializationInfo.AddValue("MaxHoursNoPressureAdjust", this.MaxHoursNoPressureAdjust);
             serializationInfo.AddValue("MaxMinutesContinuosVolumeIsSaved", this.MaxMinutesContinuosVolumeIsSaved);
 
-            // IsIndexingEnabled is not written, so a loaded or cloned copy falls back to false.
+            // IsIndexingEnabled is written so a loaded or cloned copy keeps it.
+            serializationInfo.AddValue("IsIndexingEnabled", this.IsIndexingEnabled);
             serializationInfo.AddValue("IsIndexing", this.IsIndexing);
 
             serializationInfo.AddValue("OriginalRealTimeOutputType", this.OriginalRealTimeOutputType);
             serializationInfo.AddValue("OriginalAlignSampleToHour", this.OriginalAlignSampleToHour);
-            serializationInfo.AddValue("IndexStartTime", this.IndexStartTime.ToLongDateString());
+            serializationInfo.AddValue("IndexStartTime", this.IndexStartTime.ToString("o", CultureInfo.InvariantCulture));
             serializationInfo.AddValue("OriginalSampleDuration", this.OriginalSampleDuration);
             serializationInfo.AddValue("OriginalSampleInterval", this.OriginalSampleInterval);
             serializationInfo.AddValue("IndexDuration", this.IndexDuration);
             serializationInfo.AddValue("IndexInterval", this.IndexInterval);
             serializationInfo.AddValue("IndexTimeSpan", this.IndexTimeSpan);
             serializationInfo.AddValue("OutputCoordinateSystem", this.OutputCoordinateSystem);
-            serializationInfo.AddValue("DeployStartDateTime", this.DeployStartingDateTime.ToLongDateString());
+            serializationInfo.AddValue("DeployStartDateTime", this.DeployStartingDateTime.ToString("o", CultureInfo.InvariantCulture));
             serializationInfo.AddValue("WaterTemperatureMode", this.WaterTemperatureMode);
             serializationInfo.AddValue("WaterTemperature", this.WaterTemperature);
             serializationInfo.AddValue("IsTemperatureEnabled", this.IsTemperatureEnabled);

@@ -1333,7 +1333,7 @@ namespace Talrarel.Globals.Persistence
                                                , "IqOrientation"
                                                , "SurveyOrigin"
                                                , "IqType"
-                                               , "IsPipeOptionEnabled", "IsTemperatureEnabled", "IsSoundSpeedEnabled", "ShowFlowResetSample"
+                                               , "IsPipeOptionEnabled", "IsTemperatureEnabled", "IsSoundSpeedEnabled", "IsIndexingEnabled", "ShowFlowResetSample"
                                                , "ShowMaxFileSize", "ShowSdiOutputFormatOptions"
                                                , "ChannelInstrumentPosition", "ChannelCustomShape"
                                                , "OriginalSampleDuration", "OriginalSampleInterval", "OriginalRealTimeOutputType"
