@@ -41,10 +41,17 @@ namespace Talrarel.BusinessLogic.Devices
             comPort.Open(portNumber);
             comPort.BaudRate = 115200;
 
-            bool success = Taltevan.C3.DeviceDrivers.Stm32.Stm32Programmer.ProgramVerifyAndRun((Components3.ICommunicationStreamRS232)comPort, (System.Action)null, filePath, flashOffset, statusHandler);
-            // Close runs only if ProgramVerifyAndRun returns. An exception from it leaves the port
-            // open.
-            comPort.Close();
+            bool success;
+            try
+            {
+                success = Taltevan.C3.DeviceDrivers.Stm32.Stm32Programmer.ProgramVerifyAndRun((Components3.ICommunicationStreamRS232)comPort, (System.Action)null, filePath, flashOffset, statusHandler);
+            }
+            finally
+            {
+                // Close runs whether ProgramVerifyAndRun returns or throws, so the port is not
+                // left open.
+                comPort.Close();
+            }
 
             return success;
         }
