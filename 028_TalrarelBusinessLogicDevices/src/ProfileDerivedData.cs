@@ -487,9 +487,6 @@ namespace Talrarel.BusinessLogic.Devices
                         }
                     }
                 }
-                catch (Exception)
-                {
-                }
                 finally
                 {
                     flowTable?.Unload();
