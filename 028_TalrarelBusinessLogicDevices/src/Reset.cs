@@ -82,13 +82,18 @@ namespace Talrarel.BusinessLogic.Devices
 
             // The call's outcome is reduced to whether a string came back; errors are expected to
             // arrive as exceptions rather than a null result.
-            var result = fl.RxMonReset(9600) != null; //need the string result to throw, which it normally does in .NET
-            
-            // The master is detached from the port before closing it.
-            ycpMaster.Init(null);
-            port.Close();
+            try
+            {
+                var result = fl.RxMonReset(9600) != null; //need the string result to throw, which it normally does in .NET
 
-            return result;
+                return result;
+            }
+            finally
+            {
+                // The master is detached from the port before closing it.
+                ycpMaster.Init(null);
+                port.Close();
+            }
         }
     }
 }
