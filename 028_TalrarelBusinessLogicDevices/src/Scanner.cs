@@ -10,8 +10,7 @@ namespace Talrarel.BusinessLogic.Devices
     {
         #region IQ Device detection methods
         /// <summary>
-        /// Shared across all parallel probes, so after a scan it reflects whichever port set it
-        /// last.
+        /// Cleared when a scan starts and set by any probe that finds a device in YBoot.
         /// </summary>
         public static bool DetectSystemInYBoot = false;
 
@@ -31,60 +30,44 @@ namespace Talrarel.BusinessLogic.Devices
         }
 
         #region Test Port
-        /// <summary>
-        /// Static and written by every probe thread, so concurrent DetectSerial calls can see each
-        /// other's result.
-        /// </summary>
-        static bool _isSerialPortOk = false;
-
-        private static void TestPort(object o)
+        private static bool TestPort(ushort portNumber)
         {
-            if (!(o is ushort))
+            ComPort port = new ComPort();
+
+            try
             {
-                return;
+                port.Open(portNumber);
+            }
+            catch (System.Exception)
+            {
+                return false;
             }
 
-            var portNumber = o as ushort?;
 
-            if (portNumber != null)
+            if (port.IsOpen)
             {
-                ComPort port = new ComPort();
-
-                try
-                {
-                    port.Open(portNumber.Value);
-                }
-                catch (System.Exception)
-                {
-                    return;
-                }
-
-
-                if (port.IsOpen)
-                {
-                    _isSerialPortOk = true;
-                    port.Close();
-                }
+                port.Close();
+                return true;
             }
+
+            return false;
         }
         #endregion
 
         private static ConnectionInfo DetectSerial(ushort portNumber, bool searchForDevicesAtBaudRatesBelow57600, bool initialConnection, Func<bool> checkAbort)
         {
-            DetectSystemInYBoot = false;
-
             // The open test runs on a separate thread given 500 ms, so a port that hangs on open
             // is skipped rather than blocking the scan.
-            _isSerialPortOk = false;
+            bool isSerialPortOk = false;
 
-            var portCheckThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(TestPort));
-            portCheckThread.Start(portNumber);
+            var portCheckThread = new System.Threading.Thread(() => isSerialPortOk = TestPort(portNumber));
+            portCheckThread.Start();
             System.Threading.Thread.Sleep(500);
             portCheckThread.Abort();
 
             var port = new ComPort();
 
-            if (_isSerialPortOk)
+            if (isSerialPortOk)
             {
                 port.Open(portNumber);
             }
@@ -152,10 +135,6 @@ namespace Talrarel.BusinessLogic.Devices
             if (Talrarel.Globals.GlobalUtilities.CheckInstrumentIsInYBoot(ycpMaster.SystemInfo.InstrumentType, ycpMaster.SystemInfo.InstrumentSubType))
             {
                 DetectSystemInYBoot = true;
-            } 
-            else
-            {
-                DetectSystemInYBoot = false;
             }
 
             string serialNumber = ycpMaster.SystemInfo.SerialNumber;
