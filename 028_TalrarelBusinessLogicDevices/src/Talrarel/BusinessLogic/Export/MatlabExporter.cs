@@ -158,8 +158,8 @@ namespace Talrarel.BusinessLogic.Export
 
             var iqStateStructure = dataSession2.SensorInfo.get_Structures("iqState");
             IqState iqState = null;
-            // With no iqState structure in the file, iqState stays null and is passed on as null
-            // to GetIQStateMatlabStucture, which reads its members directly.
+            // With no iqState structure in the file, iqState stays null and no System_IqState
+            // structure is written.
             if (iqStateStructure != null)
             {
                 var version = dataSession2.SensorInfo.SystemInfo.InstrumentVersion;
@@ -178,7 +178,7 @@ namespace Talrarel.BusinessLogic.Export
 
                 // Iq State
 
-                var iqStateMatlabStructure = GetIQStateMatlabStucture(iqState);
+                var iqStateMatlabStructure = iqState != null ? GetIQStateMatlabStucture(iqState) : null;
 
                 // System ID
                 
@@ -1305,7 +1305,8 @@ namespace Talrarel.BusinessLogic.Export
 
                 // Add the units and setup
                 mlArrayList.Add(unitsStructure);
-                mlArrayList.Add(iqStateMatlabStructure);
+                if (iqStateMatlabStructure != null)
+                    mlArrayList.Add(iqStateMatlabStructure);
                 mlArrayList.Add(systemId);
                 mlArrayList.Add(iqSetup);
 
@@ -1471,16 +1472,16 @@ namespace Talrarel.BusinessLogic.Export
         internal static MLStructure GetBasicSetupMatlabStructure(DeviceConfiguration DeviceConfiguration)
         {
             var basicSetup = new MLStructure("basicSetup", new[] {1, 1});
-            // GetFileNameWithoutExtension also drops any text after the last dot and any text
-            // before a path separator, in names and comments too.
+            // The file name is written without its directory or extension. The other names and
+            // comments are written as entered.
             basicSetup["fileName"] =
                 new MLChar("", Path.GetFileNameWithoutExtension(DeviceConfiguration.FileName));
             basicSetup["siteName"] =
-                new MLChar("", Path.GetFileNameWithoutExtension(DeviceConfiguration.SiteName));
+                new MLChar("", DeviceConfiguration.SiteName);
             basicSetup["userComments"] =
-                new MLChar("", Path.GetFileNameWithoutExtension(DeviceConfiguration.Comments));
+                new MLChar("", DeviceConfiguration.Comments);
             basicSetup["operatorName"] =
-                new MLChar("", Path.GetFileNameWithoutExtension(DeviceConfiguration.OperatorName));
+                new MLChar("", DeviceConfiguration.OperatorName);
             basicSetup["flowSampleDuration"] =
                 new MLDouble("", new double[] { DeviceConfiguration.SampleDuration }, 1);
             basicSetup["flowSampleInterval"] =
