@@ -115,11 +115,16 @@ namespace Talrarel.BusinessLogic.Devices
                             zipEntry.Name.ToUpperInvariant().StartsWith("IQ_".ToUpperInvariant()) &&
                             zipEntry.Name.ToUpperInvariant().EndsWith(".YFW"))
                         {
-                            var fileData = new byte[zipEntry.Size];
+                            byte[] fileData;
+                            using (var entryData = new MemoryStream())
+                            {
+                                stream.CopyTo(entryData);
+                                fileData = entryData.ToArray();
+                            }
 
-                            // A single Read must return the whole entry; a short read is treated
-                            // as a failure instead of being retried.
-                            if (zipEntry.Size != stream.Read(fileData, 0, (int)zipEntry.Size))
+                            // The whole entry is read however many chunks it arrives in; a length
+                            // that differs from a known entry size is treated as a failure.
+                            if (zipEntry.Size >= 0 && zipEntry.Size != fileData.Length)
                             {
                                 throw new IOException(Lang.Common_ErrorReadingFile);
                             }
