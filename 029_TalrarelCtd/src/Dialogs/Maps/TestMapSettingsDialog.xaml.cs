@@ -129,6 +129,10 @@ namespace Talrarel.Ctd.Dialogs.Maps
             {
                 _hasError = true;
             }
+            catch (FileFormatException)
+            {
+                _hasError = true;
+            }
 
             if (!_hasError && image != null)
             {
