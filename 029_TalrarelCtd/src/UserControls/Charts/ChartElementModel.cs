@@ -313,7 +313,8 @@ namespace Talrarel.Ctd.UserControls.Charts
                 // The argument asks for a refit of the view: always after a graph change, and
                 // after a sample list change only when auto fit is on, so a user's zoom survives
                 // style-only changes.
-                _chartRenderer.ScheduleRefreshPlot(graphChanged || (sampleListChanged && _isAutoFitChartEnabled));
+                if (_chartRenderer != null)
+                    _chartRenderer.ScheduleRefreshPlot(graphChanged || (sampleListChanged && _isAutoFitChartEnabled));
             }
         }
 
