@@ -487,7 +487,7 @@ namespace Talrarel.Ctd.UserControls.Charts
                     {
                         fileInfo = new CtdDiskFileInfo(CtdFileManager.GetProcessedFileStoragePath(file.FileName));
                     }
-                    catch (System.IO.IOException)
+                    catch (Exception)
                     {
                         // A file that cannot be read gets a placeholder info, so it is marked
                         // ready and not picked again on every pass.
