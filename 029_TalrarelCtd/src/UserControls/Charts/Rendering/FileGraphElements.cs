@@ -250,15 +250,11 @@ namespace Talrarel.Ctd.UserControls.Charts.Rendering
                                                 CastProperties castProperties,
                                                 ChartPointType pointType)
         {
-            // Processed samples placed on a depth or pressure axis get 0 instead of a calculated
-            // value.
-            double x = (pointType == ChartPointType.Processed) && ((horizontalAxis == CtdDepthMeasurement.Instance) || (horizontalAxis == CtdPressureMeasurement.Instance))
-                           ? 0
-                           : horizontalAxis.DisplayUnit.ConvertFromBaseUnit(horizontalAxis.CalculateFromSample(sample, castProperties));
+            // Every point type, processed samples included, gets values calculated from the sample
+            // on both axes.
+            double x = horizontalAxis.DisplayUnit.ConvertFromBaseUnit(horizontalAxis.CalculateFromSample(sample, castProperties));
 
-            double y = (pointType == ChartPointType.Processed) && ((verticalAxis == CtdDepthMeasurement.Instance) || (verticalAxis == CtdPressureMeasurement.Instance))
-                           ? 0
-                           : verticalAxis.DisplayUnit.ConvertFromBaseUnit(verticalAxis.CalculateFromSample(sample, castProperties));
+            double y = verticalAxis.DisplayUnit.ConvertFromBaseUnit(verticalAxis.CalculateFromSample(sample, castProperties));
             // Negated so that a reversed vertical axis is drawn upside down without reversing the
             // chart itself.
             if (isVerticalAxisReversed)
