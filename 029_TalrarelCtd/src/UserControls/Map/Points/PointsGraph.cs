@@ -145,7 +145,7 @@ namespace Talrarel.Ctd.UserControls.Map.Points
 
                 if (!file.IsMarkedAsDeleted)
                 {
-                    if (displayUpCastLocation && file.CastType == CastTypes.Unknown)
+                    if (displayUpCastLocation && file.CastType == CastTypes.UpDown)
                     {
                         if (file.D3Location2 != null)
                         {
