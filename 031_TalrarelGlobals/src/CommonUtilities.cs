@@ -57,7 +57,7 @@ namespace Talrarel.Globals
 
                 if (i > 0)
                 {
-                    if (cIsUpper && !nextCIsUpper)
+                    if (cIsUpper && !nextCIsUpper && result[result.Length - 1] != ' ')
                     {
                         result += ' ';
                     }
