@@ -26,9 +26,11 @@ namespace Talrarel.Ctd.Tests
         {
             using (var context = new CtdTestContext())
             {
-                // Sample 41 lost its conductivity; the filter fills it from its neighbour.
+                // Sample 41 lost its conductivity; the filter fills it from its neighbour. Sample 21 reads 0
+                // (a bubble): the filter takes this spike out.
                 var path = context.WriteRawCast("CC1001", Time1);
-                File.WriteAllLines(path, File.ReadAllLines(path).Select(l => l.StartsWith("41,") ? string.Join(",", l.Split(',').Select((v, i) => i == 4 ? "NaN" : v)) : l));
+                File.WriteAllLines(path, File.ReadAllLines(path).Select(l => l.StartsWith("41,") || l.StartsWith("21,")
+                    ? string.Join(",", l.Split(',').Select((v, i) => i == 4 ? (l.StartsWith("41,") ? "NaN" : "0") : v)) : l));
                 var info = new CtdDiskFileInfo(path);
 
                 Assert.Equal(CtdFileHeaderCastType.Cast, info.CastType);
@@ -42,6 +44,7 @@ namespace Talrarel.Ctd.Tests
                 Assert.Equal(20 - middle.Pressure / 2, CtdTemperatureMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 1);
                 Assert.InRange(CtdSalinityMeasurement.Instance.CalculateFromSample(middle, info.CastProperties), 20, 40);
                 Assert.DoesNotContain(info.ProcessedSamples, s => double.IsNaN(s.Conductivity));
+                Assert.All(info.ProcessedSamples, s => Assert.InRange(s.Conductivity, 49950 - 100 * s.Pressure, 50050 - 100 * s.Pressure));
                 // The charts select raw samples by depth: sample 55 (16.88 dbar) is 6.75 dbar below the surface reading,
                 // where the down cast has a bin; its water (16.6 C, 49325 uS/cm: S 39.3, 1029 kg/m3) gives 67500 / (1029 * 9.806) = 6.69 m.
                 var bin = info.DownSamples.Single(s => Math.Abs(s.Pressure - 6.75) < 1e-9);

@@ -56,9 +56,20 @@ namespace Talrarel.Globals.Processing
 
                 for (var l = FilterMin; l <= FilterMax; l++)
                 {
-                    if (System.Math.Abs(Conductivity[l] - Mean) > (Std*SpikeLimit))
+                    var Count = FilterMax - FilterMin + 1;
+                    var OtherMean = (Mean*Count - Conductivity[l])/(Count - 1);
+                    var OtherStd = 0.0;
+                    for (var m = FilterMin; m <= FilterMax; m++)
                     {
-                        FilteredConductivity[l] = Mean;
+                        if (m != l)
+                        {
+                            OtherStd += System.Math.Pow(Conductivity[m] - OtherMean, 2);
+                        }
+                    }
+                    OtherStd = System.Math.Sqrt(OtherStd/(Count - 1));
+                    if (System.Math.Abs(Conductivity[l] - OtherMean) > (OtherStd*SpikeLimit))
+                    {
+                        FilteredConductivity[l] = OtherMean;
                     }
                 }
             }
