@@ -56,7 +56,7 @@ namespace Talrarel.UI
                 IsConnected = null != _connection;
                 // Reset first so a null connection or missing DeviceInfo leaves the flag false.
                 IsIqBoxHas4To20mA = false;
-                if (_connection != null && _connection.DeviceInfo != null)
+                if (_connection != null && _connection.DeviceInfo != null && _connection.DeviceInfo.DeviceConfiguration != null)
                 {
                     IsIqBoxHas4To20mA = _connection.DeviceInfo.DeviceConfiguration.IsIqBoxPresent && _connection.DeviceInfo.DeviceConfiguration.IsIqBoxHas4To20;
                 }                
