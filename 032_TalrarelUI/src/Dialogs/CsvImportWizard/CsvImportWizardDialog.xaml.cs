@@ -120,8 +120,9 @@ namespace Talrarel.UI.Dialogs.CsvImportWizard
 
 				// Rows too short for the chosen columns are counted as skipped. The Z2 column only
 				// matters for pipe imports.
-				if (fields.Length <= _yFieldCombo.SelectedIndex ||
-					fields.Length <= _zFieldCombo.SelectedIndex || (isPipe && fields.Length <= _z2FieldCombo.SelectedIndex))
+				if (fields.Length <= _yFieldCombo.SelectedIndex || _yFieldCombo.SelectedIndex < 0 ||
+					fields.Length <= _zFieldCombo.SelectedIndex || _zFieldCombo.SelectedIndex < 0 ||
+					(isPipe && (fields.Length <= _z2FieldCombo.SelectedIndex || _z2FieldCombo.SelectedIndex < 0)))
 				{
 					++skippedCount;
 					continue;
