@@ -2198,6 +2198,7 @@ namespace Talrarel.UI {
             }
             catch(Exception exception) {
                 MessageBox.Show(GetWindow(this), exception.Message, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
+                ViewModel.AppContext.ClearBusy();
             }
             return false;
         }
@@ -2239,6 +2240,7 @@ namespace Talrarel.UI {
 
                 // With no IqState reply there is no reference value, so nothing is sent.
                 if(fixedValue == null) {
+                    ViewModel.AppContext.ClearBusy();
                     return false;
                 }
 
@@ -2261,6 +2263,7 @@ namespace Talrarel.UI {
             }
             catch(Exception exception) {
                 MessageBox.Show(GetWindow(this), exception.Message, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Information);
+                ViewModel.AppContext.ClearBusy();
             }
             return false;
         }
