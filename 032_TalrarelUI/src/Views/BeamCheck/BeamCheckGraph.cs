@@ -58,8 +58,8 @@ namespace Talrarel.UI.Views.BeamCheck
             {
                 maxSnr = 1000;
             }
-            // DataRect takes x, y, width and height, so x runs from minSnr to minSnr + maxSnr.
-            SetValue(Viewport2D.ContentBoundsProperty, new DataRect(minSnr, 0, maxSnr, maximumBeamRange));
+            // DataRect takes x, y, width and height, so the width maxSnr - minSnr makes x run from minSnr to maxSnr.
+            SetValue(Viewport2D.ContentBoundsProperty, new DataRect(minSnr, 0, maxSnr - minSnr, maximumBeamRange));
         }
 
         protected override BitmapSource RenderFrame(DataRect dataRect, Rect outputRect)
