@@ -62,6 +62,7 @@ namespace Talrarel.UI.Views.DataDownload
             if (MessageBoxResult.OK != MessageBox.Show(Window.GetWindow(this), Lang.WarningMessage_FormatRecorder, Lang.Common_FormatRecorder,
                                                    MessageBoxButton.OKCancel, MessageBoxImage.Question)) return;
 
+            ViewModel.IsCanceling = false;
             OperationStatusHandler operationStatusHandler = new OperationStatusHandler(ReportProgressAndCheckAbort);
 
             // Set outside the try so the outer finally re-enables the ribbon even if FormatMemory
