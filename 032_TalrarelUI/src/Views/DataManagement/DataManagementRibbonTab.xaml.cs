@@ -988,6 +988,7 @@ namespace Talrarel.UI.Views.DataManagement
                             {
                                 valueAtStart = deviceConfig.IqState.VolumeNegative;
                             }
+                            valueAtStart = unit.ConvertFromBaseUnitOrNoUnit(valueAtStart);
                         }
 
                         valueAtEnd = unit.ConvertFromBaseUnitOrNoUnit(dataSet.SamplesOrderedByFile[endSample][df.FieldIndex, elementIndex]);
