@@ -263,7 +263,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 return;
 
 
-            _fixedViewportRestriction.FixedRatio = true;
+            _fixedViewportRestriction.FixedRatio = d.ChannelShapeConfiguration.ChannelType != ChannelType.Equation;
         }
     }
 }
