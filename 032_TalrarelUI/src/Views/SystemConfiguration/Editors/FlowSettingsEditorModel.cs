@@ -369,6 +369,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 return false;
             if (UseStageThreshold && !StageThreshold.IsValid)
                 return false;
+            if (ShowFlowResetSample && UseResetFlowSample && !ResetFlowSample.IsValid)
+                return false;
             return true;
         }
     }
