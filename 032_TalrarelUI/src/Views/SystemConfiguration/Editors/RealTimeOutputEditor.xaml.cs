@@ -122,11 +122,9 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
                 return;
             }
 
-		    this.Close();
-
             // SDI-12 Profile2 needs instrument version 3101 or later. Below that, only the warning
             // shows and none of these settings are written.
-            if (this.ViewModel.Sdi12OutputFormat == Sdi12OutputFormat.Profile2 && this.ViewModel.SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.InstrumentVersion < 3101)
+            if (this.ViewModel.RealTimeOutputType == RealTimeOutputType.Sdi12 && this.ViewModel.Sdi12OutputFormat == Sdi12OutputFormat.Profile2 && this.ViewModel.SystemConfigurationViewModel.DeviceInfoSnapshot.DeviceConfiguration.InstrumentVersion < 3101)
             {
                 MessageBox.Show(this, Lang.HelpPopup_RealTimeData_Sdi12Profile2WarningMessage, "TalteVan IQ: Intelligent Flow", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
@@ -172,6 +170,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
 
                 this.ViewModel.Resolver.Resolve<MainWindow>();
                 this.ViewModel.SystemConfigurationViewModel.SaveChanges();
+                this.Close();
             }
             catch (System.Exception exception)
             {
