@@ -274,8 +274,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
         /// </summary>
         public bool CheckIsValid()
         {
-            // Only the inputs the current mode pair uses are checked. In UserFixed mode only the
-            // sound speed is checked.
+            // Only the inputs the current mode pair uses are checked. In UserFixed mode the sound
+            // speed and salinity are checked, and the user temperature too in User mode.
             if (_waterTemperatureMode == IqTemperatureMode.User && _waterSoundSpeedMode == IqSoundSpeedMode.Computed)
             {
                 return WaterSalinity.IsValid && WaterUserTemperature.IsValid;
@@ -286,7 +286,8 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors
             }
             else if (_waterSoundSpeedMode == IqSoundSpeedMode.Fixed)
             {
-                return WaterFixedSoundSpeed.IsValid;
+                return WaterFixedSoundSpeed.IsValid && WaterSalinity.IsValid &&
+                       (_waterTemperatureMode != IqTemperatureMode.User || WaterUserTemperature.IsValid);
             }
             else
             {
