@@ -343,7 +343,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
             {
                 // The failure message is suppressed only when the recorder is full and still
                 // reports running.
-                if ((!ViewModel.AppContext.IsRecorderFull) || (!ViewModel.DeviceInfoSnapshot.IsRunning))
+                if ((!ViewModel.AppContext.IsRecorderFull) || (ViewModel.DeviceInfoSnapshot == null) || (!ViewModel.DeviceInfoSnapshot.IsRunning))
                 {
                     operationStatusMessage = Lang.WarningMessage_DataCollectionDidNotStart + " " + operationStatusHandler.FirstReportedError;
                     MessageBox.Show(Window.GetWindow(this), operationStatusMessage, ApplicationName, MessageBoxButton.OK, MessageBoxImage.Warning);
