@@ -47,12 +47,14 @@ namespace Talrarel.UI.Views.DataManagement
         #region New Methods
 
         /// <summary>
-        /// Rebuilds the table columns from the view model's field list, then adds the chart rows.
-        /// With no view model, the table is left without columns.
+        /// Rebuilds the table columns from the view model's field list, then the chart rows.
+        /// With no view model, the table and charts are left empty.
         /// </summary>
         private void CreateDataGridFieldsAndGraphs()
         {
             _dataGrid.Columns.Clear();
+            _chartsGrid.RowDefinitions.Clear();
+            _chartsGrid.Children.Clear();
             if (ViewModel == null)
                 return;
 
