@@ -38,7 +38,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             foreach (string lineRaw in File.ReadLines(disFile))
             {
-                if (string.IsNullOrEmpty(lineRaw))
+                if (string.IsNullOrWhiteSpace(lineRaw))
                 {
                     continue;
                 }
@@ -107,7 +107,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
         private void ParseLineBeamCheckSection(string[] tokens)
         {
             // Rows before the first timestamp line have no result to attach to and are dropped.
-            if (!BeamCheckResults.Any())
+            if (!BeamCheckResults.Any() && tokens.Length != 3)
             {
                 return;
             }

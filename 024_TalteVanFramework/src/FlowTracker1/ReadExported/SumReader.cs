@@ -29,7 +29,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             foreach (string strIn in File.ReadLines(sumFilePath))
             {
-                if (string.IsNullOrEmpty(strIn)) continue;
+                if (string.IsNullOrWhiteSpace(strIn)) continue;
 
                 string line;
                 string[] tokens;
@@ -52,9 +52,11 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
                         case SumSection.PointMeasurement:
                             this.PointMeasurements.Add(new SumPointMeasurement(tokens, unitSystem, this.sumColumnIndex));
                             break;
+                        case SumSection.Unknown:
+                            // Descriptive lines before the table header are skipped.
+                            break;
                         default:
-                            // Any data line before a header and units line is rejected, so the
-                            // file must start with the table header.
+                            // Any data line between the header and units line is rejected.
                             throw new System.IO.IOException("Unexpected sum section type");
                     }
                 }
@@ -68,7 +70,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             SumSection temp = section;
 
             // A line starting "#  St" opens the header; a following line starting "() " is the
-            // units line, after which every non-empty line is a data row.
+            // units line, after which every non-blank line is a data row.
             if (line.StartsWith("#  St"))
                 section = SumSection.PrePointMeasurement;
             else if (line.StartsWith("() ") && section == SumSection.PrePointMeasurement)
