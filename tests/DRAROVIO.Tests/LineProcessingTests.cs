@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DRAROVIO.Tests
 {
-    public class JobTests
+    public class LineProcessingTests
     {
         [Fact]
         public void ReadsSegyLineWithSeveralTraces()
