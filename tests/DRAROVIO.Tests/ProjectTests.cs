@@ -8,7 +8,7 @@ using Xunit;
 namespace DRAROVIO.Tests
 {
     /// <summary>
-    /// Jobs through the main form's own handlers, behind the licence check.
+    /// Project work through the main form's own handlers, behind the licence check.
     /// </summary>
     public class ProjectTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace TalteVan.Translator.Tests
 {
     /// <summary>
-    /// The translator window's jobs, through the window model and the language-file code the
+    /// What the translator window does, through the window model and the language-file code the
     /// window's handlers call (the window itself is WPF, which Mono lacks).
     /// </summary>
     public class TranslatorTests
