@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's Button (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's Button:
 // a ribbon button showing its Text, raising Activate when clicked, opening its Popup when it
 // has one, and keeping a checked state for toggle use.
 using System.Windows;

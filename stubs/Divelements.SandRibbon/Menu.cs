@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's Menu (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's Menu:
 // a vertical list of ribbon buttons inside a Popup.
 using System.Windows.Controls;
 using System.Windows;

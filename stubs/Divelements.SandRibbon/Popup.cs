@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's Popup (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's Popup:
 // the drop-down a ribbon button opens; closes when the user clicks elsewhere or picks an item.
 using System.Windows;
 using System.Windows.Media;

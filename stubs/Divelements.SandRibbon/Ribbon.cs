@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's Ribbon (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's Ribbon:
 // holds the ribbon tabs and shows the selected one.
 using System;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's RibbonGroup (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's RibbonGroup:
 // a captioned group of ribbon items.
 using System.Windows.Controls;
 

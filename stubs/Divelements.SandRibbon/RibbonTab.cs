@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's RibbonTab (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's RibbonTab:
 // one tab of the ribbon, holding its groups as items.
 using System.Windows.Controls;
 

@@ -1,4 +1,4 @@
-// Stand-in for Divelements.SandRibbon's RibbonWindow (the SandRibbon control library is not served):
+// Stand-in for Divelements.SandRibbon's RibbonWindow:
 // the main window that hosts a Ribbon; a plain WPF window.
 using System.Windows;
 

@@ -1,6 +1,6 @@
-// Stand-in for DotNumerics.LinearAlgebra.ComplexMatrix (DotNumerics library, not served by NuGet
-// here): a dense complex matrix as the eigen solver hands it back, only the members this project
-// calls; the work is done by MathNet.Numerics.
+// Stand-in for DotNumerics.LinearAlgebra.ComplexMatrix (DotNumerics library): a dense
+// complex matrix as the eigen solver hands it back, only the members this project calls; the work
+// is done by MathNet.Numerics.
 using System.Numerics;
 using MathNet.Numerics.LinearAlgebra;
 

@@ -1,5 +1,5 @@
-// Stand-in for DotNumerics.LinearAlgebra.EigenSystem (DotNumerics library, not served by NuGet
-// here): eigenvalues and right eigenvectors of a general real square matrix, only the members this
+// Stand-in for DotNumerics.LinearAlgebra.EigenSystem (DotNumerics library):
+// eigenvalues and right eigenvectors of a general real square matrix, only the members this
 // project calls; the work is done by MathNet.Numerics. As in the library, the matrix is treated as
 // general (not assumed symmetric), the eigenvalues come back as an n x 1 complex column and the
 // eigenvectors as the columns of an n x n complex matrix, each scaled to unit length with its

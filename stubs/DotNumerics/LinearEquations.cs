@@ -1,5 +1,5 @@
-// Stand-in for DotNumerics.LinearAlgebra.LinearEquations (DotNumerics library, not served by NuGet
-// here): solves A X = B for a square A, only the members this project calls; the work is done by
+// Stand-in for DotNumerics.LinearAlgebra.LinearEquations (DotNumerics library):
+// solves A X = B for a square A, only the members this project calls; the work is done by
 // MathNet.Numerics (LU decomposition with partial pivoting, as the library's own solver).
 namespace DotNumerics.LinearAlgebra
 {

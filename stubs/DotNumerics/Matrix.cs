@@ -1,4 +1,4 @@
-// Stand-in for DotNumerics.LinearAlgebra.Matrix (DotNumerics library, not served by NuGet here):
+// Stand-in for DotNumerics.LinearAlgebra.Matrix (DotNumerics library):
 // a dense real matrix, only the members this project calls; the work is done by MathNet.Numerics.
 using System;
 using MathNet.Numerics.LinearAlgebra;

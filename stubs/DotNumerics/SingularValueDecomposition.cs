@@ -1,5 +1,5 @@
-// Stand-in for DotNumerics.LinearAlgebra.SingularValueDecomposition (DotNumerics library, not
-// served by NuGet here): A = U * S * VT with the singular values in descending order, only the
+// Stand-in for DotNumerics.LinearAlgebra.SingularValueDecomposition (DotNumerics library):
+// A = U * S * VT with the singular values in descending order, only the
 // members this project calls; the work is done by MathNet.Numerics.
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Factorization;

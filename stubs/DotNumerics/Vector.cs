@@ -1,5 +1,5 @@
-// Stand-in for DotNumerics.LinearAlgebra.Vector and VectorType (DotNumerics library, not served by
-// NuGet here): a real row or column vector, only the members this project calls; the work is done by
+// Stand-in for DotNumerics.LinearAlgebra.Vector and VectorType (DotNumerics library): a real
+// row or column vector, only the members this project calls; the work is done by
 // MathNet.Numerics.
 using MathNet.Numerics.LinearAlgebra;
 

@@ -1,5 +1,5 @@
-// Stand-in for DynamicDataDisplay's axes, tick providers and label providers (the charting library
-// is not served). The axes keep their settings (placement, ticks provider, label formatter,
+// Stand-in for DynamicDataDisplay's axes, tick providers and label providers. The axes
+// keep their settings (placement, ticks provider, label formatter,
 // conversions) and draw their tick labels from the plotter's visible range.
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's BitmapBasedGraph (the charting library is not served): a graph
+// Stand-in for DynamicDataDisplay's BitmapBasedGraph: a graph
 // that asks its subclass for a bitmap of the visible data rectangle and shows it over the plot area.
 using System;
 using System.Windows;

@@ -1,5 +1,5 @@
-// Stand-in for the bitmap renderer used with DynamicDataDisplay graphs (the charting library is not
-// served): a GDI+ bitmap to draw a frame on, turned into a WPF bitmap at the end.
+// Stand-in for the bitmap renderer used with DynamicDataDisplay graphs: a GDI+
+// bitmap to draw a frame on, turned into a WPF bitmap at the end.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,5 +1,5 @@
-// Stand-in for DynamicDataDisplay's Plotter2D, ChartPlotter and InjectedPlotter (the charting
-// library is not served): a plotter with a viewport, main axes placed around the plot area, the
+// Stand-in for DynamicDataDisplay's Plotter2D, ChartPlotter and InjectedPlotter: a plotter
+// with a viewport, main axes placed around the plot area, the
 // default mouse navigation and context menu, and an undo provider. Graph children draw themselves.
 using System.Windows;
 using System.Windows.Controls;

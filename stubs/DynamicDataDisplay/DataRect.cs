@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's DataRect (the charting library is not served): a rectangle in
+// Stand-in for DynamicDataDisplay's DataRect: a rectangle in
 // data coordinates whose Y grows upwards, with the helpers the callers use.
 using System;
 using System.Windows;

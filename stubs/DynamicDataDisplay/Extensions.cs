@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay (the library is not served): conversions and rectangle helpers
+// Stand-in for DynamicDataDisplay: conversions and rectangle helpers
 // its callers use.
 using System.Windows;
 

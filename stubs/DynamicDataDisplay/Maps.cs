@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's map layer (the library is not served): a map is a renderer,
+// Stand-in for DynamicDataDisplay's map layer: a map is a renderer,
 // so the stand-in keeps its tile server, cache settings and child elements and draws nothing;
 // tile servers build the address of a tile but fetch nothing.
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's navigation elements (the charting library is not served): the
+// Stand-in for DynamicDataDisplay's navigation elements: the
 // navigation base with its viewport, the default mouse navigation (wheel zoom, drag pan), the
 // default context menu, the selection adorner and the undo provider.
 using System;

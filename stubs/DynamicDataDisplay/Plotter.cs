@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's Plotter family (the charting library is not served): a plain
+// Stand-in for DynamicDataDisplay's Plotter family: a plain
 // WPF host whose Children (graphs, axes, navigation) are kept and, when they are elements, laid
 // over one another. Rendering beyond that is left to the children.
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for DynamicDataDisplay's Viewport2D and coordinate transform (the charting library is
-// not served): keeps the visible data rectangle, applies the restrictions to each change, and maps
+// Stand-in for DynamicDataDisplay's Viewport2D and coordinate transform: keeps
+// the visible data rectangle, applies the restrictions to each change, and maps
 // points between screen and data coordinates.
 using System;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Stand-in for DynamicDataDisplay's ViewportRestriction (the charting library is not served): a
+// Stand-in for DynamicDataDisplay's ViewportRestriction: a
 // rule that may change each proposed visible rectangle of a viewport.
 using System;
 

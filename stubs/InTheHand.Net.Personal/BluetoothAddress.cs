@@ -1,4 +1,4 @@
-// Stand-in for InTheHand.Net.BluetoothAddress (32feet.NET, not served by NuGet here): a
+// Stand-in for InTheHand.Net.BluetoothAddress (32feet.NET): a
 // Bluetooth device address held as a 48-bit number.
 namespace InTheHand.Net
 {

@@ -1,5 +1,5 @@
-// Stand-in for InTheHand.Net.Sockets.BluetoothClient and BluetoothDeviceInfo (32feet.NET, not
-// served by NuGet here). Without a Bluetooth stack no device is in range and no connection can
+// Stand-in for InTheHand.Net.Sockets.BluetoothClient and BluetoothDeviceInfo (32feet.NET).
+// Without a Bluetooth stack no device is in range and no connection can
 // be opened.
 using System;
 using System.Net.Sockets;

@@ -1,5 +1,5 @@
-// Stand-in for InTheHand.Net.Bluetooth.BluetoothRadio and BluetoothService (32feet.NET, not
-// served by NuGet here). This build has no Bluetooth stack: no radio is ever found.
+// Stand-in for InTheHand.Net.Bluetooth.BluetoothRadio and BluetoothService (32feet.NET).
+// This build has no Bluetooth stack: no radio is ever found.
 using System;
 
 namespace InTheHand.Net.Bluetooth

@@ -1,5 +1,5 @@
-// Stands in for IqFlowLib, the instrument's flow code wrapped for the PC, which these machines
-// lack: only the recorder-life estimate the programs call. The record sizes below are the
+// Stands in for IqFlowLib, the instrument's flow code wrapped for the PC:
+// only the recorder-life estimate the programs call. The record sizes below are the
 // stand-in's own estimates of what one flow sample, one subsample and one subsample's profiles
 // take in the recorder.
 using System;

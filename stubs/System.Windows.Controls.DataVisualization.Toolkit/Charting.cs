@@ -1,4 +1,4 @@
-// Stand-in for the WPF Toolkit's data visualization charts (the toolkit is not served): a chart
+// Stand-in for the WPF Toolkit's data visualization charts: a chart
 // holding axes and series; it draws each line series as a polyline scaled to the data range (or to
 // the axes' fixed Minimum/Maximum), with the series' polyline style and data point background.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the WPF Toolkit's DataGrid (the toolkit is not served): the toolkit's grid became
+// Stand-in for the WPF Toolkit's DataGrid: the toolkit's grid became
 // the framework's own System.Windows.Controls.DataGrid, which does the work here.
 using System.Windows;
 

@@ -1,4 +1,4 @@
-// Stand-in for the WPF Toolkit's DataGridTextColumn (the toolkit is not served): the framework's
+// Stand-in for the WPF Toolkit's DataGridTextColumn: the framework's
 // own column of the same name does the work.
 namespace Microsoft.Windows.Controls
 {

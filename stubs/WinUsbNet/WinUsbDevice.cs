@@ -1,5 +1,5 @@
-// Stand-in for WinUsbNet.WinUsbDevice and PipeStream (WinUSB device access, not served by NuGet
-// here). Devices are never listed by the stand-in manager, so none is ever opened.
+// Stand-in for WinUsbNet.WinUsbDevice and PipeStream (WinUSB device access).
+// Devices are never listed by the stand-in manager, so none is ever opened.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for WinUsbNet (WinUSB device access, not served by NuGet here): WinUsbManager lists
+// Stand-in for WinUsbNet (WinUSB device access): WinUsbManager lists
 // the USB devices of an interface class. This build has no WinUSB driver, so the list is always
 // empty.
 using System;

@@ -1,5 +1,5 @@
-// Stands in for the csmatio library (MATLAB .mat file types), which no package source here
-// serves: only the members the programs call, written to the MAT-file version 5 layout.
+// Stands in for the csmatio library (MATLAB .mat file types): only
+// the members the programs call, written to the MAT-file version 5 layout.
 using System;
 using System.Collections.Generic;
 using System.IO;
