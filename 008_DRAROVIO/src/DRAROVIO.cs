@@ -718,7 +718,7 @@ namespace DRAROVIO
 		{
 			string[] lines;
 			try {
-				lines = (string[])File.ReadAllLines(fname);
+				lines = File.ReadAllLines(fname);
 			}
 			catch (IOException e) {
 				Defines.MessageBox_Top(string.Format(Defines.msg["IDS_UNABLEREAD"], fname, e.ToString()),

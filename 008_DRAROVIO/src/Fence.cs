@@ -192,7 +192,7 @@ namespace DRAROVIO
                 {
                     // The seabed sample is rescaled to the new height, e.g. sample 3000 at height
                     // 4096 becomes row floor(3000*2048/4096) = 1500.
-                    this.seabed[i] = (int)Math.Floor((double)(Seabed[(int)index[i] + border_start]) * (double)(h) / this.orig_height);
+                    this.seabed[i] = (int)Math.Floor((double)(Seabed[index[i] + border_start]) * (double)(h) / this.orig_height);
                 }
             }
             this.depth_range = depth;

@@ -99,7 +99,7 @@ namespace DRAROVIO
                 while (y1 == y && x1 == x)
                 {
                     index++;
-                    if (index == (int)segy.traces.Length)
+                    if (index == segy.traces.Length)
                         break;
             
                     geo.getLatLonInterp(tracks, channel, index, System.IO.Path.GetFileName(segy.fname),
@@ -108,7 +108,7 @@ namespace DRAROVIO
 
                 // When every trace has the same position, there is no heading. northing and
                 // easting are left as the uncorrected position.
-                if (index < (int)segy.traces.Length)
+                if (index < segy.traces.Length)
                 {
 
                     // Determine angle segment makes

@@ -171,7 +171,7 @@ namespace DRAROVIO
                 // fraction. For example, bytes 0x42 0x10 0x00 0x00 give 16^(66-64) *
                 // 0x100000/0x1000000 = 256 * 0.0625 = 16.0.
                 int exponent = ba[i * 4] & 0x7F;
-                int mantissa = (int)((ba[i * 4 + 1] << 16) | (ba[i * 4 + 2] << 8) | ba[i * 4 + 3]);
+                int mantissa = (ba[i * 4 + 1] << 16) | (ba[i * 4 + 2] << 8) | ba[i * 4 + 3];
                 f[i] = (float)(sign * Math.Pow(16, exponent - 64) * mantissa * 1.0 / 0x1000000);
             }
         }
@@ -1519,7 +1519,7 @@ namespace DRAROVIO
                     //but it is currently unknown how to read them in well
                     SEGY_header seis_head = new SEGY_header();
                     ushort tr_type = BitConverter.ToUInt16(rbuf, 34); //type of data (raw and Q [magnitude], raw and in-phase, or Q [magnitude] only)
-                    ushort num_samps = (ushort)BitConverter.ToUInt16(rbuf, 114);
+                    ushort num_samps = BitConverter.ToUInt16(rbuf, 114);
                     if (num_samps > maxsamps) maxsamps = num_samps;
                     seis_head.sdata = new short[num_samps];
                     seis_head.sdata_orig = new short[num_samps];

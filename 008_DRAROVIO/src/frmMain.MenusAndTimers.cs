@@ -37,7 +37,7 @@ namespace DRAROVIO
             // startR of -1 stands for the seabed. stopR of -1 with startR of -1 means the seabed
             // only. Otherwise the range runs up to the last reflector index.
             int startR = -1;
-            int stopR = (int) (NREFLECTORS - 1);
+            int stopR = NREFLECTORS - 1;
             if (tsm.Name.Contains("Seabed")) 
             {
                 startR = -1;
@@ -48,7 +48,7 @@ namespace DRAROVIO
             if (tsm.Name.Contains("reflectorAll"))
             {
                 startR = -1;
-                stopR = (int) (NREFLECTORS-1);
+                stopR = NREFLECTORS-1;
             }
             else if (tsm.Name.Contains("reflector"))
             {
@@ -173,7 +173,7 @@ namespace DRAROVIO
             // Same range scheme as the single-file export: -1 is the seabed, and 0 to
             // NREFLECTORS-1 are reflectors.
             exportAllstart = -1;
-            exportAllstop = (int)(NREFLECTORS - 1);
+            exportAllstop = NREFLECTORS - 1;
             if (tsm.Name.Contains("Seabed")) {
                 exportAllstart = -1;
                 exportAllstop = -1;
@@ -181,7 +181,7 @@ namespace DRAROVIO
             else if (tsm.Name.Contains("reflectorAll"))
             {
                 exportAllstart = -1;
-                exportAllstop = (int)(NREFLECTORS - 1);
+                exportAllstop = NREFLECTORS - 1;
             }
             else if (tsm.Name.Contains("reflector"))
             {
@@ -365,7 +365,7 @@ namespace DRAROVIO
 
             // Starts at 0, so the seabed is left out of this run.
             exportAllstart = 0;
-            exportAllstop = (int)(NREFLECTORS - 1);
+            exportAllstop = NREFLECTORS - 1;
 
             //We have to find the first SEGY file to load.
             bool found = false;

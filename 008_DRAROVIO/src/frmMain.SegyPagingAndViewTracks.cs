@@ -92,7 +92,7 @@ namespace DRAROVIO
             // / 2 = 1e6 / (2 × Nyquist). For example, a Nyquist of 5000 gives 100.
             double[] d = vt.getLimits(1e6 / (double)segy.Nyquist / 2,
                                       svp.WaterColumn,
-                                      (double)segy.delay_min[segy.active_channel_index]);
+                                      segy.delay_min[segy.active_channel_index]);
 
             if (frmSet.chkVTForceZero.Checked)
             {
@@ -243,7 +243,7 @@ namespace DRAROVIO
                              trimit,
                              1e6 / (double)segy.Nyquist / 2,
                              svp.WaterColumn,
-                             (double)segy.delay_min[segy.active_channel_index],
+                             segy.delay_min[segy.active_channel_index],
                              true);
             }
             else
@@ -252,7 +252,7 @@ namespace DRAROVIO
                              trimit,
                              1e6 / (double)segy.Nyquist / 2,
                              svp.WaterColumn,
-                             (double)segy.delay_min[segy.active_channel_index],
+                             segy.delay_min[segy.active_channel_index],
                              true);
             }
         }
@@ -272,7 +272,7 @@ namespace DRAROVIO
                              trimit,
                              1e6 / (double)segy.Nyquist / 2,
                              svp.WaterColumn,
-                             (double)segy.delay_min[segy.active_channel_index],
+                             segy.delay_min[segy.active_channel_index],
                              true);
             }
             else
@@ -281,7 +281,7 @@ namespace DRAROVIO
                              trimit,
                              1e6 / (double)segy.Nyquist / 2,
                              svp.WaterColumn,
-                             (double)segy.delay_min[segy.active_channel_index],
+                             segy.delay_min[segy.active_channel_index],
                              true);
             }
         }
@@ -321,7 +321,7 @@ namespace DRAROVIO
                                  0,
                                  1,
                                  1,
-                                 (double)segy.delay_min[segy.active_channel_index],
+                                 segy.delay_min[segy.active_channel_index],
                                  true);
                 }
                 else
@@ -330,7 +330,7 @@ namespace DRAROVIO
                                  0,
                                  1,
                                  1,
-                                 (double)segy.delay_min[segy.active_channel_index],
+                                 segy.delay_min[segy.active_channel_index],
                                  true);
                 }
             }
@@ -347,7 +347,7 @@ namespace DRAROVIO
             vt.recalculateLimits();
             double[] d = vt.getLimits(1e6 / (double)segy.Nyquist / 2,
                                       svp.WaterColumn,
-                                      (double)segy.delay_min[segy.active_channel_index]);
+                                      segy.delay_min[segy.active_channel_index]);
 
             // Slots 2 and 3 hold the isopach limits and slots 0 and 1 the depth limits; they are
             // shown in work units, or as defaults of 0.0 and 1.0 when unset.

@@ -504,7 +504,7 @@ namespace DRAROVIO
             // The band edges are typed in kHz and passed in Hz; sharpness is given as a percentage
             // and passed as a fraction.
             if (frmSet.chkBandPass.Checked)
-                segy.filter_data(frmSet.chkBandPass.Checked, 1000 * double.Parse(frmSet.txtLow.Text), 1000 * double.Parse(frmSet.txtHigh.Text), 0.01 * (double)(decimal)frmSet.nudSharpness.Value, bgworker_fft);
+                segy.filter_data(frmSet.chkBandPass.Checked, 1000 * double.Parse(frmSet.txtLow.Text), 1000 * double.Parse(frmSet.txtHigh.Text), 0.01 * (double)frmSet.nudSharpness.Value, bgworker_fft);
             else
                 segy.filter_data(frmSet.chkBandPass.Checked, 0, 0, 0, bgworker_fft);
         }

@@ -1524,7 +1524,7 @@ namespace DRAROVIO
             matrixApply(xx, yy, out x_out, out y_out);
             // Screen Y grows downward while northing grows upward, so the result is flipped about
             // the last pixel row after the centre offset is added back.
-            return new Point((int)(Math.Round(x_out) + picTracks.Width / 2), (int)(picTracks.Height - 1) - ((int)Math.Round(y_out) + picTracks.Height / 2));
+            return new Point((int)(Math.Round(x_out) + picTracks.Width / 2), picTracks.Height - 1 - ((int)Math.Round(y_out) + picTracks.Height / 2));
         }
 
         // Revert from screen space to global space

@@ -1608,7 +1608,7 @@ namespace PingDSPConverter
                             // Each bin takes the median sample ordered by depth. With an even
                             // count, the angles and slant ranges of the two middle samples are
                             // averaged. With one sample, that sample is used as it is.
-                            int medSize = (int)(list[j].Count() / 2);
+                            int medSize = list[j].Count() / 2;
                             if (medSize > 0)
                             {
                                 var orderedValues = list[j].OrderBy(a => a.depth);
