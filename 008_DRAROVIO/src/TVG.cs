@@ -143,7 +143,7 @@ namespace DRAROVIO
         {
 
             //TVG file filter
-            string fdgf = Defines.msg["IDS_TVGFILEFILTER"] + Defines.msg["IDS_ALLFILEFILTER"];
+            string filter = Defines.msg["IDS_TVGFILEFILTER"] + Defines.msg["IDS_ALLFILEFILTER"];
 
             string filename = Path.GetFileNameWithoutExtension(main_form.segy.fname) + ".tvg";
             using (SaveFileDialog dlg = new SaveFileDialog())
@@ -152,7 +152,7 @@ namespace DRAROVIO
                 dlg.InitialDirectory = main_form.settings.projectPath + "\\DRAROVIO\\";
                 // The concatenated filters end with a separator, and it is trimmed because the
                 // dialog rejects a trailing '|'.
-                dlg.Filter = fdgf.TrimEnd(new char[] { '|' });
+                dlg.Filter = filter.TrimEnd(new char[] { '|' });
                 dlg.Title = Defines.msg["IDS_SAVETVG"];
                 if (dlg.ShowDialog(main_form) != DialogResult.OK) return;
 
@@ -191,14 +191,14 @@ namespace DRAROVIO
         public void importFromFile(frmMain main_form)
         {
             //TVG file filter
-            string fdgf = Defines.msg["IDS_TVGFILEFILTER"] + Defines.msg["IDS_ALLFILEFILTER"];
+            string filter = Defines.msg["IDS_TVGFILEFILTER"] + Defines.msg["IDS_ALLFILEFILTER"];
 
             string filename = Path.GetFileNameWithoutExtension(main_form.segy.fname) + ".tvg";
             using (OpenFileDialog dlg = new OpenFileDialog())
             {
                 dlg.FileName = filename;
                 dlg.InitialDirectory = main_form.settings.projectPath + "\\DRAROVIO\\";
-                dlg.Filter = fdgf.TrimEnd(new char[] { '|' });
+                dlg.Filter = filter.TrimEnd(new char[] { '|' });
                 dlg.Title = Defines.msg["IDS_OPENTVG"];
                 if (dlg.ShowDialog() != DialogResult.OK) return;
 
