@@ -1460,7 +1460,7 @@ namespace DRAROVIO
                 }
                 // Only subsystem 0, message type 80 counts as a trace. Other message types are
                 // skipped by size.
-                if (tss.m_Subsystem == 0 && tss.m_MessageType == 80)
+                if (tss.m_Subsystem == JSF.JSF_SUBBOTTOM_DATA && tss.m_MessageType == JSF.JSF_SONAR_DATA)
                 {
                     ntraces[0]++;
                 } //if R2S data packet
@@ -1513,7 +1513,7 @@ namespace DRAROVIO
                 {
                     return false;
                 }
-                if (tss.m_Subsystem == 0 && tss.m_MessageType == 80)
+                if (tss.m_Subsystem == JSF.JSF_SUBBOTTOM_DATA && tss.m_MessageType == JSF.JSF_SONAR_DATA)
                 {
                     //JSF files can have segy headers interspersed in the trace data
                     //but it is currently unknown how to read them in well
