@@ -237,12 +237,12 @@ namespace CALDAREX.Systems.River2
             sample.adp.pulseLag_mm = (ushort)ydfSample.ReadField(adp_pulseLag_mm_accessor);
             sample.adp.cellSize_mm = (ushort)ydfSample.ReadField(adp_cellSize_mm_accessor);
             sample.adp.cellStart_mm = (uint)ydfSample.ReadField(adp_cellStart_mm_accessor);
-            // The doubled (float)(float) is one unboxing cast. Unboxing only succeeds when the
+            // The (float) cast is an unboxing cast. Unboxing only succeeds when the
             // boxed value is exactly that type. If a field's stored type in the file differs from
             // the cast (for example double instead of float), this line throws
             // InvalidCastException instead of converting. Every cast in ParseSample and the burst
             // parsers has the same rule.
-            sample.adp.ambiguityVelocity_mmps = (float)(float)ydfSample.ReadField(adp_ambiguityVelocity_mmps_accessor);
+            sample.adp.ambiguityVelocity_mmps = (float)ydfSample.ReadField(adp_ambiguityVelocity_mmps_accessor);
             sample.adp.ambiguityResType = (byte)ydfSample.ReadField(adp_ambiguityResType_accessor);
             sample.adp.ambiguityResBSetId = (byte)ydfSample.ReadField(adp_ambiguityResBSetId_accessor);
             // Bottom-track ping counts are bytes, while ADP.PingCount is a ushort. Each cast
@@ -268,28 +268,28 @@ namespace CALDAREX.Systems.River2
             sample.gps.posStart_deg = ydfSample.ReadFieldArray<double>(gps_posStart_deg_accessor);
             sample.gps.posEnd_deg = ydfSample.ReadFieldArray<double>(gps_posEnd_deg_accessor);
             sample.gps.gsvSatInView = (byte)ydfSample.ReadField(gps_gsvSatInView_accessor);
-            sample.gps.rmcMagVarDeg_deg = (float)(float)ydfSample.ReadField(gps_rmcMagVarDeg_deg_accessor);
-            sample.gps.hdtHeading_deg = (float)(float)ydfSample.ReadField(gps_hdtHeading_deg_accessor);
+            sample.gps.rmcMagVarDeg_deg = (float)ydfSample.ReadField(gps_rmcMagVarDeg_deg_accessor);
+            sample.gps.hdtHeading_deg = (float)ydfSample.ReadField(gps_hdtHeading_deg_accessor);
             sample.gga.time_ms = (uint)ydfSample.ReadField(gga_time_ms_accessor);
             sample.gga.utcTime_s = (uint)ydfSample.ReadField(gga_utcTime_s_accessor);
             sample.gga.latLong_deg = ydfSample.ReadFieldArray<double>(gga_latLong_deg_accessor);
             sample.gga.fixQuality = (byte)ydfSample.ReadField(gga_fixQuality_accessor);
             sample.gga.satCount = (byte)ydfSample.ReadField(gga_satCount_accessor);
-            sample.gga.HDOP = (float)(float)ydfSample.ReadField(gga_HDOP_accessor);
-            sample.gga.altitude_m = (float)(float)ydfSample.ReadField(gga_altitude_m_accessor);
-            sample.gga.heightOfGeoid_m = (float)(float)ydfSample.ReadField(gga_heightOfGeoid_m_accessor);
+            sample.gga.HDOP = (float)ydfSample.ReadField(gga_HDOP_accessor);
+            sample.gga.altitude_m = (float)ydfSample.ReadField(gga_altitude_m_accessor);
+            sample.gga.heightOfGeoid_m = (float)ydfSample.ReadField(gga_heightOfGeoid_m_accessor);
             sample.gga.diffAge_s = (ushort)ydfSample.ReadField(gga_diffAge_s_accessor);
             // DiffStationID is stored as int, and ParseSampleData reads it as int as well.
             sample.gga.diffStationID = (int)ydfSample.ReadField(gga_diffStationID_accessor);
             sample.vtg.time_ms = (uint)ydfSample.ReadField(vtg_time_ms_accessor);
-            sample.vtg.tmgT_deg = (float)(float)ydfSample.ReadField(vtg_tmgT_deg_accessor);
-            sample.vtg.tmgM_deg = (float)(float)ydfSample.ReadField(vtg_tmgM_deg_accessor);
-            sample.vtg.speed_mps = (float)(float)ydfSample.ReadField(vtg_speed_mps_accessor);
+            sample.vtg.tmgT_deg = (float)ydfSample.ReadField(vtg_tmgT_deg_accessor);
+            sample.vtg.tmgM_deg = (float)ydfSample.ReadField(vtg_tmgM_deg_accessor);
+            sample.vtg.speed_mps = (float)ydfSample.ReadField(vtg_speed_mps_accessor);
             // FaaMode is signed (sbyte), both here and in the GpsRecord burst.
             sample.vtg.faaMode = (sbyte)ydfSample.ReadField(vtg_faaMode_accessor);
-            sample.sensors.temperature_C = (float)(float)ydfSample.ReadField(sensors_temperature_C_accessor);
-            sample.sensors.salinity_ppt = (float)(float)ydfSample.ReadField(sensors_salinity_ppt_accessor);
-            sample.sensors.battery_v = (float)(float)ydfSample.ReadField(sensors_battery_v_accessor);
+            sample.sensors.temperature_C = (float)ydfSample.ReadField(sensors_temperature_C_accessor);
+            sample.sensors.salinity_ppt = (float)ydfSample.ReadField(sensors_salinity_ppt_accessor);
+            sample.sensors.battery_v = (float)ydfSample.ReadField(sensors_battery_v_accessor);
             // SoundSpeed is an int in mm/s, unlike the float-typed sensor readings around it.
             // ParseSampleData reads it as int too.
             sample.sensors.soundSpeed_mmps = (int)ydfSample.ReadField(sensors_soundSpeed_mmps_accessor);
@@ -301,13 +301,13 @@ namespace CALDAREX.Systems.River2
             sample.vb.rangeStd_mm = (ushort)ydfSample.ReadField(vb_rangeStd_mm_accessor);
             sample.vb.contrast = (short)ydfSample.ReadField(vb_contrast_accessor);
             sample.vb.strength_dB = (short)ydfSample.ReadField(vb_strength_dB_accessor);
-            sample.compass.heading_deg = (float)(float)ydfSample.ReadField(compass_heading_deg_accessor);
-            sample.compass.pitch_deg = (float)(float)ydfSample.ReadField(compass_pitch_deg_accessor);
-            sample.compass.roll_deg = (float)(float)ydfSample.ReadField(compass_roll_deg_accessor);
-            sample.compass.stdHeading_deg = (float)(float)ydfSample.ReadField(compass_stdHeading_deg_accessor);
-            sample.compass.stdPitch_deg = (float)(float)ydfSample.ReadField(compass_stdPitch_deg_accessor);
-            sample.compass.stdRoll_deg = (float)(float)ydfSample.ReadField(compass_stdRoll_deg_accessor);
-            sample.compass.magError_pct = (float)(float)ydfSample.ReadField(compass_magError_pct_accessor);
+            sample.compass.heading_deg = (float)ydfSample.ReadField(compass_heading_deg_accessor);
+            sample.compass.pitch_deg = (float)ydfSample.ReadField(compass_pitch_deg_accessor);
+            sample.compass.roll_deg = (float)ydfSample.ReadField(compass_roll_deg_accessor);
+            sample.compass.stdHeading_deg = (float)ydfSample.ReadField(compass_stdHeading_deg_accessor);
+            sample.compass.stdPitch_deg = (float)ydfSample.ReadField(compass_stdPitch_deg_accessor);
+            sample.compass.stdRoll_deg = (float)ydfSample.ReadField(compass_stdRoll_deg_accessor);
+            sample.compass.magError_pct = (float)ydfSample.ReadField(compass_magError_pct_accessor);
             // Compass temperature is a short, while Sensors.Temperature is a float. Both are in C,
             // but they are read with different types.
             sample.compass.temperature_C = (short)ydfSample.ReadField(compass_temperature_C_accessor);
@@ -490,11 +490,11 @@ namespace CALDAREX.Systems.River2
                 // Lat/long is the only array-valued field in a GpsRecord item.
                 burstItem.ggaLatLong_deg = itemSample.ReadFieldArray<System.Double>(gpsRecord_ggaLatLong_deg_accessor);
                 burstItem.ggaFixQuality = (byte)itemSample.ReadField(gpsRecord_ggaFixQuality_accessor);
-                burstItem.ggaAltitude_m = (float)(float)itemSample.ReadField(gpsRecord_ggaAltitude_m_accessor);
+                burstItem.ggaAltitude_m = (float)itemSample.ReadField(gpsRecord_ggaAltitude_m_accessor);
                 burstItem.vtgTime_ms = (uint)itemSample.ReadField(gpsRecord_vtgTime_ms_accessor);
-                burstItem.vtgTmgT_deg = (float)(float)itemSample.ReadField(gpsRecord_vtgTmgT_deg_accessor);
-                burstItem.vtgTmgM_deg = (float)(float)itemSample.ReadField(gpsRecord_vtgTmgM_deg_accessor);
-                burstItem.vtgSpeed_mps = (float)(float)itemSample.ReadField(gpsRecord_vtgSpeed_mps_accessor);
+                burstItem.vtgTmgT_deg = (float)itemSample.ReadField(gpsRecord_vtgTmgT_deg_accessor);
+                burstItem.vtgTmgM_deg = (float)itemSample.ReadField(gpsRecord_vtgTmgM_deg_accessor);
+                burstItem.vtgSpeed_mps = (float)itemSample.ReadField(gpsRecord_vtgSpeed_mps_accessor);
                 burstItem.vtgFaaMode = (sbyte)itemSample.ReadField(gpsRecord_vtgFaaMode_accessor);
                 array[i] = burstItem;
             }
