@@ -507,24 +507,24 @@ static extern void OutputDebugStringWin32(string message);
             (*m9Sample).coords = 1;
 
             (*m9Sample).bt_beam_set = (byte)(sample.ReadField("BT.BeamSetId"));
-            (*m9Sample).beam1Range = (float)(float)sample.ReadField("BT.Range", "m", 0);
-            (*m9Sample).beam2Range = (float)(float)sample.ReadField("BT.Range", "m", 1);
-            (*m9Sample).beam3Range = (float)(float)sample.ReadField("BT.Range", "m", 2);
-            (*m9Sample).beam4Range = (float)(float)sample.ReadField("BT.Range", "m", 3);
+            (*m9Sample).beam1Range = (float)sample.ReadField("BT.Range", "m", 0);
+            (*m9Sample).beam2Range = (float)sample.ReadField("BT.Range", "m", 1);
+            (*m9Sample).beam3Range = (float)sample.ReadField("BT.Range", "m", 2);
+            (*m9Sample).beam4Range = (float)sample.ReadField("BT.Range", "m", 3);
             for (int i = 0; i < 4; ++i)
             {
                 btVel[i] = (float)sample.ReadField("BT.vel", "mm/s", i);
             }
             (*m9Sample).trans_len = (UInt16)(sample.ReadField("ADP.PulseLength", "mm"));
             (*m9Sample).transDepth = (UInt16)(sample.ReadField("ADP.BlankingDistance", "mm"));
-            (*m9Sample).beam1BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 0); ;
-            (*m9Sample).beam2BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 1); ;
-            (*m9Sample).beam3BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 2); ;
-            (*m9Sample).beam4BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 3); ;
-            (*m9Sample).beam1AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 0); ;
-            (*m9Sample).beam2AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 1); ;
-            (*m9Sample).beam3AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 2); ;
-            (*m9Sample).beam4AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 3); ;
+            (*m9Sample).beam1BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 0); ;
+            (*m9Sample).beam2BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 1); ;
+            (*m9Sample).beam3BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 2); ;
+            (*m9Sample).beam4BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 3); ;
+            (*m9Sample).beam1AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 0); ;
+            (*m9Sample).beam2AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 1); ;
+            (*m9Sample).beam3AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 2); ;
+            (*m9Sample).beam4AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 3); ;
             (*m9Sample).beam1Intens = (float)(((float)sample.ReadField("BT.Strength", "", 0)) - (*m9Sample).beam1BtNoise);
             (*m9Sample).beam2Intens = (float)(((float)sample.ReadField("BT.Strength", "", 1)) - (*m9Sample).beam2BtNoise);
             (*m9Sample).beam3Intens = (float)(((float)sample.ReadField("BT.Strength", "", 2)) - (*m9Sample).beam3BtNoise);
