@@ -33,7 +33,7 @@ namespace CALDAREX.Ygs {
 		ManualResetEvent rxDataEvent = new ManualResetEvent(false);
 		int receivedByteCount;
 		int transmitedByteCount;
-		int baudRate = -1;
+		int baudRate = YgsConstants.BadBaudRate;
 		
 		internal YgsGateStream(YgsMaster ygs, ushort gateHandle, string gateName, int rxBufferSize = 32 * 1024) {
 			this.ygs = ygs;
@@ -68,24 +68,24 @@ namespace CALDAREX.Ygs {
 		/// </summary>
 		public int BaudRate {
 			get {
-				if (baudRate != -1)
+				if (baudRate != YgsConstants.BadBaudRate)
 					return baudRate;
 				var ycp = ygs.Ycp;
-				ycp.WritePacket(115, 13, gateHandle);
-				YcpPacket result = ycp.WaitForPacket(115, 4000);
+				ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.GetBaud, gateHandle);
+				YcpPacket result = ycp.WaitForPacket((byte)YcpPacketType.YgsPacket, YgsConstants.TimeoutMs);
 				// A get reply must carry subtype 103 with the rate, while set and other commands
 				// acknowledge with 101.
-				if (result.SubType != 103)
+				if (result.SubType != (byte)YgsPacketType.Baud)
 					throw new C4Exception(ErrorCode.Ycp_InvalidResponse);
 				baudRate = (int)result.Data.Read<UInt32>();
 				return baudRate;
 			}
 			set {
 				YcpMaster ycp = ygs.Ycp;
-				ycp.WritePacket(115, 13, gateHandle, (UInt32)value);
-				YcpPacket result = ycp.WaitForPacket(115, 4000);
-				if (result.SubType != 101)
-					throw gateHandle == 0xFFFF ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
+				ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.GetBaud, gateHandle, (UInt32)value);
+				YcpPacket result = ycp.WaitForPacket((byte)YcpPacketType.YgsPacket, YgsConstants.TimeoutMs);
+				if (result.SubType != (byte)YgsPacketType.OK)
+					throw gateHandle == YgsConstants.BadHandle ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
 				baudRate = value;
 			}
 		}
@@ -111,10 +111,10 @@ namespace CALDAREX.Ygs {
 				YcpMaster ycp = ygs.Ycp;
 				// The break is always a fixed 5000 ms pulse on the instrument side, and a false
 				// argument sends nothing.
-				ycp.WritePacket(115, 11, gateHandle, (UInt32)5000); // break for 5 seconds
-				var result = ycp.WaitForPacket(115, 4000);
-				if (result.SubType != 101)
-					throw gateHandle == 0xFFFF ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
+				ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.Break, gateHandle, (UInt32)5000); // break for 5 seconds
+				var result = ycp.WaitForPacket((byte)YcpPacketType.YgsPacket, YgsConstants.TimeoutMs);
+				if (result.SubType != (byte)YgsPacketType.OK)
+					throw gateHandle == YgsConstants.BadHandle ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
 			}
 		}
 
@@ -128,10 +128,10 @@ namespace CALDAREX.Ygs {
 			else if (parity == Parity.Space) parity_val = YgsParity.Space;
 
 			YcpMaster ycp = ygs.Ycp;
-			ycp.WritePacket(115, 31, gateHandle, (byte)parity_val, (byte)dataBits, (byte)stopBits);
-			YcpPacket result = ycp.WaitForPacket(115, 4000);
-			if (result.SubType != 101)
-				throw gateHandle == 0xFFFF ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
+			ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.SetCommOptions, gateHandle, (byte)parity_val, (byte)dataBits, (byte)stopBits);
+			YcpPacket result = ycp.WaitForPacket((byte)YcpPacketType.YgsPacket, YgsConstants.TimeoutMs);
+			if (result.SubType != (byte)YgsPacketType.OK)
+				throw gateHandle == YgsConstants.BadHandle ? new C4Exception(ErrorCode.C4_NotConnected) : new C4Exception(ErrorCode.Ycp_InvalidResponse);
 		}
 
 		public void ClearReadBuffer() {
@@ -148,7 +148,7 @@ namespace CALDAREX.Ygs {
 			// A zero timeout only polls and does not throw on a closed gate.
 			if (nTimeoutInMs == 0)
 				return BytesInReadBuffer >= nBytesToWaitFor;
-			if (gateHandle == 0xFFFF)
+			if (gateHandle == YgsConstants.BadHandle)
 				throw new C4Exception(ErrorCode.C4_NotConnected);
 			int tStart = Environment.TickCount;
 			do {
@@ -163,7 +163,7 @@ namespace CALDAREX.Ygs {
 		}
 
 		public int ReadNow(byte[] buffer, int offset, int count) {
-			if (gateHandle == 0xFFFF)
+			if (gateHandle == YgsConstants.BadHandle)
 				throw new C4Exception(ErrorCode.C4_NotConnected);
 			lock (this) {
 				int usedCount = rxBuffer.UsedSpace;
@@ -182,10 +182,10 @@ namespace CALDAREX.Ygs {
 		}
 
 		public void WriteBuffer(byte[] buffer, int offset, int count) {
-			if (gateHandle == 0xFFFF)
+			if (gateHandle == YgsConstants.BadHandle)
 				throw new C4Exception(ErrorCode.C4_NotConnected);
 			ByteArrayView bav = new ByteArrayView(buffer, offset, count);
-			ygs.Ycp.WritePacket(115, 21, gateHandle, bav);
+			ygs.Ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.SendData, gateHandle, bav);
 			transmitedByteCount += count;
 		}
 
@@ -198,16 +198,16 @@ namespace CALDAREX.Ygs {
 			// the gate. Removing the gate from the list first stops further data from being routed
 			// to it.
 			ushort handle = gateHandle;
-			if (handle == 0xFFFF)
+			if (handle == YgsConstants.BadHandle)
 				return;
 			ygs.OnGateClose(this);
 			lock (this) {
-				gateHandle = 0xFFFF;
+				gateHandle = YgsConstants.BadHandle;
 			}
 			YcpMaster ycp = ygs.Ycp;
-			ycp.WritePacket(115, 14, handle);
-			YcpPacket result = ycp.WaitForPacket(115, 4000);
-			if (result.SubType != 101)
+			ycp.WritePacket((byte)YcpPacketType.YgsPacket, (byte)YgsPacketType.Close, handle);
+			YcpPacket result = ycp.WaitForPacket((byte)YcpPacketType.YgsPacket, YgsConstants.TimeoutMs);
+			if (result.SubType != (byte)YgsPacketType.OK)
 				throw new C4Exception(ErrorCode.Ycp_InvalidResponse);
 		}
 	}
@@ -220,7 +220,7 @@ namespace CALDAREX.Ygs {
 		/// This filter catches type 121 gate data packets for every gate, and OnDataPacket
 		/// dispatches them by handle.
 		/// </summary>
-		YcpPacketFilter gateDataFilter = new YcpPacketFilter(YcpPacketType.YgsPacket, 121, true);
+		YcpPacketFilter gateDataFilter = new YcpPacketFilter(YcpPacketType.YgsPacket, (byte)YgsPacketType.Data, true);
 		List<YgsGateStream> openGates = new List<YgsGateStream>();
 
 		public YgsMaster(YcpMaster ycp) {
@@ -253,7 +253,7 @@ namespace CALDAREX.Ygs {
 		public void EnumPorts(WaitHandle abortEvent = null) {
 			ycp.ClearReadBuffer();
 			ycp.SendCommand("Gate_Ports");
-			YcpPacket resultPacket = ycp.WaitForResultPacket(PeldetroDataType.String, 4000, abortEvent);
+			YcpPacket resultPacket = ycp.WaitForResultPacket(PeldetroDataType.String, YgsConstants.TimeoutMs, abortEvent);
 			List<string> names = new List<string>();
 			List<YgsPortInfo> infos = new List<YgsPortInfo>();
 			// The reply is a flat run of name and type string pairs, read until the data is used
@@ -271,7 +271,7 @@ namespace CALDAREX.Ygs {
 		public YgsGateStream Connect(string portName, string password, WaitHandle abortEvent = null) {
 			ycp.ClearReadBuffer();
 			ycp.SendCommand("Gate_Connect", portName, password);
-			YcpPacket resultPacket = ycp.WaitForResultPacket(PeldetroDataType.Word, 4000, abortEvent);
+			YcpPacket resultPacket = ycp.WaitForResultPacket(PeldetroDataType.Word, YgsConstants.TimeoutMs, abortEvent);
 			ushort gateHandle = resultPacket.Data.Read<UInt16>();
 			// The gate is registered before it is returned, so data arriving right after
 			// connecting is routed to it.
@@ -291,12 +291,12 @@ namespace CALDAREX.Ygs {
 		void OnDataPacket(YcpPacket packet) {
 			// A packet too short to hold a handle becomes 0xFFFF, which matches no open gate and
 			// is dropped.
-			ushort handle = 0xFFFF;
+			ushort handle = YgsConstants.BadHandle;
 			try {
 				handle = packet.Data.Read<UInt16>();
 			}
 			catch (Exception) {
-				handle = 0xFFFF;
+				handle = YgsConstants.BadHandle;
 			}
 			YgsGateStream gateStream = null;
 			lock (this) {
