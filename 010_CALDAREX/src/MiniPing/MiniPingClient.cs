@@ -123,11 +123,11 @@ namespace CALDAREX.MiniPing
             // command.
             ycp.ClearReadBuffer();
             ycp.SendCommand("MiniPing_SysInfo");
-            YcpPacket packet = ycp.WaitForResultPacket(PeldetroDataType.CustomData, 3000, abortEvent);
+            YcpPacket packet = ycp.WaitForResultPacket(PeldetroDataType.CustomData, MiniPingConstants.ResponseTimeoutMs, abortEvent);
             this.sysInfo = new MiniPingSysInfo(packet);
 
             // Only the version 3 layout is parsed by these classes.
-            if (sysInfo.miniPingVersion != 3)
+            if (sysInfo.miniPingVersion != MiniPingConstants.CurrentVersion)
                 throw new C4Exception(ErrorCode.MiniPing_UnsupportedVersion);
 
             // Init always leaves the client not ready, so Prestart is required before RunOnePing.
@@ -177,8 +177,8 @@ namespace CALDAREX.MiniPing
             var data = buffer.UsedBuffer;
             // Packet type 107 is used for all device commands. Sub-type 1 commits the
             // configuration, 2 triggers a ping and 3 stops.
-            ycp.WritePacket(107, 1, data);
-            var resp = WaitResponsePacket(3000, abortEvent);
+            ycp.WritePacket((byte)YcpPacketType.MiniPing, (byte)MiniPingPacketType.Prestart, data);
+            var resp = WaitResponsePacket(MiniPingConstants.ResponseTimeoutMs, abortEvent);
 
             // The info comes from the device's reply, so info.cfg may differ from cfg. Sizes and
             // parsing later use info.cfg, not cfg.
@@ -206,8 +206,8 @@ namespace CALDAREX.MiniPing
 
             var buffer = new BinaryStreamBuffer();
 
-            ycp.WritePacket(107, 3);
-            var resp = WaitResponsePacket(3000, abortEvent);
+            ycp.WritePacket((byte)YcpPacketType.MiniPing, (byte)MiniPingPacketType.Stop);
+            var resp = WaitResponsePacket(MiniPingConstants.ResponseTimeoutMs, abortEvent);
 
             targetOn = false;
 
@@ -231,13 +231,13 @@ namespace CALDAREX.MiniPing
             // only checked after a packet that is not the final one.
             const int RESPONSE_TIMEOUT = 3000;
             if (timeoutMs < 0)
-                timeoutMs = 9000;
+                timeoutMs = MiniPingConstants.RunPingTimeoutMs;
 
             BinaryStreamBuffer buffer = new BinaryStreamBuffer();
             buffer.Write(nextPingId);
             nextPingId++;
 
-            ycp.WritePacket(107, 2,
+            ycp.WritePacket((byte)YcpPacketType.MiniPing, (byte)MiniPingPacketType.DoPing,
                buffer.UsedBuffer);
 
             // For example, 2 enabled beams of 500 samples each, with 16-bit data and sine/cosine,
@@ -252,18 +252,18 @@ namespace CALDAREX.MiniPing
             for (; ; )
             {
                 // A single silent 3000 ms wait throws rather than returning null.
-                dataPacket = ycp.WaitForPacket(107, RESPONSE_TIMEOUT, abortEvent);
+                dataPacket = ycp.WaitForPacket((byte)YcpPacketType.MiniPing, RESPONSE_TIMEOUT, abortEvent);
                 if (dataPacket == null)
                     throw new C4Exception(ErrorCode.ResponseTimeout);
 
 				// Collect data
-                if (dataPacket.subType == 111)
+                if (dataPacket.subType == (byte)MiniPingPacketType.PingDataCont)
                 {
                     // Sub-type 111 packets are chunks, appended in the order they arrive.
                     receivedData.Write(dataPacket.Data.Data);
                 }
 
-                if (dataPacket.subType == 112)
+                if (dataPacket.subType == (byte)MiniPingPacketType.PingData)
                 {
                     receivedData.Write(dataPacket.Data.Data);
                     // Sub-type 112 carries the last chunk. A total of any other size means the
@@ -306,15 +306,15 @@ namespace CALDAREX.MiniPing
             int timeout = timeoutMs;
             for (; ; )
             {
-                YcpPacket packet = ycp.WaitForPacket(107, 
+                YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.MiniPing, 
                     timeout, abortEvent);
                 if (packet == null)
                     throw new C4Exception(ErrorCode.Ycp_ResponseTimeout);
                 // Sub-type 101 is an error reply; OnError always throws. Packets of any other
                 // sub-type are ignored.
-                if (packet.subType == 101)
+                if (packet.subType == (byte)MiniPingPacketType.Error)
                     this.OnError(packet);
-                if (packet.subType == 100)
+                if (packet.subType == (byte)MiniPingPacketType.Ok)
                     return packet;
 
                 int timeout_ms = Environment.TickCount - t0;

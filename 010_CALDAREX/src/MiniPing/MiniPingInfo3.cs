@@ -46,10 +46,10 @@ namespace CALDAREX.MiniPing
             // The reply starts with the marker byte 0x23 and a version byte.
             buffer.Rewind();
             byte headerByte = buffer.Read<byte>();
-            if (headerByte != 0x23)
+            if (headerByte != MiniPingConstants.Sig0x23)
                 throw new C4Exception(ErrorCode.MiniPing_InvalidData);
             this.miniPingVersion = buffer.Read<byte>();
-            if (this.miniPingVersion != 3)
+            if (this.miniPingVersion != MiniPingConstants.CurrentVersion)
                 throw new C4Exception(ErrorCode.MiniPing_UnsupportedVersion);
 
             this.dataScale = buffer.Read<ushort>();

@@ -70,10 +70,10 @@ namespace CALDAREX.MiniPing
             buffer.Rewind();
 
             byte b = buffer.Read<byte>();
-            if (b != 0x23)
+            if (b != MiniPingConstants.Sig0x23)
                 throw new C4Exception(ErrorCode.MiniPing_InvalidData);
             this.miniPingVersion = buffer.Read<byte>();
-            if (this.miniPingVersion != 3)
+            if (this.miniPingVersion != MiniPingConstants.CurrentVersion)
                 throw new C4Exception(ErrorCode.MiniPing_UnsupportedVersion);
 
             this.beamCount= buffer.Read<byte>();
