@@ -285,8 +285,8 @@ namespace CALDAREX.MiniPing
                 {
                     // This is elapsed time. The int subtraction stays correct across a TickCount
                     // wrap.
-                    int timeout_ms = Environment.TickCount - t0;
-                    if (timeout_ms > timeoutMs)
+                    int elapsedMs = Environment.TickCount - t0;
+                    if (elapsedMs > timeoutMs)
                         break;
                 }
             }
@@ -317,8 +317,8 @@ namespace CALDAREX.MiniPing
                 if (packet.subType == (byte)MiniPingPacketType.Ok)
                     return packet;
 
-                int timeout_ms = Environment.TickCount - t0;
-                timeout = timeoutMs - timeout_ms;
+                int elapsedMs = Environment.TickCount - t0;
+                timeout = timeoutMs - elapsedMs;
                 if (timeout < 0)
                     break;
             }
