@@ -172,8 +172,8 @@ namespace CALDAREX.SessionModel.Readers {
                 // If no response has arrived for 10 s, all open requests are forgotten. Because
                 // they share SampleFrame objects with openSamples, their request flags reset and
                 // they can be requested again.
-                DateTime d = DateTime.Now.Subtract(this.requestTimeout);
-                if (lastResponseTime < d) {
+                DateTime timeoutLimit = DateTime.Now.Subtract(this.requestTimeout);
+                if (lastResponseTime < timeoutLimit) {
                     Trace.WriteLine(string.Format("RealtimeFrameParser: re-send Request timeout. Discarding {0} requests.", openRequests.Count));
                     openRequests.DiscardOlderItems(uint.MaxValue);
                     lastResponseTime = DateTime.Now;
@@ -195,13 +195,13 @@ namespace CALDAREX.SessionModel.Readers {
                     // Earlier frames always ask for missing frames behind the received ones. The
                     // newest frame does so only once it has had no new frame for 10 s, since the
                     // rest may still be on the way.
-                    bool flag = sampleFrame != last;
-                    if (!flag && sampleFrame.LastFrameTime < d) {
-                        flag = true;
+                    bool includeBackFrames = sampleFrame != last;
+                    if (!includeBackFrames && sampleFrame.LastFrameTime < timeoutLimit) {
+                        includeBackFrames = true;
                     }
 
 
-                    YcpPacket ycpPacket = sampleFrame.CreateRequestPacket(flag);
+                    YcpPacket ycpPacket = sampleFrame.CreateRequestPacket(includeBackFrames);
                     if (ycpPacket != null) {
                         this.openRequests.Add(sampleFrame);
                         list.Add(ycpPacket);
@@ -217,13 +217,13 @@ namespace CALDAREX.SessionModel.Readers {
         /// </summary>
         internal void OnFrameResponsePacket(YcpPacket packet) {
             uint sampleFrameId = packet.Data.Read<uint>();
-            ushort num = packet.Data.Read<ushort>();
+            ushort count = packet.Data.Read<ushort>();
             lock (this) {
                 // Requests up to this id are considered answered and reopened, so anything still
                 // missing can be asked for again.
                 this.openRequests.DiscardOlderItems(sampleFrameId);
                 this.lastResponseTime = DateTime.Now;
-                if (num == 0) {
+                if (count == 0) {
                     Trace.WriteLine(string.Format("RealtimeFrameParser: old frames not available (id={0}). Discarding ...", sampleFrameId));
                     openSamples.DiscardOlderItems(sampleFrameId + 10);
                 }
@@ -348,21 +348,21 @@ namespace CALDAREX.SessionModel.Readers {
             }
 
             public Yss2RealtimeFrameParser.SampleFrame GetSampleOrNull(uint sampleId) {
-                int num = this.frames.Count;
-                if (num == 0) {
+                int count = this.frames.Count;
+                if (count == 0) {
                     return null;
                 }
-                Yss2RealtimeFrameParser.SampleFrame sampleFrame = this.frames[0];
+                Yss2RealtimeFrameParser.SampleFrame head = this.frames[0];
 
 
 
                 // Index is the distance from the head id. An id below the head wraps to a negative
                 // int and gives null.
-                int num2 = (int)((ulong)sampleId - (ulong)sampleFrame.SampleFrameId);
-                if (num2 >= this.frames.Count || num2 < 0) {
+                int index = (int)((ulong)sampleId - (ulong)head.SampleFrameId);
+                if (index >= this.frames.Count || index < 0) {
                     return null;
                 }
-                Yss2RealtimeFrameParser.SampleFrame sampleFrame2 = this.frames[num2];
+                Yss2RealtimeFrameParser.SampleFrame sampleFrame2 = this.frames[index];
 
 
                 return sampleFrame2;
@@ -377,35 +377,35 @@ namespace CALDAREX.SessionModel.Readers {
             /// are dropped, and an id below the head drops nothing.
             /// </summary>
             internal void DiscardOlderItems(uint lastOldSampleFrameId) {
-                int num = this.frames.Count;
-                if (num == 0) {
+                int count = this.frames.Count;
+                if (count == 0) {
                     return;
                 }
-                int num2 = 0;
-                int num3 = num;
+                int lastIndex = 0;
+                int removeCount = count;
                 if (lastOldSampleFrameId != uint.MaxValue) {
-                    Yss2RealtimeFrameParser.SampleFrame sampleFrame = this.frames[0];
+                    Yss2RealtimeFrameParser.SampleFrame head = this.frames[0];
 
 
 
-                    num2 = (int)((ulong)lastOldSampleFrameId - (ulong)sampleFrame.SampleFrameId);
-                    if (num2 < 0) {
+                    lastIndex = (int)((ulong)lastOldSampleFrameId - (ulong)head.SampleFrameId);
+                    if (lastIndex < 0) {
                         return;
                     }
                     else {
-                        num3 = num2 + 1;
-                        if (num3 >= this.frames.Count) {
-                            num3 = this.frames.Count;
+                        removeCount = lastIndex + 1;
+                        if (removeCount >= this.frames.Count) {
+                            removeCount = this.frames.Count;
                         }
                     }
                 }
-                for (int i = 0; i < num3; i++) {
+                for (int i = 0; i < removeCount; i++) {
 
                     // Closing requests before removal also frees frames that the other queue still
                     // refers to.
                     this.frames[i].CloseRequest();
                 }
-                this.frames.RemoveRange(0, num3);
+                this.frames.RemoveRange(0, removeCount);
             }
 
             public Yss2RealtimeFrameParser.SampleFrame Last {
