@@ -254,7 +254,7 @@ namespace CALDAREX.SessionModel.Readers {
             /// frame as having an open request.
             /// </summary>
             public YcpPacket CreateRequestPacket(bool includeBackFrames = true) {
-                YdfSampleFrame sampleFrame = (YdfSampleFrame)this;
+                YdfSampleFrame sampleFrame = this;
 
 
                 if (sampleFrame.IsComplete) return null;
@@ -362,10 +362,7 @@ namespace CALDAREX.SessionModel.Readers {
                 if (index >= this.frames.Count || index < 0) {
                     return null;
                 }
-                Yss2RealtimeFrameParser.SampleFrame sampleFrame2 = this.frames[index];
-
-
-                return sampleFrame2;
+                return this.frames[index];
             }
 
             public void Clear() {
