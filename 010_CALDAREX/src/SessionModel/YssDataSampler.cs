@@ -174,7 +174,7 @@ namespace CALDAREX.SessionModel
                     // registers it again.
                     if (this.frameResponsePacketFilter == null)
                     { 
-			            this.frameResponsePacketFilter = new YcpPacketFilter(YcpPacketType.Yss2Packet, 12, false);
+			            this.frameResponsePacketFilter = new YcpPacketFilter(YcpPacketType.Yss2Packet, (byte)Yss2PacketType.FramesResponse, false);
                         yss.Ycp.AddPacketFilter(this.frameResponsePacketFilter);
                         this.frameResponsePacketFilter.OnPacket += new YcpPacketFilter.PacketHandler(OnFrameResponsePacket);
                     }

@@ -261,7 +261,7 @@ namespace CALDAREX.SessionModel.Readers {
 
                 // The payload is the sframe id followed by the missing frame indices. A single 0
                 // asks for the whole frame when no part of it has arrived.
-                YcpPacket pckt = new YcpPacket((byte)11, (byte)4, 0);
+                YcpPacket pckt = new YcpPacket((byte)YcpPacketType.Yss2Packet, (byte)Yss2PacketType.RequestFrames, 0);
                 pckt.Data.Write(sampleFrame.SampleFrameId);
 
 
