@@ -877,7 +877,7 @@ namespace CALDAREX.Collections
                 else
                 {
                     string name = "";
-                    string num = line;
+                    string value = line;
 
                     int en = line.IndexOf("=");
                     if (en < 0)
@@ -887,23 +887,23 @@ namespace CALDAREX.Collections
                     else
                     {
                         name = line.Substring(0, en).Trim();
-                        num = line.Substring(en + 1).Trim();
+                        value = line.Substring(en + 1).Trim();
                     }
 
                     // A bracketed value becomes a child node read as a dense line rather than a
                     // text value.
-                    if (RemoveBrackets(ref num))
+                    if (RemoveBrackets(ref value))
                     {
                         ItemPath path = name;
                         Collection col2 = new Collection();
-                        col2.ReadDenseIniLine(num);
+                        col2.ReadDenseIniLine(value);
                         Collection c = col;
                         if (path.Length > 1)
                             c = col.CreateNode(path.SubPath(0, path.Length - 1));
-                        string nam2 = "";
+                        string nodeName = "";
                         if (path.Length > 0)
-                            nam2 = path.LastElement.ToString();
-                        c.Nodes.Add(nam2, col2);
+                            nodeName = path.LastElement.ToString();
+                        c.Nodes.Add(nodeName, col2);
                     }
                     else
                     {
@@ -914,7 +914,7 @@ namespace CALDAREX.Collections
                             c = col.CreateNode(path.SubPath(0, path.Length - 1));
                             name = path.LastElement.ToString();
                         }
-                        c.Add(name, num);
+                        c.Add(name, value);
                     }
 
                 }
