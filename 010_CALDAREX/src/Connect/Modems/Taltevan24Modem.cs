@@ -115,10 +115,10 @@ namespace CALDAREX.Connect.Modems
                 int millisecondsTimeout = endTime - Environment.TickCount;
                 if (millisecondsTimeout < 0) return null;
 
-                int num = 10;
-                if (millisecondsTimeout < num)
+                int pollMs = 10;
+                if (millisecondsTimeout < pollMs)
                 {
-                    num = millisecondsTimeout;
+                    pollMs = millisecondsTimeout;
                 }
 
                 // Reads the field once, so a concurrent Dispose or Ycp change that sets it to null
