@@ -69,19 +69,19 @@ namespace CALDAREX.Peldetro
             int count = unitTable.Count;
             for (int i = 0; i < count; i++)
             {
-                UnitInfo info3 = unitTable[i];
-                if (info3.name == name && info3.multiplier == mul)
+                UnitInfo existing = unitTable[i];
+                if (existing.name == name && existing.multiplier == mul)
                     return (byte)i;
             }
             WriteName(unitHeap, name);
             unitHeap.Write<float>(mul);
 
-            UnitInfo info2 = new UnitInfo()
+            UnitInfo newUnit = new UnitInfo()
             {
                 name = name,
                 multiplier = mul
             };
-            unitTable.Add(info2);
+            unitTable.Add(newUnit);
 
             // The table index must fit in a byte. This check runs after the entry is already
             // written to the heap and added to the table.
@@ -239,16 +239,16 @@ namespace CALDAREX.Peldetro
             // Everything was OK. Can save the struct index now. We did not
             // do it before, so nested structures will use the correct ref count.
             // We don't really need a heap, since StructIndex are fixed width.
-            int index2 = structs.Count;
+            int structIndex = structs.Count;
             structs.Add(structType);
 
             // The buffered definition goes to the main heap only after its nested structs, so the
             // decoder meets each referenced struct before it is used.
             infoHeap.Write<ByteArrayView>(localHeap.UsedBuffer);
-            if (index2 > 0xff)
+            if (structIndex > 0xff)
                 throw new C4Exception(ErrorCode.Buffer_OutOfBounds);
             
-            return (byte)index2;
+            return (byte)structIndex;
         }
 
         /********************************************************/
