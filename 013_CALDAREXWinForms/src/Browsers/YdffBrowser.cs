@@ -68,20 +68,20 @@ namespace CALDAREX.WinForms.Browsers
 			reader.Close();
 
 			//YDF解析器を作る
-			int count1 = 0;
-			int count2 = 0;
+			int headerItemCount = 0;
+			int dataItemCount = 0;
 			if (headerItems != null) {
-				count1 = headerItems.Length;
+				headerItemCount = headerItems.Length;
 			}
 			if (dataItems != null) {
-				count2 = dataItems.Length;
+				dataItemCount = dataItems.Length;
 			}
-			allItems = new YdffItem[count1 + count2];
-			for (int i = 0; i < count1; i++) {
+			allItems = new YdffItem[headerItemCount + dataItemCount];
+			for (int i = 0; i < headerItemCount; i++) {
 				allItems[i] = headerItems[i];
 			}
-			int i2 = count1;
-			for (int i = 0; i < count2; i++) {
+			int i2 = headerItemCount;
+			for (int i = 0; i < dataItemCount; i++) {
 				allItems[i2 + i] = dataItems[i];
 			}
 			// A new parser per file so sample structures and the type set from the last file never
@@ -365,8 +365,8 @@ namespace CALDAREX.WinForms.Browsers
 				if (header == null) {
 					return;
 				}
-				var list1 = new List<YdffHeaderItem>();
-				var list2 = new List<YdffHeaderItem>();
+				var otherItems = new List<YdffHeaderItem>();
+				var sampleInfoItems = new List<YdffHeaderItem>();
 
 				YdffHeaderItem trdRes = null;
 				foreach (var rawItem in header.Items) {
@@ -377,9 +377,9 @@ namespace CALDAREX.WinForms.Browsers
 						if (string.Compare(item.Name, "PELDETRO_DEFS_RESOURCE", true) == 0 || string.Compare(item.Name, "PELDETRO_DEFS_RESOURCE_V6", true) == 0) {
 							trdRes = item;
 						} else if (string.Compare(item.Name, "SampleInfo", true) == 0) {
-							list2.Add(item);
+							sampleInfoItems.Add(item);
 						} else {
-							list1.Add(item);
+							otherItems.Add(item);
 						}
 					}
 				}
@@ -392,9 +392,9 @@ namespace CALDAREX.WinForms.Browsers
 				}
 
 				//書き込みタイプ(YDF v4 or v6)
-				ydfStructures = new YdfSampleStructure[list2.Count];
-				for (int i = 0; i < list2.Count; i++) {
-					var headerItem = list2[i];
+				ydfStructures = new YdfSampleStructure[sampleInfoItems.Count];
+				for (int i = 0; i < sampleInfoItems.Count; i++) {
+					var headerItem = sampleInfoItems[i];
 
 					// A v6 sample-info item holds every structure at once, so it replaces the
 					// whole list and the loop stops; otherwise each v4 item holds one structure at
