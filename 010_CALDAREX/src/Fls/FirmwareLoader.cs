@@ -47,7 +47,7 @@ namespace CALDAREX.Fls
             SetAutoRun(true, statusHandler?.AbortEvent);
             RunFirmware("", statusHandler?.AbortEvent);
             // Waits for a type 1 packet from the restarted firmware, up to 2 s.
-            ycp.WaitForPacket(0x01, 2000, statusHandler?.AbortEvent);
+            ycp.WaitForPacket((byte)YcpPacketType.SystemPacket, 2000, statusHandler?.AbortEvent);
 
             sysInfo = ycp.GetSystemInfo(1000, statusHandler?.AbortEvent, 1000);
         }
@@ -189,8 +189,8 @@ namespace CALDAREX.Fls
             ycp.Stream.WriteBuffer(wkupBuf, 0, 2);
             // Gives the target time to wake before the packet follows.
             Task.Delay(10).Wait();
-            ycp.WritePacket(109, 2, null, 0);
-            YcpPacket packet = ycp.WaitForPacket(1, 1500, abortEvent);
+            ycp.WritePacket((byte)YcpPacketType.FlsPacket, (byte)FlsPacketType.ForceLoaderMode, null, 0);
+            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.SystemPacket, 1500, abortEvent);
             return packet != null;
         }
 
