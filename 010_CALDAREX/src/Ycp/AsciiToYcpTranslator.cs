@@ -296,7 +296,7 @@ namespace CALDAREX.Ycp
             }
             byte[] bytes = Encoding.UTF8.GetBytes(line);
             // send as command: type=6, command=0
-            ycp.WritePacket(6, 0, bytes, bytes.Length);
+            ycp.WritePacket((byte)YcpPacketType.AsciiPacket, 0, bytes, bytes.Length);
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace CALDAREX.Ycp
         /// </summary>
         public static string ReadLineOrNull(this YcpMaster ycp, int timeoutMs = 3000, System.Threading.WaitHandle abortEvent = null) {
             // wait for ascii package
-            YcpPacket packet = ycp.WaitForPacket(6, timeoutMs, abortEvent);
+            YcpPacket packet = ycp.WaitForPacket((byte)YcpPacketType.AsciiPacket, timeoutMs, abortEvent);
             if (packet == null) {
                 return null;
             }

@@ -203,7 +203,7 @@ namespace CALDAREX.Ycp
                 // The CR is not stored; only the bytes before it form the line.
                 if (b == 13) {
                     // end with <CR>
-                    var ycpPacket = new YcpPacket(6, 0, inBuffer, 0, bytesReady, packetStartTime, YcpPacketDirection.Incoming);
+                    var ycpPacket = new YcpPacket((byte)YcpPacketType.AsciiPacket, 0, inBuffer, 0, bytesReady, packetStartTime, YcpPacketDirection.Incoming);
                     bytesReady = 0;
                     ResetState();
                     return ycpPacket;

@@ -52,7 +52,7 @@ namespace CALDAREX.Ycp
 			lock (this)
 			{
 				// Types 6 and 7 skip framing, escaping and the checksum entirely.
-				if (type == 6 || type == 7)
+				if (type == (byte)YcpPacketType.AsciiPacket || type == (byte)YcpPacketType.RawBinaryPacket)
 				{
 					// Piped data is written raw
 					commStream.WriteBuffer(data, 0, dataSize);
@@ -131,7 +131,7 @@ namespace CALDAREX.Ycp
 				// Get the raw buffer of the packet data
 				packetData.GetRawBuffer(out var rawBuffer, out var rawBufOffset, out var rawBufSize);
 
-				if (type == 6 || type == 7)
+				if (type == (byte)YcpPacketType.AsciiPacket || type == (byte)YcpPacketType.RawBinaryPacket)
 				{
 					// Piped data is written raw
 					commStream.WriteBuffer(rawBuffer, rawBufOffset, rawBufSize);
