@@ -11,6 +11,7 @@ using CALDAREX.Processing;
 using CALDAREX.Systems.Rs2;
 using CALDAREX.Collections;
 using CALDAREX.Connect;
+using CALDAREX.Connect.Modems;
 using CALDAREX.Yss;
 using Newtonsoft.Json;
 using CALDAREX.Connect.Scanners;
@@ -1416,13 +1417,13 @@ static extern void OutputDebugStringWin32(string message);
             while ((uint)gpsTimeOut > (uint)Environment.TickCount)
             {
                 var remaining = (uint)gpsTimeOut - (uint)Environment.TickCount;
-                gpsPacket = m_ycp.WaitForPacket((byte)126, (int)remaining);
+                gpsPacket = m_ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (int)remaining);
                 if (gpsPacket != null)
                 {
                     ++gpsPacketCount;
                     var subType = gpsPacket.SubType;
                     var size = gpsPacket.Data.Size;
-                    if (subType == 203)
+                    if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_GpsResponse)
                     {
                         var chars = new char[size];
                         gpsPacket.Data.CurrentPosition = 4;
@@ -1433,7 +1434,7 @@ static extern void OutputDebugStringWin32(string message);
                             return gpsPacketCount;
                         }
                     }
-                    else if (subType == 70)
+                    else if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_NetState)
                     {
                         OutputDebugString("St24 NetState msg");
                     }
@@ -1454,7 +1455,7 @@ static extern void OutputDebugStringWin32(string message);
             buffer.Write((UInt16)1);
             buffer.Write(responseTimeoutMs);
             buffer.Write(responsePrefix);
-            m_ycp.WritePacket((byte)126, (byte)202, buffer.Data);
+            m_ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)kTaltevan24ModemSubPackets.kSt24_GpsCommand, buffer.Data);
         }
 
 
