@@ -45,7 +45,7 @@ namespace CALDAREX.Yfs {
 			this.totalSpace = this.freeSpace = 0;
 			ycp.ClearReadBuffer();
 			ycp.SendCommand("YfsEnumFiles", folder);
-			YcpPacket p = ycp.WaitForResultPacket(PeldetroDataType.NoData, 5000, abortEvent);
+			YcpPacket p = ycp.WaitForResultPacket(PeldetroDataType.NoData, YfsConstants.TimeoutMs, abortEvent);
 			// The first packet must open a multi-packet result and must not also close it. It may
 			// carry a DWord with a file count hint.
 			if (!p.IsResultFirst || p.IsResultLast)
@@ -57,7 +57,7 @@ namespace CALDAREX.Yfs {
 			List<FileInfo> files = new List<FileInfo>();
 			uint actualFileCount = 0;
 			for (; ;) {
-				p = ycp.WaitForResultPacket(PeldetroDataType.CustomData, 5000, abortEvent);
+				p = ycp.WaitForResultPacket(PeldetroDataType.CustomData, YfsConstants.TimeoutMs, abortEvent);
 				// The last packet holds the file count, total space and free space. The count must
 				// match the entries received, or the listing is rejected as incomplete.
 				if (p.IsResultLast) {

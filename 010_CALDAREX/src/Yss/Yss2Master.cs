@@ -33,13 +33,13 @@ namespace CALDAREX.Yss
             // Stale packets are discarded first so the reply read is the one to this request.
             this.ycp.ClearReadBuffer();
             this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.Status, (byte[])null, 0);
-            this.InternalWaitForStatus(4000, abortHandler);
+            this.InternalWaitForStatus(YssConstants.TimeoutMs, abortHandler);
         }
 
         public void PreStart(System.Threading.WaitHandle abortEvent)
         {
             this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.PreStart, (byte[])null, 0);
-            this.InternalWaitForStatus(4000, abortEvent);
+            this.InternalWaitForStatus(YssConstants.TimeoutMs, abortEvent);
         }
 
         /// <summary>
@@ -52,13 +52,13 @@ namespace CALDAREX.Yss
             packet.Data.Write<uint>(sampleCount);
             packet.Data.Write<uint>(outputFlags);
             this.ycp.WritePacket(packet);
-            this.InternalWaitForStatus(4000, abortEvent);
+            this.InternalWaitForStatus(YssConstants.TimeoutMs, abortEvent);
         }
 
         public void Stop(System.Threading.WaitHandle abortHandler)
         {
             this.ycp.WritePacket(Yss2ServiceType, (byte)Yss2PacketType.Stop, (byte[])null, 0);
-            this.InternalWaitForStatus(4000, abortHandler);
+            this.InternalWaitForStatus(YssConstants.TimeoutMs, abortHandler);
         }
 
         internal CALDAREX.Ycp.YcpPacket WaitYdfPacket(int msTimeout)
@@ -73,7 +73,7 @@ namespace CALDAREX.Yss
         /// </summary>
         CALDAREX.Ycp.YcpPacket InternalWaitForStatus(int timeoutMs, System.Threading.WaitHandle abortEvent)
         {
-            var packet = this.ycp.WaitForPacket(Yss2ServiceType, 4000, abortEvent);
+            var packet = this.ycp.WaitForPacket(Yss2ServiceType, YssConstants.TimeoutMs, abortEvent);
             if (packet == null)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_ResponseTimeout);
             if (packet.SubType != (byte)Yss2PacketType.Status)
@@ -208,7 +208,7 @@ namespace CALDAREX.Yss
         {
             this.ycp.ClearReadBuffer();
             this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.GetSamplingStatus, (byte[])null, 0);
-            this.InternalWaitForSensorStatus(4000, abortHandler);
+            this.InternalWaitForSensorStatus(YssConstants.TimeoutMs, abortHandler);
         }
         
 	    public Ydf.YdfSampleStructure[] GetSampleInfo(System.Threading.WaitHandle abortHandler)
@@ -224,7 +224,7 @@ namespace CALDAREX.Yss
         /// </summary>
         public Ydf.YdfSampleStructure[] GetSampleInfoResponse(System.Threading.WaitHandle abortHandler)
         {
-            var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, 4000, abortHandler);
+            var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, YssConstants.TimeoutMs, abortHandler);
             int sampleCount = packet.Data.Read<ushort>();
             if (!packet.IsResultFirst || packet.IsResultLast)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
@@ -232,7 +232,7 @@ namespace CALDAREX.Yss
             var arrSiList = new Ydf.YdfSampleStructure [sampleCount];
             for (int i = 0; i < sampleCount; i++)
             {
-                packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, 4000, abortHandler);
+                packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, YssConstants.TimeoutMs, abortHandler);
                 if (packet.IsResultFirst || packet.IsResultLast || !packet.HasResultVarName) 
                     throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
 
@@ -247,7 +247,7 @@ namespace CALDAREX.Yss
             }
 
             // wait for result last ...
-            packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, 4000, abortHandler);
+            packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, YssConstants.TimeoutMs, abortHandler);
             if (!packet.IsResultLast)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
 
@@ -271,7 +271,7 @@ namespace CALDAREX.Yss
         public void UpdateSensorInfo(YssSensorInfo sensorInfo, System.Threading.WaitHandle abortHandler = null)
         {
             this.ycp.ClearReadBuffer();
-            var systemInfo = this.ycp.GetSystemInfo(4000, abortHandler, 1000);
+            var systemInfo = this.ycp.GetSystemInfo(YssConstants.TimeoutMs, abortHandler, 1000);
             this.ycp.ClearReadBuffer();
             var oldCompareInfo = sensorInfo.SystemInfo;
 
@@ -337,19 +337,19 @@ namespace CALDAREX.Yss
         {
             // Stream 0; durations are sent as uint, so negative values wrap.
             ycp.SendCommand("SetStreamTiming", (ushort)0, (uint)newTimings.sampleDuration, (uint)newTimings.timeBetweenSamples);
-            ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, 4000, abortHandler);
+            ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, YssConstants.TimeoutMs, abortHandler);
         }
 
         public void PreStartSampling(System.Threading.WaitHandle abortHandler)
         {
             this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.PreStartSampling, (byte[])null, 0);
-            this.InternalWaitForSensorStatus(4000, abortHandler);
+            this.InternalWaitForSensorStatus(YssConstants.TimeoutMs, abortHandler);
         }
 
         public void StartSampling(System.Threading.WaitHandle abortHandler)
         {
             this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StartSampling, (byte[])null, 0);
-            this.InternalWaitForSensorStatus(4000, abortHandler);
+            this.InternalWaitForSensorStatus(YssConstants.TimeoutMs, abortHandler);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace CALDAREX.Yss
             packet.Data.Write<uint>((uint)sampleTimings.sampleDuration);
             packet.Data.Write<uint>((uint)sampleTimings.timeBetweenSamples);
             this.ycp.WritePacket(packet);
-            this.InternalWaitForStreamStatus(4000, abortHandler);
+            this.InternalWaitForStreamStatus(YssConstants.TimeoutMs, abortHandler);
             this.ReadSensorStatus(abortHandler);
         }
 
@@ -373,14 +373,14 @@ namespace CALDAREX.Yss
             var packet = new Ycp.YcpPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StartSample, 0);
             packet.Data.Write<ushort>(streamId);
             this.ycp.WritePacket(packet);
-            this.InternalWaitForStreamStatus(4000, abortHandler);
+            this.InternalWaitForStreamStatus(YssConstants.TimeoutMs, abortHandler);
             this.ReadSensorStatus(abortHandler);
         }
 
         public void StopSampling(System.Threading.WaitHandle abortHandler)
         {
             this.ycp.WritePacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, (byte)YssPacketType.StopSampling, (byte[])null, 0);
-            this.InternalWaitForSensorStatus(4000, abortHandler);
+            this.InternalWaitForSensorStatus(YssConstants.TimeoutMs, abortHandler);
         }
 
         internal Ycp.YcpPacket WaitYdfPacket(int msTimeout)
@@ -395,7 +395,7 @@ namespace CALDAREX.Yss
         /// </summary>
         CALDAREX.Ycp.YcpPacket InternalWaitForYssPacket(YssPacketType subType, int timeoutMs, System.Threading.WaitHandle abortHandler)
         {
-            var packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, 4000, abortHandler);
+            var packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, YssConstants.TimeoutMs, abortHandler);
             if (packet == null)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_ResponseTimeout);
             if (packet.SubType != (byte)subType)
@@ -406,7 +406,7 @@ namespace CALDAREX.Yss
                     uint e = packet.Data.Read<uint>();
                     string s = packet.Data.Read<string>();
                     errors.Add(new ErrorInfo((ErrorCode)e, s));
-                    packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, 4000, abortHandler);
+                    packet = this.ycp.WaitForPacket((byte)CALDAREX.Ycp.YcpPacketType.YssPacket, YssConstants.TimeoutMs, abortHandler);
                 }
                 if (packet != null && packet.SubType == (byte)YssPacketType.Fail)
                 {
@@ -447,7 +447,7 @@ namespace CALDAREX.Yss
         string [] GetStructureNames(System.Threading.WaitHandle abortHandler)
         {
             ycp.SendCommand("GetSensorStructures");
-            var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, 4000, abortHandler);
+            var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, YssConstants.TimeoutMs, abortHandler);
             if (!packet.IsResultFirst || packet.ResultDataType != Peldetro.PeldetroDataType.Word)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
             ushort count = packet.Data.Read<ushort>();
@@ -455,7 +455,7 @@ namespace CALDAREX.Yss
             var structureNames = new System.Collections.Generic.List<string>();
             for (ushort structureNum = 0; structureNum < count; structureNum++)
             {
-                packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.String, 4000, abortHandler);
+                packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.String, YssConstants.TimeoutMs, abortHandler);
                 if (packet.IsResultLast)
                     throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
                 for (int i = 0; packet.Data.BytesLeft > 0; i++)
@@ -465,7 +465,7 @@ namespace CALDAREX.Yss
                 }
             }
 
-            packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, 4000, abortHandler);
+            packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.Word, YssConstants.TimeoutMs, abortHandler);
             if (!packet.IsResultLast)
                 throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
             ushort count2 = packet.Data.Read<ushort>();
@@ -488,7 +488,7 @@ namespace CALDAREX.Yss
             }
             foreach (string name in names)
             {
-                var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.DataInfo, 4000, abortHandler);
+                var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.DataInfo, YssConstants.TimeoutMs, abortHandler);
                 var varName = packet.Data.Read<string>();
                 if (String.Compare (varName, name, StringComparison.OrdinalIgnoreCase) != 0) 
                     throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse); 
@@ -521,7 +521,7 @@ namespace CALDAREX.Yss
             {
                 var type = typeSet[i];
                 string name = type.TypeName;
-                var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, 4000, abortHandler);
+                var packet = this.ycp.WaitForResultPacket(Peldetro.PeldetroDataType.NoData, YssConstants.TimeoutMs, abortHandler);
                 var varName = packet.Data.Read<string>();
                 if (String.Compare (varName, name, StringComparison.OrdinalIgnoreCase) != 0) 
                     throw new CALDAREX.C4Exception(ErrorCode.Ycp_InvalidResponse);
@@ -537,7 +537,7 @@ namespace CALDAREX.Yss
                 }
                 else
                 {
-                    value = ycp.HandleMultiPacketVarValue(packet, 4000, type, abortHandler);
+                    value = ycp.HandleMultiPacketVarValue(packet, YssConstants.TimeoutMs, type, abortHandler);
                 }
                 values.Add(value);	
             }
