@@ -133,7 +133,7 @@ namespace CALDAREX.Ydf
 
 			// Only the id and minimum version are checked here; newer versions are read with the
 			// version-6 layout.
-			if (id != 0xe2 || version < 6)
+			if (id != YdfConstants.YdfSetMarkerV6 || version < 6)
 				throw new C4Exception(ErrorCode.Ydf_InvalidFrame);
 			// The three heap lengths plus the 8-byte header must cover the buffer exactly, e.g.
 			// 100 + 40 + 12 + 8 = 160.
@@ -160,7 +160,7 @@ namespace CALDAREX.Ydf
 			if (buffer.Length < 2) return false;
 			byte id = buffer.Read<byte>(0);
 			byte version = buffer.Read<byte>(1);
-			if (id != 0xe2 || version < 6)
+			if (id != YdfConstants.YdfSetMarkerV6 || version < 6)
 				return false;
 			return true;
 		}

@@ -177,7 +177,7 @@ namespace CALDAREX.Ydf
 				throw new C4Exception(ErrorCode.Buffer_OutOfBounds);
 
 			ByteArrayView buff = new ByteArrayView(infoLen + stringLen + unitLen + 8);
-			buff.Write(0, (byte)0xe2);
+			buff.Write(0, (byte)YdfConstants.YdfSetMarkerV6);
 			buff.Write(1, (byte)6);
 			buff.Write(2, (ushort)infoLen);
 			buff.Write(4, (ushort)stringLen);

@@ -130,7 +130,7 @@ namespace CALDAREX.Ydf {
             lock (this) {
                 ushort frameCode = (ushort)code;
 
-                if (frameCode <= 199) {
+                if (frameCode <= YdfConstants.MaxValidSin) {
                     OnSamples(frameCode, data, filePosition);
                 }
                 else if (code == YdfFrameCode.ComplexSampleStart) {

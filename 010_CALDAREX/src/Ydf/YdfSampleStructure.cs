@@ -231,7 +231,7 @@ namespace CALDAREX.Ydf
       public int GetYdfPacketSize()
       {
          // Fixed header of 53 bytes plus 44 bytes per field, matching what WriteToBuffer emits.
-         return 53 + 44 * fields.Length;
+         return YdfConstants.Ydf_SampleStructure_Size + YdfConstants.Ydf_FieldInfo_Size * fields.Length;
       }
 
       public static YdfSampleStructure ReadFromBuffer(ByteArrayView buffer)
@@ -245,7 +245,7 @@ namespace CALDAREX.Ydf
          YdfSampleStructure ss = new YdfSampleStructure();
 
          byte id = buffer.Read<byte>();
-         if (id != 0xe1) {
+         if (id != YdfConstants.SifMarker) {
             throw new C4Exception(ErrorCode.Ydf_InvalidFormat);
          }
 
@@ -256,7 +256,7 @@ namespace CALDAREX.Ydf
          }
 
          ss.sin = buffer.Read<ushort>();
-         if (ss.sin == 0) {
+         if (ss.sin == YdfConstants.InvalidSin) {
             throw new C4Exception(ErrorCode.Ydf_InvalidFormat);
          }
          ss.totalSampleSize = buffer.Read<ushort>();         
@@ -265,8 +265,8 @@ namespace CALDAREX.Ydf
          // Bit 0x80 marks a sub-sample and 0x40 with it an external one; without 0x80 a child with
          // a parent is a burst, and a flags value of exactly 0x01 means before the master.
          if (ss.parentSin != 0) {
-            if ((flags & 0x80) != 0) {
-               if ((flags & 0x40) != 0) {
+            if ((flags & YdfConstants.Ydf_SubSampleFlag) != 0) {
+               if ((flags & YdfConstants.Ydf_ExternalSubSampleFlag) != 0) {
                   ss.role = YdfStructureRole.ExternalSubSampleAfterMaster;
                }
                else {
@@ -280,8 +280,8 @@ namespace CALDAREX.Ydf
                ss.role = YdfStructureRole.BurstAfterMaster;
             }
          }
-         else if ((flags & 0x80) != 0) {
-            if ((flags & 0x40) != 0) {
+         else if ((flags & YdfConstants.Ydf_SubSampleFlag) != 0) {
+            if ((flags & YdfConstants.Ydf_ExternalSubSampleFlag) != 0) {
                ss.role = YdfStructureRole.ExternalSubSampleAfterMaster;
             }
             else {
@@ -320,7 +320,7 @@ namespace CALDAREX.Ydf
             case 2:
             case 6:
                int fieldCount = fields.Length;
-               buffer.Write<byte>(0xe1);
+               buffer.Write<byte>(YdfConstants.SifMarker);
                buffer.Write<byte>(ydfVersion);
                buffer.Write<ushort>(sin);
                buffer.Write<ushort>(totalSampleSize);
@@ -329,10 +329,10 @@ namespace CALDAREX.Ydf
                // role is not encoded here, so it reads back as BurstAfterMaster.
                byte flags = extraDataOrder;
                if (role == YdfStructureRole.SubSample) {
-                  flags |= 0x80;
+                  flags |= (byte)YdfConstants.Ydf_SubSampleFlag;
                }
                if (role == YdfStructureRole.ExternalSubSampleAfterMaster || role == YdfStructureRole.ExternalSubSampleBeforeMaster) {
-                  flags |= (0x80 | 0x40);
+                  flags |= (byte)(YdfConstants.Ydf_SubSampleFlag | YdfConstants.Ydf_ExternalSubSampleFlag);
                }
                buffer.Write<byte>(flags);
                buffer.WriteFixedString(name, 20);

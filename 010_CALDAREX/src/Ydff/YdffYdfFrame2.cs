@@ -27,7 +27,7 @@ namespace CALDAREX.Ydff
 
 			// Codes outside the frame code range are sample data
 			string s;
-			if (_code < 200  ||  _code > 204)
+			if (_code < YdfConstants.Ydf_ControlFrameStart  ||  _code > YdfConstants.Ydf_MaxValidFrameCode)
 			{
 				s = "Samples: sin=" + code.ToString();
 			}
