@@ -204,7 +204,7 @@ namespace CALDAREX.Ydff
 			fileStream.Position = 0;
 
 			// Read from the file into the buffer
-			ByteArrayView headerBuffer = fileStream.ReadByteArray(76);
+			ByteArrayView headerBuffer = fileStream.ReadByteArray(YdffConstants.startSectionSizeV3);
 
 			// Check version
 			ushort ydffVersion = headerBuffer.Read<ushort>(4);
@@ -213,7 +213,7 @@ namespace CALDAREX.Ydff
 			if (ydffVersion >= 6)
 			{
 				fileStream.Position = 0;
-				headerBuffer = fileStream.ReadByteArray(124);
+				headerBuffer = fileStream.ReadByteArray(YdffConstants.startSectionSizeV6);
 			}
 
 			// Create object

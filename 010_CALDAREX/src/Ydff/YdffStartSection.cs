@@ -30,7 +30,7 @@ namespace CALDAREX.Ydff
 		/// <returns></returns>
 		public static YdffStartSection ParseBuffer(long fileOffset, CALDAREX.Collections.ByteArrayView rawBuffer)
 		{
-			if (rawBuffer.Length != 76  &&  rawBuffer.Length != 124)
+			if (rawBuffer.Length != YdffConstants.startSectionSizeV3  &&  rawBuffer.Length != YdffConstants.startSectionSizeV6)
 			{
 				throw new System.ArgumentOutOfRangeException();
 			}
