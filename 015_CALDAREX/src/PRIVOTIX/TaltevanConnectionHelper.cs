@@ -505,7 +505,7 @@ static extern void OutputDebugStringWin32(string message);
             (*m9Sample).cell_len = (UInt16)(sample.ReadField("ADP.CellSize", "mm"));
 
             (*m9Sample).blanking_len = (Int16)(sample.ReadField("ADP.BlankingDistance", "mm"));
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             (*m9Sample).bt_beam_set = (byte)(sample.ReadField("BT.BeamSetId"));
             (*m9Sample).beam1Range = (float)sample.ReadField("BT.Range", "m", 0);
@@ -688,7 +688,7 @@ static extern void OutputDebugStringWin32(string message);
             }
 
             (*m9Sample).profile_type = 0;
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             if (btSample != null)
             {
@@ -1020,7 +1020,7 @@ static extern void OutputDebugStringWin32(string message);
             if (sp5Profile.BlankingDistance < 0) (*m9Sample).blanking_len = 0;
             (*m9Sample).trans_len = (UInt16)(sp5Profile.PulseLength * 1000.0);
             (*m9Sample).transDepth = (UInt16)0;
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             (*m9Sample).no_cells = (byte)sp5Profile.NumberOfCells;
             if ((*m9Sample).no_cells == 0) return false;
