@@ -249,7 +249,7 @@ namespace CALDAREX.Ycp
             WritePacket(pkt);
         }
 
-        public YcpPacket WaitForResultPacket(PeldetroDataType dataType = PeldetroDataType.NoData, int timeoutMs = 4000, System.Threading.WaitHandle abortEvent = null) {
+        public YcpPacket WaitForResultPacket(PeldetroDataType dataType = PeldetroDataType.NoData, int timeoutMs = YcpConstants.ResponseTimeoutMs, System.Threading.WaitHandle abortEvent = null) {
             YcpPacket resultPkt = WaitForPacket((byte)YcpPacketType.ResultPacket, timeoutMs, abortEvent);
             if (resultPkt == null) {
                 throw new C4Exception(ErrorCode.Ycp_ResponseTimeout, "Response timeout");
@@ -355,7 +355,7 @@ namespace CALDAREX.Ycp
             return val;
         }
 
-        public void SetVarValue(string name, PeldetroValue val, int timeoutMs = 4000, System.Threading.WaitHandle abortEvent = null) {
+        public void SetVarValue(string name, PeldetroValue val, int timeoutMs = YcpConstants.ResponseTimeoutMs, System.Threading.WaitHandle abortEvent = null) {
             // Values over 4096 bytes would need several packets, which is not supported for
             // writing.
             if (val.DataSize > 4096) {
@@ -365,14 +365,14 @@ namespace CALDAREX.Ycp
             WaitForResultPacket(PeldetroDataType.NoData, timeoutMs, abortEvent);
         }
 
-        public void SetVarValue(string name, PeldetroVariant val, int timeoutMs = 4000, System.Threading.WaitHandle abortEvent = null) {
+        public void SetVarValue(string name, PeldetroVariant val, int timeoutMs = YcpConstants.ResponseTimeoutMs, System.Threading.WaitHandle abortEvent = null) {
             ByteArrayView data = new ByteArrayView(val.PeldetroDataSize);
             data.Write(0, val);
             SendSet(name, val.DataType, data);
             WaitForResultPacket(PeldetroDataType.NoData, timeoutMs, abortEvent);
         }
 
-        public void SetVarValues(PeldetroStructureList varList, int timeoutMs = 4000, System.Threading.WaitHandle abortEvent = null) {
+        public void SetVarValues(PeldetroStructureList varList, int timeoutMs = YcpConstants.ResponseTimeoutMs, System.Threading.WaitHandle abortEvent = null) {
             foreach (PeldetroValue val in varList) {
                 SetVarValue(val.StructTypeName, val, timeoutMs, abortEvent);
             }
@@ -383,7 +383,7 @@ namespace CALDAREX.Ycp
         /// OnReceivedPacket, fills cachedSysInfo; subtype 4 and then subtype 6 are merged into it.
         /// maxAgeMs is not used here.
         /// </summary>
-        public YcpSystemInfo GetSystemInfo(int timeoutMs = 4000, System.Threading.WaitHandle abortEvent = null, uint maxAgeMs = 1000) {
+        public YcpSystemInfo GetSystemInfo(int timeoutMs = YcpConstants.ResponseTimeoutMs, System.Threading.WaitHandle abortEvent = null, uint maxAgeMs = 1000) {
             ClearReadBuffer();
             WritePacket(1, 1);  // Info_Software packet
             WritePacket(1, 3);  // Info_Calibration packet
