@@ -45,10 +45,10 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write(startTime);
 			tempBuffer.WriteFixedString("RESERVED", 6);
 			// Checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 			tempBuffer.Write(checksum);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 		}
 
 		/// <summary>
@@ -77,10 +77,10 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write(startTime);
 			tempBuffer.WriteFixedString("RESERVED", 6);
 			// Checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 			tempBuffer.Write(checksum);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 		}
 
 		/// <summary>
@@ -103,10 +103,10 @@ namespace CALDAREX.Ydff
 			}
 			tempBuffer.Write((UInt16)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			// Calculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Write items
 			streamBuffer.Write(data);
@@ -144,7 +144,7 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write((UInt16)code);
 			tempBuffer.Write((UInt32)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			if (data.Length > FLUSH_BUFFER_LEVEL)
 			{
@@ -158,7 +158,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -187,8 +187,8 @@ namespace CALDAREX.Ydff
 			}
 			tempBuffer.Write((UInt32)(controlData.Length + dataLength));
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
-			streamBuffer.Write((ByteArrayView)controlData);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
+			streamBuffer.Write(controlData);
 
 			if (dataLength > FLUSH_BUFFER_LEVEL)
 			{
@@ -202,7 +202,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add control data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, controlData);
@@ -241,7 +241,7 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write((UInt16)typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			if (data.Length > FLUSH_BUFFER_LEVEL)
 			{
@@ -255,7 +255,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -279,7 +279,7 @@ namespace CALDAREX.Ydff
             tempBuffer.Write((UInt16)typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
-            streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+            streamBuffer.Write(tempBuffer.UsedBuffer);
 
             if (data.Length > FLUSH_BUFFER_LEVEL)
             {
@@ -293,7 +293,7 @@ namespace CALDAREX.Ydff
             }
 
             // Precalculate checksum
-            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
             // Add data checksum
             checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -319,7 +319,7 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write((UInt16)itemSize);
 			tempBuffer.Write((UInt32)data.Length);
 
-            streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+            streamBuffer.Write(tempBuffer.UsedBuffer);
 
             if (data.Length > FLUSH_BUFFER_LEVEL)
             {
@@ -333,7 +333,7 @@ namespace CALDAREX.Ydff
             }
 
             // Precalculate checksum
-            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
             // Add data checksum
             checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -364,9 +364,9 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write((byte)(0));
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			// Write checksum
 			streamBuffer.Write(checksum);
