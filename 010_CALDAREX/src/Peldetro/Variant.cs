@@ -85,12 +85,12 @@ namespace CALDAREX.Peldetro
 
         public static implicit operator PeldetroVariant(string val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.String, stringVal = (string)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.String, stringVal = val };
         }
 
         public static implicit operator PeldetroVariant(byte val)
         {
-                return new PeldetroVariant() { dataType = PeldetroDataType.Byte, byteVal = (byte)val };
+                return new PeldetroVariant() { dataType = PeldetroDataType.Byte, byteVal = val };
         }
 
         public static implicit operator PeldetroVariant(bool val)
@@ -104,37 +104,37 @@ namespace CALDAREX.Peldetro
         {
             // sbyte values are tagged NumericTypes_Start. Every conversion, ToString and AreEqual
             // read sbyteVal under that tag, so the pairing must stay the same everywhere.
-            return new PeldetroVariant() { dataType = PeldetroDataType.NumericTypes_Start, sbyteVal = (sbyte)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.NumericTypes_Start, sbyteVal = val };
         }
 
         public static implicit operator PeldetroVariant(short val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.Short, shortVal = (short)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.Short, shortVal = val };
         }
 
         public static implicit operator PeldetroVariant(ushort val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.Word, ushortVal = (ushort)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.Word, ushortVal = val };
         }
 
         public static implicit operator PeldetroVariant(int val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.Long, intVal = (int)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.Long, intVal = val };
         }
 
         public static implicit operator PeldetroVariant(uint val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.DWord, uintVal = (uint)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.DWord, uintVal = val };
         }
 
         public static implicit operator PeldetroVariant(long val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.Int64, longVal = (long)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.Int64, longVal = val };
         }
 
         public static implicit operator PeldetroVariant(ulong val)
         {
-            return new PeldetroVariant() { dataType = PeldetroDataType.QWord, ulongVal = (ulong)val };
+            return new PeldetroVariant() { dataType = PeldetroDataType.QWord, ulongVal = val };
         }
 
         public static implicit operator PeldetroVariant(float val)
@@ -144,7 +144,7 @@ namespace CALDAREX.Peldetro
             if (float.IsNaN(val))
                 return new PeldetroVariant() { dataType = PeldetroDataType.NoData };
             else
-                return new PeldetroVariant() { dataType = PeldetroDataType.ShortReal, floatVal = (float)val };
+                return new PeldetroVariant() { dataType = PeldetroDataType.ShortReal, floatVal = val };
         }
 
         public static implicit operator PeldetroVariant(double val)
@@ -153,7 +153,7 @@ namespace CALDAREX.Peldetro
             if (double.IsNaN(val))
                 return new PeldetroVariant() { dataType = PeldetroDataType.NoData };
             else
-                return new PeldetroVariant() { dataType = PeldetroDataType.Real, doubleVal = (double)val };
+                return new PeldetroVariant() { dataType = PeldetroDataType.Real, doubleVal = val };
         }
 
         public static implicit operator PeldetroVariant(DateTime val)
@@ -591,7 +591,7 @@ namespace CALDAREX.Peldetro
             else if (dataType == PeldetroDataType.ShortReal)
                 return floatVal;
             else if (dataType == PeldetroDataType.Real)
-                return (double)doubleVal;
+                return doubleVal;
             else if (dataType == PeldetroDataType.String || dataType == PeldetroDataType.FixedString)
                 return PeldetroConvert.ParseDouble(stringVal, Double.NaN);
             else if (dataType == PeldetroDataType.NoData)
