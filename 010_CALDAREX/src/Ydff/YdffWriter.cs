@@ -238,7 +238,7 @@ namespace CALDAREX.Ydff
 
 			tempBuffer.Reset();
 			tempBuffer.Write((UInt16)YdffMarker.PeldetroStructureDef);
-			tempBuffer.Write((UInt16)typeId);
+			tempBuffer.Write(typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
 			streamBuffer.Write(tempBuffer.UsedBuffer);
@@ -276,7 +276,7 @@ namespace CALDAREX.Ydff
 
             tempBuffer.Reset();
             tempBuffer.Write((UInt16)YdffMarker.OtherItem);
-            tempBuffer.Write((UInt16)typeId);
+            tempBuffer.Write(typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
             streamBuffer.Write(tempBuffer.UsedBuffer);
@@ -314,9 +314,9 @@ namespace CALDAREX.Ydff
 
             tempBuffer.Reset();
             tempBuffer.Write((UInt16)YdffMarker.OtherItemEx);
-            tempBuffer.Write((UInt16)typeId);
-			tempBuffer.Write((DateTime)time);
-			tempBuffer.Write((UInt16)itemSize);
+            tempBuffer.Write(typeId);
+			tempBuffer.Write(time);
+			tempBuffer.Write(itemSize);
 			tempBuffer.Write((UInt32)data.Length);
 
             streamBuffer.Write(tempBuffer.UsedBuffer);
@@ -358,7 +358,7 @@ namespace CALDAREX.Ydff
 
 			tempBuffer.Reset();
 			tempBuffer.Write((UInt16)YdffMarker.LogMessage);
-			tempBuffer.Write((DateTime)time);
+			tempBuffer.Write(time);
 			tempBuffer.Write((UInt16)(message.Length + 1));
 			tempBuffer.WriteFixedString(message, message.Length);
 			tempBuffer.Write((byte)(0));
