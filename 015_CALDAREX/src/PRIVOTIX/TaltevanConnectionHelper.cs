@@ -281,8 +281,8 @@ static extern void OutputDebugStringWin32(string message);
                 float[] azi = new float[4];
                 for (int j = 0; j < 4; j++)
                 {
-                    elev[j] = (float)info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
-                    azi[j] = (float)info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
+                    elev[j] = info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
+                    azi[j] = info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
                     beamElevations[j + i * 2] = elev[j];
                     beamAzimuths[j + i * 2] = azi[j];
                 }
@@ -379,8 +379,8 @@ static extern void OutputDebugStringWin32(string message);
                     float[] azi = new float[4];
                     for (int j = 0; j < 4; j++)
                     {
-                        elev[j] = (float)info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
-                        azi[j] = (float)info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
+                        elev[j] = info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
+                        azi[j] = info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
                         if (beamElevatedCount < 8)
                         {
                             beamElevations[beamElevatedCount] = elev[j];
@@ -526,10 +526,10 @@ static extern void OutputDebugStringWin32(string message);
             (*m9Sample).beam2AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 1); ;
             (*m9Sample).beam3AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 2); ;
             (*m9Sample).beam4AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 3); ;
-            (*m9Sample).beam1Intens = (float)(((float)sample.ReadField("BT.Strength", "", 0)) - (*m9Sample).beam1BtNoise);
-            (*m9Sample).beam2Intens = (float)(((float)sample.ReadField("BT.Strength", "", 1)) - (*m9Sample).beam2BtNoise);
-            (*m9Sample).beam3Intens = (float)(((float)sample.ReadField("BT.Strength", "", 2)) - (*m9Sample).beam3BtNoise);
-            (*m9Sample).beam4Intens = (float)(((float)sample.ReadField("BT.Strength", "", 3)) - (*m9Sample).beam4BtNoise);
+            (*m9Sample).beam1Intens = ((float)sample.ReadField("BT.Strength", "", 0)) - (*m9Sample).beam1BtNoise;
+            (*m9Sample).beam2Intens = ((float)sample.ReadField("BT.Strength", "", 1)) - (*m9Sample).beam2BtNoise;
+            (*m9Sample).beam3Intens = ((float)sample.ReadField("BT.Strength", "", 2)) - (*m9Sample).beam3BtNoise;
+            (*m9Sample).beam4Intens = ((float)sample.ReadField("BT.Strength", "", 3)) - (*m9Sample).beam4BtNoise;
 
             int burstIndex = NamedObjectArrayExtensions.IndexOfName(sample.Bursts, "ADPProfile");
             if (burstIndex < 0)
@@ -932,14 +932,14 @@ static extern void OutputDebugStringWin32(string message);
 
             (*m9Sample).vbRange = adpSample.vb.range_m;
             (*m9Sample).vbIntensity = adpSample.vb.strength_dB;
-            (*m9Sample).beam1Range = (float)adpSample.bt_0.range_m[0];
-            (*m9Sample).beam2Range = (float)adpSample.bt_0.range_m[1];
-            (*m9Sample).beam3Range = (float)adpSample.bt_0.range_m[2];
-            (*m9Sample).beam4Range = (float)adpSample.bt_0.range_m[3];
-            (*m9Sample).beam1Intens = (float)adpSample.bt_0.strength_dB[0];
-            (*m9Sample).beam2Intens = (float)adpSample.bt_0.strength_dB[1];
-            (*m9Sample).beam3Intens = (float)adpSample.bt_0.strength_dB[2];
-            (*m9Sample).beam4Intens = (float)adpSample.bt_0.strength_dB[3];
+            (*m9Sample).beam1Range = adpSample.bt_0.range_m[0];
+            (*m9Sample).beam2Range = adpSample.bt_0.range_m[1];
+            (*m9Sample).beam3Range = adpSample.bt_0.range_m[2];
+            (*m9Sample).beam4Range = adpSample.bt_0.range_m[3];
+            (*m9Sample).beam1Intens = adpSample.bt_0.strength_dB[0];
+            (*m9Sample).beam2Intens = adpSample.bt_0.strength_dB[1];
+            (*m9Sample).beam3Intens = adpSample.bt_0.strength_dB[2];
+            (*m9Sample).beam4Intens = adpSample.bt_0.strength_dB[3];
             for (int i = 0; i < 4; ++i)
             {
                 btVel[i] = (float)(adpSample.bt_0.vel_mps[i] * 1000);
