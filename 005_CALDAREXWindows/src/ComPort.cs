@@ -408,7 +408,7 @@ else
 while ( count > 0 )
 {
 int ncopy = buf16.Length;
-if ( ncopy > (int)count ) ncopy = (int)count;
+if ( ncopy > count ) ncopy = count;
 if (!Win32Api.ReadFile(handle, buf16, (uint)ncopy, out bytesRead, IntPtr.Zero))
 throw new Win32Exception();
 Array.Copy(buf16, 0, buffer, offset, (int)bytesRead);
