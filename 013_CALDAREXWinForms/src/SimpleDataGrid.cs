@@ -650,22 +650,22 @@ namespace CALDAREX.WinForms
             // HeaderWidth, and those columns get HeaderWidth 0 so DrawHeader skips them. Example:
             // spans 2 over widths 60 and 80 give header widths 140 and 0.
             Column spanningColumn = null;
-            int cnt_1 = 0;
+            int remainingSpan = 0;
             foreach (Column col in columns)
             {
                 if (spanningColumn != null)
                 {
                     col.HeaderWidth = 0;
                     spanningColumn.HeaderWidth = spanningColumn.HeaderWidth + col.Width;
-                    cnt_1--;
-                    if (cnt_1 == 0) spanningColumn = null;
+                    remainingSpan--;
+                    if (remainingSpan == 0) spanningColumn = null;
                 }
                 else
                 {
                     col.HeaderWidth = col.Width;
                     if (col.HeaderSpan > 1)
                     {
-                        cnt_1 = col.HeaderSpan - 1;
+                        remainingSpan = col.HeaderSpan - 1;
                         spanningColumn = col;
                     }
                 }
