@@ -1190,11 +1190,11 @@ static extern void OutputDebugStringWin32(string message);
             YdfSampleStructure[] SubStructures = null;
             YdfSampleStructure newStr;
             YdfSampleStructure templateStruture = YdfSampleStructure.ReadFromBuffer(buffer);
-            var temp = buffer.Read<Int32>(); // SubStructureCount in buffer format.
-            if(temp != 0)
+            var subStructureCount = buffer.Read<Int32>(); // SubStructureCount in buffer format.
+            if(subStructureCount != 0)
             {
-                SubStructures = new YdfSampleStructure[temp];
-                for (int i = 0; i < temp; i++)
+                SubStructures = new YdfSampleStructure[subStructureCount];
+                for (int i = 0; i < subStructureCount; i++)
                     SubStructures[i] = initalizeStruture(ref buffer);
             }
             var burstCount = buffer.Read<Int32>();
