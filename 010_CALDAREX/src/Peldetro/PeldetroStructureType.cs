@@ -87,10 +87,10 @@ namespace CALDAREX.Peldetro
             for (int i = 0; i < members.Length; i++)
             {
                 members[i].offset = (ushort)ds;
-                ushort temp = members[i].MemberType.DataSize;
+                ushort memberSize = members[i].MemberType.DataSize;
                 // A zero-size member, such as a variable-size type, makes the whole struct size
                 // unknown. The size becomes 0 and later offsets are left as they were.
-                if (temp == 0)
+                if (memberSize == 0)
                 {
                     ds = 0;
                     break;
