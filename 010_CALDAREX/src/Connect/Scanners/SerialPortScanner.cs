@@ -125,10 +125,10 @@ namespace CALDAREX.Connect.Scanners
 
 							if (portThread == null)                                                     // Port name not found in currently running threads. Create and start new thread.
 							{
-								ConnectionAddress ci = new ConnectionAddress(ConnectionType.Serial, portName, 0, 0, "");
+								ConnectionAddress ca = new ConnectionAddress(ConnectionType.Serial, portName, 0, 0, "");
 								
-								portThread = new PortThread() { thread = new Thread(PortDetectThread), connectionAddress = ci };
-								portThread.thread.Name = GetType().Name + ".PortDetectThread(" + ci.Address + ")";
+								portThread = new PortThread() { thread = new Thread(PortDetectThread), connectionAddress = ca };
+								portThread.thread.Name = GetType().Name + ".PortDetectThread(" + ca.Address + ")";
 								portThreads.Add(portThread);
 								portThread.thread.Start(portThread);
 							}
