@@ -38,25 +38,25 @@ using System.Windows.Forms;
 			IGraphicsEvents_OnMouseEventEvent e = new IGraphicsEvents_OnMouseEventEvent(sender, nEvent, nButton, screenX, screenY);
 			// The wrapper, not the COM object, is passed as the event sender; the originating
 			// container stays available in e.
-			this.parent.RaiseOnOnMouseEvent((System.Object)this.parent, e);
+			this.parent.RaiseOnOnMouseEvent(this.parent, e);
 		}
 		
 		public virtual void OnUserZoom(Components3.GraphicsContainer sender)
 		{
 			IGraphicsEvents_OnUserZoomEvent e = new IGraphicsEvents_OnUserZoomEvent(sender);
-			this.parent.RaiseOnOnUserZoom((System.Object)this.parent, e);
+			this.parent.RaiseOnOnUserZoom(this.parent, e);
 		}
 		
 		public virtual void OnUserScroll(Components3.GraphicsContainer sender)
 		{
 			IGraphicsEvents_OnUserScrollEvent e = new IGraphicsEvents_OnUserScrollEvent(sender);
-			this.parent.RaiseOnOnUserScroll((System.Object)this.parent, e);
+			this.parent.RaiseOnOnUserScroll(this.parent, e);
 		}
 		
 		public virtual void OnLimitsChanged(Components3.GraphicsContainer sender, bool bXChanged, bool bYChanged)
 		{
 			IGraphicsEvents_OnLimitsChangedEvent e = new IGraphicsEvents_OnLimitsChangedEvent(sender, bXChanged, bYChanged);
-			this.parent.RaiseOnOnLimitsChanged((System.Object)this.parent, e);
+			this.parent.RaiseOnOnLimitsChanged(this.parent, e);
 		}
 	}
 }
