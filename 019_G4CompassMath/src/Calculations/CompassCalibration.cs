@@ -5,6 +5,7 @@ using System.IO;
 using G4CompassMath.Data;
 using G4CompassMath.Enums;
 using G4CompassMath.EllipsoidMath;
+using G4CompassMath.Globals;
 using DotNumerics.LinearAlgebra;
 
 namespace G4CompassMath.Calculations
@@ -1411,7 +1412,7 @@ namespace G4CompassMath.Calculations
 
             // Converts the 6° stdev percent to an angle. Example: 1 % gives atan(0.01) = 0.573°,
             // which SaveToCcalFile reports as a failure because it is above 0.5.
-            calStats.CalErrorInDegrees = (Math.Atan(calStats.StdevMagnitudePercentBins6 / 100.0)) * 57.29577951;
+            calStats.CalErrorInDegrees = (Math.Atan(calStats.StdevMagnitudePercentBins6 / 100.0)) * GlobalConstants.Rad2Deg;
         }
 
         /// <summary>
@@ -1705,7 +1706,7 @@ namespace G4CompassMath.Calculations
                     point.ErrorInDegrees = Double.NaN;
                     continue;
                 }
-                point.ErrorInDegrees = (Math.Atan((double)coarseOrientationError.Average() / 100.0)) * 57.29577951;
+                point.ErrorInDegrees = (Math.Atan((double)coarseOrientationError.Average() / 100.0)) * GlobalConstants.Rad2Deg;
                 double absErr = point.ErrorInDegrees;
                 if (absErr < 0)
                 {

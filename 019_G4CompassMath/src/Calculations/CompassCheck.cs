@@ -160,7 +160,7 @@ namespace G4CompassMath.Calculations
             Points[pointIndex].Result.MagneticErrorPercent = 100 * (magnitude - magnitudeAvg) / magnitudeAvg;
 
             //Bubble level plane heading error
-            Points[pointIndex].Result.PlanarHeadingDegrees = GlobalConstants.FixHeading(90 - Math.Atan2(pt.PlaneM.Y, pt.PlaneM.X) * 57.29577951, 0, 360);
+            Points[pointIndex].Result.PlanarHeadingDegrees = GlobalConstants.FixHeading(90 - Math.Atan2(pt.PlaneM.Y, pt.PlaneM.X) * GlobalConstants.Rad2Deg, 0, 360);
             // Without a reference heading, the error is derived from the magnetic error instead.
             // For example, 5% gives atan(0.05), about 2.86 degrees.
             if (double.IsNaN(pt.ReferenceHeading))
@@ -213,7 +213,7 @@ namespace G4CompassMath.Calculations
             Points[pointIndex].Result.MagneticErrorPercent = 100 * (magnitude - magnitudeAvg) / magnitudeAvg;
 
             //Bubble level plane heading error
-            Points[pointIndex].Result.PlanarHeadingDegrees = GlobalConstants.FixHeading(90 - Math.Atan2(pt.PlaneM.Y, pt.PlaneM.X) * 57.29577951, 0, 360);
+            Points[pointIndex].Result.PlanarHeadingDegrees = GlobalConstants.FixHeading(90 - Math.Atan2(pt.PlaneM.Y, pt.PlaneM.X) * GlobalConstants.Rad2Deg, 0, 360);
             if (double.IsNaN(pt.ReferenceHeading))
             {
                 Points[pointIndex].Result.HeadingErrorDegrees = Math.Atan(ptResult.MagneticErrorPercent / 100) * 180 / Math.PI;

@@ -1,4 +1,5 @@
 using System;
+using G4CompassMath.Globals;
 
 
 namespace G4CompassMath.Calculations
@@ -551,7 +552,7 @@ namespace G4CompassMath.Calculations
             double r0 = Math.Atan2(hy, hx);
 
             // Convert to degrees, in the range 0 to 360.
-            Heading = -90 + 57.29577951 * r0;
+            Heading = -90 + GlobalConstants.Rad2Deg * r0;
 
             // Atan2 returns -180..180, so after -90 the value lies in -270..90, and one +360
             // brings it into 0..360.
@@ -612,7 +613,7 @@ namespace G4CompassMath.Calculations
             double r0 = Math.Atan2(hy, hx);
 
             // Convert to degrees, in the range 0 to 360.
-            double heading = -90 + 57.29577951 * r0;
+            double heading = -90 + GlobalConstants.Rad2Deg * r0;
 
             // A single wrap suffices because the shifted angle is never below -270.
             if (heading < 0)
@@ -959,10 +960,10 @@ namespace G4CompassMath.Calculations
             ComputeHprFromEnu(systemOrientation, enuCal, ref headingDeg, ref pitchDeg, ref rollDeg);
 
 
-            // 57.29577951 is 180 / pi; heading ends in 0..360 degrees.
-            headingDeg = 57.29577951 * headingDeg;
-            pitchDeg = 57.29577951 * pitchDeg;
-            rollDeg = 57.29577951 * rollDeg;
+            // Rad2Deg is 180 / pi; heading ends in 0..360 degrees.
+            headingDeg = GlobalConstants.Rad2Deg * headingDeg;
+            pitchDeg = GlobalConstants.Rad2Deg * pitchDeg;
+            rollDeg = GlobalConstants.Rad2Deg * rollDeg;
         }
 
 
