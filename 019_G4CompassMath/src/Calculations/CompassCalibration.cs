@@ -1617,7 +1617,7 @@ namespace G4CompassMath.Calculations
             double slopeE = (err2 - err1) / (goodIndex2 - goodIndex1);
             for (int n = goodIndex1 + 1; n < goodIndex2; n++)
             {
-                pline.CheckPlotPolyLineList[n % 36].ErrorInDegrees = err1 + (double)slopeE * (n - goodIndex1);
+                pline.CheckPlotPolyLineList[n % 36].ErrorInDegrees = err1 + slopeE * (n - goodIndex1);
             }
         }
 
@@ -1706,7 +1706,7 @@ namespace G4CompassMath.Calculations
                     point.ErrorInDegrees = Double.NaN;
                     continue;
                 }
-                point.ErrorInDegrees = (Math.Atan((double)coarseOrientationError.Average() / 100.0)) * GlobalConstants.Rad2Deg;
+                point.ErrorInDegrees = (Math.Atan(coarseOrientationError.Average() / 100.0)) * GlobalConstants.Rad2Deg;
                 double absErr = point.ErrorInDegrees;
                 if (absErr < 0)
                 {
