@@ -743,8 +743,7 @@ namespace AxComponents3
             {
                 throw new AxHost.InvalidActiveXStateException("get_Lines", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            Components3.Line ret = this.ocx.get_Lines(index);
-            return ret;
+            return this.ocx.get_Lines(index);
         }
 
         /// <summary>
@@ -769,8 +768,7 @@ namespace AxComponents3
             {
                 throw new AxHost.InvalidActiveXStateException("AddLine", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            Components3.Line ret = this.ocx.AddLine(szName, cColor, nLineStyle);
-            return ret;
+            return this.ocx.AddLine(szName, cColor, nLineStyle);
         }
 
         /// <summary>
