@@ -51,8 +51,8 @@ namespace Colibri.Vybrid
     /// The backlight is PWM1 and the beeper PWM4; the beeper starts at 0% duty so it stays silent
     /// until Beep is called.
     /// </summary>
-    private static PwmPin pinLcdBrightness = new PwmPin(PwnPinConstants.CHANNEL1, 1000, 50, SodimmPins.LCD_BRIGHT_ADJ, 1);
-    private static PwmPin pinBeeper = new PwmPin(PwnPinConstants.CHANNEL4, 1000, 0, SodimmPins.SPARE_PWM, 1);
+    private static PwmPin pinLcdBrightness = new PwmPin(PwmPinConstants.CHANNEL1, 1000, 50, SodimmPins.LCD_BRIGHT_ADJ, 1);
+    private static PwmPin pinBeeper = new PwmPin(PwmPinConstants.CHANNEL4, 1000, 0, SodimmPins.SPARE_PWM, 1);
     private static Keypad keypad = new Keypad();
     private static BtModem btModem = new BtModem(on => PowerBluetooth = on, OpenBluetoothPort, BluetoothFactoryReset);
     private static PowerButton powerButton = new PowerButton();

@@ -4,14 +4,14 @@ using Briteza.Vyb.Imports;
 
 namespace Colibri.Vybrid
 {
-  class PwnPinConstants
+  class PwmPinConstants
   {
     public const string CHANNEL1 = "PWM1";
     public const string CHANNEL2 = "PWM2";
     public const string CHANNEL3 = "PWM3";
     public const string CHANNEL4 = "PWM4";
 
-    public const uint MIN_FREG = 1000;
+    public const uint MIN_FREQ = 1000;
     public const uint MAX_FREQ = 10000;
     public const uint MAX_DUTYCYCLE = 65536;
   }
@@ -64,13 +64,13 @@ namespace Colibri.Vybrid
     private void SetDutyCycle(uint dutyCyclePercent)
     {
       // Percent scales to 0..65536, e.g. 50 gives 32768 and 100 gives 65536.
-      this.pwmDutyCycle = Convert.ToUInt32((dutyCyclePercent / 100.00) * PwnPinConstants.MAX_DUTYCYCLE);
+      this.pwmDutyCycle = Convert.ToUInt32((dutyCyclePercent / 100.00) * PwmPinConstants.MAX_DUTYCYCLE);
     }
 
     private uint GetDutyCyclePercentage()
     {
       // The reverse rounds through double, so 50 gives back 50.
-      return Convert.ToUInt32(((double)pwmDutyCycle / Convert.ToDouble(PwnPinConstants.MAX_DUTYCYCLE)) * 100.00);
+      return Convert.ToUInt32(((double)pwmDutyCycle / Convert.ToDouble(PwmPinConstants.MAX_DUTYCYCLE)) * 100.00);
     }
 
     internal void DeInit()
