@@ -14,87 +14,87 @@ namespace Colibri
 	    #region Public
 
 #if DEBUG
-        private const string _p0_ = "CebsDesktop.dll";
+        private const string BoardDll = "CebsDesktop.dll";
 #else
-        private const string _p0_ = "BritezaAllLibrariesDll.dll";
+        private const string BoardDll = "BritezaAllLibrariesDll.dll";
 #endif
 
         // All PWMs
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         internal static extern IntPtr Pwm_Init([MarshalAs(UnmanagedType.LPWStr)] string portName);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         internal static extern bool Pwm_Deinit(IntPtr hPort);
 
-        [DllImport(_p0_)]
+        [DllImport(BoardDll)]
         internal static extern bool Pwm_Open(IntPtr hPort);
 
-        [DllImport(_p0_)]
+        [DllImport(BoardDll)]
         internal static extern bool Pwm_SetPwm(IntPtr hPort, int freq, int duty);
 
-        [DllImport(_p0_)]
+        [DllImport(BoardDll)]
         internal static extern bool Pwm_Close(IntPtr hPort);
 
 
         // Interrupts
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern IntPtr Int_Init();
 
-	    [DllImport(_p0_, CharSet = CharSet.Auto)]
+	    [DllImport(BoardDll, CharSet = CharSet.Auto)]
 	    private static extern bool Int_Deinit(IntPtr hInt);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern int Int_RequestSysInterrupt(IntPtr hInt, int irq);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern bool Int_InterruptInitialize(IntPtr hInt, int irq, IntPtr eventHandle, IntPtr data, int dataSize);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern void Int_InterruptDone(IntPtr hInt, int irq);
 
-	    [DllImport(_p0_, CharSet = CharSet.Auto)]
+	    [DllImport(BoardDll, CharSet = CharSet.Auto)]
 	    public static extern void Int_InterruptDisable(IntPtr hInt, int irq);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern bool Int_ReleaseSysIntr(IntPtr hInt, int systemInterrupt);
 
 
         // GPIO
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern IntPtr Gpio_Init([MarshalAs(UnmanagedType.LPWStr)] string registryPath);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern bool Gpio_Deinit(IntPtr hGpio);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern bool Gpio_Open(IntPtr hGpio);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern bool Gpio_Close(IntPtr hGpio);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern void Gpio_SetDir(IntPtr hGpio, int io, bool dirOut);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern void Gpio_SetLevel(IntPtr hGpio, int io, bool level);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern bool Gpio_GetLevel(IntPtr hGpio, int io);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern void Gpio_ConfigureAsGpio(IntPtr hGpio, int io);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern int Gpio_NormalizeIo(int io);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         private static extern bool Gpio_SetConfigString(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, [MarshalAs(UnmanagedType.LPWStr)] string value, int storageType);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern uint Gpio_GetConfigString(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, [MarshalAs(UnmanagedType.LPWStr)] string pValue, int maxBytes);
 
-        [DllImport(_p0_, CharSet = CharSet.Auto)]
+        [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern uint Gpio_GetConfigInt(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, byte[] result);
 
 
