@@ -66,7 +66,6 @@ namespace TalteVan.Clients.Wpf.Export
         /// </summary>
         public List<MLArray> Export()
         {
-            var ql = _exportParameters;
             var measurementSamples = _exportSamples.ToList();
 
             var matlabOutputData = new List<MLArray>();
@@ -74,7 +73,7 @@ namespace TalteVan.Clients.Wpf.Export
             var longitudes = new List<double>();
 
             // Define a Parameter group structure
-            var groupOrderedByName = ql.GroupBy(p => p.Group.InvariantName).OrderBy(g => g.Key).ToArray();
+            var groupOrderedByName = _exportParameters.GroupBy(p => p.Group.InvariantName).OrderBy(g => g.Key).ToArray();
             foreach (var parameterGroup in groupOrderedByName)
             {
                 // Each group is a 1×1 struct, with a Units struct built alongside it.
@@ -564,14 +563,12 @@ namespace TalteVan.Clients.Wpf.Export
 
             var screeningMatLabStructure = new MLStructure("Screening", new[] { 1, 1 });
             screeningMatLabStructure["MinCellSnr"] = new MLDouble("", new double[1] { 1d }, 1);
-            var screeningGroup = screeningMatLabStructure;
 
             var correctionsMatLabStructure = new MLStructure("Corrections", new[] { 1, 1 });
             correctionsMatLabStructure["HeadingCorrection"] = new MLDouble("", new double[1], 1);
-            var correctionsGroup = correctionsMatLabStructure;
 
-            processingMatLabStructure["Screening", 0] = screeningGroup;
-            processingMatLabStructure["Corrections", 0] = correctionsGroup;
+            processingMatLabStructure["Screening", 0] = screeningMatLabStructure;
+            processingMatLabStructure["Corrections", 0] = correctionsMatLabStructure;
 
             return processingMatLabStructure;
         }
@@ -589,9 +586,8 @@ namespace TalteVan.Clients.Wpf.Export
             frequencyMatLabStructure["F0", 0] = new MLInt32("", new[] { 3000 }, 1);
             frequencyMatLabStructure["F1", 0] = new MLInt32("", new[] { 3000 }, 1);
             frequencyMatLabStructure["F2", 0] = new MLInt32("", new[] { 0 }, 1);
-            var frequencyGroup = frequencyMatLabStructure;
 
-            systemHwMatLabStructure["Frequency", 0] = frequencyGroup;
+            systemHwMatLabStructure["Frequency", 0] = frequencyMatLabStructure;
 
             int firmwareInteger = measurement.TransectSetup.SystemInformation.InstrumentVersion;
 
