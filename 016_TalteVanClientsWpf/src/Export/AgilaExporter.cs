@@ -67,7 +67,7 @@ namespace TalteVan.Clients.Wpf.Export
             double cumulativeDistanceGga = 0.0d;
             // This starts as TransectSection, so an Idle first sample resets totals that are already
             // zero. It is the previous sample's type and is updated on 141 for every sample.
-            MovingBoatSampleType lastGoodSampleType = MovingBoatSampleType.TransectSection;
+            MovingBoatSampleType previousSampleType = MovingBoatSampleType.TransectSection;
             // The file opens with the site comments line, then a blank line, then a fixed header
             // line. The per-sample blocks follow.
             string output = selectedAdcpMeasurement.TransectSetup.SiteInformation.Comments;
@@ -145,7 +145,7 @@ namespace TalteVan.Clients.Wpf.Export
                 // an Idle one. Because the check runs before the add, the Idle sample's own
                 // distance becomes the first term of the new total. The same rule, with the same
                 // order, is repeated for the GGA total on 139.
-                if (lastGoodSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
+                if (previousSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
                     cumulativeDistanceTransect = 0.0d;
                 cumulativeDistanceTransect += distanceEnsembleValue;
 
@@ -171,12 +171,12 @@ namespace TalteVan.Clients.Wpf.Export
                 // Each sample's GGA distance is converted to metres, like the bottom-track
                 // total on 119.
                 double distanceEnsembleValueGga = ((IUnitOfMeasurement)MeasurementTypeImplementations.LengthMeasurementType.MeterUnit).ConvertFromBaseUnit(distanceEnsembleGga);
-                if (lastGoodSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
+                if (previousSampleType == MovingBoatSampleType.TransectSection && sample.SampleType == MovingBoatSampleType.Idle)
                     cumulativeDistanceGga = 0.0d;
                 // This must stay after both reset checks, because the GGA check on 139 has to
-                // compare against the previous sample's type, not the current one. Despite its
-                // name, it holds the previous sample's type whether or not that sample was valid.
-                lastGoodSampleType = sample.SampleType;
+                // compare against the previous sample's type, not the current one. It holds
+                // the previous sample's type whether or not that sample was valid.
+                previousSampleType = sample.SampleType;
                 cumulativeDistanceGga += distanceEnsembleValueGga;
                 output += $" {cumulativeDistanceGga.ToString("F" + Units.Measurements.Distance.DisplayDecimals, numberFormat)}";
                 output += $" {numberFormat.NaNSymbol}"; // Magnetic Course
