@@ -207,8 +207,8 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Chart
                     // negated, so 2 decimals. A spacing of 50 gives log10(0.5) ≈ -0.3, truncated
                     // to 0, so 0 decimals. The lower bound of 0 keeps the digit count valid for
                     // large spacings.
-                    double temp = Math.Max(0, -(int)Math.Log10((spacing / 100)));
-                    zRange = new Range(Math.Round(zRange.Min, (int)temp), Math.Round(zRange.Max, (int)temp));
+                    double decimals = Math.Max(0, -(int)Math.Log10((spacing / 100)));
+                    zRange = new Range(Math.Round(zRange.Min, (int)decimals), Math.Round(zRange.Max, (int)decimals));
                 }
             }
 
