@@ -267,17 +267,17 @@ namespace TalteVan.UI.Views.Files
         private void PdfMakeAirPressureMeasurementsTable(Section section, int numberOfAirPressureMeasurements, DateTime[] pressureTime)
         {
             section.AddParagraph(" ");
-            var tbl2 = section.AddTable();
-            tbl2.Rows.Height = 16.0;
+            var table = section.AddTable();
+            table.Rows.Height = 16.0;
             // The columns total 16 cm (2 + 2 + 6 + 4 + 2). The title merges cells 1 to 3, which is
             // 2 + 6 + 4 = 12 cm, matching the 12.0 passed for the image title.
-            tbl2.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
-            tbl2.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
-            tbl2.AddColumn(Unit.FromCentimeter(6.0)).Format.Alignment = ParagraphAlignment.Center;
-            tbl2.AddColumn(Unit.FromCentimeter(4.0)).Format.Alignment = ParagraphAlignment.Center;
-            tbl2.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
+            table.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
+            table.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
+            table.AddColumn(Unit.FromCentimeter(6.0)).Format.Alignment = ParagraphAlignment.Center;
+            table.AddColumn(Unit.FromCentimeter(4.0)).Format.Alignment = ParagraphAlignment.Center;
+            table.AddColumn(Unit.FromCentimeter(2.0)).Format.Alignment = ParagraphAlignment.Center;
 
-            var r = tbl2.AddRow();
+            var r = table.AddRow();
             r.Cells[1].MergeRight = 2;
             if (!_isUnwritableCharacters)
             {
@@ -296,7 +296,7 @@ namespace TalteVan.UI.Views.Files
             // With a count of zero, no data rows are added and r still refers to the title row.
             for (var i = 0; i < numberOfAirPressureMeasurements; ++i)
             {
-                r = tbl2.AddRow();
+                r = table.AddRow();
                 // Rows are numbered from 1 for display, while the arrays are indexed from 0.
                 r.Cells[1].AddParagraph((i + 1).ToString()).Format.Font.Size = 8.0;
                 // Times are formatted with the current culture, so the text in the report follows
