@@ -92,7 +92,7 @@ namespace TalteVan.UI.Views.LabAdv.DocumentView.Charting
             {
                 var truncatedData = new AppendOnlyArray<double[]>();
 
-                for (int i = _data.Length - 200; i < _data.Length; i++)
+                for (int i = _data.Length - LabAdvUtilities.NumberOfRealTimeSamplesToDisplay; i < _data.Length; i++)
                 {
                     truncatedData.Append(_data[i]);
                 }

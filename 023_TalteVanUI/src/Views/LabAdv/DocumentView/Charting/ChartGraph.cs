@@ -26,7 +26,7 @@ namespace TalteVan.UI.Views.LabAdv.DocumentView.Charting
             };
 
             //set the default size here so at lease something is shown during initial load
-            SetValue(Viewport2D.ContentBoundsProperty, new DataRect(0, _currentDatatMinY, 200, _currentDataMaxY));
+            SetValue(Viewport2D.ContentBoundsProperty, new DataRect(0, _currentDatatMinY, LabAdvUtilities.NumberOfRealTimeSamplesToDisplay, _currentDataMaxY));
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace TalteVan.UI.Views.LabAdv.DocumentView.Charting
             int count = data.Length;
             if (count < 1) return NewBlankImage();
 
-            const int pointsInPlot = 200;
+            const int pointsInPlot = LabAdvUtilities.NumberOfRealTimeSamplesToDisplay;
 
             // Only the last 200 samples are drawn: with 350 samples, index is 150 and x runs
             // 0..199.
