@@ -124,7 +124,7 @@ namespace TalteVan.Framework.FlowCalculations
 
       double w, x;
       int n;
-      int numverticals = 0;
+      int emptyVerticals = 0;
       for (int i = 0; i < stations.Count; i++)
       {
         ud = 0;
@@ -149,7 +149,7 @@ namespace TalteVan.Framework.FlowCalculations
         //Don't use empty verticals in the calculations
         if (depth == 0 || panels[i].Width == 0 || meanVelocity.X == 0 || Double.IsNaN(meanVelocity.X))
         {
-          numverticals++; //Reduces number of verticals than what is displayed in the GUI
+          emptyVerticals++; //Reduces number of verticals than what is displayed in the GUI
           continue;
         }
 
@@ -211,8 +211,8 @@ namespace TalteVan.Framework.FlowCalculations
       }
 
       // This is the count of verticals that were not skipped as empty.
-      double dummy = ( (double)(stations.Count-numverticals) );
-      if ( dummy > 1 )
+      double usedVerticals = ( (double)(stations.Count-emptyVerticals) );
+      if ( usedVerticals > 1 )
       {
         // Overall = sqrt(UnVa² + Ua² + Σ(q²·(Ub² + ud² + x)) / (Σq)²).
         UncertaintyOverall = (sumqu == 0) ? Double.NaN : Math.Sqrt(UnVa * UnVa + Ua * Ua + un / (sumqu * sumqu));
@@ -220,9 +220,9 @@ namespace TalteVan.Framework.FlowCalculations
         if ((type == TUncertaintyCalculation.Overall))
         {
           // The per-vertical sums become means over the verticals that were used.
-          AvgXd /= dummy;
-          AvgXe /= dummy;
-          AvgXp /= dummy;
+          AvgXd /= usedVerticals;
+          AvgXe /= usedVerticals;
+          AvgXp /= usedVerticals;
         }
           
       }

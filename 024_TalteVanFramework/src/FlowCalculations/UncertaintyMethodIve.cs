@@ -141,7 +141,7 @@ namespace TalteVan.Framework.FlowCalculations
       double Ufracd;                      //Error contribution from the flow/depth fraction of discharge
       double u = 0;                     //Discharge of the vertical
       double sumq = 0;                    //Sum of discharges
-      int numverticals = 0;
+      int emptyVerticals = 0;
 
       if ((type == TUncertaintyCalculation.Overall) || (type == TUncertaintyCalculation.DueToSystematicBias))
       {
@@ -192,7 +192,7 @@ namespace TalteVan.Framework.FlowCalculations
         //Don't use empty panels in the calculations
         if ((GlobalUtilities.DoublesAreEqual(panels[n].Discharge, 0)) || (Double.IsNaN(panels[n].Discharge)))
         {
-          numverticals++; //Reduces number of verticals than what is displayed in the GUI
+          emptyVerticals++; //Reduces number of verticals than what is displayed in the GUI
           continue;
         }
 
@@ -218,7 +218,7 @@ namespace TalteVan.Framework.FlowCalculations
       }
 
       // total uncertainty
-      if ((double)(stations.Count - numverticals) > 1)
+      if ((double)(stations.Count - emptyVerticals) > 1)
       {
         // Overall = sqrt(Ua² + Σ(q²·(Uw² + Ufracd² + Ufracv²)) / (Σq)²). It is NaN when Σq is
         // zero.
