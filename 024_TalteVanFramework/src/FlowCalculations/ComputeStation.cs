@@ -117,11 +117,11 @@ namespace TalteVan.Framework.FlowCalculations
       BeamData overallAverage = BeamData.UndefinedValue;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.Calculations.Snr).ToArray();
+        var snrs = station.PointMeasurements.Select(m => m.Calculations.Snr).ToArray();
         overallAverage = new BeamData(
-          SmartQCSnr.Mean(temp.Select(b => b.Beam0)),
-          SmartQCSnr.Mean(temp.Select(b => b.Beam1)),
-          SmartQCSnr.Mean(temp.Select(b => b.Beam2)));
+          SmartQCSnr.Mean(snrs.Select(b => b.Beam0)),
+          SmartQCSnr.Mean(snrs.Select(b => b.Beam1)),
+          SmartQCSnr.Mean(snrs.Select(b => b.Beam2)));
       }
 
       return overallAverage;
@@ -136,8 +136,8 @@ namespace TalteVan.Framework.FlowCalculations
       int spikes = 0;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.Calculations.Spikes);
-        spikes = temp.Sum();
+        var spikeCounts = station.PointMeasurements.Select(m => m.Calculations.Spikes);
+        spikes = spikeCounts.Sum();
       }
 
       return spikes;
@@ -153,8 +153,8 @@ namespace TalteVan.Framework.FlowCalculations
       double overallAverage = double.NaN;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.SampleStatistics.Temperature.Average);
-        overallAverage = temp.Average();
+        var temperatures = station.PointMeasurements.Select(m => m.SampleStatistics.Temperature.Average);
+        overallAverage = temperatures.Average();
       }
 
       return overallAverage;
@@ -170,8 +170,8 @@ namespace TalteVan.Framework.FlowCalculations
       double overallAverage = double.NaN;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.Calculations.Tilt);
-        overallAverage = temp.Average();
+        var tilts = station.PointMeasurements.Select(m => m.Calculations.Tilt);
+        overallAverage = tilts.Average();
       }
 
       return overallAverage;
@@ -258,8 +258,8 @@ namespace TalteVan.Framework.FlowCalculations
       double overallAverage = double.NaN;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.Calculations.FlowAngle);
-        overallAverage = temp.Average();
+        var flowAngles = station.PointMeasurements.Select(m => m.Calculations.FlowAngle);
+        overallAverage = flowAngles.Average();
       }
 
       return overallAverage;
@@ -274,11 +274,11 @@ namespace TalteVan.Framework.FlowCalculations
       XyzData overallAverage = XyzData.UndefinedValue;
       if (station.PointMeasurements.Any())
       {
-        var temp = station.PointMeasurements.Select(m => m.Calculations.VelocityStandardError);
+        var standardErrors = station.PointMeasurements.Select(m => m.Calculations.VelocityStandardError);
         overallAverage = new XyzData(
-          temp.Average(v => v.X),
-          temp.Average(v => v.Y),
-          temp.Average(v => v.Z));
+          standardErrors.Average(v => v.X),
+          standardErrors.Average(v => v.Y),
+          standardErrors.Average(v => v.Z));
       }
 
       return overallAverage;
