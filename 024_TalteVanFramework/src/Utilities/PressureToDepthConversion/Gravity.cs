@@ -16,11 +16,11 @@ namespace Taltevan.Framework.Utilities.PressureToDepthConversion
             var gfac = (Math.Pow(7.292115e-5, 2) * Math.Pow(6378137, 2) * 6356752.3142) /
                        3986004.418e8;
 
-            var tmp1 = (1 + (0.001931852639275089 * gsin2));
+            var numerator = (1 + (0.001931852639275089 * gsin2));
 
-            var tmp2 = Math.Sqrt(1 - (0.00669437999014 * gsin2));
+            var denominator = Math.Sqrt(1 - (0.00669437999014 * gsin2));
 
-            var glat45 = 9.7803253359 * (tmp1 / tmp2);
+            var glat45 = 9.7803253359 * (numerator / denominator);
 
             // This is a second-order correction for altitude, so gravity falls as altitude grows.
             var gpress = glat45 * (1 - 3.135711885774796e-7 *
