@@ -140,8 +140,8 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
             {
                 // The device time is only labelled as UTC, not converted, in line with the other
                 // imported times.
-                var tmp = new FlowTracker1BeamCheckResult(bcr, DateTimeKind.Utc);
-                DataFile.BeamChecks.Add(new BeamCheckSummary(tmp));
+                var beamCheckResult = new FlowTracker1BeamCheckResult(bcr, DateTimeKind.Utc);
+                DataFile.BeamChecks.Add(new BeamCheckSummary(beamCheckResult));
             }
         }
 
@@ -584,9 +584,9 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
         {
             foreach (var sd in Dis.SupplementalData)
             {
-                SupplementalDataRecord tmp = sd.Clone();
-                tmp.Time = DateTime.SpecifyKind(tmp.Time, DateTimeKind.Utc);
-                DataFile.SupplementalData.Add(tmp);
+                SupplementalDataRecord record = sd.Clone();
+                record.Time = DateTime.SpecifyKind(record.Time, DateTimeKind.Utc);
+                DataFile.SupplementalData.Add(record);
             }
         }
 

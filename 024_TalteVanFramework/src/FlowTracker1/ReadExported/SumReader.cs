@@ -67,7 +67,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
         private static bool IsNewInputSection(string line, ref SumSection section)
         {
-            SumSection temp = section;
+            SumSection previousSection = section;
 
             // A line starting "#  St" opens the header; a following line starting "() " is the
             // units line, after which every non-blank line is a data row.
@@ -78,7 +78,7 @@ namespace TalteVan.Framework.FlowTracker1.ReadExported
 
             // Reports true only when the section changed, so marker lines are never parsed as
             // data.
-            return temp != section;
+            return previousSection != section;
         }
     }
 }
