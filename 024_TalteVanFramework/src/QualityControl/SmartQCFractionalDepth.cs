@@ -18,7 +18,7 @@ namespace TalteVan.Framework.QualityControl
             var warnFlags = QualityControlWarnings.None;
             // 0 and 1 are both accepted. A NaN depth fails both comparisons and never warns. A
             // null measurement throws here, unlike the boundary check.
-            if (pointMeasurement.FractionalDepth < 0 || pointMeasurement.FractionalDepth > 1)
+            if (pointMeasurement.FractionalDepth < SmartQCConstants.FractionalDepthMinimumThreshold || pointMeasurement.FractionalDepth > SmartQCConstants.FractionalDepthMaximumThreshold)
                 warnFlags |= QualityControlWarnings.FractionalDepthOutOfRange;
             return warnFlags;
         }

@@ -26,7 +26,7 @@ namespace TalteVan.Framework.QualityControl
 
                 var proposedDepth = DetermineReferenceForEffectiveDepthCheck(locationOrigin, transectOrigin, location, effectiveDepth, proposedLocationX);
 
-                var absoluteChangeThreshold = 0.2; // cm
+                var absoluteChangeThreshold = SmartQCConstants.AbsoluteDepthChangeAlwaysOk; // cm
 
                 var absoluteChange = Math.Abs(proposedEffectiveDepth - proposedDepth);
                 // If the reference depth is NaN, both comparisons are false and no warning is

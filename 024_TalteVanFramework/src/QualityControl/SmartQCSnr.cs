@@ -48,8 +48,8 @@ namespace TalteVan.Framework.QualityControl
                 snrWarning |= SmartQCSnr.CheckForSnrWarningSnrDiffersBetweenBeams(smartQCUserSettings.SnrThreshold, data);
 
                 // Flag when single beam varies more than 5 dB
-                if ((snr.Beam0.StandardDeviation > 5) || (snr.Beam1.StandardDeviation > 5) ||
-                    ((snr.GetBeamCount() == 3) && (snr.Beam2.StandardDeviation > 5)))
+                if ((snr.Beam0.StandardDeviation > SmartQCConstants.MaxSnrStdDeviation) || (snr.Beam1.StandardDeviation > SmartQCConstants.MaxSnrStdDeviation) ||
+                    ((snr.GetBeamCount() == 3) && (snr.Beam2.StandardDeviation > SmartQCConstants.MaxSnrStdDeviation)))
                 {
                     snrWarning |= QualityControlWarnings.SingleBeamSnrVariation;
                 }

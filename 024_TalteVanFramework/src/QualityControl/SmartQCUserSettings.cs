@@ -57,7 +57,7 @@ namespace TalteVan.Framework.QualityControl
         /// angle 5.
         /// </summary>
         public SmartQCUserSettings()
-            : this(10, 0.01, 10, 20, 100, 50, 10, 5)
+            : this(SmartQCConstants.SnrDefaultThreshold, SmartQCConstants.VelocityStandardErrorDefaultThreshold, SmartQCConstants.PercentOfSpikesDefaultThreshold, SmartQCConstants.VelocityAngleDefaultThreshold, SmartQCConstants.PercentLocationChangeDefaultThreshold, SmartQCConstants.PercentDepthChangeDefaultThreshold, SmartQCConstants.PercentOfSectionDischargeDefaultThreshold, SmartQCConstants.WadingRodAngleDefaultThreshold)
         {
         }
 

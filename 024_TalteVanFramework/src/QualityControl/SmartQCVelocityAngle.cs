@@ -20,7 +20,7 @@ namespace TalteVan.Framework.QualityControl
         return qualityControlWarning;
       // Angles are only trusted once the X velocity is at least 0.02 in magnitude; below that a
       // tiny X makes the angle swing wildly.
-      if (Math.Abs(pointMeasurement.Calculations.Velocity.X) >= 0.02)
+      if (Math.Abs(pointMeasurement.Calculations.Velocity.X) >= SmartQCConstants.MinVelocityAngleCheck)
       {
         var angle = pointMeasurement.Calculations.Velocity.XyAngle();
         // The sign of the angle only gives the side of the heading, so both sides are compared

@@ -37,7 +37,7 @@ namespace TalteVan.Framework.QualityControl
       var sampleSize = velX.Length;
       var velMask = new bool[sampleSize];
       // Fewer than 10 samples give quartiles too unreliable to fence, so nothing is masked.
-      if (sampleSize >= 10)
+      if (sampleSize >= SmartQCConstants.MinPointsToEnableSpikeFiltering)
       {
         SetVelocityMaskSpikeLimits(velX, velY, velZ, out var lowerLimit, out var upperLimit);
         for (var i = 0; i < sampleSize; i++)

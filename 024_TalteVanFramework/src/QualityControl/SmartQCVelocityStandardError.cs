@@ -19,8 +19,8 @@ namespace TalteVan.Framework.QualityControl
         return qualityControlWarning;
       var threshold = UpdateThreshold(dataFile, smartQCUserSettings.VelocityStandardErrorThreshold);
       // The threshold is never below 5 percent of the X velocity, e.g. 0.6 gives a floor of 0.03.
-      if (pointMeasurement.Calculations.Velocity.X * 5.0 / 100.0 > threshold)
-        threshold = pointMeasurement.Calculations.Velocity.X * 5.0 / 100.0;
+      if (pointMeasurement.Calculations.Velocity.X * SmartQCConstants.MaxStdErrorPercent / 100.0 > threshold)
+        threshold = pointMeasurement.Calculations.Velocity.X * SmartQCConstants.MaxStdErrorPercent / 100.0;
       var despikedVelocityX = pointMeasurement.SampleStatistics.DespikedVelocity.X;
       var despikedVelocityStandardError = despikedVelocityX.StandardDeviation / Math.Sqrt(despikedVelocityX.Count);
       // A zero standard error means no variation at all, which is also treated as bad data.
@@ -60,13 +60,13 @@ namespace TalteVan.Framework.QualityControl
     private static double UpdateThreshold(Data.DataFile dataFile, double threshold)
     {
       var validStationCount = dataFile.Stations.Where(s => s.VelocityMethod != Data.VelocityMethod.None).Count();
-      if (validStationCount >= 3)
+      if (validStationCount >= SmartQCConstants.MinStationsQCStats)
       {
         var stationError = StandardErrorOfSection(dataFile);
         if (stationError > threshold)
           threshold += stationError;
-        if (threshold > 0.25)
-          threshold = 0.25;
+        if (threshold > SmartQCConstants.VelocityStandardErrorMaximumThreshold)
+          threshold = SmartQCConstants.VelocityStandardErrorMaximumThreshold;
       }
       return threshold;
     }
