@@ -111,7 +111,7 @@ namespace TalteVan.Framework.Data.MovingBoat
         /// first loaded, not the time of use; its NaN flow stands for a flow that has not been
         /// estimated.
         /// </summary>
-        public static Edge Blank = new Edge(0, EdgeMethod.Slope, double.NaN, 10, true, 0, DateTime.UtcNow, 0.3535);
+        public static Edge Blank = new Edge(0, EdgeMethod.Slope, double.NaN, 10, true, 0, DateTime.UtcNow, FrameworkConstants.DefaultUserEdgeCoefficient);
         /// <summary>
         /// Gets an instance of the class from a property bag.
         /// </summary>
@@ -125,7 +125,7 @@ namespace TalteVan.Framework.Data.MovingBoat
             propertyBag.GetBool(nameof(Edge.ShowEdgeDialog)),
             propertyBag.GetValueWithUnits(nameof(Edge.GaugeHeight), MeasurementTypes.Length, 0),
             propertyBag.GetDateTime(nameof(Edge.GaugeHeightObservationTime), DateTime.UtcNow),
-            propertyBag.GetDouble(nameof(Edge.UserEdgeCoefficient), 0.3535))
+            propertyBag.GetDouble(nameof(Edge.UserEdgeCoefficient), FrameworkConstants.DefaultUserEdgeCoefficient))
         {
         }
 
