@@ -43,33 +43,33 @@ namespace TalteVan.Framework.FlowCalculations
 
         /// <summary>
         /// Keeps samples where both beam SNRs are at least 1.75, then takes the median X and Y
-        /// velocity on their own and returns their magnitude. Despite the name, the array is not
-        /// sorted here; each axis is sorted below.
+        /// velocity on their own and returns their magnitude. The array is not sorted here; each
+        /// axis is sorted below.
         /// </summary>
         public static double ComputeFilteredWaterSpeedFromSamples(IList<ISampleBase> samples)
         {
-            ISampleBase[] sortedGoodSamples = samples.Where(s => s.Adv.Snr.Beam0 >= 1.75 && s.Adv.Snr.Beam1 >= 1.75)
+            ISampleBase[] goodSamples = samples.Where(s => s.Adv.Snr.Beam0 >= 1.75 && s.Adv.Snr.Beam1 >= 1.75)
                 .ToArray();
 
-            if (sortedGoodSamples.Length < MinGoodSamples)
+            if (goodSamples.Length < MinGoodSamples)
                 return Double.NaN;
             
             // With an even count the median is the mean of the two middle values. Example: 4
             // values skip 4/2-1=1 and take 2, which are elements 1 and 2. With 5 values, skip 2
             // and take 1, which is the middle element.
-            int sampleAveragingWindowSize = (sortedGoodSamples.Length % 2 == 0) ? 2 : 1;
+            int sampleAveragingWindowSize = (goodSamples.Length % 2 == 0) ? 2 : 1;
 
-            double sortedXMedian = sortedGoodSamples
+            double sortedXMedian = goodSamples
                         .Select(s => s.Adv.Velocity.X)
                         .OrderBy(v => v)
-                        .Skip(((sortedGoodSamples.Length / 2)) - (sampleAveragingWindowSize - 1))
+                        .Skip(((goodSamples.Length / 2)) - (sampleAveragingWindowSize - 1))
                         .Take(sampleAveragingWindowSize)
                         .Average();
 
-            double sortedYMedian = sortedGoodSamples
+            double sortedYMedian = goodSamples
                         .Select(s => s.Adv.Velocity.Y)
                         .OrderBy(v => v)
-                        .Skip(((sortedGoodSamples.Length / 2)) - (sampleAveragingWindowSize - 1))
+                        .Skip(((goodSamples.Length / 2)) - (sampleAveragingWindowSize - 1))
                         .Take(sampleAveragingWindowSize)
                         .Average();
 

@@ -451,15 +451,15 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
 
                 var topZResidualsSum = topZResiduals.Sum();
 
-                // Despite the name, this is the middle of the valid bins. For example, 9 valid
+                // This is the middle of the valid bins. For example, 9 valid
                 // bins give index 4, so bins 3 and 4 are used.
-                var quarter = valid / 2;
+                var middle = valid / 2;
                 var bottomZResiduals = new[]
                 {
-                    validUnitNormalizedMedian[quarter - 1] -
-                    (fitData.Coefficient * Math.Pow(validUnitNormalizedZ[quarter - 1], fitData.Exponent)),
-                    validUnitNormalizedMedian[quarter] -
-                    (fitData.Coefficient * Math.Pow(validUnitNormalizedZ[quarter], fitData.Exponent))
+                    validUnitNormalizedMedian[middle - 1] -
+                    (fitData.Coefficient * Math.Pow(validUnitNormalizedZ[middle - 1], fitData.Exponent)),
+                    validUnitNormalizedMedian[middle] -
+                    (fitData.Coefficient * Math.Pow(validUnitNormalizedZ[middle], fitData.Exponent))
                 };
 
                 var bottomZResidualsSum = bottomZResiduals.Sum();

@@ -44,12 +44,12 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
             // With the compass on, velocities are read in instrument XYZ axes; otherwise in ENU
             // and projected onto the tagline.
             var coordEnumType = stationTable.StationSetup.EnableCompass ? CoordinateSystem.Xyz : CoordinateSystem.Enu;
-            // Despite its name, this holds an angle in radians, not a sine. The XYZ default of
+            // This holds an angle in radians, not a sine. The XYZ default of
             // 3π/2 is used as the projection angle directly.
-            double sinAlpha = 3 * Math.PI / 2;
+            double alpha = 3 * Math.PI / 2;
 
             if (coordEnumType == CoordinateSystem.Enu)
-                sinAlpha = Deg2Rad * (90 - taglineAzimuth);
+                alpha = Deg2Rad * (90 - taglineAzimuth);
 
             var sE = new StationaryExtrapData(numbOfProfiles, validCellCount);
 
@@ -79,7 +79,7 @@ namespace TalteVan.Framework.Calculations.ExtrapMethod
                         sE.NormalVelocity[i][countK] = Math.Sqrt(cellTrackX * cellTrackX + cellTrackY * cellTrackY) *
                                                        Math.Cos(flowAngleCorrection * Deg2Rad);
                     else
-                        sE.NormalVelocity[i][countK] = (-cellTrackX) * Math.Sin(sinAlpha) + cellTrackY * Math.Cos(sinAlpha);
+                        sE.NormalVelocity[i][countK] = (-cellTrackX) * Math.Sin(alpha) + cellTrackY * Math.Cos(alpha);
 
 
                     // Counts per packed slot, not per physical cell.

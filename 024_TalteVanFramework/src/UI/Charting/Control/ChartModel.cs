@@ -438,16 +438,16 @@ namespace TalteVan.Framework.UI.Charting.Control
                 if (dataRange.VerticalRange.Span == 0)
                     dataRange = new XyRange(dataRange.MinX, dataRange.MinY - 1, dataRange.MaxX, dataRange.MaxY + 1);
 
-                // Despite the name this is height divided by width in pixels, e.g. a 400x200 data
+                // This is height divided by width in pixels, e.g. a 400x200 data
                 // area gives 0.5 data units of height per unit of width.
-                var targetWidthToHeightRatio = (double) _frameConfiguration.Layout.DataHeight / _frameConfiguration.Layout.DataWidth;
+                var targetHeightToWidthRatio = (double) _frameConfiguration.Layout.DataHeight / _frameConfiguration.Layout.DataWidth;
                 // If the data's height-to-width ratio exceeds the pixel ratio the horizontal range
                 // is widened; otherwise the vertical one is, so data units stay equal in both
                 // directions.
-                if (dataRange.VerticalRange.Span / dataRange.HorizontalRange.Span > targetWidthToHeightRatio)
+                if (dataRange.VerticalRange.Span / dataRange.HorizontalRange.Span > targetHeightToWidthRatio)
                 {
                     // Too tall, expanding horizontally
-                    var newHorizontalSpan = dataRange.VerticalRange.Span / targetWidthToHeightRatio;
+                    var newHorizontalSpan = dataRange.VerticalRange.Span / targetHeightToWidthRatio;
                     // Resize factor is new span over old span, e.g. a vertical span of 10 with
                     // ratio 0.5 needs a horizontal span of 20, so a span-8 horizontal range is
                     // scaled by 2.5.
@@ -456,7 +456,7 @@ namespace TalteVan.Framework.UI.Charting.Control
                 else
                 {
                     // Too wide, expanding vertically
-                    var newVerticalSpan = dataRange.HorizontalRange.Span * targetWidthToHeightRatio;
+                    var newVerticalSpan = dataRange.HorizontalRange.Span * targetHeightToWidthRatio;
                     SetRanges(dataRange.HorizontalRange, dataRange.VerticalRange.GetResized(newVerticalSpan / dataRange.VerticalRange.Span), new Range(0, 100));
                 }
             }
