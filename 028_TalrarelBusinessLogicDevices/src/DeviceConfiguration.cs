@@ -423,7 +423,7 @@ namespace Talrarel.BusinessLogic.Devices
 
             // A nonzero byte means the option is enabled.
             this.IsEliteOptionEnabled =
-                0 != (byte)((PeldetroFixedValue)sensorInfo.get_Structures("Info")).Get("applicationOptions.enableIqElite", "", ScriptDataType.Uint8);
+                0 != (byte)sensorInfo.get_Structures("Info").Get("applicationOptions.enableIqElite", "", ScriptDataType.Uint8);
 
             this.IsAnalogOutputOptionEnabled = true;
 
@@ -432,7 +432,7 @@ namespace Talrarel.BusinessLogic.Devices
             if (this.InstrumentVersion >= MinimumPipeFirmwareVersion)                
             {
                 this.IsPipeOptionEnabled =
-                    0 != (byte)((PeldetroFixedValue)sensorInfo.get_Structures("Info")).Get("applicationOptions.enableIqPipe", "", ScriptDataType.Uint8);
+                    0 != (byte)sensorInfo.get_Structures("Info").Get("applicationOptions.enableIqPipe", "", ScriptDataType.Uint8);
             }
             else
             {
@@ -442,25 +442,25 @@ namespace Talrarel.BusinessLogic.Devices
             PeldetroFixedValue iqSetup = sensorInfo.get_Structures("IQSetup");
 
             this.StandardSettingsChanged =
-                0 != (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.standardSettingsChanged", "", ScriptDataType.Uint32);
+                0 != (int)iqSetup.Get("basicSetup.standardSettingsChanged", "", ScriptDataType.Uint32);
 
-            this.FileName = (string)((PeldetroFixedValue)iqSetup).Get("basicSetup.fileName", "", ScriptDataType.String);
+            this.FileName = (string)iqSetup.Get("basicSetup.fileName", "", ScriptDataType.String);
 
-            this.SiteName = (string)((PeldetroFixedValue)iqSetup).Get("basicSetup.siteName", "", ScriptDataType.String);
+            this.SiteName = (string)iqSetup.Get("basicSetup.siteName", "", ScriptDataType.String);
 
-            this.OperatorName = (string)GlobalUtilities.DbNullReplace(((PeldetroFixedValue)iqSetup).Get("basicSetup.operatorName", "", ScriptDataType.String), "");
+            this.OperatorName = (string)GlobalUtilities.DbNullReplace(iqSetup.Get("basicSetup.operatorName", "", ScriptDataType.String), "");
 
-            this.Comments = (string)((PeldetroFixedValue)iqSetup).Get("basicSetup.userComments", "", ScriptDataType.String);
+            this.Comments = (string)iqSetup.Get("basicSetup.userComments", "", ScriptDataType.String);
 
             this.SampleDuration =
-                (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.flowSampleDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                (int)iqSetup.Get("basicSetup.flowSampleDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
             this.SampleInterval =
-                (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.flowSampleInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                (int)iqSetup.Get("basicSetup.flowSampleInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 192)
             {
                 this.MaxFileSize =
-                    (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.maxFileSizeMB", "", ScriptDataType.Uint32);
+                    (int)iqSetup.Get("basicSetup.maxFileSizeMB", "", ScriptDataType.Uint32);
 
                 // The device stores megabytes, but this property holds tens of megabytes. Example:
                 // 2000 MB is read as 200 and written back as 2000. Values under 20 MB end up at 1,
@@ -482,51 +482,51 @@ namespace Talrarel.BusinessLogic.Devices
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 50)
             {
-                this.BatteryVoltage = (double)((PeldetroFixedValue)iqSetup).Get("basicSetup.batteryVoltage", "", ScriptDataType.Single);
-                this.BatteryCapacity = (double)((PeldetroFixedValue)iqSetup).Get("basicSetup.batteryCapacity", "", ScriptDataType.Single);
+                this.BatteryVoltage = (double)iqSetup.Get("basicSetup.batteryVoltage", "", ScriptDataType.Single);
+                this.BatteryCapacity = (double)iqSetup.Get("basicSetup.batteryCapacity", "", ScriptDataType.Single);
             }
             else
             {
                 this.BatteryVoltage = 12;
                 this.BatteryCapacity = 0;
             }
-            this.AlignSampleToHour = (AlignSampleToHour)(Int32)(int)((PeldetroFixedValue)iqSetup).Get("basicSetup.alignFlowSampleToHour", "", ScriptDataType.Uint32);
+            this.AlignSampleToHour = (AlignSampleToHour)(int)iqSetup.Get("basicSetup.alignFlowSampleToHour", "", ScriptDataType.Uint32);
 
             this.WaterSalinity =
-                (double)((PeldetroFixedValue)iqSetup).Get("basicSetup.userSalinity", BaseUnits.Salinity.IqUnitName, ScriptDataType.Single);
+                (double)iqSetup.Get("basicSetup.userSalinity", BaseUnits.Salinity.IqUnitName, ScriptDataType.Single);
 
             this.RecordSubsampleProfiles =
-                (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.RecordSubSampleProfiles", "", ScriptDataType.Uint32);
+                (int)iqSetup.Get("advancedSetup.RecordSubSampleProfiles", "", ScriptDataType.Uint32);
 
             this.SubSampleInterval =
-                (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.flowSubSampleInterval", "", ScriptDataType.Uint32);
+                (int)iqSetup.Get("advancedSetup.flowSubSampleInterval", "", ScriptDataType.Uint32);
 
             this.RecordAdpFile =
-                0 != (byte)((PeldetroFixedValue)iqSetup).Get("advancedSetup.RecordAdpFile", "", ScriptDataType.Uint8);
+                0 != (byte)iqSetup.Get("advancedSetup.RecordAdpFile", "", ScriptDataType.Uint8);
 
             this.RealTimeOutputType =
-                (RealTimeOutputType)(Int32)(int)((PeldetroFixedValue)iqSetup).Get("basicSetup.outputFormat", "", ScriptDataType.Uint32);
+                (RealTimeOutputType)(int)iqSetup.Get("basicSetup.outputFormat", "", ScriptDataType.Uint32);
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 160)
             {
                 // The percent value is read as a whole number into a double. SaveToDevice casts it
                 // back to int, so fractions are lost on a device round trip.
-                this.VerticalBeamPercentGood = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.minimumVbPercentGood",
+                this.VerticalBeamPercentGood = (int)iqSetup.Get("advancedSetup.minimumVbPercentGood",
                     "", ScriptDataType.Uint32);
-                this.MaxHoursNoPressureAdjust = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.maxHoursNoPressureAdjust",
+                this.MaxHoursNoPressureAdjust = (int)iqSetup.Get("advancedSetup.maxHoursNoPressureAdjust",
                     "", ScriptDataType.Uint32);
-                this.MaximumSystemTiltWarning = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.maxTiltWarning",
+                this.MaximumSystemTiltWarning = (int)iqSetup.Get("advancedSetup.maxTiltWarning",
                     "", ScriptDataType.Uint32);
                 // The device field is named in 0.1 degree steps, yet the default below is 0.2 and
                 // the file default is 20. Units are not converted in either direction, so check
                 // which scale a value uses before changing it.
-                this.MaximumSystemTiltChangeWarning = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.maxTiltChangeDeg01",
+                this.MaximumSystemTiltChangeWarning = (int)iqSetup.Get("advancedSetup.maxTiltChangeDeg01",
                     "", ScriptDataType.Uint32);
-                this.MaximumTemperatureWarning = (double)((PeldetroFixedValue)iqSetup).Get("advancedSetup.maxTemperatureWarning",
+                this.MaximumTemperatureWarning = (double)iqSetup.Get("advancedSetup.maxTemperatureWarning",
                     "", ScriptDataType.Single);
-                this.MinimumTemperatureWarning = (double)((PeldetroFixedValue)iqSetup).Get("advancedSetup.minTemperatureWarning",
+                this.MinimumTemperatureWarning = (double)iqSetup.Get("advancedSetup.minTemperatureWarning",
                     "", ScriptDataType.Single);
-                this.MaximumBeamSnrDifferenceWarning = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.snrDifferenceWarning",
+                this.MaximumBeamSnrDifferenceWarning = (int)iqSetup.Get("advancedSetup.snrDifferenceWarning",
                     "", ScriptDataType.Uint32);
             }
             else
@@ -542,9 +542,9 @@ namespace Talrarel.BusinessLogic.Devices
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 195)
             {
-                this.WaterDetectionMethod = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.waterDetectionMethod",
+                this.WaterDetectionMethod = (int)iqSetup.Get("advancedSetup.waterDetectionMethod",
                     "", ScriptDataType.Uint32);
-                this.WaterDetectionSnr = (int)((PeldetroFixedValue)iqSetup).Get("advancedSetup.waterDetectionSnr",
+                this.WaterDetectionSnr = (int)iqSetup.Get("advancedSetup.waterDetectionSnr",
                    "", ScriptDataType.Uint32);
             }
             else
@@ -558,39 +558,39 @@ namespace Talrarel.BusinessLogic.Devices
             {
                 this.IsIndexingEnabled = true;
                 //indexing and related fields
-                byte isindexing = (byte)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.isIndexing", "", ScriptDataType.Uint8);
+                byte isindexing = (byte)iqSetup.Get("indexingModeInfo.isIndexing", "", ScriptDataType.Uint8);
                 this.IsIndexing = isindexing > 0;
 
                 // The pre-indexing fields keep the normal settings so they can be restored after
                 // the indexing window ends.
                 this.OriginalRealTimeOutputType =
-                    (RealTimeOutputType)(byte)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.preIndexingOutputFormat", "", ScriptDataType.Uint8);
+                    (RealTimeOutputType)(byte)iqSetup.Get("indexingModeInfo.preIndexingOutputFormat", "", ScriptDataType.Uint8);
                 this.OriginalAlignSampleToHour =
-                    (AlignSampleToHour)(byte)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.preIndexingAlignSample", "", ScriptDataType.Uint8);
+                    (AlignSampleToHour)(byte)iqSetup.Get("indexingModeInfo.preIndexingAlignSample", "", ScriptDataType.Uint8);
 
                 //timespan and time of day:
                 this.IndexStartTime =
-                    (DateTime)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.indexStartTime", "", ScriptDataType.Date);
+                    (DateTime)iqSetup.Get("indexingModeInfo.indexStartTime", "", ScriptDataType.Date);
 
-                this.IndexTimeSpan = (int)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.indexingTimeSpanMinutes", "", ScriptDataType.Uint32);
+                this.IndexTimeSpan = (int)iqSetup.Get("indexingModeInfo.indexingTimeSpanMinutes", "", ScriptDataType.Uint32);
 
                 //normal op param:
                 this.OriginalSampleDuration =
-                    (int)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.preIndexingDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                    (int)iqSetup.Get("indexingModeInfo.preIndexingDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
                 this.OriginalSampleInterval =
-                    (int)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.preIndexingInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                    (int)iqSetup.Get("indexingModeInfo.preIndexingInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
 
                 //indexing mode op param:
-                this.IndexDuration = (int)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.indexingDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
-                this.IndexInterval = (int)((PeldetroFixedValue)iqSetup).Get("indexingModeInfo.indexingInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                this.IndexDuration = (int)iqSetup.Get("indexingModeInfo.indexingDuration", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
+                this.IndexInterval = (int)iqSetup.Get("indexingModeInfo.indexingInterval", BaseUnits.Time.IqUnitName, ScriptDataType.Uint32);
 
-                this.OutputCoordinateSystem = (IqCoordinateSystem)(byte)((PeldetroFixedValue)iqSetup).Get("basicSetup.outputCoordSys", "", ScriptDataType.Uint8);
+                this.OutputCoordinateSystem = (IqCoordinateSystem)(byte)iqSetup.Get("basicSetup.outputCoordSys", "", ScriptDataType.Uint8);
 
                 //deploy start date and time
                 //deployDateAndTime: need to take UTC offset and time adjust into account when displaying.
 
-                DateTime deployTime = (DateTime)((PeldetroFixedValue)iqSetup).Get("basicSetup.startSampleTime", "", ScriptDataType.Date);
-                DateTime deployDate = (DateTime)((PeldetroFixedValue)iqSetup).Get("basicSetup.startSampleDate", "", ScriptDataType.Date);
+                DateTime deployTime = (DateTime)iqSetup.Get("basicSetup.startSampleTime", "", ScriptDataType.Date);
+                DateTime deployDate = (DateTime)iqSetup.Get("basicSetup.startSampleDate", "", ScriptDataType.Date);
 
                 // Rebuilds the deploy start by adding the time-of-day offset (startSampleTime
                 // measured from 2000-01-01) onto the date field. SaveToDevice writes these two
@@ -600,8 +600,8 @@ namespace Talrarel.BusinessLogic.Devices
                 this.IsDeployable = true;
 
                 // WaterTemperatureMode and WaterTemperature
-                this.WaterTemperatureMode = (IqTemperatureMode)(byte)((PeldetroFixedValue)iqSetup).Get("advancedSetup.useMeasuredTemperature", "", ScriptDataType.Uint8);
-                double rawUserTemperature = (double)((PeldetroFixedValue)iqSetup).Get("advancedSetup.userTemperature", "", ScriptDataType.Single);
+                this.WaterTemperatureMode = (IqTemperatureMode)(byte)iqSetup.Get("advancedSetup.useMeasuredTemperature", "", ScriptDataType.Uint8);
+                double rawUserTemperature = (double)iqSetup.Get("advancedSetup.userTemperature", "", ScriptDataType.Single);
 
                 // The device stores the user temperature in the base unit; it is converted here
                 // for display.
@@ -609,7 +609,7 @@ namespace Talrarel.BusinessLogic.Devices
                 this.IsTemperatureEnabled = true;
 
                 // WaterSoundSpeedMode and fixed speed
-                double fixedSoundSpeed = (double)((PeldetroFixedValue)iqSetup).Get("advancedSetup.fixedSoundSpeed", "", ScriptDataType.Single);
+                double fixedSoundSpeed = (double)iqSetup.Get("advancedSetup.fixedSoundSpeed", "", ScriptDataType.Single);
                 // A fixed speed of 0 or less on the device means it is computed; SaveToDevice
                 // writes 0 for that case as well.
                 if (fixedSoundSpeed <= 0)
@@ -655,7 +655,7 @@ namespace Talrarel.BusinessLogic.Devices
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 2207)
             {
-                MaxMinutesContinuosVolumeIsSaved = (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.minBeforeLastVolReset",
+                MaxMinutesContinuosVolumeIsSaved = (int)iqSetup.Get("basicSetup.minBeforeLastVolReset",
                     "", ScriptDataType.Uint32);
             }
             else
@@ -665,20 +665,20 @@ namespace Talrarel.BusinessLogic.Devices
 
             //Flow and System Settings
             this.ChannelShapeChanged =
-                0 != (int)((PeldetroFixedValue)iqSetup).Get("flowSetup.channelShapeChanged", "", ScriptDataType.Uint32);
+                0 != (int)iqSetup.Get("flowSetup.channelShapeChanged", "", ScriptDataType.Uint32);
 
             this.ChannelShapeConfiguration =
                 new ChannelShapeConfiguration(iqSetup, sensorInfo.SystemInfo.InstrumentVersion);
 
             this.FlowSettingsChanged =
-                0 != (int)((PeldetroFixedValue)iqSetup).Get("flowSetup.flowSettingsChanged", "", ScriptDataType.Uint32);
+                0 != (int)iqSetup.Get("flowSetup.flowSettingsChanged", "", ScriptDataType.Uint32);
 
             this.FlowSettingsConfiguration =
                 new FlowSettingsConfiguration(iqSetup, sensorInfo.SystemInfo.InstrumentVersion);
 
             //Output Settings
             this.RealTimeOutputSettingsChanged =
-                0 != (int)((PeldetroFixedValue)iqSetup).Get("basicSetup.realTimeSettingsChanged", "", ScriptDataType.Uint32);
+                0 != (int)iqSetup.Get("basicSetup.realTimeSettingsChanged", "", ScriptDataType.Uint32);
 
             //Units
             this.UnitsConfiguration = new UnitsConfiguration(
@@ -696,22 +696,22 @@ namespace Talrarel.BusinessLogic.Devices
 
             //Modbus Communication
             this.ModbusAddress =
-                (int)((PeldetroFixedValue)iqSetup).Get("modbusSetup.address", "", ScriptDataType.Uint32);
+                (int)iqSetup.Get("modbusSetup.address", "", ScriptDataType.Uint32);
             this.ModbusBaudRate =
-                (ModbusBaudRate)(int)((PeldetroFixedValue)iqSetup).Get("modbusSetup.baudRate", "", ScriptDataType.Uint32);
+                (ModbusBaudRate)(int)iqSetup.Get("modbusSetup.baudRate", "", ScriptDataType.Uint32);
             this.ModbusParity =
-                (ModbusParity)(int)((PeldetroFixedValue)iqSetup).Get("modbusSetup.parity", "", ScriptDataType.Uint32);
+                (ModbusParity)(int)iqSetup.Get("modbusSetup.parity", "", ScriptDataType.Uint32);
             this.ModbusFloatFormat =
-                (ModbusFloatFormat)(int)((PeldetroFixedValue)iqSetup).Get("modbusSetup.inverseFloat", "", ScriptDataType.Uint32);
+                (ModbusFloatFormat)(int)iqSetup.Get("modbusSetup.inverseFloat", "", ScriptDataType.Uint32);
 
             //SDI-12 Communication
             //Read SDI-12 Address as Int, convert to char
-            this.Sdi12Address = ((char)(int)((PeldetroFixedValue)iqSetup).Get("sdi12Setup.address", "", ScriptDataType.Uint32)).ToString(CultureInfo.InvariantCulture);
+            this.Sdi12Address = ((char)(int)iqSetup.Get("sdi12Setup.address", "", ScriptDataType.Uint32)).ToString(CultureInfo.InvariantCulture);
 
             if (sensorInfo.SystemInfo.InstrumentVersion >= 2204)
             {
                 this.Sdi12OutputFormat =
-                    (Sdi12OutputFormat)(byte)((PeldetroFixedValue)iqSetup).Get("basicSetup.outputSdi12Format", "", ScriptDataType.Uint8);
+                    (Sdi12OutputFormat)(byte)iqSetup.Get("basicSetup.outputSdi12Format", "", ScriptDataType.Uint8);
                 ShowSdiOutputFormatOptions = true;
             }
             else
@@ -722,7 +722,7 @@ namespace Talrarel.BusinessLogic.Devices
 
             //Analog Output Settings
             this.AnalogOutputType =
-                (AnalogOutputType)(int)((PeldetroFixedValue)iqSetup).Get("aoSetup.aoType", "", ScriptDataType.Uint32);
+                (AnalogOutputType)(int)iqSetup.Get("aoSetup.aoType", "", ScriptDataType.Uint32);
 
             var analogOutputChannels = new List<AnalogOutputChannelConfiguration>();
 
@@ -731,16 +731,16 @@ namespace Talrarel.BusinessLogic.Devices
             for (int channel = 0; channel < NumberOfAnalogOutputChannels; channel++)
             {
                 var dataVariable =
-                    (AnalogOutputVariable)(int)((PeldetroFixedValue)iqSetup).Get("aoSetup.dataVariable[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
+                    (AnalogOutputVariable)(int)iqSetup.Get("aoSetup.dataVariable[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
                                                                             "",
                                                                             ScriptDataType.Uint32);
 
                 double minValue =
-                    (double)((PeldetroFixedValue)iqSetup).Get("aoSetup.minValue[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
+                    (double)iqSetup.Get("aoSetup.minValue[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
                                                          "",
                                                          ScriptDataType.Single);
                 double maxValue =
-                    (double)((PeldetroFixedValue)iqSetup).Get("aoSetup.maxValue[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
+                    (double)iqSetup.Get("aoSetup.maxValue[" + channel.ToString(CultureInfo.InvariantCulture.NumberFormat) + "]",
                                                          "",
                                                          ScriptDataType.Single);
 
@@ -754,25 +754,25 @@ namespace Talrarel.BusinessLogic.Devices
             this.AnalogOutputChannels = analogOutputChannels.ToArray();
 
             //Beam Info
-            PeldetroFixedValue info = (PeldetroFixedValue)sensorInfo.get_Structures("Info");
+            PeldetroFixedValue info = sensorInfo.get_Structures("Info");
             var beams = new List<BeamInfoConfiguration>();
 
             for (int i = 0; i < NumberofBeams; i++)
             {
                 double beamOffset1 =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[0]", "m", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[0]", "m", ScriptDataType.Single);
                 double beamOffset2 =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[1]", "m", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[1]", "m", ScriptDataType.Single);
                 double beamOffset3 =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[2]", "m", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamOffset[2]", "m", ScriptDataType.Single);
                 double beamAzimuth =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamAzimuth", "rad", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamAzimuth", "rad", ScriptDataType.Single);
                 double beamElevation =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamElevation", "rad", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].beamElevation", "rad", ScriptDataType.Single);
                 double maximumRange =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].maximumRange", "m", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].maximumRange", "m", ScriptDataType.Single);
                 double frequency =
-                    (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].systemFrequency", "Hz", ScriptDataType.Single);
+                    (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].systemFrequency", "Hz", ScriptDataType.Single);
 
                 //default SNR conversion
                 double snrScale = 0.1;
@@ -782,10 +782,10 @@ namespace Talrarel.BusinessLogic.Devices
                 if (sensorInfo.SystemInfo.InstrumentVersion >= 2201)
                 {
                     double readSnrScale =
-                        (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].snrScale", "", ScriptDataType.Single);
+                        (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].snrScale", "", ScriptDataType.Single);
 
                     double readSnrOffset =
-                        (double)((PeldetroFixedValue)info).Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].snrOffset", "", ScriptDataType.Single);
+                        (double)info.Get("beamInfo[" + i.ToString(NumberFormatInfo.InvariantInfo) + "].snrOffset", "", ScriptDataType.Single);
 
                     //test for valid data
                     if (Math.Abs(readSnrScale) > 0.0001)
@@ -813,19 +813,19 @@ namespace Talrarel.BusinessLogic.Devices
             // HasSmartPageStatusChanges starts out false.
             this.SmartPageSystemInfoStatus =
                 this._originalSmartPageSystemInfoStatus =
-                (SmartPageStatus)(byte)(int)((PeldetroFixedValue)iqSetup).Get("smartPageStatus.systemInfo", "", ScriptDataType.Uint32);
+                (SmartPageStatus)(byte)(int)iqSetup.Get("smartPageStatus.systemInfo", "", ScriptDataType.Uint32);
             this.SmartPageStandardSettingsStatus =
                 this._originalSmartPageStandardSettingsStatus =
-                (SmartPageStatus)(byte)(int)((PeldetroFixedValue)iqSetup).Get("smartPageStatus.standardSettings", "", ScriptDataType.Uint32);
+                (SmartPageStatus)(byte)(int)iqSetup.Get("smartPageStatus.standardSettings", "", ScriptDataType.Uint32);
             this.SmartPageChannelShapeStatus =
                 this._originalSmartPageChannelShapeStatus =
-                (SmartPageStatus)(byte)(int)((PeldetroFixedValue)iqSetup).Get("smartPageStatus.channelShape", "", ScriptDataType.Uint32);
+                (SmartPageStatus)(byte)(int)iqSetup.Get("smartPageStatus.channelShape", "", ScriptDataType.Uint32);
             this.SmartPageFlowSettingsStatus =
                 this._originalSmartPageFlowSettingsStatus =
-                (SmartPageStatus)(byte)(int)((PeldetroFixedValue)iqSetup).Get("smartPageStatus.flowParameters", "", ScriptDataType.Uint32);
+                (SmartPageStatus)(byte)(int)iqSetup.Get("smartPageStatus.flowParameters", "", ScriptDataType.Uint32);
             this.SmartPageRealTimeOutputSettingsStatus =
                 this._originalSmartPageRealTimeOutputSettingsStatus =
-                (SmartPageStatus)(byte)(int)((PeldetroFixedValue)iqSetup).Get("smartPageStatus.realTimeOutput", "", ScriptDataType.Uint32);
+                (SmartPageStatus)(byte)(int)iqSetup.Get("smartPageStatus.realTimeOutput", "", ScriptDataType.Uint32);
 
 
             PeldetroFixedValue iqstate = sensorInfo.get_Structures("iqState");
@@ -844,9 +844,9 @@ namespace Talrarel.BusinessLogic.Devices
             }
             else
             {
-                PeldetroFixedValue setup = (PeldetroFixedValue)sensorInfo.get_Structures("Setup");
-                byte yscriSetting = (byte)((PeldetroFixedValue)setup).Get("daqSetup.recorderEnabled", "", ScriptDataType.Uint8);
-                byte yiqSetting = (byte)((PeldetroFixedValue)iqSetup).Get("advancedSetup.recorderEnabled", "", ScriptDataType.Uint8);
+                PeldetroFixedValue setup = sensorInfo.get_Structures("Setup");
+                byte yscriSetting = (byte)setup.Get("daqSetup.recorderEnabled", "", ScriptDataType.Uint8);
+                byte yiqSetting = (byte)iqSetup.Get("advancedSetup.recorderEnabled", "", ScriptDataType.Uint8);
                 // Recording counts as enabled if either structure enables it, and as disabled only
                 // if both disable it.
                 if ((yscriSetting == 1) || (yiqSetting == 1))
@@ -867,8 +867,8 @@ namespace Talrarel.BusinessLogic.Devices
             else
             {
                 // This lookup of Setup is not used; the flag is read from IQSetup.
-                PeldetroFixedValue setup = (PeldetroFixedValue)sensorInfo.get_Structures("Setup");
-                byte ydisableSetting = (byte)((PeldetroFixedValue)iqSetup).Get("flowSetup.disableBeams", "", ScriptDataType.Uint8);
+                PeldetroFixedValue setup = sensorInfo.get_Structures("Setup");
+                byte ydisableSetting = (byte)iqSetup.Get("flowSetup.disableBeams", "", ScriptDataType.Uint8);
                 //flag value 34 means the skew beams are disabled
                 if (ydisableSetting == 34)
                 {
@@ -1077,10 +1077,10 @@ namespace Talrarel.BusinessLogic.Devices
                 throw new IOException(Lang.Exceptions_Wronginstrumenttype);
             }
 
-            PeldetroFixedValue iqSetup = (PeldetroFixedValue)realTimeSession.sensorInfo.get_Structures("IQSetup");
+            PeldetroFixedValue iqSetup = realTimeSession.sensorInfo.get_Structures("IQSetup");
             // From version 2211 the Setup structure is written and sent below; it is also sent to
             // older firmware unchanged.
-            PeldetroFixedValue setup = (PeldetroFixedValue)realTimeSession.sensorInfo.get_Structures("Setup");
+            PeldetroFixedValue setup = realTimeSession.sensorInfo.get_Structures("Setup");
 
             iqSetup.Set("basicSetup.standardSettingsChanged", "", (this.StandardSettingsChanged ? 1 : 0));
             iqSetup.Set("basicSetup.fileName", "", this.FileName);
@@ -1114,8 +1114,8 @@ namespace Talrarel.BusinessLogic.Devices
             iqSetup.Set("advancedSetup.minimumVbPercentGood", "", (int)this.VerticalBeamPercentGood);
             iqSetup.Set("advancedSetup.maxTiltWarning", "", (int)this.MaximumSystemTiltWarning);
             iqSetup.Set("advancedSetup.maxTiltChangeDeg01", "", (int)this.MaximumSystemTiltChangeWarning);
-            iqSetup.Set("advancedSetup.maxTemperatureWarning", "", (double)this.MaximumTemperatureWarning);
-            iqSetup.Set("advancedSetup.minTemperatureWarning", "", (double)this.MinimumTemperatureWarning);
+            iqSetup.Set("advancedSetup.maxTemperatureWarning", "", this.MaximumTemperatureWarning);
+            iqSetup.Set("advancedSetup.minTemperatureWarning", "", this.MinimumTemperatureWarning);
             iqSetup.Set("advancedSetup.snrDifferenceWarning", "", (int)this.MaximumBeamSnrDifferenceWarning);
             iqSetup.Set("advancedSetup.maxHoursNoPressureAdjust", "", this.MaxHoursNoPressureAdjust);
 
@@ -1561,7 +1561,7 @@ namespace Talrarel.BusinessLogic.Devices
                 string instrumentSubType = sensorInfo.SystemInfo.InstrumentSubType;
                 if (string.IsNullOrWhiteSpace(instrumentSubType))
                 {
-                    var identificationInfo = (PeldetroFixedValue)sensorInfo.get_Structures("IdentificationInfo");
+                    var identificationInfo = sensorInfo.get_Structures("IdentificationInfo");
                     if (identificationInfo != null)
                     {
                         // A database null is turned into an empty string, which is then treated as

@@ -212,7 +212,7 @@ namespace Talrarel.BusinessLogic.Devices
                 iqSetup.Set("flowSetup.useStageThreshold", "", (byte)(UseStageThreshold ? 1 : 0));
                 iqSetup.Set("flowSetup.stageThreshold", BaseUnits.Length.IqUnitName, StageThreshold);
                 iqSetup.Set("flowSetup.useFlowResetSample", "", (byte)(UseFlowResetSample ? 1 : 0));
-                iqSetup.Set("flowSetup.flowResetSample", "", (int)FlowResetSample);
+                iqSetup.Set("flowSetup.flowResetSample", "", FlowResetSample);
                 iqSetup.Set("flowSetup.useReverseFlow", "", (byte)(UseReverseFlow ? 1 : 0));
                 iqSetup.Set("flowSetup.useVelocityFilter", "", (byte)(UseVelocityFilter ? 1 : 0));
             }

@@ -1435,12 +1435,12 @@ namespace Talrarel.BusinessLogic.Export
             iqStateStructure["flowSampleTime"] = new MLChar("", iqState.FlowSampleTime.ToShortDateString());
             iqStateStructure["flowSampleDuration"] = new MLDouble("", new double[] { iqState.FlowSampleDuration }, 1);
             iqStateStructure["flowSampleInterval"] = new MLDouble("", new double[] { iqState.FlowSampleInterval }, 1);
-            iqStateStructure["flow"] = new MLDouble("", new double[] { (double)iqState.FlowRate }, 1);
-            iqStateStructure["volumeTotal"] = new MLDouble("", new double[] { (double)iqState.VolumeTotal }, 1);
-            iqStateStructure["volumePositive"] = new MLDouble("", new double[] { (double)iqState.VolumePositive }, 1);
-            iqStateStructure["volumeNegative"] = new MLDouble("", new double[] { (double)iqState.VolumeNegative }, 1);
-            iqStateStructure["bestFilteredM"] = new MLDouble("", new double[] { (double)iqState.BestPowerLawExponent }, 1);
-            iqStateStructure["pressureOffsetAdjust"] = new MLDouble("", new double[] { (double)iqState.PressureAdjustValue }, 1);
+            iqStateStructure["flow"] = new MLDouble("", new double[] { iqState.FlowRate }, 1);
+            iqStateStructure["volumeTotal"] = new MLDouble("", new double[] { iqState.VolumeTotal }, 1);
+            iqStateStructure["volumePositive"] = new MLDouble("", new double[] { iqState.VolumePositive }, 1);
+            iqStateStructure["volumeNegative"] = new MLDouble("", new double[] { iqState.VolumeNegative }, 1);
+            iqStateStructure["bestFilteredM"] = new MLDouble("", new double[] { iqState.BestPowerLawExponent }, 1);
+            iqStateStructure["pressureOffsetAdjust"] = new MLDouble("", new double[] { iqState.PressureAdjustValue }, 1);
             // The filter coefficient fields are written as constant zeros to keep the structure's
             // layout.
             iqStateStructure["horizFitCoeffFilt[0]"] = new MLDouble("", new double[] { 0 }, 1);
@@ -1486,7 +1486,7 @@ namespace Talrarel.BusinessLogic.Export
                 new MLDouble("", new double[] { DeviceConfiguration.SampleDuration }, 1);
             basicSetup["flowSampleInterval"] =
                 new MLDouble("", new double[] { DeviceConfiguration.SampleInterval }, 1);
-            basicSetup["userSalinity"] = new MLDouble("", new double[] { (double)DeviceConfiguration.WaterSalinity }, 1);
+            basicSetup["userSalinity"] = new MLDouble("", new double[] { DeviceConfiguration.WaterSalinity }, 1);
             basicSetup["outputFormat"] = new MLDouble("",
                                                       new double[] {(int) DeviceConfiguration.RealTimeOutputType}, 1);
             basicSetup["outputMode"] = new MLDouble("", new double[] { 0 }, 1);
@@ -1505,8 +1505,8 @@ namespace Talrarel.BusinessLogic.Export
             basicSetup["startSampleDate"] = new MLChar("", DeviceConfiguration.DeployStartingDateTime.ToShortDateString());
             // Start date and time of day are written as two separate strings.
             basicSetup["startSampleTime"] = new MLChar("", DeviceConfiguration.DeployStartingDateTime.TimeOfDay.ToString());
-            basicSetup["batteryVoltage"] = new MLDouble("", new double[] { (double)DeviceConfiguration.BatteryVoltage }, 1);
-            basicSetup["batteryCapacity"] = new MLDouble("", new double[] { (double)DeviceConfiguration.BatteryCapacity }, 1);
+            basicSetup["batteryVoltage"] = new MLDouble("", new double[] { DeviceConfiguration.BatteryVoltage }, 1);
+            basicSetup["batteryCapacity"] = new MLDouble("", new double[] { DeviceConfiguration.BatteryCapacity }, 1);
             basicSetup["maxFileSizeMB"] = new MLDouble("", new double[] { DeviceConfiguration.MaxFileSize }, 1);
             basicSetup["minBeforeLastVolReset"] = new MLDouble("", new double[] { DeviceConfiguration.MaxMinutesContinuosVolumeIsSaved }, 1);
             return basicSetup;
@@ -1556,7 +1556,7 @@ namespace Talrarel.BusinessLogic.Export
             advancedSetup["enableAdvancedTiming"] = new MLDouble("", new double[] {enable}, 1);
 
             advancedSetup["minimumVbPercentGood"] = new MLDouble("",
-                 new double[] { (double)DeviceConfiguration.VerticalBeamPercentGood }, 1);
+                 new double[] { DeviceConfiguration.VerticalBeamPercentGood }, 1);
 
             // The Pc and Bb depth thresholds come straight from the raw IQSetup structure, four
             // entries each. Any missing entry throws and aborts the export.
@@ -1605,17 +1605,17 @@ namespace Talrarel.BusinessLogic.Export
                 new MLDouble("", new double[] { recorderLifeWarning }, 1);
 
             advancedSetup["snrDifferenceWarning"] = new MLDouble("",
-                new double[] { (double)DeviceConfiguration.MaximumBeamSnrDifferenceWarning }, 1);
+                new double[] { DeviceConfiguration.MaximumBeamSnrDifferenceWarning }, 1);
 
             advancedSetup["maxTiltWarning"] = new MLDouble("",
-                new double[] { (double)DeviceConfiguration.MaximumSystemTiltWarning }, 1);
+                new double[] { DeviceConfiguration.MaximumSystemTiltWarning }, 1);
             advancedSetup["minTemperatureWarning"] = new MLDouble("",
-                new double[] { (double)DeviceConfiguration.MinimumTemperatureWarning }, 1);
+                new double[] { DeviceConfiguration.MinimumTemperatureWarning }, 1);
 
             advancedSetup["maxTemperatureWarning"] = new MLDouble("",
-                new double[] { (double)DeviceConfiguration.MaximumTemperatureWarning }, 1);
+                new double[] { DeviceConfiguration.MaximumTemperatureWarning }, 1);
             advancedSetup["maxTiltChangeDeg01"] = new MLDouble("",
-                new double[] { (double)DeviceConfiguration.MaximumSystemTiltChangeWarning }, 1);
+                new double[] { DeviceConfiguration.MaximumSystemTiltChangeWarning }, 1);
 
             advancedSetup["waterDetectionMethod"] = new MLDouble("", new double[] { DeviceConfiguration.WaterDetectionMethod }, 1);
             advancedSetup["waterDetectionSnr"] = new MLDouble("", new double[] { DeviceConfiguration.WaterDetectionSnr }, 1);
@@ -1638,17 +1638,17 @@ namespace Talrarel.BusinessLogic.Export
             }
             
             // Add new blanking distance
-            advancedSetup["blankingDistance"] = new MLDouble("", new double[] { (double)DeviceConfiguration.ChannelShapeConfiguration.BlankingDistance }, 1);
+            advancedSetup["blankingDistance"] = new MLDouble("", new double[] { DeviceConfiguration.ChannelShapeConfiguration.BlankingDistance }, 1);
             
 
             // Add new cell size
-            advancedSetup["cellSize"] = new MLDouble("", new double[] { (double)DeviceConfiguration.ChannelShapeConfiguration.CellSize }, 1);
+            advancedSetup["cellSize"] = new MLDouble("", new double[] { DeviceConfiguration.ChannelShapeConfiguration.CellSize }, 1);
 
             // Add new blanking distance
-            advancedSetup["blankingDistanceSkew"] = new MLDouble("", new double[] { (double)DeviceConfiguration.ChannelShapeConfiguration.BlankingDistanceSkew }, 1);
+            advancedSetup["blankingDistanceSkew"] = new MLDouble("", new double[] { DeviceConfiguration.ChannelShapeConfiguration.BlankingDistanceSkew }, 1);
 
             // Add new cell size
-            advancedSetup["cellSizeSkew"] = new MLDouble("", new double[] { (double)DeviceConfiguration.ChannelShapeConfiguration.CellSizeSkew }, 1);
+            advancedSetup["cellSizeSkew"] = new MLDouble("", new double[] { DeviceConfiguration.ChannelShapeConfiguration.CellSizeSkew }, 1);
 
             return advancedSetup;
         }
@@ -1723,14 +1723,12 @@ namespace Talrarel.BusinessLogic.Export
             flowSetup["instrument_Y"] = new MLDouble("",
                                                      new[]
                                                          {
-                                                             (double)
                                                              DeviceConfiguration.ChannelShapeConfiguration
                                                              .ChannelInstrumentPosition.Y
                                                          }, 1);
             flowSetup["instrument_Z"] = new MLDouble("",
                                                      new[]
                                                          {
-                                                             (double)
                                                              DeviceConfiguration.ChannelShapeConfiguration
                                                              .ChannelInstrumentPosition.Z
                                                          }, 1);
@@ -1740,37 +1738,31 @@ namespace Talrarel.BusinessLogic.Export
             flowSetup["bottomWidth"] = new MLDouble("",
                                                     new[]
                                                         {
-                                                            (double)
                                                             DeviceConfiguration.ChannelShapeConfiguration.ChannelBottomWidth
                                                         }, 1);
             flowSetup["topWidth"] = new MLDouble("",
                                                  new[]
                                                      {
-                                                         (double)
                                                          DeviceConfiguration.ChannelShapeConfiguration.ChannelTopWidth
                                                      }, 1);
             flowSetup["channelDepth"] = new MLDouble("",
                                                      new[]
                                                          {
-                                                             (double)
                                                              DeviceConfiguration.ChannelShapeConfiguration.ChannelDepth
                                                          }, 1);
             flowSetup["pipeDiameter"] = new MLDouble("",
                                                      new[]
                                                          {
-                                                             (double)
                                                              DeviceConfiguration.ChannelShapeConfiguration.ChannelPipeDiameter
                                                          }, 1);
             flowSetup["pipeHeight"] = new MLDouble("",
                                                    new[]
                                                        {
-                                                           (double)
                                                            DeviceConfiguration.ChannelShapeConfiguration.ChannelPipeHeight
                                                        }, 1);
             flowSetup["pipeWidth"] = new MLDouble("",
                                                   new[]
                                                       {
-                                                          (double)
                                                           DeviceConfiguration.ChannelShapeConfiguration.ChannelPipeWidth
                                                       }, 1);
 
@@ -1795,11 +1787,11 @@ namespace Talrarel.BusinessLogic.Export
                 if(DeviceConfiguration.ChannelShapeConfiguration.AreaEquations.Length > i)
                 {
                     equationType[i][0] = Convert.ToDouble(DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].EquationType);
-                    minStage[i][0] = (double)DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].MinStage;
-                    maxStage[i][0] = (double)DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].MaxStage;
-                    constantA[i][0] = (double)DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantA;
-                    constantB[i][0] = (double)DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantB;
-                    constantC[i][0] = (double)DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantC;
+                    minStage[i][0] = DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].MinStage;
+                    maxStage[i][0] = DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].MaxStage;
+                    constantA[i][0] = DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantA;
+                    constantB[i][0] = DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantB;
+                    constantC[i][0] = DeviceConfiguration.ChannelShapeConfiguration.AreaEquations[i].ConstantC;
                 } else
                 {
                     equationType[i][0] = 0xFF;
@@ -1821,21 +1813,18 @@ namespace Talrarel.BusinessLogic.Export
             flowSetup["velocityOffset"] = new MLDouble("",
                                                        new[]
                                                            {
-                                                               (double)
                                                                DeviceConfiguration.FlowSettingsConfiguration.
                                                                MeanVelocityEquationOffset
                                                            }, 1);
             flowSetup["velocityCoeff"] = new MLDouble("",
                                                       new[]
                                                           {
-                                                              (double)
                                                               DeviceConfiguration.FlowSettingsConfiguration.
                                                               MeanVelocityEquationCoefficient
                                                           }, 1);
             flowSetup["stageCoeff"] = new MLDouble("",
                                                    new[]
                                                        {
-                                                           (double)
                                                            DeviceConfiguration.FlowSettingsConfiguration.
                                                            MeanVelocityEquationStageCoefficient
                                                        }, 1);
@@ -1867,13 +1856,12 @@ FlowInitializeVolume
             flowSetup["initialVolumeValue"] = new MLDouble("",
                                                          new[]
                                                              {
-                                                                 (double)
 DeviceConfiguration.FlowSettingsConfiguration.
 InitialVolumeValue
                                                              }, 1);
 
-            flowSetup["flowThreshold"] = new MLDouble("", new[] { (double)DeviceConfiguration.FlowSettingsConfiguration.FlowThreshold }, 1);
-            flowSetup["velocityThreshold"] = new MLDouble("", new[] { (double)DeviceConfiguration.FlowSettingsConfiguration.VelocityThreshold }, 1);
+            flowSetup["flowThreshold"] = new MLDouble("", new[] { DeviceConfiguration.FlowSettingsConfiguration.FlowThreshold }, 1);
+            flowSetup["velocityThreshold"] = new MLDouble("", new[] { DeviceConfiguration.FlowSettingsConfiguration.VelocityThreshold }, 1);
             try
             {
                 var iqSetupValid = (byte)iqSetup.Get("flowSetup.validFlowSetup", "", (byte)FastArrayType.FAT_BYTE);
@@ -1912,7 +1900,7 @@ InitialVolumeValue
             flowSetup["useSmartPulse"] = new MLDouble("", new[] { Convert.ToDouble(DeviceConfiguration.FlowSettingsConfiguration.UseSmartPulse) }, 1);
             flowSetup["useVelocityFilter"] = new MLDouble("", new[] { Convert.ToDouble(DeviceConfiguration.FlowSettingsConfiguration.UseVelocityFilter) }, 1);
 
-            flowSetup["stageThreshold"] = new MLDouble("", new[] { (double)DeviceConfiguration.FlowSettingsConfiguration.StageThreshold }, 1);
+            flowSetup["stageThreshold"] = new MLDouble("", new[] { DeviceConfiguration.FlowSettingsConfiguration.StageThreshold }, 1);
             // This read has no fallback, so a setup without maxChannelZ fails the whole export.
             var maxChannelZ = (double)iqSetup.Get("flowSetup.maxChannelZ", "", (byte)FastArrayType.FAT_DOUBLE);
             flowSetup["maxChannelZ"] = new MLDouble("", new[] { maxChannelZ }, 1);
