@@ -127,7 +127,7 @@ namespace Talrarel.BusinessLogic.Export
             var dataSession2 = new DataSession();
             dataSession2.OpenYdfSession(filePath, dsSourceFile);
             dataSession2.YdfSession.GetFieldNames(true);
-            var ofm = new DeviceConfiguration(dsSourceFile);
+            var deviceConfiguration = new DeviceConfiguration(dsSourceFile);
             
             var src = dsSourceFile.SensorInfo.get_Structures("IQSetup"); 
             
@@ -140,11 +140,11 @@ namespace Talrarel.BusinessLogic.Export
 
             // UseReverseFlow flips the sign of every beam-to-axis coefficient through
             // reverseFlowDouble, so x, z, xl and xr profile velocities change sign together.
-            var reverseFlow = ofm.FlowSettingsConfiguration.UseReverseFlow ? (byte) 1 : (byte) 0;
+            var reverseFlow = deviceConfiguration.FlowSettingsConfiguration.UseReverseFlow ? (byte) 1 : (byte) 0;
             // Converted once and written into every row of FlowData_InstrumentHeight, because the
             // instrument position is a setup value, not a per-sample measurement.
-            var z1 = DepthUnits.ConvertFromBaseUnit(ofm.ChannelShapeConfiguration.ChannelInstrumentPosition.Z);
-            var orientation = ofm.ChannelShapeConfiguration.IqOrientation;
+            var z1 = DepthUnits.ConvertFromBaseUnit(deviceConfiguration.ChannelShapeConfiguration.ChannelInstrumentPosition.Z);
+            var orientation = deviceConfiguration.ChannelShapeConfiguration.IqOrientation;
             
             double reverseFlowDouble = 1;
             if (reverseFlow > 0)
@@ -182,27 +182,27 @@ namespace Talrarel.BusinessLogic.Export
 
                 // System ID
                 
-                var systemId = GetSystemIdMatlabStructure(ofm);
+                var systemId = GetSystemIdMatlabStructure(deviceConfiguration);
 
                 // Basic Setup
 
-                var basicSetup = GetBasicSetupMatlabStructure(ofm);
+                var basicSetup = GetBasicSetupMatlabStructure(deviceConfiguration);
                 
 
                 // Advanced Setup
-                var advancedSetup = GetAdvancedSetupMatlabStructure(ofm, src);
+                var advancedSetup = GetAdvancedSetupMatlabStructure(deviceConfiguration, src);
 
                 // Indexing Mode 
-                var indexingModeInfo = GetIndexingModeInfoMatlabStructure(ofm);
+                var indexingModeInfo = GetIndexingModeInfoMatlabStructure(deviceConfiguration);
 
                 // Flow Setup
-                var flowSetup = GetFlowSetupMatlabStructure(ofm, src);
+                var flowSetup = GetFlowSetupMatlabStructure(deviceConfiguration, src);
                 
-                var realTimeOutputUnits = GetRealTimeOutputUnitsMatlabStructure(ofm);
+                var realTimeOutputUnits = GetRealTimeOutputUnitsMatlabStructure(deviceConfiguration);
 
-                var modbusSetup = GetModbusSetupMatlabStructure(ofm);
+                var modbusSetup = GetModbusSetupMatlabStructure(deviceConfiguration);
 
-                var sdi12Setup = GetSdi12SetupMatlabStructure(ofm);
+                var sdi12Setup = GetSdi12SetupMatlabStructure(deviceConfiguration);
                
 
                 // System IQ Structure
@@ -718,7 +718,7 @@ namespace Talrarel.BusinessLogic.Export
 
                         // Example: temp1 = 10, salinity 35, depth 1 gives 1449.2 + 40.79 + 0 +
                         // 0.016 = 1490.006, which then goes through SoundSpeedUnits.
-                        double c = 1449.2 + temp1*(4.6 + temp1*(-0.055 + temp1*0.00029)) + (1.34 - 0.01*temp1)*(ofm.WaterSalinity - 35) + 0.016*fiftyDepth;
+                        double c = 1449.2 + temp1*(4.6 + temp1*(-0.055 + temp1*0.00029)) + (1.34 - 0.01*temp1)*(deviceConfiguration.WaterSalinity - 35) + 0.016*fiftyDepth;
                         soundSpeed[row][0] = SoundSpeedUnits.ConvertFromBaseUnit(c);
                     }
                         
