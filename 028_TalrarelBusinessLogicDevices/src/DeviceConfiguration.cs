@@ -1170,18 +1170,18 @@ namespace Talrarel.BusinessLogic.Devices
 
                 //note:  May run into Daylight savings time bugs, but this is the way C3 worked for setting dates/deploy times.
                 //seconds to microseconds 01/01/2000 00:00
-                var ltime = (long)d1.TotalSeconds * 1000000;
+                var dateMicroseconds = (long)d1.TotalSeconds * 1000000;
                 
                 //seconds to microseconds
-                var ldate = (long)d2.TotalSeconds * 1000000;
+                var timeOfDayMicroseconds = (long)d2.TotalSeconds * 1000000;
                 
-                // startSampleTime gets ldate (time of day since midnight) and startSampleDate gets
-                // ltime (date since 2000-01-01 at that time of day), so each field is written from
-                // the other variable. The read path adds startSampleTime minus 2000-01-01 onto
+                // startSampleTime gets timeOfDayMicroseconds (time of day since midnight) and
+                // startSampleDate gets dateMicroseconds (date since 2000-01-01 at that time of day).
+                // The read path adds startSampleTime minus 2000-01-01 onto
                 // startSampleDate, so this assignment order is what a round trip depends on;
                 // change both sides together or neither.
-                iqSetup.Set("basicSetup.startSampleTime", "", ldate);
-                iqSetup.Set("basicSetup.startSampleDate", "", ltime);
+                iqSetup.Set("basicSetup.startSampleTime", "", timeOfDayMicroseconds);
+                iqSetup.Set("basicSetup.startSampleDate", "", dateMicroseconds);
                 
 
                 //temperature, watersound
