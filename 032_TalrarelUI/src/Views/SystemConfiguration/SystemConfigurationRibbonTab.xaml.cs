@@ -61,11 +61,11 @@ namespace Talrarel.UI.Views.SystemConfiguration
 
                 // Only the first line is inspected. It must contain "IqType=OpenChannel" or
                 // "IqType=Pipe". An empty file yields null from ReadLine and is rejected.
-                var filestar = File.OpenText(dialog.FileName);
-                String speedtest = filestar.ReadLine();
-                if (speedtest != null && (speedtest.Contains("IqType=OpenChannel") || speedtest.Contains("IqType=Pipe")))
+                var reader = File.OpenText(dialog.FileName);
+                String firstLine = reader.ReadLine();
+                if (firstLine != null && (firstLine.Contains("IqType=OpenChannel") || firstLine.Contains("IqType=Pipe")))
                 {
-                    filestar.Close();
+                    reader.Close();
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace Talrarel.UI.Views.SystemConfiguration
                         "TalteVan IQ: Intelligent Flow",
                         MessageBoxButton.OKCancel,
                         MessageBoxImage.Warning);
-                    filestar.Close();
+                    reader.Close();
                     return;
                 }
 
