@@ -221,13 +221,13 @@ namespace Talrarel.BusinessLogic.Devices
         {
             try
             {
-                var temp = RealTimeSession.sensorInfo.get_Structures("Setup");
-                var newName = (string)(temp.Get("daqSetup.AppName", "", 1));
+                var setup = RealTimeSession.sensorInfo.get_Structures("Setup");
+                var newName = (string)(setup.Get("daqSetup.AppName", "", 1));
                 if (newName != "USW")
                 {
                     ChangeBaudRateToOriginalBaudRate();
-                    temp.Set("daqSetup.AppName", "", "USW");
-                    if (!RealTimeSession.ycp.SetVarValue("Setup", temp))
+                    setup.Set("daqSetup.AppName", "", "USW");
+                    if (!RealTimeSession.ycp.SetVarValue("Setup", setup))
                         throw new System.IO.IOException(Lang.Exceptions_ErrorUpdatingSetup);
                     ChangeBaudRateTo9600();
                 }
@@ -320,8 +320,8 @@ namespace Talrarel.BusinessLogic.Devices
                 var freeMemoryMb = 0d;
                 var boardVersion = InstrumentBoardVersion.Unknown;
 
-                var temp = RealTimeSession.sensorInfo.get_Structures("Info");
-                var dspBoardRevision = (byte)(temp.Get("systemComponentInfo.dspBoardRevision", "", 4));
+                var info = RealTimeSession.sensorInfo.get_Structures("Info");
+                var dspBoardRevision = (byte)(info.Get("systemComponentInfo.dspBoardRevision", "", 4));
                 if (dspBoardRevision == 0)
                 {
                     boardVersion = InstrumentBoardVersion.I6AndEarlier;
@@ -943,8 +943,8 @@ namespace Talrarel.BusinessLogic.Devices
             }
 
 
-            var temp = RealTimeSession.sensorInfo.get_Structures("IQSetup");
-            return (byte)temp.Get("indexingmodeinfo.isindexing", "", 4) == 1;
+            var iqSetup = RealTimeSession.sensorInfo.get_Structures("IQSetup");
+            return (byte)iqSetup.Get("indexingmodeinfo.isindexing", "", 4) == 1;
         }
 
         #endregion
