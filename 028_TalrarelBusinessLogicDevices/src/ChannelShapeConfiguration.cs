@@ -81,7 +81,7 @@ namespace Talrarel.BusinessLogic.Devices
                 DeviceConfiguration.InvalidMetersToNaN((double)iqSetup.Get("flowSetup.instrument_Z", BaseUnits.Length.IqUnitName, (byte)12)));
             // The device count is capped at 100 points for irregular pipes and 200 otherwise,
             // because an irregular pipe keeps its second Z value in slots 100 to 199.
-            int surveyPointCount = Math.Min(ChannelType == ChannelType.IrregularPipe ? 100 : 200, (int)iqSetup.Get("flowSetup.surveyPointCount", "", (byte)7));
+            int surveyPointCount = Math.Min(ChannelType == ChannelType.IrregularPipe ? DeviceConfiguration.MaxNumberOfIrregularPipePoints : DeviceConfiguration.MaxNumberOfIrregularPoints, (int)iqSetup.Get("flowSetup.surveyPointCount", "", (byte)7));
             var customChannelShape = new List<PositionYzz2>();
             for (int i = 0; i < surveyPointCount; i++)
             {
@@ -100,7 +100,7 @@ namespace Talrarel.BusinessLogic.Devices
             var areaEquations = new List<AreaEquation>();
             // At most 8 equations; reading stops at the first empty or unknown slot, so later
             // slots are dropped even if filled.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < DeviceConfiguration.MaxNumberOfAreaEquations; i++)
             {
                 int equationType = (int)iqSetup.Get("flowSetup.areaEquation.equationType[" + i.ToString(CultureInfo.InvariantCulture) + "]", "", (byte)7);
                 double minStage = (double)iqSetup.Get("flowSetup.areaEquation.minStage[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, (byte)12);
@@ -190,9 +190,9 @@ namespace Talrarel.BusinessLogic.Devices
             iqSetup.Set("flowSetup.surveyOrigin", "", (int)SurveyOrigin);
             iqSetup.Set("flowSetup.instrument_Y", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(ChannelInstrumentPosition.Y));
             iqSetup.Set("flowSetup.instrument_Z", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(ChannelInstrumentPosition.Z));
-            if (ChannelCustomShape.Length > 200)
+            if (ChannelCustomShape.Length > DeviceConfiguration.MaxNumberOfIrregularPoints)
                 throw new IOException(Lang.Exceptions_IrregularPoints);
-            if (ChannelType == ChannelType.IrregularPipe && ChannelCustomShape.Length > 100)
+            if (ChannelType == ChannelType.IrregularPipe && ChannelCustomShape.Length > DeviceConfiguration.MaxNumberOfIrregularPipePoints)
                 throw new IOException(Lang.Exceptions_IrregularPipePoints);
             iqSetup.Set("flowSetup.surveyPointCount", "", ChannelCustomShape.Length);
             // All 200 point slots are always written so stale points from an earlier setup are
@@ -214,8 +214,8 @@ namespace Talrarel.BusinessLogic.Devices
                 else
                 {
                     // Unused slots get 200000 m as a filler value.
-                    iqSetup.Set("flowSetup.channel_Y[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, 200000d);
-                    iqSetup.Set("flowSetup.channel_Z[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, 200000d);
+                    iqSetup.Set("flowSetup.channel_Y[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, DeviceConfiguration.InvalidValueMetersOnSubmit);
+                    iqSetup.Set("flowSetup.channel_Z[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, DeviceConfiguration.InvalidValueMetersOnSubmit);
                 }
             }
             iqSetup.Set("flowSetup.topWidth", BaseUnits.Length.IqUnitName, DeviceConfiguration.NaNToInvalidMeters(ChannelTopWidth));
@@ -240,7 +240,7 @@ namespace Talrarel.BusinessLogic.Devices
                 else
                 {
                     // Unused equation slots get type 255 and zeros, so the reader stops there.
-                    iqSetup.Set("flowSetup.areaEquation.equationType[" + i.ToString(CultureInfo.InvariantCulture) + "]", "", 255);
+                    iqSetup.Set("flowSetup.areaEquation.equationType[" + i.ToString(CultureInfo.InvariantCulture) + "]", "", DeviceConfiguration.UndefinedAreaEquationType);
                     iqSetup.Set("flowSetup.areaEquation.minStage[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, 0);
                     iqSetup.Set("flowSetup.areaEquation.maxStage[" + i.ToString(CultureInfo.InvariantCulture) + "]", BaseUnits.Length.IqUnitName, 0);
                     iqSetup.Set("flowSetup.areaEquation.constantA[" + i.ToString(CultureInfo.InvariantCulture) + "]", "", 0);
