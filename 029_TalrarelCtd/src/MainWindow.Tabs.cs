@@ -10,7 +10,7 @@ namespace Talrarel.Ctd
         {
             if (e.Source != _tabControl || _tabControl.SelectedIndex < 0 || _tabControl.SelectedIndex >= _ribbon.Tabs.Count)
                 return;
-            var tab = (RibbonTab)_ribbon.Tabs[_tabControl.SelectedIndex];
+            var tab = _ribbon.Tabs[_tabControl.SelectedIndex];
             if (_ribbon.SelectedTab != tab)
                 _ribbon.SelectedTab = tab;
         }
