@@ -47,7 +47,7 @@ namespace TalteVan.Framework.Data.Stationary
             , extrapolationConfiguration: Data.ExtrapolationConfiguration.Blank
             , gpsLocation: XyData.UndefinedValue
             , velocityCoefficientMethod: VelocityCoefficientMethod.Manual
-            , chezysCoefficient: 9.479
+            , chezysCoefficient: FrameworkConstants.DefaultChezysCoefficient
             , velocityMethod: VelocityMethod.AzimuthOrEnu
             , flowAngleCorrection: 0);
 
@@ -235,7 +235,7 @@ namespace TalteVan.Framework.Data.Stationary
                 propertyBag.GetSerializable("ExtrapolationConfiguration", ExtrapolationConfiguration.Deserialize),
                 propertyBag.GetSerializable("GpsLocation", XyData.Deserialize, XyData.UndefinedValue),
                 propertyBag.GetEnum("VelocityCoefficientMethod", VelocityCoefficientMethod.Manual),
-                propertyBag.GetDouble("ChezysCoefficient", defaultValue: 9.479),
+                propertyBag.GetDouble("ChezysCoefficient", defaultValue: FrameworkConstants.DefaultChezysCoefficient),
                 GetVelocityMethod(propertyBag),
                 propertyBag.GetDouble("FlowAngleCorrection", defaultValue: 0))
         {

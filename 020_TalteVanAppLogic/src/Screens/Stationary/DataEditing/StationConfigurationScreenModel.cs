@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using TalteVan.Framework;
 using TalteVan.Framework.Calculations.GpsProjectionLine;
 using TalteVan.Framework.Data;
 using TalteVan.Framework.Data.Stationary;
@@ -781,7 +782,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataEditing
             {
                 // A coefficient that does not parse is replaced so validation of the hidden field
                 // cannot fail; 9.479 gives a factor near the 0.707 bank default.
-                ChezysCoefficient.SetNativeValue(9.479);
+                ChezysCoefficient.SetNativeValue(FrameworkConstants.DefaultChezysCoefficient);
             }
         }
 

@@ -59,7 +59,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                     new ExtrapolationFit(ExtrapolationMethodExtensions.FromDisFile((byte)legacyExtrapolationSetupUnderTest.FitTypeBottom), new ProfilePart(ProfilePartTypeExtensions.FromStaFile((byte)legacyExtrapolationSetupUnderTest.EntireProfileBottom), legacyExtrapolationSetupUnderTest.PercentageBottom / 100.0, legacyExtrapolationSetupUnderTest.CellsBottom), legacyExtrapolationSetupUnderTest.ExponentBottom)),
                 XyData.UndefinedValue,
                 VelocityCoefficientMethod.Manual,
-                9.479,
+                FrameworkConstants.DefaultChezysCoefficient,
                 GetVelocityMethod(legacyStationSetupUnderTest.EnableCompass),
                 0);
 
