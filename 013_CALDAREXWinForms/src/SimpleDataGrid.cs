@@ -155,16 +155,15 @@ namespace CALDAREX.WinForms
                 {
                     return;
                 }
-                int num = this.rowCount;
+                int oldRowCount = this.rowCount;
                 this.rowCount = value;
-                // num2 is the row index just below the last whole visible row.
-                int num2 = this.topRow + this.drawRuntime.wholeRowsPerPage;
-                if (rowCount < num)
+                int rowBelowPage = this.topRow + this.drawRuntime.wholeRowsPerPage;
+                if (rowCount < oldRowCount)
                 {
-                    selection.Remove(rowCount, num - rowCount);
+                    selection.Remove(rowCount, oldRowCount - rowCount);
                     ClearCache();
                 }
-                if (num <= num2 || this.rowCount <= num2)
+                if (oldRowCount <= rowBelowPage || this.rowCount <= rowBelowPage)
                 {
                     this.MakeValidTopRow(this.topRow);
                     this.MakeValidFocusedRow(this.focusedRow);
@@ -1048,8 +1047,8 @@ namespace CALDAREX.WinForms
         {
             // 120 is one standard wheel notch; one notch scrolls
             // SystemInformation.MouseWheelScrollLines rows, upward for a positive Delta.
-            int num = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
-            MakeValidTopRow(topRow - num);
+            int rowsToScroll = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
+            MakeValidTopRow(topRow - rowsToScroll);
             base.OnMouseWheel(e);
         }
 
