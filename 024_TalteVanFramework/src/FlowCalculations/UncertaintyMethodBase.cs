@@ -53,36 +53,36 @@ namespace TalteVan.Framework.FlowCalculations
     public TUncertaintyCalculation LargestContributor()
     {
       TUncertaintyCalculation contributor = TUncertaintyCalculation.Overall;
-      double num = 0.0;
-      if (DueToDepth > num)
+      double largest = 0.0;
+      if (DueToDepth > largest)
       {
         contributor = TUncertaintyCalculation.DueToDepth;
-        num = DueToDepth;
+        largest = DueToDepth;
       }
-      if (DueToMeasurementMethod > num)
+      if (DueToMeasurementMethod > largest)
       {
         contributor = TUncertaintyCalculation.DueToMeasurementMethod;
-        num = DueToMeasurementMethod;
+        largest = DueToMeasurementMethod;
       }
-      if (DueToNumberVelocityVerticals > num)
+      if (DueToNumberVelocityVerticals > largest)
       {
         contributor = TUncertaintyCalculation.DueToNumberVelocityVerticals;
-        num = DueToNumberVelocityVerticals;
+        largest = DueToNumberVelocityVerticals;
       }
-      if (DueToSystematicBias > num)
+      if (DueToSystematicBias > largest)
       {
         contributor = TUncertaintyCalculation.DueToSystematicBias;
-        num = DueToSystematicBias;
+        largest = DueToSystematicBias;
       }
-      if (DueToVelocity > num)
+      if (DueToVelocity > largest)
       {
         contributor = TUncertaintyCalculation.DueToVelocity;
-        num = DueToVelocity;
+        largest = DueToVelocity;
       }
-      if (DueToWidth > num)
+      if (DueToWidth > largest)
       {
         contributor = TUncertaintyCalculation.DueToWidth;
-        num = DueToWidth;
+        largest = DueToWidth;
       }
       return contributor;
     }
