@@ -155,16 +155,15 @@ namespace CALDAREX.WinForms
                 {
                     return;
                 }
-                int num = this.rowCount;
+                int oldRowCount = this.rowCount;
                 this.rowCount = value;
-                // num2 is the row index just below the last whole visible row.
-                int num2 = this.topRow + this.drawRuntime.wholeRowsPerPage;
-                if (rowCount < num)
+                int rowBelowPage = this.topRow + this.drawRuntime.wholeRowsPerPage;
+                if (rowCount < oldRowCount)
                 {
-                    selection.Remove(rowCount, num - rowCount);
+                    selection.Remove(rowCount, oldRowCount - rowCount);
                     ClearCache();
                 }
-                if (num <= num2 || this.rowCount <= num2)
+                if (oldRowCount <= rowBelowPage || this.rowCount <= rowBelowPage)
                 {
                     this.MakeValidTopRow(this.topRow);
                     this.MakeValidFocusedRow(this.focusedRow);
@@ -650,22 +649,22 @@ namespace CALDAREX.WinForms
             // HeaderWidth, and those columns get HeaderWidth 0 so DrawHeader skips them. Example:
             // spans 2 over widths 60 and 80 give header widths 140 and 0.
             Column spanningColumn = null;
-            int cnt_1 = 0;
+            int remainingSpan = 0;
             foreach (Column col in columns)
             {
                 if (spanningColumn != null)
                 {
                     col.HeaderWidth = 0;
                     spanningColumn.HeaderWidth = spanningColumn.HeaderWidth + col.Width;
-                    cnt_1--;
-                    if (cnt_1 == 0) spanningColumn = null;
+                    remainingSpan--;
+                    if (remainingSpan == 0) spanningColumn = null;
                 }
                 else
                 {
                     col.HeaderWidth = col.Width;
                     if (col.HeaderSpan > 1)
                     {
-                        cnt_1 = col.HeaderSpan - 1;
+                        remainingSpan = col.HeaderSpan - 1;
                         spanningColumn = col;
                     }
                 }
@@ -1048,8 +1047,8 @@ namespace CALDAREX.WinForms
         {
             // 120 is one standard wheel notch; one notch scrolls
             // SystemInformation.MouseWheelScrollLines rows, upward for a positive Delta.
-            int num = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
-            MakeValidTopRow(topRow - num);
+            int rowsToScroll = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
+            MakeValidTopRow(topRow - rowsToScroll);
             base.OnMouseWheel(e);
         }
 

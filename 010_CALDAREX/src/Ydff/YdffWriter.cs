@@ -45,10 +45,10 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write(startTime);
 			tempBuffer.WriteFixedString("RESERVED", 6);
 			// Checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 			tempBuffer.Write(checksum);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 		}
 
 		/// <summary>
@@ -77,10 +77,10 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write(startTime);
 			tempBuffer.WriteFixedString("RESERVED", 6);
 			// Checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 			tempBuffer.Write(checksum);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 		}
 
 		/// <summary>
@@ -103,10 +103,10 @@ namespace CALDAREX.Ydff
 			}
 			tempBuffer.Write((UInt16)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			// Calculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Write items
 			streamBuffer.Write(data);
@@ -144,7 +144,7 @@ namespace CALDAREX.Ydff
 			tempBuffer.Write((UInt16)code);
 			tempBuffer.Write((UInt32)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			if (data.Length > FLUSH_BUFFER_LEVEL)
 			{
@@ -158,7 +158,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -187,8 +187,8 @@ namespace CALDAREX.Ydff
 			}
 			tempBuffer.Write((UInt32)(controlData.Length + dataLength));
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
-			streamBuffer.Write((ByteArrayView)controlData);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
+			streamBuffer.Write(controlData);
 
 			if (dataLength > FLUSH_BUFFER_LEVEL)
 			{
@@ -202,7 +202,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add control data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, controlData);
@@ -238,10 +238,10 @@ namespace CALDAREX.Ydff
 
 			tempBuffer.Reset();
 			tempBuffer.Write((UInt16)YdffMarker.PeldetroStructureDef);
-			tempBuffer.Write((UInt16)typeId);
+			tempBuffer.Write(typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			if (data.Length > FLUSH_BUFFER_LEVEL)
 			{
@@ -255,7 +255,7 @@ namespace CALDAREX.Ydff
 			}
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
 			// Add data checksum
 			checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -276,10 +276,10 @@ namespace CALDAREX.Ydff
 
             tempBuffer.Reset();
             tempBuffer.Write((UInt16)YdffMarker.OtherItem);
-            tempBuffer.Write((UInt16)typeId);
+            tempBuffer.Write(typeId);
 			tempBuffer.Write((UInt16)data.Length);
 
-            streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+            streamBuffer.Write(tempBuffer.UsedBuffer);
 
             if (data.Length > FLUSH_BUFFER_LEVEL)
             {
@@ -293,7 +293,7 @@ namespace CALDAREX.Ydff
             }
 
             // Precalculate checksum
-            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
             // Add data checksum
             checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -314,12 +314,12 @@ namespace CALDAREX.Ydff
 
             tempBuffer.Reset();
             tempBuffer.Write((UInt16)YdffMarker.OtherItemEx);
-            tempBuffer.Write((UInt16)typeId);
-			tempBuffer.Write((DateTime)time);
-			tempBuffer.Write((UInt16)itemSize);
+            tempBuffer.Write(typeId);
+			tempBuffer.Write(time);
+			tempBuffer.Write(itemSize);
 			tempBuffer.Write((UInt32)data.Length);
 
-            streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+            streamBuffer.Write(tempBuffer.UsedBuffer);
 
             if (data.Length > FLUSH_BUFFER_LEVEL)
             {
@@ -333,7 +333,7 @@ namespace CALDAREX.Ydff
             }
 
             // Precalculate checksum
-            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+            UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
             // Add data checksum
             checksum = TalrarelCheckSum.AddCheckSumWord(checksum, data);
@@ -358,15 +358,15 @@ namespace CALDAREX.Ydff
 
 			tempBuffer.Reset();
 			tempBuffer.Write((UInt16)YdffMarker.LogMessage);
-			tempBuffer.Write((DateTime)time);
+			tempBuffer.Write(time);
 			tempBuffer.Write((UInt16)(message.Length + 1));
 			tempBuffer.WriteFixedString(message, message.Length);
 			tempBuffer.Write((byte)(0));
 
 			// Precalculate checksum
-			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord((ByteArrayView)tempBuffer.UsedBuffer);
+			UInt16 checksum = TalrarelCheckSum.CalculateCheckSumWord(tempBuffer.UsedBuffer);
 
-			streamBuffer.Write((ByteArrayView)tempBuffer.UsedBuffer);
+			streamBuffer.Write(tempBuffer.UsedBuffer);
 
 			// Write checksum
 			streamBuffer.Write(checksum);

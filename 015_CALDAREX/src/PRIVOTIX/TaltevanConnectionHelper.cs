@@ -11,6 +11,7 @@ using CALDAREX.Processing;
 using CALDAREX.Systems.Rs2;
 using CALDAREX.Collections;
 using CALDAREX.Connect;
+using CALDAREX.Connect.Modems;
 using CALDAREX.Yss;
 using Newtonsoft.Json;
 using CALDAREX.Connect.Scanners;
@@ -280,8 +281,8 @@ static extern void OutputDebugStringWin32(string message);
                 float[] azi = new float[4];
                 for (int j = 0; j < 4; j++)
                 {
-                    elev[j] = (float)info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
-                    azi[j] = (float)info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
+                    elev[j] = info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
+                    azi[j] = info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
                     beamElevations[j + i * 2] = elev[j];
                     beamAzimuths[j + i * 2] = azi[j];
                 }
@@ -378,8 +379,8 @@ static extern void OutputDebugStringWin32(string message);
                     float[] azi = new float[4];
                     for (int j = 0; j < 4; j++)
                     {
-                        elev[j] = (float)info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
-                        azi[j] = (float)info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
+                        elev[j] = info.GetItemValue<float>(string.Format("beamElevation.{0}", j), "rad", 0.1f);
+                        azi[j] = info.GetItemValue<float>(string.Format("beamAzimuth.{0}", j), "rad", 0.1f);
                         if (beamElevatedCount < 8)
                         {
                             beamElevations[beamElevatedCount] = elev[j];
@@ -504,31 +505,31 @@ static extern void OutputDebugStringWin32(string message);
             (*m9Sample).cell_len = (UInt16)(sample.ReadField("ADP.CellSize", "mm"));
 
             (*m9Sample).blanking_len = (Int16)(sample.ReadField("ADP.BlankingDistance", "mm"));
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             (*m9Sample).bt_beam_set = (byte)(sample.ReadField("BT.BeamSetId"));
-            (*m9Sample).beam1Range = (float)(float)sample.ReadField("BT.Range", "m", 0);
-            (*m9Sample).beam2Range = (float)(float)sample.ReadField("BT.Range", "m", 1);
-            (*m9Sample).beam3Range = (float)(float)sample.ReadField("BT.Range", "m", 2);
-            (*m9Sample).beam4Range = (float)(float)sample.ReadField("BT.Range", "m", 3);
+            (*m9Sample).beam1Range = (float)sample.ReadField("BT.Range", "m", 0);
+            (*m9Sample).beam2Range = (float)sample.ReadField("BT.Range", "m", 1);
+            (*m9Sample).beam3Range = (float)sample.ReadField("BT.Range", "m", 2);
+            (*m9Sample).beam4Range = (float)sample.ReadField("BT.Range", "m", 3);
             for (int i = 0; i < 4; ++i)
             {
                 btVel[i] = (float)sample.ReadField("BT.vel", "mm/s", i);
             }
             (*m9Sample).trans_len = (UInt16)(sample.ReadField("ADP.PulseLength", "mm"));
             (*m9Sample).transDepth = (UInt16)(sample.ReadField("ADP.BlankingDistance", "mm"));
-            (*m9Sample).beam1BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 0); ;
-            (*m9Sample).beam2BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 1); ;
-            (*m9Sample).beam3BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 2); ;
-            (*m9Sample).beam4BtNoise = (float)(float)sample.ReadField("Noise.BtNoiseLevel", "", 3); ;
-            (*m9Sample).beam1AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 0); ;
-            (*m9Sample).beam2AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 1); ;
-            (*m9Sample).beam3AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 2); ;
-            (*m9Sample).beam4AdpNoise = (float)(float)sample.ReadField("Noise.AdpNoiseLevel", "", 3); ;
-            (*m9Sample).beam1Intens = (float)(((float)sample.ReadField("BT.Strength", "", 0)) - (*m9Sample).beam1BtNoise);
-            (*m9Sample).beam2Intens = (float)(((float)sample.ReadField("BT.Strength", "", 1)) - (*m9Sample).beam2BtNoise);
-            (*m9Sample).beam3Intens = (float)(((float)sample.ReadField("BT.Strength", "", 2)) - (*m9Sample).beam3BtNoise);
-            (*m9Sample).beam4Intens = (float)(((float)sample.ReadField("BT.Strength", "", 3)) - (*m9Sample).beam4BtNoise);
+            (*m9Sample).beam1BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 0); ;
+            (*m9Sample).beam2BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 1); ;
+            (*m9Sample).beam3BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 2); ;
+            (*m9Sample).beam4BtNoise = (float)sample.ReadField("Noise.BtNoiseLevel", "", 3); ;
+            (*m9Sample).beam1AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 0); ;
+            (*m9Sample).beam2AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 1); ;
+            (*m9Sample).beam3AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 2); ;
+            (*m9Sample).beam4AdpNoise = (float)sample.ReadField("Noise.AdpNoiseLevel", "", 3); ;
+            (*m9Sample).beam1Intens = ((float)sample.ReadField("BT.Strength", "", 0)) - (*m9Sample).beam1BtNoise;
+            (*m9Sample).beam2Intens = ((float)sample.ReadField("BT.Strength", "", 1)) - (*m9Sample).beam2BtNoise;
+            (*m9Sample).beam3Intens = ((float)sample.ReadField("BT.Strength", "", 2)) - (*m9Sample).beam3BtNoise;
+            (*m9Sample).beam4Intens = ((float)sample.ReadField("BT.Strength", "", 3)) - (*m9Sample).beam4BtNoise;
 
             int burstIndex = NamedObjectArrayExtensions.IndexOfName(sample.Bursts, "ADPProfile");
             if (burstIndex < 0)
@@ -687,7 +688,7 @@ static extern void OutputDebugStringWin32(string message);
             }
 
             (*m9Sample).profile_type = 0;
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             if (btSample != null)
             {
@@ -931,14 +932,14 @@ static extern void OutputDebugStringWin32(string message);
 
             (*m9Sample).vbRange = adpSample.vb.range_m;
             (*m9Sample).vbIntensity = adpSample.vb.strength_dB;
-            (*m9Sample).beam1Range = (float)adpSample.bt_0.range_m[0];
-            (*m9Sample).beam2Range = (float)adpSample.bt_0.range_m[1];
-            (*m9Sample).beam3Range = (float)adpSample.bt_0.range_m[2];
-            (*m9Sample).beam4Range = (float)adpSample.bt_0.range_m[3];
-            (*m9Sample).beam1Intens = (float)adpSample.bt_0.strength_dB[0];
-            (*m9Sample).beam2Intens = (float)adpSample.bt_0.strength_dB[1];
-            (*m9Sample).beam3Intens = (float)adpSample.bt_0.strength_dB[2];
-            (*m9Sample).beam4Intens = (float)adpSample.bt_0.strength_dB[3];
+            (*m9Sample).beam1Range = adpSample.bt_0.range_m[0];
+            (*m9Sample).beam2Range = adpSample.bt_0.range_m[1];
+            (*m9Sample).beam3Range = adpSample.bt_0.range_m[2];
+            (*m9Sample).beam4Range = adpSample.bt_0.range_m[3];
+            (*m9Sample).beam1Intens = adpSample.bt_0.strength_dB[0];
+            (*m9Sample).beam2Intens = adpSample.bt_0.strength_dB[1];
+            (*m9Sample).beam3Intens = adpSample.bt_0.strength_dB[2];
+            (*m9Sample).beam4Intens = adpSample.bt_0.strength_dB[3];
             for (int i = 0; i < 4; ++i)
             {
                 btVel[i] = (float)(adpSample.bt_0.vel_mps[i] * 1000);
@@ -1019,7 +1020,7 @@ static extern void OutputDebugStringWin32(string message);
             if (sp5Profile.BlankingDistance < 0) (*m9Sample).blanking_len = 0;
             (*m9Sample).trans_len = (UInt16)(sp5Profile.PulseLength * 1000.0);
             (*m9Sample).transDepth = (UInt16)0;
-            (*m9Sample).coords = 1;
+            (*m9Sample).coords = COORDINATES.COOR_INST;
 
             (*m9Sample).no_cells = (byte)sp5Profile.NumberOfCells;
             if ((*m9Sample).no_cells == 0) return false;
@@ -1189,11 +1190,11 @@ static extern void OutputDebugStringWin32(string message);
             YdfSampleStructure[] SubStructures = null;
             YdfSampleStructure newStr;
             YdfSampleStructure templateStruture = YdfSampleStructure.ReadFromBuffer(buffer);
-            var temp = buffer.Read<Int32>(); // SubStructureCount in buffer format.
-            if(temp != 0)
+            var subStructureCount = buffer.Read<Int32>(); // SubStructureCount in buffer format.
+            if(subStructureCount != 0)
             {
-                SubStructures = new YdfSampleStructure[temp];
-                for (int i = 0; i < temp; i++)
+                SubStructures = new YdfSampleStructure[subStructureCount];
+                for (int i = 0; i < subStructureCount; i++)
                     SubStructures[i] = initalizeStruture(ref buffer);
             }
             var burstCount = buffer.Read<Int32>();
@@ -1416,13 +1417,13 @@ static extern void OutputDebugStringWin32(string message);
             while ((uint)gpsTimeOut > (uint)Environment.TickCount)
             {
                 var remaining = (uint)gpsTimeOut - (uint)Environment.TickCount;
-                gpsPacket = m_ycp.WaitForPacket((byte)126, (int)remaining);
+                gpsPacket = m_ycp.WaitForPacket((byte)YcpPacketType.Taltevan24ModemPacket, (int)remaining);
                 if (gpsPacket != null)
                 {
                     ++gpsPacketCount;
                     var subType = gpsPacket.SubType;
                     var size = gpsPacket.Data.Size;
-                    if (subType == 203)
+                    if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_GpsResponse)
                     {
                         var chars = new char[size];
                         gpsPacket.Data.CurrentPosition = 4;
@@ -1433,7 +1434,7 @@ static extern void OutputDebugStringWin32(string message);
                             return gpsPacketCount;
                         }
                     }
-                    else if (subType == 70)
+                    else if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_NetState)
                     {
                         OutputDebugString("St24 NetState msg");
                     }
@@ -1454,7 +1455,7 @@ static extern void OutputDebugStringWin32(string message);
             buffer.Write((UInt16)1);
             buffer.Write(responseTimeoutMs);
             buffer.Write(responsePrefix);
-            m_ycp.WritePacket((byte)126, (byte)202, buffer.Data);
+            m_ycp.WritePacket((byte)YcpPacketType.Taltevan24ModemPacket, (byte)kTaltevan24ModemSubPackets.kSt24_GpsCommand, buffer.Data);
         }
 
 
