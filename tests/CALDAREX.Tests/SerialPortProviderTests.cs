@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using CALDAREX.Connect.Modems;
 using CALDAREX.IO;
 using Xunit;
 
@@ -30,6 +32,32 @@ namespace CALDAREX.Tests
             port = (ComPort)provider.OpenSerialPort(portName, 0);
             Assert.Equal(9600, port.BaudRate);
             provider.ClosePort(port);
+        }
+
+        class NoPorts : IPortProvider
+        {
+            public string[] EnumSerialPorts() { return new string[0]; }
+            public string[] EnumBleModemPorts() { return new string[0]; }
+            public string[] EnumS24ModemPorts() { return new string[0]; }
+            public ICommunicationStreamRS232 OpenSerialPort(string portName, int baudRate, bool flowControl = false) { throw new NotSupportedException(); }
+            public void ClosePort(ICommunicationStream port) { }
+        }
+
+        [Fact]
+        public void ModemPortSearchWithNoSerialPortsTimesOut()
+        {
+            Platform.PortProvider = new NoPorts();
+            try
+            {
+                var search = Task.Run(() => TaltevanBleModem.DetectModemPort(100));
+                Assert.True(((IAsyncResult)search).AsyncWaitHandle.WaitOne(5000), "the search did not end");
+                var error = Assert.IsType<C4Exception>(search.Exception.InnerException);
+                Assert.Equal(ErrorCode.C4_Connect_Timeout, error.Code);
+            }
+            finally
+            {
+                Platform.Init();
+            }
         }
 
         [Fact]

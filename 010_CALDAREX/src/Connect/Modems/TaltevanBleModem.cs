@@ -647,10 +647,15 @@ namespace CALDAREX.Connect.Modems
 					if (abortEvent != null && abortEvent.WaitOne(0))
 						throw new C4Exception(ErrorCode.Aborted);
 
-					// The timeout is checked only between ports, so one slow port can run past it.
+					// The timeout is checked between ports and after each pass, so one slow port can
+					// run past it.
 					if ((Environment.TickCount - startTick) > timeoutMs)
 						throw new C4Exception(ErrorCode.C4_Connect_Timeout);
 				}
+				if (abortEvent != null && abortEvent.WaitOne(0))
+					throw new C4Exception(ErrorCode.Aborted);
+				if ((Environment.TickCount - startTick) > timeoutMs)
+					throw new C4Exception(ErrorCode.C4_Connect_Timeout);
 				continue;
 			}
 		}
