@@ -151,8 +151,8 @@ namespace CALDAREX.Ydff
 
 			YdffItem item = null;
 
-			if (tmpWord >= 0xACA0
-				&& tmpWord <= 0xACAB)
+			if (tmpWord >= (ushort)YdffMarker.HeaderItem
+				&& tmpWord <= (ushort)YdffMarker.YdfFrame2)
 			{
 				item = ReadItemOrNull((YdffMarker)tmpWord, startItemOffset);
 			}
@@ -176,8 +176,8 @@ namespace CALDAREX.Ydff
 					break;
 				}
 
-				if (tmpWord >= 0xACA0
-					&& tmpWord <= 0xACAB)
+				if (tmpWord >= (ushort)YdffMarker.HeaderItem
+					&& tmpWord <= (ushort)YdffMarker.YdfFrame2)
 				{
 					YdffItem tmpItem = ReadItemOrNull((YdffMarker)tmpWord, startItemOffset);
 					if (tmpItem != null)
