@@ -235,14 +235,14 @@ namespace CALDAREX.Ydf {
 		/// Returns the explicit bit width when one is set, otherwise the full element width. For
 		/// example, a 2-byte Word with no bitCount yields 16.
 		/// </summary>
-		public byte BitCount {
+		public ushort BitCount {
 			get {
-				byte res = bitCount;
+				ushort res = bitCount;
 
 				if( res > 0 )
 					return res;
 
-				return unchecked((byte)(fieldLengthInBytes * 8));
+				return (ushort)(fieldLengthInBytes * 8);
 			}
 		}
 
