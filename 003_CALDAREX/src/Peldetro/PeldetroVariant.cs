@@ -173,10 +173,8 @@ namespace CALDAREX.Peldetro {
         return (byte)this.longVal;
       if (this.dataType == PeldetroDataType.QWord)
         return (byte)this.ulongVal;
-      // Unlike the other conversions, a float is cast directly here without rounding, so 2.7f
-      // gives 2 while 2.7 as Real gives 3.
       if (this.dataType == PeldetroDataType.ShortReal)
-        return (byte)this.floatVal;
+        return (byte)System.Math.Round(this.floatVal);
       if (this.dataType == PeldetroDataType.Real)
         return (byte)System.Math.Round(this.doubleVal);
       if (this.dataType == PeldetroDataType.String || this.dataType == PeldetroDataType.FixedString)

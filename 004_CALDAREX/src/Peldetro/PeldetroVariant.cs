@@ -159,8 +159,8 @@ namespace CALDAREX.Peldetro{
 		
 		/// <summary>
 		/// Integer sources are narrowed with unchecked casts that wrap rather than throw. For
-		/// example, a Short of 300 gives 44. ShortReal is truncated here while Real is rounded
-		/// first. Strings are parsed as double with a fallback of 0. An unrecognised tag, including
+		/// example, a Short of 300 gives 44. ShortReal and Real are rounded first, so 2.7 gives
+		/// 3. Strings are parsed as double with a fallback of 0. An unrecognised tag, including
 		/// NoData and Time64, also yields 0.
 		/// </summary>
 		public byte ToByte(){
@@ -172,7 +172,7 @@ namespace CALDAREX.Peldetro{
 			else if( this.dataType == PeldetroDataType.DWord )  return             (byte)uintVal;
 			else if( this.dataType == PeldetroDataType.Int64 ) return              (byte)longVal;
 			else if( this.dataType == PeldetroDataType.QWord )  return             (byte)ulongVal;
-			else if( this.dataType == PeldetroDataType.ShortReal ) return          (byte)floatVal;
+			else if( this.dataType == PeldetroDataType.ShortReal ) return          (byte)Math.Round( (double)floatVal );
 			else if( this.dataType == PeldetroDataType.Real ) return              (byte)Math.Round( doubleVal );
 			else if( this.dataType == PeldetroDataType.String ||
 			         this.dataType == PeldetroDataType.FixedString ) return         (byte)PeldetroConvert.ParseDouble( stringVal, 0 );
