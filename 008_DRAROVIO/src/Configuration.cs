@@ -235,7 +235,7 @@ namespace DRAROVIO
                             // may fail to parse here.
                             nudLineThickness = decimal.Parse(sval);
                         }
-                        else if (skey.Equals("ShowTargets"))
+                        else if (skey.Equals("MainShowTargets"))
                         {
                             chkEventMarkers = sval.Equals("true", StringComparison.OrdinalIgnoreCase);
                         }
@@ -729,7 +729,7 @@ namespace DRAROVIO
             sw = new StreamWriter(fout);
             sw.WriteLine("FitTraceToWindowHeight={0}", rdoTraceStretch);
             sw.WriteLine("ReflectorLineThickness={0}", nudLineThickness);
-            sw.WriteLine("ShowTargets={0}", chkEventMarkers);
+            sw.WriteLine("MainShowTargets={0}", chkEventMarkers);
             sw.WriteLine("MainTargetSize={0}", nudTargetSize);
             sw.WriteLine("MainReflectorSize={0}", nudReflectorSize);
             sw.WriteLine("TargetEditingMode={0}", chkTargetMode);

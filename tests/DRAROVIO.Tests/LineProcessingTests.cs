@@ -144,6 +144,8 @@ namespace DRAROVIO.Tests
                 set.AddIsopachControls(2);
                 set.isopach_controls[1].to.SelectedIndex = 4;
                 set.isopach_controls[1].transparency_value.Value = 40;
+                // the main view's event markers and the track view's targets are separate settings
+                set.chkShowTargets.Checked = false;
                 config.Update(s.Main, set, s.Main.vt, new frmFence(s.Main), null);
                 config.WriteToFile(file);
             }
@@ -163,6 +165,8 @@ namespace DRAROVIO.Tests
                 Assert.Equal(2, set.isopach_controls.Count);
                 Assert.Equal(4, set.isopach_controls[1].to.SelectedIndex);
                 Assert.Equal(40, set.isopach_controls[1].transparency_value.Value);
+                Assert.True(set.chkEventMarkers.Checked);
+                Assert.False(set.chkShowTargets.Checked);
             }
             File.Delete(file);
         }
