@@ -106,7 +106,7 @@ namespace DRAROVIO
         /// The Rhumb line distance (sometimes referred to as the loxodrome), is the path followed by a ship when it moves from one point to another along a course that is at a constant angle to the meridians. All meridians are crossed at the same angle.
         /// </summary>
         [PreserveSig()]
-        double Rhumb(ref pt2D_t p1, pt2D_t p2, ref double az);
+        double Rhumb(ref pt2D_t p1, ref pt2D_t p2, ref double az);
         /// <summary>
         /// Computes the Great Circle distance and azimuth between two points. Distances are in the working units of the project file.
         /// </summary>
