@@ -46,10 +46,11 @@ namespace DRAROVIO
         [PreserveSig()]
         void mt_1();
         /// <summary>
-        /// The string is marshaled in as a native ANSI buffer, and size is passed alongside it.
+        /// Native code writes the ANSI string into the caller's buffer, and size must not exceed
+        /// its capacity.
         /// </summary>
         [PreserveSig()]
-        bool lsb(IntPtr hi, int id, [MarshalAs(UnmanagedType.LPStr)] String buffer, int size);
+        bool lsb(IntPtr hi, int id, [MarshalAs(UnmanagedType.LPStr)] System.Text.StringBuilder buffer, int size);
 
         //
         // Unicode versions of the above
