@@ -116,6 +116,29 @@ namespace TalteVan.RSQ.Tests
             }
         }
 
+        /// <summary>
+        /// A boat weaving across (1 m/s across, 1 m/s up or down the flow in turn): each sample adds
+        /// √2 m of track but about 1 m of distance made good, both counted from the end of the
+        /// three start-edge samples.
+        /// </summary>
+        [Fact]
+        public void TransectSummaryExportKeepsTrackAndMadeGoodDistancesApart()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var samples = Enumerable.Range(1, 26).Select(n => SimulatedAdcp.Sample(n, Crossings.Depth, SimulatedAdcp.PowerLaw(0.9), n % 2 == 0 ? 1 : -1, -1)).ToArray();
+                using (var session = new MovingBoatDataSessionModel(MovingBoatDataSession.OpenPostProcessingSession(Crossings.SavedSession(platform.InternalDataFolder, samples))))
+                {
+                    session.AdcpMeasurements[0].LoadSamples();
+                    new AsciiMovingBoatTransectSummaryExporter(session).ExportFile(Path.Combine(platform.InternalDataFolder, "Site.sum"));
+                    // Track is column 16, DMG column 17.
+                    var last = TransectFile(platform, "Site_T01.sum").Last().Split(',');
+                    Assert.Equal(23 * Math.Sqrt(2), double.Parse(last[16], CultureInfo.CurrentCulture), 2);
+                    Assert.Equal(Math.Sqrt(23 * 23 + 1), double.Parse(last[17], CultureInfo.CurrentCulture), 2);
+                }
+            }
+        }
+
         /// <summary>With a decimal comma, every FlowPack row keeps its eight comma-separated columns.</summary>
         [Fact]
         public void FlowPackExportKeepsItsColumnsUnderADecimalComma()

@@ -127,7 +127,7 @@ namespace TalteVan.Clients.Wpf.Export
                         }
 
                         var trackDist = Measurements.Distance.Format(parameters.TrackDistance.GetTimeSeriesData(mbsm, 0));
-                        var dmg = Measurements.Distance.Format(parameters.TrackDistance.GetTimeSeriesData(mbsm, 0));
+                        var dmg = Measurements.Distance.Format(parameters.Dmg.GetTimeSeriesData(mbsm, 0));
                         var meanSpeed = Measurements.WaterSpeed.Format(parameters.MeanSpeed.GetTimeSeriesData(mbsm, 0));
                         var boatSpeed = Measurements.WaterSpeed.Format(parameters.BoatSpeed.GetTimeSeriesData(mbsm, 0));
                         var meanDir = Measurements.Angle.Format(parameters.MeanDirection.GetTimeSeriesData(mbsm, 0));
