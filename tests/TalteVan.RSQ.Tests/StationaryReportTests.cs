@@ -1,9 +1,11 @@
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using TalteVan.AppLogic;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.AppLogic.Tests;
+using TalteVan.Clients.Wpf.Export;
 using TalteVan.Clients.Wpf.Screens.Stationary.Reporting;
 using TalteVan.Clients.Wpf.Tools.PrintableReports.ReportGeneration;
 using TalteVan.Framework.Data.RawSample.River;
@@ -24,7 +26,7 @@ namespace TalteVan.RSQ.Tests
         /// A section of two banks and one measured station, collected from the simulated
         /// instrument: its discharge summary report prints the station's discharge and its
         /// difference from the rated discharge (the same in English units), and is saved as HTML
-        /// and as PDF.
+        /// and as PDF; the SNR cell export heads each station's row with its number.
         /// </summary>
         [Fact]
         public void DischargeSummaryReportIsSavedAsHtmlAndPdf()
@@ -74,6 +76,11 @@ namespace TalteVan.RSQ.Tests
                     var pdf = Path.Combine(platform.InternalDataFolder, "Section.pdf");
                     PrintUtilities.SaveReportAsync(pdf, report).Wait();
                     Assert.StartsWith("%PDF-", File.ReadAllText(pdf).Substring(0, 5));
+
+                    // Station numbers 1 to 3, not their 10-sample averaging interval.
+                    var snr = Path.Combine(platform.InternalDataFolder, "Section.snr");
+                    platform.Invoke(() => new AsciiStationarySnrCellExporter(session).ExportFile(snr));
+                    Assert.Equal(new[] { "1", "2", "3" }, File.ReadAllLines(snr).Skip(1).Select(l => l.Split(',')[0]));
                 }
             }
         }

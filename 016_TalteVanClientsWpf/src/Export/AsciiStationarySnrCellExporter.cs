@@ -85,7 +85,7 @@ namespace TalteVan.Clients.Wpf.Export
 
                     // Display samples are indexed by station position. This expects one sample per
                     // station in the same order.
-                    int timeThreshold = _dataSession.DisplayHelperAdcpMeasurement.Samples[i].StationaryStation.Station.StationAveragingInterval;
+                    int stationNumber = _dataSession.DisplayHelperAdcpMeasurement.Samples[i].StationaryStation.Station.StationNumber;
                     var sampleTime = singleStation.CalculationsResultsData.StationRiverMoving.SampleTime;
                     StationType stationType = singleStation.CalculationsHelperData.Station.StationType;
                     // BeamSetId 0 selects the first frequency value and any other id selects the
@@ -138,8 +138,8 @@ namespace TalteVan.Clients.Wpf.Export
                         sampleTime = sampleTime.ToLocalTime();
                     }
 
-                    // The first column holds the station averaging interval.
-                    writeToFile.Append(timeThreshold + ",");
+                    // The first column holds the station number.
+                    writeToFile.Append(stationNumber + ",");
                     writeToFile.Append(sampleTime + ",");
                     writeToFile.Append(frequency + ",");
                     writeToFile.Append(profileType + ",");
