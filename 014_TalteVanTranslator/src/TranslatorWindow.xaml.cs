@@ -300,11 +300,11 @@ namespace TalteVan.Translator
                     // cannot collide with the built-in one.
                     var filePath = Path.Combine(Path.GetDirectoryName(dialog.FileName), Path.GetFileNameWithoutExtension(dialog.FileName)+file.Key+".csv");
                     ExportToCsvHelper(filePath, t.CultureName, t.Select((tf,ix) => new TranslatedFieldModel(ViewModel,tf,ix)));
-                    this.Close();
                 } catch (Exception errExport) {
                     MessageBox.Show(this, errExport.Message, "Error");
                 }
             }
+            this.Close();
         }
 
         private void PasteMergeClipboardContents(object sender, RoutedEventArgs e)
