@@ -319,13 +319,13 @@ namespace TalteVan.Clients.Wpf.Screens.Translator
                     // e.g. out.csv with "de" gives outde.csv. The row models exist only for this
                     // export.
                     ExportToCsvHelper(Path.Combine(Path.GetDirectoryName(sfd.FileName), Path.GetFileNameWithoutExtension(sfd.FileName) + name + ".csv"), translation.CultureName, translation.Select((tf, ix) => new TranslatedFieldModel(ViewModel, tf, ix)));
-                    this.Close();
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(this, ex.Message, "Error");
                 }
             }
+            this.Close();
         }
 
         private void PasteMergeClipboardContents(object sender, RoutedEventArgs e)
