@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using TalteVan.AppLogic.DataCollection;
+using TalteVan.AppLogic.Screens.MovingBoat.DataEditing;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession;
 using TalteVan.AppLogic.Screens.Shared.DataEditing.Extrapolation;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.CommandProcessor;
@@ -213,6 +214,23 @@ namespace TalteVan.AppLogic.Tests
                     Assert.Equal(ExtrapolationMethod.PowerFit, reference.TopExtrapolationMethod);
                     Assert.Equal(ExtrapolationMethod.PowerFit, reference.BottomExtrapolationMethod);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The advanced data collection settings give no settings while a field is invalid.
+        /// </summary>
+        [Fact]
+        public void AdvancedSettingsWithAnInvalidFieldGiveNoResult()
+        {
+            using (TestPlatform.Use())
+            {
+                var settings = new AdvancedDataCollectionSettingsScreenModel(AdvancedDataCollectionSettings.Blank);
+                Assert.True(settings.Validate());
+                Assert.Equal(1, settings.GetResult().ManualModeCellCount);
+                settings.ManualModeCellCount.Text = "0";
+                Assert.False(settings.Validate());
+                Assert.Null(settings.GetResult());
             }
         }
 

@@ -60,9 +60,9 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataEditing
 			// Clear the result first so an earlier result never outlives a failed validation.
 			SetResult(null);
 
-			// The validation result is not checked here, so the result is built even when a field
-			// is invalid.
-			base.ValidateInputFields();
+			var validation = base.ValidateInputFields();
+			if (validation.IsSuccessful == false)
+				return validation;
 
 			var enableManual = ManualModeEnabled.SelectedNativeValue;
 			var profileMethod = ManualModeProfileMethod.SelectedNativeValue;
