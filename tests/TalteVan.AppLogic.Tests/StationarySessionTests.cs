@@ -1,8 +1,10 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using TalteVan.AppLogic.DataCollection;
 using TalteVan.AppLogic.Screens.Stationary.DataEditing;
+using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
 using TalteVan.AppLogic.Tools;
 using DataCollectionProcess = TalteVan.Framework.Data.DataCollectionProcess;
@@ -91,6 +93,17 @@ namespace TalteVan.AppLogic.Tests
                         Assert.Equal(0, totals[0]);
                         Assert.All(Enumerable.Range(1, 3), i => Assert.True(totals[i] > totals[i - 1]));
                         Assert.Equal(totals[3], totals[4]);
+
+                        // The true velocity chart draws the station's velocity: along the
+                        // section as the true velocity parameter gives it, and across it of the
+                        // same size.
+                        var parameters = session.DisplayHelperAdcpMeasurement.DisplayData.Parameters;
+                        var sample = session.DisplayHelperAdcpMeasurement.Samples[1];
+                        double[] Velocity(MovingBoatParameter parameter) => new[] { 0, 1 }.Select(e => parameter.GetTimeSeriesData(sample, e)).ToArray();
+                        var chart = Velocity(parameters.StationaryTrueVelocityForChartingOnly);
+                        var trueVelocity = Velocity(parameters.NormalVelocity);
+                        Assert.Equal(trueVelocity[1], chart[1], 6);
+                        Assert.Equal(Math.Abs(trueVelocity[0]), Math.Abs(chart[0]), 6);
 
                         // Edit station: the fourth station, 7 m past the third, is moved to 16 m.
                         using (var dialog = Dialog(session.Stations[3].Station, false))

@@ -1617,9 +1617,9 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters
             var yc = sample.RiverData?.RiverMoving.PResult?.Discharge.RotatedMeanVelocityInMs[0];
             var vy = Measurements.WaterSpeed.ConvertToDisplayUnit(yc.Value);
             
-            // Element 0 is the sum of both rotated components and element 1 is the second
-            // component alone; any other element gives NaN.
-            return elementIndex == 0 ? vy + vx : elementIndex == 1 ? vx : double.NaN;
+            // Element 0 is the first rotated component and element 1 the second; any other
+            // element gives NaN.
+            return elementIndex == 0 ? vy : elementIndex == 1 ? vx : double.NaN;
         }
 
         internal bool PercentMeasured(MovingBoatSampleModel s) => s.StationaryStation.UseStation;
