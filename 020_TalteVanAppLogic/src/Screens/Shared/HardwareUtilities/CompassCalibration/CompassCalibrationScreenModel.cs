@@ -299,6 +299,8 @@ namespace TalteVan.AppLogic.Screens.Shared.HardwareUtilities.CompassCalibration
             });
 
             IsRunningRealTimeCalibration = false;
+            // Ends the busy state a finish request started, whether the run succeeded or failed.
+            BusyStatus.FinishUIBlockingOperation();
 
             if (calibrationError != null)
             {
