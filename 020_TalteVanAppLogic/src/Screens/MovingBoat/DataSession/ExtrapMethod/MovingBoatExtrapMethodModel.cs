@@ -574,7 +574,7 @@ namespace TalteVan.AppLogic.Screens.MovingBoat.DataSession.ExtrapMethod
                _selectFit.SelectedFitData.TopMethod, _selectFit.SelectedFitData.BottomMethod,
                _selectFit.SelectedFitData.TopMethod.Translate(), _selectFit.SelectedFitData.BottomMethod.Translate(),
                _selectFit.SelectedFitData.Exponent,
-               _extrapQSensitivity.Q3PointSlopeNoSlipOptimizePercentDifference.ToString("F2"),
+               _extrapQSensitivity.QManualMeanPercentDifference.ToString("F2"),
                _extrapQSensitivity.ReferenceQSensitivityMethod == ReferenceQSensitivityMethod.Manual));
          }
       }
