@@ -501,7 +501,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
                 _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.ThreePointNoSlipOptimized));
 
             // The manual row appears only with FitMethod.None, matching optM. It shows the
-            // 3-point-slope optimized difference, not a separate manual value.
+            // difference of the manual methods and exponent.
             if (_selectFit.FitMethod == FitMethod.Manual)
             {
                 ExtrapMeanVelocitySensitivityMethods.Add(new StationaryExtrapMethodMeanVelocitySensitivityModel(
@@ -510,7 +510,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.DataSession.ExtrapMethod
                     _selectFit.SelectedFitData.TopMethod.Translate(),
                     _selectFit.SelectedFitData.BottomMethod.Translate(),
                     _selectFit.SelectedFitData.Exponent,
-                    _extrapMeanVelocitySensitivity.MeanVelocity3PointSlopeNoSlipOptimizePercentDifference.ToString("F2"),
+                    _extrapMeanVelocitySensitivity.MeanVelocityManualPercentDifference.ToString("F2"),
                     _extrapMeanVelocitySensitivity.ReferenceMeanVelocitySensitivityMethod == ReferenceMeanVelocitySensitivityMethod.Manual));
             }
         }
