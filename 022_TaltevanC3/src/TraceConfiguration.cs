@@ -184,10 +184,6 @@ namespace Taltevan.C3
                 return true;
             }
 
-            // The cache is updated before the reply arrives, so a rejected value is not resent by
-            // a later Write unless it changes again.
-            colReadCfg[name] = value;
-
             string sCmd = "T:" + name + "=" + (value ? "1" : "0");
             string sRet;
             byte port = 0;
@@ -200,6 +196,9 @@ namespace Taltevan.C3
                 return false;
             }
 
+            // Cached only once the device confirms it, so a rejected value is sent again by the
+            // next Write.
+            colReadCfg[name] = value;
             return true;
         }
 
