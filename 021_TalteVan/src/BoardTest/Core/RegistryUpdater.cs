@@ -44,7 +44,7 @@ namespace TalteVan.BoardTest.Core {
             // set the following entries to: "HKEY_LOCAL_MACHINE\Drivers\USB\FunctionDrivers\Serial_Class"
             // "idVendor" REG_DWORD xxxxx "idProduct" REG_DWORD xxxxx
             willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\USB\FunctionDrivers\Serial_Class\idVendor",
-                                                                            (uint)5773); // hex 169D
+                                                                            (uint)5773); // hex 168D
             // The vendor and product IDs the device reports to the USB host.
             willRequireReset |= RegistryUnsafe.CheckAndUpdateSetting(Registry.LocalMachine, @"Drivers\USB\FunctionDrivers\Serial_Class\idProduct",
                                                                             (uint)40963); // hex A003
