@@ -156,8 +156,8 @@ namespace TalteVan.UI.Controls
                 .ToArray();
 
             // Bucket count is capped at the frame width less 30, at most one bucket per pixel
-            // column.
-            int ptCount = Math.Min(Frame.Width - 30, points.Count());
+            // column, plus one for the last index, which ix / ssm can round up to.
+            int ptCount = Math.Min(Frame.Width - 30, points.Count()) + 1;
 
             long[] ts = new long[ptCount];
             int[] counts = new int[ptCount];
@@ -176,7 +176,7 @@ namespace TalteVan.UI.Controls
         {
             var point = DrawingPoint(dataHeight, bottomLabelPanelHeight, origin, minRange, maxRange, liIndex, v, index);
 
-            int ptCount = Math.Min(Frame.Width - 30, _info.DataLines[0].Values.Count());
+            int ptCount = Math.Min(Frame.Width - 30, _info.DataLines[0].Values.Count()) + 1;
             long[] ts = new long[ptCount];
             int[] counts = new int[ptCount];
             var pt = TransformForIndex(ts, index, point, ssm, context, counts);
@@ -229,8 +229,8 @@ namespace TalteVan.UI.Controls
         /// </summary>
         System.Drawing.Point TransformForIndex(long[] ts, Int32 ix, System.Drawing.Point pt, double ssm, DrawContext context, int[] counts)
         {
-            // With ix / ssm rounding past the last bucket, the array index throws; ssm of zero
-            // gives infinity or NaN here.
+            // Rounding ix / ssm reaches at most the extra last bucket the callers add; ssm of
+            // zero gives infinity or NaN here.
             var roundIndex = (int)Math.Round((double)ix / ssm);
 
             ts[roundIndex] += pt.Y;
