@@ -1314,7 +1314,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
                                         _samples[_sampleCount].adpSensors.rollInDeg = val.ToFloat();
                                         break;
                                     case RiverAdpSensors.BeamNoiseLevelInCounts:
-                                        _samples[_sampleCount].adpSensors.temperatureInDegC = val.ToFloat();
+                                        _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts = new[] { val.ToShort() };
                                         break;
                                     case RiverAdpSensors.SoundSpeedInMms:
                                         _samples[_sampleCount].adpSensors.soundSpeedInMms = val.ToInt();
@@ -1731,6 +1731,19 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.MovingBoat
                                         for (int elementIx = 0; elementIx < elementCount; elementIx++)
                                         {
                                             _samples[_sampleCount].adpBtrack.recovered[elementIx] = values[elementIx].ToByte();
+                                        }
+                                        break;
+                                    default: break;
+                                }
+                                break;
+                            case RiverSin.RiverSensorsSin:
+                                switch ((RiverAdpSensors)field)
+                                {
+                                    case RiverAdpSensors.BeamNoiseLevelInCounts:
+                                        _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts = new short[elementCount];
+                                        for (int elementIx = 0; elementIx < elementCount; elementIx++)
+                                        {
+                                            _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts[elementIx] = values[elementIx].ToShort();
                                         }
                                         break;
                                     default: break;
