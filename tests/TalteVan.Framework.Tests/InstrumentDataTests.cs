@@ -48,9 +48,13 @@ namespace TalteVan.Framework.Tests
             var noise = Enumerable.Range(40, noiseElements).Select(n => (short)n).ToArray();
             var moving = new RivSampleParser(DateTime.MinValue);
             moving.ParseTabledProcessedItem(RiverSample(noiseElements).Tables[0]);
+            var stationary = new RiverStationarySampleParser(DateTime.MinValue);
+            stationary.ParseTabledProcessedItem(RiverSample(noiseElements).Tables[0]);
 
             Assert.Equal(21.5f, moving.GetSamples().Single().adpSensors.temperatureInDegC);
             Assert.Equal(noise, moving.GetSamples().Single().adpSensors.beamNoiseLevelInCounts);
+            Assert.Equal(21.5f, stationary.GetSamples().Single().adpSensors.temperatureInDegC);
+            Assert.Equal(noise, stationary.GetSamples().Single().adpSensors.beamNoiseLevelInCounts);
         }
     }
 }

@@ -857,10 +857,7 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                                         _samples[_sampleCount].adpSensors.rollInDeg = value.ToFloat();
                                         break;
                                     case RiverAdpSensors.BeamNoiseLevelInCounts:
-                                        // Whatever value sits at the noise-level position is
-                                        // written to temperatureInDegC. Because this is the later
-                                        // field, it overwrites the temperature read at position 0.
-                                        _samples[_sampleCount].adpSensors.temperatureInDegC = value.ToFloat();
+                                        _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts = new[] { value.ToShort() };
                                         break;
                                     case RiverAdpSensors.SoundSpeedInMms:
                                         _samples[_sampleCount].adpSensors.soundSpeedInMms = value.ToInt();
@@ -1527,6 +1524,14 @@ namespace TalteVan.Framework.Data.OldRiverSurveyorData.Stationary
                             case RiverSin.RiverSensorsSin:
                                 switch ((RiverAdpSensors)headerIx)
                                 {
+                                    case RiverAdpSensors.BeamNoiseLevelInCounts:
+                                        _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts = new short[elementCount];
+                                        for (int i = 0; i < elementCount; i++)
+                                        {
+                                            _samples[_sampleCount].adpSensors.beamNoiseLevelInCounts[i] = array[i].ToShort();
+                                        }
+
+                                        break;
                                     case RiverAdpSensors.Spare1:
                                         break;
                                     default:
