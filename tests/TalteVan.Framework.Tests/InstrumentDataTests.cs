@@ -56,5 +56,34 @@ namespace TalteVan.Framework.Tests
             Assert.Equal(21.5f, stationary.GetSamples().Single().adpSensors.temperatureInDegC);
             Assert.Equal(noise, stationary.GetSamples().Single().adpSensors.beamNoiseLevelInCounts);
         }
+
+        private sealed class NoProbePort : IProbeCommunicatorPlatformDependencies
+        {
+            public bool IsRunningOnDesktop => false;
+            public bool IsLabAdv => true;
+            public ICommunicationStreamRS232 OpenProbePort() => throw new InvalidOperationException("no probe port");
+            public void CpuSpeedDriverProbeClient(bool probeOn) { }
+            public void ClosePort(ICommunicationStreamRS232 port) { }
+            public void SendSystemNotification(string message) { }
+            public void SendSystemNotification(string message, int timeout) { }
+            public void SetMostRecentProbeInfoForCrashReportingPurposes(string info) { }
+            public void ProbePowerOn() { }
+            public void ProbePowerOff() { }
+            public bool CheckProbeAttached() => false;
+            public bool GetEnableDiagnostics() => false;
+            public string GetProbeFirmwarePath() => "";
+        }
+
+        [Fact]
+        public void ProbeVelocityRangeOutsideZeroToFiveIsRefused()
+        {
+            using (var probe = new ProbeCommunicator(new NoProbePort()))
+            {
+                probe.VelocityRange = 5;
+                Assert.Throws<ArgumentException>(() => probe.VelocityRange = 6);
+                Assert.Throws<ArgumentException>(() => probe.VelocityRange = -1);
+                Assert.Equal(5, probe.VelocityRange);
+            }
+        }
     }
 }

@@ -138,7 +138,7 @@ namespace TalteVan.Framework.Communication.Probe
             {
                 lock (_syncRoot)
                 {
-                    if (_velocityRange < 0 || _velocityRange > 5) throw new ArgumentException();
+                    if (value < 0 || value > 5) throw new ArgumentException();
                     if (_velocityRange == value) return;
                     _velocityRange = value;
                 }
