@@ -57,6 +57,22 @@ namespace TalteVan.Framework.Tests
             Assert.Equal(noise, stationary.GetSamples().Single().adpSensors.beamNoiseLevelInCounts);
         }
 
+        [Fact]
+        public void UnsignedSensorConfigurationValuesAreReadAsNumbers()
+        {
+            var type = new PeldetroStructureType("Setup", "",
+                new PeldetroMemberDef("Count", new PeldetroType(PeldetroDataType.DWord, ""), 0),
+                new PeldetroMemberDef("Range", new PeldetroType(PeldetroDataType.DWord, "m", 0.001f), 4));
+            var setup = new PeldetroValue(type);
+            setup["Count"].Set(3000000000u);
+            setup["Range"].Set("m", 12.5);
+            var configuration = new PeldetroStructureList();
+            configuration.Add(setup);
+
+            var bag = C4Helper.ParseAdcpRawSessionInfo(Session(configuration)).GetPropertyBag("SensorConfiguration").GetPropertyBag("Setup");
+            Assert.Equal("{\"Count\":3000000000,\"Range (m)\":12.5}", bag.ToString());
+        }
+
         private sealed class NoProbePort : IProbeCommunicatorPlatformDependencies
         {
             public bool IsRunningOnDesktop => false;

@@ -285,7 +285,7 @@ namespace TalteVan.Framework.HardwareDriver.C4Lib
             if ((type == PeldetroDataType.Real) || (type == PeldetroDataType.Time64)) return OutputType.Double;
 
             //With no units, integer data can remain as Integers or Long.
-            if ((type == PeldetroDataType.Long) || (type == PeldetroDataType.Int64) || (type == PeldetroDataType.QWord) || (type == PeldetroDataType.Real)) return hasUnits ? OutputType.Double : OutputType.Long;
+            if ((type == PeldetroDataType.Long) || (type == PeldetroDataType.DWord) || (type == PeldetroDataType.Int64) || (type == PeldetroDataType.QWord) || (type == PeldetroDataType.Real)) return hasUnits ? OutputType.Double : OutputType.Long;
             // Small integer types become Integer without units and Double with units.
             if ((type == PeldetroDataType.Char) || (type == PeldetroDataType.Byte) || (type == PeldetroDataType.Short) || (type == PeldetroDataType.Word)) return hasUnits ? OutputType.Double : OutputType.Integer;
             // A DateTime that has units is handed back as a double rather than a date.

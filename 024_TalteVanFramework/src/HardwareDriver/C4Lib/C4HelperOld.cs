@@ -164,7 +164,7 @@ namespace TalteVan.Framework.HardwareDriver.C4Lib
             if ((type == PeldetroDataType.Double) || (type == PeldetroDataType.Time)) return OutputType.Double;
 
             //With no units, integer data can remain as Integers or Long.
-            if ((type == PeldetroDataType.Int64) || (type == PeldetroDataType.UInt64)) return hasUnits ? OutputType.Double : OutputType.Long;
+            if ((type == PeldetroDataType.UInt32) || (type == PeldetroDataType.Int64) || (type == PeldetroDataType.UInt64)) return hasUnits ? OutputType.Double : OutputType.Long;
             // Int32 stays an Integer here, whereas C4Helper widens it to Long.
             if ((type == PeldetroDataType.Int8) || (type == PeldetroDataType.UInt8) || (type == PeldetroDataType.Int16) || (type == PeldetroDataType.UInt16) || (type == PeldetroDataType.Int32)) return hasUnits ? OutputType.Double : OutputType.Integer;
             if (type == PeldetroDataType.DateTime) return hasUnits ? OutputType.Double : OutputType.DateTime;
