@@ -52,6 +52,7 @@ namespace TalteVan.Framework.Tests
             Assert.Equal(0.4, Number(Sum("VelX")), 9);
             Assert.Equal(StandardError(0.02, 20), Number(Sum("VxErr")), 4);
             Assert.Equal(4, sum.Length - 3);
+            Assert.Equal(new[] { "000", "001", "002", "003" }, sum.Skip(3).Select(r => r[0]));
 
             // .ctl: the setup.
             Assert.Equal("5", Value("Creek.ctl", "Number_Of_Stations"));

@@ -118,12 +118,9 @@ namespace TalteVan.Framework.Export
             // "007".
             for (int k = 0; k < dataFile.Stations.Count; k++)
             {
-                // A station with no point measurements writes no row, but it still advances
-                // profileMeasCount.
                 foreach (PointMeasurement progPm in dataFile.Stations[k].PointMeasurements)
                 {
-                    // The first column is profileMeasCount, which only increases once per station,
-                    // so every row from the same station carries the same number.
+                    // The first column is profileMeasCount, the row's number in the file.
                     string line = string.Format(
                         CultureInfo.InvariantCulture.NumberFormat, "{0}", profileMeasCount.ToString("D3"));
 
@@ -224,9 +221,8 @@ namespace TalteVan.Framework.Export
                         progPm.SampleStatistics.Tilt.Average);
 
                     s.AppendLine(line);
+                    profileMeasCount++;
                 }
-                // The counter advances once per station, after its rows have been written.
-                profileMeasCount++;
             }
 
             // The whole file is built in memory and written in a single call at the end.
