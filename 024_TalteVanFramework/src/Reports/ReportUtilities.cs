@@ -147,7 +147,7 @@ namespace TalteVan.Framework.Reports
             // recomputed from the new items.
             return currentValuesSubSection is Section currentValuesSection
                 ? new Section(currentValuesSection.SectionId, currentValuesSection.Name, items, currentValuesSection.DoNotShowOkStatus, currentValuesSection.ActionLabels.ToArray())
-                : new SubSection(currentValuesSubSection.Name, items, currentValuesSubSection.DoNotShowOkStatus);
+                : new SubSection(currentValuesSubSection.Name, currentValuesSubSection.Value, items, currentValuesSubSection.DoNotShowOkStatus);
         }
     }
 }
