@@ -26,8 +26,8 @@ namespace TalteVan.Framework.UI.Charting.Tools
                 Left = x2;
                 Right = x1;
             }
-            // Bottom takes the larger Y and Top the smaller, so Height is zero or negative; for
-            // example y values 2 and 5 give Height -3.
+            // Y grows downward as on screen: Bottom takes the larger Y and Top the smaller; for
+            // example y values 2 and 5 give Height 3.
             if (y1 < y2)
             {
                 Bottom = y2;
@@ -46,7 +46,7 @@ namespace TalteVan.Framework.UI.Charting.Tools
         public double Top { get; }
 
         public double Width => Right - Left;
-        public double Height => Top - Bottom;
+        public double Height => Bottom - Top;
         public XyData LowerLeft => new XyData(Left, Bottom);
         public XyData LowerRight => new XyData(Right, Bottom);
         public XyData UpperLeft => new XyData(Left, Top);
