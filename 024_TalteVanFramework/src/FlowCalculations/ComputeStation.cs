@@ -53,8 +53,8 @@ namespace TalteVan.Framework.FlowCalculations
         return;
       }
 
-      // Values are cleared before the mode check, so in any mode other than TransectAveraging the
-      // station ends up with no computed results.
+      // Values are cleared before the mode check, so in General mode, which reads its point
+      // measurements instead, the station ends up with no computed results.
       station.Calculations.ClearValues();
 
       if (dataCollectionConfiguration.DataCollectionMode != DataCollectionMode.Discharge)
