@@ -286,7 +286,7 @@ namespace Talrarel.UI
                 // Recorder counts as full when FreeMemoryPercent is below 0.10 or there are more
                 // than 1000 new files; e.g. 0.05 free gives full, and 1001 new files gives full
                 // even with plenty of free memory.
-                if (Connection.DeviceInfo != null && (Connection.DeviceInfo.FreeMemoryPercent < 0.10 || Connection.DeviceInfo.NewFiles.Count > 1000))
+                if (Connection != null && Connection.DeviceInfo != null && (Connection.DeviceInfo.FreeMemoryPercent < 0.10 || Connection.DeviceInfo.NewFiles.Count > 1000))
                 {                             
                     IsRecorderFull = true;      
                 }
