@@ -92,6 +92,12 @@ namespace Talrarel.UI.Tests
             Assert.Equal(Lang.ValidationError_Instrumentnotinsidechannel, editor.InstrumentZ.ErrorMessage);
             editor.InstrumentZ.Text = "0.1";
             Assert.True(editor.CheckIsValid());
+            // A flow setting in use must be valid too.
+            editor.UseFlowThreshold = true;
+            editor.FlowThreshold.Text = "";
+            Assert.False(editor.CheckIsValid());
+            editor.FlowThreshold.Text = "1";
+            Assert.True(editor.CheckIsValid());
 
             var shape = view.DeviceInfoSnapshot.DeviceConfiguration;
             editor.TransferEditedValuesToDeviceConfiguration(shape, false);

@@ -1370,27 +1370,32 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
             {
                 case ChannelType.TrapezoidOpen:
                 case ChannelType.TrapezoidClosed:
-                    return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelDepth.IsValid && ChannelTopWidth.IsValid && ChannelBottomWidth.IsValid;
+                    if (!(InstrumentY.IsValid && InstrumentZ.IsValid && ChannelDepth.IsValid && ChannelTopWidth.IsValid && ChannelBottomWidth.IsValid)) return false;
+                    goto default;
 
                 case ChannelType.RoundPipe:
-                    return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeDiameter.IsValid;
+                    if (!(InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeDiameter.IsValid)) return false;
+                    goto default;
 
                 case ChannelType.EllipsePipe:
-                    return InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeHeight.IsValid && ChannelPipeWidth.IsValid;
+                    if (!(InstrumentY.IsValid && InstrumentZ.IsValid && ChannelPipeHeight.IsValid && ChannelPipeWidth.IsValid)) return false;
+                    goto default;
 
                 case ChannelType.Irregular:
                 case ChannelType.IrregularPipe:
-                    return InstrumentY.IsValid && InstrumentZ.IsValid && PointsErrorMessage == null;
+                    if (!(InstrumentY.IsValid && InstrumentZ.IsValid && PointsErrorMessage == null)) return false;
+                    goto default;
 
                 case ChannelType.Equation:
-                    return InstrumentZ.IsValid && EquationsErrorMessage == null;
+                    if (!(InstrumentZ.IsValid && EquationsErrorMessage == null)) return false;
+                    goto default;
 
                 case ChannelType.None:
-                    return true;
+                    goto default;
 
                 default:
-                    // This branch is reached only for a ChannelType not listed above. The flow
-                    // checks below apply only there.
+                    // Every channel type above comes here once its own fields are valid, so the
+                    // flow checks below apply to all of them.
                     if (MeanVelocityEquationType == MeanVelocityEquationType.Index)
                     {
                         if (!MeanVelocityEquationOffset.IsValid)
