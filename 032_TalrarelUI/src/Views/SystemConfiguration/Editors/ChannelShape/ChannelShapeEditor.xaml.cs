@@ -160,7 +160,7 @@ namespace Talrarel.UI.Views.SystemConfiguration.Editors.ChannelShape
                 PipeHeightWidthChanged();
                 string message = null;
                 // The cell-placement check runs only when cells are configurable and set to
-                // Single. A null message means no problem was found.
+                // Manual, the multi-cell setting. A null message means no problem was found.
                 if (ViewModel.IsVelocityCellConfigurable && ViewModel.IqVelocityCells == IqVelocityCells.Manual)
                 {
 
