@@ -340,13 +340,15 @@ namespace DRAROVIO
         }
 
         /// <summary>
-        /// Makes the path relative when it starts with projectPath, e.g. "C:\proj\a.sgy" becomes
-        /// "a.sgy". The prefix test is case-sensitive ordinal and checks no separator boundary.
+        /// Makes the path relative when it lies in projectPath, e.g. "C:\proj\a.sgy" becomes
+        /// "a.sgy". The prefix test is case-sensitive ordinal and must end at a separator, so
+        /// "C:\proj2\a.sgy" stays absolute.
         /// </summary>
         public string ConvertFromAbsToRelOrAbsPath(string file)
         {
             //only make relative if in the same drive as the project path
-            if (Path.IsPathRooted(file) && projectPath.Length < file.Length && projectPath.CompareTo(file.Substring(0, projectPath.Length)) == 0)
+            if (Path.IsPathRooted(file) && projectPath.Length < file.Length && projectPath.CompareTo(file.Substring(0, projectPath.Length)) == 0
+                && (file[projectPath.Length] == '/' || file[projectPath.Length] == '\\'))
                 return file.Substring(projectPath.Length).Trim(new char[] {'/', '\\' } );
             else
                 return file;

@@ -130,6 +130,27 @@ namespace DRAROVIO.Tests
         }
 
         [Fact]
+        public void LineInSiblingFolderWithProjectNamePrefixStaysAbsolute()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "drarovio-" + Guid.NewGuid().ToString("N"));
+            string project = Path.Combine(root, "P"), line = Path.Combine(root, "P2", "a.sgy");
+            Directory.CreateDirectory(project);
+            try
+            {
+                string xml = Path.Combine(project, "DRAROVIO.xml");
+                var settings = new Settings(20, xml, project);
+                settings.SEGY_files.Add(line);
+                settings.WriteSettings();
+
+                Assert.Equal(new[] { line }, new Settings(20, xml).SEGY_files);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void NewProjectFromJsfLine()
         {
             using (var s = new Started())
