@@ -180,6 +180,23 @@ namespace CALDAREX.Tests
             }
         }
 
+        [Fact]
+        public void BleModemUpdateStateReadsTheReplyWithoutPacketFilters()
+        {
+            const byte BleModem = 125, State = 2;
+            var line = new Line();
+            using (var ycp = new YcpMaster(line, false))
+            using (var modem = new CALDAREX.Connect.Modems.TaltevanBleModem(ycp, false))
+            {
+                Task update = Task.Run(() => modem.UpdateState());
+                Assert.Equal(new byte[] { BleModem, State }, line.NextFrame(out _).Take(2));
+                line.Send(Frame(BleModem, State, new byte[] { 4, unchecked((byte)-60) }.Concat(Str("AA:BB")).ToArray()));
+                update.Wait();
+                Assert.Equal(CALDAREX.Connect.Modems.TaltevanBleModem.ModemState.Connected, modem.State.ModemState);
+                Assert.Equal("AA:BB", modem.State.PeerAddress);
+            }
+        }
+
         class BytesComparer : IEqualityComparer<byte[]>
         {
             public bool Equals(byte[] a, byte[] b) => a.SequenceEqual(b);

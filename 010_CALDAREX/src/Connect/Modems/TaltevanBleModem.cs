@@ -290,12 +290,7 @@ namespace CALDAREX.Connect.Modems
 		{
 			SetupWaitState(ModemState.Unknown);
 			ycp.WritePacket((byte)YcpPacketType.BleModemPacket, (byte)TaltevanBleModemPacketType.State);
-			// This waits on the event directly, so it completes only when the packet filter
-			// delivers a state packet; abortEvent is not consulted.
-			if (!targetStateEvent.WaitOne(responseTimeoutMs))
-			{
-				throw new C4Exception(ErrorCode.ResponseTimeout);
-			}
+			WaitStateEvent(responseTimeoutMs, abortEvent);
 		}
 
 		public void Scan(ScanMode scanMode, string nameFilter, byte durationSeconds = 5, byte maxResultAgeSeconds = 30, WaitHandle abortEvent = null)
@@ -520,7 +515,8 @@ namespace CALDAREX.Connect.Modems
 						// state byte.
 						packet.Data.Rewind();
 						ModemState state = (ModemState)packet.Data.Read<sbyte>();
-						if (state == waitModemState)
+						// Unknown matches any state, as in OnStatePacket.
+						if (state == waitModemState || waitModemState == ModemState.Unknown)
 							return;
 					}
 					if (packet.SubType == (byte)TaltevanBleModemPacketType.Error)
