@@ -69,6 +69,15 @@ namespace CALDAREX.Tests
             }
         }
 
+        [Fact]
+        public void BurstBeforeMasterReadsBackWithItsRole()
+        {
+            var burst = new YdfSampleStructure("Burst", "Burst", 2, new[] { new YdfFieldInfo("Range", PeldetroDataType.Word) }, YdfStructureRole.BurstBeforeMaster, 0, 1);
+            var buffer = new CALDAREX.Collections.BinaryStreamBuffer();
+            burst.WriteToBuffer(buffer, 2);
+            Assert.Equal(YdfStructureRole.BurstBeforeMaster, YdfSampleStructure.ReadFromBuffer(buffer.Data).TableRole);
+        }
+
         static T[] Row<T>(T[,] values, int row)
         {
             var result = new T[values.GetLength(1)];

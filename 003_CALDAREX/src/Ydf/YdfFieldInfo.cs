@@ -441,8 +441,9 @@ namespace CALDAREX.Ydf
         }
 
         /// <summary>
-        /// Writes the same layout that ReadFromBuffer expects. The role bits are set here only for
-        /// subsample roles; for other roles the flag byte is just extraDataOrder.
+        /// Writes the same layout that ReadFromBuffer expects. The role bits are set here for
+        /// subsample roles, and a burst before the master is the flag value 1; for other roles the
+        /// flag byte is just extraDataOrder.
         /// </summary>
         public void WriteToBuffer(BinaryStreamBuffer buffer)
         {
@@ -455,6 +456,10 @@ namespace CALDAREX.Ydf
             buffer.Write<ushort>(parentSin);
 
             byte flags = extraDataOrder;
+            if(role == YdfStructureRole.BurstBeforeMaster)
+            {
+                flags = 1;
+            }
             if(role == YdfStructureRole.SubSample)
             {
                 flags |= 128;

@@ -315,6 +315,10 @@ public class YdfSampleStructure : YdfObject
 		// extraDataOrder has to fit in the low six bits, or it would collide with the role flags.
 		byte master = (byte)extraDataOrder;
 
+		// A burst before the master is the flag value 1 on its own, as ReadFromBuffer reads it.
+		if (role == YdfStructureRole.BurstBeforeMaster) {
+			master = 1;
+		}
 		if (role == YdfStructureRole.SubSample) {
 			master = (byte)(master | 0x80);
 		}

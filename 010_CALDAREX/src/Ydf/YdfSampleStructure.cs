@@ -325,9 +325,13 @@ namespace CALDAREX.Ydf
                buffer.Write<ushort>(sin);
                buffer.Write<ushort>(totalSampleSize);
                buffer.Write<ushort>(parentSin);
-               // Only SubSample and the external sub-sample roles set bits; a burst-before-master
-               // role is not encoded here, so it reads back as BurstAfterMaster.
+               // SubSample and the external sub-sample roles set bits; a burst before the master is
+               // the flag value 0x01 that ReadFromBuffer reads as BurstBeforeMaster. The format has
+               // one encoding for external sub-samples, read back as after the master.
                byte flags = extraDataOrder;
+               if (role == YdfStructureRole.BurstBeforeMaster) {
+                  flags = 0x01;
+               }
                if (role == YdfStructureRole.SubSample) {
                   flags |= (byte)YdfConstants.Ydf_SubSampleFlag;
                }
