@@ -26,7 +26,8 @@ namespace TalteVan.RSQ.Tests
         /// A section of two banks and one measured station, collected from the simulated
         /// instrument: its discharge summary report prints the station's discharge and its
         /// difference from the rated discharge (the same in English units), and is saved as HTML
-        /// and as PDF; the SNR cell export heads each station's row with its number.
+        /// and as PDF; the SNR cell export heads each station's row with its number. With no used
+        /// station the report leaves out its discharge results.
         /// </summary>
         [Fact]
         public void DischargeSummaryReportIsSavedAsHtmlAndPdf()
@@ -81,6 +82,10 @@ namespace TalteVan.RSQ.Tests
                     var snr = Path.Combine(platform.InternalDataFolder, "Section.snr");
                     platform.Invoke(() => new AsciiStationarySnrCellExporter(session).ExportFile(snr));
                     Assert.Equal(new[] { "1", "2", "3" }, File.ReadAllLines(snr).Skip(1).Select(l => l.Split(',')[0]));
+
+                    platform.Invoke(() => { foreach (var s in session.Stations) s.UseStation = false; });
+                    html = BasicHtmlReportGenerator.ToHtml(platform.Invoke(() => session.GenerateReport(false)), "Section");
+                    Assert.DoesNotContain(Lang.Common_DischargeResults, html);
                 }
             }
         }

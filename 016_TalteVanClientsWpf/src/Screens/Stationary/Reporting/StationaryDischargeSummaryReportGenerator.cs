@@ -297,10 +297,9 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
             table.AddTitle(Lang.Common_Stations);
             table.AddRow(headers, BasicTableRowType.Headers);
 
-            // Nullable .Value throws InvalidOperationException if no displayed sample belongs to a
-            // used station, so the station table needs at least one.
+            // With no displayed sample of a used station the total is NaN, and so is each percentage.
             var totalDischarge = (session.DisplayHelperAdcpMeasurement.DisplayData.Measurement.Samples
-                .Where(s => s.StationaryStation.UseStation).LastOrDefault()?.StationaryStation.CalculationsResultsData.StationMeasurementResults.TotalDischarge).Value;
+                .Where(s => s.StationaryStation.UseStation).LastOrDefault()?.StationaryStation.CalculationsResultsData.StationMeasurementResults.TotalDischarge) ?? double.NaN;
             for (int i = 0; i < lastStation.Length; i++)
             {
                 var station = lastStation[i];
