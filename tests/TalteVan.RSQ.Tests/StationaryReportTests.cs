@@ -26,7 +26,8 @@ namespace TalteVan.RSQ.Tests
         /// A section of two banks and one measured station, collected from the simulated
         /// instrument: its discharge summary report prints the station's discharge and its
         /// difference from the rated discharge (the same in English units), and is saved as HTML
-        /// and as PDF; the SNR cell export heads each station's row with its number. With no used
+        /// and as PDF; the SNR cell export heads each station's row with its number. A blank gauge
+        /// height on the first station leaves it out of the mean gauge height, and with no used
         /// station the report leaves out its discharge results.
         /// </summary>
         [Fact]
@@ -37,7 +38,8 @@ namespace TalteVan.RSQ.Tests
                 var recording = Crossings.Recording(platform.InternalDataFolder, Crossings.Samples(200, 25));
                 Station Station(StationType type, double location) => Framework.Data.Stationary.Station.Blank.CloneWithChanges(
                     stationType: type, location: location, transducerDepth: 0.2, enableCompass: false,
-                    velocityMethod: VelocityMethod.FixedOrXyz, stationAveragingInterval: 10);
+                    velocityMethod: VelocityMethod.FixedOrXyz, stationAveragingInterval: 10,
+                    gaugeHeight: type == StationType.LeftBank ? double.NaN : location);
                 using (var session = platform.Invoke(() =>
                        {
                            AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
@@ -69,6 +71,7 @@ namespace TalteVan.RSQ.Tests
                     Assert.Equal(discharge, double.Parse(Row(html, Lang.Parameters_Summary_TotalDischarge), CultureInfo.CurrentCulture), 3);
                     var differenceQ = (100 * (discharge - 20) / 20).ToString("F2", CultureInfo.CurrentCulture);
                     Assert.Equal(differenceQ, Row(html, Lang.Parameters_Stationary_PercentDifferenceQ));
+                    Assert.Equal(7.5, double.Parse(Row(html, Lang.Common_Stationary_MeanWeightedGaugeHeight), CultureInfo.CurrentCulture), 3);
                     // The same percentage in English units, as the settings switch them.
                     Measurements.SaveDisplayUnits(MeasurementDisplayDefaults.GetDefaultUnits(UnitType.English));
                     GlobalLibraryInitializer.ReinitializeAllLibraries();

@@ -187,10 +187,10 @@ namespace TalteVan.Clients.Wpf.Screens.Stationary.Reporting
 
                 table.AddNameValueRow(Lang.Common_MeanWaterTemperature, Measurements.Temperature,
                 sumTemperature / countTemperature, false);
-                // TakeWhile stops at the first station whose gauge height is NaN, so stations
-                // after it are not averaged even when they carry a gauge height.
+                // Stations with a blank (NaN) gauge height are left out of the mean; with none
+                // given it is NaN.
                 table.AddNameValueRow(Lang.Common_Stationary_MeanWeightedGaugeHeight, Measurements.Distance,
-                lastStation.TakeWhile(s => s.UseStation && (!double.IsNaN(s.Station.GaugeHeight))).Average(s => s.Station.GaugeHeight), false);
+                GetAverage(lastStation.Select(s => s.Station.GaugeHeight)), false);
             }
 
             //Calculate uncertainties
