@@ -276,12 +276,11 @@ namespace TalteVan.Clients.Wpf.Tools
                     if (!AllowConnectionsInYBootMode)
                     {
                         AddConnectionMessage(Lang.Connect_IdentifyingSystem);
-                        AdcpSessionInfo = new AdcpSessionInfo(connection.Ycp);
 
                         connection.Ycp.WriteLine("STOP");
                         // The reply is read with a 350 ms timeout and discarded.
                         connection.Ycp.ReadLine(350);
-                        C4Helper.ParseAdcpRawSessionInfo(connection.Ycp);
+                        AdcpSessionInfo = new AdcpSessionInfo(connection.Ycp);
                     }
 
                     // Fields are set only after every check passes. A failure leaves them unset
