@@ -355,8 +355,8 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
         }
 
         /// <summary>
-        /// Fires on every add. Once the target count is reached, it saves, reports the warnings and
-        /// disposes the model, which stops the polling thread.
+        /// Fires on every add. Once the target count is reached, it saves, reports the warnings (or
+        /// the error that kept it from saving) and disposes the model, which stops the polling thread.
         /// </summary>
         private void AutomatedBeamCheckRecordedDataOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
         {
@@ -365,7 +365,18 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
 
             IsAutomatedBeamCheckDone = true;
 
-            TalteVan.Framework.Data.BeamCheck beamCheck = StopRecordingAndSaveRecordedData(_recordingFileName);
+            TalteVan.Framework.Data.BeamCheck beamCheck;
+            try
+            {
+                GlobalUtilities.CreateFolderForFileIfNeeded(_recordingFileName);
+                beamCheck = StopRecordingAndSaveRecordedData(_recordingFileName);
+            }
+            catch (Exception ex)
+            {
+                AutomatedBeamCheckStatus.Message = Lang.SS_Common_Error + ": " + ex.Message;
+                Dispose();
+                return;
+            }
             string[] warnings = beamCheck.AutoQualityControlWarnings.ToList().Select(w => w.Translate()).ToArray();
 
             if (!warnings.Any())
