@@ -202,11 +202,10 @@ namespace TalteVan.UI.Views.Files
                 pdfSettings.GetBool("PdfChartIncludeAutomatedBeamCheck", true) ||
                 pdfSettings.GetBool("PdfChartIncludePressureCalibration", true))
             {
-                // A detached section used only as a placeholder. When nothing precedes these
-                // blocks, content goes to document.LastSection instead. Note that some calls still
-                // write to section_2 directly, such as the beam check charts and the air pressure
-                // table.
-                var section_2 = new Section();
+                // The section these blocks write to: the first one when nothing precedes them, so
+                // the blocks that write to section_2 directly (the beam check charts and the air
+                // pressure table) reach the document too.
+                var section_2 = document.LastSection;
 
                 // A section is added only when the summary boxes already filled the first one, so
                 // the following content starts on a new page.
@@ -679,9 +678,8 @@ namespace TalteVan.UI.Views.Files
 
                                 if (!_isUnwritableCharacters)
                                 {
-                                    // The charts and their caption go into section_2. When it is
-                                    // the section just added, that is also LastSection, so they
-                                    // follow the legend in order.
+                                    // The charts and their caption go into section_2, which is
+                                    // LastSection, so they follow the legend in order.
                                     section_2.AddParagraph(Lang.PC_OpenFile_FileTab_MeasurementSummary_AutomatedBeamCheck + " " + Lang.PC_OpenFile_FileTab_MeasurementStartTime + "  " + beam_start.ToString(CultureInfo.CurrentCulture));
                                 }
                                 else
@@ -1385,7 +1383,8 @@ namespace TalteVan.UI.Views.Files
 
                     PdfMakeFileInfoTable(document, iconImageCentimeters);
 
-                    // The table goes into section_2 even when no section was added for this block.
+                    // The table goes into section_2, the first section when no section was added
+                    // for this block.
                     PdfMakeAirPressureMeasurementsTable(section_2, airpressureMeasurementsCount, dateTimeArray);
 
 
