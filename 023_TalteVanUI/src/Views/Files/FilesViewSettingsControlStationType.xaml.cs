@@ -38,10 +38,8 @@ namespace TalteVan.UI.Views.Files
 
         private void ButtonChangeStationCancel_OnClick(object sender, RoutedEventArgs e)
         {
-            // Cancel restores the raw station type and clears the changed flag, which also drops a
-            // change marked earlier on this station.
-            ViewModel.CurrentPointData.StationType = ViewModel.CurrentPointRawData.StationType;
-            ViewModel.CurrentPointData.StationHasChanged = false;
+            // The combo box shows the station type without writing it, so Cancel leaves the
+            // station as it was.
             Close();
         }
     }
