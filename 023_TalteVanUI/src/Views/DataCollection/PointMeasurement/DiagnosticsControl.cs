@@ -56,9 +56,10 @@ namespace TalteVan.UI.Views.DataCollection.PointMeasurement
             double maxY = dataCached.Beams.Max(b => b.Profile.Max());
 
             // Scales are shrunk by 4 to leave a 2-pixel margin on each side. A flat profile (max
-            // equals min) makes the divisor zero.
-            double xScale = (topRectangle.Width - 4) / (maxX - minX);
-            double yScale = (topRectangle.Height - 4) / (maxY - minY);
+            // equals min, e.g. all zeros out of the water) or a single range bin gets scale 0, so
+            // it is drawn along the bottom or the left edge.
+            double xScale = maxX > minX ? (topRectangle.Width - 4) / (maxX - minX) : 0;
+            double yScale = maxY > minY ? (topRectangle.Height - 4) / (maxY - minY) : 0;
             // The four corner labels show the beams' SNRs; a beam the probe lacks shows as NaN.
             var snrs = Enumerable.Range(0, 4).Select(ix => ix < dataCached.Adv.Snr.GetBeamCount() ? dataCached.Adv.Snr.GetItem(ix) : double.NaN).ToArray();
             
