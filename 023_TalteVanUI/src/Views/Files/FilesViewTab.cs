@@ -519,13 +519,13 @@ namespace TalteVan.UI.Views.Files
                                         // Beam Noise
                                         if (warnings == QualityControlWarnings.NoiseLevel)
                                         {
-                                            snr_test = true;
+                                            noise_test = true;
                                         }
 
                                         //SNR Test
                                         if (warnings == QualityControlWarnings.LowSnr)
                                         {
-                                            noise_test = true;
+                                            snr_test = true;
                                         }
 
                                         //Peak Position
