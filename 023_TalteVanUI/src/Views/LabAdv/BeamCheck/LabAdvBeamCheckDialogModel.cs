@@ -146,10 +146,12 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                             {
                                 points = GridData(range, beamInfo.Profile);
 
-                                // Point i of the stored data is indexed by beam index, which holds
-                                // only if no earlier beam was skipped. A mismatched length
-                                // restarts the average from the current sample.
-                                if (averagedNumberOfSamplesCached > 0 && data != null && data.Points[i].Length == points.Length)
+                                // Point i of the stored data is indexed by beam index. All beams
+                                // share one profile length, so a sample skips all of them or none,
+                                // and a frame published from a sample that skipped them (or from a
+                                // probe with fewer beams) has no entry i. A missing entry or a
+                                // mismatched length restarts the average from the current sample.
+                                if (averagedNumberOfSamplesCached > 0 && data != null && i < data.Points.Length && data.Points[i].Length == points.Length)
                                 {
                                     Point[] prevData = data.Points[i];
                                     // Incremental mean: with n=3 earlier samples at 6 and a new
