@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
@@ -65,9 +66,9 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
 
             ProbeCommunicator = new LabAdvProbeCommunicatorModel(_configuration);
 
-            // The worker runs until Dispose sets _isDisposed; as a background thread it does not
-            // keep the process alive. The finally block puts the driver back to Idle on every
-            // exit, including exceptions.
+            // The worker runs until Dispose sets _isDisposed or the dispatcher it hands the data to
+            // shuts down; as a background thread it does not keep the process alive. The finally
+            // block puts the driver back to Idle on every exit, including exceptions.
             new Thread(() =>
             {
                 try
@@ -200,6 +201,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                         });
                     }
                 }
+                catch (TaskCanceledException) { } //Dispatcher was shut down
                 finally
                 {
                     ProbeCommunicator.Driver.Mode = ProbeOperationMode.Off;
