@@ -524,12 +524,13 @@ namespace TalteVan.UI.Views.Files
                         chart.XAxis.Title.Font.Size = 8;
 
                         chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
-                        // The axis is padded by 10% of the data range on each side, then rounded
-                        // outward to whole units. Example: SNR from 20 to 40 gives a range of 20,
-                        // a scale of 18 to 42, and a major tick of floor(0.2 * 24 * 1000) / 1000 =
-                        // 4.8.
-                        chart.YAxis.MaximumScale = Math.Ceiling(snrMax + 0.1 * (snrMax - snrMin));
-                        chart.YAxis.MinimumScale = Math.Floor(snrMin - 0.1 * (snrMax - snrMin));
+                        // The axis is padded by 10% of the data range and 0.001 on each side,
+                        // then rounded outward to whole units; the 0.001 keeps the span above zero
+                        // when every sample is equal. Example: SNR from 20 to 40 gives a range of
+                        // 20, a scale of 17 to 43, and a major tick of floor(0.2 * 26 * 1000) /
+                        // 1000 = 5.2.
+                        chart.YAxis.MaximumScale = Math.Ceiling(snrMax + 0.1 * (snrMax - snrMin) + 0.001);
+                        chart.YAxis.MinimumScale = Math.Floor(snrMin - 0.1 * (snrMax - snrMin) - 0.001);
                         // The major tick is one fifth of the axis span, truncated to three
                         // decimals, so about five gridlines are drawn.
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
@@ -630,8 +631,8 @@ namespace TalteVan.UI.Views.Files
                         chart.XAxis.Title.Font.Size = 8;
 
                         chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
-                        chart.YAxis.MaximumScale = Math.Ceiling(noiseMax + 0.1 * (noiseMax - noiseMin));
-                        chart.YAxis.MinimumScale = Math.Floor(noiseMin - 0.1 * (noiseMax - noiseMin));
+                        chart.YAxis.MaximumScale = Math.Ceiling(noiseMax + 0.1 * (noiseMax - noiseMin) + 0.001);
+                        chart.YAxis.MinimumScale = Math.Floor(noiseMin - 0.1 * (noiseMax - noiseMin) - 0.001);
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
                         chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;
@@ -730,8 +731,8 @@ namespace TalteVan.UI.Views.Files
                         chart.XAxis.Title.Font.Size = 8;
 
                         chart.YAxis.MajorTickMark = MigraDocCore.DocumentObjectModel.Shapes.Charts.TickMarkType.Outside;
-                        chart.YAxis.MaximumScale = Math.Ceiling(peakSnrMax + 0.1 * (peakSnrMax - peakSnrMin));
-                        chart.YAxis.MinimumScale = Math.Floor(peakSnrMin - 0.1 * (peakSnrMax - peakSnrMin));
+                        chart.YAxis.MaximumScale = Math.Ceiling(peakSnrMax + 0.1 * (peakSnrMax - peakSnrMin) + 0.001);
+                        chart.YAxis.MinimumScale = Math.Floor(peakSnrMin - 0.1 * (peakSnrMax - peakSnrMin) - 0.001);
                         chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                         chart.YAxis.HasMajorGridlines = true;
                         chart.YAxis.MajorGridlines.LineFormat.DashStyle = MigraDocCore.DocumentObjectModel.Shapes.DashStyle.Dash;

@@ -796,26 +796,26 @@ namespace TalteVan.UI.Views.Files
                                 chart.XAxis.Title.Font.Size = 8;
 
                                 chart.YAxis.MajorTickMark = TickMarkType.Outside;
-                                // Pads the SNR axis by 10% of the data span at each end, then
-                                // rounds outward to whole units so that no line touches the plot
-                                // border. Example: min 20.4 and max 30.2 give a span of 9.8. The
-                                // axis then runs from floor(19.42) = 19 to ceil(31.18) = 32.
-                                chart.YAxis.MaximumScale = Math.Ceiling(snr_axis_maximum + 0.1 * (snr_axis_maximum - snr_axis_minimum));
-                                chart.YAxis.MinimumScale = Math.Floor(snr_axis_minimum - 0.1 * (snr_axis_maximum - snr_axis_minimum));
+                                // Pads the SNR axis by 10% of the data span and 0.001 at each end,
+                                // then rounds outward to whole units so that no line touches the
+                                // plot border, also when every sample is equal. Example: min 20.4
+                                // and max 30.2 give a span of 9.8. The axis then runs from
+                                // floor(19.419) = 19 to ceil(31.181) = 32.
+                                chart.YAxis.MaximumScale = Math.Ceiling(snr_axis_maximum + 0.1 * (snr_axis_maximum - snr_axis_minimum) + 0.001);
+                                chart.YAxis.MinimumScale = Math.Floor(snr_axis_minimum - 0.1 * (snr_axis_maximum - snr_axis_minimum) - 0.001);
 
                                 // The major tick is one fifth of the axis span, truncated to three
                                 // decimals. Example: a span of 13 gives a tick of 2.6, about five
                                 // gridlines. If truncation leaves zero, the tick falls back to a
-                                // quarter of the span. That happens when the span is under 0.005,
-                                // which is possible when every sample is equal.
+                                // quarter of the span. That needs a span under 0.005, which the
+                                // whole-unit bounds above, at least 2 apart, do not give.
                                 if (Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000 > 0)
                                 {
                                     chart.YAxis.MajorTick = Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000;
                                 }
                                 else
                                 {
-                                    // Fallback when a fifth of the span truncates to zero. If the
-                                    // minimum and maximum are equal, this also yields zero.
+                                    // Fallback when a fifth of the span truncates to zero.
                                     chart.YAxis.MajorTick = (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale)/4;
                                 }
                                 
@@ -923,8 +923,8 @@ namespace TalteVan.UI.Views.Files
                                 chart.XAxis.Title.Font.Size = 8;
 
                                 chart.YAxis.MajorTickMark = TickMarkType.Outside;
-                                chart.YAxis.MaximumScale = Math.Ceiling(noise_axis_maximum + 0.1 * (noise_axis_maximum - noise_axis_minimum));
-                                chart.YAxis.MinimumScale = Math.Floor(noise_axis_minimum - 0.1 * (noise_axis_maximum - noise_axis_minimum));
+                                chart.YAxis.MaximumScale = Math.Ceiling(noise_axis_maximum + 0.1 * (noise_axis_maximum - noise_axis_minimum) + 0.001);
+                                chart.YAxis.MinimumScale = Math.Floor(noise_axis_minimum - 0.1 * (noise_axis_maximum - noise_axis_minimum) - 0.001);
 
                                 if (Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000 > 0)
                                 {
@@ -1172,8 +1172,8 @@ namespace TalteVan.UI.Views.Files
                                 chart.XAxis.Title.Font.Size = 8;
 
                                 chart.YAxis.MajorTickMark = TickMarkType.Outside;
-                                chart.YAxis.MaximumScale = Math.Ceiling(peak_axis_maximum + 0.1 * (peak_axis_maximum - peak_axis_minimum));
-                                chart.YAxis.MinimumScale = Math.Floor(peak_axis_minimum - 0.1 * (peak_axis_maximum - peak_axis_minimum));
+                                chart.YAxis.MaximumScale = Math.Ceiling(peak_axis_maximum + 0.1 * (peak_axis_maximum - peak_axis_minimum) + 0.001);
+                                chart.YAxis.MinimumScale = Math.Floor(peak_axis_minimum - 0.1 * (peak_axis_maximum - peak_axis_minimum) - 0.001);
 
                                 if (Math.Floor(0.2 * (chart.YAxis.MaximumScale - chart.YAxis.MinimumScale) * 1000) / 1000 > 0)
                                 {
