@@ -224,8 +224,8 @@ namespace TalteVan.UI.Controls
         }
 
         /// <summary>
-        /// Adds the point's height into its bucket; only indexes that are multiples of ssm return
-        /// the bucket average, the rest are marked invalid and split the line.
+        /// Adds a valid point's height into its bucket; only indexes that are multiples of ssm
+        /// return the bucket average, the rest are marked invalid and split the line.
         /// </summary>
         System.Drawing.Point TransformForIndex(long[] ts, Int32 ix, System.Drawing.Point pt, double ssm, DrawContext context, int[] counts)
         {
@@ -233,8 +233,11 @@ namespace TalteVan.UI.Controls
             // zero gives infinity or NaN here.
             var roundIndex = (int)Math.Round((double)ix / ssm);
 
-            ts[roundIndex] += pt.Y;
-            ++counts[roundIndex];
+            if (pt.Y != InvalidDrawingYValue)
+            {
+                ts[roundIndex] += pt.Y;
+                ++counts[roundIndex];
+            }
 
             if (ix % ssm != 0.0)
             {
@@ -243,9 +246,8 @@ namespace TalteVan.UI.Controls
 
             var ty = ts[roundIndex];
 
-            // A bucket total equal to Int32.MinValue means it held only one invalid point, which
-            // stays invalid.
-            return new System.Drawing.Point(pt.X, ty == (long)Int32.MinValue ? InvalidDrawingYValue : (int)(ty / counts[roundIndex]));
+            // A bucket that held no valid point stays invalid.
+            return new System.Drawing.Point(pt.X, counts[roundIndex] == 0 ? InvalidDrawingYValue : (int)(ty / counts[roundIndex]));
         }
 
         /// <summary>
