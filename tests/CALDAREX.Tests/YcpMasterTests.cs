@@ -197,6 +197,43 @@ namespace CALDAREX.Tests
             }
         }
 
+        class ModemPort : Line, ICommunicationStreamRS232
+        {
+            public void SetBreak(bool set) { }
+            public int BaudRate { get; set; }
+            public void SetCommOptions(Parity parity, int dataBits, int stopBits) { }
+        }
+
+        class ModemPorts : IPortProvider
+        {
+            public readonly List<ICommunicationStream> Closed = new List<ICommunicationStream>();
+            public ModemPort Port = new ModemPort();
+            public string[] EnumSerialPorts() { return new string[0]; }
+            public string[] EnumBleModemPorts() { return new string[0]; }
+            public string[] EnumS24ModemPorts() { return new string[0]; }
+            public ICommunicationStreamRS232 OpenSerialPort(string portName, int baudRate, bool flowControl = false) { return Port; }
+            public void ClosePort(ICommunicationStream port) { Closed.Add(port); }
+        }
+
+        [Fact]
+        public void BleConnectClosesTheModemPortWhenTheModemDoesNotAnswer()
+        {
+            var ports = new ModemPorts();
+            Platform.PortProvider = ports;
+            try
+            {
+                var error = Assert.Throws<C4Exception>(() => CALDAREX.Connect.Connector.Connect(
+                    new CALDAREX.Connect.ConnectionAddress(CALDAREX.Connect.ConnectionType.BluetoothLE, "AA:BB"),
+                    new CALDAREX.Connect.ConnectionAddress(CALDAREX.Connect.ConnectionType.Serial, "modem")));
+                Assert.Equal(ErrorCode.ResponseTimeout, error.Code);
+                Assert.Equal(new ICommunicationStream[] { ports.Port }, ports.Closed);
+            }
+            finally
+            {
+                Platform.Init();
+            }
+        }
+
         class BytesComparer : IEqualityComparer<byte[]>
         {
             public bool Equals(byte[] a, byte[] b) => a.SequenceEqual(b);

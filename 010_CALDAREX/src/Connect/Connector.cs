@@ -50,10 +50,10 @@ namespace CALDAREX.Connect
                 YcpMaster ycp = new YcpMaster(modemStream, true);
                 CALDAREX.Connect.Modems.TaltevanBleModem c4BleModem =new TaltevanBleModem(ycp, true);
 
-                TaltevanBleModem.ModemInfo mi= c4BleModem.GetModemInfo(null);
-
                 try
                 {
+                    TaltevanBleModem.ModemInfo mi= c4BleModem.GetModemInfo(null);
+
                     // Up to 3 seconds for each BLE request. The connection and the modem share one
                     // YcpMaster.
                     ICommunicationStream w = ConnectBle(c4BleModem, connectionAddress.Address, 3);
