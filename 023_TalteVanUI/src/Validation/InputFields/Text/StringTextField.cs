@@ -45,9 +45,8 @@ namespace TalteVan.UI.Validation.InputFields.Text
             // alter which characters are accepted.
             AllowedCharacters = allowedCharacters == null ? null : new System.Collections.ObjectModel.ReadOnlyCollection<char>(allowedCharacters.ToArray());
 
-            // Multi-line fields ask for all capitals and single-line fields for only the first
-            // character.
-            TextCapitalization = AllowEnter ? TextCapitalization.AllCharacters : TextCapitalization.FirstCharacter;
+            // Multi-line fields ask for all capitals and single-line fields for sentence case.
+            TextCapitalization = AllowEnter ? TextCapitalization.AllCharacters : TextCapitalization.Sentences;
         }
 
         public int MinLength { get; private set; }
