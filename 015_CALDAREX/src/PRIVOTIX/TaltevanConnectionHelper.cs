@@ -205,11 +205,15 @@ static extern void OutputDebugStringWin32(string message);
                 }
             };
             scanner.Start();
+            // Gives up after BluetoothLeScanner.ConnectToSystem's default of 5000 ms.
+            int startTime = Environment.TickCount;
             while (sysAddr == null)
             {
                 Thread.Sleep(10);
                 if (scanner.Error != null)
                     throw scanner.Error;
+                if (Environment.TickCount - startTime > 5000)
+                    break;
             }
             scanner.Stop();
             scanner.WaitStopped();
