@@ -16,15 +16,16 @@ namespace CALDAREX.PRIVOTIX.Tests
     {
         static readonly float[] Elevations = { 0.4f, 0.41f, 0.42f, 0.43f };
 
-        // A recording as the CALDAREX writer saves it: a sample table and a sensor configuration
-        // holding one 4-beam set in Info.BeamSetInfo.
-        static string WriteRecording(int sampleCount)
+        // A recording as the CALDAREX writer saves it: a sample table (with the given bursts, each
+        // sample filled by fill) and a sensor configuration holding one 4-beam set in
+        // Info.BeamSetInfo.
+        static string WriteRecording(int sampleCount, string table = "Sample", YdfSampleStructure[] bursts = null, Action<YdfSample> fill = null)
         {
-            var structure = new YdfSampleStructure("Sample", "Sample", 1, new[]
+            var structure = new YdfSampleStructure(table, table, 1, new[]
             {
                 new YdfFieldInfo("SampleNumber", PeldetroDataType.DWord),
                 new YdfFieldInfo("Depth", PeldetroDataType.Word, "mm", 1, 1, 0xFF),
-            });
+            }, null, bursts);
             var angles = new PeldetroArrayType(new PeldetroType(PeldetroDataType.ShortReal, "rad"), 4);
             var beamSet = new PeldetroStructureType("BeamSet", "",
                 new PeldetroMemberDef("BeamCount", new PeldetroType(PeldetroDataType.Byte), 0),
@@ -49,6 +50,7 @@ namespace CALDAREX.PRIVOTIX.Tests
                 var sample = session.Tables[0].NewSample();
                 sample.WriteField("SampleNumber", "", 0, (PeldetroVariant)(uint)(i + 1));
                 sample.WriteField("Depth", "m", 0, (PeldetroVariant)(2.5 + i));
+                fill?.Invoke(sample);
             }
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ydff");
             session.SaveYdffFile(path);
@@ -111,6 +113,37 @@ namespace CALDAREX.PRIVOTIX.Tests
             {
                 File.Delete(path);
                 File.Delete(json);
+            }
+        }
+
+        [Fact]
+        public unsafe void HostConvertsRiverSample()
+        {
+            // A river sample whose cell burst holds no cells.
+            var cells = new YdfSampleStructure("AdpCells", "AdpCells", 2, new[]
+            {
+                new YdfFieldInfo("Vel", PeldetroDataType.ShortReal, "mm/s", 1, 4),
+                new YdfFieldInfo("Amp", PeldetroDataType.Word, "", 1, 4),
+            });
+            string path = WriteRecording(1, "RiverSample", new[] { cells });
+            try
+            {
+                int h = HelperExports.CreateHelper();
+                Assert.True(HelperExports.OpenFile(h, path));
+                var vels = new ulong[4];
+                var amps = new ulong[4];
+                var m9 = new M9Sample { maxCells = 4, no_cells = 9 };
+                fixed (ulong* v = vels, a = amps)
+                {
+                    m9.vels = v;
+                    m9.amps = a;
+                    Assert.True(HelperExports.GetSample(h, &m9));
+                }
+                Assert.Equal(0, m9.no_cells);
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
 

@@ -727,7 +727,7 @@ static extern void OutputDebugStringWin32(string message);
                 return false;
             var profileBurst = sample.Bursts[burstIndex];
 
-            (*m9Sample).no_cells = (byte)adpCellsBurst.SampleCount;
+            (*m9Sample).no_cells = (byte)profileBurst.SampleCount;
             for (int i = 0; i < (*m9Sample).no_cells && i < (*m9Sample).maxCells; ++i)
             {
                 YdfSample cell = profileBurst.Samples[i];
