@@ -1429,12 +1429,12 @@ static extern void OutputDebugStringWin32(string message);
                     var size = gpsPacket.Data.Size;
                     if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_GpsResponse)
                     {
-                        var chars = new char[size];
+                        var chars = new byte[size - 4];
                         gpsPacket.Data.CurrentPosition = 4;
-                        gpsPacket.Data.ReadArray(chars, 0, size);
-                        if (!(chars[0] == '$' && chars[1] == '>' && chars[2] == 'J' && chars[3] == 'R' && chars[4] == 'T' && chars[5] == 'K'))
+                        gpsPacket.Data.ReadArray(chars, 0, chars.Length);
+                        if (!(chars.Length >= 6 && chars[0] == '$' && chars[1] == '>' && chars[2] == 'J' && chars[3] == 'R' && chars[4] == 'T' && chars[5] == 'K'))
                         {
-                            response = new String(chars);
+                            response = Encoding.ASCII.GetString(chars);
                             return gpsPacketCount;
                         }
                     }
