@@ -485,7 +485,7 @@ static extern void OutputDebugStringWin32(string message);
             UInt64 velCells = 0;
             for (int i = 0; i < 4; ++i)
             {
-                UInt16 v = (UInt16)System.Math.Round(vel[3 - i]);
+                UInt16 v = (UInt16)(Int16)System.Math.Round(vel[3 - i]);
                 velCells <<= 16;
                 velCells += (UInt64)v;
             }
