@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using CALDAREX.Peldetro;
+using CALDAREX.Processing;
 using CALDAREX.SessionModel;
 using CALDAREX.Ydf;
 using Newtonsoft.Json.Linq;
@@ -17,9 +18,9 @@ namespace CALDAREX.PRIVOTIX.Tests
         static readonly float[] Elevations = { 0.4f, 0.41f, 0.42f, 0.43f };
 
         // A recording as the CALDAREX writer saves it: a sample table (with the given bursts, each
-        // sample filled by fill) and a sensor configuration holding one 4-beam set in
-        // Info.BeamSetInfo.
-        static string WriteRecording(int sampleCount, string table = "Sample", YdfSampleStructure[] bursts = null, Action<YdfSample> fill = null)
+        // sample filled by fill) and a sensor configuration holding beamSets beam sets in
+        // Info.BeamSetInfo: 4 beams each but set 1 (the vertical beam), each set turned 45 degrees.
+        static string WriteRecording(int sampleCount, string table = "Sample", YdfSampleStructure[] bursts = null, Action<YdfSample> fill = null, int beamSets = 1)
         {
             var structure = new YdfSampleStructure(table, table, 1, new[]
             {
@@ -31,13 +32,16 @@ namespace CALDAREX.PRIVOTIX.Tests
                 new PeldetroMemberDef("BeamCount", new PeldetroType(PeldetroDataType.Byte), 0),
                 new PeldetroMemberDef("beamElevation", angles, 1),
                 new PeldetroMemberDef("beamAzimuth", angles, 17));
-            var infoType = new PeldetroStructureType("Info", "", new PeldetroMemberDef("BeamSetInfo", new PeldetroArrayType(beamSet, 1), 0));
+            var infoType = new PeldetroStructureType("Info", "", new PeldetroMemberDef("BeamSetInfo", new PeldetroArrayType(beamSet, (ushort)beamSets), 0));
             var info = new PeldetroValue(infoType);
-            info["BeamSetInfo"][0]["BeamCount"].Set((byte)4);
-            for (int b = 0; b < 4; b++)
+            for (int s = 0; s < beamSets; s++)
             {
-                info["BeamSetInfo"][0]["beamElevation"][b].Set(Elevations[b]);
-                info["BeamSetInfo"][0]["beamAzimuth"][b].Set((float)(b * Math.PI / 2));
+                info["BeamSetInfo"][s]["BeamCount"].Set((byte)(s == 1 ? 1 : 4));
+                for (int b = 0; b < 4; b++)
+                {
+                    info["BeamSetInfo"][s]["beamElevation"][b].Set(Elevations[b]);
+                    info["BeamSetInfo"][s]["beamAzimuth"][b].Set(Azimuth(s, b));
+                }
             }
             var types = new PeldetroTypeSet();
             types.Add(beamSet);
@@ -56,6 +60,8 @@ namespace CALDAREX.PRIVOTIX.Tests
             session.SaveYdffFile(path);
             return path;
         }
+
+        static float Azimuth(int beamSet, int beam) => (float)(beam * Math.PI / 2 + beamSet * Math.PI / 4);
 
         [Fact]
         public unsafe void HostOpensRecordingCountsReadsRawSampleWritesJsonAndDestroysHelper()
@@ -119,13 +125,35 @@ namespace CALDAREX.PRIVOTIX.Tests
         [Fact]
         public unsafe void HostConvertsRiverSample()
         {
-            // A river sample whose cell burst holds no cells.
+            // A river sample whose cell burst holds no cells, profiling with beam set 0 and
+            // tracking the bottom with beam set 2.
             var cells = new YdfSampleStructure("AdpCells", "AdpCells", 2, new[]
             {
                 new YdfFieldInfo("Vel", PeldetroDataType.ShortReal, "mm/s", 1, 4),
                 new YdfFieldInfo("Amp", PeldetroDataType.Word, "", 1, 4),
             });
-            string path = WriteRecording(1, "RiverSample", new[] { cells });
+            var profile = new YdfSampleStructure("AdpProfile", "AdpProfile", 3, new[]
+            {
+                new YdfFieldInfo("TransducerType", PeldetroDataType.Byte),
+                new YdfFieldInfo("CellSize", PeldetroDataType.Word, "mm"),
+                new YdfFieldInfo("BlankDistance", PeldetroDataType.Word, "mm"),
+                new YdfFieldInfo("TransmitLength", PeldetroDataType.Word, "mm"),
+            });
+            var bottom = new YdfSampleStructure("AdpBtrack", "AdpBtrack", 4, new[]
+            {
+                new YdfFieldInfo("TransducerType", PeldetroDataType.Byte),
+                new YdfFieldInfo("BeamRange", PeldetroDataType.Word, "mm", 1, 4),
+                new YdfFieldInfo("vel", PeldetroDataType.ShortReal, "mm/s", 1, 4),
+            });
+            var btVel = new float[] { 300, 100, -200, 50 };
+            string path = WriteRecording(1, "RiverSample", new[] { cells, profile, bottom }, sample =>
+            {
+                sample.Bursts[1].AddSamples(1);
+                sample.Bursts[2].AddSamples(1);
+                sample.Bursts[2][0].WriteField("TransducerType", "", 0, (PeldetroVariant)(byte)1);
+                for (int b = 0; b < 4; b++)
+                    sample.Bursts[2][0].WriteField("vel", "", b, (PeldetroVariant)btVel[b]);
+            }, 3);
             try
             {
                 int h = HelperExports.CreateHelper();
@@ -140,6 +168,10 @@ namespace CALDAREX.PRIVOTIX.Tests
                     Assert.True(HelperExports.GetSample(h, &m9));
                 }
                 Assert.Equal(0, m9.no_cells);
+                Assert.Equal(2, m9.bt_beam_set);
+                var expected = CoordinateSystems.TransformVelocity(btVel, CoordinateSystems.SetupBeamToXyzMatrix(4, Elevations,
+                    Enumerable.Range(0, 4).Select(b => Azimuth(2, b)).ToArray(), SystemOrientation.Up));
+                Assert.Equal(expected.Select(x => (int)x), new[] { m9.beam1Vel, m9.beam2Vel, m9.beam3Vel, m9.beam4Vel });
             }
             finally
             {

@@ -1077,7 +1077,7 @@ static extern void OutputDebugStringWin32(string message);
                     return false;
             }
 
-            btVel = Processing.CoordinateSystems.TransformVelocity(btVel, beamToInstMatrix[(*m9Sample).beam_set]);
+            btVel = Processing.CoordinateSystems.TransformVelocity(btVel, beamToInstMatrix[(*m9Sample).bt_beam_set]);
             (*m9Sample).beam1Vel = (int)btVel[0];
             (*m9Sample).beam2Vel = (int)btVel[1];
             (*m9Sample).beam3Vel = (int)btVel[2];
