@@ -145,13 +145,6 @@ namespace TalteVan.Framework.Calculations
 			{
 				Long2 = Long - 360;
 			}
-			// A positive latitude with a forced "S" letter is mirrored to the south, so the point
-			// is projected as if it were in the southern hemisphere.
-			if (lat > 0 && zoneLetter == "S")
-			{
-				lat *= -1;
-			}
-
 			// Convert deg to radians
 			var lat1 = lat * Math.PI / 180;
 			var Long1 = Long2 * Math.PI / 180;
@@ -187,7 +180,9 @@ namespace TalteVan.Framework.Calculations
 				* (A * A / 2 + (5 - T + 9 * C + 4 * C * C) * A * A * A * A / 24
 				+ (61 - 58 * T + T * T + 600 * C - 330 * eccPrimeSquared)
 				* A * A * A * A * A * A / 720)));
-			if (lat < 0)
+			// The false northing follows the given letter, as the inverse conversion removes it, so
+			// a point just across the equator stays next to the others of its zone.
+			if (zoneLetter == "S")
 			{
 				northing = northing + 10000000.0; //10000000 meter offset for southern hemisphere
 			}

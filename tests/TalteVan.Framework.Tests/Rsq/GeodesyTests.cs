@@ -44,6 +44,11 @@ namespace TalteVan.Framework.Tests.Rsq
             UtmConverter.UtmToLatLon(5, easting, northing, zone, letter, out lat, out lon);
             Assert.Equal(-40.5, lat, 6);
 
+            // A point just north of the equator, held in a southern zone, keeps its latitude.
+            UtmConverter.LatLonToUtm(5, 0.01, -73.5, zone, letter, out easting, out northing);
+            UtmConverter.UtmToLatLon(5, easting, northing, zone, letter, out lat, out lon);
+            Assert.Equal(0.01, lat, 6);
+
             // Southwest Norway belongs to the widened zone 32.
             UtmConverter.LatLonToUtm(23, 60, 5, out _, out _, out zone, out _);
             Assert.Equal(32, zone);
