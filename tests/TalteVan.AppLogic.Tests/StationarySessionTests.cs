@@ -6,11 +6,13 @@ using TalteVan.AppLogic.DataCollection;
 using TalteVan.AppLogic.Screens.Stationary.DataEditing;
 using TalteVan.AppLogic.Screens.MovingBoat.DataSession.Parameters;
 using TalteVan.AppLogic.Screens.Stationary.DataSession;
+using TalteVan.AppLogic.Screens.Stationary.Reporting;
 using TalteVan.AppLogic.Tools;
 using DataCollectionProcess = TalteVan.Framework.Data.DataCollectionProcess;
 using TalteVan.Framework.Data.RawSample.River;
 using TalteVan.Framework.Data.Stationary;
 using TalteVan.Framework.HardwareDriver.Connection;
+using TalteVan.Framework.Tests.Rsq;
 using Xunit;
 
 namespace TalteVan.AppLogic.Tests
@@ -131,6 +133,55 @@ namespace TalteVan.AppLogic.Tests
                 {
                     Assert.Equal(4, reopened.Stations.Count);
                     Assert.Equal(discharge, reopened.Stations.Last().CalculationsResultsData.StationMeasurementResults.TotalDischarge, 6);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The FT2 uncertainty of one station between two banks, its samples swaying across the
+        /// flow by 10 cm/s either way: its velocity term is the mean square of every valid cell's
+        /// Uvj: the table's 0.5 % for the 20 or so samples, with the cell's standard error in
+        /// percent of its mean speed, squared over the sample count. The sway is the same in every
+        /// cell, so the slower cells near the bed have the larger Uvj.
+        /// </summary>
+        [Fact]
+        public void Ft2UncertaintyTakesEveryCellsVelocityTerm()
+        {
+            using (var platform = TestPlatform.Use())
+            {
+                var recording = Crossings.Recording(platform.InternalDataFolder, Enumerable.Range(1, 200).Select(n => SimulatedAdcp.Sample(
+                    n, Crossings.Depth, SimulatedAdcp.PowerLaw(0.9), n % 2 == 0 ? 0.1 : -0.1, 0).CloneWithNewNumberAndTime(n, SimulatedAdcp.Start.AddMilliseconds(n * 25))).ToArray());
+                Station Station(StationType type, double location) => Framework.Data.Stationary.Station.Blank.CloneWithChanges(
+                    stationType: type, location: location, transducerDepth: 0.2, enableCompass: false,
+                    velocityMethod: VelocityMethod.FixedOrXyz, stationAveragingInterval: 10);
+                using (var session = platform.Invoke(() =>
+                       {
+                           AppLogicContext.Connection.ConnectionDriver = new SimulatedConnection(() => File.OpenRead(recording));
+                           return new StationaryDataSessionModel(StationaryDataSession.CreateRealTimeSession(
+                               Path.Combine(platform.InternalDataFolder, "Collecting"), AppLogicContext.Connection.ConnectionDriver.AdcpSessionInfo));
+                       }))
+                {
+                    platform.Invoke(() => session.AddStation(Station(StationType.LeftBank, 0), double.NaN, ProfileType.Invalid));
+                    platform.Invoke(() => session.DataCollectionMode = StationaryDataCollectionMode.PreviewSampling);
+                    platform.WaitUntil(() => session.DataCollectionHelperAdcpMeasurement.Samples.Count >= 4);
+                    platform.Invoke(() =>
+                    {
+                        Assert.True(session.CheckConditionsAcceptableToStartDataCollection(Station(StationType.OpenWater, 5), out _, out var depthLock, out var profileLock));
+                        session.AddStation(Station(StationType.OpenWater, 5), depthLock, profileLock);
+                    });
+                    platform.WaitUntil(() => session.RealTimeNumberOfSamplesLeft == 0);
+                    platform.Invoke(() => session.FinishStationDataCollection(true));
+                    platform.Invoke(() =>
+                    {
+                        session.AddStation(Station(StationType.RightBank, 10), double.NaN, ProfileType.Invalid);
+                        var station = session.Stations[1];
+                        var sway = station.CalculationsHelperData.SamplesUsedForProfileAveraging.Select(p => p.Key.SampleNumber % 2 == 0 ? 0.1 : -0.1).ToArray();
+                        var n = sway.Length;
+                        var standardError = Math.Sqrt(sway.Sum(b => Math.Pow(b - sway.Average(), 2)) / (n - 1) / n);
+                        var uvj2 = Enumerable.Range(0, station.CalculationsResultsData.StationRiverMoving.PResult.Extrapolation.ValidCellCount).Select(c =>
+                            0.25 + Math.Pow(100 * standardError / (SimulatedAdcp.CellMean(SimulatedAdcp.PowerLaw(0.9), Crossings.Depth, c) - sway.Average()), 2) / n);
+                        Assert.Equal(Math.Sqrt(uvj2.Average()) / 100, IsoUncertaintyCalculations.CalculateFT2Method(session).Velocity, 7);
+                    });
                 }
             }
         }

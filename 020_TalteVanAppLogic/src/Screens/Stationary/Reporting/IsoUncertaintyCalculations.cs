@@ -122,6 +122,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
             {
                 double validCellsInAveragedVerticalUQUvSum = 0;
                 double vvSum = 0;
+                double verticalUvjSquaredSum = 0;
                 StationModel station = stations[i];
                 double stationWidth = station.CalculationsResultsData.StationMeasurementResults.StationWidth;
                 double stationDepth = station.CalculationsResultsData.StationMeasurementResults.StationDepth;
@@ -171,6 +172,7 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
 
                         // The x components gathered above are passed to the velocity term.
                         verticalUvj = Uvj(vtfArr, tempSamplesLength, false);
+                        verticalUvjSquaredSum += TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj);
 
                         // Uqk
                         validCellsInAveragedVerticalUQUvSum += qk2 * (TalteVan.Globals.GlobalUtilities.Pow2(u29) + TalteVan.Globals.GlobalUtilities.Pow2(u36Or37) + TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj));
@@ -197,7 +199,8 @@ namespace TalteVan.AppLogic.Screens.Stationary.Reporting
                     Udv += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(u29);
                     Udp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(u36Or37);
                     Ubq += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(Uvp2);
-                    Uvp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * TalteVan.Globals.GlobalUtilities.Pow2(verticalUvj);
+                    // The velocity term is the mean square of the cells' Uvj.
+                    Uvp += TalteVan.Globals.GlobalUtilities.Pow2(stationDischarge) * verticalUvjSquaredSum / validCells;
                 }
 
                 sumUqUqSum += validCellsInAveragedVerticalUQUvSum;
