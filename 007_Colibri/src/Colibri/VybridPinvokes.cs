@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace Colibri
 {
@@ -92,7 +93,7 @@ namespace Colibri
         private static extern bool Gpio_SetConfigString(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, [MarshalAs(UnmanagedType.LPWStr)] string value, int storageType);
 
         [DllImport(BoardDll, CharSet = CharSet.Auto)]
-        public static extern uint Gpio_GetConfigString(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, [MarshalAs(UnmanagedType.LPWStr)] string pValue, int maxBytes);
+        public static extern uint Gpio_GetConfigString(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, [MarshalAs(UnmanagedType.LPWStr)] StringBuilder pValue, int maxBytes);
 
         [DllImport(BoardDll, CharSet = CharSet.Auto)]
         public static extern uint Gpio_GetConfigInt(IntPtr hGpio, int io, [MarshalAs(UnmanagedType.LPWStr)] string paramName2, byte[] result);
