@@ -54,7 +54,7 @@ namespace DRAROVIO
 		[PreserveSig]     int  PixelsPerInch(); 
 		[PreserveSig]     void SetBkMode(int iBkMode);
 		[PreserveSig]     uint SetTextAlign(uint fMode);
-		[PreserveSig]     void SetTextColor(Color color);
+		[PreserveSig]     void SetTextColor(uint color);
 		[PreserveSig]     int  setROP2(int fnDrawMode);
 		[PreserveSig]     void SetViewPortOrg(int x,int y,ref Point pt);  
 		[PreserveSig]     void SetHollowBrush();
@@ -90,7 +90,7 @@ namespace DRAROVIO
 		/// </summary>
 		[PreserveSig]     void PolyCenter(int num,ref pt2D_t pts,
                                         ref int cnt, IntPtr vp);  
-		[PreserveSig]     void Pixel(int x,int y,Color color);
+		[PreserveSig]     void Pixel(int x,int y,uint color);
 		[PreserveSig]     void MoveTo(int x,int y);
 		[PreserveSig]     void LineTo(int x,int y);
 		/// <summary>
@@ -142,7 +142,7 @@ namespace DRAROVIO
 		[PreserveSig]     void mt16();
 		[PreserveSig]     void setTransparentBrush(int percentTrans);
 		[PreserveSig]     void useGLBITMAP(Graphics _tgtDC);
-        [PreserveSig]     void glClearBackground(Color rgb);
+        [PreserveSig]     void glClearBackground(uint rgb);
 		[PreserveSig]     void mt17();
 		[PreserveSig]     void mt18();
 		[PreserveSig]     void mt19();
@@ -201,9 +201,9 @@ namespace DRAROVIO
                            Point[] tgt,int[] tgtCnt);  
 		[PreserveSig]     void Polygon2d(pt2D_t[] pts,int cnt);
 		[PreserveSig]     void PolyPolygon2d(int _num, pt2D_t[] src, int[] srcCnt);   
-		[PreserveSig]     void PolygonTrnsp(Color color,int trnsp,
+		[PreserveSig]     void PolygonTrnsp(uint color,int trnsp,
                            pt2D_t[] pts,int cnt);
-		[PreserveSig]     void PolyPolygonTrnsp(Color color,int trnsp,
+		[PreserveSig]     void PolyPolygonTrnsp(uint color,int trnsp,
                            int num, pt2D_t[] src, int[] srcCnt);
 		[PreserveSig]     void PolygonFill(Brush brush_AND,Brush brush_OR,
                            pt2D_t[] pts,int cnt);    
