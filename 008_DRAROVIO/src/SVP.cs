@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 
 namespace DRAROVIO
 {
@@ -70,12 +71,12 @@ namespace DRAROVIO
                     return false;
                 }
                 
-                if (!Double.TryParse(parts[0], out svmeters[i]))
+                if (!Double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out svmeters[i]))
                 {
                     return false;
                 }
                 geo.Depth2meters(ref svmeters[i]);
-                if (!Double.TryParse(parts[1], out svspeed[i]))
+                if (!Double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out svspeed[i]))
                 {
                     return false;
                 }

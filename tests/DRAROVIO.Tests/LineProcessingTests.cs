@@ -74,6 +74,30 @@ namespace DRAROVIO.Tests
         }
     
         [Fact]
+        public void ReadsSoundSpeedProfileUnderCommaLocale()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            using (var s = new Survey())
+            {
+                // Depth then speed a line, with decimal points. 20 ms two-way is 10 ms one-way:
+                // 1 ms down to 1.5 m, then 9 ms at 1500 m/s, 15 m in all.
+                string path = Path.Combine(s.Dir, "profile.svp");
+                File.WriteAllText(path, "FTP NEW\r\n1.5 1500.0\r\n30 1500.0\r\n");
+                var svp = new SVP();
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    Assert.True(svp.readFile(path, s.Main.geo));
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
+                Assert.Equal(15.0, svp.ms2depth(20, 1e10, s.Main.tide, DateTime.Now, s.Main.geo), 6);
+            }
+        }
+
+        [Fact]
         public void DetectsSeabedOnSyntheticTraces()
         {
             using (var s = new Survey())
