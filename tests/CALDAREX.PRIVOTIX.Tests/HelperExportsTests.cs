@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using CALDAREX.Peldetro;
+using CALDAREX.Processing;
 using CALDAREX.SessionModel;
 using CALDAREX.Ydf;
 using Newtonsoft.Json.Linq;
@@ -16,27 +17,31 @@ namespace CALDAREX.PRIVOTIX.Tests
     {
         static readonly float[] Elevations = { 0.4f, 0.41f, 0.42f, 0.43f };
 
-        // A recording as the CALDAREX writer saves it: a sample table and a sensor configuration
-        // holding one 4-beam set in Info.BeamSetInfo.
-        static string WriteRecording(int sampleCount)
+        // A recording as the CALDAREX writer saves it: a sample table (with the given bursts, each
+        // sample filled by fill) and a sensor configuration holding beamSets beam sets in
+        // Info.BeamSetInfo: 4 beams each but set 1 (the vertical beam), each set turned 45 degrees.
+        static string WriteRecording(int sampleCount, string table = "Sample", YdfSampleStructure[] bursts = null, Action<YdfSample> fill = null, int beamSets = 1)
         {
-            var structure = new YdfSampleStructure("Sample", "Sample", 1, new[]
+            var structure = new YdfSampleStructure(table, table, 1, new[]
             {
                 new YdfFieldInfo("SampleNumber", PeldetroDataType.DWord),
                 new YdfFieldInfo("Depth", PeldetroDataType.Word, "mm", 1, 1, 0xFF),
-            });
+            }, null, bursts);
             var angles = new PeldetroArrayType(new PeldetroType(PeldetroDataType.ShortReal, "rad"), 4);
             var beamSet = new PeldetroStructureType("BeamSet", "",
                 new PeldetroMemberDef("BeamCount", new PeldetroType(PeldetroDataType.Byte), 0),
                 new PeldetroMemberDef("beamElevation", angles, 1),
                 new PeldetroMemberDef("beamAzimuth", angles, 17));
-            var infoType = new PeldetroStructureType("Info", "", new PeldetroMemberDef("BeamSetInfo", new PeldetroArrayType(beamSet, 1), 0));
+            var infoType = new PeldetroStructureType("Info", "", new PeldetroMemberDef("BeamSetInfo", new PeldetroArrayType(beamSet, (ushort)beamSets), 0));
             var info = new PeldetroValue(infoType);
-            info["BeamSetInfo"][0]["BeamCount"].Set((byte)4);
-            for (int b = 0; b < 4; b++)
+            for (int s = 0; s < beamSets; s++)
             {
-                info["BeamSetInfo"][0]["beamElevation"][b].Set(Elevations[b]);
-                info["BeamSetInfo"][0]["beamAzimuth"][b].Set((float)(b * Math.PI / 2));
+                info["BeamSetInfo"][s]["BeamCount"].Set((byte)(s == 1 ? 1 : 4));
+                for (int b = 0; b < 4; b++)
+                {
+                    info["BeamSetInfo"][s]["beamElevation"][b].Set(Elevations[b]);
+                    info["BeamSetInfo"][s]["beamAzimuth"][b].Set(Azimuth(s, b));
+                }
             }
             var types = new PeldetroTypeSet();
             types.Add(beamSet);
@@ -49,11 +54,14 @@ namespace CALDAREX.PRIVOTIX.Tests
                 var sample = session.Tables[0].NewSample();
                 sample.WriteField("SampleNumber", "", 0, (PeldetroVariant)(uint)(i + 1));
                 sample.WriteField("Depth", "m", 0, (PeldetroVariant)(2.5 + i));
+                fill?.Invoke(sample);
             }
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ydff");
             session.SaveYdffFile(path);
             return path;
         }
+
+        static float Azimuth(int beamSet, int beam) => (float)(beam * Math.PI / 2 + beamSet * Math.PI / 4);
 
         [Fact]
         public unsafe void HostOpensRecordingCountsReadsRawSampleWritesJsonAndDestroysHelper()
@@ -111,6 +119,63 @@ namespace CALDAREX.PRIVOTIX.Tests
             {
                 File.Delete(path);
                 File.Delete(json);
+            }
+        }
+
+        [Fact]
+        public unsafe void HostConvertsRiverSample()
+        {
+            // A river sample whose cell burst holds no cells, profiling with beam set 0 and
+            // tracking the bottom with beam set 2.
+            var cells = new YdfSampleStructure("AdpCells", "AdpCells", 2, new[]
+            {
+                new YdfFieldInfo("Vel", PeldetroDataType.ShortReal, "mm/s", 1, 4),
+                new YdfFieldInfo("Amp", PeldetroDataType.Word, "", 1, 4),
+            });
+            var profile = new YdfSampleStructure("AdpProfile", "AdpProfile", 3, new[]
+            {
+                new YdfFieldInfo("TransducerType", PeldetroDataType.Byte),
+                new YdfFieldInfo("CellSize", PeldetroDataType.Word, "mm"),
+                new YdfFieldInfo("BlankDistance", PeldetroDataType.Word, "mm"),
+                new YdfFieldInfo("TransmitLength", PeldetroDataType.Word, "mm"),
+            });
+            var bottom = new YdfSampleStructure("AdpBtrack", "AdpBtrack", 4, new[]
+            {
+                new YdfFieldInfo("TransducerType", PeldetroDataType.Byte),
+                new YdfFieldInfo("BeamRange", PeldetroDataType.Word, "mm", 1, 4),
+                new YdfFieldInfo("vel", PeldetroDataType.ShortReal, "mm/s", 1, 4),
+            });
+            var btVel = new float[] { 300, 100, -200, 50 };
+            string path = WriteRecording(1, "RiverSample", new[] { cells, profile, bottom }, sample =>
+            {
+                sample.Bursts[1].AddSamples(1);
+                sample.Bursts[2].AddSamples(1);
+                sample.Bursts[2][0].WriteField("TransducerType", "", 0, (PeldetroVariant)(byte)1);
+                for (int b = 0; b < 4; b++)
+                    sample.Bursts[2][0].WriteField("vel", "", b, (PeldetroVariant)btVel[b]);
+            }, 3);
+            try
+            {
+                int h = HelperExports.CreateHelper();
+                Assert.True(HelperExports.OpenFile(h, path));
+                var vels = new ulong[4];
+                var amps = new ulong[4];
+                var m9 = new M9Sample { maxCells = 4, no_cells = 9 };
+                fixed (ulong* v = vels, a = amps)
+                {
+                    m9.vels = v;
+                    m9.amps = a;
+                    Assert.True(HelperExports.GetSample(h, &m9));
+                }
+                Assert.Equal(0, m9.no_cells);
+                Assert.Equal(2, m9.bt_beam_set);
+                var expected = CoordinateSystems.TransformVelocity(btVel, CoordinateSystems.SetupBeamToXyzMatrix(4, Elevations,
+                    Enumerable.Range(0, 4).Select(b => Azimuth(2, b)).ToArray(), SystemOrientation.Up));
+                Assert.Equal(expected.Select(x => (int)x), new[] { m9.beam1Vel, m9.beam2Vel, m9.beam3Vel, m9.beam4Vel });
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
 

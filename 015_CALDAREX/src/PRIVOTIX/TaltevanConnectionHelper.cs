@@ -205,11 +205,15 @@ static extern void OutputDebugStringWin32(string message);
                 }
             };
             scanner.Start();
+            // Gives up after BluetoothLeScanner.ConnectToSystem's default of 5000 ms.
+            int startTime = Environment.TickCount;
             while (sysAddr == null)
             {
                 Thread.Sleep(10);
                 if (scanner.Error != null)
                     throw scanner.Error;
+                if (Environment.TickCount - startTime > 5000)
+                    break;
             }
             scanner.Stop();
             scanner.WaitStopped();
@@ -481,7 +485,7 @@ static extern void OutputDebugStringWin32(string message);
             UInt64 velCells = 0;
             for (int i = 0; i < 4; ++i)
             {
-                UInt16 v = (UInt16)System.Math.Round(vel[3 - i]);
+                UInt16 v = (UInt16)(Int16)System.Math.Round(vel[3 - i]);
                 velCells <<= 16;
                 velCells += (UInt64)v;
             }
@@ -723,7 +727,7 @@ static extern void OutputDebugStringWin32(string message);
                 return false;
             var profileBurst = sample.Bursts[burstIndex];
 
-            (*m9Sample).no_cells = (byte)adpCellsBurst.SampleCount;
+            (*m9Sample).no_cells = (byte)profileBurst.SampleCount;
             for (int i = 0; i < (*m9Sample).no_cells && i < (*m9Sample).maxCells; ++i)
             {
                 YdfSample cell = profileBurst.Samples[i];
@@ -1073,7 +1077,7 @@ static extern void OutputDebugStringWin32(string message);
                     return false;
             }
 
-            btVel = Processing.CoordinateSystems.TransformVelocity(btVel, beamToInstMatrix[(*m9Sample).beam_set]);
+            btVel = Processing.CoordinateSystems.TransformVelocity(btVel, beamToInstMatrix[(*m9Sample).bt_beam_set]);
             (*m9Sample).beam1Vel = (int)btVel[0];
             (*m9Sample).beam2Vel = (int)btVel[1];
             (*m9Sample).beam3Vel = (int)btVel[2];
@@ -1425,12 +1429,12 @@ static extern void OutputDebugStringWin32(string message);
                     var size = gpsPacket.Data.Size;
                     if (subType == (byte)kTaltevan24ModemSubPackets.kSt24_GpsResponse)
                     {
-                        var chars = new char[size];
+                        var chars = new byte[size - 4];
                         gpsPacket.Data.CurrentPosition = 4;
-                        gpsPacket.Data.ReadArray(chars, 0, size);
-                        if (!(chars[0] == '$' && chars[1] == '>' && chars[2] == 'J' && chars[3] == 'R' && chars[4] == 'T' && chars[5] == 'K'))
+                        gpsPacket.Data.ReadArray(chars, 0, chars.Length);
+                        if (!(chars.Length >= 6 && chars[0] == '$' && chars[1] == '>' && chars[2] == 'J' && chars[3] == 'R' && chars[4] == 'T' && chars[5] == 'K'))
                         {
-                            response = new String(chars);
+                            response = Encoding.ASCII.GetString(chars);
                             return gpsPacketCount;
                         }
                     }

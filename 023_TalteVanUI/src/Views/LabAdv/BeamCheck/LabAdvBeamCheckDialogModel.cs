@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using TalteVan.Localization;
 using TalteVan.UI.Mvvm;
@@ -65,9 +66,9 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
 
             ProbeCommunicator = new LabAdvProbeCommunicatorModel(_configuration);
 
-            // The worker runs until Dispose sets _isDisposed; as a background thread it does not
-            // keep the process alive. The finally block puts the driver back to Idle on every
-            // exit, including exceptions.
+            // The worker runs until Dispose sets _isDisposed or the dispatcher it hands the data to
+            // shuts down; as a background thread it does not keep the process alive. The finally
+            // block puts the driver back to Idle on every exit, including exceptions.
             new Thread(() =>
             {
                 try
@@ -146,10 +147,12 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                             {
                                 points = GridData(range, beamInfo.Profile);
 
-                                // Point i of the stored data is indexed by beam index, which holds
-                                // only if no earlier beam was skipped. A mismatched length
-                                // restarts the average from the current sample.
-                                if (averagedNumberOfSamplesCached > 0 && data != null && data.Points[i].Length == points.Length)
+                                // Point i of the stored data is indexed by beam index. All beams
+                                // share one profile length, so a sample skips all of them or none,
+                                // and a frame published from a sample that skipped them (or from a
+                                // probe with fewer beams) has no entry i. A missing entry or a
+                                // mismatched length restarts the average from the current sample.
+                                if (averagedNumberOfSamplesCached > 0 && data != null && i < data.Points.Length && data.Points[i].Length == points.Length)
                                 {
                                     Point[] prevData = data.Points[i];
                                     // Incremental mean: with n=3 earlier samples at 6 and a new
@@ -198,6 +201,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
                         });
                     }
                 }
+                catch (TaskCanceledException) { } //Dispatcher was shut down
                 finally
                 {
                     ProbeCommunicator.Driver.Mode = ProbeOperationMode.Off;
