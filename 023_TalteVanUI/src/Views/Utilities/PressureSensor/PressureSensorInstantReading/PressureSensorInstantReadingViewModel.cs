@@ -71,7 +71,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
 
                         if (samples.Any())
                         {
-                            // The accelerometer is updated even while Waiting, so the user sees
+                            // The accelerometer is updated even while Preparing, so the user sees
                             // live orientation before the reading starts.
                             Action probeDataRetrieved = () => LastAccelerometer = samples.Last().Sensors.Accelerometer;
 
@@ -152,7 +152,7 @@ namespace TalteVan.UI.Views.Utilities.PressureSensor.PressureSensorInstantReadin
                 }
                 finally
                 {
-                    // The probe is always set back to Idle, including on a break, on dispose or
+                    // The probe is always set back to Off, including on a break, on dispose or
                     // after an exception.
                     AppContext.ProbeCommunicator.Mode = ProbeOperationMode.Off;
                 }
