@@ -39,6 +39,9 @@ namespace TalteVan.UI.Mvvm.SharedModels.Device
             // The event may fire on a communicator thread; marshalling to the dispatcher keeps the
             // property change on the UI thread.
             _handheldCommunicator.DeviceStatusChanged += (s, e) => AppContext.Dispatcher.Invoke(() => DeviceStatus = _handheldCommunicator.DeviceStatus);
+            // The event fires only on a change, so the status the communicator already has is
+            // taken here.
+            _deviceStatus = _handheldCommunicator.DeviceStatus;
         }
 
         #region General
