@@ -68,7 +68,7 @@ namespace TalteVan.UI.Views.LabAdv.BeamCheck
 
             // The worker runs until Dispose sets _isDisposed or the dispatcher it hands the data to
             // shuts down; as a background thread it does not keep the process alive. The finally
-            // block puts the driver back to Idle on every exit, including exceptions.
+            // block puts the driver back to Off on every exit, including exceptions.
             new Thread(() =>
             {
                 try
